@@ -1418,17 +1418,17 @@ namespace Game
 				return null;
 			}
 
-			if (windowManager.J() == App.Core.ScreenHost.UserSelectState)
+			if (windowManager.J() == App.Core.UserScreenHost.UserSelectState)
 			{
 				return gameScreen.Restart().a().Cfa;
 			}
 
-			if (windowManager.J() == App.Core.ScreenHost.LoadUserState)
+			if (windowManager.J() == App.Core.UserScreenHost.LoadUserState)
 			{
 				return gameScreen.Restart().B().CFo;
 			}
 
-			if (windowManager.J() == App.Core.ScreenHost.NewUserState)
+			if (windowManager.J() == App.Core.UserScreenHost.NewUserState)
 			{
 				return gameScreen.Restart().b().CFU;
 			}

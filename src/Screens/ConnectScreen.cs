@@ -18,12 +18,12 @@ namespace Screens
         private static sbyte phase;
 
 
-        private App.Core.ScreenHost screenHost;
+        private App.Core.UserScreenHost screenHost;
         private AccountScreens.AccountProvider accountProvider;
         private string userName;
 
 
-        public ConnectScreen(App.Widgets.ScreenHost host, App.Core.ScreenHost screenHost, AccountScreens.AccountProvider accountProvider) : base(host)
+        public ConnectScreen(App.Widgets.ScreenHost host, App.Core.UserScreenHost screenHost, AccountScreens.AccountProvider accountProvider) : base(host)
         {
             this.screenHost = screenHost;
             this.accountProvider = accountProvider;
@@ -276,7 +276,7 @@ namespace Screens
         private void OpenLocal()
         {
             Leave();
-            window.A(App.Core.ScreenHost.NewUserState, null);
+            window.A(App.Core.UserScreenHost.NewUserState, null);
         }
 
 
@@ -293,7 +293,7 @@ namespace Screens
             else
             {
                 Leave();
-                window.A(App.Core.ScreenHost.UserSelectState, null);
+                window.A(App.Core.UserScreenHost.UserSelectState, null);
             }
         }
 

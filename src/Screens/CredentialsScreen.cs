@@ -39,7 +39,7 @@ namespace Screens
 
 
         private LaunchManager launchManager;
-        private App.Core.ScreenHost screenHost;
+        private App.Core.UserScreenHost screenHost;
         private CredentialsStep step;
         private string pendingUserName;
         private string nameOrEmail;
@@ -60,7 +60,7 @@ namespace Screens
         private static ConnectCallback connectCallback;
 
 
-        public CredentialsScreen(App.Widgets.ScreenHost host, LaunchManager launchManager, App.Core.ScreenHost screenHost) : base(host)
+        public CredentialsScreen(App.Widgets.ScreenHost host, LaunchManager launchManager, App.Core.UserScreenHost screenHost) : base(host)
         {
             this.launchManager = launchManager;
             this.screenHost = screenHost;

@@ -18,7 +18,7 @@ namespace Screens
         private static readonly string EncryptedClientSecret = "YOUR_ENCRYPTED_GOOGLE_CLIENT_SECRET";
 
         private readonly LaunchManager launchManager;
-        private readonly App.Core.ScreenHost screenHost;
+        private readonly App.Core.UserScreenHost screenHost;
         private readonly AccountScreens.AccountProvider accountProvider;
         private readonly string loginParameter;
         private string pendingUserName;
@@ -48,7 +48,7 @@ namespace Screens
         private const double RefreshIntervalSeconds = 1.0;
 
 
-        public GoogleSignInScreen(App.Widgets.ScreenHost host, LaunchManager launchManager, App.Core.ScreenHost screenHost, AccountScreens.AccountProvider accountProvider, string loginParameter) : base(host)
+        public GoogleSignInScreen(App.Widgets.ScreenHost host, LaunchManager launchManager, App.Core.UserScreenHost screenHost, AccountScreens.AccountProvider accountProvider, string loginParameter) : base(host)
         {
             this.launchManager = launchManager;
             this.screenHost = screenHost;
@@ -344,7 +344,7 @@ namespace Screens
             if (StringUtil.a(pendingUserName) || (accountProvider?.Invoke() == null || !accountProvider().iK))
             {
                 ResetState(true);
-                window.A(App.Core.ScreenHost.UserSelectState, null);
+                window.A(App.Core.UserScreenHost.UserSelectState, null);
             }
             else
             {

@@ -7,7 +7,7 @@ namespace Screens
 {
     public class PassiveScreen : FacebookWindow
     {
-        public PassiveScreen(App.Widgets.ScreenHost host, LaunchManager launchManager, App.Core.ScreenHost screenHost, AccountScreens.AccountProvider accountProvider) : base(host)
+        public PassiveScreen(App.Widgets.ScreenHost host, LaunchManager launchManager, App.Core.UserScreenHost screenHost, AccountScreens.AccountProvider accountProvider) : base(host)
         {
         }
 

@@ -21,7 +21,7 @@ namespace Screens
 
 
 		LaunchManager launchManager;
-		App.Core.ScreenHost screenHost;
+		App.Core.UserScreenHost screenHost;
 		AccountScreens.AccountProvider accountProvider;
 		AccountScreens.AccountChangedHandler accountChanged;
 
@@ -57,7 +57,7 @@ namespace Screens
 
 		bool userNameWarningShown = false;
 
-		public RegistrationScreen(App.Widgets.ScreenHost i, LaunchManager j, App.Core.ScreenHost k, AccountScreens.AccountProvider l, AccountScreens.AccountChangedHandler m)
+		public RegistrationScreen(App.Widgets.ScreenHost i, LaunchManager j, App.Core.UserScreenHost k, AccountScreens.AccountProvider l, AccountScreens.AccountChangedHandler m)
 			: base(i)
 		{
 			launchManager = j;

@@ -10,7 +10,7 @@ using System.Xml;
 
 using Microsoft.Xna.Framework.Graphics;
 
-using global::Plugin.DeviceInfo;
+using Plugin.DeviceInfo;
 using NLog;
 using NLog.Config;
 using NLog.Targets;

@@ -29,7 +29,7 @@ namespace App.Boards
         const string SharedGroupId = "XXXXXXXXXX.CommonFiles";
         readonly LaunchManager launchManager;
         readonly FileSystem2 fileSystem;
-        readonly App.Core.ScreenHost userScreens;
+        readonly App.Core.UserScreenHost userScreens;
         readonly PictureSetManager backgroundPictures; // Background
         readonly Texture playerImage; // Player image
         readonly Texture textImage; // Text Image
@@ -61,7 +61,7 @@ namespace App.Boards
         /// k must be non-null: the session and file system are taken from it straight away, so a
         /// null k throws after the condition is logged.
         /// </summary>
-        public UserSelectScreen(WindowManager i, App.Widgets.ScreenHost j, App.Core.ScreenHost k) : base(i, j)
+        public UserSelectScreen(WindowManager i, App.Widgets.ScreenHost j, App.Core.UserScreenHost k) : base(i, j)
         {
             Log2.LogCondition(k != null, "No user screens");
             userScreens = k;
@@ -84,15 +84,15 @@ namespace App.Boards
                 Log2.LogNoteD(null);
                 return false;
             }
-            if (i.GetActiveScreen() == App.Core.ScreenHost.UserSelectState)
+            if (i.GetActiveScreen() == App.Core.UserScreenHost.UserSelectState)
             {
                 return true;
             }
-            if (i.GetActiveScreen() == App.Core.ScreenHost.LoadUserState)
+            if (i.GetActiveScreen() == App.Core.UserScreenHost.LoadUserState)
             {
                 return true;
             }
-            if (i.GetActiveScreen() == App.Core.ScreenHost.NewUserState)
+            if (i.GetActiveScreen() == App.Core.UserScreenHost.NewUserState)
             {
                 return true;
             }
@@ -762,7 +762,7 @@ namespace App.Boards
         /// </summary>
         public override void OnRedraw()
         {
-            if (window.GetActiveScreen() == App.Core.ScreenHost.UserSelectState && !DeviceDetector.IsHybridPhoneOrTablet())
+            if (window.GetActiveScreen() == App.Core.UserScreenHost.UserSelectState && !DeviceDetector.IsHybridPhoneOrTablet())
             {
                 userScreens.OverlayManager.Update();
             }
@@ -791,7 +791,7 @@ namespace App.Boards
                     loadDelayUntil = null;
                 }
 
-                if (window.GetActiveScreen() == App.Core.ScreenHost.UserSelectState
+                if (window.GetActiveScreen() == App.Core.UserScreenHost.UserSelectState
                     && pendingLoadTime != null && DateTime.Now > pendingLoadTime)
                 {
                     // Waits for two ticks, or half a second past the due time if ticks stall, so
@@ -848,7 +848,7 @@ namespace App.Boards
         {
             if (i == InputEvent.Tick)
             {
-                if (!DeviceDetector.IsHybridPhoneOrTablet() && window.GetActiveScreen() == App.Core.ScreenHost.UserSelectState)
+                if (!DeviceDetector.IsHybridPhoneOrTablet() && window.GetActiveScreen() == App.Core.UserScreenHost.UserSelectState)
                 {
                     userScreens.OverlayManager.OnTick(0);
                 }
@@ -892,7 +892,7 @@ namespace App.Boards
             {
                 userScreens.OverlayManager.Close();
             }
-            window.ShowScreen(App.Core.ScreenHost.LoadUserState, null);
+            window.ShowScreen(App.Core.UserScreenHost.LoadUserState, null);
         }
 
         /// <summary>
@@ -946,7 +946,7 @@ namespace App.Boards
             if (DeviceDetector.IsHybridDesktopOrOff())
             {
                 ScreenId? m = window.GetScreens()?.GetCurrentScreen();
-                if (m == App.Core.ScreenHost.UserSelectState)
+                if (m == App.Core.UserScreenHost.UserSelectState)
                 {
                     j2.GetLayout()?.SetScale(0.7f);
                     j2.GetLayout()?.SetOffset(0f);
@@ -1046,7 +1046,7 @@ namespace App.Boards
             if (window.GetScreens()?.IsOpen() ?? false)
             {
                 ScreenId? k = window.GetScreens()?.GetCurrentScreen();
-                if (k == App.Core.ScreenHost.UserSelectState)
+                if (k == App.Core.UserScreenHost.UserSelectState)
                 {
                     // Holds off any auto-load for a second while OnData rebuilds the screen in the
                     // new language.

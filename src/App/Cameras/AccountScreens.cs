@@ -98,7 +98,7 @@ namespace App.Cameras
 		public AccountScreens(
 			App.Widgets.ScreenHost bySc,
 			 LaunchManager		storinne
-			,App.Core.ScreenHost	netMa
+			,App.Core.UserScreenHost	netMa
 			,AccountProvider		resetPlayer
 			,AccountChangedHandler 		dataChanged
 			,ProfileProvider		getMinSpecset

@@ -2,7 +2,7 @@ namespace App.Cameras {
     using System;
     using App.Core;
     using Utilities;
-    using Engine = TelriLia.Engine;
+    using Engine = global::Engine;
 
     /// <summary>
     /// Holds one player's avatar. It can be range-checked, randomised, and round-tripped through a

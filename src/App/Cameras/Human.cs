@@ -5,7 +5,7 @@ using Account;
 using App.Core;
 using CardsCore;
 using Game;
-using Game.GameTypes;
+using static Game.GameTypes;
 using ProtoBuf;
 using Utilities;
 

@@ -38,7 +38,7 @@ namespace App.Menus {
 		public PreMpGameController PreMpGame;
 		public LayoutOptionsPage LayoutOptions;
 		public global::Screens.MainMenuScreen Ads;
-		public Core.ScreenHost UserScreens;
+		public Core.UserScreenHost UserScreens;
 		public ActionIds Actions;
 		public AccountScreens Accounts;
 		public NetworkOptionsController NetworkOptions;
@@ -191,7 +191,7 @@ namespace App.Menus {
 		}
 
 		[DebuggerStepThrough]
-		public new Core.ScreenHost Restart() {
+		public new Core.UserScreenHost Restart() {
 			Log2.LogCondition(this.UserScreens != null, "");
 			return this.UserScreens;
 		}
@@ -272,7 +272,7 @@ namespace App.Menus {
 			this.Awards = new AwardsScreen(this, heartsGame.GetHudManager().A(), launcher);
 			this.PreMpGame = new PreMpGameController(heartsGame, this);
 			this.LayoutOptions = new LayoutOptionsPage(heartsGame, this);
-			this.UserScreens = new Core.ScreenHost(profile, launcher, this, windows, Localization.D("Country_Note_Scores")?.CRz, true);
+			this.UserScreens = new Core.UserScreenHost(profile, launcher, this, windows, Localization.D("Country_Note_Scores")?.CRz, true);
 
 			// The delegates read this.game at call time, and most check it for null, so a game
 			// that is later cleared falls back to null or false instead of throwing.

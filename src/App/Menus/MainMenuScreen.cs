@@ -713,7 +713,7 @@ namespace App.Menus
             game.GetModules().Module.Logout(null, false, false);
             // Clearing introShown makes the next menu entry play the intro again for the new user.
             introShown = false;
-            GoTo(App.Core.ScreenHost.UserSelectState, null);
+            GoTo(App.Core.UserScreenHost.UserSelectState, null);
         }
 
         internal void RefreshWindow()

@@ -779,54 +779,6 @@ namespace App.Widgets
             }
         }
 
-        /// <summary>
-        /// Binds first and syncs the checked state from the holder only when the binding succeeds.
-        /// Non-checkbox buttons are ignored.
-        /// </summary>
-        private void BindBool(Engine.BoolHolder value, bool callHandlers)
-        {
-            if (Kind != ButtonKind.Plus)
-                return;
-
-            if (BindBool(value) == false)
-                return;
-
-            SetChecked(value.GetValue(), callHandlers);
-        }
-
-        private void BindInt(Engine.IntHolder value, bool callHandlers)
-        {
-            if (Kind != ButtonKind.Plus)
-                return;
-
-            if (BindInt(value, 1) == false)
-                return;
-
-            SetChecked(value.GetValue() > 0, callHandlers);
-        }
-
-        private void BindSByte(Engine.SByteHolder value, bool callHandlers)
-        {
-            if (Kind != ButtonKind.Plus)
-                return;
-
-            if (BindSByte(value) == false)
-                return;
-
-            SetChecked(value.GetValue() > 0, callHandlers);
-        }
-
-        private void BindByte(Engine.ByteHolder value, bool callHandlers)
-        {
-            if (Kind != ButtonKind.Plus)
-                return;
-
-            if (BindByte(value) == false)
-                return;
-
-            SetChecked(value.GetValue() > 0, callHandlers);
-        }
-
         public bool GetChecked()
         {
             return IsChecked;

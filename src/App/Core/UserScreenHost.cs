@@ -11,7 +11,7 @@ namespace App.Core
     /// Owns the player screens, the overlay manager and the session, and registers the screens with
     /// the host.
     /// </summary>
-    public class ScreenHost
+    public class UserScreenHost
     {
         public static readonly ScreenId UserSelectState = new("uUSR");
         public static readonly ScreenId LoadUserState = new("uLOD");
@@ -51,7 +51,7 @@ namespace App.Core
             return ContentScreen;
         }
 
-        public ScreenHost(DisplayProfile f, LaunchManager g, App.Widgets.ScreenHost h, WindowManager i, string j, bool k)
+        public UserScreenHost(DisplayProfile f, LaunchManager g, App.Widgets.ScreenHost h, WindowManager i, string j, bool k)
         {
             displayProfile = f;
             launchManager = g;
