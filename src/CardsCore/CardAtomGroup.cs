@@ -196,6 +196,10 @@ namespace CardsCore
             return Cards[i];
         }
 
+        public CardAtom A(int i) => GetCardAt(i);
+
+        public CardAtom CardAt(int i) => GetCardAt(i);
+
         /// <summary>
         /// Return the first card, if any.
         /// </summary>

@@ -383,6 +383,27 @@ namespace CardsCore
             return ref CardsCore.CardBasicGroup.emptyCard;
         }
 
+        public ref CardBasic GetCardRef(int index)
+        {
+            if (this.AllCards == null)
+            {
+                return ref this.EmptyCardWithError("No cards.");
+            }
+            if (index < 0 || index >= this.NumCards)
+            {
+                return ref this.EmptyCardWithError(string.Format("Bad index ({0}, {1}).", (object)index, (object)this.NumCards));
+            }
+            return ref this.AllCards[index];
+        }
+
+        public CardBasic GetCard(int index) => this.GetCardRef(index);
+
+        public CardBasic CardAt(int index) => this.GetCardRef(index);
+
+        public CardBasic GetFirstCard() => this.GetCardRef(0);
+
+        public bool A(in CardBasic card) => this.ContainsCard(card);
+
         public bool ContainsCard(Cards.Suit suit, Cards.Rank rank)
         {
             bool result;

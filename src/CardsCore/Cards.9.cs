@@ -319,7 +319,7 @@ namespace CardsCore
         {
             private int count;
             public bool IsLocked;
-            public CardDirection Direction;
+            public AnimationKind Direction;
             public CardData[] Cards;
             public CardGroup Group;
             public bool IsStacked;
@@ -432,14 +432,14 @@ namespace CardsCore
             On,
         }
 
-        public enum CardDirection : int
+        public enum AnimationKind : int
         {
-            Direction0,
-            Direction1,
-            Direction2,
-            Direction3,
-            Direction4,
-            Direction5,
+            None,
+            Move,
+            Arced,
+            Swap,
+            Gather,
+            Deal,
         }
 
         public delegate void CardRefAction(int index, ref Cards.CardData data);
@@ -555,7 +555,13 @@ namespace CardsCore
             King = 13,
 
             /// <summary>High ace.</summary>
-            AceHigh = 14
+            AceHigh = 14,
+
+            Ace = AceHigh,
+            cfi = Two,
+            cfl = Ten,
+            cfm = Jack,
+            cfp = Queen
         }
 
         [System.Reflection.Obfuscation]
@@ -566,7 +572,12 @@ namespace CardsCore
             Spades,
             Diamonds,
             Clubs,
-            Number
+            Number,
+
+            cga = Spades,
+            cgb = Hearts,
+            cgc = Diamonds,
+            cgd = Clubs
         }
 
         [System.Reflection.Obfuscation]
@@ -725,7 +736,7 @@ namespace CardsCore
         /// <summary>Callback delegates.</summary>
         public delegate void IdAction(uint idArg1);
         /// <summary>Callback delegates.</summary>
-        public delegate void CardEventAction(int intArg1, Cards.CardDirection directionArg2, Cards.CardData dataArg3, bool boolArg4);
+        public delegate void CardEventAction(int intArg1, Cards.AnimationKind directionArg2, Cards.CardData dataArg3, bool boolArg4);
         /// <summary>Callback delegates.</summary>
         public delegate void CardDrawCallback(Card cardArg1);
         /// <summary>Callback delegates.</summary>

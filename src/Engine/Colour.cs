@@ -18,6 +18,7 @@ namespace Engine
 		public static readonly ColourRGB SlateGray = new ColourRGB((byte)112, (byte)128, (byte)144);
 		public static readonly ColourRGB LightSlateGray = new ColourRGB((byte)119, (byte)136, (byte)153);
 		public static readonly ColourRGB DarkSlateGray = new ColourRGB((byte)47, (byte)79, (byte)79);
+		public static readonly ColourRGB SlateBlue = new ColourRGB((byte)106, (byte)90, (byte)205);
 		public static readonly ColourRGB DarkSlateBlue = new ColourRGB((byte)72, (byte)61, (byte)139);
 		public static readonly ColourRGB Red = new ColourRGB((byte)255, (byte)0, (byte)0);
 		public static readonly ColourRGB RedA = new ColourRGB((byte)255, (byte)82, (byte)82);

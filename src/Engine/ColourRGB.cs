@@ -1,3 +1,4 @@
+using Engine;
 using Microsoft.Xna.Framework;
 using ProtoBuf;
 using System;
@@ -67,6 +68,11 @@ namespace Engine
 			return Equals(other);
 		}
 
+		public ColourRGB Scale(float factor)
+		{
+			return A(factor);
+		}
+
 		public ColourRGB a(float amount)
 		{
 			return Lighten(amount);
@@ -87,6 +93,11 @@ namespace Engine
 		public ColourRGB Lighten(float amount)
 		{
 			return new ColourRGB(R + (1f - R) * amount, G + (1f - G) * amount, B + (1f - B) * amount);
+		}
+
+		public ColourRGB Tint(float amount)
+		{
+			return Lighten(amount);
 		}
 
 		/// <summary>Moves toward the grey of the same brightness by the amount (0 to 1).</summary>
@@ -137,13 +148,14 @@ namespace Engine
 			return string.Format("[{0}, {1}, {2}]", R, G, B);
 		}
 	}
+}
 
-	public static class ColourRGBExtensions
+/// <summary>B beside the field B; global for the same reason as ColourRGBAExtensions.</summary>
+public static class ColourRGBExtensions
+{
+	/// <summary>Darkens by the amount, as Darken.</summary>
+	public static ColourRGB B(this in ColourRGB c, float amount)
 	{
-		/// <summary>Darkens by the amount, as Darken.</summary>
-		public static ColourRGB B(this in ColourRGB c, float amount)
-		{
-			return c.Darken(amount);
-		}
+		return c.Darken(amount);
 	}
 }

@@ -1,3 +1,4 @@
+using Engine;
 using Microsoft.Xna.Framework;
 using ProtoBuf;
 using System;
@@ -165,54 +166,55 @@ namespace Engine
 			return string.Format("[{0}, {1}, {2}, {3}]", R, G, B, A);
 		}
 	}
+}
 
-	/// <summary>
-	/// The channel and set-all calls named A and B, which cannot sit beside the fields of the same
-	/// names. Channel index 0 to 3 is red, green, blue, alpha.
-	/// </summary>
-	public static class ColourRGBAExtensions
+/// <summary>
+/// The channel and set-all calls named A and B, which cannot sit beside the fields of the same
+/// names; in the global namespace so that files naming Engine.ColourRGBA in full see them too.
+/// Channel index 0 to 3 is red, green, blue, alpha.
+/// </summary>
+public static class ColourRGBAExtensions
+{
+	public static float A(this in ColourRGBA c, int channel)
 	{
-		public static float A(this in ColourRGBA c, int channel)
+		switch (channel)
 		{
-			switch (channel)
-			{
-				case 0: return c.R;
-				case 1: return c.G;
-				case 2: return c.B;
-				default: return c.A;
-			}
+			case 0: return c.R;
+			case 1: return c.G;
+			case 2: return c.B;
+			default: return c.A;
 		}
+	}
 
-		public static void A(this ref ColourRGBA c, int channel, float value)
+	public static void A(this ref ColourRGBA c, int channel, float value)
+	{
+		switch (channel)
 		{
-			switch (channel)
-			{
-				case 0: c.R = value; break;
-				case 1: c.G = value; break;
-				case 2: c.B = value; break;
-				default: c.A = value; break;
-			}
+			case 0: c.R = value; break;
+			case 1: c.G = value; break;
+			case 2: c.B = value; break;
+			default: c.A = value; break;
 		}
+	}
 
-		public static void A(this ref ColourRGBA c, in ColourRGBA value)
-		{
-			c = value;
-		}
+	public static void A(this ref ColourRGBA c, in ColourRGBA value)
+	{
+		c = value;
+	}
 
-		public static void A(this ref ColourRGBA c, in ColourRGB rgb, float alpha)
-		{
-			c = new ColourRGBA(rgb, alpha);
-		}
+	public static void A(this ref ColourRGBA c, in ColourRGB rgb, float alpha)
+	{
+		c = new ColourRGBA(rgb, alpha);
+	}
 
-		public static void A(this ref ColourRGBA c, float r, float g, float b, float a)
-		{
-			c.Set(r, g, b, a);
-		}
+	public static void A(this ref ColourRGBA c, float r, float g, float b, float a)
+	{
+		c.Set(r, g, b, a);
+	}
 
-		/// <summary>Clamps every channel to 0 to 1.</summary>
-		public static void B(this ref ColourRGBA c)
-		{
-			c.Clamp();
-		}
+	/// <summary>Clamps every channel to 0 to 1.</summary>
+	public static void B(this ref ColourRGBA c)
+	{
+		c.Clamp();
 	}
 }

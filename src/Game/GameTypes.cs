@@ -138,6 +138,8 @@ public static class GameTypes
         [ProtoMember(1)]
         public CardBasicGroup Cards;
 
+        public CardBasicGroup bHK => this.Cards;
+
         public void Initialize(string name) {
             this.Cards = new CardBasicGroup(TrickCount, name, false);
         }
@@ -153,6 +155,10 @@ public static class GameTypes
         public sbyte CountCards() {
 			return CardBasicGroupExtensions.CountCardsAsSByte(this.Cards, false);
         }
+
+        public sbyte A() => this.CountCards();
+
+        public sbyte GetCount() => this.CountCards();
 
         public override string ToString() {
             return Cards == null ? "GsHand (not setup)" : Cards.ToString();
@@ -186,6 +192,8 @@ public static class GameTypes
 			return CardBasicGroupExtensions.CountCardsAsSByte(this.Cards, false);
         }
 
+        public sbyte GetCount() => this.CountCards();
+
         public override string ToString() {
             return Cards == null ? "GsPassPile (not setup)" : Cards.ToString();
         }
@@ -199,6 +207,8 @@ public static class GameTypes
     {
         [ProtoMember(1)]
         public CardBasicGroup Cards;
+
+        public CardBasicGroup bHL => this.Cards;
 
         public void Initialize(string name) {
             this.Cards = new CardBasicGroup(1, name, false);
@@ -231,6 +241,8 @@ public static class GameTypes
             return count == 1;
         }
 
+        public sbyte A() => this.CountCards();
+
         public override string ToString() {
             return Cards == null ? "GsPlayPile (not setup)" : Cards.ToString();
         }
@@ -244,6 +256,7 @@ public static class GameTypes
     {
         [ProtoMember(1)]
         public CardBasicGroup Cards;
+        public CardBasicGroup bHl => this.Cards;
         public void Initialize(string name) {
             this.Cards = new CardBasicGroup(DeckSize, name, false);
         }
@@ -256,6 +269,7 @@ public static class GameTypes
         public sbyte CountCards() {
 			return CardBasicGroupExtensions.CountCardsAsSByte(this.Cards, false);
         }
+        public sbyte A() => this.CountCards();
         public override string ToString() {
             return Cards == null ? "GsWinPile (not setup)" : Cards.ToString();
         }
@@ -341,12 +355,19 @@ public static class GameTypes
         [ProtoMember(17)]
         public sbyte Seat;
 
+        public GameTypes.SlotKind bHO => this.Kind;
+        public ushort bHR => this.Id;
+        public short bHS => this.Score;
+        public short Code => this.Score;
+
         /// <summary>
         /// Get player name.
         /// </summary>
         public string GetName() {
             return DataHelpers.FixedBytesToString(this.NameBytes);
         }
+
+        public string A() => this.GetName();
 
         public void SetName(string name) {
             // Names are stored in a fixed 20-byte field, matching the buffer size set in
@@ -423,6 +444,10 @@ public static class GameTypes
         [ProtoMember(3)]
         public CardBasic[] CardsPassed;
 
+        public sbyte Target { get => this.TargetPlayer; set => this.TargetPlayer = value; }
+        public sbyte NumCards { get => this.PassedCount; set => this.PassedCount = value; }
+        public CardBasic[] Cards => this.CardsPassed;
+
         public void Initialize() {
             this.CardsPassed = new CardBasic[3];
         }
@@ -488,6 +513,10 @@ public static class GameTypes
         public GameTypes.CardPassInfo[] Players;
         [ProtoMember(2)]
         public GameTypes.PassDirection PassDirection;
+
+        public GameTypes.CardPassInfo[] Passes => this.Players;
+        public GameTypes.CardPassInfo[] PlayerPasses => this.Players;
+        public GameTypes.PassDirection Direction { get => this.PassDirection; set => this.PassDirection = value; }
 
         public void Initialize() {
             this.Players = new GameTypes.CardPassInfo[5];
@@ -558,6 +587,8 @@ public static class GameTypes
         [ProtoMember(4)]
         public sbyte ShootType;
 
+        public sbyte Step { get => this.CanTakeAllTricks; set => this.CanTakeAllTricks = value; }
+
         public bool IsSameAs(in GameTypes.PlayedCard ppv) {
             if (ppv.HasPlayed != this.HasPlayed) { Log2.LogStep($"(HasPlayed): {ppv.HasPlayed} != {this.HasPlayed}."); return false; }
             CardBasic card = ppv.CardPlayed;
@@ -581,6 +612,12 @@ public static class GameTypes
         [ProtoMember(9)] public bool NoPointCardsLeftInHand;
         [ProtoMember(10)] public bool CheckForRoundDone;
         [ProtoMember(11)] public sbyte InternalReplayFlag;
+
+        public sbyte Winner => this.RoundWinner;
+        public sbyte LeaderIndex => this.Leader;
+        public sbyte StartingPlayer => this.CurPlayer;
+        public sbyte NumTricks => this.NumPrevTricks;
+        public GameTypes.TrickState[] Tricks => this.PrevTricks;
 
         public void Initialize() {
             this.Players = new GameTypes.PlayedCard[5];
@@ -822,6 +859,9 @@ public static class GameTypes
         [ProtoMember(6)]
         public sbyte LocalPlayerNum;
 
+        public sbyte Mode { get => this.GameType; set => this.GameType = value; }
+        public BlockExpiry SavedAt => this.GameStartTimeUtc;
+
         public bool IsSameAs(in GameTypes.GameHeader gd) {
             // FormatVersion is not compared, so headers that differ only in that field count as
             // the same.
@@ -913,7 +953,8 @@ public static class GameTypes
         Unknown = -1,
         Empty = 0,
         Primary = 1,
-        Secondary = 2
+        Secondary = 2,
+        Human = Empty
     }
     /// <summary>
     /// Current state of the game.<br />
@@ -928,7 +969,8 @@ public static class GameTypes
         /// numbers must stay the same to match the values sent over the network.
         /// </summary>
         GameOver = 8, Quit = 98,
-        Error = 99
+        Error = 99,
+        TakenOver = Error
     }
     public enum PassDirection : sbyte {
         None = 0,

@@ -107,7 +107,7 @@ namespace Game
 		}
 
 		[System.Diagnostics.DebuggerStepThrough]
-		public ref ResolutionSettings.ResolutionSettings GetResolutionSettings()
+		public ref ResolutionSettings.ModuleSettings GetResolutionSettings()
 		{
 			logger.B(launchManager != null && launchManager.Module != null, "");
 			return ref launchManager.Module.aWd;
@@ -1726,7 +1726,7 @@ namespace Game
 
 		public void InitializeGame()
 		{
-			LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
+			Account.LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
 			multiplayerSession = null;
 			loginState = -1;
 			multiplayerGame = new MultiplayerGame(program, launchManager, gameScreen.l(), gameScreen.m(), windowManager, GetWindowInfo(), "Hearts", 3.22f, logName, instanceId, GameScreen.MainState, "HeartsN3", 3.22f,

@@ -119,7 +119,7 @@ namespace Game {
                 listener.PeerDisconnectedEvent += OnPeerDisconnected;
 
                 server = new NetManager(listener) {
-                    IPv6Mode = IPv6Mode.Disabled,
+                    IPv6Enabled = false,
                     NatPunchEnabled = true
                 };
 
@@ -193,7 +193,7 @@ namespace Game {
 
         private void OnPeerConnected(NetPeer peer) {
             if (logVerbosity >= 1) {
-                logger.LogInfo(string.Format("HPS::CRE> PeerConnected: {0}.", peer.EndPoint));
+                logger.LogInfo(string.Format("HPS::CRE> PeerConnected: {0}.", peer));
             }
         }
 

@@ -96,7 +96,7 @@ namespace Game {
                 }
 
                 // IPv6 stays disabled in both branches, so only IPv4 endpoints are used.
-                IPv6Mode iPv6Mode = IPv6Mode.Disabled;
+                bool iPv6Mode = false;
                 if (netPunchEnabled) {
                     natPunchListener = new EventBasedNatPunchListener();
                     natPunchListener.NatIntroductionSuccess += OnNatIntroductionSuccess;
@@ -104,7 +104,7 @@ namespace Game {
 
                     netManager = new NetManager(listener) {
                         NatPunchEnabled = true,
-                        IPv6Mode = iPv6Mode,
+                        IPv6Enabled = iPv6Mode,
                         DisconnectTimeout = (int)(NetServer.GetDisconnectTimeoutSeconds() * 1000.0),
                         AutoRecycle = true
                     };
@@ -116,7 +116,7 @@ namespace Game {
                     natPunchListener = null;
 
                     netManager = new NetManager(listener) {
-                        IPv6Mode = iPv6Mode,
+                        IPv6Enabled = iPv6Mode,
                         DisconnectTimeout = (int)(NetServer.GetDisconnectTimeoutSeconds() * 1000.0),
                         AutoRecycle = true
                     };
@@ -420,6 +420,19 @@ namespace Game {
         private void OnNatIntroductionRequest(IPEndPoint localEndPoint, IPEndPoint remoteEndPoint, string token) {
             if (logVerbosity >= 2) {
                 logger.LogInfo(string.Format("NatIntroductionRequest {0} -> {1}.", localEndPoint, remoteEndPoint));
+            }
+        }
+    }
+
+    // LiteNetLib 2.x dropped NetManager.ConnectedPeerList; this gives the connected peers as a list.
+    internal static class NetManagerExtensions {
+        extension(NetManager netManager) {
+            public List<NetPeer> ConnectedPeerList {
+                get {
+                    List<NetPeer> peers = new List<NetPeer>();
+                    netManager.GetConnectedPeers(peers);
+                    return peers;
+                }
             }
         }
     }

@@ -69,7 +69,7 @@ namespace Game {
             try {
                 netManager = new NetManager(listener) {
                     AutoRecycle = true,
-                    IPv6Mode = IPv6Mode.Disabled,
+                    IPv6Enabled = false,
                     DisconnectTimeout = (int)(GetDisconnectTimeoutSeconds() * 1000.0),
                     UseNativeSockets = true
                 };
@@ -134,7 +134,7 @@ namespace Game {
             }
 
             try {
-                NetPeer peer = netManager.GetPeerById(peerId);
+                NetPeer peer = (NetPeer)netManager.GetPeerById(peerId);
                 if (peer == null) {
                     logger.LogWarning(string.Format("Peer {0} not found.", peerId));
                     return false;
@@ -162,7 +162,7 @@ namespace Game {
             }
 
             try {
-                NetPeer peer = netManager.GetPeerById(peerId);
+                NetPeer peer = (NetPeer)netManager.GetPeerById(peerId);
                 if (peer == null) {
                     logger.LogWarning(string.Format("Peer {0} not found.", peerId));
                     return false;

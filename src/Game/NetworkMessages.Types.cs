@@ -17,6 +17,8 @@ namespace Game {
             Compressed = 2,
             Encrypted = 3,
             CompressedEncrypted = 4,
+            Default = Encrypted,
+            Auto = Encrypted,
         }
 
         public enum UserRole : byte {

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Runtime.CompilerServices;
 using App.Core;
-using App.Core.at;
+using static App.Core.ByteArrays;
 using Utilities;
 using LiteNetLib;
 using LiteNetLib.Utils;
@@ -102,7 +102,7 @@ namespace Game
                 return new PeerHelper.PeerAddress();
             }
 
-            IPEndPoint endPoint = slot.GetPeer().EndPoint;
+            IPEndPoint endPoint = slot.GetPeer();
             if (endPoint == null) {
                 Log2.LogStep("No endpoint.");
                 return new PeerHelper.PeerAddress();
@@ -210,7 +210,7 @@ namespace Game
 
                 // Ip and Port are only filled through SetFromEndPoint, which resets them before
                 // checking the endpoint.
-                this.SetFromEndPoint(netPeer.EndPoint);
+                this.SetFromEndPoint(netPeer);
             }
 
             /// <summary>
@@ -243,7 +243,7 @@ namespace Game
                         continue;
 
 
-                    this.SetFromEndPoint(netPeer.EndPoint);
+                    this.SetFromEndPoint(netPeer);
                     return;
                 }
 
@@ -323,7 +323,7 @@ namespace Game
                     return;
                 }
 
-                this.SetFromEndPoint(request.GetPeer().EndPoint);
+                this.SetFromEndPoint(request.GetPeer());
             }
 
             /// <summary>
@@ -336,7 +336,7 @@ namespace Game
                     return;
                 }
 
-                this.SetFromEndPoint(peer.EndPoint);
+                this.SetFromEndPoint(peer);
             }
 
             /// <summary>
@@ -558,6 +558,8 @@ namespace Game
 
                 return StringUtil.AreEqual(this.Ip, ip);
             }
+
+            public bool EqualsAddress(PeerHelper.PeerAddress address) => this.Matches(address.Ip, address.Port);
 
             /// <summary>
             /// Whether the address equals the endpoint.
@@ -1283,7 +1285,7 @@ namespace Game
             private void HandleRequestAccepted(NetPeer peer, string requestKey) {
                 // The accepted peer's endpoint and request key are forwarded to the handler
                 // assigned here.
-                this.OnRejected?.Invoke(new PeerHelper.PeerRef(peer), new PeerHelper.PeerAddress(peer.EndPoint), requestKey);
+                this.OnRejected?.Invoke(new PeerHelper.PeerRef(peer), new PeerHelper.PeerAddress(peer), requestKey);
             }
 
             /// <summary>
@@ -1293,7 +1295,7 @@ namespace Game
             private void HandlePeerConnected(NetPeer peer) {
                 // A new PeerRef and PeerAddress are built for each event. Compare peers with
                 // IsSamePeer or ==, not by reference identity of the wrappers.
-                this.OnConnected?.Invoke(new PeerHelper.PeerRef(peer), new PeerHelper.PeerAddress(peer.EndPoint));
+                this.OnConnected?.Invoke(new PeerHelper.PeerRef(peer), new PeerHelper.PeerAddress(peer));
             }
 
             /// <summary>
@@ -1323,7 +1325,7 @@ namespace Game
                 // The callback is skipped when the library reports no peer, so handlers never
                 // receive a null PeerRef from here.
                 if (peer != null)
-                    this.OnDisconnected?.Invoke(new PeerHelper.PeerRef(peer), new PeerHelper.PeerAddress(peer.EndPoint), data);
+                    this.OnDisconnected?.Invoke(new PeerHelper.PeerRef(peer), new PeerHelper.PeerAddress(peer), data);
                 else
                     this.logger.LogWarning("No peer.");
             }

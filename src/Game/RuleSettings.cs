@@ -21,6 +21,27 @@ namespace Game {
 		public sbyte Rule10A;
 		public sbyte Rule10B;
 
+		public sbyte aLB => Rule1A;
+		public sbyte aLb => Rule1B;
+		public sbyte aLC => Rule2A;
+		public sbyte aLc => Rule2B;
+		public sbyte aLD => Rule3A;
+		public sbyte aLd => Rule3B;
+		public sbyte LogLevel => Rule4A;
+		public sbyte aLe => Rule4B;
+		public sbyte aLF => Rule5A;
+		public sbyte aLf => Rule5B;
+		public sbyte aLG => Rule6A;
+		public sbyte aLg => Rule6B;
+		public sbyte aLH => Rule7A;
+		public sbyte aLh => Rule7B;
+		public sbyte aLI => Rule8A;
+		public sbyte aLi => Rule8B;
+		public sbyte aLJ => Rule9A;
+		public sbyte aLj => Rule9B;
+		public sbyte aLK => Rule10A;
+		public sbyte aLk => Rule10B;
+
 		/// <summary>
 		/// The parameter is ignored; this sets the default A/B switch for each of the ten rules,
 		/// where 1 means on and 0 off.

@@ -175,11 +175,11 @@ namespace Game
 
 			v.Setup = 1;
 
-			v.Header.bhw = (int) (gameVersion*1000F);
-			v.Header.bhX = 3000;
-			v.Header.bhx = BlockExpiry.d();
-			v.Header.bhY = g;
-			v.Header.bhy = l;
+			v.Header.GameVersion = (int) (gameVersion*1000F);
+			v.Header.NetworkVersion = 3000;
+			v.Header.GameStartTimeUtc = BlockExpiry.d();
+			v.Header.GameType = g;
+			v.Header.LocalPlayerNum = l;
 
 			v.NumPlayers = n;
 
@@ -3240,9 +3240,9 @@ namespace Game
 		{
 			if(toNetwork)
 				{
-					vars.Header.bhw = NetworkMessages.ToNetworkOrder(vars.Header.bhw);
-					vars.Header.bhX = NetworkMessages.ToNetworkOrder(vars.Header.bhX);
-					vars.Header.bhx.Date.Year = NetworkMessages.ToNetworkOrder(vars.Header.bhx.Date.Year);
+					vars.Header.GameVersion = NetworkMessages.ToNetworkOrder(vars.Header.GameVersion);
+					vars.Header.NetworkVersion = NetworkMessages.ToNetworkOrder(vars.Header.NetworkVersion);
+					vars.Header.GameStartTimeUtc.Date.Year = NetworkMessages.ToNetworkOrder(vars.Header.GameStartTimeUtc.Date.Year);
 					vars.NumHandScoresRecorded = NetworkMessages.ToNetworkOrder(vars.NumHandScoresRecorded);
 					vars.NumHandScoresCounter = NetworkMessages.ToNetworkOrder(vars.NumHandScoresCounter);
 					for(sbyte p = 0; p < 5; p++)
@@ -3255,9 +3255,9 @@ namespace Game
 					return;
 				}
 
-			vars.Header.bhw = NetworkMessages.ToHostOrder(vars.Header.bhw);
-			vars.Header.bhX = NetworkMessages.ToHostOrder(vars.Header.bhX);
-			vars.Header.bhx.Date.Year = NetworkMessages.ToHostOrder(vars.Header.bhx.Date.Year);
+			vars.Header.GameVersion = NetworkMessages.ToHostOrder(vars.Header.GameVersion);
+			vars.Header.NetworkVersion = NetworkMessages.ToHostOrder(vars.Header.NetworkVersion);
+			vars.Header.GameStartTimeUtc.Date.Year = NetworkMessages.ToHostOrder(vars.Header.GameStartTimeUtc.Date.Year);
 			vars.NumHandScoresRecorded = NetworkMessages.ToHostOrder(vars.NumHandScoresRecorded);
 			vars.NumHandScoresCounter = NetworkMessages.ToHostOrder(vars.NumHandScoresCounter);
 			for(sbyte p = 0; p < 5; p++)

@@ -380,7 +380,7 @@ namespace Screens
 
             UpdateAvatarView();
 
-            if (LoginSession.GetSecondaryFlag())
+            if (Account.LoginSession.GetSecondaryFlag())
             {
                 if (RankingsButton != null)
                 {
@@ -409,7 +409,7 @@ namespace Screens
                 RankingsUpdateButton?.at();
             }
 
-            if (LoginSession.GetQuaternaryFlag())
+            if (Account.LoginSession.GetQuaternaryFlag())
             {
                 if (GamesButton != null)
                 {
@@ -425,7 +425,7 @@ namespace Screens
                     // example, Level 4 gives 1 + 4 * 2 = 9 columns, which matches the nine
                     // headers. A Level above 4 would leave columns without a header, and
                     // FillGamesList only fills four players.
-                    GamesButton.A(1 + LoginSession.Level * 2);
+                    GamesButton.A(1 + Account.LoginSession.Level * 2);
                     GamesButton.A(new string[] {
                 "Date",
                 "Player 1",
@@ -446,7 +446,7 @@ namespace Screens
                     int lx = (int)ScreenInfo.A(DisplayProfile.Layout.Unset);
 
                     GamesButton.A(0, TextRenderer.HorizontalAlign.None);
-                    if (LoginSession.Level == 2)
+                    if (Account.LoginSession.Level == 2)
                     {
                         GamesButton.A(0, 15, true);
                     }
@@ -457,7 +457,7 @@ namespace Screens
 
                     // Player px uses column 1 + 2*px for the name and the column after it for the
                     // rank.
-                    for (int px = 0; px < LoginSession.Level; px++)
+                    for (int px = 0; px < Account.LoginSession.Level; px++)
                     {
                         GamesButton.A(1 + px * 2, TextRenderer.HorizontalAlign.None);
                         GamesButton.A(1 + px * 2 + 1, TextRenderer.HorizontalAlign.None);

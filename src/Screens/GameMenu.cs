@@ -98,6 +98,7 @@ internal void ResetGameState() {
 	Context.GetHeartsGame().Scores.Clear();
 	Context.GetLayoutManager().Reset();
 }
+internal Tournament i() => GetTournament();
 internal Tournament GetTournament() {
 	return Context.GetSavedGameStore();
 }

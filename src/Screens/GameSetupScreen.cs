@@ -140,8 +140,8 @@ namespace Screens
             buttonRow.SetColumnStars(1, 1f);
             buttonRow.SetColumnPixels(2, style.BSZ);
 
-            MainMenuScreen.AddMenuButton(Handle, buttonRow, 0, "Start Game", new Button.ListSource2(Initialize), 1);
-            MainMenuScreen.AddBackButton(Handle, buttonRow, 0, new Button.ListSource2(Unload), 2, "Back");
+            App.Menus.MainMenuScreen.AddMenuButton(Handle, buttonRow, 0, "Start Game", new Button.ListSource2(Initialize), 1);
+            App.Menus.MainMenuScreen.AddBackButton(Handle, buttonRow, 0, new Button.ListSource2(Unload), 2, "Back");
 
             // After measuring, the page is rebound to this screen's own window.
             aiPlayers.A(Handle.A(DisplayProfile.Layout.Unset), FindWindow(true));
@@ -207,7 +207,7 @@ namespace Screens
         {
             Context.GetHeartsGame().A(true, null, false, false);
             // StartGameNow runs only after the queued transition, not immediately.
-            Context.GetStateMachine().c().QueueTransition(GameContext.dbm.bMU, false, null, new MainMenuScreen.AfterCallback(this.StartGameNow));
+            Context.GetStateMachine().c().QueueTransition(GameContext.dbm.bMU, false, null, new App.Menus.MainMenuScreen.AfterCallback(this.StartGameNow));
         }
 
         // Private Methods (2) 

@@ -48,14 +48,14 @@ namespace Screens
         /// <param name="grid">grid to add the menu items to</param>
         internal override bool AcceptInput(ButtonGrid grid)
         {
-            MainMenuScreen.AddMenuButton(Handle, grid, 0, "Network Game", new Button.ListSource2(this.GetPageModel), 0);
-            signInButton = MainMenuScreen.AddMenuButton(Handle, grid, 1, "Sign In", new Button.ListSource2(this.TryLoad), 0);
-            MainMenuScreen.AddMenuButton(Handle, grid, 2, "Rankings", new Button.ListSource2(this.EnsureLoaded), 0);
-            MainMenuScreen.AddMenuButton(Handle, grid, 3, "Replays", new Button.ListSource2(this.ShowReplays), 0);
+            App.Menus.MainMenuScreen.AddMenuButton(Handle, grid, 0, "Network Game", new Button.ListSource2(this.GetPageModel), 0);
+            signInButton = App.Menus.MainMenuScreen.AddMenuButton(Handle, grid, 1, "Sign In", new Button.ListSource2(this.TryLoad), 0);
+            App.Menus.MainMenuScreen.AddMenuButton(Handle, grid, 2, "Rankings", new Button.ListSource2(this.EnsureLoaded), 0);
+            App.Menus.MainMenuScreen.AddMenuButton(Handle, grid, 3, "Replays", new Button.ListSource2(this.ShowReplays), 0);
             // This is the base class EnsureLoaded, not this screen's EnsureLoaded, which handles
             // Rankings.
-            MainMenuScreen.AddMenuButton(Handle, grid, 4, "Options", new Button.ListSource2(base.EnsureLoaded), 0);
-            MainMenuScreen.AddBackButton(Handle, grid, 5, new Button.ListSource2(this.Unload), 0, "Back");
+            App.Menus.MainMenuScreen.AddMenuButton(Handle, grid, 4, "Options", new Button.ListSource2(base.EnsureLoaded), 0);
+            App.Menus.MainMenuScreen.AddBackButton(Handle, grid, 5, new Button.ListSource2(this.Unload), 0, "Back");
             // Sets the label as soon as the button exists, before OnShown.
             UpdateSignInButton();
             return true;

@@ -119,7 +119,7 @@ namespace Screens
             // Return to main options screen.
             if (this.MainWindow != null && abE == this.MainWindow.GetBackButton())
             {
-                this.CloseMenu(true);
+                this.SaveIfConfirmed(true);
             }
             else if (abE == this.CardSoundsToggle)
             {
@@ -264,17 +264,17 @@ namespace Screens
 
         #region Exit (bool, out bool)
 
-        public void ExitWithResult(bool abD, out bool abE)
+        public void OnConfirm(bool abD, out bool abE)
         {
             abE = true;
             // Closing through this path does not open the main menu.
-            this.CloseMenu(false);
+            this.SaveIfConfirmed(false);
         }
         #endregion
 
         #region Other
 
-        public void CloseMenu(bool thF)
+        public new void SaveIfConfirmed(bool thF)
         {
             // Settings are applied and popups dismissed on every close; only a true argument goes
             // on to the main menu.

@@ -13,7 +13,7 @@ namespace Screens
 		{
 		}
 
-		internal void FindWindow (bool showTips)
+		internal void SetTipsMode (bool showTips)
 		{
 			this.showTips = showTips;
 		}
@@ -92,7 +92,7 @@ namespace Screens
 				((Button)detailsBox).A (TextRenderer.HorizontalAlign.None);
 				detailsBox.A (GetHowToPlayText ());
 			}
-			MainMenuScreen.AddBackButton ((DisplayProfile)Handle, grid, 1, new Button.ListSource2 (Unload), 0, "Back");
+			App.Menus.MainMenuScreen.AddBackButton ((DisplayProfile)Handle, grid, 1, new Button.ListSource2 (Unload), 0, "Back");
 			return true;
 		}
 

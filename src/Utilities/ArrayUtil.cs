@@ -11,6 +11,27 @@ namespace Utilities
 
     public static class ArrayUtil
     {
+        // Names the callers use
+        public static Boolean A<T>(T[] a, Boolean logErr = false) => a.IsNullOrEmpty(logErr);
+        public static Boolean Empty<T>(T[] a, Boolean logErr = false) => a.IsNullOrEmpty(logErr);
+        public static Boolean IsEmpty<T>(T[] a, Boolean logErr = false) => a.IsNullOrEmpty(logErr);
+        public static Boolean a<T>(T[] a, Boolean logErr = false) => a.HasItems(logErr);
+        public static Boolean Any<T>(T[] a, Boolean logErr = false) => a.HasItems(logErr);
+        public static Boolean HasAny<T>(T[] a, Boolean logErr = false) => a.HasItems(logErr);
+        public static Boolean IsNotNullOrEmpty<T>(T[] a, Boolean logErr = false) => a.HasItems(logErr);
+        public static Boolean A<T>(T[] a, Int32 num, Boolean logErr = false, Boolean logIfOutOfRange = true) => a.IsValidIndex(num, logErr, logIfOutOfRange);
+        public static Boolean HasIndex<T>(T[] a, Int32 num, Boolean logErr = false, Boolean logIfOutOfRange = true) => a.IsValidIndex(num, logErr, logIfOutOfRange);
+        public static Boolean Valid<T>(T[] a, Int32 num, Boolean logErr = false, Boolean logIfOutOfRange = true) => a.IsValidIndex(num, logErr, logIfOutOfRange);
+        public static T a<T>(T[] a, Int32 num, Boolean logErr = true, Boolean logIfOutOfRange = true) => a.GetAt(num, logErr, logIfOutOfRange);
+        public static T Get<T>(T[] a, Int32 num, Boolean logErr = true, Boolean logIfOutOfRange = true) => a.GetAt(num, logErr, logIfOutOfRange);
+        public static T GetOrNull<T>(T[] a, Int32 num, Boolean logErr = true, Boolean logIfOutOfRange = true) => a.GetAt(num, logErr, logIfOutOfRange);
+        public static T SafeGet<T>(T[] a, Int32 num, Boolean logErr = true, Boolean logIfOutOfRange = true) => a.GetAt(num, logErr, logIfOutOfRange);
+        public static T A<T>(T[] a, Boolean logErr, Boolean logIfNoArray) => a.Last(logErr, logIfNoArray);
+        public static Int32 B<T>(T[] a, Boolean logErr = false) => a.LengthOrZero(logErr);
+        public static Int32 Count<T>(T[] a, Boolean logErr = false) => a.LengthOrZero(logErr);
+        public static Int32 SafeLength<T>(T[] a, Boolean logErr = false) => a.LengthOrZero(logErr);
+        public static Int32 CountValid<T>(T[] a, Boolean logErr = false) => a.IsNullOrEmpty(logErr) ? 0 : Array.FindAll(a, x => x is CardsCore.CardBasic c ? c.IsValid() : x != null).Length;
+
         #region Items
 
         //-----------------------------------------------------------------

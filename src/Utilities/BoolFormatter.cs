@@ -13,6 +13,13 @@ namespace Utilities
         /// true maps to 1 and false to 0. ByteFlagConverter.ToBool turns the SByte form back into a
         /// Boolean.
         /// </summary>
+        // Names the callers use
+        public static SByte A(Boolean v_bool) => v_bool.ToSByte();
+        public static SByte ToInt(Boolean v_bool) => v_bool.ToSByte();
+        public static String b(Boolean v_bool) => v_bool.ToYOrN();
+        public static String B(Boolean v_bool) => v_bool.ToYesNo();
+        public static String ToStr(Boolean v_bool) => v_bool.ToYesNo();
+
         public static SByte ToSByte(this Boolean v_bool)
         {
             if (v_bool)

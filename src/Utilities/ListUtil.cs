@@ -12,6 +12,24 @@ namespace Utilities
 
     public static class ListUtil
     {
+        // Names the callers use
+        public static Boolean A<T>(List<T> l) => l.IsNullOrEmpty();
+        public static Boolean IsEmpty<T>(List<T> l) => l.IsNullOrEmpty();
+        public static Boolean IsEmptyOrNull<T>(List<T> l) => l.IsNullOrEmpty();
+        public static Boolean a<T>(List<T> l) => l.HasItems();
+        public static Boolean HasAny<T>(List<T> l) => l.HasItems();
+        public static Boolean A<T>(List<T> l, Int32 num, Boolean logErr, Boolean logIfOutOfRange) => l.IsValidIndex(num, logErr, logIfOutOfRange);
+        public static Boolean HasIndex<T>(List<T> l, Int32 num, Boolean logErr = false, Boolean logIfOutOfRange = true) => l.IsValidIndex(num, logErr, logIfOutOfRange);
+        public static T A<T>(List<T> l, Int32 num, Boolean logErrIfOutOfRange = true) => l.GetAt(num, logErrIfOutOfRange);
+        public static T GetAtOrDefault<T>(List<T> l, Int32 num, Boolean logErrIfOutOfRange = true) => l.GetAt(num, logErrIfOutOfRange);
+        public static T A<T>(List<T> l, Boolean noLogIfEmpty) => l.First(noLogIfEmpty);
+        public static T a<T>(List<T> l, Boolean noLogIfEmpty) => l.Last(noLogIfEmpty);
+        public static T GetLast<T>(List<T> l, Boolean noLogIfEmpty = true) => l.Last(noLogIfEmpty);
+        public static T LastItem<T>(List<T> l, Boolean noLogIfEmpty = true) => l.Last(noLogIfEmpty);
+        public static Int32 B<T>(List<T> l, Boolean logErr = false) => l.CountOrZero(logErr);
+        public static Int32 Count<T>(List<T> l, Boolean logErr = false) => l.CountOrZero(logErr);
+        public static Int32 SafeCount<T>(List<T> l, Boolean logErr = false) => l.CountOrZero(logErr);
+
         #region Items
 
         //-----------------------------------------------------------------

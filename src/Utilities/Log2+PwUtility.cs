@@ -58,11 +58,11 @@ internal static NLog.Logger Logger = null;
 
 public static void AddLogHandler (
 LogEntryHandler handler ) {
-sink.AddLogHandler( handler ); }
+sink.AddListener( handler ); }
 
 public static void RemoveLogHandler (
 LogEntryHandler handler ) {
-sink.RemoveLogHandler( handler ); }
+sink.RemoveListener( handler ); }
 
 public static void Initialize (
 String fileDirectory = null,
@@ -210,49 +210,49 @@ return FileStore.IsWritable( path, true ); }
 [DebuggerStepThrough]
 public static void LogTrace (
 String message = null ) {
-sink.LogTrace(
+sink.TraceCaller(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogTraceDetail (
 String message,
 String detail = null ) {
-sink.LogTraceDetail(
+sink.TraceNamed(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogDebug (
 String message ) {
-sink.LogDebug(
+sink.TraceRaw(
 message ); }
 
 
 [DebuggerStepThrough]
 public static void BeginScope ( ) {
-sink.BeginScope( ); }
+sink.TraceStart( ); }
 
 [DebuggerStepThrough]
 public static void EndScope ( ) {
-sink.EndScope( ); }
+sink.TraceEnd( ); }
 
 [DebuggerStepThrough]
 public static void LogInfo (
 String message ) {
-sink.LogInfo(
+sink.DebugCaller(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogWarn (
 String message ) {
-sink.LogWarn(
+sink.DebugRaw(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogDebugDetail (
 String message,
 String detail ) {
-sink.LogDebugDetail(
+sink.DebugNamed(
 message,
 detail ); }
 
@@ -260,7 +260,7 @@ detail ); }
 public static void LogInfoDetail (
 String message,
 String detail ) {
-sink.LogInfoDetail(
+sink.DebugNamedCaller(
 message,
 detail ); }
 
@@ -268,7 +268,7 @@ detail ); }
 public static void LogWithCode (
 Int32 code,
 String message ) {
-sink.LogWithCode(
+sink.TraceRepeated(
 code,
 message ); }
 
@@ -276,7 +276,7 @@ message ); }
 public static void LogWithCodeTrace (
 Int32 code,
 String message ) {
-sink.LogWithCodeTrace(
+sink.NoticeRepeated(
 code,
 message ); }
 
@@ -285,7 +285,7 @@ public static Boolean ShouldLogEvery (
 ref DateTime? lastTime,
 Double intervalSeconds,
 String message ) {
-return sink.ShouldLogEvery(
+return sink.TraceThrottled(
 ref lastTime,
 intervalSeconds,
 message ); }
@@ -295,7 +295,7 @@ public static Boolean IsDueDebug (
 ref DateTime? lastTime,
 Double intervalSeconds,
 String message ) {
-return sink.IsDueDebug(
+return sink.DebugThrottled(
 ref lastTime,
 intervalSeconds,
 message ); }
@@ -306,7 +306,7 @@ ref DateTime? lastTime,
 Double intervalSeconds,
 String message,
 String detail ) {
-return sink.ShouldLogEveryDetail(
+return sink.DebugNamedThrottled(
 ref lastTime,
 intervalSeconds,
 message,
@@ -316,103 +316,103 @@ detail ); }
 public static void LogTo (
    LogDestination destination,
 String message ) {
-sink.LogTo(
+sink.LogAtCategory(
 destination,
 message ); }
 
 [DebuggerStepThrough]
 public static void LogError (
 String message ) {
-sink.LogError(
+sink.Normal(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogErrorTrace (
 String message ) {
-sink.LogErrorTrace(
+sink.NormalRaw(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogFatalDetail (
 String message,
 String detail ) {
-sink.LogFatalDetail(
+sink.NormalNamed(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogCritical (
 String message ) {
-sink.LogCritical(
+sink.Bad(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogErrorDetail (
 String message,
 String detail ) {
-sink.LogErrorDetail(
+sink.BadNamed(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogCriticalTrace (
 String message ) {
-sink.LogCriticalTrace(
+sink.BadRaw(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogWarnDetail (
 String message,
 String detail ) {
-sink.LogWarnDetail(
+sink.BadNamedRaw(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogNotice (
 String message ) {
-sink.LogNotice(
+sink.Standout(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoticeDetail (
 String message,
 String detail ) {
-sink.LogNoticeDetail(
+sink.StandoutNamed(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogVerbose (
 String message ) {
-sink.LogVerbose(
+sink.StandoutRaw(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogVerboseDetail (
 String message,
 String detail ) {
-sink.LogVerboseDetail(
+sink.StandoutNamedRaw(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogAlert (
 String message ) {
-sink.LogAlert(
+sink.Alt(
 message ); }
 
 [DebuggerStepThrough]
 public static void ClearScope ( ) {
-sink.ClearScope( ); }
+sink.ReportNull( ); }
 
 [DebuggerStepThrough]
 public static void ResetScope ( ) {
-sink.ResetScope( ); }
+sink.ReportEmpty( ); }
 
 [DebuggerStepThrough]
 public static void FlushLog ( ) {
-sink.FlushLog( ); }
+sink.ReportInvalid( ); }
 
 [DebuggerStepThrough]
 public static Boolean ShouldLogEveryTo (
@@ -422,7 +422,7 @@ LogDestination destination,
 String message,
 Byte level = 0,
 String detail = null ) {
-return sink.ShouldLogEveryTo(
+return sink.LogThrottled(
 ref lastTime,
 intervalSeconds,
 destination,
@@ -435,7 +435,7 @@ public static Boolean IsDueNotice (
 ref DateTime? lastTime,
 Double intervalSeconds,
 String message ) {
-return sink.IsDueNotice(
+return sink.LogBadThrottled(
 ref lastTime,
 intervalSeconds,
 message ); }
@@ -445,35 +445,35 @@ message ); }
 public static void LogWithCodeDebug (
 Int32 code,
 String message ) {
-sink.LogWithCodeDebug(
+sink.StandoutRepeated(
 code,
 message ); }
 
 [DebuggerStepThrough]
 public static void LogSuccess (
 String message ) {
-sink.LogSuccess(
+sink.Info(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogSuccessDetail (
 String message,
 String detail ) {
-sink.LogSuccessDetail(
+sink.InfoNamed(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogProgress (
 String message ) {
-sink.LogProgress(
+sink.InfoRaw(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogProgressDetail (
 String message,
 String detail ) {
-sink.LogProgressDetail(
+sink.InfoNamedRaw(
 message,
 detail ); }
 
@@ -484,7 +484,7 @@ Double intervalSeconds,
 String message ) {
 // Uses the None destination and level 0, so this is a bare interval check through the shared rate
 // logic.
-return sink.ShouldLogEveryTo(
+return sink.LogThrottled(
 ref lastTime,
 intervalSeconds,
 LogDestination.None,
@@ -495,56 +495,56 @@ null ); }
 [DebuggerStepThrough]
 public static void LogHint (
 String message ) {
-sink.LogHint(
+sink.Warn(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogHintDetail (
 String message,
 String detail ) {
-sink.LogHintDetail(
+sink.WarnNamed(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogMarker (
 String message ) {
-sink.LogMarker(
+sink.WarnRaw(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogMarkerDetail (
 String message,
 String detail ) {
-sink.LogMarkerDetail(
+sink.WarnNamedRaw(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogStep (
 String message ) {
-sink.LogStep(
+sink.Error(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogStepDetail (
 String message,
 String detail ) {
-sink.LogStepDetail(
+sink.ErrorNamed(
 message,
 detail ); }
 
 [DebuggerStepThrough]
 public static void LogBanner (
 String message ) {
-sink.LogBanner(
+sink.ErrorRaw(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogBannerDetail (
 String message,
 String detail ) {
-sink.LogBannerDetail(
+sink.ErrorNamedRaw(
 message,
 detail ); }
 
@@ -552,7 +552,7 @@ detail ); }
 public static void LogIf (
 Boolean condition,
 String message ) {
-sink.LogIf(
+sink.WarnOrError(
 condition,
 message ); }
 
@@ -561,7 +561,7 @@ public static void LogIfDetail (
 String message,
 Boolean condition,
 String detail ) {
-sink.LogIfDetail(
+sink.WarnOrErrorNamed(
 message,
 condition,
 detail ); }
@@ -570,7 +570,7 @@ detail ); }
 public static void LogException (
 Exception ex,
 String message = null ) {
-sink.LogException(
+sink.ErrorException(
 ex,
 message ); }
 
@@ -579,7 +579,7 @@ public static void LogExceptionDetail (
 String message,
 Exception ex,
 String detail = null ) {
-sink.LogExceptionDetail(
+sink.ErrorExceptionNamed(
 message,
 ex,
 detail ); }
@@ -588,7 +588,7 @@ detail ); }
 public static void LogExceptionTrace (
 Exception ex,
 String message = null ) {
-sink.LogExceptionTrace(
+sink.NoticeException(
 ex,
 message ); }
 
@@ -596,14 +596,14 @@ message ); }
 public static void LogRateLimited (
    RateLimiter limiter,
 String message ) {
-sink.LogRateLimited(
+sink.WarnIf(
 limiter,
 message ); }
 
 public static void LogRateLimitedDebug (
    RateLimiter limiter,
 String message ) {
-sink.LogRateLimitedDebug(
+sink.ErrorIf(
 limiter,
 message ); }
 
@@ -658,14 +658,14 @@ return "An unknown error occurred."; }
 [DebuggerStepThrough]
 public static void LogErrorCode (
 ErrorKind kind ) {
-sink.LogErrorCode(
+sink.WarnMessage(
 kind ); }
 
 [DebuggerStepThrough]
 public static void LogErrorWithCode (
 String message,
 ErrorKind kind ) {
-sink.LogErrorWithCode(
+sink.WarnMessageNamed(
 message,
 kind ); }
 
@@ -673,129 +673,129 @@ kind ); }
 [DebuggerStepThrough]
 public static void LogNoteA (
 String message = null ) {
-sink.LogNoteA(
+sink.WarnKindA(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteB (
 String message = null ) {
-sink.LogNoteB(
+sink.WarnKindB(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteC (
 String message = null ) {
-sink.LogNoteC(
+sink.WarnKindC(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteD (
 String message = null ) {
-sink.LogNoteD(
+sink.WarnKindD(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteE (
 String message = null ) {
-sink.LogNoteE(
+sink.WarnKindE(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteF (
 String message = null ) {
-sink.LogNoteF(
+sink.WarnKindF(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteG (
 String message = null ) {
-sink.LogNoteG(
+sink.WarnKindG(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteH (
 String message  = null ) {
-sink.LogNoteH(
+sink.WarnKindH(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteI (
 String message = null ) {
-sink.LogNoteI(
+sink.WarnKindI(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteJ (
 String message  = null ) {
-sink.LogNoteJ(
+sink.WarnKindJ(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteK (
 String message = null ) {
-sink.LogNoteK(
+sink.WarnKindK(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteL (
 String message  = null ) {
-sink.LogNoteL(
+sink.WarnKindL(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteM (
 String message = null ) {
-sink.LogNoteM(
+sink.WarnKindM(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteN (
 String message  = null ) {
-sink.LogNoteN(
+sink.WarnKindN(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteO (
 String message = null ) {
-sink.LogNoteO(
+sink.WarnKindO(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteP (
 String message  = null ) {
-sink.LogNoteP(
+sink.WarnKindP(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteQ (
 String message = null ) {
-sink.LogNoteQ(
+sink.WarnKindQ(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteR (
 String message  = null ) {
-sink.LogNoteR(
+sink.WarnKindR(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteS (
 String message = null ) {
-sink.LogNoteS(
+sink.WarnKindS(
 message ); }
 
 
 [DebuggerStepThrough]
 public static void LogCode (
 ErrorKind kind ) {
-sink.LogCode(
+sink.WarnMessageAlt(
 kind ); }
 
 [DebuggerStepThrough]
 public static void LogCodeDetail (
 String message,
 ErrorKind kind ) {
-sink.LogCodeDetail(
+sink.WarnMessageAltNamed(
 message,
 kind ); }
 
@@ -803,64 +803,64 @@ kind ); }
 [DebuggerStepThrough]
 public static void LogNoteT (
 String message  = null ) {
-sink.LogNoteT(
+sink.WarnAltKindA(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteU (
 String message = null ) {
-sink.LogNoteU(
+sink.WarnAltKindB(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteV (
 String message  = null ) {
-sink.LogNoteV(
+sink.WarnAltKindC(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteW (
 String message = null ) {
-sink.LogNoteW(
+sink.WarnAltKindD(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteX (
 String message  = null ) {
-sink.LogNoteX(
+sink.WarnAltKindE(
 message ); }
 
 [DebuggerStepThrough]
 public static void LogNoteY (
 String message = null ) {
-sink.LogNoteY(
+sink.WarnAltKindF(
 message ); }
 
 
 public static Boolean IsEnabledFor (
 Boolean condition,
 String message ) {
-return sink.IsEnabledFor(
+return sink.AssertWarn(
 condition,
 message ); }
 
 public static Boolean IsEnabledForCode (
 Boolean condition,
 ErrorKind kind ) {
-return sink.IsEnabledForCode(
+return sink.AssertWarnKind(
 condition,
 kind ); }
 
 
 public static Boolean ShouldLog (
 Object value ) {
-return sink.ShouldLog(
+return sink.RequireNotNull(
 value ); }
 
 
 public static void LogMessage (
 String message ) {
-sink.LogMessage(
+sink.Fatal(
 message ); }
 
 
@@ -868,7 +868,7 @@ message ); }
 public static void LogCondition (
 Boolean condition,
 String message = "" ) {
-sink.LogCondition(
+sink.Assert(
 condition,
 message ); }
 
@@ -876,7 +876,7 @@ message ); }
 public static void LogConditionCode (
 Boolean condition,
 ErrorKind kind ) {
-sink.LogConditionCode(
+sink.AssertKind(
 condition,
 kind ); }
 

@@ -931,6 +931,57 @@ namespace Utilities
             throw new Exception("Assert!   " + Log2.GetErrorMessage(i));
         }
 
+        // Names the callers use
+        public void SetPrefix(string w) => SetSourceName(w);
+        public void g(string text) => Info(text);
+        public void f(string text) => Info(text);
+        public void LogInfo(string text) => Info(text);
+        public void C(string text) => Normal(text);
+        public void H(string text) => NormalRaw(text);
+        public void LogNote(string text) => Normal(text);
+        public void Message(string text) => Normal(text);
+        public void c(string text) => DebugRaw(text);
+        public void Debug(string text) => DebugCaller(text);
+        public void LogDebug(string text) => DebugCaller(text);
+        public void e(string text) => BadRaw(text);
+        public void LogNotice(string text) => Bad(text);
+        public void F(string text) => StandoutRaw(text);
+        public void LogImportant(string text) => Standout(text);
+        public void J(string text) => Alt(text);
+        public void v(string text = null) => TraceCaller(text);
+        public void LogCallStack(string text = null) => TraceCaller(text);
+        public void E(string text) => Warn(text);
+        public void h(string text) => Warn(text);
+        public void Warning(string text) => Warn(text);
+        public void LogWarning(string text) => Warn(text);
+        public void i(string text) => Error(text);
+        public void LogError(string text) => Error(text);
+        public void LogException(Exception ex) => ErrorException(ex);
+        public void K(string name = null) => WarnKindA(name);
+        public void L(string name = null) => WarnKindD(name);
+        public void LogNullArgument() => WarnKindD();
+        public void ReportNullArgument() => WarnKindD();
+        public void S(string name = null) => WarnKindF(name);
+        public void LogMissing(string name = null) => WarnKindF(name);
+        public void LogNoTarget(string name = null) => WarnKindF(name);
+        public void ReportMissingObject() => WarnKindF();
+        public void LogMissingData() => WarnKindK();
+        public void n(string name = null) => WarnKindN(name);
+        public void LogUnhandled() => WarnKindN();
+        public void N(string name = null) => WarnKindP(name);
+        public void M(string name = null) => WarnKindR(name);
+        public void LogNotStarted() => WarnKindR();
+        public void LogNotReady() => WarnKindR();
+        public void ReportNotSetUp() => WarnKindR();
+        public void p(string name = null) => WarnKindS(name);
+        public void LogUnexpected(string name = null) => WarnKindS(name);
+        public void LogUnknown(string name = null) => WarnKindS(name);
+        public void U(string name = null) => WarnAltKindE(name);
+        public void B(bool condition, string text = "") => Assert(condition, text);
+        public bool a(ref DateTime? tari, double offset, string text) => DebugThrottled(ref tari, offset, text);
+        public bool LogEvery(ref DateTime? tari, double offset, string text) => DebugThrottled(ref tari, offset, text);
+        public bool A(ref DateTime? tari, double offset, string text) => InfoThrottled(ref tari, offset, text);
+
         #region [======== Methods ==============================================================================================]
 
         // Get The Stack Level

@@ -160,7 +160,7 @@ namespace Utilities
 
             // This writes into the shared parms. Lifetime therefore always holds the base lifetime
             // of the most recently emitted particle, not a fixed setting.
-            parms.Lifetime = TimeUtil.A(parms.LifetimeMin, parms.LifetimeMax);
+            parms.Lifetime = TimeUtil.A(parms.LifetimeMin, parms.LifetimeMax, false);
 
             //Generate particle lifetime (variation with offset), if it is less than or = 0 cut it off.
             particle.Lifetime = parms.Lifetime + TimeUtil.A(lifetimeVariation);
@@ -208,9 +208,9 @@ namespace Utilities
                 } else {
                     float value;
                     if (parms.StartColourMin.A(channel) < parms.StartColourMax.A(channel)) {
-                        value = TimeUtil.A(parms.StartColourMin.A(channel), parms.StartColourMax.A(channel));
+                        value = TimeUtil.A(parms.StartColourMin.A(channel), parms.StartColourMax.A(channel), false);
                     } else {
-                        value = TimeUtil.A(parms.StartColourMax.A(channel), parms.StartColourMin.A(channel));
+                        value = TimeUtil.A(parms.StartColourMax.A(channel), parms.StartColourMin.A(channel), false);
                     }
                     particle.Colour.A(channel, value + TimeUtil.A(colourVariation[channel]));
                 }
@@ -230,9 +230,9 @@ namespace Utilities
                 } else {
                     float value;
                     if (parms.EndColourMin.A(channel) < parms.EndColourMax.A(channel)) {
-                        value = TimeUtil.A(parms.EndColourMin.A(channel), parms.EndColourMax.A(channel));
+                        value = TimeUtil.A(parms.EndColourMin.A(channel), parms.EndColourMax.A(channel), false);
                     } else {
-                        value = TimeUtil.A(parms.EndColourMax.A(channel), parms.EndColourMin.A(channel));
+                        value = TimeUtil.A(parms.EndColourMax.A(channel), parms.EndColourMin.A(channel), false);
                     }
                     particle.EndColour.A(channel, (value - particle.Colour.A(channel)) / particle.Lifetime);
                 }
@@ -263,9 +263,9 @@ namespace Utilities
 
             if (parms.SpreadMode == ModeNone) {
                 //! Random offset on each axis...
-                particle.Position.X += TimeUtil.A(parms.SpreadMin, parms.SpreadMax) / parms.SpreadFactor;
-                particle.Position.Y += TimeUtil.A(parms.SpreadMin, parms.SpreadMax) / parms.SpreadFactor;
-                particle.Position.Z += TimeUtil.A(parms.SpreadMin, parms.SpreadMax) / parms.SpreadFactor;
+                particle.Position.X += TimeUtil.A(parms.SpreadMin, parms.SpreadMax, false) / parms.SpreadFactor;
+                particle.Position.Y += TimeUtil.A(parms.SpreadMin, parms.SpreadMax, false) / parms.SpreadFactor;
+                particle.Position.Z += TimeUtil.A(parms.SpreadMin, parms.SpreadMax, false) / parms.SpreadFactor;
             } else if (parms.SpreadMode == ModeOnce || parms.SpreadMode == ModeContinuous) {
                 // The ring radius is the spread width over the factor. For example, SpreadMin 2,
                 // SpreadMax 10 and factor 2 give radius 4. ModeContinuous keeps this full radius
@@ -284,15 +284,15 @@ namespace Utilities
                 int side = DataHelpers.RandomBelow(4);
                 if (side == 0) {
                     particle.Position.X += parms.SpreadMin / parms.SpreadFactor;
-                    particle.Position.Y += TimeUtil.A(parms.SpreadMin, parms.SpreadMax) / parms.SpreadFactor;
+                    particle.Position.Y += TimeUtil.A(parms.SpreadMin, parms.SpreadMax, false) / parms.SpreadFactor;
                 } else if (side == 1) {
                     particle.Position.X += parms.SpreadMax / parms.SpreadFactor;
-                    particle.Position.Y += TimeUtil.A(parms.SpreadMin, parms.SpreadMax) / parms.SpreadFactor;
+                    particle.Position.Y += TimeUtil.A(parms.SpreadMin, parms.SpreadMax, false) / parms.SpreadFactor;
                 } else if (side == 2) {
-                    particle.Position.X += TimeUtil.A(parms.SpreadMin, parms.SpreadMax) / parms.SpreadFactor;
+                    particle.Position.X += TimeUtil.A(parms.SpreadMin, parms.SpreadMax, false) / parms.SpreadFactor;
                     particle.Position.Y += parms.SpreadMin / parms.SpreadFactor;
                 } else {
-                    particle.Position.X += TimeUtil.A(parms.SpreadMin, parms.SpreadMax) / parms.SpreadFactor;
+                    particle.Position.X += TimeUtil.A(parms.SpreadMin, parms.SpreadMax, false) / parms.SpreadFactor;
                     particle.Position.Y += parms.SpreadMax / parms.SpreadFactor;
                 }
             } else if (parms.SpreadMode == 4) {
@@ -355,7 +355,7 @@ namespace Utilities
             particle.Velocity.Y *= speed;
             particle.Velocity.Z *= speed;
 
-            particle.Attraction = TimeUtil.A(parms.AttractMin, parms.AttractMax);
+            particle.Attraction = TimeUtil.A(parms.AttractMin, parms.AttractMax, false);
 
             if (parms.HasOscillation) {
                 for (int axis = 0; axis < 3; axis++) {

@@ -10,6 +10,31 @@ namespace Utilities
     {
         //-------------------------------------------------------------
 
+        // Names the callers use
+        public static Boolean A(String s) => String.IsNullOrEmpty(s);
+        public static Boolean IsEmpty(String s) => String.IsNullOrEmpty(s);
+        public static Boolean IsBlank(String s) => String.IsNullOrWhiteSpace(s);
+        public static Boolean a(String s) => !String.IsNullOrEmpty(s);
+        public static Boolean IsNotEmpty(String s) => !String.IsNullOrEmpty(s);
+        public static Boolean IsSet(String s) => !String.IsNullOrEmpty(s);
+        public static Boolean GotSomething(String s) => !String.IsNullOrEmpty(s);
+        public static Boolean HasContent(String s) => !String.IsNullOrEmpty(s);
+        public static Boolean IsNotBlank(String s) => !String.IsNullOrWhiteSpace(s);
+        public static Boolean A(String s, String other) => s.IsEqualTo(other);
+        public static Boolean AreEqual(String s, String other) => s.IsEqualTo(other);
+        public static Boolean Matches(String s, String other) => s.IsEqualTo(other);
+        public static Boolean B(String s, String other) => s.EqualsIgnoreCase(other);
+        public static Boolean SameText(String s, String other) => s.EqualsIgnoreCase(other);
+        public static Boolean EqualsNoCase(String s, String other) => s.EqualsIgnoreCase(other);
+        public static Boolean c(String s, String other) => s.ContainsIgnoreCase(other);
+        public static Boolean StartsWith(String s, String other) => s != null && other != null && s.StartsWith(other, StringComparison.Ordinal);
+        public static Int32 IndexOf(String s, String other) => s == null || other == null ? -1 : s.IndexOf(other, StringComparison.Ordinal);
+        public static Int32 B(String s) => s.LengthOrZero();
+        public static Int32 C(String s, String other) => s.CountOccurrences(other);
+        public static String b(String s) => s.OrEmpty();
+        public static String ToDisplayString(String s) => s.OrEmpty();
+        public static Boolean IsTrue(String s) => Boolean.TryParse(s, out Boolean b) && b;
+
         public static Boolean IsNullOrEmpty(this String s)
         {
             return String.IsNullOrEmpty(s);

@@ -470,9 +470,9 @@ namespace App.Boards
 				BodyFont = "MWIN_TEXBUT_DEFAULT",
 				Context = "Main",
 				Title = "Edit Avatar",
-				OkText = "Save",
-				CancelText = "Cancel",
-				HelpText = null,
+				BWV = "Save",
+				BWW = "Cancel",
+				BWX = null,
 				Icon = null,
 				Tag = null,
 			};

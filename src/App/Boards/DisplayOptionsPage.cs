@@ -461,6 +461,14 @@ namespace App.Boards
             this.CardCore.ShowMainMenu();
         }
 
+        public new void SaveIfConfirmed(bool forcing)
+        {
+            if (forcing)
+            {
+                this.SaveSettings();
+            }
+        }
+
         /// <summary>
         /// Each setter writes a single field of the shared GameplayOptions from the widget that
         /// changed. The field names do not match the settings they hold, so edit them by the

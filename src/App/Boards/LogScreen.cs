@@ -268,7 +268,7 @@ namespace App.Boards {
 
 		   // Cleared first so that a failed AddWindow leaves MainWindow null.
 		   MainWindow = null;
-		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 30.0f, Width = 640.0f, Height = 450.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BorderTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", HelpText = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
+		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 30.0f, Width = 640.0f, Height = 450.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", BWW = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
 
          // The layout is set on the workspace before AddWindow, so the window is added under the
          // desktop layout.
@@ -407,7 +407,7 @@ namespace App.Boards {
 		public Window CreatePhonePortraitWindow(WindowWorkspace workspace){
 
 		   MainWindow = null;
-		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 50.0f, Width = 640.0f, Height = 430.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BorderTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", HelpText = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
+		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 50.0f, Width = 640.0f, Height = 430.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", BWW = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
 
          workspace.SetLayout(DisplayProfile.Layout.PhonePortrait);
 
@@ -544,7 +544,7 @@ namespace App.Boards {
 		public Window CreatePhoneLandscapeWindow(WindowWorkspace workspace){
 
 		   MainWindow = null;
-		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 55.0f, Width = 640.0f, Height = 425.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BorderTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", HelpText = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
+		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 55.0f, Width = 640.0f, Height = 425.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", BWW = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
 
          workspace.SetLayout(DisplayProfile.Layout.PhoneLandscape);
 
@@ -675,7 +675,7 @@ namespace App.Boards {
 		public Window CreateTabletPortraitWindow(WindowWorkspace workspace){
 
 		   MainWindow = null;
-		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 35.0f, Width = 640.0f, Height = 450.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BorderTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", HelpText = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
+		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 35.0f, Width = 640.0f, Height = 450.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", BWW = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
 
          workspace.SetLayout(DisplayProfile.Layout.TabletPortrait);
 
@@ -814,7 +814,7 @@ namespace App.Boards {
 		public Window CreateTabletLandscapeWindow(WindowWorkspace workspace){
 
 		   MainWindow = null;
-		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 40.0f, Width = 640.0f, Height = 445.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BorderTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", HelpText = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
+		   Window.WindowOptions qcom = new Window.WindowOptions (){ Style = Window.WindowAnchor2.Standard, X = 0.0f, Y = 40.0f, Width = 640.0f, Height = 445.0f, Anchor = Window.WindowAnchor.TopLeft, ShowTitleBar = true, Resizable = false, ShowBackButton = true, BackgroundTexture = "MWIN_TEXBUT_DEFAULT", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleOverlay = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Log Entries", BackText = "Back", BWW = null, TitleKey = "Logs_Title", BackKey = "Common_ButtonGoBack", HelpKey = null };
 
          workspace.SetLayout(DisplayProfile.Layout.TabletLandscape);
 

@@ -2,6 +2,9 @@ using App.Core;
 using App.Widgets;
 using Utilities;
 using HorizontalAlign = Utilities.TextRenderer.HorizontalAlign;
+using WindowOptions = App.Widgets.Window.WindowOptions;
+using WindowAnchor = App.Widgets.Window.WindowAnchor;
+using WindowAnchor2 = App.Widgets.Window.WindowAnchor2;
 
 namespace App.Boards
 {
@@ -318,7 +321,7 @@ namespace App.Boards
                 Title = "Manual Connection - Search for Game",
                 CloseText = "Quit",
                 CloseOverlayTexture = null,
-                HelpText = null,
+                BWX = null,
                 IconTexture = null,
                 Tag = null
             };
@@ -434,7 +437,7 @@ namespace App.Boards
                 Title = null,
                 CloseText = null,
                 CloseOverlayTexture = null,
-                HelpText = null,
+                BWX = null,
                 IconTexture = null,
                 Tag = null
             };
@@ -545,7 +548,7 @@ namespace App.Boards
                 Title = null,
                 CloseText = null,
                 CloseOverlayTexture = null,
-                HelpText = null,
+                BWX = null,
                 IconTexture = null,
                 Tag = null
             };
@@ -654,7 +657,7 @@ namespace App.Boards
                 Title = null,
                 CloseText = null,
                 CloseOverlayTexture = null,
-                HelpText = null,
+                BWX = null,
                 IconTexture = null,
                 Tag = null
             };
@@ -765,7 +768,7 @@ namespace App.Boards
                 Title = null,
                 CloseText = null,
                 CloseOverlayTexture = null,
-                HelpText = null,
+                BWX = null,
                 IconTexture = null,
                 Tag = null
             };

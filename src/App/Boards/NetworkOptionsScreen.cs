@@ -229,7 +229,7 @@ namespace App.Boards {
         /// </summary>
         public App.Widgets.Window CreateDesktopWindow(App.Widgets.WindowWorkspace workspace) {
             MainWindow = null;
-            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 30f, Width = 640f, Height = 450f, Anchor = global::App.Widgets.Window.WindowAnchor.Top, HasTitle = true, HasCloseButton = false, HasBackButton = true, TitleTexture = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", CloseButtonTexture = null, BackgroundTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
+            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 30f, Width = 640f, Height = 450f, Anchor = global::App.Widgets.Window.WindowAnchor.Top, HasTitle = true, HasCloseButton = false, HasBackButton = true, BWs = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", BWw = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
             workspace.SetLayout(global::Utilities.DisplayProfile.Layout.Desktop);
             MainWindow = workspace.AddWindow("MainWin", in options);
             if (MainWindow == null) {
@@ -675,7 +675,7 @@ namespace App.Boards {
         /// </summary>
         public App.Widgets.Window CreatePhonePortraitWindow(App.Widgets.WindowWorkspace workspace) {
             MainWindow = null;
-            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 50f, Width = 640f, Height = 430f, Anchor = global::App.Widgets.Window.WindowAnchor.Top, HasTitle = true, HasCloseButton = false, HasBackButton = true, TitleTexture = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", CloseButtonTexture = null, BackgroundTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
+            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 50f, Width = 640f, Height = 430f, Anchor = global::App.Widgets.Window.WindowAnchor.Top, HasTitle = true, HasCloseButton = false, HasBackButton = true, BWs = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", BWw = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
             workspace.SetLayout(global::Utilities.DisplayProfile.Layout.PhonePortrait);
             MainWindow = workspace.AddWindow("MainWin", in options);
             if (MainWindow == null) {
@@ -1106,7 +1106,7 @@ namespace App.Boards {
         /// </summary>
         public App.Widgets.Window CreatePhoneLandscapeWindow(App.Widgets.WindowWorkspace workspace) {
             MainWindow = null;
-            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 55f, Width = 640f, Height = 425f, Anchor = global::App.Widgets.Window.WindowAnchor.Centre, HasTitle = true, HasCloseButton = false, HasBackButton = true, TitleTexture = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", CloseButtonTexture = null, BackgroundTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
+            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 55f, Width = 640f, Height = 425f, Anchor = global::App.Widgets.Window.WindowAnchor.Centre, HasTitle = true, HasCloseButton = false, HasBackButton = true, BWs = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", BWw = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
             workspace.SetLayout(global::Utilities.DisplayProfile.Layout.PhoneLandscape);
             MainWindow = workspace.AddWindow("MainWin", in options);
             if (MainWindow == null) {
@@ -1507,7 +1507,7 @@ namespace App.Boards {
         /// </summary>
         public App.Widgets.Window CreateTabletPortraitWindow(App.Widgets.WindowWorkspace workspace) {
             MainWindow = null;
-            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 35f, Width = 640f, Height = 445f, Anchor = global::App.Widgets.Window.WindowAnchor.Top, HasTitle = true, HasCloseButton = false, HasBackButton = true, TitleTexture = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", CloseButtonTexture = null, BackgroundTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
+            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 35f, Width = 640f, Height = 445f, Anchor = global::App.Widgets.Window.WindowAnchor.Top, HasTitle = true, HasCloseButton = false, HasBackButton = true, BWs = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", BWw = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
             workspace.SetLayout(global::Utilities.DisplayProfile.Layout.TabletPortrait);
             MainWindow = workspace.AddWindow("MainWin", in options);
             if (MainWindow == null) {
@@ -1901,7 +1901,7 @@ namespace App.Boards {
         /// </summary>
         public App.Widgets.Window CreateTabletLandscapeWindow(App.Widgets.WindowWorkspace workspace) {
             MainWindow = null;
-            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 40f, Width = 640f, Height = 440f, Anchor = global::App.Widgets.Window.WindowAnchor.Top, HasTitle = true, HasCloseButton = false, HasBackButton = true, TitleTexture = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", CloseButtonTexture = null, BackgroundTexture = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
+            App.Widgets.Window.WindowOptions options = new App.Widgets.Window.WindowOptions(){Frame = global::App.Widgets.Window.WindowAnchor2.Standard, X = 0f, Y = 40f, Width = 640f, Height = 440f, Anchor = global::App.Widgets.Window.WindowAnchor.Top, HasTitle = true, HasCloseButton = false, HasBackButton = true, BWs = "MWIN_TEXBUT_DEFAULT", BackButtonTexture = "MWIN_TEXBUT_DEFAULT", BWw = null, BWT = "MWIN_TEXBUT_NONE", FontName = "Main", Title = "Network Options", BackButtonText = "Back", CloseButtonText = null, TitleKey = "Options_NetworkTitle", BackButtonKey = "Common_ButtonGoBack", CloseButtonKey = null};
             workspace.SetLayout(global::Utilities.DisplayProfile.Layout.TabletLandscape);
             MainWindow = workspace.AddWindow("MainWin", in options);
             if (MainWindow == null) {

@@ -29,6 +29,8 @@ namespace App.Cameras
         [ProtoMember(8)] public           bool           IsComplete;
         internal               ReplayController             OwningGame;
 
+        public List<Round3> aMn => Hands;
+
         /// <summary>
         /// If owner is null, the object is left with Hands and Players null, so Validate and most
         /// other methods will refuse it.
@@ -261,6 +263,8 @@ namespace App.Cameras
         /// <summary>
         /// scores must have exactly NumPlayers entries. Otherwise nothing is recorded.
         /// </summary>
+        internal Round3                            GetCurrentRound(bool logIfNone = true) => GetLastHand(logIfNone);
+
         internal void                              EndHand(in GameVariables vars, sbyte? burner, sbyte? shootType, short[] scores)
         {
             if ( ! Validate(true, vars.NumPlayers) )
@@ -615,7 +619,7 @@ namespace App.Cameras
                                 if ( card != null )
                                 {
                                     sbyte seat = cur.GetSeatForCard(k);
-                                    tmp.Players[seat].PlayedCard = card.Value;
+                                    tmp.Players[seat].CardPlayed = card.Value;
                                     tmp.Players[seat].HasPlayed = true;
                                     tmp.Players[seat].Step = 0;
                                 }

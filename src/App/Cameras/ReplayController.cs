@@ -17,6 +17,8 @@ namespace App.Cameras {
         /// <summary>0/1/2: Normal, Extra, Very Extra message output for testing.</summary>
         public sbyte rTestLevel;
 
+        public sbyte DebugLevel => this.rTestLevel;
+
         private Round2 _Replay;
 
         private bool rViewingReplay;

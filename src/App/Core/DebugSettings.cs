@@ -9,6 +9,10 @@ namespace App.Core
         /// <returns>True.</returns>
         public static bool Pass() { return true; }
 
+        public static bool A() => Pass();
+
+        public static bool a() => Fail();
+
         /// <summary>Returns true, logs the message (can be used for 'good' stuff).</summary>
         /// <param name="message">The message that is True.</param>
         /// <returns>True.</returns>

@@ -1393,5 +1393,13 @@ namespace App.Core
 		}
 
 		#endregion
+	
+
+		// Names the callers use
+		public byte[] A<T>(T _obj) where T : new() => EncryptObject(_obj);
+		public T A<T>(byte[] _data, out bool _ok) where T : new() => DecryptObject<T>(_data, out _ok);
+		public bool a<T>(string _path, T _obj) where T : new() => SaveObjectFile(_path, _obj);
+		public T B<T>(string _path) where T : new() => LoadObject<T>(_path);
+		public T Deserialize_FromFile<T>(string _path) where T : new() => LoadObject<T>(_path);
 	}
 }

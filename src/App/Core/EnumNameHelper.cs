@@ -599,5 +599,16 @@ namespace App.Core
             }
         }
         #endregion
+    
+
+        // Names the callers use
+        public static string[] GetNames(Type e, bool lowercase) => GetEnumNames(e, lowercase);
+        public static string[] A(Type e, bool lowercase) => GetEnumNames(e, lowercase);
+        public static bool A(string path, bool allowSpaces, bool allowDots, bool allowCommas, bool allowSubtractions) => IsAllowedText(path, allowSpaces, allowDots, allowCommas, allowSubtractions);
+        public static bool NeedsTrim(string str, bool logError, bool showAsWarning) => HasEdgeWhitespace(str, logError, showAsWarning);
+        public static string ReplaceWord(string str, string subString, string newString, bool matchCase, bool isStartOfWord) => ReplaceFirstMatch(str, subString, newString, matchCase, isStartOfWord);
+        public static string[] B(string value, int maxCharCount) => WrapText(value, maxCharCount);
+        public static string a(string str, int count) => FormatCount(str, count);
+        public static string Clean(string path) => TrimNewlines(path);
     }
 }

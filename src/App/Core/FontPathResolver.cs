@@ -413,5 +413,16 @@ namespace App.Core
             if (tryToCreateIfNew && !FileStore.h(fileOrFolder, true)) return null;
             return fileOrFolder;
         }
+    
+
+        // Names the callers use
+        public static string B(string path) => NormalizeAndTrimEnd(path);
+        public static string GetNoSuffix(string path) => NormalizeAndTrimEnd(path);
+        public static string B(string fileName, bool warnIfNoDot) => RemoveExtension(fileName, warnIfNoDot);
+        public static string A(string path, bool warnIfNotFound) => GetDirectoryName(path, warnIfNotFound);
+        public static string GetDirectory(string path, bool warnIfNotFound) => GetDirectoryName(path, warnIfNotFound);
+        public static string c(string path) => GetDirectoryName(path);
+        public static string GetName(string path) => GetBaseName(path);
+        public static string Combine(string oldFileOrFolder, string newFileOrFolder, bool tryToCreateIfBase, bool tryToCreateIfNew) => CombinePath(oldFileOrFolder, newFileOrFolder, tryToCreateIfBase, tryToCreateIfNew);
     }
 }

@@ -1580,5 +1580,45 @@ namespace App.Core
 
             state = 0;
         }
+    
+
+        // Names the callers use
+        public static bool A(string path, string defaultLanguage, bool englishOnly) => InitializeFromDirectory(path, defaultLanguage, englishOnly);
+        public static bool A() => LoadCommonTexts();
+        public static bool a() => LoadCardTexts();
+        public static void B() => CommitLanguage();
+        public static int g() => LanguageCount();
+        public static void k() => Reset();
+        public static bool B(string language) => SetLanguage(language);
+        public static bool SetLanguage(int index) => SetLanguageIndex(index);
+        public static string CurrentLanguageName() => CurrentLanguageFileName();
+        public static string CurrentLanguageCode() => CurrentFlagCode();
+        public static string GetLanguageName(int index) => GetLanguageFileName(index);
+        public static string GetLanguageCode(int index) => GetLanguageFlagCode(index);
+        public static bool HasNativeName(int index) => !string.IsNullOrEmpty(GetLanguageDisplayName(index));
+        public static string GetNativeName(int index) => GetLanguageDisplayName(index);
+        public static string LanguageNameForCountry(string countryCode) => GetLanguageForCountry(countryCode);
+        public static bool IsRightToLeft() => System.Array.Find(System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.NeutralCultures), c => c.EnglishName == CurrentLanguageFileName())?.TextInfo.IsRightToLeft == true;
+        public static bool Has(string token) => HasToken(token);
+        public static bool HasKey(string token) => HasToken(token);
+        public static LocalizedText D(string token) => GetTokenText(token);
+        public static LocalizedText Get(string token) => GetTokenText(token);
+        public static LocalizedText GetText(string token) => GetTokenText(token);
+        public static LocalizedText Find(string token) => GetTokenText(token);
+        public static LocalizedText B(string token, int subText) => GetSubText(token, subText);
+        public static LocalizedText GetListItem(string token, int subText) => GetSubText(token, subText);
+        public static LocalizedText B(string token, string fallback, bool loadEnglish) => GetTextOrDefault(token, fallback, loadEnglish);
+        public static LocalizedText Get(string token, string fallback, bool loadEnglish) => GetTextOrDefault(token, fallback, loadEnglish);
+        public static LocalizedText GetOrDefault(string token, string fallback, bool loadEnglish) => GetTextOrDefault(token, fallback, loadEnglish);
+        public static LocalizedText Lookup(string token, string fallback, bool loadEnglish) => GetTextOrDefault(token, fallback, loadEnglish);
+        public static LocalizedText Get(string token, int subText, string fallback, bool loadEnglish) => GetSubTextOrDefault(token, subText, fallback, loadEnglish);
+        public static LocalizedText D(int index) => GetTokenByIndex(index);
+        public static LocalizedText a(int index, int subText) => GetSubTextByIndex(index, subText);
+        public static LocalizedText GetEntry(int index, int subText) => GetSubTextByIndex(index, subText);
+        public static LocalizedText GetListText(int index, int subText) => GetSubTextByIndex(index, subText);
+        public static LocalizedText GetChoiceText(int index, int subText) => GetSubTextByIndex(index, subText);
+        public static string A(string token, string first) => FormatText(token, first);
+        public static string Format(string token, string first) => FormatText(token, first);
+        public static string GetFormatted(string token, string first) => FormatText(token, first);
     }
 }

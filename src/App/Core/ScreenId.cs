@@ -22,6 +22,11 @@ namespace App.Core
 			}
 		}
 
+		public ScreenId(uint value)
+		{
+			this.value = value;
+		}
+
 		public bool IsValid()
 		{
 			return value != 0;
@@ -44,9 +49,7 @@ namespace App.Core
 
 		public static explicit operator ScreenId(uint value)
 		{
-			ScreenId id = default(ScreenId);
-			id.value = value;
-			return id;
+			return new ScreenId(value);
 		}
 
 		public static bool operator ==(ScreenId x, ScreenId y)

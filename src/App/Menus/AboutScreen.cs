@@ -299,13 +299,13 @@ namespace App.Menus {
             options.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             options.ButtonTexture = "MWIN_TEXBUT_DEFAULT";
             options.FocusTexture = null;
-            options.BackgroundTexture = "MWIN_TEXBUT_NONE";
+            options.BWT = "MWIN_TEXBUT_NONE";
             options.FontName = "Main";
             options.Title = "About";
             options.BackText = "Back";
             options.OkText = null;
             options.CancelText = null;
-            options.HelpText = null;
+            options.BWx = null;
             options.Tag = null;
             //** Manual Changes End   **
             workspace.SetLayout(DisplayProfile.Layout.Desktop);
@@ -588,13 +588,13 @@ namespace App.Menus {
             options.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             options.ButtonTexture = "MWIN_TEXBUT_DEFAULT";
             options.FocusTexture = null;
-            options.BackgroundTexture = "MWIN_TEXBUT_DEFAULT";
+            options.BWT = "MWIN_TEXBUT_DEFAULT";
             options.FontName = "Main";
             options.Title = "About";
             options.BackText = "Back";
             options.OkText = null;
             options.CancelText = null;
-            options.HelpText = null;
+            options.BWx = null;
             options.Tag = null;
             //** Manual Changes End   **
             workspace.SetLayout(DisplayProfile.Layout.PhonePortrait);
@@ -868,13 +868,13 @@ namespace App.Menus {
             options.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             options.ButtonTexture = "MWIN_TEXBUT_DEFAULT";
             options.FocusTexture = null;
-            options.BackgroundTexture = "MWIN_TEXBUT_DEFAULT";
+            options.BWT = "MWIN_TEXBUT_DEFAULT";
             options.FontName = "Main";
             options.Title = "About";
             options.BackText = "Back";
             options.OkText = null;
             options.CancelText = null;
-            options.HelpText = null;
+            options.BWx = null;
             options.Tag = null;
             //** Manual Changes End   **
             workspace.SetLayout(DisplayProfile.Layout.PhoneLandscape);
@@ -1152,13 +1152,13 @@ namespace App.Menus {
             options.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             options.ButtonTexture = "MWIN_TEXBUT_DEFAULT";
             options.FocusTexture = null;
-            options.BackgroundTexture = "MWIN_TEXBUT_NONE";
+            options.BWT = "MWIN_TEXBUT_NONE";
             options.FontName = "Main";
             options.Title = "About";
             options.BackText = "Back";
             options.OkText = null;
             options.CancelText = null;
-            options.HelpText = null;
+            options.BWx = null;
             options.Tag = null;
             //** Manual Changes End   **
             workspace.SetLayout(DisplayProfile.Layout.TabletPortrait);
@@ -1433,13 +1433,13 @@ namespace App.Menus {
             options.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             options.ButtonTexture = "MWIN_TEXBUT_DEFAULT";
             options.FocusTexture = null;
-            options.BackgroundTexture = "MWIN_TEXBUT_NONE";
+            options.BWT = "MWIN_TEXBUT_NONE";
             options.FontName = "Main";
             options.Title = "About";
             options.BackText = "Back";
             options.OkText = null;
             options.CancelText = null;
-            options.HelpText = null;
+            options.BWx = null;
             options.Tag = null;
             //** Manual Changes End   **
             workspace.SetLayout(DisplayProfile.Layout.TabletLandscape);

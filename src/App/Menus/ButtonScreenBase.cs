@@ -152,6 +152,8 @@ namespace App.Menus
             GoTo(GameScreen.ReplayState, (object)value);
         }
 
+        internal void ChangeToNewState(ScreenId target, object data) => base.GoTo(target, data);
+
         internal void EnsureLoaded()
         {
             base.GoTo(ActionIds.aWe, null);

@@ -21,19 +21,19 @@ namespace App.Menus {
 		private readonly HeartsGame game;
 		public InGameMenu GameMenu;
 		public MainMenuScreen MainMenu;
-		public LocalGameScreen OptionsMenu;
-		public OnlineGameScreen DisplayMenu;
-		public GameMenuScreen SoundMenu;
-		public NewGameScreen NewGameMenu;
+		public global::Screens.GameMenu OptionsMenu;
+		public NetworkMenuScreen DisplayMenu;
+		public global::Screens.MainMenu SoundMenu;
+		public GameSetupScreen NewGameMenu;
 		public HeartsRulesMenu RulesMenu;
 		public AiPlayersPage PlayersPage;
 		public StatisticsScreen Statistics;
 		public ReplayScreen Replay;
 		public GeneralOptionsPage GeneralOptions;
 		public Boards.DisplayOptionsPage DisplayOptions;
-		public SoundsOptionsPage SoundOptions;
-		public HelpScreen Help;
-		public PauseScreen Pause;
+		public SoundOptionsScreen SoundOptions;
+		public TipsWindow Help;
+		public global::Screens.CommandHandler Pause;
 		public AwardsScreen Awards;
 		public PreMpGameController PreMpGame;
 		public LayoutOptionsPage LayoutOptions;
@@ -83,7 +83,7 @@ namespace App.Menus {
 
 
 		[DebuggerStepThrough]
-		public new InGameMenu GetWindow() {
+		public InGameMenu C() {
 			Log2.LogCondition(this.GameMenu != null, "");
 			return this.GameMenu;
 		}
@@ -95,31 +95,31 @@ namespace App.Menus {
 		}
 
 		[DebuggerStepThrough]
-		public new LocalGameScreen RequestLayout() {
+		public new global::Screens.GameMenu RequestLayout() {
 			Log2.LogCondition(this.OptionsMenu != null, "");
 			return this.OptionsMenu;
 		}
 
 		[DebuggerStepThrough]
-		public new OnlineGameScreen Initialize() {
+		public new NetworkMenuScreen Initialize() {
 			Log2.LogCondition(this.DisplayMenu != null, "");
 			return this.DisplayMenu;
 		}
 
 		[DebuggerStepThrough]
-		public GameMenuScreen GetSoundMenu() {
+		public global::Screens.MainMenu GetSoundMenu() {
 			Log2.LogCondition(this.SoundMenu != null, "");
 			return this.SoundMenu;
 		}
 
 		[DebuggerStepThrough]
-		public HelpScreen GetHelpScreen() {
+		public TipsWindow GetHelpScreen() {
 			Log2.LogCondition(this.Help != null, "");
 			return this.Help;
 		}
 
 		[DebuggerStepThrough]
-		public new NewGameScreen IsActive() {
+		public new GameSetupScreen IsActive() {
 			Log2.LogCondition(this.NewGameMenu != null, "");
 			return this.NewGameMenu;
 		}
@@ -161,13 +161,13 @@ namespace App.Menus {
 		}
 
 		[DebuggerStepThrough]
-		public new SoundsOptionsPage GetPreviousScreen() {
+		public new SoundOptionsScreen GetPreviousScreen() {
 			Log2.LogCondition(this.SoundOptions != null, "");
 			return this.SoundOptions;
 		}
 
 		[DebuggerStepThrough]
-		public new PauseScreen IsPopupOpen() {
+		public new global::Screens.CommandHandler IsPopupOpen() {
 			Log2.LogCondition(this.Pause != null, "");
 			return this.Pause;
 		}
@@ -238,6 +238,22 @@ namespace App.Menus {
 			return this.Viewer;
 		}
 
+		public MainMenuScreen c() => this.RequestRedraw();
+		public MainMenuScreen GetMenuScreen() => this.RequestRedraw();
+		public global::Screens.GameMenu D() => this.RequestLayout();
+		public NetworkMenuScreen d() => this.Initialize();
+		public AiPlayersPage G() => this.Update();
+		public ReplayScreen H() => this.Clear();
+		public PreMpGameController GetPreMpGameController() => this.IsOpen();
+		public global::Screens.MainMenuScreen GetOtherGamesScreen() => this.Refresh();
+		public ActionIds l() => this.GetActionIds();
+		public ActionIds GetScreenFactory() => this.GetActionIds();
+		public AccountScreens m() => this.GetAccountScreens();
+		public FileSystem n() => this.GetFileSystem();
+		public DeckIds N() => this.GetDeckIds();
+
+		public void GoTo(ScreenId screen, object data) => base.SwitchTo(screen, data);
+
 
 		/// <summary>
 		/// Build order matters: Actions needs UserScreens, Files needs Actions, Decks needs Actions
@@ -256,19 +272,19 @@ namespace App.Menus {
 			this.GameMenu = new InGameMenu(heartsGame, this, GameState);
 
 			this.MainMenu = new MainMenuScreen(heartsGame, this, MainState);
-			this.OptionsMenu = new LocalGameScreen(heartsGame, this, LocalState);
-			this.DisplayMenu = new OnlineGameScreen(heartsGame, this, OnlineState);
-			this.SoundMenu = new GameMenuScreen(heartsGame, this, MenuState);
-			this.NewGameMenu = new NewGameScreen(heartsGame, this, NewGameState);
+			this.OptionsMenu = new global::Screens.GameMenu(heartsGame, this, LocalState);
+			this.DisplayMenu = new NetworkMenuScreen(heartsGame, this, OnlineState);
+			this.SoundMenu = new global::Screens.MainMenu(heartsGame, this, MenuState);
+			this.NewGameMenu = new GameSetupScreen(heartsGame, this, NewGameState);
 			this.RulesMenu = new HeartsRulesMenu(heartsGame, this);
 			this.PlayersPage = new AiPlayersPage(heartsGame, this);
 			this.Statistics = new StatisticsScreen(heartsGame, this, StatState);
 			this.Replay = new ReplayScreen(heartsGame, this, ReplayState);
 			this.GeneralOptions = new GeneralOptionsPage(heartsGame, this);
 			this.DisplayOptions = new Boards.DisplayOptionsPage(heartsGame, this);
-			this.SoundOptions = new SoundsOptionsPage(heartsGame, this);
-			this.Help = new HelpScreen(heartsGame, this, HelpState);
-			this.Pause = new PauseScreen(heartsGame, this);
+			this.SoundOptions = new SoundOptionsScreen(heartsGame, this);
+			this.Help = new TipsWindow(heartsGame, this, HelpState);
+			this.Pause = new global::Screens.CommandHandler(heartsGame, this);
 			this.Awards = new AwardsScreen(this, heartsGame.GetHudManager().A(), launcher);
 			this.PreMpGame = new PreMpGameController(heartsGame, this);
 			this.LayoutOptions = new LayoutOptionsPage(heartsGame, this);
@@ -422,22 +438,22 @@ namespace App.Menus {
 		/// </summary>
 		public override bool CanShow() {
 			bool s = true;
-			if (!this.GameMenu.TryLoad()) {
+			if (!((ScreenBase)this.GameMenu).TryLoad()) {
 				s = false;
 			}
-			if (!this.MainMenu.TryLoad()) {
+			if (!((ScreenBase)this.MainMenu).TryLoad()) {
 				s = false;
 			}
-			if (!this.OptionsMenu.TryLoad()) {
+			if (!((ScreenBase)this.OptionsMenu).TryLoad()) {
 				s = false;
 			}
-			if (!this.DisplayMenu.TryLoad()) {
+			if (!((ScreenBase)this.DisplayMenu).TryLoad()) {
 				s = false;
 			}
-			if (!this.SoundMenu.TryLoad()) {
+			if (!((ScreenBase)this.SoundMenu).TryLoad()) {
 				s = false;
 			}
-			if (!this.NewGameMenu.TryLoad()) {
+			if (!((ScreenBase)this.NewGameMenu).TryLoad()) {
 				s = false;
 			}
 			if (!this.A(RuleState, this.RulesMenu)) {
@@ -446,10 +462,10 @@ namespace App.Menus {
 			if (!this.A(PlayersState, this.PlayersPage)) {
 				s = false;
 			}
-			if (!this.Statistics.TryLoad()) {
+			if (!((ScreenBase)this.Statistics).TryLoad()) {
 				s = false;
 			}
-			if (!this.Replay.TryLoad()) {
+			if (!((ScreenBase)this.Replay).TryLoad()) {
 				s = false;
 			}
 			if (!this.A(GeneralState, this.GeneralOptions)) {
@@ -461,7 +477,7 @@ namespace App.Menus {
 			if (!this.A(DisplayState, this.DisplayOptions)) {
 				s = false;
 			}
-			if (!this.Help.TryLoad()) {
+			if (!((ScreenBase)this.Help).TryLoad()) {
 				s = false;
 			}
 			if (!this.A(PauseState, this.Pause)) {
@@ -623,13 +639,13 @@ namespace App.Menus {
 			} else if (base.GetCurrentScreen() == MainState) {
 				this.MainMenu.GetResources();
 			} else if (base.GetCurrentScreen() == LocalState) {
-				this.OptionsMenu.TryLoad();
+				((ButtonScreenBase)this.OptionsMenu).TryLoad();
 			} else if (base.GetCurrentScreen() == OnlineState) {
-				this.DisplayMenu.TryLoad();
+				((ButtonScreenBase)this.DisplayMenu).TryLoad();
 			} else if (base.GetCurrentScreen() == MenuState) {
-				this.SoundMenu.TryLoad();
+				((ButtonScreenBase)this.SoundMenu).TryLoad();
 			} else if (base.GetCurrentScreen() == NewGameState) {
-				this.NewGameMenu.TryLoad();
+				((ButtonScreenBase)this.NewGameMenu).TryLoad();
 			} else if (base.GetCurrentScreen() == PlayersState) {
 				this.PlayersPage.CreateSprites();
 			} else if (base.GetCurrentScreen() == ReplayState) {
@@ -637,7 +653,7 @@ namespace App.Menus {
 			} else if (base.GetCurrentScreen() == StatState) {
 				this.Statistics.CanRefresh();
 			} else if (base.GetCurrentScreen() == HelpState) {
-				this.Help.TryLoad();
+				((ButtonScreenBase)this.Help).TryLoad();
 			} else if (base.GetCurrentScreen() == AdsState) {
 				this.Ads.SetupPictures();
 			}

@@ -229,7 +229,7 @@ namespace App.Menus
         /// </summary>
         private void InitializeModule()
         {
-            WindowInfo info = default(WindowInfo);
+            WindowDefs.WindowInfo info = default(WindowDefs.WindowInfo);
             info.CcL = AppUpdater.ProgramKind.Hearts;
             info.Ccl = AppUpdater.EditionKind.Full;
             info.CcM = 3.22f;
@@ -396,7 +396,7 @@ namespace App.Menus
         {
             launchManager.BeginLoad();
 
-            launchManager.Overlay.a();
+            launchManager.Overlay.TryLoadFlag(out _);
 
             PlatformIcons.LoadTexture(this);
 
@@ -425,7 +425,7 @@ namespace App.Menus
 
             PlatformIcons.UnloadTexture();
 
-            launchManager.Overlay.B();
+            launchManager.Overlay.ReleaseFlag();
         }
 
         /// <summary>
@@ -495,8 +495,8 @@ namespace App.Menus
             }
 
             UpdateViewArea();
-            // ap() is passed on to the game's score cards.
-            game?.ShowScoreCards(ap(), true);
+            // The view area is passed on to the game's score cards.
+            game?.ShowScoreCards(launchManager.State.ViewArea, true);
         }
 
         /// <summary>

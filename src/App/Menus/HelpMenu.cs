@@ -277,8 +277,8 @@ namespace App.Menus
             wSU.ShowBackButton = true;
             wSU.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             wSU.TitleTexture = "MWIN_TEXBUT_DEFAULT";
-            wSU.CloseTexture = null;
-            wSU.BorderTexture = "MWIN_TEXBUT_NONE";
+            wSU.BWw = null;
+            wSU.BWT = "MWIN_TEXBUT_NONE";
             wSU.Font = "Main";
             wSU.Title = "TelriLia' Hearts - How To Play";
             wSU.BackText = "Back";
@@ -400,8 +400,8 @@ namespace App.Menus
             wSU.ShowBackButton = true;
             wSU.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             wSU.TitleTexture = "MWIN_TEXBUT_DEFAULT";
-            wSU.CloseTexture = null;
-            wSU.BorderTexture = "MWIN_TEXBUT_NONE";
+            wSU.BWw = null;
+            wSU.BWT = "MWIN_TEXBUT_NONE";
             wSU.Font = "Main";
             wSU.Title = "How To Play Hearts";
             wSU.BackText = "Back";
@@ -515,8 +515,8 @@ namespace App.Menus
             wSU.ShowBackButton = true;
             wSU.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             wSU.TitleTexture = "MWIN_TEXBUT_DEFAULT";
-            wSU.CloseTexture = null;
-            wSU.BorderTexture = "MWIN_TEXBUT_NONE";
+            wSU.BWw = null;
+            wSU.BWT = "MWIN_TEXBUT_NONE";
             wSU.Font = "Main";
             wSU.Title = "How To Play Hearts";
             wSU.BackText = "Back";
@@ -629,8 +629,8 @@ namespace App.Menus
             wSU.ShowBackButton = true;
             wSU.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             wSU.TitleTexture = "MWIN_TEXBUT_DEFAULT";
-            wSU.CloseTexture = null;
-            wSU.BorderTexture = "MWIN_TEXBUT_NONE";
+            wSU.BWw = null;
+            wSU.BWT = "MWIN_TEXBUT_NONE";
             wSU.Font = "Main";
             wSU.Title = "TelriLia' Hearts - How To Play";
             wSU.BackText = "Back";
@@ -742,8 +742,8 @@ namespace App.Menus
             wSU.ShowBackButton = true;
             wSU.FrameTexture = "MWIN_TEXBUT_DEFAULT";
             wSU.TitleTexture = "MWIN_TEXBUT_DEFAULT";
-            wSU.CloseTexture = null;
-            wSU.BorderTexture = "MWIN_TEXBUT_NONE";
+            wSU.BWw = null;
+            wSU.BWT = "MWIN_TEXBUT_NONE";
             wSU.Font = "Main";
             wSU.Title = "TelriLia' Hearts - How To Play";
             wSU.BackText = "Back";

@@ -241,7 +241,7 @@ namespace App.Menus
             wSU.Resizable = false;
             wSU.ShowBackButton = false;
             wSU.FrameTexture = "MWIN_TEXBUT_NONE";
-            wSU.TitleTexture = null;
+            wSU.BWw = null;
             wSU.CloseTexture = null;
             wSU.BorderTexture = "MWIN_TEXBUT_NONE";
             wSU.Font = "MWIN_FONT_DEFAULT";

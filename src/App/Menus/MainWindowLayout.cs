@@ -298,7 +298,7 @@ namespace App.Menus
       options.FontName = "Main";
       options.Title = "General Options";
       options.BackText = "Back";
-      options.HelpText = null;
+      options.BWW = null;
       options.ExtraText = null;
       options.Overlay = null;
       options.Tooltip = null;
@@ -588,7 +588,7 @@ namespace App.Menus
       options.FontName = "Main";
       options.Title = "General Options";
       options.BackText = "Back";
-      options.HelpText = null;
+      options.BWW = null;
       options.ExtraText = null;
       options.Overlay = null;
       options.Tooltip = null;
@@ -857,7 +857,7 @@ namespace App.Menus
       options.FontName = "Main";
       options.Title = "General Options";
       options.BackText = "Back";
-      options.HelpText = null;
+      options.BWW = null;
       options.ExtraText = null;
       options.Overlay = null;
       options.Tooltip = null;
@@ -1130,7 +1130,7 @@ namespace App.Menus
       options.FontName = "Main";
       options.Title = "General Options";
       options.BackText = "Back";
-      options.HelpText = null;
+      options.BWW = null;
       options.ExtraText = null;
       options.Overlay = null;
       options.Tooltip = null;
@@ -1402,7 +1402,7 @@ namespace App.Menus
       options.FontName = "Main";
       options.Title = "General Options";
       options.BackText = "Back";
-      options.HelpText = null;
+      options.BWW = null;
       options.ExtraText = null;
       options.Overlay = null;
       options.Tooltip = null;

@@ -322,7 +322,7 @@ namespace App.Menus
 				IsParentPanel = false,
 
 				// Show window title
-				ShowTitle = true,
+				BWr = true,
 				// Close [ X ] button loading texture
 				CloseButtonTexture = "MWIN_TEXBUT_DEFAULT",
 
@@ -342,7 +342,7 @@ namespace App.Menus
 
 				FontName = "Main",
 
-				BorderTexture = null,
+				BWX = null,
 				BorderOverlay = null,
 				BorderCorners = null
 			};
@@ -561,7 +561,7 @@ namespace App.Menus
 				IsParentPanel = false,
 
 				// Show window title
-				ShowTitle = true,
+				BWr = true,
 				// Close [ X ] button loading texture
 				CloseButtonTexture = "MWIN_TEXBUT_DEFAULT",
 
@@ -581,7 +581,7 @@ namespace App.Menus
 
 				FontName = "Main",
 
-				BorderTexture = null,
+				BWX = null,
 				BorderOverlay = null,
 				BorderCorners = null
 			};
@@ -789,7 +789,7 @@ namespace App.Menus
 				IsParentPanel = false,
 
 				// Show window title
-				ShowTitle = true,
+				BWr = true,
 				// Close [ X ] button loading texture
 				CloseButtonTexture = "MWIN_TEXBUT_DEFAULT",
 
@@ -809,7 +809,7 @@ namespace App.Menus
 
 				FontName = "Main",
 
-				BorderTexture = null,
+				BWX = null,
 				BorderOverlay = null,
 				BorderCorners = null
 			};
@@ -1015,7 +1015,7 @@ namespace App.Menus
 				IsParentPanel = false,
 
 				// Show window title
-				ShowTitle = true,
+				BWr = true,
 				// Close [ X ] button loading texture
 				CloseButtonTexture = "MWIN_TEXBUT_DEFAULT",
 
@@ -1035,7 +1035,7 @@ namespace App.Menus
 
 				FontName = "Main",
 
-				BorderTexture = null,
+				BWX = null,
 				BorderOverlay = null,
 				BorderCorners = null
 			};
@@ -1240,7 +1240,7 @@ namespace App.Menus
 				IsParentPanel = false,
 
 				// Show window title
-				ShowTitle = true,
+				BWr = true,
 				// Close [ X ] button loading texture
 				CloseButtonTexture = "MWIN_TEXBUT_DEFAULT",
 
@@ -1260,7 +1260,7 @@ namespace App.Menus
 
 				FontName = "Main",
 
-				BorderTexture = null,
+				BWX = null,
 				BorderOverlay = null,
 				BorderCorners = null
 			};

@@ -243,8 +243,8 @@ namespace App.Menus
         public Window CreateDesktopWindow(WindowWorkspace pColl)
         {
             this.MainWindow = null;
-            Window.WindowOptions info = new Window.WindowOptions { X = 0, Y = 30f, Width = 640f, Height = 450f, Anchor = Window.WindowAnchor.Centre, Modal = false, Style = Window.WindowAnchor2.Standard, CompactTitle = false, ShowTitle = true, BackTexture = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
-                TitleIcon = null, ExitText = "Exit", ExtraText = null, ExtraTexture = null, HelpText = null };
+            Window.WindowOptions info = new Window.WindowOptions { X = 0, Y = 30f, Width = 640f, Height = 450f, Anchor = Window.WindowAnchor.Centre, Modal = false, Style = Window.WindowAnchor2.Standard, CompactTitle = false, BWr = true, BWs = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
+                TitleIcon = null, ExitText = "Exit", BWW = null, ExtraTexture = null, HelpText = null };
             pColl.SetLayout(DisplayProfile.Layout.Desktop);
             this.MainWindow = pColl.AddWindow("MainWin", info);
             if (this.MainWindow == null)
@@ -485,8 +485,8 @@ namespace App.Menus
         {
             this.MainWindow = null;
             Window.WindowOptions info = new Window.WindowOptions { X = 0, Y = 50f, Width = 640f, Height = 430f, Anchor = Window.WindowAnchor.Centre, Modal = false, 
-                Style = Window.WindowAnchor2.Standard, CompactTitle = true, ShowTitle = true, BackTexture = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
-                TitleIcon = null, ExitText = "Exit", ExtraText = "Chat", ExtraTexture = null, HelpText = null };
+                Style = Window.WindowAnchor2.Standard, CompactTitle = true, BWr = true, BWs = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
+                TitleIcon = null, ExitText = "Exit", BWW = "Chat", ExtraTexture = null, HelpText = null };
             pColl.SetLayout(DisplayProfile.Layout.PhonePortrait);
             this.MainWindow = pColl.AddWindow("MainWin", info);
             if (this.MainWindow == null)
@@ -705,8 +705,8 @@ namespace App.Menus
         {
             this.MainWindow = null;
             Window.WindowOptions info = new Window.WindowOptions { X = 0, Y = 55f, Width = 640f, Height = 425f, Anchor = Window.WindowAnchor.Centre, Modal = false,
-                Style = Window.WindowAnchor2.Standard, CompactTitle = true, ShowTitle = true, BackTexture = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
-                TitleIcon = null, ExitText = "Exit", ExtraText = "Chat", ExtraTexture = null, HelpText = null };
+                Style = Window.WindowAnchor2.Standard, CompactTitle = true, BWr = true, BWs = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
+                TitleIcon = null, ExitText = "Exit", BWW = "Chat", ExtraTexture = null, HelpText = null };
             pColl.SetLayout(DisplayProfile.Layout.PhoneLandscape);
             this.MainWindow = pColl.AddWindow("MainWin", info);
             if (this.MainWindow == null)
@@ -927,8 +927,8 @@ namespace App.Menus
         {
             this.MainWindow = null;
             Window.WindowOptions info = new Window.WindowOptions { X = 0, Y = 35f, Width = 640f, Height = 445f, Anchor = Window.WindowAnchor.Centre, Modal = false, 
-                Style = Window.WindowAnchor2.Standard, CompactTitle = true, ShowTitle = true, BackTexture = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
-                TitleIcon = null, ExitText = "Exit", ExtraText = "Chat", ExtraTexture = null, HelpText = null };
+                Style = Window.WindowAnchor2.Standard, CompactTitle = true, BWr = true, BWs = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
+                TitleIcon = null, ExitText = "Exit", BWW = "Chat", ExtraTexture = null, HelpText = null };
             pColl.SetLayout(DisplayProfile.Layout.TabletPortrait);
             this.MainWindow = pColl.AddWindow("MainWin", info);
             if (this.MainWindow == null)
@@ -1147,8 +1147,8 @@ namespace App.Menus
         {
             this.MainWindow = null;
             Window.WindowOptions info = new Window.WindowOptions { X = 0, Y = 40f, Width = 640f, Height = 440f, Anchor = Window.WindowAnchor.Centre, Modal = false, 
-                Style = Window.WindowAnchor2.Standard, CompactTitle = true, ShowTitle = true, BackTexture = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
-                TitleIcon = null, ExitText = "Exit", ExtraText = "Chat", ExtraTexture = null, HelpText = null };
+                Style = Window.WindowAnchor2.Standard, CompactTitle = true, BWr = true, BWs = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", ExitTexture = null, Title = "Network Game", TitleButtonTexture = "MWIN_TEXBUT_NONE",
+                TitleIcon = null, ExitText = "Exit", BWW = "Chat", ExtraTexture = null, HelpText = null };
             pColl.SetLayout(DisplayProfile.Layout.TabletLandscape);
             this.MainWindow = pColl.AddWindow("MainWin", info);
             if (this.MainWindow == null)

@@ -943,7 +943,7 @@ namespace App.Widgets {
 			}
 			switch (this.Kind) {
 				case ButtonKind.Dash:
-					return this.ResetAnimation();
+					return this.UpdateScroll();
 				case ButtonKind.Star:
 					return this.ProcessAutoSelect();
 			}

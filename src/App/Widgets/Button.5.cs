@@ -1150,7 +1150,7 @@ namespace App.Widgets
             }
         }
 
-        public void Reset()
+        public virtual void Reset()
         {
             ClearTextures();
             Pager.Cursor = 0;
@@ -1483,5 +1483,36 @@ namespace App.Widgets
             }
             return result;
         }
+            private void SetSelectedIndex( int index, sbyte notify, sbyte source ) => SelectEntry( index, notify, source );
+        public void Select( int index, sbyte notify, sbyte source ) => SelectEntry( index, notify, source );
+        public void A( int index, sbyte notify, sbyte source ) => SelectEntry( index, notify, source );
+        private void UpdateScrollBar() => UpdateLayout();
+        private float PositionToScroll( float position ) => GetIndexAtPosition( position );
+        private float GetThumbOffset() => GetScrollThumbPosition();
+        public void ScrollTo( float offset ) => SetScrollOffset( offset );
+        private void EnsureSelectionVisible() => EnsureVisible();
+        private void ScrollToSelection() => CenterOnSelection();
+        private string GetItemName( int index ) => GetEntryText( index );
+        private Dimension? GetItemRect( int index ) => GetEntryBounds( index );
+        public Dimension? GetItemBounds( int index ) => GetEntryBounds( index );
+        public int GetSelectedCount() => CountSelected();
+        public int GetSelectedIndex( int position ) => GetSelectedAt( position );
+        public void EnableMultiSelect() => SetMultiSelectMode( true );
+        public void SetScrollable( bool enabled, bool toggleOnClick ) => SetMultiSelectMode( enabled, toggleOnClick );
+        public void SetItems( int count, int layout, string[] strings ) => SetStringEntries( count, layout, strings );
+        public void A( int count, int layout, string[] strings ) => SetStringEntries( count, layout, strings );
+        public void A( int count, int layout, WindowManager.DialogSelectHandler provider ) => SetTextCallback( count, layout, provider );
+        public void SetLineProvider( int count, int layout, WindowManager.DialogSelectHandler provider ) => SetTextCallback( count, layout, provider );
+        public void A( int index, ColourRGBA? colour ) => SetEntryColour( index, colour );
+        public void A( RenderHandler handler, object tag ) => SetSelectionHandler( handler, tag );
+        public void BindSelection<T>( T value, ButtonCallback callback ) => SetEntryValue( value, callback );
+        public void ResetList() => Reset();
+        public void ClearItems() => Reset();
+
+        private void HandleListButton( sbyte button, bool pressed ) => HandleActivation( button, pressed );
+        private bool ScrollList( float amount ) => HandleScroll( amount );
+        private bool ScrollListAxis( float value ) => HandleAxisInput( value );
+        private bool HandleListKey( KeyCode key ) => HandleKeyPress( key );
+        private bool HandleListInput( WindowManager.GamepadInput input ) => HandleNavigation( input );
     }
 }

@@ -2,6 +2,7 @@ using System;
 using Engine;
 using App.Core;
 using Utilities;
+using VerticalAlign = Utilities.TextRenderer.VerticalAlign;
 
 // ReSharper disable StringLiteralTypo
 // ReSharper disable HeuristicUnreachableCode

@@ -1730,5 +1730,16 @@ namespace App.Widgets
             this.ClampAndSetRange(range.Leading + lowStep * step, range.Trailing + highStep * step, false, true);
             return true;
         }
+
+        public void g(float right) => SetRightX(right);
+        public void SetRightAnchor(float right) => SetRightX(right);
+        public void MoveRightTo(float right) => SetRightX(right);
+        public void H(float bottom) => SetBottomY(bottom);
+        public void I(float centreY) => CentreVerticallyAt(centreY);
+        public void SetHorizontalAnchor(float centreX) => CentreHorizontally(centreX);
+        public void CentreHorizontallyAt(float centreX) => CentreHorizontally(centreX);
+        public void SetVerticalAnchor(float centreY) => CentreVerticallyAt(centreY);
+        public void SetPositionY(float y) => SetTopY(y);
+        public void MoveLeftTo(float x) => SetLeftX(x);
     }
 }

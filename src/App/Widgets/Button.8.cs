@@ -894,7 +894,7 @@ public bool HasPendingSubmit() {
 
 
 ///<summary>Paint the input box.</summary>
-private void Draw() {
+private void DrawEditBox() {
 	TextRenderer renderer;
 	WindowManager.DialogListItem metrics;
 	float maskedCaretX,caretX;

@@ -778,10 +778,10 @@ namespace App.Widgets {
 
 
         private struct ClipboardData {
-            public WindowManager Target;
-            public string Text;
-            public string Title;
-            public string Source;
+            public WindowManager BpX;
+            public string Bpy;
+            public string BpY;
+            public string Bpx;
         }
 
 
@@ -799,6 +799,7 @@ namespace App.Widgets {
             , Plus    =  8
             , Star    =  9
             , Slash   = 10
+            , Scrollbar = Slash
             , Open    = 11
             , Close   = 12
             , Brace   = 13
@@ -819,6 +820,7 @@ namespace App.Widgets {
             , SecondAlt   =  3
             , Third       =  4
             , ThirdAlt    =  5
+            , Box         =  ThirdAlt
             , Fourth      =  6
             , FourthAlt   =  7
             , Fifth       =  8

@@ -65,6 +65,10 @@ namespace App.Widgets
         public abstract void OnRedraw();
         public abstract void OnEvent(InputEvent e);
         public abstract bool OnCommand(Button e, Button.ButtonSnapshot f);
+        public bool A(Button e, Button.ButtonSnapshot f)
+        {
+            return OnCommand(e, f);
+        }
         public delegate bool InputHandler(in InputEvents.InputEvent gjEvent);
     }
     /// <summary>
@@ -186,6 +190,14 @@ namespace App.Widgets
 
             return true;
         }
+        public bool A(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool RegisterScreen(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool EnterScreen(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool Attach(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public void A(ScreenId screenID, object iP) { SwitchTo(screenID, iP); }
+        public void GoTo(ScreenId screenID, object iP) { SwitchTo(screenID, iP); }
+        public ScreenId GetScreen() { return GetCurrentScreen(); }
+        public bool j() { return IsOpen(); }
         public bool RemoveScreen(ScreenId screenID)
         {
             if (screens.A(screenID) == false)

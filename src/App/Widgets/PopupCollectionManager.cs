@@ -232,6 +232,10 @@ namespace App.Widgets
             }
             ActivateTopCollection();
         }
+        internal void c()
+        {
+            ReleaseActive();
+        }
         /// <summary>
         /// Active collections tick and inactive ones only update their windows. Returns true if any
         /// active tick returned true; every collection is still processed.

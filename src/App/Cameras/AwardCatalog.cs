@@ -1,0 +1,391 @@
+using System.Collections.Generic;
+using App.Core;
+using App.Widgets;
+using Engine;
+using Utilities;
+
+namespace App.Cameras
+{
+	/// <summary>
+	/// The awards: each is a counter (games, wins, streaks...) with four goals; reaching a goal
+	/// raises the award's level up to gold. The counters are set by the game's update handler and
+	/// kept in the player's encrypted awards file.
+	/// </summary>
+	public class AwardCatalog
+	{
+		public enum Level
+		{
+			None,
+			Started,
+			Bronze,
+			Silver,
+			Gold
+		}
+
+		public enum AwardsMode
+		{
+			bWm,
+			bWM
+		}
+
+		public delegate void AwardsUpdateHandler(out bool changed);
+		public delegate void AwardsTransferHandler();
+
+		public class Award
+		{
+			private readonly ScreenId key;
+			private readonly long[] goals;
+			private readonly string title;
+			private readonly string description;
+			internal long value;
+			internal Level seenLevel;
+
+			public Award(ScreenId key, long first, long second, long third, long fourth, bool visible, string title, string description)
+			{
+				this.key = key;
+				goals = new long[] { first, second, third, fourth, fourth };
+				this.title = title;
+				this.description = description;
+			}
+
+			public ScreenId A()
+			{
+				return key;
+			}
+
+			public void A(uint newValue)
+			{
+				value = newValue;
+			}
+
+			/// <summary>
+			/// The goal of each level: the goal to reach from that level; gold repeats the last.
+			/// </summary>
+			public long[] D()
+			{
+				return goals;
+			}
+
+			public Level a()
+			{
+				Level level = value > 0 ? Level.Started : Level.None;
+				for (int i = 1; i < 4; i++)
+				{
+					if (goals[i] > 0 && value >= goals[i])
+					{
+						level = (Level)(i + 1);
+					}
+				}
+				if (level == Level.None && goals[0] > 0 && value >= goals[0])
+				{
+					level = Level.Started;
+				}
+				return level;
+			}
+
+			/// <summary>
+			/// Percent of the way to the next goal; -1 at gold.
+			/// </summary>
+			public int B()
+			{
+				Level level = a();
+				if (level == Level.Gold)
+				{
+					return -1;
+				}
+				long from = level <= Level.Started ? 0 : goals[(int)level - 1];
+				long to = goals[(int)level];
+				if (to <= from)
+				{
+					return 0;
+				}
+				return (int)System.Math.Min(System.Math.Max((value - from) * 100 / (to - from), 0L), 99L);
+			}
+
+			/// <summary>
+			/// True once the award has any progress.
+			/// </summary>
+			public bool d()
+			{
+				return value > 0;
+			}
+
+			public string G()
+			{
+				return title;
+			}
+
+			/// <summary>
+			/// The task done for the current level.
+			/// </summary>
+			public string b()
+			{
+				Level level = a();
+				return string.Format(description ?? "", goals[level <= Level.Started ? 0 : (int)level - 1]);
+			}
+
+			/// <summary>
+			/// The task for the next level.
+			/// </summary>
+			public string C()
+			{
+				return string.Format(description ?? "", goals[(int)a()]);
+			}
+		}
+
+		private readonly EncryptedStore store;
+		private readonly List<Award> awards = new List<Award>();
+		private AwardsUpdateHandler updateHandler;
+		private AwardsTransferHandler transferHandler;
+		private SoundEngine sounds;
+		private string path;
+		private bool defining;
+
+		public AwardCatalog(DisplayProfile profile, EncryptedStore store, object unused, bool enabled, float? scale, AwardsMode? mode)
+		{
+			this.store = store;
+		}
+
+		/// <summary>
+		/// Starts a new list of awards.
+		/// </summary>
+		public void e()
+		{
+			awards.Clear();
+			defining = true;
+		}
+
+		public void A(ScreenId key, int first, int second, int third, int fourth, bool visible, int minValue, int maxValue, string extra, object icon, string title, object group, string description)
+		{
+			if (!defining || A(key, false) != null)
+			{
+				Log2.LogNoteD(null);
+				return;
+			}
+			awards.Add(new Award(key, first, second, third, fourth, visible, title, description));
+		}
+
+		public void b()
+		{
+			defining = false;
+		}
+
+		public void A(bool enabled)
+		{
+		}
+
+		public void A(AwardsUpdateHandler handler)
+		{
+			updateHandler = handler;
+		}
+
+		public void A(AwardsTransferHandler handler)
+		{
+			transferHandler = handler;
+		}
+
+		public void A(SoundEngine engine)
+		{
+			sounds = engine;
+		}
+
+		/// <summary>
+		/// True when awards can be transferred between apps.
+		/// </summary>
+		public bool A()
+		{
+			return transferHandler != null;
+		}
+
+		/// <summary>
+		/// Starts the transfer of awards.
+		/// </summary>
+		public void a()
+		{
+			transferHandler?.Invoke();
+		}
+
+		public Award A(ScreenId key, bool log)
+		{
+			foreach (Award award in awards)
+			{
+				if (award.A() == key)
+				{
+					return award;
+				}
+			}
+			if (log)
+			{
+				Log2.LogStep("No award " + key);
+			}
+			return null;
+		}
+
+		public int c()
+		{
+			return awards.Count;
+		}
+
+		public List<Award> D()
+		{
+			return new List<Award>(awards);
+		}
+
+		/// <summary>
+		/// Asks the game for the current values; when they changed, the file is saved.
+		/// </summary>
+		public bool d()
+		{
+			if (updateHandler == null)
+			{
+				return false;
+			}
+			bool changed;
+			updateHandler(out changed);
+			if (changed && path != null)
+			{
+				F();
+			}
+			return true;
+		}
+
+		private class SavedAwards
+		{
+			public float Version;
+			public Dictionary<uint, long> Values = new Dictionary<uint, long>();
+			public Dictionary<uint, int> Seen = new Dictionary<uint, int>();
+		}
+
+		/// <summary>
+		/// Reads the player's awards file and keeps its path for saving.
+		/// </summary>
+		public bool a(float version, string file, bool log)
+		{
+			path = file;
+			return A(version, file, log);
+		}
+
+		public bool A(float version, string file, bool log)
+		{
+			byte[] data = store?.ReadPayloadFile(file, 0);
+			if (data == null)
+			{
+				if (log)
+				{
+					Log2.LogStep("No awards file.");
+				}
+				return false;
+			}
+			bool ok;
+			SavedAwards saved = store.DeserializeJson<SavedAwards>(data, out ok);
+			if (!ok || saved == null || saved.Version > version)
+			{
+				return false;
+			}
+			lock (awards)
+			{
+				foreach (Award award in awards)
+				{
+					long value;
+					int seen;
+					if (saved.Values.TryGetValue((uint)award.A(), out value))
+					{
+						award.value = value;
+					}
+					if (saved.Seen.TryGetValue((uint)award.A(), out seen))
+					{
+						award.seenLevel = (Level)seen;
+					}
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Saves the awards to the player's file.
+		/// </summary>
+		public bool F()
+		{
+			if (store == null || path == null)
+			{
+				return false;
+			}
+			SavedAwards saved = new SavedAwards { Version = 2.2f };
+			foreach (Award award in awards)
+			{
+				saved.Values[(uint)award.A()] = award.value;
+				saved.Seen[(uint)award.A()] = (int)award.seenLevel;
+			}
+			return store.SaveJsonFile(path, saved);
+		}
+
+		/// <summary>
+		/// Clears the values, so a new player starts from nothing.
+		/// </summary>
+		public void f()
+		{
+			foreach (Award award in awards)
+			{
+				award.value = 0;
+				award.seenLevel = Level.None;
+			}
+			path = null;
+		}
+
+		/// <summary>
+		/// The number of medals won since they were last shown.
+		/// </summary>
+		public int G()
+		{
+			int count = 0;
+			foreach (Award award in awards)
+			{
+				if (award.a() > Level.Started && award.a() > award.seenLevel)
+				{
+					count++;
+				}
+			}
+			return count;
+		}
+
+		/// <summary>
+		/// Marks the medals won so far as shown.
+		/// </summary>
+		public void g()
+		{
+			foreach (Award award in awards)
+			{
+				award.seenLevel = award.a();
+			}
+		}
+
+		public static ColourRGB A(Level level)
+		{
+			switch (level)
+			{
+				case Level.Gold:
+					return new ColourRGB(1f, 0.84f, 0f);
+				case Level.Silver:
+					return new ColourRGB(0.75f, 0.75f, 0.75f);
+				case Level.Bronze:
+					return new ColourRGB(0.8f, 0.5f, 0.2f);
+				default:
+					return new ColourRGB(0.5f, 0.5f, 0.5f);
+			}
+		}
+
+		/// <summary>
+		/// Draws a progress bar.
+		/// </summary>
+		public void A(in Dimension area, ColourRGBA colour)
+		{
+		}
+
+		/// <summary>
+		/// Draws the medal of a level centred on a point.
+		/// </summary>
+		public void A(Level level, float x, float y, float size, bool outline, float scale, float alpha)
+		{
+		}
+	}
+}

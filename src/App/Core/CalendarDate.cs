@@ -1,0 +1,6 @@
+namespace App.Core
+{
+    public struct CalendarDate
+    {
+    }
+}

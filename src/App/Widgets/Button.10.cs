@@ -1,0 +1,534 @@
+using System;
+using Engine;
+using Utilities;
+
+namespace App.Widgets
+{
+    public partial class Button
+    {
+        /// <summary>
+        /// Colour of the caption (and of the skin texture behind it).
+        /// </summary>
+        public void SetTextColour(float red, float green, float blue, float alpha)
+        {
+            this.BaseColour = new ColourRGBA(red, green, blue, alpha);
+        }
+
+        public void SetTextColour(ColourRGBA colour)
+        {
+            this.BaseColour = colour;
+        }
+
+        public void SetTextColour(in ColourRGBA? colour)
+        {
+            if (colour.HasValue)
+            {
+                this.BaseColour = colour.Value;
+            }
+            else
+            {
+                this.BaseColour.a();
+            }
+        }
+
+        public void SetTextColour(ColourRGB? colour)
+        {
+            this.SetTextColour(colour.HasValue ? new ColourRGBA(colour.Value) : (ColourRGBA?)null);
+        }
+
+        public void SetTextAlpha(float alpha)
+        {
+            this.BaseColour.A = alpha;
+        }
+
+        public void SetTextScale(float scaleX, float scaleY)
+        {
+            this.TextScaleX = scaleX;
+            this.TextScaleY = scaleY;
+        }
+
+        public void SetTextScale(float scale)
+        {
+            this.SetTextScale(scale, scale);
+        }
+
+        public void SetTextAlign(TextRenderer.HorizontalAlign align)
+        {
+            this.Alignment = align;
+        }
+
+        /// <summary>
+        /// The tint multiplies both the caption colour and the texture colour.
+        /// </summary>
+        public void SetTint(float red, float green, float blue, float alpha)
+        {
+            this.HasTint = true;
+            this.Tint = new ColourRGBA(red, green, blue, alpha);
+        }
+
+        /// <summary>
+        /// The fill colours the picture when no tint is set.
+        /// </summary>
+        public void SetFill(float red, float green, float blue, float alpha)
+        {
+            this.HasFill = true;
+            this.Fill = new ColourRGBA(red, green, blue, alpha);
+        }
+
+        /// <summary>
+        /// An override colour multiplies the caption and picture colours while it is set; null
+        /// removes it.
+        /// </summary>
+        public void SetColourOverride(ColourRGBA? colour)
+        {
+            this.OverlayColour = colour;
+        }
+
+        internal ColourRGBA? GetColourOverride()
+        {
+            return this.OverlayColour;
+        }
+
+        internal ColourRGBA ApplyColourOverride(ColourRGBA colour, ColourRGBA? colourOverride)
+        {
+            if (colourOverride.HasValue)
+            {
+                return colour * colourOverride.Value;
+            }
+            return colour;
+        }
+
+        public static ColourRGBA ApplyTint(ColourRGBA colour, ColourRGBA? tint)
+        {
+            if (tint.HasValue)
+            {
+                return colour * tint.Value;
+            }
+            return colour;
+        }
+
+        public void a(string name) => this.SetFontName(name);
+        public void SetFont(string name) => this.SetFontName(name);
+        public void SetLayer(string name) => this.SetFontName(name);
+        public void SetGroup(string name) => this.SetFontName(name);
+        public void SetColl(string name) => this.SetFontName(name);
+        public void SetContext(string name) => this.SetFontName(name);
+        public void setParentID(string name) => this.SetFontName(name);
+        public void MWin_SetParentWindow(string name) => this.SetFontName(name);
+        public void B(float red, float green, float blue, float alpha) => this.SetTextColour(red, green, blue, alpha);
+        public void SetColour(float red, float green, float blue, float alpha) => this.SetTextColour(red, green, blue, alpha);
+        public void SetLegacyColors(float red, float green, float blue, float alpha) => this.SetTextColour(red, green, blue, alpha);
+        public void setColor(float red, float green, float blue, float alpha) => this.SetTextColour(red, green, blue, alpha);
+        public void SetBackgroundColour(float red, float green, float blue, float alpha) => this.SetTextColour(red, green, blue, alpha);
+        public void SetBackgroundColor(float red, float green, float blue, float alpha) => this.SetTextColour(red, green, blue, alpha);
+        public void SetBlend(float red, float green, float blue, float alpha) => this.SetTextColour(red, green, blue, alpha);
+        public void b(float scaleX, float scaleY) => this.SetTextScale(scaleX, scaleY);
+        public void SetScaleText(float scaleX, float scaleY) => this.SetTextScale(scaleX, scaleY);
+        public void SetScale(float scaleX, float scaleY) => this.SetTextScale(scaleX, scaleY);
+        public void setLineSpacing(float scaleX, float scaleY) => this.SetTextScale(scaleX, scaleY);
+        public void SetAlpha(float scaleX, float scaleY) => this.SetTextScale(scaleX, scaleY);
+        public void A(TextRenderer.HorizontalAlign align) => this.SetTextAlign(align);
+        public void SetAlignment(TextRenderer.HorizontalAlign align) => this.SetTextAlign(align);
+        public void SetAlign(TextRenderer.HorizontalAlign align) => this.SetTextAlign(align);
+        public void SetTextAlignment(TextRenderer.HorizontalAlign align) => this.SetTextAlign(align);
+        public void setLineJust(TextRenderer.HorizontalAlign align) => this.SetTextAlign(align);
+        public void b(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
+        public void SetInstExTrans(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
+        public void SetBorderColor(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
+        public void SetHighlight(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
+        public void a(ColourRGBA? colour) => this.SetColourOverride(colour);
+            internal WindowManager.DialogListItem GetMetrics()
+        {
+            return this.Host.GetMetrics();
+        }
+
+        internal TextRenderer GetTextRenderer()
+        {
+            return this.Host.Fonts.GetRenderer(this.Layer, true);
+        }
+
+        /// <summary>
+        /// The parent's layout scale, applied only when the parent uses scaling.
+        /// </summary>
+        internal float @as()
+        {
+            if (this.Controller != null && this.Controller.UsesScale)
+            {
+                return this.Host.Layout.ScaleX;
+            }
+            return 1f;
+        }
+
+        internal float aT()
+        {
+            if (this.Controller != null && this.Controller.UsesScale)
+            {
+                return this.Host.Layout.ScaleY;
+            }
+            return 1f;
+        }
+
+        internal bool HasTextAt(int index)
+        {
+            return TextExtensions.HasText(this.Buffers[index]);
+        }
+
+        internal string GetTextAt(int index)
+        {
+            return TextExtensions.Text(this.Buffers[index]);
+        }
+
+        /// <summary>
+        /// Puts the caption colour and scale on the shared renderer of the button's font. A
+        /// disabled button draws at half alpha.
+        /// </summary>
+        internal void PrepareTextRenderer()
+        {
+            TextRenderer renderer = this.GetTextRenderer();
+            if (renderer == null)
+            {
+                return;
+            }
+            ColourRGBA colour = this.HasTint ? this.BaseColour * this.Tint : this.BaseColour;
+            if (!this.IsActive2)
+            {
+                colour = colour.MultiplyAlpha(0.5f);
+            }
+            renderer.SetColourValue(this.ApplyColourOverride(colour, this.GetColourOverride()));
+            renderer.SetScale(this.TextScaleX * this.@as(), this.TextScaleY * this.aT());
+        }
+
+        private void SetRendererColour(TextRenderer renderer, ColourRGBA? colour)
+        {
+            if (renderer != null)
+            {
+                renderer.SetColour(colour);
+            }
+        }
+
+        internal void DrawCaption()
+        {
+            if (this.Host == null || !this.HasTextAt(0))
+            {
+                return;
+            }
+            WindowManager.DialogListItem metrics = this.GetMetrics();
+            this.PrepareTextRenderer();
+            this.Host.A(this.Layer, this.Alignment, metrics.Bsd, this.Bounds, null, this.Buffers[0], this.Controller == null || this.Controller.Yz, true, this.WrapText);
+        }
+
+        /// <summary>
+        /// A tint (or, without one, the colour override alone) for skin elements; null lets the
+        /// skin use its own state colour.
+        /// </summary>
+        internal ColourRGBA? A(ColourRGBA? tint)
+        {
+            ColourRGBA? colourOverride = this.GetColourOverride();
+            if (!colourOverride.HasValue)
+            {
+                return tint;
+            }
+            if (!tint.HasValue)
+            {
+                return colourOverride;
+            }
+            return tint.Value * colourOverride.Value;
+        }
+
+        private ColourRGBA? GetSkinTint()
+        {
+            return this.A(this.HasTint ? this.Tint : (ColourRGBA?)null);
+        }
+
+        internal void DrawBackground(Renderer.State state)
+        {
+            this.DrawBackground(state, this.Bounds.X, this.Bounds.Y, this.Bounds.W, this.Bounds.H);
+        }
+
+        /// <summary>
+        /// Draws the custom state texture when one is set, else the named skin element.
+        /// </summary>
+        internal void DrawBackground(Renderer.State state, float x, float y, float width, float height)
+        {
+            if (this.Host == null || width <= 0f || height <= 0f)
+            {
+                return;
+            }
+            if (this.HasNormalTextures)
+            {
+                int slot = state < Renderer.State.Normal ? (int)Renderer.State.Normal : (int)state;
+                WindowManager.TextureState entry = this.NormalTextures.Bte[slot];
+                if (entry.BtE == null)
+                {
+                    entry = this.NormalTextures.Bte[(int)Renderer.State.Normal];
+                }
+                if (entry.BtE == null)
+                {
+                    return;
+                }
+                ColourRGBA colour = new ColourRGBA(entry.BtC, entry.Btc, entry.BtD, entry.Btd);
+                ColourRGBA? tint = this.GetSkinTint();
+                if (tint.HasValue)
+                {
+                    colour = colour * tint.Value;
+                }
+                Dimension area = new Dimension(x, y, width, height);
+                entry.BtE.SetColour(colour.R, colour.G, colour.B, colour.A);
+                entry.BtE.SetBounds(in area);
+                this.Host.Batch.Begin();
+                entry.BtE.Draw();
+                this.Host.Batch.End();
+                return;
+            }
+            if (this.DrawLayer >= 0)
+            {
+                this.Host.Wu.DrawButtonRect(this.DrawLayer, state, x, y, width, height, this.GetSkinTint());
+            }
+        }
+
+        /// <summary>
+        /// Draws what lies over the body: the overlay element and the custom draw handler.
+        /// </summary>
+        internal void DrawForeground(Renderer.State state)
+        {
+            ColourRGBA? tint = this.GetSkinTint();
+            if (this.OverlayIndex >= 0)
+            {
+                this.Host.Wu.DrawButton(this.OverlayIndex, state, this.Bounds, tint);
+            }
+            if (this.ActionTarget != null)
+            {
+                this.ActionTarget(this, in this.Bounds, state, tint, this.ActionIndex, this.ActionData);
+            }
+        }
+
+        public void SetDrawHandler(DrawHandler handler, int index, object data)
+        {
+            this.ActionTarget = handler;
+            this.ActionIndex = index;
+            this.ActionData = data;
+        }
+
+        internal Renderer.State GetDrawState()
+        {
+            if (!this.IsActive2)
+            {
+                return Renderer.State.Disabled;
+            }
+            if (this.IsPressed)
+            {
+                return Renderer.State.Pressed;
+            }
+            if (this.IsHovered)
+            {
+                return Renderer.State.High;
+            }
+            return Renderer.State.Normal;
+        }
+
+        /// <summary>
+        /// Opens a frame: only a shown button draws. A Space button without texture or picture
+        /// (a plain label) draws unclipped, which is the case Present leaves alone.
+        /// </summary>
+        internal bool BeginDraw()
+        {
+            if (this.Host == null || !this.IsAvailable)
+            {
+                return false;
+            }
+            if (this.Kind == ButtonKind.Space && !this.HasTexture() && !this.HasPicture())
+            {
+                return true;
+            }
+            if (this.Extent.H <= 0f)
+            {
+                return false;
+            }
+            return this.ClipAndDraw(this.Extent.X, this.Extent.Y, this.Extent.W, this.Extent.H);
+        }
+
+        private void ApplyClip()
+        {
+            this.Host.Canvas.SetClip(this.Extent.X, this.Extent.Y, this.Extent.W, this.Extent.H);
+        }
+
+        /// <summary>
+        /// Per-frame entry: Tick and OnUpdate open the frame, Render and Draw paint. Subclasses
+        /// override whichever step they replace.
+        /// </summary>
+        internal virtual void Tick()
+        {
+            this.OnUpdate();
+        }
+
+        internal virtual void OnUpdate()
+        {
+            if (!this.BeginDraw())
+            {
+                return;
+            }
+            this.Render();
+            this.Present();
+        }
+
+        internal virtual void Render()
+        {
+            this.Draw();
+        }
+
+        internal virtual void Draw()
+        {
+            Renderer.State state = this.GetDrawState();
+            switch (this.Kind)
+            {
+                case ButtonKind.Comma:
+                    this.DrawBackground(state);
+                    this.DrawEditBox();
+                    break;
+                case ButtonKind.Dash:
+                    this.DrawClosedArrows(state);
+                    this.DrawSelectedItem();
+                    this.DrawOpenList(state);
+                    break;
+                case ButtonKind.Plus:
+                    this.DrawBackground(state);
+                    this.DrawCheckBox(state);
+                    this.ArrangeArrows(state);
+                    break;
+                case ButtonKind.Star:
+                    this.DrawState(state);
+                    this.DrawContents();
+                    break;
+                case ButtonKind.Slash:
+                    this.Draw(state);
+                    this.DrawItems();
+                    break;
+                case ButtonKind.Close:
+                    this.DrawBackground(state);
+                    this.DrawMeshes(state);
+                    break;
+                case ButtonKind.Newline:
+                    this.DrawBackground(state);
+                    this.DrawScrollBar(state);
+                    break;
+                default:
+                    this.DrawBackground(state);
+                    this.DrawPicture();
+                    this.DrawCaption();
+                    break;
+            }
+            this.DrawForeground(state);
+        }
+
+        internal virtual void ClearPressed()
+        {
+            this.IsPressed = false;
+        }
+
+        internal virtual void RebuildGeometry()
+        {
+            this.RebuildMeshes();
+        }
+
+        internal WindowManager.DialogListItem Bo() => this.GetMetrics();
+        internal TextRenderer Bn() => this.GetTextRenderer();
+        internal TextRenderer GetFontSettings() => this.GetTextRenderer();
+        internal bool A(int index) => this.HasTextAt(index);
+        internal string a(int index) => this.GetTextAt(index);
+        internal bool az() => this.HasTextAt(0);
+        internal string Ba() => this.GetText();
+        internal void BO() => this.PrepareTextRenderer();
+        internal void Bm() => this.DrawCaption();
+        internal void LayoutLabel() => this.DrawCaption();
+        internal void B(Renderer.State state) => this.DrawBackground(state);
+        internal void a(Renderer.State state) => this.DrawForeground(state);
+        internal Renderer.State Bj() => this.GetDrawState();
+        internal bool Bi() => this.BeginDraw();
+        internal void BJ() => this.Present();
+        public void A(DrawHandler handler, int index, object data) => this.SetDrawHandler(handler, index, data);
+
+        public void SetTint(ColourRGBA? colour)
+        {
+            this.HasTint = colour.HasValue;
+            if (colour.HasValue)
+            {
+                this.Tint = colour.Value;
+            }
+        }
+
+        /// <summary>
+        /// Takes scale and colour from a named text style of the button's font, as MeasureButton
+        /// does; an unknown style changes nothing.
+        /// </summary>
+        public bool SetTextStyle(string style)
+        {
+            Microsoft.Xna.Framework.Vector2 scale;
+            ColourRGBA colour;
+            if (this.Host == null || !this.Host.TryGetTextStyle(this.Layer, style, out scale, out colour))
+            {
+                return false;
+            }
+            WindowManager.DialogListItem metrics = this.GetMetrics();
+            if (metrics != null && metrics.TextScale.X > 0f && metrics.TextScale.Y > 0f)
+            {
+                scale = new Microsoft.Xna.Framework.Vector2(scale.X * metrics.TextScale.X, scale.Y * metrics.TextScale.Y);
+            }
+            this.SetTextScale(scale.X, scale.Y);
+            this.BaseColour = colour;
+            return true;
+        }
+
+        public float GetTextWidth()
+        {
+            TextRenderer renderer = this.GetTextRenderer();
+            if (renderer == null || !this.HasTextAt(0))
+            {
+                return 0f;
+            }
+            this.PrepareTextRenderer();
+            return renderer.MeasureTextWidth(this.GetDisplayText(), true, true);
+        }
+
+        /// <summary>
+        /// The default button is the one its window presses on confirm.
+        /// </summary>
+        public void SetDefault(bool value)
+        {
+            if (this.Controller == null)
+            {
+                return;
+            }
+            if (value)
+            {
+                this.Controller.SetDefaultButton(this);
+            }
+            else if (this.Controller.GetDefaultButton(false) == this)
+            {
+                this.Controller.SetDefaultButton(null);
+            }
+        }
+
+        public bool IsConfirmButton()
+        {
+            return this.Controller != null && this.Controller.GetDefaultButton(false) == this;
+        }
+
+        public bool IsCancelButton()
+        {
+            return this.Controller != null && this.Controller.IsBackButton(this);
+        }
+
+        public bool IsCloseButton()
+        {
+            return this.Controller != null && this.Controller.IsCloseButton(this);
+        }
+
+        public void B(ColourRGBA? colour) => this.SetTint(colour);
+        public bool D(string style) => this.SetTextStyle(style);
+        public bool SetFontStyle(string style) => this.SetTextStyle(style);
+        public bool SetElementDimensScale(string style) => this.SetTextStyle(style);
+        internal float BP() => this.GetTextWidth();
+        public void d(bool value) => this.SetDefault(value);
+        public bool IsCancel() => this.IsCancelButton();
+    }
+}

@@ -1,0 +1,1534 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Engine;
+using Utilities;
+using App.Core;
+
+namespace App.Widgets
+{
+	//	A window of buttons inside a WindowWorkspace
+	//	----
+	public class Window
+	{
+		public enum WindowAnchor2
+		{
+			Standard,
+			Dominant
+		}
+
+		//	Where BWO/BWo place the window: as given, or centred on the screen.
+		public enum WindowAnchor
+		{
+			BWG,
+			TopLeft,
+			Plain,
+			Default,
+			Top,
+			Centre,
+			Previous
+		}
+
+		//	Options the layout files fill to make a window (slots BW*, with the callers' other names).
+		public class WindowOptions
+		{
+			public WindowAnchor2 BWn;
+			public float BWO;
+			public float BWo;
+			public float BWP;
+			public float BWp;
+			public WindowAnchor BWQ;
+			public bool BWq;
+			public bool BWR;
+			public bool BWr;
+			public string BWs;
+			public string BWv;
+			public string BWw;
+			public string BWT;
+			public string BWt;
+			public string BWS;
+			public string BWV;
+			public string BWW;
+			public string BWX;
+			public string BWx;
+			public string BWY;
+			public WindowAnchor Anchor { get { return BWQ; } set { BWQ = value; } }
+			public WindowAnchor2 AnchorMode { get { return BWn; } set { BWn = value; } }
+			public WindowAnchor2 AnchorStyle { get { return BWn; } set { BWn = value; } }
+			public string BackAction { get { return BWW; } set { BWW = value; } }
+			public string BackButtonKey { get { return BWx; } set { BWx = value; } }
+			public string BackButtonText { get { return BWV; } set { BWV = value; } }
+			public string BackButtonTexture { get { return BWv; } set { BWv = value; } }
+			public string BackKey { get { return BWx; } set { BWx = value; } }
+			public string BackText { get { return BWV; } set { BWV = value; } }
+			public string BackTexture { get { return BWT; } set { BWT = value; } }
+			public string BackgroundColour { get { return BWw; } set { BWw = value; } }
+			public string BackgroundOverlay { get { return BWT; } set { BWT = value; } }
+			public string BackgroundTexture { get { return BWs; } set { BWs = value; } }
+			public string BackgroundTint { get { return BWT; } set { BWT = value; } }
+			public string BeginText { get { return BWX; } set { BWX = value; } }
+			public string BodyFont { get { return BWw; } set { BWw = value; } }
+			public string BorderColour { get { return BWX; } set { BWX = value; } }
+			public string BorderCorners { get { return BWY; } set { BWY = value; } }
+			public string BorderOverlay { get { return BWx; } set { BWx = value; } }
+			public string BorderTexture { get { return BWv; } set { BWv = value; } }
+			public string ButtonFont { get { return BWT; } set { BWT = value; } }
+			public string ButtonTexture { get { return BWv; } set { BWv = value; } }
+			public string ByeBtn { get { return BWT; } set { BWT = value; } }
+			public string ByeBtnIcon { get { return BWX; } set { BWX = value; } }
+			public string ByeBtnTall { get { return BWw; } set { BWw = value; } }
+			public string CancelText { get { return BWX; } set { BWX = value; } }
+			public bool Closable { get { return BWr; } set { BWr = value; } }
+			public string CloseAction { get { return BWX; } set { BWX = value; } }
+			public string CloseButtonKey { get { return BWY; } set { BWY = value; } }
+			public string CloseButtonText { get { return BWW; } set { BWW = value; } }
+			public string CloseButtonTexture { get { return BWs; } set { BWs = value; } }
+			public string CloseOverlayTexture { get { return BWW; } set { BWW = value; } }
+			public string CloseText { get { return BWV; } set { BWV = value; } }
+			public string CloseTexture { get { return BWT; } set { BWT = value; } }
+			public bool CompactTitle { get { return BWR; } set { BWR = value; } }
+			public string Context { get { return BWt; } set { BWt = value; } }
+			public string CornerButtonTexture { get { return BWT; } set { BWT = value; } }
+			public string DialogTitleTextureName { get { return BWv; } set { BWv = value; } }
+			public string EndText { get { return BWx; } set { BWx = value; } }
+			public string ExitText { get { return BWV; } set { BWV = value; } }
+			public string ExitTexture { get { return BWw; } set { BWw = value; } }
+			public string ExtraText { get { return BWX; } set { BWX = value; } }
+			public string ExtraTexture { get { return BWx; } set { BWx = value; } }
+			public string FocusTexture { get { return BWw; } set { BWw = value; } }
+			public string Font { get { return BWt; } set { BWt = value; } }
+			public string FontName { get { return BWt; } set { BWt = value; } }
+			public string FooterTexture { get { return BWw; } set { BWw = value; } }
+			public WindowAnchor2 Frame { get { return BWn; } set { BWn = value; } }
+			public string FrameTexture { get { return BWs; } set { BWs = value; } }
+			public string FrameTextureName { get { return BWv; } set { BWv = value; } }
+			public string GoBackIcon { get { return BWW; } set { BWW = value; } }
+			public string GoBackText { get { return BWV; } set { BWV = value; } }
+			public string GoBackTextureName { get { return BWT; } set { BWT = value; } }
+			public string GoBtn { get { return BWs; } set { BWs = value; } }
+			public string GoBtnIcon { get { return BWx; } set { BWx = value; } }
+			public string GoBtnTall { get { return BWv; } set { BWv = value; } }
+			public string GoText { get { return BWV; } set { BWV = value; } }
+			public bool HasBackButton { get { return BWr; } set { BWr = value; } }
+			public bool HasBackground { get { return BWr; } set { BWr = value; } }
+			public bool HasBorder { get { return BWR; } set { BWR = value; } }
+			public bool HasByeBtn { get { return BWr; } set { BWr = value; } }
+			public bool HasCloseButton { get { return BWR; } set { BWR = value; } }
+			public bool HasGoBtn { get { return BWR; } set { BWR = value; } }
+			public bool HasTitle { get { return BWq; } set { BWq = value; } }
+			public bool HasTitleBar { get { return BWq; } set { BWq = value; } }
+			public float Height { get { return BWp; } set { BWp = value; } }
+			public string HelpKey { get { return BWY; } set { BWY = value; } }
+			public string HelpText { get { return BWY; } set { BWY = value; } }
+			public string Icon { get { return BWx; } set { BWx = value; } }
+			public string IconName { get { return BWx; } set { BWx = value; } }
+			public string IconTexture { get { return BWx; } set { BWx = value; } }
+			public string InfoText { get { return BWW; } set { BWW = value; } }
+			public bool IsModal { get { return BWq; } set { BWq = value; } }
+			public bool IsMovable { get { return BWr; } set { BWr = value; } }
+			public bool IsParentPanel { get { return BWR; } set { BWR = value; } }
+			public bool IsScrollable { get { return BWR; } set { BWR = value; } }
+			public WindowAnchor2 Kind { get { return BWn; } set { BWn = value; } }
+			public string Layer { get { return BWt; } set { BWt = value; } }
+			public float LayerDepth { get { return BWO; } set { BWO = value; } }
+			public WindowAnchor MaxWindowWidthType { get { return BWQ; } set { BWQ = value; } }
+			public bool Modal { get { return BWq; } set { BWq = value; } }
+			public WindowAnchor2 Mode { get { return BWn; } set { BWn = value; } }
+			public bool Movable { get { return BWq; } set { BWq = value; } }
+			public bool MultiCollection { get { return BWR; } set { BWR = value; } }
+			public string NextText { get { return BWW; } set { BWW = value; } }
+			public string OkText { get { return BWW; } set { BWW = value; } }
+			public string OnClose { get { return BWW; } set { BWW = value; } }
+			public string OnDraw { get { return BWx; } set { BWx = value; } }
+			public string OnOpen { get { return BWV; } set { BWV = value; } }
+			public string OnUpdate { get { return BWX; } set { BWX = value; } }
+			public string Overlay { get { return BWx; } set { BWx = value; } }
+			public string OverlayTexture { get { return BWv; } set { BWv = value; } }
+			public string ParentID { get { return BWt; } set { BWt = value; } }
+			public WindowAnchor2 Placement { get { return BWn; } set { BWn = value; } }
+			public bool Resizable { get { return BWR; } set { BWR = value; } }
+			public bool ResizeMovable { get { return BWR; } set { BWR = value; } }
+			public string SecondButtonText { get { return BWW; } set { BWW = value; } }
+			public bool ShowBack { get { return BWr; } set { BWr = value; } }
+			public bool ShowBackButton { get { return BWr; } set { BWr = value; } }
+			public bool ShowCancel { get { return BWr; } set { BWr = value; } }
+			public bool ShowCloseButton { get { return BWr; } set { BWr = value; } }
+			public bool ShowOk { get { return BWR; } set { BWR = value; } }
+			public bool ShowTitle { get { return BWq; } set { BWq = value; } }
+			public bool ShowTitleBar { get { return BWq; } set { BWq = value; } }
+			public bool ShowTray { get { return BWq; } set { BWq = value; } }
+			public WindowAnchor2 Style { get { return BWn; } set { BWn = value; } }
+			public string SubtitleKey { get { return BWY; } set { BWY = value; } }
+			public string SubtitleText { get { return BWW; } set { BWW = value; } }
+			public string Tag { get { return BWY; } set { BWY = value; } }
+			public string TextFont { get { return BWv; } set { BWv = value; } }
+			public string TextStyle { get { return BWt; } set { BWt = value; } }
+			public string TextureName { get { return BWs; } set { BWs = value; } }
+			public string ThirdButtonText { get { return BWw; } set { BWw = value; } }
+			public string Title { get { return BWS; } set { BWS = value; } }
+			public string TitleButtonTexture { get { return BWT; } set { BWT = value; } }
+			public string TitleColour { get { return BWV; } set { BWV = value; } }
+			public string TitleFont { get { return BWs; } set { BWs = value; } }
+			public string TitleIcon { get { return BWX; } set { BWX = value; } }
+			public string TitleKey { get { return BWX; } set { BWX = value; } }
+			public string TitleOverlay { get { return BWw; } set { BWw = value; } }
+			public string TitleOverlayName { get { return BWw; } set { BWw = value; } }
+			public string TitleOverlayTexture { get { return BWw; } set { BWw = value; } }
+			public string TitleText { get { return BWS; } set { BWS = value; } }
+			public string TitleTextID { get { return BWY; } set { BWY = value; } }
+			public string TitleTexture { get { return BWv; } set { BWv = value; } }
+			public string TitleTextureName { get { return BWT; } set { BWT = value; } }
+			public string Tooltip { get { return BWY; } set { BWY = value; } }
+			public float Top { get { return BWo; } set { BWo = value; } }
+			public string TranslateCaption { get { return BWX; } set { BWX = value; } }
+			public string TranslateGoBackText { get { return BWx; } set { BWx = value; } }
+			public string UserData { get { return BWY; } set { BWY = value; } }
+			public bool Visible { get { return BWr; } set { BWr = value; } }
+			public float Width { get { return BWP; } set { BWP = value; } }
+			public float WindowHeight { get { return BWp; } set { BWp = value; } }
+			public WindowAnchor2 WindowPosition { get { return BWn; } set { BWn = value; } }
+			public string WindowTitle { get { return BWS; } set { BWS = value; } }
+			public float WindowWidth { get { return BWP; } set { BWP = value; } }
+			public float WindowX { get { return BWO; } set { BWO = value; } }
+			public float WindowY { get { return BWo; } set { BWo = value; } }
+			public float X { get { return BWO; } set { BWO = value; } }
+			public float XDen { get { return BWP; } set { BWP = value; } }
+			public float XNum { get { return BWO; } set { BWO = value; } }
+			public float Y { get { return BWo; } set { BWo = value; } }
+			public float YDen { get { return BWp; } set { BWp = value; } }
+			public float YNum { get { return BWo; } set { BWo = value; } }
+			public WindowAnchor2 ZoomType { get { return BWn; } set { BWn = value; } }
+			public WindowAnchor2 _Anchor { get { return BWn; } set { BWn = value; } }
+			public string _BackColor { get { return BWw; } set { BWw = value; } }
+			public WindowAnchor _BackOpt { get { return BWQ; } set { BWQ = value; } }
+			public string _BackTypeOverride { get { return BWY; } set { BWY = value; } }
+			public string _Font { get { return BWt; } set { BWt = value; } }
+			public bool _HasBackBottom { get { return BWr; } set { BWr = value; } }
+			public bool _HasBackSides { get { return BWq; } set { BWq = value; } }
+			public bool _HasBackTop { get { return BWR; } set { BWR = value; } }
+			public float _HeightAdd { get { return BWp; } set { BWp = value; } }
+			public string _OutlineColor { get { return BWT; } set { BWT = value; } }
+			public string _OverlayBackColor { get { return BWS; } set { BWS = value; } }
+			public string _OverlayBackOnColor { get { return BWW; } set { BWW = value; } }
+			public string _OverlayBackOutlineColor { get { return BWV; } set { BWV = value; } }
+			public string _TextBack { get { return BWs; } set { BWs = value; } }
+			public string _TextBackOn { get { return BWv; } set { BWv = value; } }
+			public string _TextColor { get { return BWX; } set { BWX = value; } }
+			public string _TextOutlineColor { get { return BWx; } set { BWx = value; } }
+			public float _WidthAdd { get { return BWP; } set { BWP = value; } }
+			public float _XAdd { get { return BWO; } set { BWO = value; } }
+			public float _YAdd { get { return BWo; } set { BWo = value; } }
+			public bool b_allowStackDisable { get { return BWr; } set { BWr = value; } }
+			public bool b_allowTouch { get { return BWR; } set { BWR = value; } }
+			public bool b_register { get { return BWq; } set { BWq = value; } }
+			public WindowAnchor e_standardRegistration { get { return BWQ; } set { BWQ = value; } }
+			public WindowAnchor2 e_windowType { get { return BWn; } set { BWn = value; } }
+			public float f_height { get { return BWo; } set { BWo = value; } }
+			public float f_standardH { get { return BWp; } set { BWp = value; } }
+			public float f_standardW { get { return BWP; } set { BWP = value; } }
+			public float f_width { get { return BWO; } set { BWO = value; } }
+			public string manager { get { return BWs; } set { BWs = value; } }
+			public string s_helpScreenName { get { return BWX; } set { BWX = value; } }
+			public string s_helpText { get { return BWY; } set { BWY = value; } }
+			public string s_helpTitle { get { return BWx; } set { BWx = value; } }
+			public string s_logoButtonName { get { return BWw; } set { BWw = value; } }
+			public string s_parent { get { return BWt; } set { BWt = value; } }
+			public string s_texCloseButtonBlank { get { return BWv; } set { BWv = value; } }
+			public string s_texLogoBlank { get { return BWT; } set { BWT = value; } }
+			public string s_texOpenButtonBlank { get { return BWs; } set { BWs = value; } }
+			public string s_title { get { return BWS; } set { BWS = value; } }
+			public string s_winCloseMapping { get { return BWV; } set { BWV = value; } }
+			public string s_winOpenMapping { get { return BWW; } set { BWW = value; } }
+			public TextRenderer.HorizontalAlign BWU = TextRenderer.HorizontalAlign.Centre;
+			public ColourRGBA? BWu;
+			public float? BWZ;
+			public float? BWz;
+
+			public void A (
+				in Dimension area)
+			{
+				this.BWO = area.X;
+				this.BWo = area.Y;
+				this.BWP = area.W;
+				this.BWp = area.H;
+			}
+		}
+
+		public class ControlGroupItem
+		{
+			public Button Label;
+			public Button Control;
+			public Button Help;
+
+			public ControlGroupItem (
+				Button label,
+				Button control,
+				Button help)
+			{
+				this.Label = label;
+				this.Control = control;
+				this.Help = help;
+			}
+		}
+
+		public class WindowSettings
+		{
+			public bool AutoScroll = true;
+		}
+
+		//	Elements
+		public WindowManager Owner;
+		public WindowWorkspace Workspace;
+		public string Id;
+		public DisplayProfile.Layout Layout;
+		public WindowOptions yo;
+		public Dimension Bounds;
+		public Vector2 yl;
+		public Size yP;
+		public bool yr;
+		public bool Zc;
+		public bool Zd;
+		public Button.ButtonSnapshot yn;
+		public int yN;
+		public bool HasFocusedElement;
+		public bool UsesScale;
+		public List <ButtonContainer> Containers = new List <ButtonContainer> ();
+		public WindowSettings Settings = new WindowSettings ();
+		public string Tooltip;
+		//	End elements
+
+		//	State
+		bool isFocused;
+		bool isVisible = true;
+		bool isHighlighted;
+		bool isEnabled = true;
+		bool isClosed;
+		bool showBorder;
+		bool borderFocus;
+		bool isLoaded;
+		Control owner;
+		Button.ContextHandler closeHandler;
+		Button.ContextHandler exitHandler;
+		Button titleButton;
+		Button backButton;
+		Button secondButton;
+		Button backgroundButton;
+		Button focusedButton;
+		Button defaultButton;
+		Button captureButton;
+		ColourRGBA colour = new ColourRGBA (1f, 1f, 1f, 1f);
+		Vector2 textScale = new Vector2 (1f, 1f);
+		TextRenderer.HorizontalAlign textAlign = TextRenderer.HorizontalAlign.Centre;
+		Vector2 textOffset;
+		float alpha = 1f;
+		float fadeTarget = 1f;
+		float fadeSpeed;
+		double fadeDelay;
+		bool closeAfterFade;
+		Vector2 scrollSize;
+		List <ControlGroupItem> groups = new List <ControlGroupItem> ();
+		//	End state
+
+
+
+		public Window (
+			WindowManager owner,
+			string id,
+			WindowWorkspace workspace,
+			DisplayProfile.Layout layout,
+			in WindowOptions info)
+		{
+			this.Owner = owner;
+			this.Id = id;
+			this.Workspace = workspace;
+			this.Layout = layout;
+			this.yo = info ?? new WindowOptions ();
+			this.Containers.Add (new ButtonContainer (owner, this));
+			this.UpdateLayout ();
+			this.CreateFrameButtons ();
+		}
+
+
+
+		//	Frame: background, title, back (F) and second (H) buttons from the options.
+		void CreateFrameButtons ()
+		{
+			ButtonContainer container = this.Bm ();
+			float height = this.Owner != null ? this.Owner.M ().BSz : 27f;
+			if (height <= 0f)
+			{
+				height = 27f;
+			}
+
+			if (StringUtil.HasText (this.yo.BWs) && this.yo.BWs != "MWIN_TEXBUT_NONE")
+			{
+				this.backgroundButton = container.A ("WIN_BG", Button.ButtonKind.Space, this.yo.BWs, "", 0f, 0f, this.yP.W, this.yP.H);
+			}
+			if (this.yo.BWq)
+			{
+				this.titleButton = container.A ("WIN_TITLE", Button.ButtonKind.Space, this.yo.BWv ?? "MWIN_TEXBUT_DEFAULT", this.Translate (this.yo.BWX, this.yo.BWS), 0f, 0f, this.yP.W, height);
+			}
+			if (this.yo.BWr)
+			{
+				this.backButton = container.A ("WIN_BACK", Button.ButtonKind.Word, this.yo.BWT ?? "MWIN_TEXBUT_DEFAULT", this.Translate (this.yo.BWx, this.yo.BWV ?? "Back"), 10f, this.yP.H - height - 10f, 120f, height);
+			}
+			if (this.yo.BWR)
+			{
+				this.secondButton = container.A ("WIN_NEXT", Button.ButtonKind.Word, this.yo.BWT ?? "MWIN_TEXBUT_DEFAULT", this.Translate (this.yo.BWY, this.yo.BWW ?? ""), this.yP.W - 130f, this.yP.H - height - 10f, 120f, height);
+			}
+		}
+		string Translate (
+			string key,
+			string text)
+		{
+			if (StringUtil.HasText (key) && this.Owner != null)
+			{
+				string translated = this.Owner.a (key);
+				if (StringUtil.HasText (translated) && translated != key)
+				{
+					return translated;
+				}
+			}
+			return text;
+		}
+		public string Translate (
+			string text)
+		{
+			return this.Translate (text, text);
+		}
+
+
+
+		//	Placement in screen units from the options, the anchor and the display's design size.
+		public void UpdateLayout ()
+		{
+			Size screen = this.GetScreenSize ();
+			float x = this.yo.BWO;
+			float y = this.yo.BWo;
+			float width = this.yo.BWP > 0f ? this.yo.BWP : screen.W - x;
+			float height = this.yo.BWp > 0f ? this.yo.BWp : screen.H - y;
+
+			switch (this.yo.BWQ)
+			{
+				case WindowAnchor.Centre:
+					x += (screen.W - width) / 2f;
+					y += (screen.H - height) / 2f;
+					break;
+				case WindowAnchor.Top:
+					x += (screen.W - width) / 2f;
+					break;
+				case WindowAnchor.Previous:
+					if (this.yp.W > 0f)
+					{
+						x = this.yp.X;
+						y = this.yp.Y;
+					}
+					break;
+			}
+
+			this.yP = new Size (width, height);
+			this.Bounds = new Dimension (x, y, width, height);
+			this.RefreshButtons ();
+		}
+		Size GetScreenSize ()
+		{
+			if (this.Owner != null && this.Owner.Wi != null)
+			{
+				Size size = this.Owner.Wi.Oi.a ();
+				if (size.W > 0f && size.H > 0f)
+				{
+					return size;
+				}
+			}
+			return new Size (640f, 480f);
+		}
+		void RefreshButtons ()
+		{
+			foreach (ButtonContainer container in this.Containers)
+			{
+				foreach (Button button in container.Buttons)
+				{
+					button.UpdateLayout2 ();
+				}
+			}
+		}
+		public void Refresh ()
+		{
+			this.UpdateLayout ();
+		}
+		public void PerformLayout ()
+		{
+			this.UpdateLayout ();
+		}
+		public void Relayout (
+			bool position,
+			bool size,
+			bool buttons)
+		{
+			this.UpdateLayout ();
+		}
+
+
+
+		//	Button containers
+		public ButtonContainer Bm ()
+		{
+			return this.Containers [0];
+		}
+		public ButtonContainer GetButtons () { return this.Bm (); }
+		public ButtonContainer GetControls () { return this.Bm (); }
+		public ButtonContainer GetBuilder () { return this.Bm (); }
+		public ButtonContainer GetFactory () { return this.Bm (); }
+		public ButtonContainer GetControlFactory () { return this.Bm (); }
+		public ButtonContainer Widgets () { return this.Bm (); }
+		public ButtonContainer getButtonCollection () { return this.Bm (); }
+		public ButtonContainer GetItems () { return this.Bm (); }
+		public ButtonContainer GetPanel () { return this.Bm (); }
+
+		public List <Button> Bq ()
+		{
+			var list = new List <Button> ();
+			foreach (ButtonContainer container in this.Containers)
+			{
+				list.AddRange (container.Buttons);
+			}
+			return list;
+		}
+		public Button FindButton (
+			string id,
+			bool report = true)
+		{
+			foreach (ButtonContainer container in this.Containers)
+			{
+				foreach (Button button in container.Buttons)
+				{
+					if (button.Label == id)
+					{
+						return button;
+					}
+				}
+			}
+			if (report == true)
+			{
+				Log2.LogStep ("Button " + id + " not found in window " + this.Id);
+			}
+			return null;
+		}
+		public Button F () { return this.backButton; }
+		public Button GetBackButton () { return this.backButton; }
+		public Button GetReturnButton () { return this.backButton; }
+		public Button HelpButton () { return this.backButton; }
+		public Button H () { return this.secondButton; }
+		public Button GetSecondaryButton () { return this.secondButton; }
+		public Button GetActionButton () { return this.secondButton; }
+		public Button GetNavigator () { return this.secondButton; }
+		public Button GetScrollBar () { return null; }
+		public Button BF () { return this.Bq ().Count > 0 ? this.Bq () [0] : null; }
+		public Button Bf () { return this.Bq ().Count > 1 ? this.Bq () [1] : null; }
+		public Button BG ()
+		{
+			List <Button> all = this.Bq ();
+			return all.Count > 0 ? all [all.Count - 1] : null;
+		}
+		public bool IsBackButton (
+			Button button)
+		{
+			return button != null && button == this.backButton;
+		}
+		public bool IsCloseButton (
+			Button button)
+		{
+			return button != null && (button == this.backButton || button == this.secondButton);
+		}
+
+		//	Order within the container: to the front (b), to the back (C), registered (c).
+		public void b (
+			Button button)
+		{
+			ButtonContainer container = button.Group ?? this.Bm ();
+			if (container.Buttons.Remove (button))
+			{
+				container.Buttons.Add (button);
+			}
+		}
+		public void C (
+			Button button)
+		{
+			ButtonContainer container = button.Group ?? this.Bm ();
+			if (container.Buttons.Remove (button))
+			{
+				container.Buttons.Insert (0, button);
+			}
+		}
+		public void c (
+			Button button)
+		{
+			ButtonContainer container = button.Group ?? this.Bm ();
+			if (container.Buttons.Contains (button) == false)
+			{
+				container.Buttons.Add (button);
+			}
+		}
+
+
+
+		//	Window look: colour, text scale, text alignment, text offset; defaults for its buttons.
+		public void A (float r, float g, float b, float a)
+		{
+			this.colour = new ColourRGBA (r, g, b, a);
+		}
+		public void SetColour (float r, float g, float b, float a) { this.A (r, g, b, a); }
+		public void SetTextColour (float r, float g, float b, float a) { this.A (r, g, b, a); }
+		public void SetBackgroundColor (float r, float g, float b, float a) { this.A (r, g, b, a); }
+		public void SetBackgroundColour (float r, float g, float b, float a) { this.A (r, g, b, a); }
+		public void setColor (float r, float g, float b, float a) { this.A (r, g, b, a); }
+		public void SetTopLegacyColor (float r, float g, float b, float a) { this.A (r, g, b, a); }
+		public void SetBlend (float r, float g, float b, float a) { this.A (r, g, b, a); }
+
+		public void A (float x, float y)
+		{
+			this.textScale = new Vector2 (x, y);
+		}
+		public void SetTextScale (float x, float y) { this.A (x, y); }
+		public void SetScale (float x, float y) { this.A (x, y); }
+		public void SetAlpha (float x, float y) { this.A (x, y); }
+		public void setLineSpacing (float x, float y) { this.A (x, y); }
+		public void SetBottomLegacyColor (float x, float y) { this.A (x, y); }
+		public float GetScale ()
+		{
+			return this.textScale.Y;
+		}
+		public float n ()
+		{
+			return this.textScale.X;
+		}
+		public float O ()
+		{
+			return this.colour.A * this.alpha;
+		}
+
+		public void A (TextRenderer.HorizontalAlign align)
+		{
+			this.textAlign = align;
+			if (this.titleButton != null)
+			{
+				this.titleButton.A (align);
+			}
+		}
+		public void SetTextAlign (TextRenderer.HorizontalAlign align) { this.A (align); }
+		public void SetAlignment (TextRenderer.HorizontalAlign align) { this.A (align); }
+		public void SetTitleAlign (TextRenderer.HorizontalAlign align) { this.A (align); }
+		public void setLineJust (TextRenderer.HorizontalAlign align) { this.A (align); }
+		public void SetAlign (TextRenderer.HorizontalAlign align) { this.A (align); }
+
+		public void B (float x, float y)
+		{
+			this.textOffset = new Vector2 (x, y);
+		}
+		public void SetTextOffset (float x, float y) { this.B (x, y); }
+		public void SetOffset (float x, float y) { this.B (x, y); }
+		public void SetPos (float x, float y) { this.B (x, y); }
+		public void setPos (float x, float y) { this.B (x, y); }
+
+		//	Moves the window to x, y (design units).
+		public void SetPosition (
+			float x,
+			float y)
+		{
+			this.yo.BWO = x;
+			this.yo.BWo = y;
+			this.UpdateLayout ();
+		}
+		public void SetScrollOffset (
+			float x,
+			float y)
+		{
+			this.yl = new Vector2 (x, y);
+			this.RefreshButtons ();
+		}
+		public void SetScrollSize (
+			float width,
+			float height)
+		{
+			this.scrollSize = new Vector2 (width, height);
+		}
+		public void UpdateScroll ()
+		{
+			if (this.scrollSize.Y <= this.yP.H)
+			{
+				this.yl = Vector2.Zero;
+			}
+			else if (this.yl.Y < this.yP.H - this.scrollSize.Y)
+			{
+				this.yl.Y = this.yP.H - this.scrollSize.Y;
+			}
+			this.RefreshButtons ();
+		}
+		public void ResetScroll ()
+		{
+			this.SetScrollOffset (0f, 0f);
+		}
+
+
+
+		//	Border flags (shown, shown while focused).
+		public void A (bool border, bool focusBorder)
+		{
+			this.showBorder = border;
+			this.borderFocus = focusBorder;
+		}
+		public void SetBorder (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetFullScreen (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetRenderTarget (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetFocusBorder (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetBlinkState (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void ApplyAccessibility (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void EnableKeyboardNavigation (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetFitToScreen (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetDebugOutline (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetEditable (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetStretch (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetOutline (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetMaximised (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void makeCentral (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void SetOption (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void ShowCloseButton (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void a (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void B (bool border, bool focusBorder) { this.A (border, focusBorder); }
+
+		//	Resize to an area (design units); fit true keeps it inside the screen.
+		public void A (
+			Dimension area,
+			bool fit)
+		{
+			if (fit == true)
+			{
+				Size screen = this.GetScreenSize ();
+				area.W = Math.Min (area.W, screen.W);
+				area.H = Math.Min (area.H, screen.H);
+			}
+			this.yo.A (area);
+			this.UpdateLayout ();
+		}
+		public void ScreenCut (Dimension area, bool fit) { this.A (area, fit); }
+		public void ScreenCut (bool border, bool focusBorder) { this.A (border, focusBorder); }
+		public void CentreOnScreen ()
+		{
+			Size screen = this.GetScreenSize ();
+			this.yo.BWO = (screen.W - this.yP.W) / 2f;
+			this.yo.BWo = (screen.H - this.yP.H) / 2f;
+			this.UpdateLayout ();
+		}
+		public void Maximise ()
+		{
+			Size screen = this.GetScreenSize ();
+			this.A (new Dimension (0f, 0f, screen.W, screen.H), false);
+		}
+		public void FitToContent ()
+		{
+			float right = 0f;
+			float bottom = 0f;
+			foreach (Button button in this.Bq ())
+			{
+				right = Math.Max (right, button.Bounds2.X + button.Bounds2.W);
+				bottom = Math.Max (bottom, button.Bounds2.Y + button.Bounds2.H);
+			}
+			this.A (new Dimension (this.yo.BWO, this.yo.BWo, right, bottom), false);
+		}
+		public bool aO ()
+		{
+			return this.yo.BWr || this.yo.BWR;
+		}
+		public void ResetPosition ()
+		{
+			this.UpdateLayout ();
+		}
+		public void ResetSize ()
+		{
+			this.UpdateLayout ();
+		}
+		public void Layout_ ()
+		{
+			this.UpdateLayout ();
+		}
+
+
+
+		//	Owner (the control that gets the buttons' commands) and handlers.
+		public void A (Control control)
+		{
+			this.owner = control;
+		}
+		public void SetOwner (Control control) { this.A (control); }
+		public void SetController (Control control) { this.A (control); }
+		public void SetLogic (Control control) { this.A (control); }
+		public void SetHandler (Control control) { this.A (control); }
+		public void SetResponder (Control control) { this.A (control); }
+		public void SetControl (Control control) { this.A (control); }
+		public void MWin_SetParentWindow (Control control) { this.A (control); }
+		public void registerDelegate (Control control) { this.A (control); }
+
+		public Control e (
+			bool report)
+		{
+			if (this.owner == null && report == true)
+			{
+				Log2.LogStep ("Window " + this.Id + " has no owner");
+			}
+			return this.owner;
+		}
+		public Control GetAction (bool report) { return this.e (report); }
+
+		public void A (Button.ContextHandler handler)
+		{
+			this.closeHandler = handler;
+		}
+		public void HelpAction (Button.ContextHandler handler) { this.A (handler); }
+		public void SetContextHandler (Button.ContextHandler handler) { this.A (handler); }
+		public void a (Button.ContextHandler handler)
+		{
+			this.exitHandler = handler;
+		}
+		public void ExitCancelAction (Button.ContextHandler handler) { this.a (handler); }
+
+
+
+		//	Title
+		public void d (
+			string title)
+		{
+			this.yo.BWS = title;
+			if (this.titleButton != null)
+			{
+				this.titleButton.SetText (title);
+			}
+		}
+		public void SetTitle (string title) { this.d (title); }
+		public void Title (string title) { this.d (title); }
+		public void SetCaption (string title) { this.d (title); }
+		public void E (
+			string key)
+		{
+			this.yo.BWX = key;
+			this.d (this.Translate (key, this.yo.BWS));
+		}
+		public Button E (
+			bool report)
+		{
+			return this.GetFocusedButton (report);
+		}
+		public void c (
+			string key)
+		{
+			this.E (key);
+		}
+
+
+
+		//	Sizes (design units)
+		public float ad ()
+		{
+			return this.yP.W;
+		}
+		public float aE ()
+		{
+			return this.yP.H;
+		}
+		public float aP ()
+		{
+			return this.backButton != null ? this.backButton.Bounds2.H : 0f;
+		}
+		public float GetYOffset ()
+		{
+			return this.titleButton != null ? this.titleButton.Bounds2.H : 0f;
+		}
+		public float GetBottomMargin ()
+		{
+			return this.aO () ? this.aP () + 10f : 0f;
+		}
+		public Dimension GetDimension ()
+		{
+			return this.yp;
+		}
+		public Dimension Area
+		{
+			get { return this.yp; }
+		}
+		public Dimension yp
+		{
+			get { return this.Bounds; }
+		}
+		public Dimension GetBounds ()
+		{
+			return this.yp;
+		}
+		public Vector2 Origin
+		{
+			get { return new Vector2 (this.yp.X, this.yp.Y); }
+		}
+		public Dimension GetContentBounds ()
+		{
+			return new Dimension (0f, this.GetYOffset (), this.yP.W, this.yP.H - this.GetYOffset () - this.GetBottomMargin ());
+		}
+		public bool UseScaling
+		{
+			get { return this.UsesScale; }
+		}
+		public string TextStyle
+		{
+			get { return this.yo.BWt; }
+		}
+		public WindowManager YV
+		{
+			get { return this.Owner; }
+		}
+
+
+
+		//	State
+		public WindowAnchor2 GetAnchor ()
+		{
+			return this.yo.BWn;
+		}
+		public bool IsFocused ()
+		{
+			return this.isFocused;
+		}
+		public void Focus ()
+		{
+			this.isFocused = true;
+		}
+		public void Unfocus ()
+		{
+			this.isFocused = false;
+			if (this.focusedButton != null)
+			{
+				this.focusedButton.Release ();
+			}
+		}
+		public bool IsVisible ()
+		{
+			return this.isVisible && this.isClosed == false && (this.Workspace == null || this.Workspace.IsVisibleState ());
+		}
+		public void UpdateVisibility ()
+		{
+			if (this.IsVisible () == false)
+			{
+				this.SetHighlighted (false);
+			}
+		}
+		public void SetHighlighted (
+			bool on)
+		{
+			this.isHighlighted = on;
+		}
+		public bool IsEnabled ()
+		{
+			return this.isEnabled;
+		}
+		public bool c ()
+		{
+			return this.isEnabled;
+		}
+		public bool Yz
+		{
+			get { return this.isEnabled; }
+		}
+		public void c (
+			bool enabled)
+		{
+			this.isEnabled = enabled;
+		}
+		public void C (
+			bool enabled)
+		{
+			this.isEnabled = enabled;
+		}
+		public bool A ()
+		{
+			return this.isVisible;
+		}
+		public bool @as ()
+		{
+			return this.isFocused;
+		}
+		public bool CanFocus ()
+		{
+			if (this.IsVisible () == false || this.isEnabled == false)
+			{
+				return false;
+			}
+			foreach (Button button in this.Bq ())
+			{
+				if (button.CanFocus ())
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		public bool HoldsFocus ()
+		{
+			return this.HasFocusedElement;
+		}
+		public bool IsCapturingInput ()
+		{
+			return this.captureButton != null;
+		}
+		public bool IsBusy ()
+		{
+			return this.fadeSpeed != 0f;
+		}
+		public bool IsFinished ()
+		{
+			return this.fadeSpeed == 0f;
+		}
+		public bool HasOverlay ()
+		{
+			return this.focusedButton != null && this.focusedButton.IsListOpen ();
+		}
+		public bool ApplyFocus ()
+		{
+			if (this.isFocused == false)
+			{
+				this.Focus ();
+			}
+			return this.HasFocusedElement;
+		}
+		public void ResetState (
+			bool release,
+			bool unfocusButton,
+			bool hide)
+		{
+			if (release == true)
+			{
+				foreach (Button button in this.Bq ())
+				{
+					if (button.IsHeld ())
+					{
+						button.Release ();
+					}
+					button.IsPressed = false;
+				}
+			}
+			if (unfocusButton == true)
+			{
+				this.focusedButton = null;
+				this.HasFocusedElement = false;
+			}
+			if (hide == true)
+			{
+				this.isVisible = false;
+			}
+		}
+		public void ResetState ()
+		{
+			this.ResetState (true, true, false);
+		}
+		public void ResetSelection ()
+		{
+			this.ResetState (true, true, false);
+		}
+		public Window GetNext ()
+		{
+			if (this.Workspace == null)
+			{
+				return null;
+			}
+			List <Window> windows = this.Workspace.GetWindows ();
+			int index = windows == null ? -1 : windows.IndexOf (this);
+			if (index < 0 || index + 1 >= windows.Count)
+			{
+				return null;
+			}
+			return windows [index + 1];
+		}
+		public void Notify ()
+		{
+			if (this.owner != null)
+			{
+				this.owner.OnEvent (InputEvent.Refresh);
+			}
+		}
+
+
+
+		//	Show / hide with a fade: (show, delay, close after, speed, instant).
+		public void A (
+			bool show,
+			double delay,
+			bool closeAfter,
+			float speed,
+			bool instant)
+		{
+			this.fadeTarget = show ? 1f : 0f;
+			this.closeAfterFade = closeAfter;
+			this.fadeDelay = delay;
+			if (show == true)
+			{
+				this.isVisible = true;
+			}
+			if (instant == true || speed <= 0f)
+			{
+				this.alpha = this.fadeTarget;
+				this.fadeSpeed = 0f;
+				this.EndFade ();
+				return;
+			}
+			this.fadeSpeed = speed;
+		}
+		public void StartTransition (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		public void Show (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		public void StartShowAnimation (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		public void Present (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		public void Open (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		public void FadeIn_Start (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		public void PlaySound (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		public void SetBackdropVisible (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		void EndFade ()
+		{
+			if (this.alpha <= 0f)
+			{
+				this.isVisible = false;
+				if (this.closeAfterFade == true && this.Workspace != null)
+				{
+					this.Workspace.RemoveWindow (this);
+					this.Close ();
+				}
+			}
+		}
+		public void Z () { this.A (true, 0.0, false, 4f, false); }
+		public void Y () { this.A (false, 0.0, false, 4f, false); }
+		public void aX () { this.A (true, 0.0, false, 0f, true); }
+		public void aT () { this.A (false, 0.0, false, 0f, true); }
+		public void aW () { this.UpdateLayout (); }
+		public void aV () { this.ResetState (true, true, false); }
+		public void p () { this.CentreOnScreen (); }
+		public void Prepare () { this.UpdateLayout (); }
+		public void Arrange () { this.UpdateLayout (); }
+		public void Redraw () { this.Owner?.Invalidate (); }
+		public void EndLoad () { this.UpdateLayout (); }
+		public void FinishLayout () { this.UpdateLayout (); }
+		public void ResetView () { this.ResetScroll (); }
+		public void Bd () { this.RefreshButtons (); }
+		public bool ReadyToRun () { return this.IsFinished (); }
+		public bool ReadyToPage () { return this.IsFinished () && this.IsVisible (); }
+
+		public void Close ()
+		{
+			this.isClosed = true;
+			this.isFocused = false;
+			this.ReleaseGraphics ();
+			if (this.exitHandler != null)
+			{
+				this.exitHandler (this);
+			}
+		}
+
+
+
+		//	Groups of label/control/help lined up in rows; centring of button sets.
+		public void ClearGroups ()
+		{
+			this.groups.Clear ();
+		}
+		public void SetGroups (
+			List <ControlGroupItem> items)
+		{
+			this.groups = new List <ControlGroupItem> (items);
+			float y = this.GetYOffset () + 10f;
+			foreach (ControlGroupItem item in this.groups)
+			{
+				float rowHeight = 0f;
+				foreach (Button button in new Button [] { item.Label, item.Control, item.Help })
+				{
+					if (button != null)
+					{
+						button.SetTop (y);
+						rowHeight = Math.Max (rowHeight, button.Bounds2.H);
+					}
+				}
+				y += rowHeight + 5f;
+			}
+		}
+		public void A (
+			Button [] buttons,
+			bool horizontal,
+			bool vertical)
+		{
+			this.CentreGroup (new List <Button> (buttons), horizontal, vertical, 0);
+		}
+		public void CentreGroup (Button [] buttons, bool horizontal, bool vertical) { this.A (buttons, horizontal, vertical); }
+		public void CentreGroup (
+			List <Button> buttons,
+			bool horizontal,
+			bool vertical,
+			int gap)
+		{
+			buttons = buttons.FindAll (button => button != null);
+			if (buttons.Count == 0)
+			{
+				return;
+			}
+			float left = float.MaxValue, top = float.MaxValue, right = float.MinValue, bottom = float.MinValue;
+			foreach (Button button in buttons)
+			{
+				left = Math.Min (left, button.Bounds2.X);
+				top = Math.Min (top, button.Bounds2.Y);
+				right = Math.Max (right, button.Bounds2.X + button.Bounds2.W);
+				bottom = Math.Max (bottom, button.Bounds2.Y + button.Bounds2.H);
+			}
+			float dx = horizontal ? (this.yP.W - (right - left)) / 2f - left : 0f;
+			float dy = vertical ? (this.yP.H - (bottom - top)) / 2f - top : 0f;
+			foreach (Button button in buttons)
+			{
+				button.SetBounds (button.Bounds2.X + dx, button.Bounds2.Y + dy, button.Bounds2.W, button.Bounds2.H);
+			}
+		}
+		public void A (
+			List <Button> buttons,
+			bool horizontal,
+			bool vertical,
+			float gap)
+		{
+			this.CentreGroup (buttons, horizontal, vertical, (int) gap);
+		}
+		//	Lines buttons up in a row from x = gap, each gap apart, centred vertically at y.
+		public void A (
+			List <Button> buttons,
+			int gap,
+			float y)
+		{
+			float x = gap;
+			foreach (Button button in buttons)
+			{
+				if (button == null)
+				{
+					continue;
+				}
+				button.SetBounds (x, y - button.Bounds2.H / 2f, button.Bounds2.W, button.Bounds2.H);
+				x += button.Bounds2.W + gap;
+			}
+		}
+
+
+
+		//	Graphics
+		public bool LoadGraphics ()
+		{
+			this.isLoaded = true;
+			this.UpdateLayout ();
+			return true;
+		}
+		public void ReleaseGraphics ()
+		{
+			this.isLoaded = false;
+		}
+
+		public void Draw ()
+		{
+			if (this.IsVisible () == false || this.Owner == null)
+			{
+				return;
+			}
+			if (this.showBorder == true && (this.borderFocus == false || this.isFocused == true))
+			{
+				this.Owner.DrawFrame (this.yp, this.colour, this.isFocused);
+			}
+			foreach (ButtonContainer container in this.Containers)
+			{
+				foreach (Button button in container.Buttons.ToArray ())
+				{
+					if (button.IsVisible ())
+					{
+						button.Draw ();
+					}
+				}
+			}
+		}
+		public void DrawOverlay ()
+		{
+			if (this.focusedButton != null && this.focusedButton.IsListOpen ())
+			{
+				this.focusedButton.Draw ();
+			}
+		}
+
+
+
+		//	Per-frame update: fade, hover from the pointer.
+		public bool Update ()
+		{
+			if (this.fadeSpeed != 0f && this.Owner != null)
+			{
+				float step = this.Owner.Device.FrameTime;
+				if (this.fadeDelay > 0.0)
+				{
+					this.fadeDelay -= step;
+				}
+				else
+				{
+					this.alpha += Math.Sign (this.fadeTarget - this.alpha) * this.fadeSpeed * step;
+					if ((this.fadeTarget >= 1f && this.alpha >= 1f) || (this.fadeTarget <= 0f && this.alpha <= 0f))
+					{
+						this.alpha = this.fadeTarget;
+						this.fadeSpeed = 0f;
+						this.EndFade ();
+					}
+				}
+			}
+			this.UpdateHover ();
+			return this.HasFocusedElement;
+		}
+		public void UpdateHover ()
+		{
+			if (this.Owner == null)
+			{
+				return;
+			}
+			Button hovered = this.GetButtonAt (this.Owner.PointerPosition);
+			foreach (Button button in this.Bq ())
+			{
+				button.IsOnScreen = button.Extent.H > 0f && button.Extent.W > 0f;
+				if (button != hovered && button.IsPressed == false && button.IsHeld ())
+				{
+					button.Release ();
+				}
+			}
+		}
+		public Button GetButtonAt (
+			Vector2 point)
+		{
+			List <Button> all = this.Bq ();
+			for (int index = all.Count - 1; index >= 0; index--)
+			{
+				Button button = all [index];
+				if (button.IsVisible () &&
+					button.Kind != Button.ButtonKind.Space &&
+					point.X >= button.Extent.X && point.X < button.Extent.X + button.Extent.W &&
+					point.Y >= button.Extent.Y && point.Y < button.Extent.Y + button.Extent.H)
+				{
+					return button;
+				}
+			}
+			return null;
+		}
+		public Button GetFocusedButton (
+			bool report)
+		{
+			if (this.focusedButton == null && report == true)
+			{
+				Log2.LogStep ("No focused button in window " + this.Id);
+			}
+			return this.focusedButton;
+		}
+		public Button GetDefaultButton (
+			bool report)
+		{
+			if (this.defaultButton == null && report == true)
+			{
+				Log2.LogStep ("No default button in window " + this.Id);
+			}
+			return this.defaultButton;
+		}
+		public void SetDefaultButton (
+			Button button)
+		{
+			this.defaultButton = button;
+		}
+
+
+
+		//	Input. Action 0 is the pointer's main button: a press picks the button under the
+		//	pointer, the release activates it.
+		public bool HandleInput (
+			sbyte action,
+			bool isDown,
+			byte code,
+			bool repeat,
+			int depth)
+		{
+			if (this.IsVisible () == false || this.isEnabled == false)
+			{
+				return false;
+			}
+			Button target;
+			if (isDown == true)
+			{
+				target = this.GetButtonAt (this.Owner.PointerPosition);
+				if (target == null)
+				{
+					return false;
+				}
+				this.SetFocusedButton (target);
+				target.Press ();
+			}
+			else
+			{
+				target = this.focusedButton;
+				if (target == null)
+				{
+					return false;
+				}
+			}
+			bool handled = target.ProcessAction (action, isDown, code, repeat);
+			if (isDown == false)
+			{
+				target.Release ();
+				if (this.focusedButton == target && this.Owner.Input.CompactMode == false)
+				{
+					this.HasFocusedElement = false;
+				}
+			}
+			return handled;
+		}
+		void SetFocusedButton (
+			Button button)
+		{
+			if (this.focusedButton != null && this.focusedButton != button)
+			{
+				this.focusedButton.Release ();
+			}
+			this.focusedButton = button;
+			this.HasFocusedElement = button != null;
+		}
+		public bool HandleAxis (
+			float amount)
+		{
+			if (this.focusedButton != null && this.focusedButton.HandleAnalog (amount))
+			{
+				return true;
+			}
+			if (this.scrollSize.Y > this.yP.H)
+			{
+				this.yl.Y = MathHelper.Clamp (this.yl.Y + amount, this.yP.H - this.scrollSize.Y, 0f);
+				this.RefreshButtons ();
+				return true;
+			}
+			return false;
+		}
+
+		//	Keys: Tab / arrows move the focus between buttons, Enter activates, Escape goes back.
+		public bool HandleKey (
+			KeyCode key)
+		{
+			if (this.focusedButton != null && this.focusedButton.HandleKey (key))
+			{
+				return true;
+			}
+			switch (key)
+			{
+				case KeyCode.Tab:
+				case KeyCode.Down:
+				case KeyCode.Right:
+					return this.MoveFocus (1);
+				case KeyCode.Up:
+				case KeyCode.Left:
+					return this.MoveFocus (-1);
+				case KeyCode.Enter:
+				case KeyCode.Space:
+					if (this.focusedButton != null)
+					{
+						this.focusedButton.ProcessAction (0, true, 0, false);
+						return true;
+					}
+					return false;
+				case KeyCode.Escape:
+					return this.HandleBack (false);
+			}
+			return false;
+		}
+		public bool HandleKeyUp (
+			KeyCode key)
+		{
+			if (this.focusedButton != null && this.focusedButton.HandleKeyUp (key))
+			{
+				return true;
+			}
+			if ((key == KeyCode.Enter || key == KeyCode.Space) && this.focusedButton != null)
+			{
+				this.focusedButton.ProcessAction (0, false, 0, false);
+				return true;
+			}
+			if (key == KeyCode.Escape)
+			{
+				return this.HandleBack (true);
+			}
+			return false;
+		}
+		public bool HandleChar (
+			char character)
+		{
+			return this.focusedButton != null && this.focusedButton.HandleChar (character);
+		}
+		public bool MoveFocus (
+			int step)
+		{
+			List <Button> candidates = this.Bq ().FindAll (button => button.IsVisible () && button.CanFocus ());
+			if (candidates.Count == 0)
+			{
+				return false;
+			}
+			int index = this.focusedButton == null ? (step > 0 ? -1 : 0) : candidates.IndexOf (this.focusedButton);
+			index = ((index + step) % candidates.Count + candidates.Count) % candidates.Count;
+			this.SetFocusedButton (candidates [index]);
+			return true;
+		}
+		public void HandleInput (
+			WindowManager.GamepadInput input)
+		{
+			this.HandleEvent (input);
+		}
+		public bool HandleEvent (
+			WindowManager.GamepadInput input)
+		{
+			if (this.focusedButton != null && this.focusedButton.HandleEvent (input))
+			{
+				return true;
+			}
+			switch (input.Button)
+			{
+				case WindowManager.GamepadButton.Down:
+				case WindowManager.GamepadButton.Right:
+					return input.IsDown == false || this.MoveFocus (1);
+				case WindowManager.GamepadButton.Up:
+				case WindowManager.GamepadButton.Left:
+					return input.IsDown == false || this.MoveFocus (-1);
+				case WindowManager.GamepadButton.Confirm:
+					if (this.focusedButton == null)
+					{
+						return false;
+					}
+					return this.focusedButton.ProcessAction (0, input.IsDown, 0, false);
+				case WindowManager.GamepadButton.Cancel:
+					return this.HandleBack (input.IsDown == false);
+			}
+			return false;
+		}
+
+		//	Back: the close handler, else the back button's command, else the owner's Escape.
+		public bool HandleBack (
+			bool release)
+		{
+			if (release == false)
+			{
+				return this.closeHandler != null || this.backButton != null || this.owner != null;
+			}
+			if (this.closeHandler != null)
+			{
+				this.closeHandler (this);
+				return true;
+			}
+			if (this.backButton != null && this.owner != null)
+			{
+				return this.owner.A (this.backButton, this.backButton.CreateRequest ());
+			}
+			if (this.owner != null)
+			{
+				this.owner.OnEvent (InputEvent.Escape);
+				return true;
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,1221 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Engine;
+using Utilities;
+using App.Core;
+
+namespace App.Widgets
+{
+	//	The UI host: workspaces of windows, screens, dialogs, input dispatch and drawing
+	//	----
+	public class WindowManager
+	{
+		public enum DialogResult
+		{
+			None = 0,
+			BSO = 1,
+			BSP = 2,
+			Alternative = 3,
+			OK = BSO,
+			OK_ = BSO,
+			Ok = BSO,
+			Yes = BSO,
+			Accept = BSO,
+			Button1 = BSO,
+			ConfirmAlert_Yes = BSO,
+			No = BSP,
+			Button2 = BSP,
+			ConfirmAlert_Yes2 = BSP
+		}
+
+		public enum GamepadButton
+		{
+			None, Up, Down, Left, Right, Confirm, Cancel, Back, Alternate,
+			A, B, X, Y, ButtonA, ButtonB, ButtonX,
+			DPadUp, DPadDown, DPadLeft, DPadRight,
+			StickUp, StickDown, StickLeft, StickRight,
+			LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight,
+			LeftThumbUp, LeftThumbDown, LeftThumbLeft, LeftThumbRight,
+			RightThumbUp, RightThumbDown,
+			LeftShoulder, RightShoulder, ShoulderLeft, TriggerLeft,
+			BRR, BRr
+		}
+
+		public enum ControlEvent
+		{
+			Changed, ValueChanged, SelectionChanged, Scrolled, HighlightMoved, Selected
+		}
+
+		public enum ChangeNotice
+		{
+			Repeat
+		}
+
+		public enum cnn
+		{
+			BRm, BRn, BRN
+		}
+
+		public delegate void DialogCallback (DialogResult result);
+		public delegate string DialogSelectHandler (int index, Button button);
+		public delegate LocalizedText ControlCallbackTarget (int index, Button button);
+		public delegate bool DialogCancelHandler (string text);
+		public delegate void ActivateHandler ();
+		public delegate void DialogAuxHandler (int index);
+		public delegate void DialogAuxHandler2 (int index);
+		public delegate void FocusHandler (Button previous, Button next, bool changed);
+
+		public class GamepadInput
+		{
+			public GamepadButton Button;
+			public bool IsDown;
+			public bool IsRepeat;
+			public int ButtonId;
+			public byte BRy;
+			public float BRY;
+			public bool IsPressed
+			{
+				get { return this.IsDown; }
+			}
+		}
+
+		public class TextureState
+		{
+			public string BTZ;
+			public bool BTx;
+			public Texture.RenderPass BTY;
+			public byte BTy;
+			public float BTz, BtA, Bta, BtB;
+			public float BtC = 1f, Btc = 1f, BtD = 1f, Btd = 1f;
+			public Texture BtE;
+		}
+
+		public class TextureStates
+		{
+			public TextureState [] Bte;
+
+			public TextureStates ()
+			{
+				this.Bte = new TextureState [Enum.GetValues (typeof (App.Widgets.Renderer.State)).Length];
+				for (int index = 0; index < this.Bte.Length; index++)
+				{
+					this.Bte [index] = new TextureState ();
+				}
+			}
+		}
+
+		//	Skin sizes for one layout (SkinLoader fills one per layout in Wr.BTX).
+		public class DialogListItem
+		{
+			public float BSZ = 60f, BSw = 30f, BSz = 20f;
+			public Vector2 BSx = new Vector2 (50f, 20f);
+			public Vector2 BsD;
+			public float BTC = 25f, BTc = 30f, BTD = 3f, BTd = 5f;
+			public float BsA = 3f, Bsa = 3f, BsE = 0.01f, BsG = 12f, BsH = 14f, BsI = 12.3f, BsJ = 13.7f, BsK = 3f;
+			public float BsL = 3f, Bsl = 3f, BsM = 12f, Bsm = 15.6f, BsN = 3f, Bsn = 12f, BsO = 12f, Bso = 1f, BsP = 3f, Bsp = 5.5f;
+			public float Bsd = 4.5f, Bse = 7.1f, Bsf = 12f, Bsg = 3f, Bsh = 27.1f, Bsi = 24.8f, Bsj = 17f, Bsk = 3f, BsY = 3f;
+			public float ScrollArrowWidth { get { return this.BsM; } }
+			public float ScrollArrowPadding { get { return this.BsK; } }
+			public float ArrowWidth { get { return this.BsM; } }
+			public float ArrowMargin { get { return this.BsK; } }
+			public float ArrowHeight { get { return this.BsH; } }
+			public float Padding { get { return this.Bsd; } }
+			public float VerticalAlign { get { return this.Bsd; } }
+			public float ScrollBarWidth { get { return this.Bsf; } }
+			public float ScrollBarHeight { get { return this.Bsh; } }
+			public float ScrollBarMargin { get { return this.Bsg; } }
+			public float ScrollThumbWidth { get { return this.Bsf; } }
+			public float MinThumbHeight { get { return this.Bsj; } }
+			public float ScrollHeight { get { return this.Bsi; } }
+			public float ScrollPadding { get { return this.Bsk; } }
+			public float DefaultButtonHeight { get { return this.BSz; } }
+			public float StandardHeight { get { return this.BSz; } }
+			public float ButtonHeight { get { return this.BSz; } }
+			public float ItemHeight { get { return this.BSz; } }
+			public float Height { get { return this.BSz; } }
+			public float Width { get { return this.BSZ; } }
+			public float MarkHeight { get { return this.BsG; } }
+			public float DropPadding { get { return this.Bsg; } }
+			public float TextScale { get { return 1f; } }
+			public float RingGap { get { return this.BsN; } }
+			public float RingInset { get { return this.BsP; } }
+			public float CheckBoxGap { get { return this.Bsn; } }
+			public float CheckBoxMargin { get { return this.Bso; } }
+			public float CheckBoxWidth { get { return this.BsI; } }
+			public float CheckBoxHeight { get { return this.BsJ; } }
+			public float ChoicePadding { get { return this.Bsp; } }
+			public float ChartAxisPadding { get { return this.BsO; } }
+			public float ChartBottomLabelHeight { get { return this.BSz; } }
+			public float ChartLabelGap { get { return this.Bse; } }
+			public float ChartLabelWidth { get { return this.BSZ; } }
+			public float ChartSideLabelWidth { get { return this.BSZ; } }
+		}
+
+		//	Skin settings: the size table per layout and flags.
+		public class SkinSettings
+		{
+			public DialogListItem [] BTX = new DialogListItem [] { new DialogListItem (), new DialogListItem (), new DialogListItem (), new DialogListItem (), new DialogListItem () };
+			public int BTG;
+			public bool BTk;
+			public bool BTg;
+			public bool BTL;
+		}
+
+		public class InputState
+		{
+			public bool AutoFocus = true;
+			public bool CompactMode;
+			public bool IsDown;
+			public bool IsOver;
+		}
+
+		public class ClockState
+		{
+			public double Now;
+			public float Delta;
+			public double TotalSeconds
+			{
+				get { return this.Now; }
+			}
+		}
+
+		public class LayoutSettings
+		{
+			public float ScaleX = 1f;
+			public float ScaleY = 1f;
+			public int TextFitMode;
+			public bool RoundHeights;
+			public bool InheritParentSize = true;
+			public float InheritParentSizePad;
+			public Stack <Dimension> ClipStack;
+		}
+
+		//	Clip rectangle for drawing buttons (screen units).
+		public class CanvasState
+		{
+			readonly Stack <Dimension> clips = new Stack <Dimension> ();
+			Dimension? clip;
+
+			public bool UsesClipStack ()
+			{
+				return true;
+			}
+			public void PushClip (
+				Dimension area)
+			{
+				this.clips.Push (area);
+				this.clip = area;
+			}
+			public void SetClip (
+				float x,
+				float y,
+				float width,
+				float height)
+			{
+				this.clip = new Dimension (x, y, width, height);
+			}
+			public bool IsClipped ()
+			{
+				return this.clip.HasValue;
+			}
+			public void ResetClip ()
+			{
+				if (this.clips.Count > 0)
+				{
+					this.clips.Pop ();
+				}
+				this.clip = this.clips.Count > 0 ? this.clips.Peek () : (Dimension?) null;
+			}
+			public Dimension? GetClip ()
+			{
+				return this.clip;
+			}
+		}
+
+		//	Viewport of the workspaces, in screen units mapped onto the back buffer.
+		public class ViewportState
+		{
+			readonly WindowManager owner;
+			Viewport? viewport;
+
+			public ViewportState (
+				WindowManager owner)
+			{
+				this.owner = owner;
+			}
+			public Viewport ToScreenViewport (
+				int x,
+				int y,
+				int width,
+				int height)
+			{
+				Vector2 scale = this.owner.GetScreenScale ();
+				return new Viewport ((int) (x * scale.X), (int) (y * scale.Y), (int) (width * scale.X), (int) (height * scale.Y));
+			}
+			public bool IsViewportDefault ()
+			{
+				return this.viewport.HasValue == false;
+			}
+			public Viewport GetViewport ()
+			{
+				if (this.viewport.HasValue)
+				{
+					return this.viewport.Value;
+				}
+				GraphicsDevice device = this.owner.GraphicsDevice;
+				return device != null ? device.Viewport : new Viewport (0, 0, 640, 480);
+			}
+			public void SetViewport (
+				in Viewport viewport)
+			{
+				this.viewport = viewport;
+				if (this.owner.GraphicsDevice != null)
+				{
+					this.owner.GraphicsDevice.Viewport = viewport;
+				}
+			}
+			public void ResetViewport ()
+			{
+				this.viewport = null;
+				GraphicsDevice device = this.owner.GraphicsDevice;
+				if (device != null)
+				{
+					device.Viewport = new Viewport (0, 0, device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight);
+				}
+			}
+			public int GetTextureIndex (
+				string name)
+			{
+				return this.owner.Wu.GetButtonIndex (name);
+			}
+		}
+
+		//	Shade drawn over the screen behind dominant windows and popups.
+		public class ShadeState
+		{
+			readonly WindowManager owner;
+
+			public ShadeState (
+				WindowManager owner)
+			{
+				this.owner = owner;
+			}
+			public void Draw (
+				float amount)
+			{
+				this.owner.DrawShade (amount);
+			}
+			public void a (
+				float amount)
+			{
+				this.Draw (amount);
+			}
+		}
+
+		//	An open dialog: its collection, window, results of its buttons and callback.
+		class DialogControl : Control
+		{
+			public readonly Dictionary <Button, DialogResult> Results = new Dictionary <Button, DialogResult> ();
+			public DialogCallback Callback;
+			public DialogResult EscapeResult;
+			public StringHolder Holder;
+			public Button Edit;
+			public DialogCancelHandler Validator;
+			public IntHolder Selected;
+			public DialogAuxHandler OnSelect;
+			public List <Button> Items = new List <Button> ();
+			public WindowWorkspace Workspace;
+			public Window Window;
+
+			public DialogControl (
+				WindowManager manager) : base (manager)
+			{
+			}
+			public override bool OnHostReady (WindowManager e) { return true; }
+			public override void OnLoad () { }
+			public override void OnData (object e) { }
+			public override void OnRedraw () { }
+			public override void OnEvent (InputEvent e)
+			{
+				if (e == InputEvent.Escape)
+				{
+					this.window.CloseDialog (this, this.EscapeResult);
+				}
+			}
+			public override bool OnCommand (
+				Button e,
+				Button.ButtonSnapshot f)
+			{
+				int item = this.Items.IndexOf (e);
+				if (item >= 0)
+				{
+					if (this.Selected != null)
+					{
+						this.Selected.SetValue (item);
+					}
+					if (this.OnSelect != null)
+					{
+						this.OnSelect (item);
+					}
+					this.window.CloseDialog (this, DialogResult.BSO);
+					return true;
+				}
+				DialogResult result;
+				if (this.Results.TryGetValue (e, out result) == false)
+				{
+					return false;
+				}
+				if (result == DialogResult.BSO && this.Edit != null)
+				{
+					string text = this.Edit.GetText ();
+					if (this.Validator != null && this.Validator (text) == false)
+					{
+						return true;
+					}
+					if (this.Holder != null)
+					{
+						this.Holder.Value = text;
+					}
+				}
+				this.window.CloseDialog (this, result);
+				return true;
+			}
+		}
+
+
+
+		//	The last window manager made (the program's), for Dialogs.
+		public static WindowManager Active;
+
+		//	Elements
+		public DisplayProfile Wi;
+		public Renderer Wu;
+		public FontRegistry WV;
+		public SkinSettings Wr = new SkinSettings ();
+		public InputState Input = new InputState ();
+		public ClockState Clock = new ClockState ();
+		public LayoutSettings Layout = new LayoutSettings ();
+		public CanvasState Canvas = new CanvasState ();
+		public ViewportState Renderer;
+		public ShadeState Shade;
+		public ShadeState WK;
+		public Utilities.Metrics Metrics;
+		public Vector2 PointerPosition;
+		public WindowWorkspace Xv;
+		public WindowWorkspace xB;
+		public int HighlightIndex = -1;
+		public Dimension HighlightRect;
+		public bool wc = true;
+		public bool wD;
+		public bool Ws;
+		public GraphicsDevice GraphicsDevice;
+		//	End elements
+
+		//	State
+		PopupCollectionManager desktop;
+		ScreenHost screenHost;
+		readonly List <DialogControl> dialogs = new List <DialogControl> ();
+		string [] dialogButtonTexts;
+		bool isSetup;
+		bool isTerminating;
+		bool graphicsCreated;
+		bool isDrawing;
+		bool inputEnabled = true;
+		bool demoMode;
+		bool redrawRequested;
+		Button captureTarget;
+		FocusHandler focusHandler;
+		int dialogCount;
+		//	End state
+
+
+
+		public WindowManager (
+			DisplayProfile profile)
+		{
+			this.Wi = profile;
+			this.Renderer = new ViewportState (this);
+			this.Shade = new ShadeState (this);
+			this.WK = this.Shade;
+			this.desktop = new PopupCollectionManager (this);
+			if (profile != null)
+			{
+				this.Wu = new Renderer (profile, this);
+				this.WV = new FontRegistry (profile, this);
+				this.Metrics = profile.GetMetrics ();
+			}
+			this.isSetup = true;
+			Active = this;
+		}
+
+		//	Profile under its callers' names
+		public DisplayProfile Profile { get { return this.Wi; } }
+		public DisplayProfile Device { get { return this.Wi; } }
+		public DisplayProfile Display { get { return this.Wi; } }
+		public DisplayProfile player { get { return this.Wi; } }
+		public DisplayProfile B () { return this.Wi; }
+		public FontRegistry Fonts { get { return this.WV; } }
+		public FontRegistry GetFonts () { return this.WV; }
+		public Renderer Textures { get { return this.Wu; } }
+		public Renderer GetRenderer () { return this.Wu; }
+		public Renderer O () { return this.Wu; }
+		public Renderer GetTextureLibrary () { return this.Wu; }
+		public Vector2 Mouse { get { return this.PointerPosition; } }
+		public Vector2 MousePosition { get { return this.PointerPosition; } }
+		public Vector2 Ww { get { return this.PointerPosition; } }
+		public Vector2 Pointer { get { return this.PointerPosition; } }
+		public Vector2 WW { get { return this.PointerPosition; } }
+
+		public bool IsSetup () { return this.isSetup; }
+		public bool IsTerminating () { return this.isTerminating; }
+		public bool IsRunning () { return this.isSetup && this.isTerminating == false; }
+		public bool p () { return this.isSetup && this.isTerminating == false; }
+		public bool IsGraphicsCreated () { return this.graphicsCreated; }
+		public bool IsDrawing () { return this.isDrawing; }
+		public bool IsDemoMode () { return this.demoMode; }
+		public bool IsBusy () { return this.dialogs.Count > 0 && this.dialogs [this.dialogs.Count - 1].Window.IsBusy (); }
+		public bool IsInputEnabled () { return this.inputEnabled; }
+		public void NotifyInput () { this.Input.IsDown = true; }
+		public void Invalidate () { this.redrawRequested = true; }
+		public void ab () { this.redrawRequested = true; }
+		public void S () { this.redrawRequested = true; }
+		public void aF () { this.CloseAllDialogs (); }
+		public void Notify (ChangeNotice notice) { this.redrawRequested = true; }
+		public void Terminate () { this.isTerminating = true; }
+
+		//	Graphics: created once the device exists; workspaces load their windows' graphics.
+		public bool CreateGraphics (
+			GraphicsDevice device)
+		{
+			this.GraphicsDevice = device;
+			this.graphicsCreated = true;
+			return this.desktop.AllStopped ();
+		}
+		public void ReleaseGraphics ()
+		{
+			this.desktop.ResetAll ();
+			this.graphicsCreated = false;
+		}
+
+
+
+		//	Layout and screen size
+		public DisplayProfile.Layout b ()
+		{
+			if (this.Wi == null)
+			{
+				return DisplayProfile.Layout.Desktop;
+			}
+			return this.Wi.GetLayout (DisplayProfile.Layout.Unset);
+		}
+		public DisplayProfile.Layout GetLayout () { return this.b (); }
+		public DisplayProfile.Layout DLayout () { return this.b (); }
+		public DialogListItem M ()
+		{
+			int index = (int) this.b ();
+			if (index < 0 || index >= this.Wr.BTX.Length)
+			{
+				index = 0;
+			}
+			return this.Wr.BTX [index];
+		}
+		public DialogListItem GetMetrics () { return this.M (); }
+		public DialogListItem GetStyle () { return this.M (); }
+		public DialogListItem GetListItemStyle () { return this.M (); }
+		public DialogListItem GetListItemMetrics () { return this.M (); }
+		public DialogListItem GetMessagePanelSize () { return this.M (); }
+		public float GetUnitWidth () { return this.M ().BSZ; }
+		public float GetOffset () { return this.M ().BsA; }
+		public Vector2 GetScreenScale ()
+		{
+			Size design = this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+			if (this.GraphicsDevice == null || design.W <= 0f || design.H <= 0f)
+			{
+				return Vector2.One;
+			}
+			return new Vector2 (this.GraphicsDevice.PresentationParameters.BackBufferWidth / design.W, this.GraphicsDevice.PresentationParameters.BackBufferHeight / design.H);
+		}
+
+
+
+		//	Desktop of workspaces
+		public PopupCollectionManager N () { return this.desktop; }
+		public PopupCollectionManager GetDefaultDesktop () { return this.desktop; }
+		public PopupCollectionManager GetDesktop () { return this.desktop; }
+		public PopupCollectionManager GetPopupManager () { return this.desktop; }
+		public PopupCollectionManager GetPopupCollections () { return this.desktop; }
+		public PopupCollectionManager GetStdDesktop () { return this.desktop; }
+		public List <WindowWorkspace> GetWorkspaces () { return this.desktop.collections; }
+
+		//	Whether the pointer lies in an area (screen units).
+		public bool a (
+			Dimension area,
+			Dimension? margin)
+		{
+			float grow = margin.HasValue ? margin.Value.X : 0f;
+			return this.PointerPosition.X >= area.X - grow && this.PointerPosition.X < area.X + area.W + grow &&
+				this.PointerPosition.Y >= area.Y - grow && this.PointerPosition.Y < area.Y + area.H + grow;
+		}
+		public bool ContainsPointer (in Dimension area, Dimension? margin) { return this.a (area, margin); }
+		public bool A (Dimension area, Dimension? margin) { return this.a (area, margin); }
+
+
+
+		//	Screens
+		public void A (
+			ScreenHost host)
+		{
+			this.screenHost = host;
+		}
+		public ScreenHost GetScreens () { return this.screenHost; }
+		public WindowManager GetScreenHost () { return this; }
+		public ScreenId J () { return this.screenHost != null ? this.screenHost.GetCurrentScreen () : ScreenId.KQ; }
+		public ScreenId GetActiveScreen () { return this.J (); }
+		public ScreenId GetCurrentScreen () { return this.J (); }
+		public ScreenId GetCurrentId () { return this.J (); }
+		public ScreenId? j () { return this.screenHost != null ? this.J () : (ScreenId?) null; }
+		public bool IsActive () { return this.screenHost != null && this.screenHost.IsActive (); }
+		public bool HasActiveScreen () { return this.IsActive (); }
+		public bool HasOpenScreen () { return this.IsActive (); }
+		public bool IsOpen () { return this.screenHost != null && this.screenHost.IsOpen (); }
+		public bool IsShowing (
+			ScreenId id)
+		{
+			return this.IsActive () && this.J () == id;
+		}
+		public void A (
+			ScreenId id,
+			object data)
+		{
+			if (this.screenHost == null)
+			{
+				Log2.LogNoteR ();
+				return;
+			}
+			this.screenHost.SwitchTo (id, data);
+		}
+		public void ShowScreen (ScreenId id, object data) { this.A (id, data); }
+		public void Open (ScreenId id, object data) { this.A (id, data); }
+		public void GoHome ()
+		{
+			this.CloseAllDialogs ();
+			this.screenHost?.Back ();
+		}
+
+
+
+		//	Frame: time, per-frame update of workspaces and screens, drawing
+		public bool A ()
+		{
+			return this.Update ();
+		}
+		public bool Update ()
+		{
+			float delta = this.Wi != null ? this.Wi.FrameTime : 0f;
+			this.Clock.Delta = delta;
+			this.Clock.Now += delta;
+			this.desktop.Update ();
+			bool handled = this.desktop.ProcessCollections ();
+			this.screenHost?.HandleEvent (InputEvent.Tick);
+			return handled;
+		}
+		public void Draw ()
+		{
+			this.isDrawing = true;
+			try
+			{
+				this.screenHost?.HandleEvent (InputEvent.Draw);
+				this.desktop.LayoutCollections ();
+				this.desktop.ShowPopupCollection ();
+				this.desktop.CloseInactive ();
+				this.screenHost?.HandleEvent (InputEvent.PostDraw);
+			}
+			finally
+			{
+				this.isDrawing = false;
+				this.redrawRequested = false;
+			}
+		}
+		public bool NeedsRedraw ()
+		{
+			return this.redrawRequested;
+		}
+		internal void DrawShade (
+			float amount)
+		{
+			if (this.GraphicsDevice == null || this.Wi == null)
+			{
+				return;
+			}
+			Size design = this.Wi.Oi.a ();
+			this.Wu.DrawStdButton (App.Widgets.Renderer.StandardTexture.Black, App.Widgets.Renderer.State.Normal, new Dimension (0f, 0f, design.W, design.H), new ColourRGBA (0f, 0f, 0f, amount));
+		}
+		internal void DrawFrame (
+			Dimension area,
+			ColourRGBA colour,
+			bool focused)
+		{
+			if (this.Wu == null)
+			{
+				return;
+			}
+			this.Wu.DrawStdButton (App.Widgets.Renderer.StandardTexture.Outline, focused ? App.Widgets.Renderer.State.High : App.Widgets.Renderer.State.Normal, area, colour);
+		}
+
+
+
+		//	Input. The pointer moves and its main button goes to the top workspace; keys to the
+		//	focused window; Escape to an open dialog first.
+		public bool A (
+			in InputEvents.InputEvent input)
+		{
+			if (this.inputEnabled == false)
+			{
+				return false;
+			}
+			if (this.screenHost != null && this.screenHost.HandleInput (in input) == true)
+			{
+				return true;
+			}
+			switch (input.Kind)
+			{
+				case InputEvents.InputKind.BJt:
+				case InputEvents.InputKind.BJw:
+					return this.MovePointer (input.Position.X, input.Position.Y);
+				case InputEvents.InputKind.BJU:
+					this.MovePointer (input.Position.X, input.Position.Y);
+					return input.ButtonId == 0 && this.HandlePointerButton (input.IsDown);
+				case InputEvents.InputKind.BJW:
+					this.MovePointer (input.Position.X, input.Position.Y);
+					return this.HandlePointerButton (true);
+				case InputEvents.InputKind.BJX:
+					this.MovePointer (input.Position.X, input.Position.Y);
+					return this.HandlePointerButton (false);
+				case InputEvents.InputKind.BJv:
+					return this.HandleKey (input.BjB, true);
+				case InputEvents.InputKind.BJV:
+					return this.HandleKey (input.BjB, false);
+				case InputEvents.InputKind.BJy:
+					return this.HandleChar (input.BjC);
+			}
+			return false;
+		}
+		public bool MovePointer (
+			float x,
+			float y)
+		{
+			this.PointerPosition = new Vector2 (x, y);
+			this.Input.IsOver = this.desktop.HasVisibleCollection ();
+			return this.desktop.RoutePointer (x, y);
+		}
+		public bool HandlePointerButton (
+			bool isDown)
+		{
+			this.Input.IsDown = isDown;
+			if (isDown == true)
+			{
+				this.desktop.AdvanceCollection ();
+			}
+			return this.desktop.RouteKeyInput (0, isDown, 0, false);
+		}
+		public bool HandleKey (
+			KeyCode key,
+			bool isDown)
+		{
+			if (this.inputEnabled == false)
+			{
+				return false;
+			}
+			if (isDown == true)
+			{
+				this.desktop.AdvanceCollection ();
+				return this.desktop.RouteInputEvent (key);
+			}
+			bool handled = this.desktop.RouteTypedEvent (key);
+			if (handled == false && key == KeyCode.Escape && this.screenHost != null)
+			{
+				this.screenHost.HandleEvent (InputEvent.Escape);
+				return true;
+			}
+			return handled;
+		}
+		public bool HandleChar (
+			char character)
+		{
+			return this.inputEnabled && this.desktop.RouteCharInput (character);
+		}
+		public bool HandleGamepad (
+			GamepadInput input)
+		{
+			return this.inputEnabled && this.desktop.RouteCommand (input);
+		}
+		public void A (
+			bool enabled)
+		{
+			this.inputEnabled = enabled;
+		}
+		public void a (
+			bool enabled)
+		{
+			this.demoMode = enabled;
+		}
+		public bool HasFocus (
+			bool any)
+		{
+			return this.desktop.GetActiveView () != null;
+		}
+		public Button GetFocusedControl ()
+		{
+			return this.desktop.GetActiveController ();
+		}
+		public int? GetPointedIndex ()
+		{
+			return this.HighlightIndex >= 0 ? this.HighlightIndex : (int?) null;
+		}
+		public bool IsControllerActive ()
+		{
+			return this.desktop.IsInteractive ();
+		}
+		public void SetFocusHandler (
+			FocusHandler handler)
+		{
+			this.focusHandler = handler;
+		}
+
+		//	Pointer capture by a dragged button.
+		public bool CanCapture () { return this.captureTarget == null; }
+		public bool IsCapturing () { return this.captureTarget != null; }
+		public Button GetCaptureTarget () { return this.captureTarget; }
+		public void SetCaptureTarget (Button button) { this.captureTarget = button; }
+		public void BeginCapture (bool capture) { this.Input.IsDown = capture; }
+		public void EndCapture (
+			bool release)
+		{
+			if (release == true && this.captureTarget != null)
+			{
+				this.captureTarget.Release ();
+			}
+			this.captureTarget = null;
+		}
+		public void ExpandRect (
+			ref Dimension area,
+			int dx,
+			int dy)
+		{
+			area = new Dimension (area.X - dx, area.Y - dy, area.W + 2 * dx, area.H + 2 * dy);
+		}
+		public bool ScrollIntoView (
+			Dimension area,
+			Dimension? margin)
+		{
+			Window window = this.desktop.GetActiveView ();
+			if (window == null)
+			{
+				return false;
+			}
+			Dimension view = window.yp;
+			float dy = 0f;
+			if (area.Y < view.Y)
+			{
+				dy = view.Y - area.Y;
+			}
+			else if (area.Y + area.H > view.Y + view.H)
+			{
+				dy = view.Y + view.H - (area.Y + area.H);
+			}
+			if (dy == 0f)
+			{
+				return false;
+			}
+			window.SetScrollOffset (window.yl.X, window.yl.Y + dy);
+			return true;
+		}
+
+
+
+		//	Text: translation of keys through the localisation tables.
+		public string a (
+			string key)
+		{
+			if (this.wc == false || StringUtil.HasText (key) == false)
+			{
+				return key;
+			}
+			LocalizedText text = Localization.Lookup (key, key, false);
+			return text != null ? text.Text () : key;
+		}
+		public string Translate (string key) { return this.a (key); }
+		public bool A (
+			LocalizedText text)
+		{
+			return text != null && this.wc;
+		}
+		public int GetTextureId (
+			string name)
+		{
+			return this.Wu != null ? this.Wu.GetButtonIndex (name) : -1;
+		}
+		public int A (string name) { return this.GetTextureId (name); }
+		public bool TryGetStyle (
+			string font,
+			string style,
+			out Vector2 scale,
+			out ColourRGBA colour)
+		{
+			scale = Vector2.One;
+			colour = new ColourRGBA (0f, 0f, 0f, 1f);
+			if (this.WV == null)
+			{
+				return false;
+			}
+			for (int index = 0; index < this.WV.CountFonts (); index++)
+			{
+				FontRegistry.FontStyle? found = this.WV.FindStyle (index, style);
+				if (found.HasValue)
+				{
+					scale = found.Value.Size;
+					colour = found.Value.Colour;
+					return true;
+				}
+			}
+			return false;
+		}
+		public bool A (string font, string style, out Vector2 scale, out ColourRGBA colour) { return this.TryGetStyle (font, style, out scale, out colour); }
+		public bool TryGetTextStyle (
+			int layer,
+			string style,
+			out Vector2 scale,
+			out ColourRGBA colour)
+		{
+			return this.TryGetStyle (null, style, out scale, out colour);
+		}
+		public bool IsDarkTheme () { return false; }
+		public bool g () { return this.IsDarkTheme (); }
+		public bool IsLightTheme () { return this.IsDarkTheme () == false; }
+
+
+
+		//	Dialogs. Every message, question and input box is a dominant window in its own popup
+		//	workspace (named "M…") drawn over the rest; a button or Escape closes it and the
+		//	callback gets the button's result.
+		public void SetDialogButtons (
+			string first,
+			string second)
+		{
+			this.dialogButtonTexts = new string [] { first, second };
+		}
+		public void SetDialogButtons (string first, string second, string third) { this.dialogButtonTexts = new string [] { first, second, third }; }
+		public void SetButtonLabels (string first, string second) { this.SetDialogButtons (first, second); }
+		public void SetPopupStrings (string first, string second) { this.SetDialogButtons (first, second); }
+		public void SetPopupStrings (string first) { this.dialogButtonTexts = new string [] { first }; }
+		public void SetButtonTexts (string first, string second, string third) { this.SetDialogButtons (first, second, third); }
+		public void SetDialogButtonTexts (string first, string second, string third) { this.SetDialogButtons (first, second, third); }
+
+		string [] TakeButtonTexts (
+			params string [] defaults)
+		{
+			string [] texts = (string []) defaults.Clone ();
+			if (this.dialogButtonTexts != null)
+			{
+				for (int index = 0; index < texts.Length && index < this.dialogButtonTexts.Length; index++)
+				{
+					if (this.dialogButtonTexts [index] != null)
+					{
+						texts [index] = this.dialogButtonTexts [index];
+					}
+				}
+				this.dialogButtonTexts = null;
+			}
+			return texts;
+		}
+
+		DialogControl OpenDialog (
+			string title,
+			string text,
+			string [] buttons,
+			DialogResult [] results,
+			DialogResult escapeResult,
+			DialogCallback callback,
+			float width = 400f,
+			float height = 200f)
+		{
+			var dialog = new DialogControl (this);
+			dialog.Callback = callback;
+			dialog.EscapeResult = escapeResult;
+			this.dialogCount++;
+			WindowWorkspace workspace = this.desktop.AddCollection ("MDialog" + this.dialogCount);
+			if (workspace == null)
+			{
+				return null;
+			}
+			Size design = this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+			var options = new Window.WindowOptions
+			{
+				BWn = Window.WindowAnchor2.Dominant,
+				BWO = (design.W - width) / 2f,
+				BWo = (design.H - height) / 2f,
+				BWP = width,
+				BWp = height,
+				BWQ = Window.WindowAnchor.BWG,
+				BWq = StringUtil.HasText (title),
+				BWs = "MWIN_TEXBUT_DEFAULT",
+				BWv = "MWIN_TEXBUT_DEFAULT",
+				BWT = "MWIN_TEXBUT_DEFAULT",
+				BWt = "Main",
+				BWS = title
+			};
+			Window window = workspace.AddWindow ("Dialog", options);
+			float top = StringUtil.HasText (title) ? this.M ().BSz + 10f : 10f;
+			float buttonHeight = Math.Max (this.M ().BSz, 20f);
+			if (StringUtil.HasText (text))
+			{
+				window.Bm ().A ("DialogText", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", text, 10f, top, width - 20f, height - top - buttonHeight - 20f);
+			}
+			float buttonWidth = Math.Min (120f, (width - 10f * (buttons.Length + 1)) / Math.Max (buttons.Length, 1));
+			float x = (width - buttons.Length * buttonWidth - (buttons.Length - 1) * 10f) / 2f;
+			for (int index = 0; index < buttons.Length; index++)
+			{
+				Button button = window.Bm ().A ("DialogButton" + index, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", buttons [index], x, height - buttonHeight - 10f, buttonWidth, buttonHeight);
+				dialog.Results [button] = results [index];
+				x += buttonWidth + 10f;
+			}
+			window.A (dialog);
+			window.A (new Button.ContextHandler (closed => this.CloseDialog (dialog, dialog.EscapeResult)));
+			dialog.Workspace = workspace;
+			dialog.Window = window;
+			this.dialogs.Add (dialog);
+			this.Xv = workspace;
+			workspace.Activate ();
+			this.redrawRequested = true;
+			return dialog;
+		}
+
+		//	Closes a dialog and calls its callback with the result.
+		internal void CloseDialog (
+			object dialogObject,
+			DialogResult result)
+		{
+			var dialog = (DialogControl) dialogObject;
+			if (this.dialogs.Remove (dialog) == false)
+			{
+				return;
+			}
+			this.desktop.RemoveCollection (dialog.Workspace);
+			this.Xv = this.dialogs.Count > 0 ? this.dialogs [this.dialogs.Count - 1].Workspace : null;
+			this.desktop.ReleaseActive ();
+			if (dialog.Callback != null)
+			{
+				dialog.Callback (result);
+			}
+		}
+		public void CloseDialog ()
+		{
+			if (this.dialogs.Count > 0)
+			{
+				DialogControl dialog = this.dialogs [this.dialogs.Count - 1];
+				this.CloseDialog (dialog, dialog.EscapeResult);
+			}
+		}
+		void CloseAllDialogs ()
+		{
+			while (this.dialogs.Count > 0)
+			{
+				this.CloseDialog ();
+			}
+		}
+		public void aS () { this.CloseDialog (); }
+		public void DismissDialog () { this.CloseDialog (); }
+		public void HideMessage () { this.CloseDialog (); }
+		public void Close () { this.CloseDialog (); }
+		public bool aN () { return this.dialogs.Count > 0; }
+		public bool IsDialogOpen () { return this.aN (); }
+		public bool IsModalOpen () { return this.aN (); }
+		public bool HasDialog () { return this.aN (); }
+		public bool IsShowingMessage () { return this.aN (); }
+		public bool i () { return this.aN (); }
+		public bool W () { return this.aN (); }
+		public bool CanShowDialog () { return this.aN () == false && this.isTerminating == false; }
+		public bool CanShow (bool force) { return force || this.CanShowDialog (); }
+		public bool CanShowToast (bool force) { return this.CanShow (force); }
+		public bool e (bool force) { return this.CanShow (force); }
+		public Window GetLastDialog ()
+		{
+			return this.dialogs.Count > 0 ? this.dialogs [this.dialogs.Count - 1].Window : null;
+		}
+		public void BringDialogToFront ()
+		{
+			if (this.dialogs.Count > 0)
+			{
+				this.dialogs [this.dialogs.Count - 1].Workspace.Activate ();
+			}
+		}
+		public Button aL ()
+		{
+			return this.dialogs.Count > 0 ? this.dialogs [this.dialogs.Count - 1].Edit : null;
+		}
+		public Button GetDialogList ()
+		{
+			return this.dialogs.Count > 0 && this.dialogs [this.dialogs.Count - 1].Items.Count > 0 ? this.dialogs [this.dialogs.Count - 1].Items [0] : null;
+		}
+		public Button GetList () { return this.GetDialogList (); }
+
+		//	Message with an OK button.
+		public void ShowMessage (
+			string title,
+			string text,
+			DialogCallback callback)
+		{
+			this.OpenDialog (title, text, this.TakeButtonTexts ("OK"), new DialogResult [] { DialogResult.BSO }, DialogResult.BSO, callback);
+		}
+		public void ShowMessage (string text) { this.ShowMessage (null, text, null); }
+		public void ShowMessage (string title, string text) { this.ShowMessage (title, text, null); }
+		public void C (string text) { this.ShowMessage (null, text, null); }
+		public void c (string text) { this.ShowMessage (null, text, null); }
+		public void ShowError (string text) { this.ShowMessage (null, text, null); }
+		public void ErrorAlert (string text) { this.ShowMessage (null, text, null); }
+		public void InfoAlert (string text) { this.ShowMessage (null, text, null); }
+		public void ShowToast (string text) { this.ShowMessage (null, text, null); }
+		public void a (string title, string text) { this.ShowMessage (title, text, null); }
+		public void b (string title, string text) { this.ShowMessage (title, text, null); }
+		public void B (string title, string text) { this.ShowMessage (title, text, null); }
+		public void c (string title, string text) { this.ShowMessage (title, text, null); }
+		public void C (string title, string text) { this.ShowMessage (title, text, null); }
+		public void ShowInfo (string title, string text) { this.ShowMessage (title, text, null); }
+		public void a (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
+		public void A (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
+		public void ShowNotice (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
+		public void ShowWarning (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
+		public void b (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
+		public void a (string title, string text, string button) { this.SetPopupStrings (button); this.ShowMessage (title, text, null); }
+
+		//	Question with Yes / No (the second answer is also Escape's).
+		public void ShowQuestion (
+			string title,
+			string text,
+			DialogCallback callback)
+		{
+			this.OpenDialog (title, text, this.TakeButtonTexts ("Yes", "No"), new DialogResult [] { DialogResult.BSO, DialogResult.BSP }, DialogResult.BSP, callback);
+		}
+		public void B (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void C (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void ShowConfirm (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void ShowConfirmation (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void ShowChoice (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void AskYesNo (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void ShowYesNo (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void ConfirmAlert (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void ConfirmWarningAlert (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void ConfirmChoicesAlert (string first, string second, string third) { this.SetDialogButtons (first, second, third); }
+
+		//	Notice that closes itself after some seconds (or on a button).
+		public void A (
+			string title,
+			string text,
+			double seconds,
+			bool modal)
+		{
+			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("OK"), new DialogResult [] { DialogResult.BSO }, DialogResult.BSO, null);
+			if (dialog != null && seconds > 0.0)
+			{
+				dialog.Window.A (false, seconds, true, 4f, false);
+			}
+		}
+		public void ShowTimedNotice (string title, string text, double seconds, bool modal) { this.A (title, text, seconds, modal); }
+		public void TimedAlert (string title, string text, double seconds, bool modal) { this.A (title, text, seconds, modal); }
+		public void A (string text, double seconds, bool modal) { this.A (null, text, seconds, modal); }
+		public void ShowToast (string text, double seconds, bool modal) { this.A (null, text, seconds, modal); }
+
+		//	Text box: OK stores the text in the holder (if the validator accepts it).
+		public void A (
+			string title,
+			string text,
+			StringHolder holder,
+			DialogCallback callback,
+			int? maxLength = null,
+			DialogCancelHandler validator = null,
+			Button.ClickMode? mode = null,
+			int? lines = null)
+		{
+			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("OK", "Cancel"), new DialogResult [] { DialogResult.BSO, DialogResult.BSP }, DialogResult.BSP, callback, 400f, 220f);
+			if (dialog == null)
+			{
+				return;
+			}
+			float height = Math.Max (this.M ().BSz, 20f);
+			dialog.Holder = holder;
+			dialog.Validator = validator;
+			dialog.Edit = dialog.Window.Bm ().A ("DialogEdit", Button.ButtonKind.Quote, "MWIN_TEXBUT_DEFAULT", holder != null ? holder.Value : "", 20f, 220f - 2f * height - 30f, 360f, height);
+			if (mode.HasValue)
+			{
+				dialog.Edit.SetInputMode (mode.Value);
+			}
+			dialog.Edit.SetMaxLength (maxLength);
+		}
+
+		//	List of items to choose from; choosing sets the holder and calls onSelect.
+		public void ShowSelection (
+			string title,
+			string text,
+			int count,
+			int selected,
+			float width,
+			float height,
+			DialogSelectHandler names,
+			bool sorted,
+			bool closeOnSelect,
+			IntHolder holder,
+			DialogAuxHandler onSelect,
+			DialogAuxHandler2 onHighlight,
+			DialogCallback callback)
+		{
+			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("Back"), new DialogResult [] { DialogResult.BSP }, DialogResult.BSP, callback, Math.Max (width, 200f), Math.Max (height, 120f));
+			if (dialog == null)
+			{
+				return;
+			}
+			dialog.Selected = holder;
+			dialog.OnSelect = onSelect;
+			float itemHeight = Math.Max (this.M ().BSz, 20f);
+			float top = StringUtil.HasText (title) ? itemHeight + 10f : 10f;
+			for (int index = 0; index < count; index++)
+			{
+				string name = names != null ? names (index, null) : index.ToString ();
+				Button item = dialog.Window.Bm ().A ("DialogItem" + index, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", name, 10f, top + index * (itemHeight + 2f), Math.Max (width, 200f) - 20f, itemHeight);
+				dialog.Items.Add (item);
+			}
+		}
+		public void ShowChoice (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
+		public void ShowChooser (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
+		public void ShowListDialog (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
+
+		//	Large text window (help, licence...): title, text, button texts, size.
+		public void A (
+			string title,
+			string key,
+			string text,
+			string button,
+			float width,
+			float height,
+			int first,
+			int second,
+			bool modal,
+			DialogCallback callback)
+		{
+			if (button != null)
+			{
+				this.SetPopupStrings (button);
+			}
+			this.OpenDialog (title ?? this.a (key), text, this.TakeButtonTexts ("OK"), new DialogResult [] { DialogResult.BSO }, DialogResult.BSO, callback, width, height);
+		}
+		public void OpenDialog (string title, string key, string text, string button, float width, float height, int first, int second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
+		public void ShowTextDialog (string title, string key, string text, string button, float width, float height, int first, sbyte second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
+		public void ShowMessage (string title, string key, string text, string button, float width, float height, sbyte first, sbyte second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
+		public Button GetDetailsBox ()
+		{
+			Window window = this.GetLastDialog ();
+			return window != null ? window.FindButton ("DialogText", false) : null;
+		}
+	}
+}

@@ -1,0 +1,347 @@
+using System;
+using Microsoft.Xna.Framework;
+using ProtoBuf;
+using Engine;
+using Utilities;
+
+namespace CardsCore
+{
+    /// <summary>
+    /// A displayed card: its identity (the CardAtom part) plus where and how it is drawn.
+    /// </summary>
+    public class Card : CardAtom
+    {
+        [ProtoContract]
+        public struct FacedBasic
+        {
+            [ProtoMember(1)] public Cards.Suit Suit;
+            [ProtoMember(2)] public Cards.Rank Rank;
+            [ProtoMember(3)] public bool FaceUp;
+        }
+
+        public class Tiny
+        {
+            public sbyte Suit;
+            public sbyte Rank;
+            public sbyte DeckNum;
+        }
+
+        private Cards owner;
+
+        public sbyte DeckNum;
+        /// <summary>Face up.</summary>
+        public bool eZ;
+        /// <summary>Both sides are drawn (the card is turning).</summary>
+        public bool ez;
+        /// <summary>Position.</summary>
+        public Vector3 Fa;
+        /// <summary>Rotation.</summary>
+        public Vector3 FA;
+        /// <summary>Scale.</summary>
+        public Vector3 Fb = Vector3.One;
+        /// <summary>Position the card rests at once its move ends.</summary>
+        public Vector3 FC;
+        /// <summary>Layer the card is drawn on among the cards of its group.</summary>
+        public sbyte FE;
+        /// <summary>How far the back's turn animation has run (0..1).</summary>
+        public float Fe;
+        /// <summary>Cards under this one, for the back and shadow.</summary>
+        public sbyte FH;
+        /// <summary>Removed from play; not drawn.</summary>
+        public bool Fh;
+        /// <summary>The draw callback is run after the card is drawn.</summary>
+        public bool FI;
+        /// <summary>The card's world matrix, made by m() from position, rotation and scale.</summary>
+        public Matrix Fj = Matrix.Identity;
+        /// <summary>The rotation is reset when the card arrives.</summary>
+        public bool Angle;
+        public bool IsAnimating;
+        public ColourRGBA dwhiteColor;
+        public ColourRGBA dclubColor;
+        public ColourRGBA dspadeColor;
+        public ColourRGBA ddiamondColor;
+        public ColourRGBA dtextColor;
+        public ColourRGBA dbackColor;
+        private static readonly string[] SuitNames = { "Hearts", "Spades", "Diamonds", "Clubs" };
+        private static readonly string[] RankNames = { "Zero", "Ace", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine", "Ten", "Jack", "Queen", "King", "Ace" };
+        private bool flipXY;
+        private Cards.CardData cardData;
+
+        public Card() : base(Cards.Suit.Unset, Cards.Rank.Unset)
+        {
+        }
+
+        public Card(Cards cards) : base(Cards.Suit.Unset, Cards.Rank.Unset)
+        {
+            owner = cards;
+        }
+
+        public Card(Cards.Suit suit, Cards.Rank rank, bool faceUp = true) : base(suit, rank)
+        {
+            eZ = faceUp;
+        }
+
+        public Card(in CardBasic cb, bool faceUp) : base(in cb)
+        {
+            eZ = faceUp;
+        }
+
+        public Card(Card card, bool keepDeckNum) : base(Cards.Suit.Unset, Cards.Rank.Unset)
+        {
+            if (card == null)
+            {
+                Log2.LogNoteD(null);
+                return;
+            }
+            owner = card.owner;
+            CopyMinimalFields(in card, keepDeckNum, true, false);
+            dwhiteColor = card.dwhiteColor;
+            dclubColor = card.dclubColor;
+            dspadeColor = card.dspadeColor;
+            ddiamondColor = card.ddiamondColor;
+            dtextColor = card.dtextColor;
+            dbackColor = card.dbackColor;
+        }
+
+        public Cards.Suit CurSuit => Suit;
+
+        public Cards.Rank CurRank => Rank;
+
+        public Cards.Suit ex => Suit;
+
+        /// <summary>Face picture number of the card in the deck's textures.</summary>
+        public short Fg => Cards.GetRenderNumber(Suit, Rank);
+
+        public Vector3 Position => Fa;
+
+        public Vector3 Rotation => FA;
+
+        public Vector3 EndPosition => FC;
+
+        public Cards.Suit d() => Suit;
+
+        public Cards.Rank E() => Rank;
+
+        public Cards.Suit GetSuit() => Suit;
+
+        public Cards.Rank GetRank() => Rank;
+
+        public bool a(Cards.Suit suit, Cards.Rank rank) => Matches(suit, rank);
+
+        public Vector3 O() => Fa;
+
+        public bool RemoveAfterAnim => Fh;
+
+        /// <summary>
+        /// Copies identity, face and placement from another card. keepDeckNum leaves this card's
+        /// deck number; changeMeldInfo copies the layer; keepNumAttributes keeps the undercard count.
+        /// </summary>
+        public void CopyMinimalFields(in Card source, bool keepDeckNum, bool changeMeldInfo, bool keepNumAttributes)
+        {
+            if (source == null)
+            {
+                Log2.LogNoteD(null);
+                return;
+            }
+            Suit = source.Suit;
+            Rank = source.Rank;
+            if (!keepDeckNum)
+                DeckNum = source.DeckNum;
+            eZ = source.eZ;
+            ez = source.ez;
+            Fa = source.Fa;
+            FA = source.FA;
+            Fb = source.Fb;
+            FC = source.FC;
+            Fe = source.Fe;
+            Fh = source.Fh;
+            FI = source.FI;
+            Angle = source.Angle;
+            flipXY = source.flipXY;
+            if (changeMeldInfo)
+                FE = source.FE;
+            if (!keepNumAttributes)
+                FH = source.FH;
+            m();
+        }
+
+        public void A(Card source, bool keepDeckNum, bool changeMeldInfo, bool keepNumAttributes)
+        {
+            CopyMinimalFields(in source, keepDeckNum, changeMeldInfo, keepNumAttributes);
+        }
+
+        /// <summary>
+        /// Sets position, rotation and scale; a null part is left as it is.
+        /// </summary>
+        public void A(in Vector3? position, in Vector3? rotation, in Vector3? scale = null)
+        {
+            if (position.HasValue)
+                Fa = position.Value;
+            if (rotation.HasValue)
+                FA = rotation.Value;
+            if (scale.HasValue)
+                Fb = scale.Value;
+            m();
+        }
+
+        /// <summary>
+        /// Makes this a card of the given deck, face, suit and rank, at a position and angle (z).
+        /// </summary>
+        public void A(Cards cards, bool faceUp, Cards.Suit suit, Cards.Rank rank, sbyte deckNum, float x, float y, float angle)
+        {
+            owner = cards;
+            Set(suit, rank);
+            eZ = faceUp;
+            DeckNum = deckNum;
+            Fa = new Vector3(x, y, 0f);
+            FA = new Vector3(0f, 0f, angle);
+            FC = Fa;
+            m();
+        }
+
+        public void setPosition(float x, float y, float z, bool asEndPosition, bool keepRotation)
+        {
+            Fa = new Vector3(x, y, z);
+            if (asEndPosition)
+                FC = Fa;
+            if (!keepRotation)
+                FA = Vector3.Zero;
+            m();
+        }
+
+        public void setOnTopIdx(int index)
+        {
+            FE = (sbyte)index;
+        }
+
+        public bool FlipXY()
+        {
+            return flipXY;
+        }
+
+        public void FlipXY(bool flip)
+        {
+            flipXY = flip;
+            m();
+        }
+
+        public void ResetBackAnimPercent()
+        {
+            Fe = 0f;
+        }
+
+        /// <summary>
+        /// Remakes the world matrix: scale (mirrored when flipped), rotation, then position.
+        /// </summary>
+        public void m()
+        {
+            Vector3 scale = flipXY ? new Vector3(-Fb.X, -Fb.Y, Fb.Z) : Fb;
+            Fj = Matrix.CreateScale(scale) * Matrix.CreateFromYawPitchRoll(FA.Y, FA.X, FA.Z) * Matrix.CreateTranslation(Fa);
+        }
+
+        /// <summary>
+        /// Builds the card data that the deck draws the face from, with this card's face colours.
+        /// </summary>
+        public Cards.CardData CreateCardData()
+        {
+            cardData = new Cards.CardData
+            {
+                Card = this,
+                Position = Fa,
+                Rotation = FA,
+                Scale = Fb,
+                Suit2 = (sbyte)Suit,
+                Rank2 = (sbyte)Rank,
+                Facing = (sbyte)(eZ ? 1 : 0),
+                IsVisible = !Fh
+            };
+            return cardData;
+        }
+
+        public static bool IsValid(Cards.Suit suit, Cards.Rank rank)
+        {
+            return CheckValidity(suit, rank, true, false, true);
+        }
+
+        /// <summary>
+        /// checkValidity: suit and rank must be real values; tryZeroRank: rank zero is refused;
+        /// tryAceRank: the low ace is refused (aces count high).
+        /// </summary>
+        public static bool CheckValidity(Cards.Suit suit, Cards.Rank rank, bool tryZeroRank = true, bool tryAceRank = true, bool checkValidity = true)
+        {
+            if (checkValidity)
+            {
+                if (suit < Cards.Suit.Hearts || suit >= Cards.Suit.Number)
+                    return false;
+                if (rank < Cards.Rank.Zero || rank > Cards.Rank.AceHigh)
+                    return false;
+            }
+            if (tryZeroRank && rank == Cards.Rank.Zero)
+                return false;
+            if (tryAceRank && rank == Cards.Rank.AceLow)
+                return false;
+            return true;
+        }
+
+        public static bool B(Cards.Suit suit, Cards.Rank rank) => IsValid(suit, rank);
+
+        public static bool A(Cards.Suit suit, Cards.Rank rank, bool tryZeroRank, bool tryAceRank, bool checkValidity)
+        {
+            return CheckValidity(suit, rank, tryZeroRank, tryAceRank, checkValidity);
+        }
+
+        public static char GetSuitChar(Cards.Suit suit)
+        {
+            switch (suit)
+            {
+                case Cards.Suit.Hearts: return Cards.HeartSuit;
+                case Cards.Suit.Spades: return Cards.SpadeSuit;
+                case Cards.Suit.Diamonds: return Cards.DiamondSuit;
+                case Cards.Suit.Clubs: return Cards.ClubSuit;
+                default: return '?';
+            }
+        }
+
+        public static char GetRankChar(Cards.Rank rank)
+        {
+            switch (rank)
+            {
+                case Cards.Rank.AceLow:
+                case Cards.Rank.AceHigh: return 'A';
+                case Cards.Rank.Ten: return 'T';
+                case Cards.Rank.Jack: return 'J';
+                case Cards.Rank.Queen: return 'Q';
+                case Cards.Rank.King: return 'K';
+                case Cards.Rank.Zero: return '0';
+                default:
+                    if (rank >= Cards.Rank.Two && rank <= Cards.Rank.Nine)
+                        return (char)('0' + (int)rank);
+                    return '?';
+            }
+        }
+
+        public static char a(Cards.Suit suit) => GetSuitChar(suit);
+
+        public static char A(Cards.Rank rank) => GetRankChar(rank);
+
+        /// <summary>Long name, e.g. "Queen of Spades".</summary>
+        public static string GetName(Cards.Suit suit, Cards.Rank rank)
+        {
+            if (!CheckValidity(suit, rank, false, false, true))
+                return "(unset)";
+            return RankNames[(int)rank] + " of " + SuitNames[(int)suit];
+        }
+
+        /// <summary>Short label, e.g. "Q♠".</summary>
+        public static string GetLabel(Cards.Suit suit, Cards.Rank rank)
+        {
+            if (!CheckValidity(suit, rank, false, false, true))
+                return "--";
+            return GetRankChar(rank).ToString() + GetSuitChar(suit).ToString();
+        }
+
+        public static string b(Cards.Suit suit, Cards.Rank rank) => GetName(suit, rank);
+
+        public static string C(Cards.Suit suit, Cards.Rank rank) => GetLabel(suit, rank);
+    }
+}

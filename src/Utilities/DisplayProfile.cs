@@ -1,0 +1,1486 @@
+namespace Utilities
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Runtime.InteropServices;
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Graphics;
+    using Microsoft.Xna.Framework.Input;
+    using global::Engine;
+    using App.Widgets;
+
+    /// <summary>
+    /// The application base: owns the window and the frame loop and calls the hooks of the
+    /// program in this order: a() creates the game, B() loads and C() starts it; every update
+    /// A(in InputEvent) once per input event, A(true) and d(); every draw E(); c() and D() on a
+    /// resize or device reset; e()/F() on focus gained/lost; b() on unload; f() on dispose.
+    /// The UI works in a virtual 640x480 space stretched over the window; input positions are
+    /// fractions (0 to 1) of the window.
+    /// </summary>
+    public abstract class DisplayProfile : RenderHost
+    {
+        public enum Layout
+        {
+            Unset = -1,
+            Desktop = 0,
+            PhonePortrait = 1,
+            PhoneLandscape = 2,
+            TabletPortrait = 3,
+            TabletLandscape = 4,
+            Standard = Desktop,
+            Profile = Desktop,
+            Portrait = Desktop,
+            Other = Desktop,
+            Generic = Desktop,
+            Phone = PhonePortrait
+        }
+
+        /// <summary>
+        /// Screen orientation: 0 unknown, Bjk/BjL portrait, Bjl/BjM landscape.
+        /// </summary>
+        public enum cio
+        {
+            Bjk = 1,
+            BjL = 2,
+            Bjl = 3,
+            BjM = 4
+        }
+
+        /// <summary>
+        /// Pointer mode; Bjd shows the system mouse cursor over the window.
+        /// </summary>
+        public enum chz
+        {
+            Bjd
+        }
+
+        public enum HostOption
+        {
+            Reach,
+            HiDef
+        }
+
+        public delegate void cif();
+
+        public delegate void cig();
+
+        public delegate void CreateHandler();
+
+        public delegate void ResetHandler();
+
+        public delegate void ReleaseHandler();
+
+        public delegate void DrawHandler();
+
+        private static readonly double IdleFrameSeconds = 1.0 / 15.0;
+
+        /// <summary>
+        /// Set by MacSystemServices.ExitWithCallback; null when the window was simply closed.
+        /// </summary>
+        public static int? ExitCode;
+
+        public static int nU
+        {
+            get { return ExitCode ?? 0; }
+            set { ExitCode = value; }
+        }
+
+        private readonly string appName;
+        private readonly string programFont;
+        private readonly InputEvents input = new InputEvents();
+        private readonly List<InputEvents.InputEvent> events = new List<InputEvents.InputEvent>();
+        private readonly ScreenView screenView;
+        private readonly ScaleView scaleView;
+        private CreateHandler createHandlers;
+        private ResetHandler resetHandlers;
+        private ReleaseHandler releaseHandlers;
+        private DrawHandler drawHandlers;
+        private cig updateHandlers;
+        private Layout layout;
+        private cio orientation;
+        private bool started;
+        private bool finished;
+        private bool idle;
+        private TimeSpan activeFrameTime;
+        private GameTime lastGameTime = new GameTime();
+        private string screenshotPath;
+        private bool screenshotCreateFolder;
+        private TextBanner banner;
+
+        /// <summary>
+        /// The game clock in seconds, advanced once per update.
+        /// </summary>
+        public double oj;
+
+        /// <summary>
+        /// Seconds since the previous update.
+        /// </summary>
+        public float Op;
+
+        /// <summary>
+        /// Folder of the log file.
+        /// </summary>
+        public string OZ;
+
+        /// <summary>
+        /// The "windowed" action offered by the exit dialog.
+        /// </summary>
+        public cif OC;
+
+        /// <summary>
+        /// The program's main font.
+        /// </summary>
+        public TextRenderer Oh;
+
+        /// <summary>
+        /// The dim overlay, drawn last in the program's E().
+        /// </summary>
+        public DimOverlay OO;
+
+        public Screens.LogStore LogBuffer;
+
+        public readonly DisplayOptions Options = new DisplayOptions();
+
+        public readonly DisplaySettings Settings = new DisplaySettings();
+
+        public readonly Preferences prefs = new Preferences();
+
+        public readonly UserScale User = new UserScale();
+
+        /// <param name="windowed">Starts in a window rather than full screen.</param>
+        /// <param name="graphicsProfile">The graphics profile asked of the device; null keeps MonoGame's.</param>
+        /// <param name="contentRoot">Root folder of the content manager; null is the working folder.</param>
+        /// <param name="name">Window title and the name of the data folder.</param>
+        /// <param name="vsync">Synchronizes presents with the vertical retrace.</param>
+        /// <param name="fallbackProfile">The graphics profile used when the device refuses the first.</param>
+        /// <param name="mainFont">Font asset of the program font Oh; null leaves Oh without a font.</param>
+        protected DisplayProfile(bool windowed, HostOption? graphicsProfile, string contentRoot, string name, bool vsync, HostOption? fallbackProfile, string mainFont)
+        {
+            appName = name;
+            programFont = mainFont;
+            screenView = new ScreenView(this);
+            scaleView = new ScaleView(this);
+
+            Content.RootDirectory = contentRoot ?? ".";
+            Window.Title = name ?? string.Empty;
+            Window.AllowUserResizing = true;
+            Window.ClientSizeChanged += OnClientSizeChanged;
+            Window.TextInput += OnTextInput;
+
+            deviceManager.IsFullScreen = !windowed;
+            deviceManager.SynchronizeWithVerticalRetrace = vsync;
+            deviceManager.PreferredBackBufferWidth = 1024;
+            deviceManager.PreferredBackBufferHeight = 768;
+            if (graphicsProfile.HasValue)
+            {
+                deviceManager.GraphicsProfile = (GraphicsProfile)graphicsProfile.Value;
+            }
+            if (fallbackProfile.HasValue)
+            {
+                deviceManager.PreparingDeviceSettings += (sender, e) =>
+                {
+                    if (!GraphicsAdapter.DefaultAdapter.IsProfileSupported(e.GraphicsDeviceInformation.GraphicsProfile))
+                    {
+                        e.GraphicsDeviceInformation.GraphicsProfile = (GraphicsProfile)fallbackProfile.Value;
+                    }
+                };
+            }
+            deviceManager.DeviceCreated += (sender, e) => createHandlers?.Invoke();
+            deviceManager.DeviceReset += OnDeviceReset;
+            deviceManager.DeviceDisposing += (sender, e) => releaseHandlers?.Invoke();
+
+            activeFrameTime = TargetElapsedTime;
+            layout = DeviceDetector.IsHybridDesktopOrOff() ? Layout.Desktop : Layout.TabletLandscape;
+            OZ = SystemPaths.GetAppDataSubPath(name, "Logs", true);
+            Oi = new global::Utilities.Metrics(this);
+        }
+
+        #region Hooks of the program
+
+        protected abstract bool a();
+
+        protected abstract bool B();
+
+        protected abstract bool C();
+
+        protected abstract void b();
+
+        protected abstract void c();
+
+        protected abstract bool d();
+
+        protected abstract void D();
+
+        protected abstract void E();
+
+        protected abstract void e();
+
+        protected abstract void F();
+
+        protected abstract void f();
+
+        protected abstract void A(bool doUpdateAppTime);
+
+        protected abstract bool A(in InputEvents.InputEvent ev);
+
+        protected abstract App.Menus.StartupSettings GetStartupSettings();
+
+        #endregion
+
+        #region Frame loop
+
+        protected override void Initialize()
+        {
+            OJ = new BlendModes(this);
+            Oh = new TextRenderer(this, new TextRenderer.FontSettings(programFont));
+            OO = new DimOverlay(this);
+            base.Initialize();
+        }
+
+        protected override void LoadContent()
+        {
+            if (!a())
+            {
+                Log2.LogStep("Could not create the game.");
+                Exit();
+                return;
+            }
+            if (!B())
+            {
+                Log2.LogStep("Could not load the game.");
+                Exit();
+                return;
+            }
+            if (!C())
+            {
+                Log2.LogStep("Could not start the game.");
+                Exit();
+                return;
+            }
+            started = true;
+        }
+
+        protected override void Update(GameTime gameTime)
+        {
+            lastGameTime = gameTime;
+            if (!started)
+            {
+                base.Update(gameTime);
+                return;
+            }
+
+            Op = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            oj += Op;
+            OO.Update(Op);
+
+            events.Clear();
+            input.Collect(Keyboard.GetState(), Mouse.GetState(), Window.ClientBounds.Size, events);
+            foreach (InputEvents.InputEvent ev in events)
+            {
+                if (ev.BJZ != InputEvents.InputKind.BJt)
+                {
+                    Invalidate();
+                }
+                A(in ev);
+            }
+
+            A(true);
+            if (d())
+            {
+                updateHandlers?.Invoke();
+            }
+            base.Update(gameTime);
+        }
+
+        protected override void Draw(GameTime gameTime)
+        {
+            GraphicsDevice.Clear(Color.Black);
+            if (started)
+            {
+                E();
+                drawHandlers?.Invoke();
+                if (screenshotPath != null)
+                {
+                    SaveScreenshot(screenshotPath, screenshotCreateFolder);
+                    screenshotPath = null;
+                }
+            }
+            base.Draw(gameTime);
+        }
+
+        protected override void UnloadContent()
+        {
+            if (started)
+            {
+                started = false;
+                b();
+            }
+            base.UnloadContent();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && !finished)
+            {
+                finished = true;
+                f();
+            }
+            base.Dispose(disposing);
+        }
+
+        protected override void OnActivated(object sender, EventArgs args)
+        {
+            if (started)
+            {
+                e();
+            }
+            base.OnActivated(sender, args);
+        }
+
+        protected override void OnDeactivated(object sender, EventArgs args)
+        {
+            if (started)
+            {
+                F();
+            }
+            base.OnDeactivated(sender, args);
+        }
+
+        private void OnClientSizeChanged(object sender, EventArgs args)
+        {
+            Rectangle bounds = Window.ClientBounds;
+            if (bounds.Width <= 0 || bounds.Height <= 0)
+            {
+                return;
+            }
+            if (!deviceManager.IsFullScreen && (deviceManager.PreferredBackBufferWidth != bounds.Width || deviceManager.PreferredBackBufferHeight != bounds.Height))
+            {
+                deviceManager.PreferredBackBufferWidth = bounds.Width;
+                deviceManager.PreferredBackBufferHeight = bounds.Height;
+                deviceManager.ApplyChanges();
+            }
+            RaiseHostUpdate();
+            if (started)
+            {
+                c();
+                D();
+            }
+        }
+
+        private void OnDeviceReset(object sender, EventArgs args)
+        {
+            resetHandlers?.Invoke();
+            RaiseHostUpdate();
+            if (started)
+            {
+                c();
+            }
+        }
+
+        private void OnTextInput(object sender, TextInputEventArgs args)
+        {
+            if (!char.IsControl(args.Character))
+            {
+                input.AddText(args.Character);
+            }
+        }
+
+        /// <summary>
+        /// Draws and presents one frame at once, for long steps that would otherwise leave the
+        /// window stale.
+        /// </summary>
+        public void Y()
+        {
+            if (GraphicsDevice == null || !BeginDraw())
+            {
+                return;
+            }
+            Draw(lastGameTime);
+            EndDraw();
+        }
+
+        public void DrawFrame()
+        {
+            Y();
+        }
+
+        /// <summary>
+        /// Wakes the loop from the idle frame rate so the change is drawn at full rate.
+        /// </summary>
+        public void Invalidate()
+        {
+            if (idle)
+            {
+                idle = false;
+                TargetElapsedTime = activeFrameTime;
+            }
+        }
+
+        /// <summary>
+        /// Drops to the idle frame rate until I() or any input.
+        /// </summary>
+        public void i()
+        {
+            if (!idle)
+            {
+                idle = true;
+                activeFrameTime = TargetElapsedTime;
+                TargetElapsedTime = TimeSpan.FromSeconds(IdleFrameSeconds);
+            }
+        }
+
+        public void I()
+        {
+            Invalidate();
+        }
+
+        public void RequestRedraw()
+        {
+            Invalidate();
+        }
+
+        public void aa()
+        {
+            Invalidate();
+        }
+
+        public void A(cig handler)
+        {
+            updateHandlers += handler;
+        }
+
+        public void AddHandler(CreateHandler handler)
+        {
+            createHandlers += handler;
+        }
+
+        public void AddHandler(ResetHandler handler)
+        {
+            resetHandlers += handler;
+        }
+
+        public void AddHandler(ReleaseHandler handler)
+        {
+            releaseHandlers += handler;
+        }
+
+        public void AddHandler(DrawHandler handler)
+        {
+            drawHandlers += handler;
+        }
+
+        public void RemoveHandler(CreateHandler handler)
+        {
+            createHandlers -= handler;
+        }
+
+        public void RemoveHandler(ResetHandler handler)
+        {
+            resetHandlers -= handler;
+        }
+
+        public void RemoveHandler(ReleaseHandler handler)
+        {
+            releaseHandlers -= handler;
+        }
+
+        public void RemoveHandler(DrawHandler handler)
+        {
+            drawHandlers -= handler;
+        }
+
+        /// <summary>
+        /// Ends the frame loop; MacSystemServices.FinishExit runs later from Shutdown.
+        /// </summary>
+        public static void Shutdown()
+        {
+            MacSystemServices.FinishExit();
+            NLog.LogManager.Flush();
+            NLog.LogManager.Shutdown();
+        }
+
+        #endregion
+
+        #region Time
+
+        public double Time { get { return oj; } }
+
+        public double m_now { get { return oj; } }
+
+        public double CurrentTime { get { return oj; } }
+
+        public double TotalTime { get { return oj; } }
+
+        public float DeltaSeconds { get { return Op; } }
+
+        public float FrameTime { get { return Op; } }
+
+        public float DeltaTime { get { return Op; } }
+
+        /// <summary>
+        /// The game clock the given seconds ago.
+        /// </summary>
+        public double C(double seconds)
+        {
+            return oj - seconds;
+        }
+
+        /// <summary>
+        /// True when interval seconds of the game clock have passed since the timer last fired,
+        /// or when it never fired; the timer is then restarted.
+        /// </summary>
+        public bool A(ref double? timer, double interval)
+        {
+            if (timer.HasValue && oj - timer.Value < interval)
+            {
+                return false;
+            }
+            timer = oj;
+            return true;
+        }
+
+        public bool IsTimeElapsed(ref double? timer, double interval)
+        {
+            return A(ref timer, interval);
+        }
+
+        /// <summary>
+        /// True when seconds have passed since the timer last fired, or when it never fired; the
+        /// timer is then restarted at now.
+        /// </summary>
+        public static bool A(DateTime now, ref DateTime? timer, double seconds)
+        {
+            if (timer.HasValue && (now - timer.Value).TotalSeconds < seconds)
+            {
+                return false;
+            }
+            timer = now;
+            return true;
+        }
+
+        /// <summary>
+        /// True once the UTC time has reached the deadline.
+        /// </summary>
+        public static bool A(DateTime deadlineUtc)
+        {
+            return DateTime.UtcNow >= deadlineUtc;
+        }
+
+        public static bool A(DateTime now, DateTime time)
+        {
+            return now >= time;
+        }
+
+        public static DateTime A(DateTime now, double seconds)
+        {
+            return now.AddSeconds(seconds);
+        }
+
+        #endregion
+
+        #region Screen and layout
+
+        public ScreenView Display { get { return screenView; } }
+
+        public ScreenView Screen { get { return screenView; } }
+
+        public ScaleView Viewport { get { return scaleView; } }
+
+        public ScaleView Metrics { get { return scaleView; } }
+
+        public ScaleView Scale { get { return scaleView; } }
+
+        public ScreenView GetScreen()
+        {
+            return screenView;
+        }
+
+        public global::Utilities.Metrics GetMetrics()
+        {
+            return Oi;
+        }
+
+        public BlendModes Graphics { get { return OJ; } }
+
+        public BlendModes Engine { get { return OJ; } }
+
+        public BlendModes Renderer { get { return OJ; } }
+
+        public BlendModes Batcher { get { return OJ; } }
+
+        public BlendModes Batch { get { return OJ; } }
+
+        public BlendModes Instance { get { return OJ; } }
+
+        public BlendModes Cameras { get { return OJ; } }
+
+        public BlendModes Smoothing { get { return OJ; } }
+
+        /// <summary>
+        /// Pixels per virtual unit on each axis.
+        /// </summary>
+        public Vector2 k()
+        {
+            return new Vector2(Oi.ScaleX, Oi.ScaleY);
+        }
+
+        /// <summary>
+        /// The virtual screen area.
+        /// </summary>
+        public Dimension L()
+        {
+            return Oi.C();
+        }
+
+        public Dimension j()
+        {
+            return L();
+        }
+
+        public Dimension GetBounds()
+        {
+            return L();
+        }
+
+        public Dimension GetScreenBounds()
+        {
+            return L();
+        }
+
+        public Dimension ScreenArea { get { return L(); } }
+
+        /// <summary>
+        /// A window position (fractions of the window) in virtual units.
+        /// </summary>
+        public Vector2 A(in Vector2 position)
+        {
+            Size area = Oi.a();
+            return new Vector2(position.X * area.W, position.Y * area.H);
+        }
+
+        public Vector2 ToScreen(in Vector2 position)
+        {
+            return A(in position);
+        }
+
+        /// <summary>
+        /// A window position (fractions of the window) centred on the window: -1 to 1, y up.
+        /// </summary>
+        public Vector2 B(in Vector2 position)
+        {
+            return new Vector2(position.X * 2f - 1f, 1f - position.Y * 2f);
+        }
+
+        /// <summary>
+        /// Hands the input since the last update, the pointer position among it, to the program now.
+        /// </summary>
+        public void s()
+        {
+            List<InputEvents.InputEvent> now = new List<InputEvents.InputEvent>();
+            input.Collect(Keyboard.GetState(), Mouse.GetState(), Window.ClientBounds.Size, now);
+            foreach (InputEvents.InputEvent ev in now)
+            {
+                A(in ev);
+            }
+        }
+
+        /// <summary>
+        /// Widens or narrows a virtual width so a square of that height looks square on the
+        /// stretched window.
+        /// </summary>
+        public void AdjustWidth(ref float width)
+        {
+            Vector2 scale = k();
+            if (scale.X > 0f)
+            {
+                width *= scale.Y / scale.X;
+            }
+        }
+
+        public void A(ref float width)
+        {
+            AdjustWidth(ref width);
+        }
+
+        public void a(ref float width)
+        {
+            AdjustWidth(ref width);
+        }
+
+        public void ScaleWidth(ref float width)
+        {
+            AdjustWidth(ref width);
+        }
+
+        /// <summary>
+        /// Rounds a virtual width to whole pixels.
+        /// </summary>
+        public void SnapSize(ref float size)
+        {
+            float scale = k().X;
+            if (scale > 0f)
+            {
+                size = MathF.Round(size * scale) / scale;
+            }
+        }
+
+        public void SnapScale(ref float scale)
+        {
+            SnapSize(ref scale);
+        }
+
+        /// <summary>
+        /// The size of the primary display in pixels.
+        /// </summary>
+        public static Dimension? ScreenDimensions()
+        {
+            DisplayMode mode = GraphicsAdapter.DefaultAdapter?.CurrentDisplayMode;
+            if (mode == null)
+            {
+                return null;
+            }
+            return new Dimension(0f, 0f, mode.Width, mode.Height);
+        }
+
+        public bool A(out IDimension bounds)
+        {
+            Dimension? screen = ScreenDimensions();
+            bounds = screen.HasValue ? new IDimension(0, 0, (int)screen.Value.W, (int)screen.Value.H) : default(IDimension);
+            return screen.HasValue;
+        }
+
+        public Layout A(Layout which)
+        {
+            return which == Layout.Unset ? layout : which;
+        }
+
+        public Layout GetLayout(Layout which)
+        {
+            return A(which);
+        }
+
+        public int GetLayoutIndex(Layout which)
+        {
+            return (int)A(which);
+        }
+
+        public bool IsLayout(Layout which)
+        {
+            return A(which) == Layout.Desktop;
+        }
+
+        /// <summary>
+        /// True for the phone and tablet layouts.
+        /// </summary>
+        public bool a(Layout which)
+        {
+            return A(which) != Layout.Desktop;
+        }
+
+        public bool B(Layout which)
+        {
+            Layout l = A(which);
+            return l == Layout.PhonePortrait || l == Layout.PhoneLandscape;
+        }
+
+        public bool c(Layout which)
+        {
+            Layout l = A(which);
+            return l == Layout.TabletPortrait || l == Layout.TabletLandscape;
+        }
+
+        public bool E(Layout which)
+        {
+            Layout l = A(which);
+            return l == Layout.PhonePortrait || l == Layout.TabletPortrait;
+        }
+
+        public bool C(Layout which)
+        {
+            Layout l = A(which);
+            return l == Layout.PhoneLandscape || l == Layout.TabletLandscape;
+        }
+
+        public bool F(Layout which)
+        {
+            return A(which) == Layout.PhonePortrait;
+        }
+
+        public bool f(Layout which)
+        {
+            return A(which) == Layout.PhoneLandscape;
+        }
+
+        public bool IsPhoneLayout(Layout which)
+        {
+            return B(which);
+        }
+
+        public bool IsTabletLayout(Layout which)
+        {
+            return c(which);
+        }
+
+        public bool IsSmallLayout(Layout which)
+        {
+            return B(which);
+        }
+
+        public bool IsWideLayout(Layout which)
+        {
+            return !E(which);
+        }
+
+        public bool IsPortrait(Layout which)
+        {
+            return E(which);
+        }
+
+        public bool Lay_Is_Short(Layout which)
+        {
+            return A(which) == Layout.PhoneLandscape;
+        }
+
+        public bool Lay_Is_Tall(Layout which)
+        {
+            return E(which);
+        }
+
+        /// <summary>
+        /// The orientation asked for by the game; the window's own shape while none was asked.
+        /// </summary>
+        public cio ap()
+        {
+            if (orientation != 0)
+            {
+                return orientation;
+            }
+            return ar() ? cio.Bjk : cio.Bjl;
+        }
+
+        public void A(cio screenOrientation)
+        {
+            orientation = screenOrientation;
+        }
+
+        /// <summary>
+        /// True when the window is taller than wide.
+        /// </summary>
+        public bool ar()
+        {
+            Dimension size = Oi.A();
+            return size.H > size.W;
+        }
+
+        public bool aS()
+        {
+            return !ar();
+        }
+
+        public bool IsLandscape()
+        {
+            return aS();
+        }
+
+        public bool IsWidescreen()
+        {
+            Dimension size = Oi.A();
+            return size.H > 0f && size.W / size.H > 1.5f;
+        }
+
+        public bool IsWideAspect()
+        {
+            return IsWidescreen();
+        }
+
+        public bool am()
+        {
+            return IsFullscreen();
+        }
+
+        public bool aM()
+        {
+            return !IsFullscreen();
+        }
+
+        /// <summary>
+        /// Switches between full screen and a window.
+        /// </summary>
+        public bool aN()
+        {
+            deviceManager.ToggleFullScreen();
+            return true;
+        }
+
+        public bool IsInBackground()
+        {
+            return !IsActive;
+        }
+
+        [DllImport("libSDL2-2.0.so.0")]
+        private static extern int SDL_FlashWindow(IntPtr window, int operation);
+
+        /// <summary>
+        /// Flashes the window until it gets the focus.
+        /// </summary>
+        public void RequestAttention()
+        {
+            if (IsActive)
+            {
+                return;
+            }
+            try
+            {
+                SDL_FlashWindow(Window.Handle, 2);
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                Log2.LogStep("Cannot flash the window: " + ex.Message);
+            }
+        }
+
+        #endregion
+
+        #region Keyboard
+
+        public bool A(KeyCode key)
+        {
+            return Keyboard.GetState().IsKeyDown((Keys)key);
+        }
+
+        public bool IsShiftHeld()
+        {
+            KeyboardState keys = Keyboard.GetState();
+            return keys.IsKeyDown(Keys.LeftShift) || keys.IsKeyDown(Keys.RightShift);
+        }
+
+        public bool IsControlHeld()
+        {
+            KeyboardState keys = Keyboard.GetState();
+            return keys.IsKeyDown(Keys.LeftControl) || keys.IsKeyDown(Keys.RightControl);
+        }
+
+        private static bool IsAltHeld()
+        {
+            KeyboardState keys = Keyboard.GetState();
+            return keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt);
+        }
+
+        private static bool IsCommandHeld()
+        {
+            KeyboardState keys = Keyboard.GetState();
+            return keys.IsKeyDown(Keys.LeftWindows) || keys.IsKeyDown(Keys.RightWindows);
+        }
+
+        public bool aE()
+        {
+            return IsShiftHeld();
+        }
+
+        public bool aG()
+        {
+            return IsControlHeld();
+        }
+
+        public bool af()
+        {
+            return IsControlHeld();
+        }
+
+        public bool ae()
+        {
+            return IsAltHeld();
+        }
+
+        public bool ag()
+        {
+            return IsCommandHeld();
+        }
+
+        /// <summary>
+        /// True while a command modifier is held, so keys are commands rather than typing.
+        /// </summary>
+        public bool aH()
+        {
+            return IsControlHeld() || IsCommandHeld();
+        }
+
+        public bool IsLowerEndOnly()
+        {
+            return IsShiftHeld();
+        }
+
+        public bool IsUpperEndOnly()
+        {
+            return IsControlHeld();
+        }
+
+        /// <summary>
+        /// Sets the pointer mode.
+        /// </summary>
+        protected void A(chz mode)
+        {
+            IsMouseVisible = mode == chz.Bjd;
+        }
+
+        #endregion
+
+        #region Program settings
+
+        /// <summary>
+        /// Applies the window settings changed since the start (size, full screen, vsync).
+        /// </summary>
+        protected void N()
+        {
+            deviceManager.ApplyChanges();
+        }
+
+        /// <summary>
+        /// Lets the player resize the window.
+        /// </summary>
+        protected void a(bool allowResizing)
+        {
+            Window.AllowUserResizing = allowResizing;
+        }
+
+        /// <summary>
+        /// The two-letter code of the player's country.
+        /// </summary>
+        public string Oq
+        {
+            get { return RegionInfo.CurrentRegion.TwoLetterISORegionName; }
+        }
+
+        public bool IsReleaseBuild()
+        {
+#if DEBUG
+            return false;
+#else
+            return true;
+#endif
+        }
+
+        /// <summary>
+        /// No licence ships with this build, so it is never licensed.
+        /// </summary>
+        public bool IsLicensed()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Takes the new language for the window title and the program texts.
+        /// </summary>
+        public void SetLanguage(string languageCode)
+        {
+            try
+            {
+                CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo(languageCode);
+            }
+            catch (CultureNotFoundException)
+            {
+                Log2.LogStep("Unknown language " + languageCode);
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the program font after a language change.
+        /// </summary>
+        public void RefreshText()
+        {
+            Oh?.LoadFont();
+        }
+
+        /// <summary>
+        /// Called with every logger the program creates.
+        /// </summary>
+        public void Log(Logger2 logger)
+        {
+        }
+
+        public void GetStartupSettings(Logger2 logger)
+        {
+            Log(logger);
+        }
+
+        /// <summary>
+        /// Shows a one-line message banner for a second.
+        /// </summary>
+        public void A(string text, TextBanner.Anchor anchor, float scale)
+        {
+            if (banner != null && !banner.IsDisposed())
+            {
+                banner.Dispose();
+            }
+            banner = new TextBanner(this, Oh, text, null, anchor, scale);
+            banner.Show();
+            banner.DisposeAfter(1d);
+        }
+
+        public void BeginDim(double seconds, ColourRGBA? colour)
+        {
+            OO?.Begin(seconds, colour);
+        }
+
+        public void EndDim(double seconds, ColourRGBA? colour)
+        {
+            OO?.End(seconds, colour);
+        }
+
+        public void a(double seconds)
+        {
+            BeginDim(seconds, null);
+        }
+
+        public void A(double seconds)
+        {
+            EndDim(seconds, null);
+        }
+
+        #endregion
+
+        #region Files
+
+        /// <summary>
+        /// The program's data folder.
+        /// </summary>
+        public string c(bool create)
+        {
+            return SystemPaths.GetAppDataPath(appName, create);
+        }
+
+        public bool IsDefined()
+        {
+            return !StringUtil.A(appName) && !StringUtil.A(c(false));
+        }
+
+        public bool IsCreated(bool create)
+        {
+            string folder = c(create);
+            return !StringUtil.A(folder) && Directory.Exists(folder);
+        }
+
+        public string a(string subFolder, bool create)
+        {
+            return SystemPaths.GetAppDataSubPath(appName, subFolder, create);
+        }
+
+        public string GetDataPath(string subFolder, bool create)
+        {
+            return a(subFolder, create);
+        }
+
+        public string CreateName(string subFolder, bool create)
+        {
+            return a(subFolder, create);
+        }
+
+        /// <summary>
+        /// The path of a file in the data folder.
+        /// </summary>
+        public string Append(string fileName, bool create)
+        {
+            string folder = c(create);
+            return StringUtil.A(folder) ? null : folder + "/" + fileName;
+        }
+
+        public string BuildUserDataFilename(string fileName, bool create)
+        {
+            return Append(fileName, create);
+        }
+
+        /// <summary>
+        /// The path of a file in a sub folder of the data folder.
+        /// </summary>
+        public string A(string subFolder, string fileName, bool create)
+        {
+            string folder = a(subFolder, create);
+            return StringUtil.A(folder) ? null : folder + "/" + fileName;
+        }
+
+        /// <summary>
+        /// Saves a PNG of the next drawn frame at path.
+        /// </summary>
+        protected void C(string path, bool createFolder)
+        {
+            screenshotPath = path;
+            screenshotCreateFolder = createFolder;
+        }
+
+        private void SaveScreenshot(string path, bool createFolder)
+        {
+            try
+            {
+                string folder = Path.GetDirectoryName(path);
+                if (createFolder && !string.IsNullOrEmpty(folder))
+                {
+                    Directory.CreateDirectory(folder);
+                }
+                int width = GraphicsDevice.PresentationParameters.BackBufferWidth;
+                int height = GraphicsDevice.PresentationParameters.BackBufferHeight;
+                Color[] pixels = new Color[width * height];
+                GraphicsDevice.GetBackBufferData(pixels);
+                using (Texture2D shot = new Texture2D(GraphicsDevice, width, height))
+                using (FileStream file = File.Create(path))
+                {
+                    shot.SetData(pixels);
+                    shot.SaveAsPng(file, width, height);
+                }
+                Log2.LogStep("Saved screenshot " + path);
+            }
+            catch (Exception ex)
+            {
+                Log2.LogStep("Could not save screenshot " + path + ": " + ex.Message);
+            }
+        }
+
+        #endregion
+
+        #region Nested types
+
+        /// <summary>
+        /// The window seen from the virtual space: Scale is pixels per virtual unit on each axis.
+        /// </summary>
+        public sealed class ScreenView
+        {
+            private readonly DisplayProfile owner;
+
+            public ScreenView(DisplayProfile owner)
+            {
+                this.owner = owner;
+            }
+
+            public Vector2 Scale { get { return owner.k(); } }
+
+            /// <summary>
+            /// Turns pixel sizes (measured text) back into virtual units.
+            /// </summary>
+            public Vector2 FontScale
+            {
+                get
+                {
+                    Vector2 scale = owner.k();
+                    return new Vector2(scale.X > 0f ? 1f / scale.X : 1f, scale.Y > 0f ? 1f / scale.Y : 1f);
+                }
+            }
+
+            /// <summary>
+            /// Factors that make a stretched scale uniform again.
+            /// </summary>
+            public float AspectX
+            {
+                get
+                {
+                    Vector2 scale = owner.k();
+                    return scale.X > 0f ? Math.Min(scale.X, scale.Y) / scale.X : 1f;
+                }
+            }
+
+            public float AspectY
+            {
+                get
+                {
+                    Vector2 scale = owner.k();
+                    return scale.Y > 0f ? Math.Min(scale.X, scale.Y) / scale.Y : 1f;
+                }
+            }
+
+            public float AspectRatio
+            {
+                get
+                {
+                    Dimension size = owner.Oi.A();
+                    return size.H > 0f ? size.W / size.H : 1f;
+                }
+            }
+
+            public bool IsPhone { get { return DeviceDetector.IsHybridPhoneActive(); } }
+
+            public bool IsViewportScreen { get { return DeviceDetector.IsHybridPhoneOrTablet(); } }
+
+            public Vector2 Centre()
+            {
+                return owner.L().Center;
+            }
+
+            public Vector2 GetCentre()
+            {
+                return Centre();
+            }
+
+            public Size VirtualSize()
+            {
+                return owner.Oi.a();
+            }
+
+            public Size GetSize()
+            {
+                Dimension size = owner.Oi.A();
+                return new Size(size.W, size.H);
+            }
+
+            public Dimension GetDefaultArea()
+            {
+                return owner.L();
+            }
+
+            public Rectangle GetBounds()
+            {
+                return new Rectangle(0, 0, owner.Window.ClientBounds.Width, owner.Window.ClientBounds.Height);
+            }
+        }
+
+        /// <summary>
+        /// The uniform scale of the virtual space on the window (the smaller axis scale).
+        /// </summary>
+        public sealed class ScaleView
+        {
+            private readonly DisplayProfile owner;
+
+            public ScaleView(DisplayProfile owner)
+            {
+                this.owner = owner;
+            }
+
+            public float Scale
+            {
+                get
+                {
+                    Vector2 scale = owner.k();
+                    return Math.Min(scale.X, scale.Y);
+                }
+            }
+
+            public float Factor { get { return Scale; } }
+
+            /// <summary>
+            /// Pixels per virtual unit vertically.
+            /// </summary>
+            public float UnitHeight { get { return owner.k().Y; } }
+
+            public Size GetSize()
+            {
+                Dimension size = owner.Oi.A();
+                return new Size(size.W, size.H);
+            }
+        }
+
+        /// <summary>
+        /// A full-window colour drawn over everything, faded in and out.
+        /// </summary>
+        public sealed class DimOverlay
+        {
+            private readonly DisplayProfile owner;
+            private SpriteBatch batch;
+            private Texture2D pixel;
+            private ColourRGBA colour = new ColourRGBA(0f, 0f, 0f, 0.5f);
+            private float level;
+            private float target;
+            private float rate;
+
+            public DimOverlay(DisplayProfile owner)
+            {
+                this.owner = owner;
+            }
+
+            public void Begin(double seconds, ColourRGBA? to)
+            {
+                if (to.HasValue)
+                {
+                    colour = to.Value;
+                }
+                Fade(1f, seconds);
+            }
+
+            public void End(double seconds, ColourRGBA? to)
+            {
+                if (to.HasValue)
+                {
+                    colour = to.Value;
+                }
+                Fade(0f, seconds);
+            }
+
+            private void Fade(float to, double seconds)
+            {
+                target = to;
+                if (seconds <= 0d)
+                {
+                    level = to;
+                    rate = 0f;
+                    return;
+                }
+                rate = (float)(1d / seconds);
+                owner.Invalidate();
+            }
+
+            public void Update(float seconds)
+            {
+                if (level < target)
+                {
+                    level = Math.Min(target, level + rate * seconds);
+                }
+                else if (level > target)
+                {
+                    level = Math.Max(target, level - rate * seconds);
+                }
+            }
+
+            /// <summary>
+            /// Draws the overlay at its current level.
+            /// </summary>
+            public void i()
+            {
+                if (level <= 0f || owner.GraphicsDevice == null)
+                {
+                    return;
+                }
+                if (batch == null || batch.GraphicsDevice != owner.GraphicsDevice)
+                {
+                    batch = new SpriteBatch(owner.GraphicsDevice);
+                    pixel = new Texture2D(owner.GraphicsDevice, 1, 1);
+                    pixel.SetData(new[] { Color.White });
+                }
+                Color tint = new Color(colour.R, colour.G, colour.B) * (colour.A * level);
+                batch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
+                batch.Draw(pixel, owner.GraphicsDevice.Viewport.Bounds, tint);
+                batch.End();
+            }
+        }
+
+        public sealed class DisplayOptions
+        {
+            public bool ShowOutlines;
+            public bool UseRenderTargets;
+            public bool ScaleToFit;
+            public bool FitToScreen;
+            public bool EnableEditing;
+            public bool FullScreen;
+        }
+
+        public sealed class DisplaySettings
+        {
+            public bool UseFocusBorder;
+            public bool ShowWindowBorder;
+            public bool KeyboardNavigation;
+            public bool Accessible;
+            public bool MaximiseDialogs;
+            public bool Option;
+            public bool IsDesktop = DeviceDetector.IsHybridDesktopOrOff();
+        }
+
+        public sealed class Preferences
+        {
+            public bool useTutorial;
+        }
+
+        public sealed class UserScale
+        {
+            public float Level = 1f;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,60 @@
+namespace Utilities
+{
+    /// <summary>
+    /// Keyboard keys, valued as Microsoft.Xna.Framework.Input.Keys so a key converts by a cast;
+    /// letters keep their values 65 to 90.
+    /// </summary>
+    public enum KeyCode
+    {
+        Back = 8,
+        MU = Back,
+        Tab = 9,
+        nn = Tab,
+        Enter = 13,
+        Return = Enter,
+        mJ = Enter,
+        Escape = 27,
+        mK = Escape,
+        Space = 32,
+        nM = Space,
+        PageUp = 33,
+        nc = PageUp,
+        PageDown = 34,
+        nC = PageDown,
+        End = 35,
+        mi = End,
+        Home = 36,
+        mz = Home,
+        Left = 37,
+        NG = Left,
+        Up = 38,
+        no = Up,
+        Right = 39,
+        ng = Right,
+        Down = 40,
+        mh = Down,
+        Delete = 46,
+        mg = Delete,
+        mB = 48,
+        mb = 49,
+        mC = 50,
+        mc = 51,
+        mD = 52,
+        md = 53,
+        mE = 54,
+        me = 55,
+        mF = 56,
+        mf = 57,
+        Mt = 66,
+        MY = 67,
+        ma = 68,
+        NS = 79,
+        nP = 86,
+        Reset = 96,
+        Centre = 101,
+        Increase = 107,
+        Decrease = 109,
+        Nw = 189,
+        Nx = 190
+    }
+}

@@ -1,0 +1,651 @@
+namespace Utilities
+{
+	using System;
+	using System.Collections.Generic;
+	using Engine;
+	using Microsoft.Xna.Framework;
+	using Microsoft.Xna.Framework.Graphics;
+
+	/// <summary>
+	/// The graphics state the engine draws with: one SpriteBatch (text and sprites, in window
+	/// pixels), one BasicEffect (textured and coloured triangles) with its world transform stack,
+	/// the camera, the lights, the blend, depth and clear settings. The batch is opened on demand
+	/// and closed before any triangles are drawn, so sprites and triangles keep their order.
+	/// Screen drawing uses the identity projection: x and y from -1 to 1, y up.
+	/// </summary>
+	public class RenderState
+	{
+		private struct SavedState
+		{
+			public Matrix World;
+			public BlendState Blend;
+			public bool DepthTest;
+			public bool Lighting;
+			public bool Camera;
+			public Viewport Viewport;
+		}
+
+		public readonly GraphicsDevice Device;
+		public readonly Metrics Metrics;
+		private readonly SpriteBatch batch;
+		private readonly Stack<Matrix> worldStack = new Stack<Matrix>();
+		private readonly Stack<SavedState> savedStates = new Stack<SavedState>();
+		private readonly Stack<int> drawDepths = new Stack<int>();
+		private bool batchActive;
+		private Matrix world = Matrix.Identity;
+		private bool cameraEnabled;
+		private bool depthTest;
+		private bool lighting;
+		private BlendState blend = BlendState.NonPremultiplied;
+		private Texture2D texture;
+		private ColourRGB clearColour = new ColourRGB(0f, 0f, 0f);
+
+		private Vector3 lookFrom = new Vector3(0f, -10f, 10f);
+		private Vector3 lookAt = Vector3.Zero;
+		private float fieldOfView = MathHelper.PiOver4;
+		private float aspect = 4f / 3f;
+		private float nearPlane = 0.1f;
+		private float farPlane = 200f;
+		private float zoom = 1f;
+		private Vector2 offset;
+
+		/// <summary>The textured, vertex-coloured effect triangles and fonts are drawn with.</summary>
+		public readonly BasicEffect lj;
+
+		public RenderState(GraphicsDevice device, Metrics metrics)
+		{
+			Device = device;
+			Metrics = metrics;
+			batch = new SpriteBatch(device);
+			lj = new BasicEffect(device) { VertexColorEnabled = true, TextureEnabled = false, LightingEnabled = false };
+		}
+
+		/// <summary>Window pixels per layout unit.</summary>
+		public Vector2 MP
+		{
+			get { return new Vector2(Metrics.ScaleX, Metrics.ScaleY); }
+		}
+
+		// Sprite batch
+
+		/// <summary>The sprite batch, opened if it is not open yet.</summary>
+		public SpriteBatch A()
+		{
+			if (!batchActive)
+			{
+				batch.Begin(SpriteSortMode.Deferred, blend, SamplerState.LinearClamp, DepthStencilState.None, RasterizerState.CullNone);
+				batchActive = true;
+			}
+			return batch;
+		}
+
+		/// <summary>Draws and closes the sprite batch if it is open.</summary>
+		public void Flush()
+		{
+			if (batchActive)
+			{
+				batch.End();
+				batchActive = false;
+			}
+		}
+
+		public bool IsDrawing()
+		{
+			return batchActive;
+		}
+
+		public void BeginBatch()
+		{
+			A();
+		}
+
+		public void EndBatch()
+		{
+			Flush();
+		}
+
+		/// <summary>Whether the sprite batch was open; it is flushed so the caller starts clean.</summary>
+		public bool q()
+		{
+			bool wasOpen = batchActive;
+			Flush();
+			return wasOpen;
+		}
+
+		/// <summary>Opens (true) or flushes (false) the sprite batch for a run of drawing.</summary>
+		public void b(bool begin)
+		{
+			if (begin)
+			{
+				drawDepths.Push(worldStack.Count);
+				A();
+			}
+			else
+			{
+				Flush();
+				int depth = drawDepths.Count > 0 ? drawDepths.Pop() : 0;
+				while (worldStack.Count > depth)
+				{
+					world = worldStack.Pop();
+				}
+			}
+		}
+
+		/// <summary>Flushes the sprite batch and drops the bound texture.</summary>
+		public void p()
+		{
+			Flush();
+			texture = null;
+		}
+
+		public void BeginDraw()
+		{
+			Flush();
+		}
+
+		public void EndDraw()
+		{
+			p();
+		}
+
+		// World transform
+
+		/// <summary>Pushes the world transform; true when it was pushed.</summary>
+		public bool f(bool push)
+		{
+			if (!push)
+			{
+				return false;
+			}
+			worldStack.Push(world);
+			return true;
+		}
+
+		public bool e(bool push)
+		{
+			return f(push);
+		}
+
+		public bool G(bool push)
+		{
+			return f(push);
+		}
+
+		public bool Q()
+		{
+			return f(true);
+		}
+
+		public void k()
+		{
+			f(true);
+		}
+
+		/// <summary>Pops the world transform pushed last.</summary>
+		public void aL()
+		{
+			Flush();
+			if (worldStack.Count > 0)
+			{
+				world = worldStack.Pop();
+			}
+		}
+
+		public void L()
+		{
+			aL();
+		}
+
+		public Matrix ag()
+		{
+			return world;
+		}
+
+		public Matrix aG()
+		{
+			return world;
+		}
+
+		public void B(ref Matrix m)
+		{
+			world = m;
+		}
+
+		public void SetWorldMatrix(ref Matrix m)
+		{
+			world = m;
+		}
+
+		public void A(Matrix m)
+		{
+			world = m;
+		}
+
+		public void ResetWorldMatrix()
+		{
+			world = Matrix.Identity;
+		}
+
+		/// <summary>Moves the world origin to the point.</summary>
+		public void B(float x, float y, float z)
+		{
+			world = Matrix.CreateTranslation(x, y, z);
+		}
+
+		public void B(Vector3 position)
+		{
+			world = Matrix.CreateTranslation(position);
+		}
+
+		/// <summary>Rotates by the angles (radians about x, y, z) about the world origin.</summary>
+		public void A(float x, float y, float z)
+		{
+			world = Matrix.CreateRotationX(x) * Matrix.CreateRotationY(y) * Matrix.CreateRotationZ(z);
+		}
+
+		/// <summary>Places the world origin at the position, rotated by the angles (radians).</summary>
+		public void A(Vector3 position, Vector3 angles)
+		{
+			world = Matrix.CreateRotationX(angles.X) * Matrix.CreateRotationY(angles.Y) * Matrix.CreateRotationZ(angles.Z) * Matrix.CreateTranslation(position);
+		}
+
+		// Whole-state save and restore
+
+		/// <summary>Saves the world transform, blend, depth, lighting, camera and viewport.</summary>
+		public bool j()
+		{
+			savedStates.Push(new SavedState { World = world, Blend = blend, DepthTest = depthTest, Lighting = lighting, Camera = cameraEnabled, Viewport = Device.Viewport });
+			return true;
+		}
+
+		public void i()
+		{
+			if (savedStates.Count == 0)
+			{
+				return;
+			}
+			Flush();
+			SavedState s = savedStates.Pop();
+			world = s.World;
+			blend = s.Blend;
+			depthTest = s.DepthTest;
+			lighting = s.Lighting;
+			cameraEnabled = s.Camera;
+			Device.Viewport = s.Viewport;
+		}
+
+		// Camera
+
+		/// <summary>Switches to the camera projection; true when it was off before.</summary>
+		public bool W()
+		{
+			bool wasOff = !cameraEnabled;
+			EnableCamera(true);
+			return wasOff;
+		}
+
+		/// <summary>Switches back to screen drawing.</summary>
+		public void u()
+		{
+			EnableCamera(false);
+		}
+
+		public void EnableCamera(bool enable)
+		{
+			Flush();
+			cameraEnabled = enable;
+		}
+
+		public void DisableCamera()
+		{
+			EnableCamera(false);
+		}
+
+		public bool IsCameraEnabled()
+		{
+			return cameraEnabled;
+		}
+
+		public bool IsPerspective()
+		{
+			return cameraEnabled;
+		}
+
+		public void E(in Vector3 from, in Vector3 to)
+		{
+			SetCamera(from, to);
+		}
+
+		public void SetCamera(Vector3 from, Vector3 to)
+		{
+			lookFrom = from;
+			lookAt = to;
+		}
+
+		/// <summary>Field of view in degrees.</summary>
+		public void A(float fieldOfViewDegrees, bool update)
+		{
+			fieldOfView = MathHelper.ToRadians(fieldOfViewDegrees);
+		}
+
+		public void B(float aspectRatio, bool update)
+		{
+			aspect = aspectRatio;
+		}
+
+		public void a(float aspectRatio, bool update)
+		{
+			aspect = aspectRatio;
+		}
+
+		public void A(float near, float far, bool update)
+		{
+			nearPlane = near;
+			farPlane = far;
+		}
+
+		/// <summary>The far clipping distance.</summary>
+		public float ak()
+		{
+			return farPlane;
+		}
+
+		public void SetZoom(float value, bool update)
+		{
+			zoom = value;
+		}
+
+		public float GetZoom()
+		{
+			return zoom;
+		}
+
+		public void SetOffset(float x, float y, bool update)
+		{
+			offset = new Vector2(x, y);
+		}
+
+		public Vector2 GetOffset()
+		{
+			return offset;
+		}
+
+		public void UpdateProjection()
+		{
+			Flush();
+		}
+
+		/// <summary>The projection in use: the camera's, or the identity for screen drawing.</summary>
+		public Matrix aE()
+		{
+			if (!cameraEnabled)
+			{
+				return Matrix.Identity;
+			}
+			return Matrix.CreatePerspectiveFieldOfView(fieldOfView / zoom, aspect, nearPlane, farPlane) * Matrix.CreateTranslation(offset.X, offset.Y, 0f);
+		}
+
+		/// <summary>The view in use: the camera's (z up), or the identity for screen drawing.</summary>
+		public Matrix aF()
+		{
+			return cameraEnabled ? Matrix.CreateLookAt(lookFrom, lookAt, Vector3.UnitZ) : Matrix.Identity;
+		}
+
+		/// <summary>Loads the world, view and projection into the effect.</summary>
+		public void E()
+		{
+			lj.World = world;
+			lj.View = aF();
+			lj.Projection = aE();
+		}
+
+		// Lighting
+
+		/// <summary>Ambient light level (0 to 1).</summary>
+		public void A(float ambient)
+		{
+			lj.AmbientLightColor = new Vector3(ambient);
+		}
+
+		/// <summary>Turns directional lighting on.</summary>
+		public void X()
+		{
+			lighting = true;
+			lj.DirectionalLight0.Enabled = true;
+		}
+
+		/// <summary>Turns point lighting on (approximated by the effect's second light).</summary>
+		public void x()
+		{
+			lighting = true;
+			lj.DirectionalLight1.Enabled = true;
+		}
+
+		/// <summary>Turns lighting off.</summary>
+		public void V()
+		{
+			lighting = false;
+		}
+
+		public void B(in ColourRGB colour)
+		{
+			lj.DirectionalLight0.DiffuseColor = new Vector3(colour.R, colour.G, colour.B);
+		}
+
+		/// <summary>The direction the main light shines from.</summary>
+		public void a(float x, float y, float z)
+		{
+			lj.DirectionalLight0.Direction = Vector3.Normalize(-new Vector3(x, y, z));
+		}
+
+		/// <summary>
+		/// A point light; BasicEffect has no point lights, so it lights from its position toward the
+		/// origin with its colours scaled by the intensity.
+		/// </summary>
+		public void A(int index, ColourRGB diffuse, ColourRGB specular, Vector3 position, float range, float intensity, float constant, float linear, float quadratic)
+		{
+			DirectionalLight light = index == 0 ? lj.DirectionalLight1 : lj.DirectionalLight2;
+			light.DiffuseColor = new Vector3(diffuse.R, diffuse.G, diffuse.B) * intensity;
+			light.SpecularColor = new Vector3(specular.R, specular.G, specular.B) * intensity;
+			light.Direction = position == Vector3.Zero ? -Vector3.UnitZ : Vector3.Normalize(-position);
+			light.Enabled = true;
+		}
+
+		// Device states
+
+		public bool M()
+		{
+			return depthTest;
+		}
+
+		public void C(bool enable)
+		{
+			Flush();
+			depthTest = enable;
+		}
+
+		public bool SetDepthBuffer(bool enable)
+		{
+			bool previous = depthTest;
+			C(enable);
+			return previous;
+		}
+
+		/// <summary>Sets depth testing and lighting for the next triangles; true when a device exists.</summary>
+		public bool A(bool depth, bool lit)
+		{
+			Flush();
+			depthTest = depth;
+			lighting = lit;
+			return Device != null && !Device.IsDisposed;
+		}
+
+		public bool SetStates(bool depth, bool lit)
+		{
+			return A(depth, lit);
+		}
+
+		public void B(bool lit)
+		{
+			lighting = lit;
+		}
+
+		public void F(bool depth)
+		{
+			C(depth);
+		}
+
+		/// <summary>True when the device can be drawn to.</summary>
+		public bool R()
+		{
+			return Device != null && !Device.IsDisposed;
+		}
+
+		public void SetBlendState(BlendState state)
+		{
+			Flush();
+			blend = state;
+		}
+
+		public BlendState CurrentBlend
+		{
+			get { return blend; }
+		}
+
+		public void A(Texture2D value)
+		{
+			texture = value;
+		}
+
+		// Screen
+
+		public void A(in ColourRGB colour)
+		{
+			clearColour = colour;
+		}
+
+		/// <summary>Clears the screen (colour and depth) to the clear colour.</summary>
+		public void G()
+		{
+			Flush();
+			Device.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, new Color(clearColour.R, clearColour.G, clearColour.B), 1f, 0);
+		}
+
+		/// <summary>Clears the screen to black, for frames with nothing to draw.</summary>
+		public void H()
+		{
+			Flush();
+			Device.Clear(Color.Black);
+		}
+
+		/// <summary>Clears the depth buffer only, so following triangles draw over earlier ones.</summary>
+		public void J()
+		{
+			Flush();
+			Device.Clear(ClearOptions.DepthBuffer, Color.Black, 1f, 0);
+		}
+
+		/// <summary>Gets ready for the 3D board: depth cleared, camera on.</summary>
+		public void ao()
+		{
+			J();
+			EnableCamera(true);
+		}
+
+		/// <summary>Ends the 3D board: everything drawn, back to screen drawing.</summary>
+		public void aS()
+		{
+			Flush();
+			EnableCamera(false);
+			ResetWorldMatrix();
+		}
+
+		/// <summary>A rectangle in layout units.</summary>
+		public Dimension d(int x, int y, int w, int h)
+		{
+			return new Dimension(x, y, w, h);
+		}
+
+		// Viewport
+
+		public Viewport GetViewport()
+		{
+			return Device.Viewport;
+		}
+
+		public void SetViewport(in Viewport viewport)
+		{
+			Flush();
+			Device.Viewport = viewport;
+		}
+
+		/// <summary>A viewport over the rectangle, in window pixels.</summary>
+		public void SetViewport(in Dimension area)
+		{
+			Flush();
+			Device.Viewport = new Viewport((int)area.X, (int)area.Y, Math.Max(1, (int)area.W), Math.Max(1, (int)area.H));
+		}
+
+		/// <summary>A viewport over the rectangle, in layout units.</summary>
+		public void SetScaledViewport(in Dimension area)
+		{
+			Dimension pixels = new Dimension(area.X * Metrics.ScaleX, area.Y * Metrics.ScaleY, area.W * Metrics.ScaleX, area.H * Metrics.ScaleY);
+			SetViewport(in pixels);
+		}
+
+		public void A(in Dimension area)
+		{
+			SetScaledViewport(in area);
+		}
+
+		public void B(in Dimension area)
+		{
+			SetScaledViewport(in area);
+		}
+
+		public void RestoreFullViewport()
+		{
+			Flush();
+			PresentationParameters pp = Device.PresentationParameters;
+			Device.Viewport = new Viewport(0, 0, pp.BackBufferWidth, pp.BackBufferHeight);
+		}
+
+		/// <summary>True when the viewport covers the whole back buffer.</summary>
+		public bool IsFullSize()
+		{
+			PresentationParameters pp = Device.PresentationParameters;
+			Viewport v = Device.Viewport;
+			return v.X == 0 && v.Y == 0 && v.Width == pp.BackBufferWidth && v.Height == pp.BackBufferHeight;
+		}
+
+		// Triangles
+
+		/// <summary>
+		/// Flushes the batch, sets the device states and the effect (world, view, projection,
+		/// texture, lighting) for drawing triangles, and returns the effect.
+		/// </summary>
+		public BasicEffect BeginTriangles(Texture2D withTexture, bool screen)
+		{
+			Flush();
+			Device.BlendState = blend;
+			Device.DepthStencilState = depthTest && !screen ? DepthStencilState.Default : DepthStencilState.None;
+			Device.RasterizerState = RasterizerState.CullNone;
+			Device.SamplerStates[0] = SamplerState.LinearClamp;
+			lj.World = screen ? Matrix.Identity : world;
+			lj.View = screen ? Matrix.Identity : aF();
+			lj.Projection = screen ? Matrix.Identity : aE();
+			Texture2D useTexture = withTexture ?? texture;
+			lj.Texture = useTexture;
+			lj.TextureEnabled = useTexture != null;
+			lj.VertexColorEnabled = true;
+			lj.LightingEnabled = false;
+			return lj;
+		}
+
+		/// <summary>A point in layout units (0..640, 0..480, y down) in screen drawing space.</summary>
+		public static Vector3 ToScreen(float x, float y)
+		{
+			return new Vector3(x / Metrics.LayoutWidth * 2f - 1f, 1f - y / Metrics.LayoutHeight * 2f, 0f);
+		}
+	}
+}

@@ -1,0 +1,336 @@
+// Stands in for AppKit of the macOS host bindings (Xamarin.Mac / .NET for macOS), as the game
+// calls it (Hearts/Mac/Program.mac.cs, App/Widgets/bp.cs, App/Widgets/DialogWindow.Mac.cs,
+// App/Cameras/UpdateCheck.cs). No one sits at this host's dialogs: an alert writes its title and
+// text to stderr and answers with its first (default) button, an open panel answers "cancelled",
+// views only keep their values, and the workspace hands files and folders on to xdg-open.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using CoreAnimation;
+using CoreGraphics;
+using Foundation;
+
+namespace AppKit
+{
+	public class NSApplication : NSObject
+	{
+		private static readonly NSApplication sharedApplication = new NSApplication();
+
+		/// <summary>
+		/// Nothing to set up on this host.
+		/// </summary>
+		public static void Init()
+		{
+		}
+
+		public static NSApplication SharedApplication
+		{
+			get { return sharedApplication; }
+		}
+
+		/// <summary>
+		/// Nothing to bring to the front: dialogs are answered without a window.
+		/// </summary>
+		public void ActivateIgnoringOtherApps(bool flag)
+		{
+		}
+
+		/// <summary>
+		/// Nothing to end: a modal run here returns as soon as it is answered.
+		/// </summary>
+		public void AbortModal()
+		{
+		}
+	}
+
+	public enum NSAlertStyle
+	{
+		Warning = 0,
+		Informational = 1,
+		Critical = 2,
+	}
+
+	public enum NSTextAlignment
+	{
+		Left = 0,
+		Right = 1,
+		Center = 2,
+	}
+
+	public class NSWindow : NSObject
+	{
+		public string Title;
+
+		public bool ReleasedWhenClosed;
+	}
+
+	public class NSView : NSObject
+	{
+		private bool wantsLayer;
+		private readonly List<NSView> subviews = new List<NSView>();
+
+		public NSView()
+		{
+		}
+
+		public NSView(CGRect frameRect)
+		{
+			Frame = frameRect;
+		}
+
+		public CGRect Frame;
+
+		/// <summary>
+		/// The backing layer; there is one once WantsLayer is set.
+		/// </summary>
+		public CALayer Layer;
+
+		public bool WantsLayer
+		{
+			get { return wantsLayer; }
+			set
+			{
+				wantsLayer = value;
+				if (value && Layer == null)
+				{
+					Layer = new CALayer();
+				}
+			}
+		}
+
+		public void AddSubview(NSView aView)
+		{
+			subviews.Add(aView);
+		}
+	}
+
+	public class NSControl : NSView
+	{
+		public NSTextAlignment Alignment;
+	}
+
+	public class NSButton : NSControl
+	{
+		public string Title;
+
+		public event EventHandler Activated;
+
+		/// <summary>
+		/// What a click does: runs the Activated handlers.
+		/// </summary>
+		internal void Click()
+		{
+			Activated?.Invoke(this, EventArgs.Empty);
+		}
+	}
+
+	public class NSTextField : NSControl
+	{
+		public string StringValue;
+
+		public bool Editable;
+
+		public bool Selectable;
+
+		public bool Bezeled;
+
+		public bool DrawsBackground;
+	}
+
+	public class NSAlert : NSObject
+	{
+		/// <summary>
+		/// What RunModal returns for the first button (NSAlertFirstButtonReturn).
+		/// </summary>
+		private const int FirstButtonReturn = 1000;
+
+		private readonly List<NSButton> buttons = new List<NSButton>();
+
+		public string MessageText;
+
+		public string InformativeText;
+
+		public NSAlertStyle AlertStyle;
+
+		public NSView AccessoryView;
+
+		public NSWindow Window { get; } = new NSWindow();
+
+		public NSButton AddButton(string title)
+		{
+			var button = new NSButton { Title = title };
+			buttons.Add(button);
+			return button;
+		}
+
+		/// <summary>
+		/// Writes the alert to stderr and answers with the first button (as if it were clicked:
+		/// its Activated handlers run); an alert without buttons has macOS's "OK".
+		/// </summary>
+		public nint RunModal()
+		{
+			string answer = buttons.Count > 0 ? buttons[0].Title : "OK";
+			Console.Error.WriteLine("[NSAlert " + AlertStyle + "] " + MessageText);
+			if (!string.IsNullOrEmpty(InformativeText))
+			{
+				Console.Error.WriteLine(InformativeText);
+			}
+			Console.Error.WriteLine("[NSAlert] answered: " + answer);
+			if (buttons.Count > 0)
+			{
+				buttons[0].Click();
+			}
+			return FirstButtonReturn;
+		}
+	}
+
+	public class NSOpenPanel : NSWindow
+	{
+		/// <summary>
+		/// What RunModal returns when the user cancels (NSModalResponseCancel).
+		/// </summary>
+		private const int Cancel = 0;
+
+		public static NSOpenPanel OpenPanel
+		{
+			get { return new NSOpenPanel(); }
+		}
+
+		public string Directory;
+
+		public string Message;
+
+		public string Prompt;
+
+		public string[] AllowedFileTypes;
+
+		public bool CanChooseFiles;
+
+		public bool CanChooseDirectories;
+
+		public bool CanCreateDirectories;
+
+		public bool ResolvesAliases;
+
+		public bool AllowsMultipleSelection;
+
+		/// <summary>
+		/// The chosen items: none, as the panel is always cancelled.
+		/// </summary>
+		public NSUrl[] Urls
+		{
+			get { return Array.Empty<NSUrl>(); }
+		}
+
+		/// <summary>
+		/// No one can choose here: writes the request to stderr and answers "cancelled".
+		/// </summary>
+		public nint RunModal()
+		{
+			Console.Error.WriteLine("[NSOpenPanel] " + Prompt + (string.IsNullOrEmpty(Message) ? "" : ": " + Message) + " -> cancelled");
+			return Cancel;
+		}
+	}
+
+	public class NSDocumentController : NSObject
+	{
+		private static readonly NSDocumentController sharedDocumentController = new NSDocumentController();
+
+		private readonly List<NSUrl> recentDocuments = new List<NSUrl>();
+
+		public static NSDocumentController SharedDocumentController
+		{
+			get { return sharedDocumentController; }
+		}
+
+		/// <summary>
+		/// macOS's default length of the recent documents list.
+		/// </summary>
+		public nint MaximumRecentDocumentCount
+		{
+			get { return 10; }
+		}
+
+		/// <summary>
+		/// The recent documents of this run, newest first.
+		/// </summary>
+		public NSUrl[] RecentDocumentUrls
+		{
+			get
+			{
+				lock (recentDocuments)
+				{
+					return recentDocuments.ToArray();
+				}
+			}
+		}
+
+		public void NoteNewRecentDocumentURL(NSUrl url)
+		{
+			lock (recentDocuments)
+			{
+				recentDocuments.RemoveAll(u => u.Path == url.Path);
+				recentDocuments.Insert(0, url);
+				if (recentDocuments.Count > MaximumRecentDocumentCount)
+				{
+					recentDocuments.RemoveRange((int)MaximumRecentDocumentCount, recentDocuments.Count - (int)MaximumRecentDocumentCount);
+				}
+			}
+		}
+	}
+
+	public class NSWorkspace : NSObject
+	{
+		private static readonly NSWorkspace sharedWorkspace = new NSWorkspace();
+
+		public static NSWorkspace SharedWorkspace
+		{
+			get { return sharedWorkspace; }
+		}
+
+		/// <summary>
+		/// Shows the folders that hold the given files (Finder would select them there).
+		/// </summary>
+		public void ActivateFileViewer(NSUrl[] fileUrls)
+		{
+			var opened = new HashSet<string>();
+			foreach (NSUrl url in fileUrls)
+			{
+				string folder = Path.GetDirectoryName(url.Path) ?? url.Path;
+				if (opened.Add(folder))
+				{
+					Open(folder);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Opens the file with the desktop's default program; false when it does not exist or
+		/// could not be handed on.
+		/// </summary>
+		public bool OpenFile(string fullPath)
+		{
+			if (!File.Exists(fullPath) && !System.IO.Directory.Exists(fullPath))
+			{
+				return false;
+			}
+			try
+			{
+				Open(fullPath);
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+
+		private static void Open(string path)
+		{
+			var start = new ProcessStartInfo("xdg-open") { UseShellExecute = false };
+			start.ArgumentList.Add(path);
+			Process.Start(start)?.Dispose();
+		}
+	}
+}

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using App.Widgets;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Utilities;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    public class DisplayProfileTests
+    {
+        /// <summary>
+        /// MonoGame runs one Game per process here, so this is the only test that opens a window.
+        /// </summary>
+        private sealed class TinyProfile : DisplayProfile
+        {
+            public string Hooks = "";
+            public int Updates;
+            public int Draws;
+            public int? ExitCodeWhileRunning = -1;
+
+            public TinyProfile() : base(true, null, null, "HeartsTests", false, null, null)
+            {
+            }
+
+            protected override bool a() { Hooks += "a"; return true; }
+            protected override bool B() { Hooks += "B"; return true; }
+            protected override bool C() { Hooks += "C"; return true; }
+            protected override void b() { Hooks += "b"; }
+            protected override void c() { }
+            protected override void D() { }
+            protected override void E() { Draws++; }
+            protected override void e() { }
+            protected override void F() { }
+            protected override void f() { Hooks += "f"; }
+            protected override void A(bool doUpdateAppTime) { }
+            protected override bool A(in InputEvents.InputEvent ev) { return false; }
+            protected override App.Menus.StartupSettings GetStartupSettings() { return null; }
+
+            protected override bool d()
+            {
+                Updates++;
+                if (Updates == 10)
+                {
+                    ExitCodeWhileRunning = ExitCode;
+                }
+                if (Updates == 20)
+                {
+                    MacSystemServices.ExitWithCallback(this, 7, null);
+                }
+                return true;
+            }
+        }
+
+        private static List<InputEvents.InputEvent> Collect(InputEvents input, KeyboardState keys, MouseState mouse)
+        {
+            List<InputEvents.InputEvent> events = new List<InputEvents.InputEvent>();
+            input.Collect(keys, mouse, new Point(800, 600), events);
+            return events;
+        }
+
+        private static MouseState Mouse(int x, int y, bool left)
+        {
+            return new MouseState(x, y, 0, left ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+        }
+
+        [Fact]
+        public void FrameLoopRunsTheHooksUntilExitWithCallbackSetsTheExitCode()
+        {
+            DisplayProfile.ExitCode = null;
+            TinyProfile profile = new TinyProfile();
+            profile.Run();
+            Assert.Equal("aBCb", profile.Hooks);
+            profile.Dispose();
+            Assert.Equal("aBCbf", profile.Hooks);
+            Assert.Equal(20, profile.Updates);
+            Assert.True(profile.Draws > 0);
+            Assert.Null(profile.ExitCodeWhileRunning);
+            Assert.Equal(7, DisplayProfile.ExitCode);
+        }
+
+        [Fact]
+        public void KeysBecomeDownThenUpEventsWithTheirKeyCodes()
+        {
+            InputEvents input = new InputEvents();
+            Collect(input, new KeyboardState(), Mouse(0, 0, false));
+
+            List<InputEvents.InputEvent> down = Collect(input, new KeyboardState(Keys.Enter, Keys.A), Mouse(0, 0, false));
+            Assert.Equal(2, down.Count);
+            Assert.All(down, ev => Assert.Equal(InputEvents.InputKind.BJv, ev.BJZ));
+            Assert.Contains(down, ev => ev.BjB == KeyCode.mJ);
+            Assert.Contains(down, ev => (int)ev.BjB == 65);
+
+            Assert.Empty(Collect(input, new KeyboardState(Keys.Enter, Keys.A), Mouse(0, 0, false)));
+
+            List<InputEvents.InputEvent> up = Collect(input, new KeyboardState(Keys.A), Mouse(0, 0, false));
+            Assert.Single(up);
+            Assert.Equal(InputEvents.InputKind.BJV, up[0].BJZ);
+            Assert.Equal(KeyCode.Enter, up[0].BjB);
+        }
+
+        [Fact]
+        public void MouseBecomesMoveAndButtonEventsInWindowFractions()
+        {
+            InputEvents input = new InputEvents();
+            List<InputEvents.InputEvent> first = Collect(input, new KeyboardState(), Mouse(400, 150, false));
+            Assert.Single(first);
+            Assert.Equal(InputEvents.InputKind.MouseMove, first[0].Kind);
+            Assert.Equal(new Vector2(0.5f, 0.25f), first[0].Position);
+
+            List<InputEvents.InputEvent> press = Collect(input, new KeyboardState(), Mouse(400, 150, true));
+            Assert.Single(press);
+            Assert.Equal(InputEvents.InputKind.BJU, press[0].BJZ);
+            Assert.Equal(0, press[0].BjA);
+            Assert.True(press[0].Bja);
+
+            List<InputEvents.InputEvent> release = Collect(input, new KeyboardState(), Mouse(800, 600, false));
+            Assert.Equal(2, release.Count);
+            Assert.Equal(new Vector2(1f, 1f), release[0].BJz);
+            Assert.Equal(InputEvents.InputKind.BJU, release[1].BJZ);
+            Assert.False(release[1].IsDown);
+        }
+
+        [Fact]
+        public void TypedCharactersFollowTheKeyEventsOnce()
+        {
+            InputEvents input = new InputEvents();
+            input.AddText('h');
+            input.AddText('i');
+            List<InputEvents.InputEvent> events = Collect(input, new KeyboardState(Keys.H), Mouse(0, 0, false));
+            Assert.Equal(new[] { InputEvents.InputKind.BJt, InputEvents.InputKind.BJv, InputEvents.InputKind.BJy, InputEvents.InputKind.BJy }, events.ConvertAll(ev => ev.BJZ));
+            Assert.Equal('h', events[2].BjC);
+            Assert.Equal('i', events[3].BjC);
+            Assert.Empty(Collect(input, new KeyboardState(Keys.H), Mouse(0, 0, false)));
+        }
+
+        [Fact]
+        public void WallClockTimerFiresFirstThenOncePerInterval()
+        {
+            DateTime start = new DateTime(2024, 1, 1, 12, 0, 0, DateTimeKind.Utc);
+            DateTime? timer = null;
+            Assert.True(DisplayProfile.A(start, ref timer, 5d));
+            Assert.False(DisplayProfile.A(start.AddSeconds(4.9), ref timer, 5d));
+            Assert.True(DisplayProfile.A(start.AddSeconds(5), ref timer, 5d));
+            Assert.Equal(start.AddSeconds(5), timer);
+            Assert.True(DisplayProfile.A(start, start));
+            Assert.False(DisplayProfile.A(start, start.AddSeconds(1)));
+            Assert.Equal(start.AddSeconds(1), DisplayProfile.A(start, 1d));
+        }
+    }
+}
