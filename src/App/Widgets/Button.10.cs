@@ -6,6 +6,8 @@ namespace App.Widgets
 {
     public partial class Button
     {
+        private bool shrinkToFit;
+
         /// <summary>
         /// Colour of the caption (and of the skin texture behind it).
         /// </summary>
@@ -214,6 +216,16 @@ namespace App.Widgets
             }
             WindowManager.DialogListItem metrics = this.GetMetrics();
             this.PrepareTextRenderer();
+            TextRenderer renderer = this.GetTextRenderer();
+            if (this.shrinkToFit && renderer != null)
+            {
+                float width = renderer.MeasureTextWidth(this.GetDisplayText(), true, true);
+                float room = this.Bounds.W - metrics.Bsd * 2f;
+                if (room > 0f && width > room)
+                {
+                    renderer.SetScale(this.TextScaleX * this.@as() * room / width, this.TextScaleY * this.aT() * room / width);
+                }
+            }
             this.Host.A(this.Layer, this.Alignment, metrics.Bsd, this.Bounds, null, this.Buffers[0], this.Controller == null || this.Controller.Yz, true, this.WrapText);
         }
 
@@ -221,7 +233,7 @@ namespace App.Widgets
         /// A tint (or, without one, the colour override alone) for skin elements; null lets the
         /// skin use its own state colour.
         /// </summary>
-        internal ColourRGBA? A(ColourRGBA? tint)
+        internal ColourRGBA? ApplyOverrideTo(ColourRGBA? tint)
         {
             ColourRGBA? colourOverride = this.GetColourOverride();
             if (!colourOverride.HasValue)
@@ -237,7 +249,7 @@ namespace App.Widgets
 
         private ColourRGBA? GetSkinTint()
         {
-            return this.A(this.HasTint ? this.Tint : (ColourRGBA?)null);
+            return this.ApplyOverrideTo(this.HasTint ? this.Tint : (ColourRGBA?)null);
         }
 
         internal void DrawBackground(Renderer.State state)
@@ -530,5 +542,113 @@ namespace App.Widgets
         internal float BP() => this.GetTextWidth();
         public void d(bool value) => this.SetDefault(value);
         public bool IsCancel() => this.IsCancelButton();
+
+        /// <summary>
+        /// A caption wider than the button (less its padding) is drawn scaled down to fit.
+        /// </summary>
+        public void SetShrinkToFit(bool value)
+        {
+            this.shrinkToFit = value;
+        }
+
+        /// <summary>
+        /// The alpha of the whole button, carried by the colour override so it reaches caption,
+        /// picture and skin elements alike.
+        /// </summary>
+        public void SetAlpha(float alpha)
+        {
+            ColourRGBA colour = this.OverlayColour ?? ColourRGBA.a(1f);
+            colour.A = alpha;
+            this.OverlayColour = colour;
+        }
+
+        public float GetAlpha()
+        {
+            return this.OverlayColour.HasValue ? this.OverlayColour.Value.A : 1f;
+        }
+
+        public ColourRGBA? GetTint()
+        {
+            if (this.HasTint)
+            {
+                return this.Tint;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The value index of a selecting control: the picked row of a list or drop-down, the
+        /// option of a strip, 1 or 0 for a check box.
+        /// </summary>
+        public int GetValueIndex()
+        {
+            switch (this.Kind)
+            {
+                case ButtonKind.Dash:
+                    return this.GetSelectedIndex2();
+                case ButtonKind.Slash:
+                    return this.GetSelectedIndex();
+                case ButtonKind.Plus:
+                    return this.GetChecked() ? 1 : 0;
+            }
+            return this.GetSelection();
+        }
+
+        public bool HasBorder()
+        {
+            if (!this.EnsureChoice())
+            {
+                return false;
+            }
+            return this.Choice.IsEnabled;
+        }
+
+        internal bool HasActionHandler()
+        {
+            return this.GridSource != null;
+        }
+
+        public void Invalidate()
+        {
+            this.Host.Invalidate();
+        }
+
+        /// <summary>
+        /// Clips drawing to an area; null goes back to the button's own extent.
+        /// </summary>
+        public void SetClip(Dimension? area)
+        {
+            if (!area.HasValue)
+            {
+                this.ApplyClip();
+                return;
+            }
+            this.Host.Canvas.SetClip(area.Value.X, area.Value.Y, area.Value.W, area.Value.H);
+        }
+
+        public void E(bool value) => this.SetShrinkToFit(value);
+        public void Enable(bool value) => this.SetShrinkToFit(value);
+        public void SetAutoFit(bool value) => this.SetShrinkToFit(value);
+        public void SetFitText(bool value) => this.SetShrinkToFit(value);
+        public void setAutoPad(bool value) => this.SetShrinkToFit(value);
+        public void SetEmphasis(bool value) => this.SetShrinkToFit(value);
+        public void n(float alpha) => this.SetAlpha(alpha);
+        public float Bg() => this.GetAlpha();
+        public void m(float scale) => this.SetTextScale(scale);
+        public void N(float scale) => this.SetTextScale(scale);
+        public void SetFontScale(float scale) => this.SetTextScale(scale);
+        public ColourRGBA? BK() => this.GetTint();
+        public int by() => this.GetValueIndex();
+        public void A(ColourRGBA? colour) => this.SetTextColour(in colour);
+        public bool aX() => this.IsCancelButton();
+        public bool ConfirmClickIfEnabled() => this.IsCancelButton();
+        public bool av() => this.IsCloseButton();
+        public bool ax() => this.IsConfirmButton();
+        public bool ConfirmArrowClickIfEnabled() => this.IsConfirmButton();
+        public void SetSquare(bool value) => this.SetDefault(value);
+        public void SetRound(bool value) => this.SetDefault(value);
+        public void SetPinned(bool value) => this.SetDefault(value);
+        public void SetValueUpdate(bool value) => this.SetDefault(value);
+        public bool SetActionHandler(ActionHandler handler, int first, int second, bool checkController) => this.SetGridSource(handler, first, second, checkController);
     }
 }

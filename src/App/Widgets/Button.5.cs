@@ -1514,5 +1514,8 @@ namespace App.Widgets
         private bool ScrollListAxis( float value ) => HandleAxisInput( value );
         private bool HandleListKey( KeyCode key ) => HandleKeyPress( key );
         private bool HandleListInput( WindowManager.GamepadInput input ) => HandleNavigation( input );
+        public void SetRenderHandler( RenderHandler handler, object tag ) => SetSelectionHandler( handler, tag );
+        public void a<T>( T value, ButtonCallback callback ) => SetEntryValue( value, callback );
+        public int bx() => GetEntryCount();
     }
 }
