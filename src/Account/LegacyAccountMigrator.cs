@@ -117,7 +117,7 @@ namespace Account
 
 			public bool ReadRecord(byte[] data)
 			{
-				global::App.Core.BinaryData.BinaryRecordReader reader = new global::App.Core.BinaryData.BinaryRecordReader(data);
+				global::App.Core.ByteArrays.BinaryRecordReader reader = new global::App.Core.ByteArrays.BinaryRecordReader(data);
 				try
 				{
 
@@ -170,7 +170,7 @@ namespace Account
 
 			public bool ReadExtras(byte[] data)
 			{
-				global::App.Core.BinaryData.BinaryRecordReader reader = new global::App.Core.BinaryData.BinaryRecordReader(data);
+				global::App.Core.ByteArrays.BinaryRecordReader reader = new global::App.Core.ByteArrays.BinaryRecordReader(data);
 				try
 				{
 

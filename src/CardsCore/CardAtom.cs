@@ -20,6 +20,11 @@ namespace CardsCore
 		public Cards.Rank Rank;
 
 
+		private CardAtom()
+		{
+		}
+
+
 		public CardAtom(Cards.Suit suit, Cards.Rank rank)
 		{
 			Suit = suit;

@@ -28,6 +28,10 @@ namespace CardsCore
         /// <summary>
         /// Cards is always a fresh empty list, so a new group is empty but never null.
         /// </summary>
+        private CardAtomGroup() : this((string)null)
+        {
+        }
+
         public CardAtomGroup(string n = null)
         {
             Name = n;
@@ -137,11 +141,12 @@ namespace CardsCore
         }
 
         /// <summary>
-        /// Whether the group is empty or has no list.
+        /// Whether the group has a list with cards in it (every caller reads it so, e.g. it is
+        /// checked before Cards[0] is read).
         /// </summary>
         public bool IsEmptyOrNull()
         {
-            return ListUtil.IsEmptyOrNull(Cards);
+            return ListUtil.HasAny(Cards);
         }
 
         [Obfuscation]

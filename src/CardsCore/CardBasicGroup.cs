@@ -23,7 +23,7 @@ namespace CardsCore
         [Newtonsoft.Json.JsonIgnore]
         public int NumCards;
 
-        [ProtoBuf.ProtoMember(2)]
+        [ProtoBuf.ProtoMember(2, OverwriteList = true)]
         [System.Reflection.Obfuscation]
         [System.Diagnostics.DebuggerHidden]
         public byte[] CardsAsBinaryArray

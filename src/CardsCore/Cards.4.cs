@@ -1296,6 +1296,10 @@ namespace CardsCore
 			return false;
 		}
 
+		public bool IsPackInstalled() => IsDlcAvailable();
+
+		public bool IsPackOwned() => IsDlcActivated();
+
 		internal bool HasDlcJustBeenPurchased()
 		{
 			if (cardEntry == null)

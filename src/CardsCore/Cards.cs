@@ -7,6 +7,7 @@ using System.Reflection;
 using Utilities;
 using Engine;
 using App.Widgets;
+using Texture = App.Widgets.Texture;
 using Newtonsoft.Json;
 #endregion
 

@@ -202,6 +202,11 @@ public static class ColourRGBAExtensions
 		c = value;
 	}
 
+	public static void A(this ref ColourRGBA c, in ColourRGB rgb)
+	{
+		c = new ColourRGBA(rgb, 1f);
+	}
+
 	public static void A(this ref ColourRGBA c, in ColourRGB rgb, float alpha)
 	{
 		c = new ColourRGBA(rgb, alpha);

@@ -173,6 +173,8 @@ namespace Game
 			var result = awards.d();
 			return result;
 		}
+
+		public bool b() => FinishAwards();
 		
 		/// <summary>
 		/// Loads the user's awards file in the background.

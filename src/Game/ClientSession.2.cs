@@ -384,7 +384,7 @@ namespace Game
                             log.C($"Sending ping to player {i}.");
                         }
 
-                        session.SendTypedToPlayer(i, MessageType.Ping, new PingMessage { TargetPlayer = i }, (NetworkMessages.CompressionMethod)3);
+                        session.SendTypedToPlayer(i, MessageType.PingC, new PingMessage { TargetPlayer = i }, (NetworkMessages.CompressionMethod)3);
                     }
                     else
                     {
@@ -809,6 +809,8 @@ namespace Game
 
                 session?.A(peer, address, data);
             }
+
+            public bool B() => IsRunning();
         }
 
         public enum ConnectionState : int
@@ -891,41 +893,41 @@ namespace Game
         public enum MessageType : byte
         {
             None = 0,
-            Code100 = 100,
+            InitialMessage = 100,
             Code101 = 101,
-            Code102 = 102,
-            Code103 = 103,
-            Code104 = 104,
-            Code105 = 105,
-            Code106 = 106,
-            Code107 = 107,
-            Code108 = 108,
-            Code109 = 109,
-            Code110 = 110,
-            Code111 = 111,
-            Code112 = 112,
-            Code113 = 113,
-            Code114 = 114,
-            Code115 = 115,
-            Code116 = 116,
-            Code117 = 117,
-            Code118 = 118,
+            PlayerDataC = 102,
+            PlayerSettingsS = 103,
+            PlayerSettingsC = 104,
+            WantPlayerSettingsC = 105,
+            PlayerPreferencesS = 106,
+            PlayerPreferencesC = 107,
+            WantPlayerPreferencesC = 108,
+            PlayerExtraDataS = 109,
+            ChatMessage = 110,
+            WantPlayerExtraDataC = 111,
+            PlayerInMenusS = 112,
+            PlayerInMenusC = 113,
+            WantPlayerInMenusC = 114,
+            StartGame = 115,
+            StartButtonC = 116,
+            StartButtonS = 117,
+            WantStartButtonC = 118,
             Code119 = 119,
-            Code120 = 120,
+            ServerVersion = 120,
             Code121 = 121,
-            Code122 = 122,
+            PingS = 122,
             Code123 = 123,
-            Code130 = 130,
-            Code140 = 140,
-            Code141 = 141,
-            Code142 = 142,
-            Code143 = 143,
-            Code144 = 144,
-            Code145 = 145,
-            Code146 = 146,
-            Code147 = 147,
-            Code148 = 148,
-            Code149 = 149,
+            PlayerConnected = 130,
+            ResumeSavedGameTurn = 140,
+            WantLastPlayerFileData = 141,
+            ResumeSavedGameGame = 142,
+            ResumeSavedGameReady = 143,
+            ResumeSavedGameCancelled = 144,
+            GameEatenAnother = 145,
+            PlayerHasQuit = 146,
+            NotInGame = 147,
+            GameEaten = 148,
+            GameMessage = 149,
             Code150 = 150,
             Code151 = 151,
             Code152 = 152,
@@ -935,14 +937,14 @@ namespace Game
             Code156 = 156,
             Code157 = 157,
             Code158 = 158,
-            Ping = 159,
-            Code160 = 160,
-            Code161 = 161,
+            PingC = 159,
+            PlayerRankingChanged = 160,
+            GameSuspended = 161,
             Code162 = 162,
             Code163 = 163,
             Code164 = 164,
             Code165 = 165,
-            Code166 = 166,
+            PlayerLeftGame = 166,
             Code170 = 170,
             Code171 = 171,
         }
@@ -958,6 +960,7 @@ namespace Game
             ReconnectFailed = 6,
             LocalQuit = 7,
             ServerClosed = 8,
+            Left = Kicked,
         }
 
         public enum RoomStatus : int
@@ -988,7 +991,7 @@ namespace Game
             Command0 = 0,
             Command1 = 1,
             Command2 = 2,
-            Command3 = 3,
+            ReceivedGame = 3,
             Command4 = 4,
             Command5 = 5,
             Command6 = 6,

@@ -1,6 +1,7 @@
 using System;
 using App.Widgets;
 using Utilities;
+using NetworkPacket = Game.NetworkMessages.NetworkPacket;
 
 namespace Game
 {

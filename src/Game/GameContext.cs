@@ -602,7 +602,7 @@ namespace Game
                     return Serializer.Deserialize<HeartsSavedGame>(stream);
                 }
             }
-            catch (ProtoException e)
+            catch (Exception e)
             {
                 Log2.LogException(e, null);
                 return null;

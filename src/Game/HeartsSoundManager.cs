@@ -18,7 +18,6 @@ namespace Game
 		/// Hearts effects.
 		/// </summary>
 		public const int FirstGameSound = 15;
-		public const int BrokenId = 15;
 		public const int MoonId = 18;
 
 		private static readonly string[] SoundPaths =

@@ -19,6 +19,9 @@ namespace Game {
             CompressedEncrypted = 4,
             Default = Encrypted,
             Auto = Encrypted,
+            Standard = Encrypted,
+            Unreliable = None,
+            ReliableOrdered = None,
         }
 
         public enum UserRole : byte {
@@ -90,6 +93,7 @@ namespace Game {
             UnusedGameType6 = 9,
             Private = 10,
             Local = 11,
+            Normal = NormalGameOld,
         }
 
         /// <summary>
@@ -110,7 +114,20 @@ namespace Game {
             LobbyConnectionLost = 10,
             NetworkControlExit = 11,
             MpSystemExit = 12,
+            DuplicateGame = 13,
+            ContactUnknown = 14,
+            GamePlayExit = 15,
+            NewGameStartFailed = 16,
+            Client = 17,
             Testing = 99,
+            LoginFailed = LobbyLoginFailed,
+            NewGame = LobbyStartGame,
+            PreGame = PreGameDisconnectedFromGame,
+            LeftGame = PreGameLocalPlayerQuitGame,
+            LoggedOutByServer = LogoutFromServer,
+            NoServerMessages = LobbyConnectionLost,
+            ThreadShutdown = NetworkControlExit,
+            MainExit = MpSystemExit,
         }
 
         /// <summary>
@@ -1666,6 +1683,7 @@ namespace Game {
             Id127 = 127,
 
             Id126Alias = Id126,
+            SetPlayerFlags = Id100,
         }
 
         /// <summary>

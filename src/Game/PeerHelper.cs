@@ -304,6 +304,11 @@ namespace Game
             /// Construct an Add class from an EndPoint item.
             /// </summary>
             /// <param name="endPoint">The EndPoint item.</param>
+            public PeerAddress(PeerHelper.PeerAddress other, bool inPrint = true) {
+                this.Ip = other?.Ip;
+                this.Port = other?.Port ?? 0;
+            }
+
             public PeerAddress(IPEndPoint endPoint) {
                 this.SetFromEndPoint(endPoint);
             }

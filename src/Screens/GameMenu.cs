@@ -99,6 +99,7 @@ internal void ResetGameState() {
 	Context.GetLayoutManager().Reset();
 }
 internal Tournament i() => GetTournament();
+internal void A(bool update) => FindWindow(update);
 internal Tournament GetTournament() {
 	return Context.GetSavedGameStore();
 }

@@ -72,6 +72,8 @@ public class MainMenu : ButtonScreenBase {
 		}
 	}
 
+	internal void f() => Initialize();
+
 	internal new void Initialize() {
 		Context.GetStateMachine().GetReplayPlayer().Play(ResourcePaths.TutorialReplayPath);
 	}

@@ -534,7 +534,7 @@ namespace Screens
 			// Support for Multi-ad images (iOS)
 			if (swipeHintStage > 0)
 			{
-				TextRenderer	_sf			= window.Fonts ().Get ("Main", true);
+				TextRenderer	_sf			= window.Fonts.Get ("Main", true);
 				if (_sf == null)				{ swipeHintStage = -1; return; }
 				// Swipe hint timeline: wait 0.5 s, fade in at 2 per second for at most 1 s, hold
 				// 1.5 s, then fade out. Stage 0 ends the hint for good.

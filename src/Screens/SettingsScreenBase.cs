@@ -86,7 +86,7 @@ namespace Screens
 			private readonly GraphicsDeviceManager manager;
 			public readonly WindowOptions Options;
 
-			public GraphicsSettings(Game game)
+			public GraphicsSettings(Microsoft.Xna.Framework.Game game)
 			{
 				manager = game?.Services.GetService(typeof(IGraphicsDeviceManager)) as GraphicsDeviceManager;
 				Options = manager != null ? new WindowOptions(manager) : null;

@@ -1,5 +1,6 @@
 using App.Menus;
 using App.Widgets;
+using Utilities;
 
 namespace Screens
 {

@@ -66,7 +66,7 @@ namespace Utilities
 
         public delegate void cig();
 
-        public delegate void CreateHandler();
+        public delegate bool CreateHandler();
 
         public delegate void ResetHandler();
 
@@ -74,7 +74,7 @@ namespace Utilities
 
         public delegate void DrawHandler();
 
-        private static readonly double IdleFrameSeconds = 1.0 / 15.0;
+        private const double IdleFrameSeconds = 1.0 / 15.0;
 
         /// <summary>
         /// Set by MacSystemServices.ExitWithCallback; null when the window was simply closed.
@@ -100,6 +100,7 @@ namespace Utilities
         private cig updateHandlers;
         private Layout layout;
         private cio orientation;
+        private bool loaded;
         private bool started;
         private bool finished;
         private bool idle;
@@ -139,7 +140,10 @@ namespace Utilities
         /// </summary>
         public DimOverlay OO;
 
-        public Screens.LogStore LogBuffer;
+        /// <summary>
+        /// The latest lines of the program's loggers, for the log panel.
+        /// </summary>
+        public readonly Screens.LogStore LogBuffer = new Screens.LogStore(5000);
 
         public readonly DisplayOptions Options = new DisplayOptions();
 
@@ -163,9 +167,9 @@ namespace Utilities
             screenView = new ScreenView(this);
             scaleView = new ScaleView(this);
 
+            Oi = new global::Utilities.Metrics(this);
             Content.RootDirectory = contentRoot ?? ".";
             Window.Title = name ?? string.Empty;
-            Window.AllowUserResizing = true;
             Window.ClientSizeChanged += OnClientSizeChanged;
             Window.TextInput += OnTextInput;
 
@@ -194,7 +198,6 @@ namespace Utilities
             activeFrameTime = TargetElapsedTime;
             layout = DeviceDetector.IsHybridDesktopOrOff() ? Layout.Desktop : Layout.TabletLandscape;
             OZ = SystemPaths.GetAppDataSubPath(name, "Logs", true);
-            Oi = new global::Utilities.Metrics(this);
         }
 
         #region Hooks of the program
@@ -241,6 +244,7 @@ namespace Utilities
 
         protected override void LoadContent()
         {
+            loaded = true;
             if (!a())
             {
                 Log2.LogStep("Could not create the game.");
@@ -271,8 +275,9 @@ namespace Utilities
                 return;
             }
 
-            Op = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            oj += Op;
+            double elapsed = gameTime.ElapsedGameTime.TotalSeconds;
+            Op = (float)elapsed;
+            oj += elapsed;
             OO.Update(Op);
 
             events.Clear();
@@ -312,9 +317,10 @@ namespace Utilities
 
         protected override void UnloadContent()
         {
-            if (started)
+            started = false;
+            if (loaded)
             {
-                started = false;
+                loaded = false;
                 b();
             }
             base.UnloadContent();
@@ -1094,10 +1100,11 @@ namespace Utilities
         }
 
         /// <summary>
-        /// Called with every logger the program creates.
+        /// Called with every logger the program creates: its lines also go to LogBuffer.
         /// </summary>
         public void Log(Logger2 logger)
         {
+            logger.AddListener(entry => LogBuffer.Add(entry.ToString()));
         }
 
         public void GetStartupSettings(Logger2 logger)
@@ -1106,7 +1113,8 @@ namespace Utilities
         }
 
         /// <summary>
-        /// Shows a one-line message banner for a second.
+        /// Shows a one-line message banner at once, drawing a frame for it so it is seen during the
+        /// blocking work that follows, and drops it a second later.
         /// </summary>
         public void A(string text, TextBanner.Anchor anchor, float scale)
         {
@@ -1116,6 +1124,7 @@ namespace Utilities
             }
             banner = new TextBanner(this, Oh, text, null, anchor, scale);
             banner.Show();
+            Y();
             banner.DisposeAfter(1d);
         }
 

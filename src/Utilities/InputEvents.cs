@@ -1,6 +1,7 @@
 namespace Utilities
 {
     using System.Collections.Generic;
+    using System.Diagnostics.CodeAnalysis;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Input;
 
@@ -39,7 +40,8 @@ namespace Utilities
 
             public InputKind Kind { get { return BJZ; } }
 
-            public Vector2 Position { get { return BJz; } }
+            [UnscopedRef]
+            public readonly ref readonly Vector2 Position => ref BJz;
 
             public sbyte ButtonId { get { return BjA; } }
 

@@ -142,15 +142,43 @@ namespace Utilities
 			return Vector3.Lerp(from, to, t);
 		}
 
+		public static Dimension Lerp(in Dimension from, in Dimension to, float t)
+		{
+			return A(from, to, t);
+		}
+
 		public static ColourRGBA Lerp(in ColourRGBA from, in ColourRGBA to, float t)
 		{
 			return A(from, to, t);
 		}
 
 		/// <summary>Rounds half away from zero.</summary>
-		public static float Round(float x)
+		public static int Round(float x)
 		{
-			return (float)Math.Round(x, MidpointRounding.AwayFromZero);
+			return (int)Math.Round(x, MidpointRounding.AwayFromZero);
+		}
+
+		public static double Round(double x)
+		{
+			return Math.Round(x, MidpointRounding.AwayFromZero);
+		}
+
+		/// <summary>True when the point lies inside the rectangle (edges included).</summary>
+		public static bool A(float x, float y, in Dimension area)
+		{
+			return x >= area.X && y >= area.Y && x <= area.X + area.W && y <= area.Y + area.H;
+		}
+
+		/// <summary>The rectangle part way (t, 0 to 1) from one to the other.</summary>
+		public static Dimension A(in Dimension from, in Dimension to, float t)
+		{
+			return new Dimension(Lerp(from.X, to.X, t), Lerp(from.Y, to.Y, t), Lerp(from.W, to.W, t), Lerp(from.H, to.H, t));
+		}
+
+		/// <summary>The distance between two points.</summary>
+		public static float A(in Vector2 p, in Vector2 q)
+		{
+			return Vector2.Distance(p, q);
 		}
 
 		/// <summary>Rounds half away from zero to an int.</summary>

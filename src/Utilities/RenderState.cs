@@ -39,6 +39,8 @@ namespace Utilities
 		private BlendState blend = BlendState.NonPremultiplied;
 		private Texture2D texture;
 		private ColourRGB clearColour = new ColourRGB(0f, 0f, 0f);
+		private bool smoothing = true;
+		private readonly Stack<Vector3[]> cameraStack = new Stack<Vector3[]>();
 
 		private Vector3 lookFrom = new Vector3(0f, -10f, 10f);
 		private Vector3 lookAt = Vector3.Zero;
@@ -73,7 +75,7 @@ namespace Utilities
 		{
 			if (!batchActive)
 			{
-				batch.Begin(SpriteSortMode.Deferred, blend, SamplerState.LinearClamp, DepthStencilState.None, RasterizerState.CullNone);
+				batch.Begin(SpriteSortMode.Deferred, blend, Sampler, DepthStencilState.None, RasterizerState.CullNone);
 				batchActive = true;
 			}
 			return batch;
@@ -92,6 +94,77 @@ namespace Utilities
 		public bool IsDrawing()
 		{
 			return batchActive;
+		}
+
+		public bool IsBatching()
+		{
+			return batchActive;
+		}
+
+		/// <summary>Opens the sprite batch; true when this call opened it.</summary>
+		public bool EnsureBegun()
+		{
+			bool wasOpen = batchActive;
+			A();
+			return !wasOpen;
+		}
+
+		public void Begin()
+		{
+			A();
+		}
+
+		public void End()
+		{
+			Flush();
+		}
+
+		/// <summary>Flushes the batch for drawing of another kind; true when it was open.</summary>
+		public bool Suspend(bool suspend)
+		{
+			return suspend && q();
+		}
+
+		public void SetSuspended(bool suspended)
+		{
+			if (suspended)
+			{
+				Flush();
+			}
+		}
+
+		public void Resume()
+		{
+			A();
+		}
+
+		/// <summary>Flushes the batch and opens it again, so the current blend applies.</summary>
+		public void Restart(bool keepBlend, bool keepDepth)
+		{
+			Flush();
+			A();
+		}
+
+		// Smoothing
+
+		private SamplerState Sampler
+		{
+			get { return smoothing ? SamplerState.LinearClamp : SamplerState.PointClamp; }
+		}
+
+		/// <summary>Turns texture smoothing off; true when it was on.</summary>
+		public bool Disable()
+		{
+			bool wasOn = smoothing;
+			Flush();
+			smoothing = false;
+			return wasOn;
+		}
+
+		public void Enable()
+		{
+			Flush();
+			smoothing = true;
 		}
 
 		public void BeginBatch()
@@ -276,18 +349,21 @@ namespace Utilities
 
 		// Camera
 
-		/// <summary>Switches to the camera projection; true when it was off before.</summary>
+		/// <summary>Closes the sprite batch for other drawing; true when it was open (u() opens it again).</summary>
 		public bool W()
 		{
-			bool wasOff = !cameraEnabled;
-			EnableCamera(true);
-			return wasOff;
+			return q();
 		}
 
-		/// <summary>Switches back to screen drawing.</summary>
 		public void u()
 		{
-			EnableCamera(false);
+			A();
+		}
+
+		/// <summary>Ends a run of drawing: the batch is flushed.</summary>
+		public void d()
+		{
+			Flush();
 		}
 
 		public void EnableCamera(bool enable)
@@ -365,9 +441,81 @@ namespace Utilities
 			offset = new Vector2(x, y);
 		}
 
-		public Vector2 GetOffset()
+		public void GetOffset(out float x, out float y)
 		{
-			return offset;
+			x = offset.X;
+			y = offset.Y;
+		}
+
+		/// <summary>Starts a frame of its own: the state is saved; true when it was saved.</summary>
+		public bool UpdateFrame(bool start)
+		{
+			return start && j();
+		}
+
+		public void FinishFrame()
+		{
+			i();
+		}
+
+		/// <summary>Draws the following into the layout rectangle (x, y, w, h) of the screen.</summary>
+		public void SetViewTransform(float x, float y, float z, float width, float height, float scale)
+		{
+			Dimension area = new Dimension(x, y, width * scale, height * scale);
+			SetScaledViewport(in area);
+		}
+
+		public void ClearScreenInstructions()
+		{
+			world = Matrix.Identity;
+		}
+
+		public void CustomTransform(float x, float y, float z)
+		{
+			world = Matrix.CreateTranslation(x, y, z);
+		}
+
+		/// <summary>
+		/// Saves the camera and moves it: from, up (unused, z is up) and the point looked at; a
+		/// missing value keeps the current one.
+		/// </summary>
+		public void SetScreenInstruction(Vector3? from, Vector3? up, Vector3? target = null)
+		{
+			cameraStack.Push(new[] { lookFrom, lookAt });
+			lookFrom = from ?? lookFrom;
+			lookAt = target ?? lookAt;
+		}
+
+		public void PopScreenInstruction()
+		{
+			if (cameraStack.Count > 0)
+			{
+				Vector3[] camera = cameraStack.Pop();
+				lookFrom = camera[0];
+				lookAt = camera[1];
+			}
+		}
+
+		/// <summary>
+		/// The point on the plane at height z that shows at the window position pos (pixels in
+		/// the viewport, the device's when none is given); false when the view ray runs parallel
+		/// to that plane.
+		/// </summary>
+		public bool ScreenSpaceToWorldSpace(in Viewport? viewportOrNull, in Vector2 pos, float z, ref Vector3 posOut)
+		{
+			Viewport viewport = viewportOrNull ?? Device.Viewport;
+			Matrix projection = aE();
+			Matrix view = aF();
+			Vector3 near = viewport.Unproject(new Vector3(pos.X, pos.Y, 0f), projection, view, Matrix.Identity);
+			Vector3 far = viewport.Unproject(new Vector3(pos.X, pos.Y, 1f), projection, view, Matrix.Identity);
+			Vector3 direction = far - near;
+			if (Math.Abs(direction.Z) < 1e-6f)
+			{
+				return false;
+			}
+			float t = (z - near.Z) / direction.Z;
+			posOut = near + direction * t;
+			return true;
 		}
 
 		public void UpdateProjection()
@@ -430,6 +578,12 @@ namespace Utilities
 		public void B(in ColourRGB colour)
 		{
 			lj.DirectionalLight0.DiffuseColor = new Vector3(colour.R, colour.G, colour.B);
+		}
+
+		/// <summary>The main light shines from the position toward the origin.</summary>
+		public void A(in Vector3 position)
+		{
+			a(position.X, position.Y, position.Z);
 		}
 
 		/// <summary>The direction the main light shines from.</summary>
@@ -501,6 +655,16 @@ namespace Utilities
 			return Device != null && !Device.IsDisposed;
 		}
 
+		public bool Loaded()
+		{
+			return R();
+		}
+
+		public bool GraphicsReady()
+		{
+			return R();
+		}
+
 		public void SetBlendState(BlendState state)
 		{
 			Flush();
@@ -560,10 +724,10 @@ namespace Utilities
 			ResetWorldMatrix();
 		}
 
-		/// <summary>A rectangle in layout units.</summary>
-		public Dimension d(int x, int y, int w, int h)
+		/// <summary>A whole-unit rectangle in layout units.</summary>
+		public IDimension d(float x, float y, float w, float h)
 		{
-			return new Dimension(x, y, w, h);
+			return new IDimension((int)x, (int)y, (int)w, (int)h);
 		}
 
 		// Viewport
@@ -603,6 +767,12 @@ namespace Utilities
 			SetScaledViewport(in area);
 		}
 
+		public void A(in IDimension area)
+		{
+			Dimension scaled = new Dimension(area.X, area.Y, area.W, area.H);
+			SetScaledViewport(in scaled);
+		}
+
 		public void RestoreFullViewport()
 		{
 			Flush();
@@ -630,7 +800,7 @@ namespace Utilities
 			Device.BlendState = blend;
 			Device.DepthStencilState = depthTest && !screen ? DepthStencilState.Default : DepthStencilState.None;
 			Device.RasterizerState = RasterizerState.CullNone;
-			Device.SamplerStates[0] = SamplerState.LinearClamp;
+			Device.SamplerStates[0] = Sampler;
 			lj.World = screen ? Matrix.Identity : world;
 			lj.View = screen ? Matrix.Identity : aF();
 			lj.Projection = screen ? Matrix.Identity : aE();

@@ -228,7 +228,11 @@ namespace Utilities
 				{
 				case TextRenderer.FontSourceType.Asset:
 					string path = FontPathResolver.B(this.Settings.Source, true);
-					this.Font = this.host.U().Load<SpriteFont>(path);
+					// Without a compiled font asset the font comes from a TrueType file.
+					if (System.IO.File.Exists(System.IO.Path.Combine(this.host.U().RootDirectory, path + ".xnb")))
+						this.Font = this.host.U().Load<SpriteFont>(path);
+					else
+						this.DynamicFont = DynamicFontFactory.dlq(this.Settings.FontSize, this.Settings.Source, this.Settings.FontName, null, this.Settings.Weight, this.Settings.Stroke, 0, 0, this.Settings.Blur);
 					break;
 
 				case TextRenderer.FontSourceType.Dynamic:

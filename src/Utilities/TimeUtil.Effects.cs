@@ -6,6 +6,21 @@ namespace Utilities
 	public static partial class TimeUtil
 	{
 		/// <summary>
+		/// True once the display's clock has reached nextTime, which then moves interval seconds
+		/// on; paces work that runs from the frame loop.
+		/// </summary>
+		public static bool A(DisplayProfile display, ref double nextTime, double interval)
+		{
+			double now = display.Time;
+			if (now < nextTime)
+			{
+				return false;
+			}
+			nextTime = now + interval;
+			return true;
+		}
+
+		/// <summary>
 		/// A level that rises at BHl per second to the peak BHL, holds for BHN seconds (when BHp),
 		/// then falls at BHM per second to 0 (when BHP); B() steps it by the frame time and is
 		/// true once it is done, A() starts the fall at once. BHQ is the current level.

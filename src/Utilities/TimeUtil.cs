@@ -258,6 +258,11 @@ namespace Utilities
 			return EmailPattern.IsMatch(text);
 		}
 
+		public static bool A(string text, int maxLength)
+		{
+			return IsValidEmail(text, maxLength);
+		}
+
 		public static bool IsEmailAddress(string text, int maxLength)
 		{
 			return IsValidEmail(text, maxLength);

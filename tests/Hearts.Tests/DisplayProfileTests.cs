@@ -78,6 +78,8 @@ namespace Hearts.Tests
             Assert.True(profile.Draws > 0);
             Assert.Null(profile.ExitCodeWhileRunning);
             Assert.Equal(7, DisplayProfile.ExitCode);
+            Assert.Equal(new Vector2(320f, 120f), profile.A(new Vector2(0.5f, 0.25f)));
+            Assert.Equal(new Vector2(0f, 0.5f), profile.B(new Vector2(0.5f, 0.25f)));
         }
 
         [Fact]
@@ -147,6 +149,15 @@ namespace Hearts.Tests
             Assert.True(DisplayProfile.A(start, start));
             Assert.False(DisplayProfile.A(start, start.AddSeconds(1)));
             Assert.Equal(start.AddSeconds(1), DisplayProfile.A(start, 1d));
+        }
+
+        [Fact]
+        public void HttpFailureComesBackAsAnUnsuccessfulResult()
+        {
+            Http.HttpResult result = TaskRunner.RunSync(() => Http.GetAsync("http://127.0.0.1:1/", 5d));
+            Assert.False(result.Success);
+            Assert.False(string.IsNullOrEmpty(result.Error));
+            Assert.Null(result.Text);
         }
     }
 }

@@ -175,6 +175,8 @@ namespace App.Boards
         /// Desktop and every other layout build the same buttons. The flag makes sure they are
         /// built only once.
         /// </summary>
+        public bool A(Window win) => CreateAceButtons(win);
+
         public bool ApplyLayout(DisplayProfile.Layout layout, Window win)
         {
             if (win == null)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using App.Widgets;
+using Utilities;
 
 namespace App.Boards
 {

@@ -933,8 +933,8 @@ namespace App.Boards
             window.ShowListDialog(Localization.Lookup("Users_SelectALanguage", "Select a language", false)?.Text,
                  null, Localization.LanguageCount(), -1,
                  widths[(int)Display.GetLayout(DisplayProfile.Layout.Unset)], k2,
-                 new WindowManager.DialogSelectHandler(OnLanguageSelected), true, i, selectedLanguage,
-                 new WindowManager.DialogAuxHandler(GetLanguageItemText),
+                 new WindowManager.DialogSelectHandler(GetLanguageItemText), true, i, selectedLanguage,
+                 new WindowManager.DialogAuxHandler(OnLanguageSelected),
                  null, new WindowManager.DialogCallback(OnLanguageDialogClosed));
             var j2 = window.GetDialogList();
             if (j2 == null)

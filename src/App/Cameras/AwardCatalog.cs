@@ -267,7 +267,7 @@ namespace App.Cameras
 
 		public bool A(float version, string file, bool log)
 		{
-			byte[] data = store?.ReadPayloadFile(file, 0);
+			byte[] data = store != null ? FileStore.LoadBytes(file) : null;
 			if (data == null)
 			{
 				if (log)

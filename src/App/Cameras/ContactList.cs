@@ -44,17 +44,19 @@ namespace App.Cameras
 			}
 		}
 
+		private readonly DisplayProfile profile;
 		private readonly EncryptedStore store;
 		private List<Contact> contacts = new List<Contact>();
 
 		public ContactList(DisplayProfile profile, EncryptedStore store)
 		{
+			this.profile = profile;
 			this.store = store;
 		}
 
-		public static string GetPath()
+		public string GetPath()
 		{
-			return Path.Combine(SystemPaths.GetAppDataPath("Hearts", true) ?? "", FileName);
+			return profile?.A("Users", FileName, true);
 		}
 
 		/// <summary>
@@ -63,7 +65,8 @@ namespace App.Cameras
 		public bool Load(bool replace, bool log, bool notify, Action<bool> loaded)
 		{
 			bool ok = false;
-			byte[] data = store?.ReadPayloadFile(GetPath(), 0);
+			string path = GetPath();
+			byte[] data = store != null && path != null ? FileStore.LoadBytes(path) : null;
 			if (data != null)
 			{
 				List<Contact> read = store.DeserializeJson<List<Contact>>(data, out ok);
@@ -85,7 +88,7 @@ namespace App.Cameras
 
 		public bool Save()
 		{
-			return store != null && store.SaveJsonFile(GetPath(), contacts);
+			return store != null && GetPath() != null && store.SaveJsonFile(GetPath(), contacts);
 		}
 
 		public int Count()

@@ -901,6 +901,28 @@ namespace App.Cameras
                 }
             }
 
+            /// <summary>
+            /// Same kind of game, user seat, rules, hands and players (the date is compared by the caller).
+            /// </summary>
+            public bool MatchesRecord(GameRecord g)
+            {
+                if (g == null)
+                {
+                    Log2.LogNoteD();
+                    return false;
+                }
+                if (GameMode != g.GameMode || UserPlayerIndex != g.UserPlayerIndex || Variant != g.Variant || !Rules.MatchesCells(in g.Rules))
+                    return false;
+                if (PlayerCount() != g.PlayerCount())
+                    return false;
+                for (int i = 0; i < PlayerCount(); i++)
+                {
+                    if (!Players[i].MatchesRecord(in g.Players[i]))
+                        return false;
+                }
+                return true;
+            }
+
             internal short LowestScore()
             {
                 if (ArrayUtil.A(Players, false))
@@ -1068,6 +1090,8 @@ namespace App.Cameras
             public byte Tally;
 
             internal bool? IsUser;
+
+            public byte bqI => Tally;
 
             /// <summary>
             /// All six serialized player fields must agree. IsUser is not compared.

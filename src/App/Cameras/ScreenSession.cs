@@ -25,7 +25,7 @@ namespace App.Cameras
 
 		public ScreenSession(ScreenHost host, LaunchManager launcher, ContactList contacts, EncryptedStore store) : base(host)
 		{
-			defaultContacts = contacts ?? new ContactList(null, store);
+			defaultContacts = contacts ?? new ContactList(host?.GetWindow()?.B(), store);
 		}
 
 		/// <summary>

@@ -28,6 +28,16 @@ namespace App.Core
 			return true;
 		}
 
+		public static bool IsAvailable()
+		{
+			return A();
+		}
+
+		public static bool SetText(string value)
+		{
+			return A(value);
+		}
+
 		public static bool HasText()
 		{
 			return !string.IsNullOrEmpty(text);

@@ -931,9 +931,8 @@ namespace App.Core
             {
                 // Sets library-wide member defaults on first use; they apply to every type the
                 // default model builds afterwards.
-                ProtoBuf.ProtoMemberAttribute.DefaultOptions =
-                 MemberSerializationOptions.Required | 
-                 MemberSerializationOptions.OverwriteList;
+                ProtoBuf.Meta.RuntimeTypeModel.Default.AfterApplyDefaultBehaviour += (sender, args) =>
+                 { foreach (ProtoBuf.Meta.ValueMember member in args.MetaType.GetFields ()) { member.IsRequired = true; member.OverwriteList = true; } };
                 
                 // MonoGame vectors carry no protobuf attributes, so their fields are listed by
                 // name; the order sets the field numbers 1, 2, 3, 4.
@@ -1542,7 +1541,7 @@ namespace App.Core
             {
                 // A type named "ByteArrays" gives false; any other name or an exception gives
                 // true.
-                if (StringUtil.A(typeof (at).Name, "ByteArrays"))
+                if (StringUtil.A(typeof (ByteArrays).Name, "ByteArrays"))
                 {
                     if (verbose) Log2.LogBanner("OBF");
                     byteArrayCheck = false;

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Text;
 using Utilities;
+using Ionic.Zlib;
 namespace App.Core
 {
 	public static class PayloadCodec
@@ -927,7 +928,7 @@ namespace App.Core
 				{
 					return PayloadCodec.ReadAllWithOffset(stream, i);
 				}
-				return ZlibBaseStream.UncompressBuffer(f, stream);
+				return PayloadCodec.ReadAllWithOffset(stream, 0);
 			}
 		}
 		private static byte[] ReadAllWithOffset(Stream f, int g)

@@ -47,9 +47,9 @@ namespace App.Core
 			return false;
 		}
 
-		public static string GetUsersFolder()
+		public string GetUsersFolder()
 		{
-			return SystemPaths.GetAppDataPath("Hearts", true);
+			return window?.B()?.a("Users", false);
 		}
 
 		/// <summary>

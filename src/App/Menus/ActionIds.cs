@@ -44,7 +44,7 @@ namespace App.Menus
 		private readonly ItemPurchaseScreen purchaseScreen;
 		private readonly CodeEntryScreen codeEntryScreen;
 		private readonly KeyHelpScreen keyHelpScreen;
-		private readonly LightsPanel lightsPanel;
+		private readonly global::Screens.LightsPanel lightsPanel;
 		private readonly StartupOptionsScreen startupScreen;
 		private readonly DisplayModeScreen displayModeScreen;
 		private readonly Eo cameraScreen;
@@ -54,8 +54,8 @@ namespace App.Menus
 			bool f10, bool f11, bool f12, bool f13,
 			Func<LaunchManager.Options> optionsGetter, EngineConstants.ConditionCallback isPlaying, EngineConstants.ApplyCallback applyHybrid, KeyHelpScreen.BackAction keysBack,
 			EngineConstants.ApplyCallback showMainMenu, RegionHandler regionHandler, Func<App.Cameras.CameraController2> cameraGetter, Action cameraReset,
-			Func<App.Cameras.CameraController2.CameraOptions> cameraOptionsGetter, LightsPanel.ChangedHandler lightsChanged, KeyHelpScreen.KeyBindingsProvider keyBindings,
-			LightsPanel.OptionsProvider lightsOptions, ItemPurchaseScreen.ItemGetter itemGetter, ItemPurchaseScreen.ItemActivator itemActivator)
+			Func<App.Cameras.CameraController2.CameraOptions> cameraOptionsGetter, global::Screens.LightsPanel.ChangedHandler lightsChanged, KeyHelpScreen.KeyBindingsProvider keyBindings,
+			global::Screens.LightsPanel.OptionsProvider lightsOptions, ItemPurchaseScreen.ItemGetter itemGetter, ItemPurchaseScreen.ItemActivator itemActivator)
 		{
 			this.profile = profile;
 			this.launcher = launcher;
@@ -79,7 +79,7 @@ namespace App.Menus
 			}
 			if (showLights)
 			{
-				lightsPanel = new LightsPanel(windows, screens, launcher, lightsOptions, lightsChanged, regionHandler, isPlaying, showMainMenu);
+				lightsPanel = new global::Screens.LightsPanel(windows, screens, launcher, lightsOptions, lightsChanged, regionHandler, isPlaying, showMainMenu);
 			}
 			if (showStartup)
 			{
@@ -124,7 +124,7 @@ namespace App.Menus
 			return cameraScreen;
 		}
 
-		public LightsPanel C(bool log)
+		public global::Screens.LightsPanel C(bool log)
 		{
 			if (log)
 			{
@@ -204,15 +204,17 @@ namespace App.Menus
 		}
 
 		/// <summary>
-		/// The options host: a window with one tab per registered page; the chosen page is bound
-		/// to the host and drawn below the tabs.
+		/// The options host: a tab bar with one tab per registered page and a back button; the
+		/// chosen page is bound to the host and its own windows are built below the tabs.
 		/// </summary>
 		public class OptionsScreen : Control
 		{
 			private readonly List<EngineConstants.PageDescriptor> pages = new List<EngineConstants.PageDescriptor>();
+			private readonly List<Button> tabs = new List<Button>();
+			private readonly List<WindowWorkspace> pageCollections = new List<WindowWorkspace>();
 			private readonly EngineConstants.ApplyCallback backAction;
 			private EngineConstants.PageDescriptor current;
-			private Button backgroundButton;
+			private Button backButton;
 
 			/// <summary>
 			/// Tab of the current page, first page-area button, and the options window.
@@ -238,8 +240,8 @@ namespace App.Menus
 			}
 
 			/// <summary>
-			/// Shows the page with this id; false when no such page is registered. The page left
-			/// is confirmed and closed first.
+			/// Shows the page with this id; false when no such page is registered or the page left
+			/// does not allow leaving. The page left is confirmed and closed first.
 			/// </summary>
 			public bool B(ScreenId id)
 			{
@@ -257,12 +259,62 @@ namespace App.Menus
 						return false;
 					}
 					current.CRk?.Invoke(false);
+					ClosePage();
 				}
 				current = page;
 				page.CRi?.Invoke(screen);
 				page.CRK?.Invoke();
+				OpenPage(page);
 				page.CRj?.Invoke();
+				CEq = tabs.Count == pages.Count ? tabs[pages.IndexOf(page)] : null;
 				return true;
+			}
+
+			/// <summary>
+			/// The page's control (the object its handlers belong to).
+			/// </summary>
+			private static Control GetPage(EngineConstants.PageDescriptor page)
+			{
+				return (page.CRI?.Target ?? page.CRi?.Target ?? page.CRj?.Target) as Control;
+			}
+
+			/// <summary>
+			/// Builds the page's windows while the options are on screen.
+			/// </summary>
+			private void OpenPage(EngineConstants.PageDescriptor page)
+			{
+				Control control = GetPage(page);
+				PopupCollectionManager collections = window?.N();
+				if (control == null || collections == null || CEQ == null)
+				{
+					return;
+				}
+				List<WindowWorkspace> before = new List<WindowWorkspace>(collections.collections);
+				control.OnHostReady(window);
+				pageCollections.AddRange(collections.collections.FindAll(c => !before.Contains(c)));
+				control.OnData(null);
+			}
+
+			private void ClosePage()
+			{
+				PopupCollectionManager collections = window?.N();
+				foreach (WindowWorkspace collection in pageCollections)
+				{
+					collections?.RemoveCollection(collection);
+				}
+				pageCollections.Clear();
+				CER = null;
+			}
+
+			/// <summary>
+			/// Lays the current page out again (after its controls moved).
+			/// </summary>
+			public void A(bool redraw)
+			{
+				if (redraw)
+				{
+					current?.CRj?.Invoke();
+				}
 			}
 
 			public ScreenId C()
@@ -271,11 +323,11 @@ namespace App.Menus
 			}
 
 			/// <summary>
-			/// The button the page draws its background under.
+			/// The current page's background button; the page's controls follow it.
 			/// </summary>
 			public void a(Button background)
 			{
-				backgroundButton = background;
+				CER = background;
 			}
 
 			/// <summary>
@@ -291,11 +343,6 @@ namespace App.Menus
 				B(pages[(i + 1) % pages.Count].CRg);
 			}
 
-			public string GetTitle()
-			{
-				return current?.CRh?.Get();
-			}
-
 			private EngineConstants.PageDescriptor Find(ScreenId id)
 			{
 				foreach (EngineConstants.PageDescriptor page in pages)
@@ -308,17 +355,55 @@ namespace App.Menus
 				return null;
 			}
 
+			/// <summary>
+			/// Builds the tab bar: one tab per page (its short title), then the back button.
+			/// </summary>
 			public override bool OnHostReady(WindowManager host)
 			{
-				return host != null;
+				if (host == null)
+				{
+					Log2.LogStep("No mwinp");
+					return false;
+				}
+				window = host;
+				WindowWorkspace collection = host.N()?.AddCollection("Options");
+				if (collection == null)
+				{
+					Log2.LogStep("Could not create collection 'Options'");
+					return false;
+				}
+				Window.WindowOptions options = new Window.WindowOptions
+				{
+					BWn = Window.WindowAnchor2.Standard,
+					BWP = 640f,
+					BWp = 24f,
+					BWQ = Window.WindowAnchor.BWG,
+					BWs = "MWIN_TEXBUT_NONE",
+					BWT = "MWIN_TEXBUT_NONE",
+					BWt = "MWIN_FONT_DEFAULT"
+				};
+				CEQ = collection.AddWindow("Tabs", in options);
+				if (CEQ == null)
+				{
+					return false;
+				}
+				tabs.Clear();
+				float width = 560f / System.Math.Max(1, pages.Count);
+				for (int i = 0; i < pages.Count; i++)
+				{
+					Button tab = CEQ.GetBuilder().AddButton("Tab" + i, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", pages[i].CRH?.Get() ?? "", i * width, 2f, width - 2f, 20f);
+					tabs.Add(tab);
+				}
+				backButton = CEQ.GetBuilder().AddButton("Back", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Back", 565f, 2f, 73f, 20f);
+				CEQ.A(this);
+				return true;
 			}
 
 			public override void OnLoad()
 			{
+				ClosePage();
 				current = null;
-				backgroundButton = null;
 				CEq = null;
-				CER = null;
 			}
 
 			/// <summary>
@@ -326,17 +411,20 @@ namespace App.Menus
 			/// </summary>
 			public override void OnData(object data)
 			{
-				if (data is ScreenId && B((ScreenId)data))
+				EngineConstants.PageDescriptor reopen = current;
+				if (data is ScreenId && Find((ScreenId)data) != null)
 				{
-					return;
+					reopen = Find((ScreenId)data);
 				}
-				if (current != null)
+				else if (reopen == null && pages.Count > 0)
 				{
-					B(current.CRg);
+					reopen = pages[0];
 				}
-				else if (pages.Count > 0)
+				ClosePage();
+				current = null;
+				if (reopen != null)
 				{
-					B(pages[0].CRg);
+					B(reopen.CRg);
 				}
 			}
 
@@ -350,18 +438,20 @@ namespace App.Menus
 			}
 
 			/// <summary>
-			/// Commands go to the current page; a command it leaves is the back request, which
-			/// closes the page and leaves the options.
+			/// A tab opens its page; the back button confirms and closes the page and leaves the
+			/// options; other commands go to the current page.
 			/// </summary>
 			public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot)
 			{
-				if (current?.CRI != null && current.CRI(button, snapshot))
+				int tab = button != null ? tabs.IndexOf(button) : -1;
+				if (tab >= 0 && tab < pages.Count)
 				{
+					B(pages[tab].CRg);
 					return true;
 				}
-				if (button != null && button == backgroundButton)
+				if (button == null || button != backButton)
 				{
-					return false;
+					return current?.CRI != null && current.CRI(button, snapshot);
 				}
 				bool allow = true;
 				current?.CRJ?.Invoke(true, out allow);
@@ -370,7 +460,9 @@ namespace App.Menus
 					return true;
 				}
 				current?.CRk?.Invoke(true);
-				return backAction != null && backAction();
+				ClosePage();
+				current = null;
+				return backAction == null || backAction();
 			}
 		}
 	}

@@ -68,7 +68,7 @@ namespace App.Menus
             Host = host;
             Handle = Context.GetProgram();
             ViewInfo = ((ScreenHost)Host).GetWindow();
-            Host.RequestRedraw().A(screenId);
+            Host.RequestRedraw().RegisterRequest(screenId);
             Initialize();
         }
 

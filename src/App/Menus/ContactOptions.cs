@@ -284,7 +284,7 @@ namespace App.Menus
 				return null;
 			}
 			Texture texture = new Texture(profile);
-			if (!texture.LoadFromFile(path))
+			if (!texture.LoadFromFile(path, true, Texture.RenderPass.Default))
 			{
 				if (log)
 				{

@@ -149,7 +149,7 @@ namespace App.Menus {
 		}
 
 		[DebuggerStepThrough]
-		public new GeneralOptionsPage GetCurrentScreen() {
+		public GeneralOptionsPage GetGeneralOptions() {
 			Log2.LogCondition(this.GeneralOptions != null, "");
 			return this.GeneralOptions;
 		}

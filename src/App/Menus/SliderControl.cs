@@ -685,6 +685,8 @@ namespace App.Menus
             return (float)GetDouble();
         }
 
+        public float k() => GetFloat();
+
         public sbyte GetSByte2()
         {
             if (Kind != ButtonKind.Colon)

@@ -58,9 +58,9 @@ namespace App.Menus
 			info = moduleInfo;
 		}
 
-		public static string GetSettingsPath()
+		public string GetSettingsPath()
 		{
-			return System.IO.Path.Combine(SystemPaths.GetAppDataPath("Hearts", true) ?? "", SettingsFileName);
+			return profile?.A("Settings", SettingsFileName, true);
 		}
 
 		/// <summary>
@@ -100,7 +100,8 @@ namespace App.Menus
 		/// </summary>
 		public bool Reload(bool log)
 		{
-			byte[] data = store?.ReadPayloadFile(GetSettingsPath(), 0);
+			string path = GetSettingsPath();
+			byte[] data = store != null && path != null ? FileStore.LoadBytes(path) : null;
 			if (data == null)
 			{
 				if (log)

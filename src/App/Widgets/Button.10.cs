@@ -233,7 +233,7 @@ namespace App.Widgets
         /// A tint (or, without one, the colour override alone) for skin elements; null lets the
         /// skin use its own state colour.
         /// </summary>
-        internal ColourRGBA? ApplyOverrideTo(ColourRGBA? tint)
+        internal ColourRGBA? A(ColourRGBA? tint)
         {
             ColourRGBA? colourOverride = this.GetColourOverride();
             if (!colourOverride.HasValue)
@@ -249,7 +249,7 @@ namespace App.Widgets
 
         private ColourRGBA? GetSkinTint()
         {
-            return this.ApplyOverrideTo(this.HasTint ? this.Tint : (ColourRGBA?)null);
+            return this.A(this.HasTint ? this.Tint : (ColourRGBA?)null);
         }
 
         internal void DrawBackground(Renderer.State state)
@@ -639,7 +639,6 @@ namespace App.Widgets
         public void SetFontScale(float scale) => this.SetTextScale(scale);
         public ColourRGBA? BK() => this.GetTint();
         public int by() => this.GetValueIndex();
-        public void A(ColourRGBA? colour) => this.SetTextColour(in colour);
         public bool aX() => this.IsCancelButton();
         public bool ConfirmClickIfEnabled() => this.IsCancelButton();
         public bool av() => this.IsCloseButton();
@@ -650,5 +649,15 @@ namespace App.Widgets
         public void SetPinned(bool value) => this.SetDefault(value);
         public void SetValueUpdate(bool value) => this.SetDefault(value);
         public bool SetActionHandler(ActionHandler handler, int first, int second, bool checkController) => this.SetGridSource(handler, first, second, checkController);
+        public int? GetMaxLength() => this.State.MaxLength;
+        public void SetBackground(ColourRGB colour, float alpha) => this.SetTint(new ColourRGBA(colour, alpha));
+        internal void DrawBackground() => this.DrawBackground(this.GetDrawState());
+        internal void A(Renderer.State state, float x, float y, float width, float height) => this.DrawBackground(state, x, y, width, height);
+        internal bool Bp() => this.DrawPicture();
+        internal bool HasTitle() => this.HasTextAt(0);
+        internal void DrawTitle() => this.DrawCaption();
+        internal void ResetTextState() => this.PrepareTextRenderer();
+        public void SetFillColour(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
+        public void SetFrameColour(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
     }
 }

@@ -677,7 +677,7 @@ namespace App.Widgets
             Host.Notify(action);
         }
         
-        private void ResetState()
+        public virtual void ResetState()
         {
             IsChecked = false;
             Offset = 0f;
@@ -1638,5 +1638,15 @@ namespace App.Widgets
             }
         }
         #endregion
+        /// <summary>
+        /// The arrow style always shows an option, so a "nothing selected" index moves to the first.
+        /// </summary>
+        private void PrepareSelection()
+        {
+            if (Choice.LineCount < 0 && Choice.FirstLine > 0)
+                Choice.LineCount = 0;
+        }
+
+        public void SetHighlighted(bool on) => SetSelected(on);
     }
 }

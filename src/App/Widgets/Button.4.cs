@@ -997,7 +997,7 @@ namespace App.Widgets
 				if (this.HasTint) {
 					tint = this.Tint;
 				}
-				tint = this.ApplyOverrideTo(tint);
+				tint = this.A(tint);
 				this.Host.Wu.A(this.Host.Wu.a(Renderer.StandardTexture.UpArrow), state, x, y, metrics.BsM, metrics.Bsm / 2, tint);
 				this.Host.Wu.A(this.Host.Wu.a(Renderer.StandardTexture.DownArrow), state, x, y + metrics.Bsm / 2, metrics.BsM, metrics.Bsm / 2, tint);
 			}

@@ -1517,5 +1517,19 @@ namespace App.Widgets
         public void SetRenderHandler( RenderHandler handler, object tag ) => SetSelectionHandler( handler, tag );
         public void a<T>( T value, ButtonCallback callback ) => SetEntryValue( value, callback );
         public int bx() => GetEntryCount();
+        // Purpose: The row to highlight when nothing is selected: the first one in view.
+        private int GetDefaultIndex()
+        {
+            int first, end;
+            if ( !GetVisibleRange( out first, out end ) )
+            {
+                return 0;
+            }
+            return first;
+        }
+
+        public void CE() => CenterOnSelection();
+        public void a( int? index ) => EnsureVisible( index );
+        public void Rebuild() => RefreshLayout2();
     }
 }

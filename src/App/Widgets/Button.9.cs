@@ -454,6 +454,8 @@ namespace App.Widgets {
 
 
 
+            internal bool IsActive => !this.IsElapsed();
+
             internal void Pause() {
                 this.paused = true;
             }
@@ -567,6 +569,17 @@ namespace App.Widgets {
             public float FloatBuffer;
             public Engine.ColourRGBHolder ColourValue;
             public Engine.StringHolder StringValue;
+            public BindingKind BpM => Alignment;
+            public Engine.SByteHolder BpN => SByteValue;
+            public Engine.ByteHolder Bpn => ByteValue;
+            public Engine.IntHolder BpO => IntValue;
+            public int Bpo => IntCache;
+            public Engine.LongHolder BpS => LongValue;
+            public long Bps => LongCache;
+            public Engine.ULongHolder BpT => ULongValue;
+            public ulong Bpt => ULongCache;
+            public Engine.FloatHolder BpU => FloatValue;
+            public float Bpv => FloatBuffer;
         }
 
 
@@ -791,6 +804,7 @@ namespace App.Widgets {
             , Blank   =  0
             , Word    =  1
             , Space   =  2
+            , Label   =  Space
             , Comma   =  3
             , Colon   =  4
             , Period  =  5

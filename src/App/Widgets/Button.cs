@@ -1904,6 +1904,7 @@ namespace App.Widgets
         public Window J() => this.GetParent();
         public Window GetWindow() => this.GetParent();
         public Window GetFrame() => this.GetParent();
+        public Window GetParentWindow() => this.GetParent();
         public float ac() => this.GetX();
         public float ae() => this.GetLeft();
         public float aD() => this.GetY();
@@ -1944,6 +1945,7 @@ namespace App.Widgets
         public void ResizeWidth(float width) => this.SetWidth(width);
         public void F(float height) => this.SetHeight(height);
         public void ResizeHeight(float height) => this.SetHeight(height);
+        public void B(float x, float width) => this.SetHorizontalValues(x, width);
         public void SetRect(float x, float y, float width, float height) => this.SetBounds(x, y, width, height);
         public void SetStandardWidth(bool enabled) => this.SetAutoWidth(enabled);
 
@@ -1962,5 +1964,7 @@ namespace App.Widgets
 
         internal string GetLabelText() => this.GetDisplayText();
         internal void SetLabelText(string text) => this.SetCaption(text);
+        internal float aR() => this.GetScreenCenterXValue();
+        public void A(float x, float y, float width, float height) => this.SetBounds(x, y, width, height);
     }
 }

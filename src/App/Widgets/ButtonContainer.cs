@@ -73,6 +73,14 @@ namespace App.Widgets
 		{
 			this.h ();
 		}
+		public void Reset ()
+		{
+			this.h ();
+		}
+		public Button i ()
+		{
+			return this.Buttons.Count > 0 ? this.Buttons [0] : null;
+		}
 
 		public bool Remove (
 			Button button)

@@ -1084,7 +1084,7 @@ namespace App.Widgets {
 			var cellDefs = cellSizings[column, row];
 			cellDefs.ColumnSpan = options.ColumnSpan;
 			cellDefs.RowSpan = options.RowSpan;
-			Size temp = Button.MeasureButton(GetWindowManager(), window, data.Kind, data.Text, data.Items, data.Section, data.Category, data.WrapText) ?? Size.Zero();
+			Size temp = Button.MeasureButton(GetWindowManager(), window, data.Kind, data.Text, data.Items, data.Section, data.Category, data.WrapText) ?? Size.Zero;
 			cellDefs.MeasuredSize = temp;
 			cellDefs.SpecifiedWidth = options.FixedWidth;
 			cellDefs.SpecifiedHeight = options.FixedHeight;

@@ -194,6 +194,14 @@ namespace App.Widgets
         public bool RegisterScreen(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
         public bool EnterScreen(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
         public bool Attach(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool Setup(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool registerAndLoad(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool RunPref(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool Open(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool AttachScreen(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool ActivateScreen(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public bool B(ScreenId screenID) { return RemoveScreen(screenID); }
+        public void OpenScreen(ScreenId screenID, object iP) { SwitchTo(screenID, iP); }
         public void A(ScreenId screenID, object iP) { SwitchTo(screenID, iP); }
         public void GoTo(ScreenId screenID, object iP) { SwitchTo(screenID, iP); }
         public ScreenId GetScreen() { return GetCurrentScreen(); }
@@ -358,6 +366,7 @@ namespace App.Widgets
         /// True restores the saved state if there is one. Any other case clears both states and the
         /// manager's change handler.
         /// </summary>
+        public void A(ScreenState e, bool min) { SetScreenState(e, min); }
         public void SetPopupMode(bool e)
         {
             if (e && savedScreenState != null)

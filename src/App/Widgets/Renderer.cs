@@ -1104,7 +1104,7 @@ namespace App.Widgets
     /// <param name="id">The texbut id.</param>
     /// <param name="ignore_state">Whether to skip the standard texbut check.</param>
     /// <param name="kind">The button kind whose standard texture must match, or null for any.</param>
-    public string GetButtonKey(int id, bool ignore_state, ButtonKind? kind)
+    public string GetButtonKey(int id, bool ignore_state, Button.ButtonKind? kind)
     {
       // Ids outside the list are reported with the "MWIN_TEXBUT_NONE" key instead of a name.
       if (id < 0 || id >= buttons.Count)

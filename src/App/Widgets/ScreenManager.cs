@@ -10,7 +10,7 @@ namespace App.Widgets
 	//	----
 	public class ScreenManager
 	{
-		public delegate void ScreenChangeHandler (ScreenId from, ScreenId to);
+		public delegate bool ScreenChangeHandler ();
 		public delegate void OpenHandler ();
 		public delegate void CloseHandler ();
 
@@ -171,7 +171,7 @@ namespace App.Widgets
 			}
 			screen.OnRedraw ();
 			this.Ra = true;
-			this.changeHandler?.Invoke (from, id);
+			this.changeHandler?.Invoke ();
 		}
 		void Leave (
 			ScreenId id)

@@ -280,16 +280,22 @@ namespace App.Widgets
 		public WindowManager Owner;
 		public WindowWorkspace Workspace;
 		public string Id;
-		public DisplayProfile.Layout Layout;
+		public DisplayProfile.Layout DisplayLayout;
 		public WindowOptions yo;
+		public string yN
+		{
+			get { return this.Id; }
+		}
+		public WindowWorkspace yn
+		{
+			get { return this.Workspace; }
+		}
 		public Dimension Bounds;
 		public Vector2 yl;
 		public Size yP;
 		public bool yr;
 		public bool Zc;
 		public bool Zd;
-		public Button.ButtonSnapshot yn;
-		public int yN;
 		public bool HasFocusedElement;
 		public bool UsesScale;
 		public List <ButtonContainer> Containers = new List <ButtonContainer> ();
@@ -341,7 +347,7 @@ namespace App.Widgets
 			this.Owner = owner;
 			this.Id = id;
 			this.Workspace = workspace;
-			this.Layout = layout;
+			this.DisplayLayout = layout;
 			this.yo = info ?? new WindowOptions ();
 			this.Containers.Add (new ButtonContainer (owner, this));
 			this.UpdateLayout ();
@@ -444,6 +450,10 @@ namespace App.Widgets
 		}
 		void RefreshButtons ()
 		{
+			if (this.inLayout == true)
+			{
+				return;
+			}
 			foreach (ButtonContainer container in this.Containers)
 			{
 				foreach (Button button in container.Buttons)
@@ -747,9 +757,34 @@ namespace App.Widgets
 		{
 			this.UpdateLayout ();
 		}
-		public void Layout_ ()
+		public void Layout ()
 		{
 			this.UpdateLayout ();
+		}
+		public void L ()
+		{
+			this.UpdateLayout ();
+		}
+		public void ResetLayout ()
+		{
+			this.UpdateLayout ();
+		}
+		//	Layout changes between BeginLayout and EndLayout are applied once at the end.
+		bool inLayout;
+		public void BeginLayout ()
+		{
+			this.inLayout = true;
+		}
+		public void EndLayout (
+			bool position,
+			bool size)
+		{
+			this.inLayout = false;
+			this.UpdateLayout ();
+		}
+		public void ShrinkToFit ()
+		{
+			this.FitToContent ();
 		}
 
 
@@ -948,6 +983,14 @@ namespace App.Widgets
 		{
 			return this.isVisible;
 		}
+		public bool G ()
+		{
+			return this.isFocused;
+		}
+		public bool g ()
+		{
+			return this.Owner != null && this.Owner.g ();
+		}
 		public bool @as ()
 		{
 			return this.isFocused;
@@ -960,7 +1003,7 @@ namespace App.Widgets
 			}
 			foreach (Button button in this.Bq ())
 			{
-				if (button.CanFocus ())
+				if (button.CanFocus () || button.CanInteract ())
 				{
 					return true;
 				}
@@ -1159,6 +1202,7 @@ namespace App.Widgets
 			this.CentreGroup (new List <Button> (buttons), horizontal, vertical, 0);
 		}
 		public void CentreGroup (Button [] buttons, bool horizontal, bool vertical) { this.A (buttons, horizontal, vertical); }
+		public void AlignButtons (Button [] buttons, bool horizontal, bool vertical) { this.A (buttons, horizontal, vertical); }
 		public void CentreGroup (
 			List <Button> buttons,
 			bool horizontal,
@@ -1277,6 +1321,10 @@ namespace App.Widgets
 					}
 				}
 			}
+			if (this.inputDelay > 0f && this.Owner != null)
+			{
+				this.inputDelay -= this.Owner.Device.FrameTime;
+			}
 			this.UpdateHover ();
 			return this.HasFocusedElement;
 		}
@@ -1348,7 +1396,7 @@ namespace App.Widgets
 			bool repeat,
 			int depth)
 		{
-			if (this.IsVisible () == false || this.isEnabled == false)
+			if (this.IsVisible () == false || this.isEnabled == false || this.inputDelay > 0f)
 			{
 				return false;
 			}
@@ -1427,12 +1475,7 @@ namespace App.Widgets
 					return this.MoveFocus (-1);
 				case KeyCode.Enter:
 				case KeyCode.Space:
-					if (this.focusedButton != null)
-					{
-						this.focusedButton.ProcessAction (0, true, 0, false);
-						return true;
-					}
-					return false;
+					return this.PressFocused (true);
 				case KeyCode.Escape:
 					return this.HandleBack (false);
 			}
@@ -1447,8 +1490,7 @@ namespace App.Widgets
 			}
 			if ((key == KeyCode.Enter || key == KeyCode.Space) && this.focusedButton != null)
 			{
-				this.focusedButton.ProcessAction (0, false, 0, false);
-				return true;
+				return this.PressFocused (false);
 			}
 			if (key == KeyCode.Escape)
 			{
@@ -1461,10 +1503,61 @@ namespace App.Widgets
 		{
 			return this.focusedButton != null && this.focusedButton.HandleChar (character);
 		}
+		//	Keyboard navigation starts again from the first button.
+		public void ResetNavigationPosition ()
+		{
+			this.SetFocusedButton (null);
+			this.MoveFocus (1);
+		}
+		//	Scrolls so the focused button is in view.
+		public void ShowMenuNode ()
+		{
+			if (this.focusedButton == null || this.scrollSize.Y <= this.yP.H)
+			{
+				return;
+			}
+			float top = this.focusedButton.Bounds2.Y + this.yl.Y;
+			float bottom = top + this.focusedButton.Bounds2.H;
+			if (top < 0f)
+			{
+				this.SetScrollOffset (this.yl.X, this.yl.Y - top);
+			}
+			else if (bottom > this.yP.H)
+			{
+				this.SetScrollOffset (this.yl.X, this.yl.Y - (bottom - this.yP.H));
+			}
+		}
+		//	Input is ignored for some seconds (a dialog just opened).
+		float inputDelay;
+		public void SetInputDelay (
+			float seconds)
+		{
+			this.inputDelay = seconds;
+		}
+		//	The focused button pressed (down) or released (up) as by the pointer.
+		bool PressFocused (
+			bool isDown)
+		{
+			Button button = this.focusedButton;
+			if (button == null)
+			{
+				return false;
+			}
+			if (isDown == true)
+			{
+				button.Press ();
+			}
+			button.ProcessAction (0, isDown, 0, false);
+			if (isDown == false)
+			{
+				button.Release ();
+			}
+			return true;
+		}
 		public bool MoveFocus (
 			int step)
 		{
-			List <Button> candidates = this.Bq ().FindAll (button => button.IsVisible () && button.CanFocus ());
+			List <Button> candidates = this.Bq ().FindAll (button => button.IsVisible () && (button.CanFocus () || button.CanInteract ()));
 			if (candidates.Count == 0)
 			{
 				return false;
@@ -1495,11 +1588,7 @@ namespace App.Widgets
 				case WindowManager.GamepadButton.Left:
 					return input.IsDown == false || this.MoveFocus (-1);
 				case WindowManager.GamepadButton.Confirm:
-					if (this.focusedButton == null)
-					{
-						return false;
-					}
-					return this.focusedButton.ProcessAction (0, input.IsDown, 0, false);
+					return this.PressFocused (input.IsDown);
 				case WindowManager.GamepadButton.Cancel:
 					return this.HandleBack (input.IsDown == false);
 			}

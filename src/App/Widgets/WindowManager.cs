@@ -48,9 +48,23 @@ namespace App.Widgets
 			Changed, ValueChanged, SelectionChanged, Scrolled, HighlightMoved, Selected
 		}
 
-		public enum ChangeNotice
+		//	What a button reports to the host: a control event or a press notice.
+		public struct ChangeNotice
 		{
-			Repeat
+			public static readonly ChangeNotice Repeat = new ChangeNotice (-1);
+			readonly int value;
+
+			ChangeNotice (
+				int value)
+			{
+				this.value = value;
+			}
+			public static implicit operator ChangeNotice (ControlEvent e) { return new ChangeNotice ((int) e); }
+			public static implicit operator ChangeNotice (cnn e) { return new ChangeNotice (100 + (int) e); }
+			public static bool operator == (ChangeNotice x, ChangeNotice y) { return x.value == y.value; }
+			public static bool operator != (ChangeNotice x, ChangeNotice y) { return x.value != y.value; }
+			public override bool Equals (object o) { return o is ChangeNotice other && other.value == this.value; }
+			public override int GetHashCode () { return this.value; }
 		}
 
 		public enum cnn
@@ -72,13 +86,10 @@ namespace App.Widgets
 			public GamepadButton Button;
 			public bool IsDown;
 			public bool IsRepeat;
-			public int ButtonId;
-			public byte BRy;
-			public float BRY;
-			public bool IsPressed
-			{
-				get { return this.IsDown; }
-			}
+			public GamepadButton ButtonId { get { return this.Button; } }
+			public GamepadButton BRY { get { return this.Button; } }
+			public bool IsPressed { get { return this.IsDown; } }
+			public bool BRy { get { return this.IsDown; } }
 		}
 
 		public class TextureState
@@ -116,6 +127,8 @@ namespace App.Widgets
 			public float BsA = 3f, Bsa = 3f, BsE = 0.01f, BsG = 12f, BsH = 14f, BsI = 12.3f, BsJ = 13.7f, BsK = 3f;
 			public float BsL = 3f, Bsl = 3f, BsM = 12f, Bsm = 15.6f, BsN = 3f, Bsn = 12f, BsO = 12f, Bso = 1f, BsP = 3f, Bsp = 5.5f;
 			public float Bsd = 4.5f, Bse = 7.1f, Bsf = 12f, Bsg = 3f, Bsh = 27.1f, Bsi = 24.8f, Bsj = 17f, Bsk = 3f, BsY = 3f;
+			public float ChartLineWidth = 2f;
+			public float Bsx { get { return this.BsM; } }
 			public float ScrollArrowWidth { get { return this.BsM; } }
 			public float ScrollArrowPadding { get { return this.BsK; } }
 			public float ArrowWidth { get { return this.BsM; } }
@@ -160,7 +173,91 @@ namespace App.Widgets
 			public int BTG;
 			public bool BTk;
 			public bool BTg;
-			public bool BTL;
+			public int BTL;
+		}
+
+		public class ThemeSettings
+		{
+			public App.Menus.ChartView.ChartKind ChartKind;
+			public bool ChartShowLines = true;
+			public App.Menus.ChartView.LabelPlacement ChartPlacement = App.Menus.ChartView.LabelPlacement.Center;
+			public bool ChartShowTicks = true;
+			public ColourRGB ChartOuterColour = new ColourRGB (0.2f, 0.2f, 0.2f);
+			public ColourRGB ChartMainColour = new ColourRGB (0.9f, 0.9f, 0.9f);
+			public ColourRGB ChartAccentColour = new ColourRGB (0.95f, 0.56f, 0f);
+			public ColourRGB ChartLineColour = new ColourRGB (0f, 0.36f, 0.65f);
+			public ColourRGBA ArcForeColour = new ColourRGBA (0f, 0.64f, 0.08f, 1f);
+			public ColourRGBA ArcBackColour = new ColourRGBA (0f, 0f, 0f, 0.3f);
+			public ColourRGBA ArcBorderColour = new ColourRGBA (0f, 0f, 0f, 0.8f);
+			public bool ShowArcBorder = true;
+			public bool ShowArcFore = true;
+			public bool ShowArcBack = true;
+			public int ArcTraceLevel = -1;
+		}
+
+		public class InputModeSettings
+		{
+			//	0 pointer with hover, 1 keys, 2 touch (no hover)
+			public int Mode;
+		}
+
+		//	The pointer device: its scale and moving the pointer.
+		public class PointerDevice
+		{
+			readonly WindowManager owner;
+			public float So = 1f;
+
+			public PointerDevice (
+				WindowManager owner)
+			{
+				this.owner = owner;
+			}
+			public void A (
+				int x,
+				int y)
+			{
+				this.owner.MovePointer (x, y);
+			}
+		}
+
+		//	Stack of translations applied while drawing meshes.
+		public class TransformStack
+		{
+			readonly Stack <Matrix> stack = new Stack <Matrix> ();
+			public Matrix Current = Matrix.Identity;
+
+			public void Push ()
+			{
+				this.stack.Push (this.Current);
+			}
+			public void Pop ()
+			{
+				this.Current = this.stack.Count > 0 ? this.stack.Pop () : Matrix.Identity;
+			}
+			public void Translate (
+				float x,
+				float y,
+				float z)
+			{
+				this.Current = Matrix.CreateTranslation (x, y, z) * this.Current;
+			}
+		}
+
+		//	The view of the screen in screen units.
+		public class CameraView
+		{
+			readonly WindowManager owner;
+
+			public CameraView (
+				WindowManager owner)
+			{
+				this.owner = owner;
+			}
+			public Dimension GetViewport ()
+			{
+				Size size = this.owner.GetDesignSize ();
+				return new Dimension (0f, 0f, size.W, size.H);
+			}
 		}
 
 		public class InputState
@@ -234,13 +331,14 @@ namespace App.Widgets
 			}
 		}
 
-		//	Viewport of the workspaces, in screen units mapped onto the back buffer.
-		public class ViewportState
+		//	Drawing of skin pieces (through the Renderer's texbuts) and the viewport of the
+		//	workspaces, in screen units mapped onto the back buffer.
+		public class SkinDrawer
 		{
 			readonly WindowManager owner;
 			Viewport? viewport;
 
-			public ViewportState (
+			public SkinDrawer (
 				WindowManager owner)
 			{
 				this.owner = owner;
@@ -264,22 +362,22 @@ namespace App.Widgets
 				{
 					return this.viewport.Value;
 				}
-				GraphicsDevice device = this.owner.GraphicsDevice;
+				GraphicsDevice device = this.owner.XnaDevice;
 				return device != null ? device.Viewport : new Viewport (0, 0, 640, 480);
 			}
 			public void SetViewport (
 				in Viewport viewport)
 			{
 				this.viewport = viewport;
-				if (this.owner.GraphicsDevice != null)
+				if (this.owner.XnaDevice != null)
 				{
-					this.owner.GraphicsDevice.Viewport = viewport;
+					this.owner.XnaDevice.Viewport = viewport;
 				}
 			}
 			public void ResetViewport ()
 			{
 				this.viewport = null;
-				GraphicsDevice device = this.owner.GraphicsDevice;
+				GraphicsDevice device = this.owner.XnaDevice;
 				if (device != null)
 				{
 					device.Viewport = new Viewport (0, 0, device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight);
@@ -289,6 +387,52 @@ namespace App.Widgets
 				string name)
 			{
 				return this.owner.Wu.GetButtonIndex (name);
+			}
+			public int GetTextureIndex (
+				App.Widgets.Renderer.StandardTexture texture)
+			{
+				return this.owner.Wu.GetStdTextureIndex (texture);
+			}
+			public int GetStandardTexture (App.Widgets.Renderer.StandardTexture texture) { return this.GetTextureIndex (texture); }
+			public int GetElementIndex (App.Widgets.Renderer.StandardTexture texture) { return this.GetTextureIndex (texture); }
+			public bool DrawTexture (
+				int index,
+				App.Widgets.Renderer.State state,
+				float x,
+				float y,
+				float width,
+				float height)
+			{
+				return this.owner.Wu.DrawButtonRect (index, state, x, y, width, height, null);
+			}
+			public bool DrawTexture (
+				int index,
+				App.Widgets.Renderer.State state,
+				Dimension area,
+				ColourRGBA? colour)
+			{
+				return this.owner.Wu.DrawButton (index, state, area, colour);
+			}
+			public bool DrawTexture (
+				int index,
+				App.Widgets.Renderer.State state,
+				Dimension area,
+				TexCoords coords,
+				ColourRGBA? colour)
+			{
+				return this.owner.Wu.DrawButtonWithCoords (index, state, area, coords, colour);
+			}
+			public bool DrawElement (int index, App.Widgets.Renderer.State state, Dimension area, ColourRGBA? colour) { return this.DrawTexture (index, state, area, colour); }
+			public bool DrawElement (
+				int index,
+				App.Widgets.Renderer.State state,
+				float x,
+				float y,
+				float width,
+				float height,
+				ColourRGBA? colour)
+			{
+				return this.owner.Wu.DrawButtonRect (index, state, x, y, width, height, colour);
 			}
 		}
 
@@ -386,6 +530,57 @@ namespace App.Widgets
 
 
 
+		//	Names the skin gives the standard pieces: "Std" + texture, "StdOverlay" + overlay.
+		public static string GetOverlayName (
+			int index)
+		{
+			return "StdOverlay" + ((App.Widgets.Renderer.StdOverlay) index).ToString ();
+		}
+		public static App.Widgets.Renderer.StandardTexture? ParseStandardTexture (
+			string name,
+			bool report)
+		{
+			App.Widgets.Renderer.StandardTexture texture;
+			if (name != null && name.StartsWith ("Std") && name.StartsWith ("StdOverlay") == false &&
+				Enum.TryParse (name.Substring (3), out texture))
+			{
+				return texture;
+			}
+			if (report == true)
+			{
+				Log2.LogStep ("Not a standard texture: " + name);
+			}
+			return null;
+		}
+
+		//	Defaults for the buttons of dialogs: textures, fonts, colours, scales, alignment.
+		public class ButtonDefaults
+		{
+			public string Texture = "MWIN_TEXBUT_DEFAULT", ListTexture = "MWIN_TEXBUT_DEFAULT", Font = "Main", TitleTexture = "MWIN_TEXBUT_DEFAULT", TitleFont = "Main";
+			public ColourRGBA Colour, TitleColour;
+			public Vector2 Scale = Vector2.One, TitleScale = Vector2.One;
+			public TextRenderer.HorizontalAlign Align = TextRenderer.HorizontalAlign.Centre;
+		}
+		public ButtonDefaults Defaults = new ButtonDefaults ();
+		public void SetButtonDefaults (
+			string texture,
+			string listTexture,
+			string font,
+			string titleTexture,
+			string titleFont,
+			ColourRGBA colour,
+			Vector2 scale,
+			ColourRGBA titleColour,
+			Vector2 titleScale,
+			TextRenderer.HorizontalAlign align)
+		{
+			this.Defaults = new ButtonDefaults
+			{
+				Texture = texture, ListTexture = listTexture, Font = font, TitleTexture = titleTexture, TitleFont = titleFont,
+				Colour = colour, Scale = scale, TitleColour = titleColour, TitleScale = titleScale, Align = align
+			};
+		}
+
 		//	The last window manager made (the program's), for Dialogs.
 		public static WindowManager Active;
 
@@ -398,10 +593,15 @@ namespace App.Widgets
 		public ClockState Clock = new ClockState ();
 		public LayoutSettings Layout = new LayoutSettings ();
 		public CanvasState Canvas = new CanvasState ();
-		public ViewportState Renderer;
+		public SkinDrawer Renderer;
 		public ShadeState Shade;
 		public ShadeState WK;
 		public Utilities.Metrics Metrics;
+		public ThemeSettings Theme = new ThemeSettings ();
+		public InputModeSettings InputSettings = new InputModeSettings ();
+		public TransformStack Transform = new TransformStack ();
+		public PointerDevice WJ;
+		public CameraView Camera;
 		public Vector2 PointerPosition;
 		public WindowWorkspace Xv;
 		public WindowWorkspace xB;
@@ -410,7 +610,6 @@ namespace App.Widgets
 		public bool wc = true;
 		public bool wD;
 		public bool Ws;
-		public GraphicsDevice GraphicsDevice;
 		//	End elements
 
 		//	State
@@ -436,7 +635,9 @@ namespace App.Widgets
 			DisplayProfile profile)
 		{
 			this.Wi = profile;
-			this.Renderer = new ViewportState (this);
+			this.Renderer = new SkinDrawer (this);
+			this.WJ = new PointerDevice (this);
+			this.Camera = new CameraView (this);
 			this.Shade = new ShadeState (this);
 			this.WK = this.Shade;
 			this.desktop = new PopupCollectionManager (this);
@@ -456,6 +657,12 @@ namespace App.Widgets
 		public DisplayProfile Display { get { return this.Wi; } }
 		public DisplayProfile player { get { return this.Wi; } }
 		public DisplayProfile B () { return this.Wi; }
+		public DisplayProfile GraphicsDevice { get { return this.Wi; } }
+		public GraphicsDevice XnaDevice { get { return this.Wi != null ? this.Wi.GraphicsDevice : null; } }
+		public BlendModes Batch { get { return this.Wi.Batch; } }
+		public SkinDrawer Skin { get { return this.Renderer; } }
+		public SkinDrawer Drawer { get { return this.Renderer; } }
+		public ThemeSettings GetTheme () { return this.Theme; }
 		public FontRegistry Fonts { get { return this.WV; } }
 		public FontRegistry GetFonts () { return this.WV; }
 		public Renderer Textures { get { return this.Wu; } }
@@ -486,18 +693,33 @@ namespace App.Widgets
 		public void Terminate () { this.isTerminating = true; }
 
 		//	Graphics: created once the device exists; workspaces load their windows' graphics.
-		public bool CreateGraphics (
-			GraphicsDevice device)
+		//	Loads the skin textures, fonts and the windows' graphics once the device exists.
+		public bool k ()
 		{
-			this.GraphicsDevice = device;
+			bool loaded = true;
+			if (this.Wu != null && this.Wu.LoadTextures () == false)
+			{
+				loaded = false;
+			}
+			if (this.WV != null && this.WV.LoadFonts () == false)
+			{
+				loaded = false;
+			}
 			this.graphicsCreated = true;
-			return this.desktop.AllStopped ();
+			if (this.desktop.AllStopped () == false)
+			{
+				loaded = false;
+			}
+			return loaded;
 		}
-		public void ReleaseGraphics ()
+		public bool CreateGraphics () { return this.k (); }
+		public void Unload ()
 		{
 			this.desktop.ResetAll ();
+			this.Wu?.UnloadTextures ();
 			this.graphicsCreated = false;
 		}
+		public void ReleaseGraphics () { this.Unload (); }
 
 
 
@@ -528,14 +750,18 @@ namespace App.Widgets
 		public DialogListItem GetMessagePanelSize () { return this.M (); }
 		public float GetUnitWidth () { return this.M ().BSZ; }
 		public float GetOffset () { return this.M ().BsA; }
+		public Size GetDesignSize ()
+		{
+			return this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+		}
 		public Vector2 GetScreenScale ()
 		{
-			Size design = this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
-			if (this.GraphicsDevice == null || design.W <= 0f || design.H <= 0f)
+			Size design = this.GetDesignSize ();
+			if (this.XnaDevice == null || design.W <= 0f || design.H <= 0f)
 			{
 				return Vector2.One;
 			}
-			return new Vector2 (this.GraphicsDevice.PresentationParameters.BackBufferWidth / design.W, this.GraphicsDevice.PresentationParameters.BackBufferHeight / design.H);
+			return new Vector2 (this.XnaDevice.PresentationParameters.BackBufferWidth / design.W, this.XnaDevice.PresentationParameters.BackBufferHeight / design.H);
 		}
 
 
@@ -548,6 +774,44 @@ namespace App.Widgets
 		public PopupCollectionManager GetPopupCollections () { return this.desktop; }
 		public PopupCollectionManager GetStdDesktop () { return this.desktop; }
 		public List <WindowWorkspace> GetWorkspaces () { return this.desktop.collections; }
+
+		public Window FindWindow (
+			string collection,
+			string window,
+			bool report)
+		{
+			WindowWorkspace workspace = this.desktop.FindCollection (collection, report);
+			return workspace != null ? workspace.FindWindow (window, report) : null;
+		}
+		public Button FindButton (
+			string collection,
+			string window,
+			string button,
+			bool report)
+		{
+			WindowWorkspace workspace = this.desktop.FindCollection (collection, report);
+			return workspace != null ? workspace.FindElement (window, button, report) : null;
+		}
+		public Button A (string collection, string window, string button, bool report) { return this.FindButton (collection, window, button, report); }
+		//	A button by window id in whichever workspace holds that window.
+		public Button A (
+			string window,
+			string button,
+			bool report)
+		{
+			foreach (WindowWorkspace workspace in this.desktop.collections)
+			{
+				if (workspace.FindWindow (window, false) != null)
+				{
+					return workspace.FindElement (window, button, report);
+				}
+			}
+			if (report == true)
+			{
+				Log2.LogStep ("Window " + window + " not found");
+			}
+			return null;
+		}
 
 		//	Whether the pointer lies in an area (screen units).
 		public bool a (
@@ -570,12 +834,15 @@ namespace App.Widgets
 			this.screenHost = host;
 		}
 		public ScreenHost GetScreens () { return this.screenHost; }
-		public WindowManager GetScreenHost () { return this; }
+		public ScreenHost I () { return this.screenHost; }
+		public ScreenHost GetScreenHost () { return this.screenHost; }
 		public ScreenId J () { return this.screenHost != null ? this.screenHost.GetCurrentScreen () : ScreenId.KQ; }
 		public ScreenId GetActiveScreen () { return this.J (); }
 		public ScreenId GetCurrentScreen () { return this.J (); }
 		public ScreenId GetCurrentId () { return this.J (); }
-		public ScreenId? j () { return this.screenHost != null ? this.J () : (ScreenId?) null; }
+		public ScreenId j () { return this.J (); }
+		public ScreenId GetCurrentAction () { return this.J (); }
+		public bool IsTopmost () { return this.IsActive () && this.aN () == false; }
 		public bool IsActive () { return this.screenHost != null && this.screenHost.IsActive (); }
 		public bool HasActiveScreen () { return this.IsActive (); }
 		public bool HasOpenScreen () { return this.IsActive (); }
@@ -598,6 +865,19 @@ namespace App.Widgets
 		}
 		public void ShowScreen (ScreenId id, object data) { this.A (id, data); }
 		public void Open (ScreenId id, object data) { this.A (id, data); }
+		//	Back to the previous screen.
+		public bool A ()
+		{
+			if (this.screenHost == null)
+			{
+				return false;
+			}
+			return this.screenHost.Back ();
+		}
+		public void GoBack () { this.A (); }
+		public void CloseWindow () { this.A (); }
+		public void Show (bool animated) { this.screenHost?.Show (animated); }
+		public void Hide (bool animated) { this.screenHost?.Hide (animated); }
 		public void GoHome ()
 		{
 			this.CloseAllDialogs ();
@@ -606,11 +886,7 @@ namespace App.Widgets
 
 
 
-		//	Frame: time, per-frame update of workspaces and screens, drawing
-		public bool A ()
-		{
-			return this.Update ();
-		}
+		//	Frame: time, per-frame update of workspaces, drawing (windows, overlays, dialogs)
 		public bool Update ()
 		{
 			float delta = this.Wi != null ? this.Wi.FrameTime : 0f;
@@ -638,6 +914,68 @@ namespace App.Widgets
 				this.redrawRequested = false;
 			}
 		}
+		public void ac ()
+		{
+			this.Update ();
+			this.isDrawing = true;
+			this.desktop.LayoutCollections ();
+			this.isDrawing = false;
+		}
+		public void aD ()
+		{
+			this.isDrawing = true;
+			this.desktop.CloseInactive ();
+			this.isDrawing = false;
+		}
+		public void ad ()
+		{
+			this.isDrawing = true;
+			this.desktop.ShowPopupCollection ();
+			this.isDrawing = false;
+		}
+		//	The game is drawn under the menus on the full screen: L saves the windows' viewport, l
+		//	puts it back.
+		Viewport? savedViewport;
+		public void L ()
+		{
+			if (this.Renderer.IsViewportDefault () == false)
+			{
+				this.savedViewport = this.Renderer.GetViewport ();
+				this.Renderer.ResetViewport ();
+			}
+		}
+		public void l ()
+		{
+			if (this.savedViewport.HasValue)
+			{
+				this.Renderer.SetViewport (this.savedViewport.Value);
+				this.savedViewport = null;
+			}
+		}
+		//	Relayout of every workspace's windows (after a layout change).
+		public void R ()
+		{
+			foreach (WindowWorkspace workspace in this.desktop.collections)
+			{
+				workspace.ApplyOwnerLayout ();
+			}
+			this.desktop.Update ();
+			this.redrawRequested = true;
+		}
+		public void Relayout () { this.R (); }
+		//	Focus goes back to the top workspace.
+		public void P ()
+		{
+			this.desktop.ReleaseActive ();
+			this.redrawRequested = true;
+		}
+		public void SetDirty (bool dirty) { this.redrawRequested = dirty; }
+		//	Screen area of the focused window, if any.
+		public Dimension? h ()
+		{
+			Window window = this.desktop.GetActiveView ();
+			return window != null ? window.Bounds : (Dimension?) null;
+		}
 		public bool NeedsRedraw ()
 		{
 			return this.redrawRequested;
@@ -645,7 +983,7 @@ namespace App.Widgets
 		internal void DrawShade (
 			float amount)
 		{
-			if (this.GraphicsDevice == null || this.Wi == null)
+			if (this.XnaDevice == null || this.Wu == null)
 			{
 				return;
 			}
@@ -701,6 +1039,14 @@ namespace App.Widgets
 					return this.HandleChar (input.BjC);
 			}
 			return false;
+		}
+		public void A (
+			Vector2? position)
+		{
+			if (position.HasValue)
+			{
+				this.MovePointer (position.Value.X, position.Value.Y);
+			}
 		}
 		public bool MovePointer (
 			float x,
@@ -834,6 +1180,75 @@ namespace App.Widgets
 		}
 
 
+
+		//	Text of buttons: drawn with the layer's font, aligned in the area (a zero height means y
+		//	is the text's centre line), dimmed when not enabled.
+		public void DrawText (
+			int layer,
+			TextRenderer.HorizontalAlign align,
+			float padding,
+			float x,
+			float y,
+			float width,
+			float height,
+			Dimension? clip,
+			LocalizedText text,
+			bool enabled,
+			bool fit,
+			bool wrap)
+		{
+			if (text == null || this.WV == null)
+			{
+				return;
+			}
+			TextRenderer font = this.WV.GetFontGraphics (layer, false) ?? this.WV.GetStandardFontGraphics (false);
+			if (font == null || font.HasFont () == false)
+			{
+				return;
+			}
+			float textX = align == TextRenderer.HorizontalAlign.Right ? x + width - padding : align == TextRenderer.HorizontalAlign.Centre ? x + width / 2f : x + padding;
+			float textY = height > 0f ? y + height / 2f : y;
+			ColourRGBA colour = font.GetColour ();
+			if (enabled == false)
+			{
+				font.SetColourScaled (colour, 0.5f);
+			}
+			font.DrawTextAligned (textX, textY, align, TextRenderer.VerticalAlign.Middle, text);
+			font.SetColourValue (in colour);
+		}
+		public void A (int layer, TextRenderer.HorizontalAlign align, float padding, Dimension area, Dimension? clip, LocalizedText text, bool enabled, bool fit, bool wrap) { this.DrawText (layer, align, padding, area.X, area.Y, area.W, area.H, clip, text, enabled, fit, wrap); }
+		public void A (int layer, TextRenderer.HorizontalAlign align, float padding, float x, float y, float width, float height, Dimension? clip, LocalizedText text, bool enabled, bool fit, bool wrap) { this.DrawText (layer, align, padding, x, y, width, height, clip, text, enabled, fit, wrap); }
+		public void a (int layer, TextRenderer.HorizontalAlign align, float padding, float x, float y, float width, float height, Dimension? clip, LocalizedText text, bool enabled, bool fit, bool wrap) { this.DrawText (layer, align, padding, x, y, width, height, clip, text, enabled, fit, wrap); }
+		//	Text in a named style of the layer's font (its scale and colour).
+		public void DrawLabel (
+			int layer,
+			TextRenderer.HorizontalAlign align,
+			float padding,
+			float x,
+			float y,
+			float width,
+			float height,
+			Dimension? clip,
+			LocalizedText text,
+			string style,
+			bool fit,
+			bool wrap)
+		{
+			TextRenderer font = this.WV != null ? (this.WV.GetFontGraphics (layer, false) ?? this.WV.GetStandardFontGraphics (false)) : null;
+			FontRegistry.FontStyle? found = font != null && style != null ? this.WV.FindStyle (layer, style) : null;
+			if (found.HasValue == false)
+			{
+				this.DrawText (layer, align, padding, x, y, width, height, clip, text, true, fit, wrap);
+				return;
+			}
+			Vector2 scale = font.GetScale ();
+			ColourRGBA colour = font.GetColour ();
+			font.SetScaleVector (found.Value.Size);
+			font.SetColourValue (found.Value.Colour);
+			this.DrawText (layer, align, padding, x, y, width, height, clip, text, true, fit, wrap);
+			font.SetScaleVector (scale);
+			font.SetColourValue (in colour);
+		}
 
 		//	Text: translation of keys through the localisation tables.
 		public string a (
@@ -971,13 +1386,18 @@ namespace App.Widgets
 			float buttonHeight = Math.Max (this.M ().BSz, 20f);
 			if (StringUtil.HasText (text))
 			{
-				window.Bm ().A ("DialogText", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", text, 10f, top, width - 20f, height - top - buttonHeight - 20f);
+				Button message = window.Bm ().A ("DialogText", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", text, 10f, top, width - 20f, height - top - buttonHeight - 20f);
+				if (this.dialogTextScale.HasValue)
+				{
+					message.b (this.dialogTextScale.Value, this.dialogTextScale.Value);
+				}
 			}
+			this.dialogTextScale = null;
 			float buttonWidth = Math.Min (120f, (width - 10f * (buttons.Length + 1)) / Math.Max (buttons.Length, 1));
 			float x = (width - buttons.Length * buttonWidth - (buttons.Length - 1) * 10f) / 2f;
 			for (int index = 0; index < buttons.Length; index++)
 			{
-				Button button = window.Bm ().A ("DialogButton" + index, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", buttons [index], x, height - buttonHeight - 10f, buttonWidth, buttonHeight);
+				Button button = window.Bm ().A ("DialogButton" + index, Button.ButtonKind.Word, this.Defaults.Texture, buttons [index], x, height - buttonHeight - 10f, buttonWidth, buttonHeight);
 				dialog.Results [button] = results [index];
 				x += buttonWidth + 10f;
 			}
@@ -1039,6 +1459,7 @@ namespace App.Widgets
 		public bool CanShowDialog () { return this.aN () == false && this.isTerminating == false; }
 		public bool CanShow (bool force) { return force || this.CanShowDialog (); }
 		public bool CanShowToast (bool force) { return this.CanShow (force); }
+		public bool CanShowPopup (bool force) { return this.CanShow (force); }
 		public bool e (bool force) { return this.CanShow (force); }
 		public Window GetLastDialog ()
 		{
@@ -1077,18 +1498,55 @@ namespace App.Widgets
 		public void ErrorAlert (string text) { this.ShowMessage (null, text, null); }
 		public void InfoAlert (string text) { this.ShowMessage (null, text, null); }
 		public void ShowToast (string text) { this.ShowMessage (null, text, null); }
-		public void a (string title, string text) { this.ShowMessage (title, text, null); }
+		public void a (string first, string second) { this.SetDialogButtons (first, second); }
 		public void b (string title, string text) { this.ShowMessage (title, text, null); }
 		public void B (string title, string text) { this.ShowMessage (title, text, null); }
-		public void c (string title, string text) { this.ShowMessage (title, text, null); }
+		public void c (string title, string text) { this.ShowProgress (title, text); }
 		public void C (string title, string text) { this.ShowMessage (title, text, null); }
 		public void ShowInfo (string title, string text) { this.ShowMessage (title, text, null); }
 		public void a (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
 		public void A (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
 		public void ShowNotice (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
+		public void ShowNotice (string title, string text) { this.ShowMessage (title, text, null); }
 		public void ShowWarning (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
 		public void b (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
-		public void a (string title, string text, string button) { this.SetPopupStrings (button); this.ShowMessage (title, text, null); }
+		public void a (string first, string second, string third) { this.SetDialogButtons (first, second, third); }
+
+		//	Busy message without buttons, closed by ap ().
+		DialogControl progress;
+		public void ShowProgress (
+			string title,
+			string text)
+		{
+			this.ap ();
+			this.progress = this.OpenDialog (title, text, new string [0], new DialogResult [0], DialogResult.None, null, 400f, 120f);
+		}
+		public void ap ()
+		{
+			if (this.progress != null)
+			{
+				this.CloseDialog (this.progress, DialogResult.None);
+				this.progress = null;
+			}
+		}
+
+		//	Dialog settings kept aside while one dialog is set up with its own (aO … ao); an
+		//	drops pending button texts.
+		string [] keptButtonTexts;
+		public void aO ()
+		{
+			this.keptButtonTexts = this.dialogButtonTexts;
+			this.dialogButtonTexts = null;
+		}
+		public void ao ()
+		{
+			this.dialogButtonTexts = this.keptButtonTexts;
+			this.keptButtonTexts = null;
+		}
+		public void an ()
+		{
+			this.dialogButtonTexts = null;
+		}
 
 		//	Question with Yes / No (the second answer is also Escape's).
 		public void ShowQuestion (
@@ -1125,6 +1583,16 @@ namespace App.Widgets
 		public void ShowTimedNotice (string title, string text, double seconds, bool modal) { this.A (title, text, seconds, modal); }
 		public void TimedAlert (string title, string text, double seconds, bool modal) { this.A (title, text, seconds, modal); }
 		public void A (string text, double seconds, bool modal) { this.A (null, text, seconds, modal); }
+		public void A (string text, int seconds) { this.A (null, text, seconds, false); }
+		public void A (string title, string text, int seconds) { this.A (title, text, seconds, false); }
+
+		//	Text scale of the next dialog's message (null: normal).
+		float? dialogTextScale;
+		public void A (
+			float? scale)
+		{
+			this.dialogTextScale = scale;
+		}
 		public void ShowToast (string text, double seconds, bool modal) { this.A (null, text, seconds, modal); }
 
 		//	Text box: OK stores the text in the holder (if the validator accepts it).
@@ -1147,11 +1615,52 @@ namespace App.Widgets
 			dialog.Holder = holder;
 			dialog.Validator = validator;
 			dialog.Edit = dialog.Window.Bm ().A ("DialogEdit", Button.ButtonKind.Quote, "MWIN_TEXBUT_DEFAULT", holder != null ? holder.Value : "", 20f, 220f - 2f * height - 30f, 360f, height);
+			mode = mode ?? this.clickMode;
 			if (mode.HasValue)
 			{
 				dialog.Edit.SetInputMode (mode.Value);
 			}
+			if (this.editWraps == true)
+			{
+				dialog.Edit.SetFormatted ();
+			}
+			if (this.editHides == true)
+			{
+				dialog.Edit.SetDisplayOnly ();
+			}
+			this.clickMode = null;
+			this.editWraps = false;
+			this.editHides = false;
 			dialog.Edit.SetMaxLength (maxLength);
+		}
+
+		public void ShowTextInput (string title, string text, StringHolder holder, DialogCallback callback, int? maxLength, DialogCancelHandler validator) { this.A (title, text, holder, callback, maxLength, validator, this.clickMode, null); }
+		public void A (string title, string text, StringHolder holder, DialogCallback callback, int? maxLength) { this.A (title, text, holder, callback, maxLength, null, null, null); }
+		public void A (string title, string text, StringHolder holder, DialogCallback callback, int? maxLength, DialogCancelHandler validator) { this.A (title, text, holder, callback, maxLength, validator, null, null); }
+
+		//	Input mode of the next text box (and whether it wraps, hides its text).
+		Button.ClickMode? clickMode;
+		bool editWraps;
+		bool editHides;
+		public void A (
+			Button.ClickMode mode,
+			bool wrap,
+			bool password)
+		{
+			this.clickMode = mode;
+			this.editWraps = wrap;
+			this.editHides = password;
+		}
+		public void SetClickMode (Button.ClickMode mode, bool wrap, bool password) { this.A (mode, wrap, password); }
+
+		//	The list dialog's extra button: closes it as "second choice".
+		public void HandleExtraButton ()
+		{
+			if (this.dialogs.Count > 0)
+			{
+				DialogControl dialog = this.dialogs [this.dialogs.Count - 1];
+				this.CloseDialog (dialog, DialogResult.BSP);
+			}
 		}
 
 		//	List of items to choose from; choosing sets the holder and calls onSelect.
@@ -1190,7 +1699,7 @@ namespace App.Widgets
 		public void ShowChooser (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
 		public void ShowListDialog (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
 
-		//	Large text window (help, licence...): title, text, button texts, size.
+		//	Large text window (help, licence...): title, text in a text box, button text, size.
 		public void A (
 			string title,
 			string key,
@@ -1207,15 +1716,24 @@ namespace App.Widgets
 			{
 				this.SetPopupStrings (button);
 			}
-			this.OpenDialog (title ?? this.a (key), text, this.TakeButtonTexts ("OK"), new DialogResult [] { DialogResult.BSO }, DialogResult.BSO, callback, width, height);
+			DialogControl dialog = this.OpenDialog (title ?? this.a (key), null, this.TakeButtonTexts ("OK"), new DialogResult [] { DialogResult.BSO }, DialogResult.BSO, callback, width, height);
+			if (dialog == null)
+			{
+				return;
+			}
+			float buttonHeight = Math.Max (this.M ().BSz, 20f);
+			float top = StringUtil.HasText (title ?? key) ? buttonHeight + 10f : 10f;
+			DetailsBox box = dialog.Window.Bm ().B ("DialogText", "MWIN_TEXBUT_NONE", 10f, top, width - 20f, height - top - buttonHeight - 20f);
+			box.SetText (text ?? "");
 		}
 		public void OpenDialog (string title, string key, string text, string button, float width, float height, int first, int second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
 		public void ShowTextDialog (string title, string key, string text, string button, float width, float height, int first, sbyte second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
 		public void ShowMessage (string title, string key, string text, string button, float width, float height, sbyte first, sbyte second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
-		public Button GetDetailsBox ()
+		public void ShowMessageBox (string title, string key, string text, string texture, float width, float height, int first, int second, bool modal, DialogCallback callback) { this.A (title, key, text, null, width, height, first, second, modal, callback); }
+		public DetailsBox GetDetailsBox ()
 		{
 			Window window = this.GetLastDialog ();
-			return window != null ? window.FindButton ("DialogText", false) : null;
+			return window != null ? window.FindButton ("DialogText", false) as DetailsBox : null;
 		}
 	}
 }

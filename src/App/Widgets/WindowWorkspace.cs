@@ -55,6 +55,14 @@ namespace App.Widgets
 		{
 			return this.isActive;
 		}
+		public string Wb
+		{
+			get { return this.Name; }
+		}
+		internal void C ()
+		{
+			this.Activate ();
+		}
 		internal string GetName ()
 		{
 			return this.Name;

@@ -1,0 +1,28 @@
+using System.Net;
+
+namespace Account
+{
+    /// <summary>The answer of a STUN server: what kind of network we are on and our public address.</summary>
+    public class v
+    {
+        public enum NetType
+        {
+            UdpBlocked,
+            OpenInternet,
+            BehindNat
+        }
+
+        private readonly NetType netType;
+        private readonly IPEndPoint publicEndPoint;
+
+        public v(NetType netType, IPEndPoint publicEndPoint)
+        {
+            this.netType = netType;
+            this.publicEndPoint = publicEndPoint;
+        }
+
+        public NetType A() => netType;
+
+        public IPEndPoint a() => publicEndPoint;
+    }
+}

@@ -1,0 +1,94 @@
+using App.Menus;
+using App.Widgets;
+using Utilities;
+
+namespace App.Boards
+{
+	/// <summary>
+	/// Layout of the deck generator's Base page: the page's controls, added to the generator's
+	/// window in rows (label left, control right).
+	/// </summary>
+	public class dE : Control
+	{
+		public DisplayProfile uiContext;
+		public Button bZg;
+		public Button bZh;
+		public ColourPicker bZi;
+		public Button bZj;
+
+		public dE(WindowManager host, ScreenHost win) : base(host, win)
+		{
+			if (win != null)
+			{
+				BindContext(win);
+				uiContext = window?.B();
+			}
+		}
+
+		public override bool OnHostReady(WindowManager host)
+		{
+			return host != null;
+		}
+
+		public override void OnLoad()
+		{
+			bZg = null;
+			bZh = null;
+			bZi = null;
+			bZj = null;
+		}
+
+		public override void OnData(object e)
+		{
+		}
+
+		public override void OnRedraw()
+		{
+		}
+
+		public override void OnEvent(InputEvent e)
+		{
+		}
+
+		public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot) => false;
+
+		/// <summary>
+		/// Adds the page's controls to the window. A control that cannot be made makes the result
+		/// false; the others are still made.
+		/// </summary>
+		public bool A(Window win)
+		{
+			OnLoad();
+			if (win == null)
+			{
+				Log2.LogStep("No window");
+				return false;
+			}
+			bool ok = true;
+			bZg = win.GetBuilder().AddButton("BasebZg", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
+			ok &= bZg != null;
+			ok &= AddLabel(win, "BasebZhText", "Base Set", 80.0f);
+			bZh = win.GetBuilder().AddButton("BasebZh", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
+			ok &= bZh != null;
+			ok &= AddLabel(win, "BasebZiText", "Background", 105.0f);
+			bZi = win.GetBuilder().AddColourPicker("BasebZi", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 105.0f, 300f, 19f);
+			ok &= bZi != null;
+			ok &= AddLabel(win, "BasebZjText", "Border", 130.0f);
+			bZj = win.GetBuilder().AddButton("BasebZj", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 130.0f, 300f, 19f);
+			ok &= bZj != null;
+			return ok;
+		}
+
+		private static bool AddLabel(Window win, string name, string caption, float y)
+		{
+			Button label = win.GetBuilder().AddButton(name, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", caption, 15f, y, 191.6f, 19f);
+			if (label == null)
+			{
+				return false;
+			}
+			label.SetGroup("Main");
+			label.SetTextAlign(TextRenderer.HorizontalAlign.Right);
+			return true;
+		}
+	}
+}

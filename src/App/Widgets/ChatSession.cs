@@ -1,0 +1,487 @@
+using System;
+using System.Collections.Generic;
+using Utilities;
+
+namespace App.Widgets
+{
+    /// <summary>
+    /// A pop-up menu of canned texts (quick chat) or of commands: pages of items, where an item
+    /// either carries a text that is chosen or opens another page.
+    /// Text files: "[Name]" starts the page Name ("Main" is the first page), ">Name" adds an item
+    /// that opens the page Name, "#" starts a comment, any other line is a text item. A text item
+    /// may hold {players} or {away}: it is repeated for every name the ChatTextCallback gives for
+    /// ChatTextKind.LobbyPlayers/GamePlayersInLobby ({players}) or GamePlayersAway ({away}).
+    /// </summary>
+    public class ChatSession
+    {
+        public enum ChatTextSetting
+        {
+            Bnx = 0,
+            BnY = 1,
+            Bny = 2,
+            BnZ = 3,
+            None = 4,
+        }
+
+        public enum ChatTextKind
+        {
+            None = 0,
+            LobbyPlayers = 1,
+            Custom = 2,
+            GamePlayersInLobby = 3,
+            GamePlayersAway = 4,
+        }
+
+        /// <summary>
+        /// Where the pop-up opens relative to what it is opened from.
+        /// </summary>
+        public enum cln
+        {
+            Bnt = 0,
+        }
+
+        public delegate List<string> ChatTextCallback(ChatTextKind kind);
+
+        public delegate void ChatTextLoader(string name);
+
+        public delegate bool ChatTextFilter(string text);
+
+        public delegate bool ChatTextErrorHandler(clj item);
+
+        /// <summary>
+        /// An item: its text, the page it opens (Bnq) and the bubble effect sent with it (BnS).
+        /// </summary>
+        public class clj
+        {
+            public f Bnq;
+
+            public string Bnr;
+
+            public ChatTextSetting? BnS;
+
+            public ChatTextErrorHandler Handler;
+
+            public override string ToString()
+            {
+                return Bnq != null ? Bnr + " >" : Bnr;
+            }
+        }
+
+        /// <summary>
+        /// A page of items.
+        /// </summary>
+        public class f
+        {
+            public readonly string Name;
+
+            public List<clj> BOI = new List<clj>();
+
+            public f(string name)
+            {
+                Name = name;
+            }
+
+            public void a(clj item)
+            {
+                BOI.Add(item);
+            }
+
+            /// <summary>
+            /// Removes the first item that opens the given page.
+            /// </summary>
+            public void A(f page)
+            {
+                int index = BOI.FindIndex(item => item.Bnq == page);
+                if (index >= 0)
+                {
+                    BOI.RemoveAt(index);
+                }
+            }
+        }
+
+        public class clm
+        {
+        }
+
+        private const string MainPage = "Main";
+
+        private readonly List<f> pages = new List<f>();
+
+        private readonly Stack<f> shown = new Stack<f>();
+
+        private ChatTextCallback namesCallback;
+
+        private ChatTextLoader loader;
+
+        private ChatTextFilter filter;
+
+        private ChatTextErrorHandler chosen;
+
+        private Button.DrawHandler drawItem;
+
+        private bool closeOnChoose = true;
+
+        private bool keepPage;
+
+        private bool expandNames;
+
+        private object anchor;
+
+        private float scale = 1f;
+
+        private int selected;
+
+        public ChatSession()
+        {
+            pages.Add(new f(MainPage));
+        }
+
+        public f A(bool create)
+        {
+            return A(MainPage, create, false);
+        }
+
+        /// <summary>
+        /// The page of that name; made when create is true.
+        /// </summary>
+        public f A(string name, bool? create, bool log)
+        {
+            f page = pages.Find(p => StringUtil.AreEqual(p.Name, name));
+            if (page == null && create == true)
+            {
+                page = new f(name);
+                pages.Add(page);
+            }
+            if (page == null && log)
+            {
+                Log2.LogStep("No chat page " + name + ".");
+            }
+            return page;
+        }
+
+        /// <summary>
+        /// Puts the items of a page on the main page.
+        /// </summary>
+        public void a(f page, bool log)
+        {
+            f main = A(false);
+            if (page == null || page == main)
+            {
+                if (log)
+                {
+                    Log2.LogStep("No page.");
+                }
+                return;
+            }
+            foreach (clj item in page.BOI)
+            {
+                main.a(item);
+            }
+        }
+
+        /// <summary>
+        /// Drops a page and every item that opens it.
+        /// </summary>
+        public void a(string name, bool? onlyIfEmpty, bool log)
+        {
+            f page = A(name, false, log);
+            if (page == null || onlyIfEmpty == true && page.BOI.Count > 0)
+            {
+                return;
+            }
+            pages.Remove(page);
+            foreach (f other in pages)
+            {
+                other.BOI.RemoveAll(item => item.Bnq == page);
+            }
+        }
+
+        public bool c()
+        {
+            return A("Game", false, false) != null;
+        }
+
+        public void A(ChatTextCallback names, ChatTextLoader load, ChatTextFilter textFilter, ChatTextErrorHandler choose, clm unused)
+        {
+            namesCallback = names;
+            loader = load;
+            filter = textFilter;
+            chosen = choose;
+        }
+
+        public void A(ChatTextErrorHandler choose)
+        {
+            chosen = choose;
+        }
+
+        public void A(Button.DrawHandler draw)
+        {
+            drawItem = draw;
+        }
+
+        public void A(bool expand, bool keep)
+        {
+            expandNames = expand;
+            keepPage = keep;
+        }
+
+        public void a(bool close)
+        {
+            closeOnChoose = close;
+        }
+
+        /// <summary>
+        /// Empties all pages.
+        /// </summary>
+        public void b()
+        {
+            A();
+            pages.Clear();
+            pages.Add(new f(MainPage));
+        }
+
+        public void D()
+        {
+            foreach (f page in pages)
+            {
+                page.BOI.Clear();
+            }
+        }
+
+        public void B(bool keepMain)
+        {
+            pages.RemoveAll(p => !StringUtil.AreEqual(p.Name, MainPage));
+            if (!keepMain)
+            {
+                A(false).BOI.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Adds a command item to the main page.
+        /// </summary>
+        public void A(string text, ChatTextErrorHandler handler, bool first)
+        {
+            clj item = new clj { Bnr = text, Handler = handler };
+            if (first)
+            {
+                A(false).BOI.Insert(0, item);
+            }
+            else
+            {
+                A(false).a(item);
+            }
+        }
+
+        /// <summary>
+        /// Reads the lines of a texts file into the pages.
+        /// </summary>
+        public void A(string[] lines, bool log)
+        {
+            if (lines == null)
+            {
+                return;
+            }
+
+            f page = A(false);
+            foreach (string raw in lines)
+            {
+                string line = raw?.Trim();
+                if (string.IsNullOrEmpty(line) || line.StartsWith("#", StringComparison.Ordinal))
+                {
+                    continue;
+                }
+
+                if (line.StartsWith("[", StringComparison.Ordinal) && line.EndsWith("]", StringComparison.Ordinal))
+                {
+                    page = A(line.Substring(1, line.Length - 2).Trim(), true, false);
+                    continue;
+                }
+
+                if (line.StartsWith(">", StringComparison.Ordinal))
+                {
+                    string name = line.Substring(1).Trim();
+                    page.a(new clj { Bnr = name, Bnq = A(name, true, false) });
+                    continue;
+                }
+
+                if (filter != null && !filter(line))
+                {
+                    continue;
+                }
+
+                foreach (string text in ExpandNames(line))
+                {
+                    page.a(new clj { Bnr = text });
+                }
+            }
+
+            if (log)
+            {
+                Log2.LogStep("Chat texts: " + pages.Count + " pages.");
+            }
+        }
+
+        private IEnumerable<string> ExpandNames(string line)
+        {
+            string token = line.Contains("{players}") ? "{players}" : line.Contains("{away}") ? "{away}" : null;
+            if (token == null)
+            {
+                yield return line;
+                yield break;
+            }
+
+            if (!expandNames || namesCallback == null)
+            {
+                yield break;
+            }
+
+            List<string> names = token == "{away}" ? namesCallback(ChatTextKind.GamePlayersAway) : namesCallback(ChatTextKind.LobbyPlayers) ?? namesCallback(ChatTextKind.GamePlayersInLobby);
+            if (names == null)
+            {
+                yield break;
+            }
+            foreach (string name in names)
+            {
+                yield return line.Replace(token, name);
+            }
+        }
+
+        /// <summary>
+        /// Whether the pop-up is open.
+        /// </summary>
+        public bool a()
+        {
+            return shown.Count > 0;
+        }
+
+        /// <summary>
+        /// Closes the pop-up.
+        /// </summary>
+        public void A()
+        {
+            shown.Clear();
+            anchor = null;
+        }
+
+        public bool A(Button from, cln placement, float popupScale, object data, bool toggle, bool keep)
+        {
+            return Open(from, popupScale, toggle);
+        }
+
+        public bool A(WindowManager from, cln placement, float popupScale, object data, bool toggle, bool keep)
+        {
+            return Open(from, popupScale, toggle);
+        }
+
+        private bool Open(object from, float popupScale, bool toggle)
+        {
+            if (toggle && a())
+            {
+                A();
+                return false;
+            }
+
+            f main = A(false);
+            if (main.BOI.Count == 0)
+            {
+                return false;
+            }
+
+            anchor = from;
+            scale = popupScale;
+            selected = 0;
+            shown.Clear();
+            shown.Push(main);
+            return true;
+        }
+
+        /// <summary>
+        /// The page shown and the item marked on it.
+        /// </summary>
+        public f GetShownPage()
+        {
+            return a() ? shown.Peek() : null;
+        }
+
+        public int GetSelected()
+        {
+            return selected;
+        }
+
+        /// <summary>
+        /// Chooses an item of the page shown: a page item opens its page, a text or command item goes
+        /// to its handler (or the session's) and closes the pop-up.
+        /// </summary>
+        public bool Choose(int index)
+        {
+            f page = GetShownPage();
+            if (page == null || index < 0 || index >= page.BOI.Count)
+            {
+                return false;
+            }
+
+            clj item = page.BOI[index];
+            if (item.Bnq != null)
+            {
+                shown.Push(item.Bnq);
+                selected = 0;
+                return true;
+            }
+
+            if (item.BnS.HasValue)
+            {
+                loader?.Invoke(item.Bnr);
+            }
+            if (closeOnChoose)
+            {
+                A();
+            }
+            else if (!keepPage)
+            {
+                while (shown.Count > 1)
+                {
+                    shown.Pop();
+                }
+            }
+            return (item.Handler ?? chosen)?.Invoke(item) ?? false;
+        }
+
+        /// <summary>
+        /// Keys while open: up/down mark an item, enter chooses it, escape goes back a page (and
+        /// closes on the first page). Every key is taken while the pop-up is open.
+        /// </summary>
+        public bool A(in InputEvents.InputEvent e)
+        {
+            f page = GetShownPage();
+            if (page == null)
+            {
+                return false;
+            }
+
+            if (e.BJZ != InputEvents.InputKind.BJv)
+            {
+                return true;
+            }
+
+            if (e.BjB == KeyCode.nM)
+            {
+                Choose(selected);
+            }
+            else if (e.BjB == KeyCode.Up)
+            {
+                selected = selected > 0 ? selected - 1 : page.BOI.Count - 1;
+            }
+            else if (e.BjB == KeyCode.Down)
+            {
+                selected = selected < page.BOI.Count - 1 ? selected + 1 : 0;
+            }
+            else if (e.BjB == KeyCode.Escape)
+            {
+                shown.Pop();
+                selected = 0;
+            }
+            return true;
+        }
+    }
+}

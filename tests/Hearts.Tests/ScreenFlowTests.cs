@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using App.Cameras;
+using App.Core;
+using App.Menus;
+using Engine;
+using Microsoft.Xna.Framework;
+using Screens;
+using Utilities;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>
+    /// Screen flow: the ids GameScreen registers, the options host's pages, awards, swipe, links.
+    /// </summary>
+    public class ScreenFlowTests
+    {
+        [Fact]
+        public void GameScreenIdsAreValidAndDistinct()
+        {
+            List<ScreenId> ids = typeof(GameScreen).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(f => f.FieldType == typeof(ScreenId)).Select(f => (ScreenId)f.GetValue(null)).ToList();
+            ids.AddRange(new[] { ActionIds.aWe, ActionIds.Logs, ActionIds.Credits, ActionIds.InGame, ActionIds.EnterCode, ActionIds.aWF,
+                FileSystem.iA, FileSystem.iB, FileSystem.ia, DeckIds.aUU, DeckIds.aUW, DeckIds.aUu, DeckIds.aUV, UserScreenHost.UserSelectState });
+            Assert.True(ids.Count > 20);
+            Assert.All(ids, id => Assert.True(id.IsValid()));
+            Assert.Equal(ids.Count, ids.Distinct().Count());
+        }
+
+        private static EngineConstants.PageDescriptor Page(string id, List<string> log)
+        {
+            return new EngineConstants.PageDescriptor
+            {
+                CRg = new ScreenId(id),
+                CRH = new EngineConstants.LocalizedText(id, "Test_" + id),
+                CRK = () => log.Add("load " + id),
+                CRJ = (bool force, out bool allow) => { allow = true; log.Add("confirm " + id); },
+                CRk = force => log.Add("close " + id)
+            };
+        }
+
+        [Fact]
+        public void OptionsHostMovesBetweenPagesAndRefusesUnknownIds()
+        {
+            List<string> log = new List<string>();
+            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(null, null, () => true);
+            Assert.True(options.A(Page("GENo", log)));
+            Assert.True(options.A(Page("DISo", log)));
+            Assert.False(options.A(Page("GENo", log)));
+
+            Assert.True(options.B(new ScreenId("GENo")));
+            Assert.True(options.B(new ScreenId("DISo")));
+            Assert.Equal(new[] { "load GENo", "confirm GENo", "close GENo", "load DISo" }, log);
+            Assert.False(options.B(new ScreenId("NONE")));
+            Assert.True(options.C() == new ScreenId("DISo"));
+
+            options.f();
+            Assert.True(options.C() == new ScreenId("GENo"));
+        }
+
+        [Fact]
+        public void OptionsHostStaysOnAPageThatRefusesToClose()
+        {
+            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(null, null, () => true);
+            EngineConstants.PageDescriptor keep = Page("KEEP", new List<string>());
+            keep.CRJ = (bool force, out bool allow) => allow = false;
+            options.A(keep);
+            options.A(Page("NEXT", new List<string>()));
+            options.B(keep.CRg);
+            Assert.False(options.B(new ScreenId("NEXT")));
+            Assert.True(options.C() == keep.CRg);
+        }
+
+        [Fact]
+        public void AwardLevelsFollowTheGoals()
+        {
+            AwardCatalog.Award award = new AwardCatalog.Award(new ScreenId("GAMS"), 1, 10, 50, 100, true, "Games", "Play {0} games.");
+            Assert.Equal(AwardCatalog.Level.None, award.a());
+            award.A(1u);
+            Assert.Equal(AwardCatalog.Level.Started, award.a());
+            award.A(30u);
+            Assert.Equal(AwardCatalog.Level.Bronze, award.a());
+            Assert.Equal(50, award.B());
+            Assert.Equal("Play 50 games.", award.C());
+            award.A(100u);
+            Assert.Equal(AwardCatalog.Level.Gold, award.a());
+            Assert.Equal(-1, award.B());
+        }
+
+        [Fact]
+        public void SwipeReportsItsShareOfTheRangeOnRelease()
+        {
+            Highlighter swipe = new Highlighter(null);
+            swipe.Start(new Dimension(0f, 0f, 640f, 480f), true, true, 0f, -320, 320, 1, 0, true, false, 0, 0, 0, 0, 0, false, 1);
+            Assert.True(swipe.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.PointerButton, BJz = new Vector2(400f, 100f), Bja = true }));
+            Assert.True(swipe.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.PointerMove, BJz = new Vector2(240f, 100f) }));
+            Assert.Equal(0f, swipe.GetAngle());
+            Assert.True(swipe.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.MouseUp, BJz = new Vector2(240f, 100f) }));
+            Assert.Equal(0.5f, swipe.GetAngle(), 3);
+            Assert.Equal(0f, swipe.GetAngle());
+            Assert.False(swipe.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.PointerButton, BJz = new Vector2(700f, 100f), Bja = true }));
+        }
+
+        [Fact]
+        public void RelativeBrowserPathsGoToTheirSite()
+        {
+            Assert.Equal(BrowserHelper.SiteUrl + "hearts/forum", BrowserHelper.GetFullUrl("hearts/forum"));
+            Assert.Equal(BrowserHelper.NetworkSiteUrl + "network/rankings", BrowserHelper.GetFullUrl("network/rankings"));
+            Assert.Equal("https://cardpacks.example/pack1/pack1.html", BrowserHelper.GetFullUrl("https://cardpacks.example/pack1/pack1.html"));
+        }
+    }
+}

@@ -1,0 +1,237 @@
+using System.Collections.Generic;
+using App.Core;
+using App.Widgets;
+using Engine;
+using Microsoft.Xna.Framework;
+using Utilities;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>
+    /// One display profile (a MonoGame Game, never run) shared by the window tests.
+    /// </summary>
+    public sealed class WindowProfileFixture
+    {
+        public sealed class TestProfile : DisplayProfile
+        {
+            public TestProfile() : base(true, null, null, "HeartsWindowTests", false, null, null)
+            {
+            }
+
+            protected override bool a() { return true; }
+            protected override bool B() { return true; }
+            protected override bool C() { return true; }
+            protected override void b() { }
+            protected override void c() { }
+            protected override void D() { }
+            protected override void E() { }
+            protected override void e() { }
+            protected override void F() { }
+            protected override void f() { }
+            protected override void A(bool doUpdateAppTime) { }
+            protected override bool A(in InputEvents.InputEvent ev) { return false; }
+            protected override App.Menus.StartupSettings GetStartupSettings() { return null; }
+            protected override bool d() { return true; }
+        }
+
+        public readonly TestProfile Profile = new TestProfile();
+    }
+
+    public class WindowTests : IClassFixture<WindowProfileFixture>
+    {
+        private sealed class RecordingScreen : Control
+        {
+            public readonly List<Button> Commands = new List<Button>();
+            public readonly List<InputEvent> Events = new List<InputEvent>();
+            public int Builds;
+
+            public RecordingScreen(WindowManager manager) : base(manager)
+            {
+            }
+
+            public override bool OnHostReady(WindowManager e)
+            {
+                Builds++;
+                e.N().AddCollection("Screen" + Builds);
+                return true;
+            }
+            public override void OnLoad() { }
+            public override void OnData(object e) { }
+            public override void OnRedraw() { }
+            public override void OnEvent(InputEvent e) { Events.Add(e); }
+            public override bool OnCommand(Button e, Button.ButtonSnapshot f)
+            {
+                Commands.Add(e);
+                return true;
+            }
+        }
+
+        private readonly WindowProfileFixture fixture;
+
+        public WindowTests(WindowProfileFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private static InputEvents.InputEvent Pointer(InputEvents.InputKind kind, float x, float y, bool down = false)
+        {
+            return new InputEvents.InputEvent { BJZ = kind, BJz = new Vector2(x, y), Bja = down };
+        }
+
+        private Window OpenWindow(WindowManager manager, RecordingScreen screen, Window.WindowAnchor anchor = Window.WindowAnchor.TopLeft)
+        {
+            WindowWorkspace workspace = manager.N().AddCollection("Main");
+            Window window = workspace.AddWindow("MainWin", new Window.WindowOptions
+            {
+                Placement = Window.WindowAnchor2.Standard,
+                X = 100f,
+                Y = 50f,
+                Width = 200f,
+                Height = 100f,
+                Anchor = anchor
+            });
+            window.SetOwner(screen);
+            return window;
+        }
+
+        private static bool Click(WindowManager manager, float x, float y)
+        {
+            manager.A(Pointer(InputEvents.InputKind.BJt, x, y));
+            manager.A(Pointer(InputEvents.InputKind.BJU, x, y, true));
+            return manager.A(Pointer(InputEvents.InputKind.BJU, x, y, false));
+        }
+
+        [Fact]
+        public void ClickOnAButtonGivesItsCommandToTheWindowOwner()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            RecordingScreen screen = new RecordingScreen(manager);
+            Window window = OpenWindow(manager, screen);
+            Button ok = window.Bm().A("Ok", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "OK", 10f, 20f, 80f, 30f);
+            Button other = window.Bm().A("Other", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Other", 100f, 20f, 80f, 30f);
+
+            Assert.Equal(110f, ok.Bounds.X);
+            Assert.Equal(70f, ok.Bounds.Y);
+
+            Assert.True(Click(manager, 130f, 80f));
+            Assert.Equal(new[] { ok }, screen.Commands);
+
+            Click(manager, 5f, 5f);
+            Assert.Equal(new[] { ok }, screen.Commands);
+            Assert.NotSame(other, screen.Commands[0]);
+        }
+
+        [Fact]
+        public void CentredWindowIsPlacedInTheMiddleOfTheDesignScreen()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            Window window = OpenWindow(manager, new RecordingScreen(manager), Window.WindowAnchor.Centre);
+            Size screen = fixture.Profile.Oi.a();
+
+            Assert.Equal(100f + (screen.W - 200f) / 2f, window.Bounds.X);
+            Assert.Equal(50f + (screen.H - 100f) / 2f, window.Bounds.Y);
+            Assert.Equal(200f, window.ad());
+        }
+
+        [Fact]
+        public void EscapeClosesAQuestionWithItsNoAnswer()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            List<WindowManager.DialogResult> results = new List<WindowManager.DialogResult>();
+            manager.ShowQuestion(null, "Leave the game?", result => results.Add(result));
+            Assert.True(manager.IsDialogOpen());
+
+            manager.HandleKey(KeyCode.Escape, true);
+            manager.HandleKey(KeyCode.Escape, false);
+
+            Assert.False(manager.IsDialogOpen());
+            Assert.Equal(new[] { WindowManager.DialogResult.No }, results);
+        }
+
+        [Fact]
+        public void EscapeClosesAMessageWithOk()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            WindowManager.DialogResult? got = null;
+            manager.ShowMessage("Note", "Saved.", result => got = result);
+
+            manager.HandleKey(KeyCode.Escape, true);
+            manager.HandleKey(KeyCode.Escape, false);
+
+            Assert.Equal(WindowManager.DialogResult.OK, got);
+            Assert.False(manager.aN());
+        }
+
+        [Fact]
+        public void ClickOnTheFirstDialogButtonAnswersYes()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            WindowManager.DialogResult? got = null;
+            manager.SetDialogButtons("Delete", "Keep");
+            manager.ShowConfirm(null, "Delete the deck?", result => got = result);
+            Button delete = manager.GetLastDialog().FindButton("DialogButton0");
+            Assert.Equal("Delete", delete.GetText());
+
+            Click(manager, delete.Extent.X + 2f, delete.Extent.Y + 2f);
+
+            Assert.Equal(WindowManager.DialogResult.Yes, got);
+            Assert.False(manager.IsDialogOpen());
+        }
+
+        [Fact]
+        public void TabMovesTheKeyboardFocusAndEnterPressesIt()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            RecordingScreen screen = new RecordingScreen(manager);
+            Window window = OpenWindow(manager, screen);
+            Button first = window.Bm().A("First", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "1", 10f, 10f, 50f, 20f);
+            Button second = window.Bm().A("Second", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "2", 70f, 10f, 50f, 20f);
+
+            manager.HandleKey(KeyCode.Tab, true);
+            Assert.Same(first, window.GetFocusedButton(false));
+            manager.HandleKey(KeyCode.Tab, true);
+            Assert.Same(second, window.GetFocusedButton(false));
+
+            manager.HandleKey(KeyCode.Enter, true);
+            manager.HandleKey(KeyCode.Enter, false);
+            Assert.Equal(new[] { second }, screen.Commands);
+        }
+
+        [Fact]
+        public void SwitchingScreensBuildsTheNewScreenAndRemovesTheOldOnesWorkspaces()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            ScreenManager screens = new ScreenManager(fixture.Profile, manager);
+            RecordingScreen menu = new RecordingScreen(manager);
+            RecordingScreen options = new RecordingScreen(manager);
+            Assert.True(screens.A(new ScreenId("MAIN"), menu));
+            Assert.False(screens.A(new ScreenId("MAIN"), options));
+            Assert.True(screens.A(new ScreenId("OPTS"), options));
+
+            screens.A(new ScreenId("MAIN"), (object) null);
+            Assert.True(screens.E());
+            Assert.Equal(1, manager.N().collections.Count);
+
+            screens.A(new ScreenId("OPTS"), (object) null);
+            Assert.Equal(new ScreenId("OPTS"), screens.F());
+            Assert.Equal(1, manager.N().collections.Count);
+            Assert.Equal("Screen1", manager.N().collections[0].Name);
+
+            Assert.True(screens.C());
+            Assert.Equal(new ScreenId("MAIN"), screens.F());
+            Assert.Equal(2, menu.Builds);
+            Assert.False(screens.C());
+        }
+
+        [Fact]
+        public void ClipboardCutsTextToTheAskedLength()
+        {
+            Assert.False(Clipboard.A(""));
+            Assert.True(Clipboard.A("Hearts log"));
+            Assert.True(Clipboard.HasText());
+            Assert.Equal("Heart", Clipboard.GetText(5));
+            Assert.Equal("Hearts log", Clipboard.GetText(-1));
+        }
+    }
+}
