@@ -64,6 +64,18 @@ namespace Account
 
         public NetworkAccount.CountryInfo GetCountryInfo() { return countryInfo; }
 
+        public string A() => GetProgramName();
+        public NetworkAccount.AccountData a() => GetAccountData();
+        public NetworkAccount.AccountDetails B() => GetAccountDetails();
+        public string b() => GetUserName();
+        public bool e() => IsUserSetup();
+        public bool g() => IsVerifiedUser();
+        public bool a(Game.NetworkMessages.Room room) => RecordRoom(room);
+        public App.Cameras.AvatarTextures i() => GetAvatarManager();
+        public App.Cameras.SpeechBubble J() => GetAvatarView();
+        public void Apply() => ApplyAvatarSettings();
+        public bool Refresh() => RefreshAvatar();
+
         public NetworkAccount(Utilities.DisplayProfile displayProfile, App.Menus.LaunchManager launchManager)
         {
             Utilities.Log2.LogCondition(LoginSession.Level > 0, "Global variables not setup.");
@@ -1291,6 +1303,8 @@ namespace Account
             [ProtoMember(8)] public bool IsLocked;
             [ProtoMember(9)] public bool SkipPrompt;
             [ProtoMember(10)] public string ExtraId;
+
+            public string ayg => UserName;
         }
 
         [ProtoContract]
@@ -1306,6 +1320,11 @@ namespace Account
             [ProtoMember(8)] public System.Nullable<byte> SubscriptionLevel;
             [ProtoMember(9)] public string SecondaryAvatarId;
 
+            public string ayl => Email;
+            public string ayM => CountryCode;
+            public string ayn => PrimaryAvatarId;
+            public string ayP => SecondaryAvatarId;
+
             public string GetPreferredAvatarId() // For Display Purposes
             {
                 // The secondary id takes precedence whenever it is set.
@@ -1318,6 +1337,8 @@ namespace Account
         public class CountryInfo
         {
             public string CountryName;
+
+            public string ayp => CountryName;
         }
 
         [ProtoContract]
@@ -1445,6 +1466,9 @@ namespace Account
             Facebook = 3,
             Steam = 4,
             Google = 5,
+            iOSGameCenter = 6,
+            Android = 7,
+            AndroidAmazon = 8,
         }
 
         public enum SubscriptionState : int

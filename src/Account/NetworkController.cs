@@ -80,7 +80,7 @@ namespace Account
         private sbyte loginOption5;
         private sbyte debugLevel;
         private MessagePanel messagePanel;
-        internal LoginSession thread;
+        internal App.Menus.LoginSession thread;
         private const double ThreadInterval = 0.01;
         private const double ConnectTimeout = 30d;
         private Queue<PendingChatMessage> pendingChat;
@@ -193,7 +193,7 @@ namespace Account
             }
 
             this.lastErrorText = null;
-            this.thread = new LoginSession(this.display, this, this.logName + ":NCT", this.loginOption5, this.loginOption4, this.loginOption1, this.loginOption2, this.loginOption3, true, this.OptionsProvider, this.actionCallback, this.canStartCheck, this.logSink);
+            this.thread = new App.Menus.LoginSession(this.display, this, this.logName + ":NCT", this.loginOption5, this.loginOption4, this.loginOption1, this.loginOption2, this.loginOption3, true, this.OptionsProvider, this.actionCallback, this.canStartCheck, this.logSink);
             if (this.thread == null)
             {
                 this.log.LogError("Create thread failed (" + caller + ")");
@@ -324,7 +324,7 @@ namespace Account
         internal void MarkStateDirty()
         {
             this.stateChanged = true;
-            if (this.thread != null && this.thread.GetState() == LoginSession.LoginState.LoginFailed)
+            if (this.thread != null && this.thread.GetState() == App.Menus.LoginSession.LoginState.LoginFailed)
             {
                 lock (this.sync)
                 {
@@ -572,14 +572,14 @@ namespace Account
             {
                 this.LayoutMessagePanel();
                 this.messagePanel.SetVisible(false);
-                this.leaveHandler?.Invoke(this.thread?.GetState() == LoginSession.LoginState.LoggedIn, this.messagePanel, true);
+                this.leaveHandler?.Invoke(this.thread?.GetState() == App.Menus.LoginSession.LoginState.LoggedIn, this.messagePanel, true);
             }
             else
             {
                 this.LayoutMessagePanel();
                 this.messagePanel.SetVisible(true);
                 this.messagePanel.SetShowing(true, false);
-                this.leaveHandler?.Invoke(this.thread?.GetState() == LoginSession.LoginState.LoggedIn, this.messagePanel, false);
+                this.leaveHandler?.Invoke(this.thread?.GetState() == App.Menus.LoginSession.LoginState.LoggedIn, this.messagePanel, false);
             }
 
             if (this.thread != null)
@@ -960,13 +960,13 @@ namespace Account
 
             if (this.thread != null)
             {
-                if (!((IWorker) this.thread).IsInitialised() && (this.thread.GetState() == LoginSession.LoginState.NeedLogin || this.thread.GetState() == LoginSession.LoginState.LoggedIn))
+                if (!((IWorker) this.thread).IsInitialised() && (this.thread.GetState() == App.Menus.LoginSession.LoginState.NeedLogin || this.thread.GetState() == App.Menus.LoginSession.LoginState.LoggedIn))
                 {
                     this.log.LogWarning("[" + this.logName + ":NC] Thread not initialised yet.");
                 }
                 else if (!((IWorker) this.thread).IsRunning())
                 {
-                    if (this.thread.GetState() != LoginSession.LoginState.Idle)
+                    if (this.thread.GetState() != App.Menus.LoginSession.LoginState.Idle)
                     {
                         this.thread.Logout(new NetworkMessages.DisconnectInfo2(NetworkMessages.DisconnectArea.ThreadShutdown));
                     }
@@ -1010,7 +1010,7 @@ namespace Account
 
                 if (this.messagePanel != null)
                 {
-                    if (this.thread.GetState() == LoginSession.LoginState.LoggedIn)
+                    if (this.thread.GetState() == App.Menus.LoginSession.LoginState.LoggedIn)
                     {
                         this.UpdateLobbyFlags();
                         this.match?.SetChatVisible(false, true);
@@ -1020,11 +1020,11 @@ namespace Account
 
                 if (this.chat != null)
                 {
-                    if (this.thread.GetState() == LoginSession.LoginState.LoggedIn)
+                    if (this.thread.GetState() == App.Menus.LoginSession.LoginState.LoggedIn)
                     {
                         this.chatSetupPending = true;
                     }
-                    else if (this.thread.GetState() == LoginSession.LoginState.LoginFailed || this.thread.GetState() == LoginSession.LoginState.AwaitExit)
+                    else if (this.thread.GetState() == App.Menus.LoginSession.LoginState.LoginFailed || this.thread.GetState() == App.Menus.LoginSession.LoginState.AwaitExit)
                     {
                         this.chat.ClearPlayerName();
                         this.chat.SetMessageSink(null, false);
@@ -1037,7 +1037,7 @@ namespace Account
                     this.networkOptions.GetNetworkPage().Invalidate(true);
                 }
 
-                if (this.thread != null && this.thread.GetState() == LoginSession.LoginState.LoggedIn && this.GetLobbySession() != null)
+                if (this.thread != null && this.thread.GetState() == App.Menus.LoginSession.LoginState.LoggedIn && this.GetLobbySession() != null)
                 {
                     this.GetOptions(true)?.UpdateBlockedPlayers();
                     if (this.GetLobbySession().HasNews())

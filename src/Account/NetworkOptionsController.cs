@@ -115,8 +115,8 @@ namespace Account
 				CRi = new global::Screens.EngineConstants.ScreenGetter(optionsScreen.BindContext),
 				CRj = new global::Screens.EngineConstants.RefreshHandler(optionsScreen.OnRedraw),
 				CRK = new global::Screens.EngineConstants.EnabledGetter(optionsScreen.OnLoad),
-				CRJ = new global::Screens.EngineConstants.ConfirmHandler(optionsScreen.SaveIfConfirmed),
-				CRk = new global::Screens.EngineConstants.CloseHandler(optionsScreen.OnEvent)
+				CRJ = new global::Screens.EngineConstants.ConfirmHandler(optionsScreen.QueryClose),
+				CRk = new global::Screens.EngineConstants.CloseHandler(optionsScreen.SaveIfConfirmed)
 			});
 
 			return true;

@@ -40,7 +40,7 @@ namespace CardsCore
         /// <summary>Scale.</summary>
         public Vector3 Fb = Vector3.One;
         /// <summary>Position the card rests at once its move ends.</summary>
-        public Vector3 FC;
+        public Vector3 EndPosition;
         /// <summary>Layer the card is drawn on among the cards of its group.</summary>
         public sbyte FE;
         /// <summary>How far the back's turn animation has run (0..1).</summary>
@@ -116,7 +116,13 @@ namespace CardsCore
 
         public Vector3 Rotation => FA;
 
-        public Vector3 EndPosition => FC;
+        public Vector3 FC { get => EndPosition; set => EndPosition = value; }
+
+        public void set(Cards.Suit suit, Cards.Rank rank) => Set(suit, rank);
+
+        public bool isSameAs(in CardBasic card) => Matches(in card);
+
+        public bool isSameAs(Card card) => card != null && Matches(card.Suit, card.Rank);
 
         public Cards.Suit d() => Suit;
 

@@ -98,6 +98,10 @@ namespace CardsCore
             this.Rank = rank;
         }
 
+        public void A() => Clear();
+
+        public bool a() => IsValid();
+
         public void Clear()
         {
             this.Suit = Cards.Suit.Unset;

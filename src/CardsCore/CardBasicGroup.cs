@@ -404,6 +404,8 @@ namespace CardsCore
 
         public bool A(in CardBasic card) => this.ContainsCard(card);
 
+        public bool A(Card card) => this.ContainsCard(card);
+
         public bool ContainsCard(Cards.Suit suit, Cards.Rank rank)
         {
             bool result;

@@ -290,6 +290,18 @@ namespace CardsCore
 
         public short? FindCard(in CardBasic card, bool report) => indexOf(in card, report);
 
+        public short? A(in CardBasic card, bool report) => indexOf(in card, report);
+
+        public bool A(in CardBasic card) => indexOf(in card, false).HasValue;
+
+        /// <summary>Empties the group.</summary>
+        public void t()
+        {
+            for (int i = 0; i < FM.Length; i++)
+                FM[i] = null;
+            Fn.NumCards = 0;
+        }
+
         public bool contains(in CardBasic card) => indexOf(in card, false).HasValue;
 
         public bool A(CardsCore.Cards.Suit suit, CardsCore.Cards.Rank rank)

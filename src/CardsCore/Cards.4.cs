@@ -1296,6 +1296,48 @@ namespace CardsCore
 			return false;
 		}
 
+		private bool UpdateAnimationSlot(int animation) => UpdateAnimation(animation);
+
+		public CardPile[] Piles => Animations;
+
+		public bool isAnimGoingOn(int animation) => IsAnimating(animation);
+
+		public bool G(int animation) => IsAnimating(animation);
+
+		public bool isAnyAnimGoingOn() => IsAnyAnimating();
+
+		public void prepareAnimation(int animation) => SetAnimationIndex(animation);
+
+		public void A(int animation) => SetAnimationIndex(animation);
+
+		public bool moveCard(CardGroup fromGroup, int fromIndex, CardGroup toGroup, int toIndex, bool? resetRotation, float speed, CountAction callBack)
+			=> MoveCardBetweenGroups(fromGroup, fromIndex, toGroup, toIndex, resetRotation, speed, callBack);
+
+		public bool moveCardAt(CardGroup fromGroup, CardGroup toGroup, int fromIndex, bool? resetRotation, float speed, CountAction callBack, bool cancelledOK)
+			=> MoveCardsAtPos(fromGroup, toGroup, fromIndex, resetRotation, speed, callBack, cancelledOK);
+
+		public bool A(CardGroup fromGroup, CardGroup toGroup, int fromIndex, bool? resetRotation, float speed, CountAction callBack, bool cancelledOK)
+			=> MoveCardsAtPos(fromGroup, toGroup, fromIndex, resetRotation, speed, callBack, cancelledOK);
+
+		public bool moveCards(int numCards, int moveTogether, sbyte sortMoveType, CardGroup fromGroup, CardGroup toGroup, bool? resetRotation, float speed, CountAction callBack, bool cancelledOK)
+			=> MoveCardRange(numCards, moveTogether, sortMoveType, fromGroup, toGroup, resetRotation, speed, callBack, cancelledOK);
+
+		public bool A(int numCards, int moveTogether, bool doubleInsert, sbyte sortMoveType, CardGroup fromGroup, CardGroup toGroup, int fromIndex, bool? resetRotation, float speed, CountAction callBack, bool cancelledOK)
+			=> StartMoveCards(numCards, moveTogether, doubleInsert, sortMoveType, fromGroup, toGroup, fromIndex, resetRotation, speed, callBack, cancelledOK);
+
+		public bool swapCards(CardGroup group, short index0, short index1, float speed, CountAction callBack, bool cancelledOK)
+			=> SwapCardsAnimated(group, index0, index1, speed, callBack, cancelledOK);
+
+		public bool arrangeGroup(CardGroup group, float speed, sbyte flip, CountAction callBack, bool cancelledOK, bool inactiveSpin, float spinUp, float spinBetween, float spinDown, float maxSpinSecs)
+			=> FanCards(group, speed, flip, callBack, cancelledOK, inactiveSpin, spinUp, spinBetween, spinDown, maxSpinSecs);
+
+		public bool A(int numCards, int moveTogether, float speed, CountAction callBack) => PrepareAnimation(numCards, moveTogether, speed, callBack);
+
+		public bool A(CardGroup fromGroup, int fromIndex, CardGroup toGroup, int toIndex, bool? resetRotation, bool unfilter)
+			=> AddCardToAnimation(fromGroup, fromIndex, toGroup, toIndex, resetRotation, unfilter);
+
+		public bool b(bool initBackAnimProgress) => StartPrepared(initBackAnimProgress);
+
 		public bool IsPackInstalled() => IsDlcAvailable();
 
 		public bool IsPackOwned() => IsDlcActivated();

@@ -47,6 +47,7 @@ namespace Engine
 
 		public float dmm { get { return B; } set { B = value; } }
 		public float dmn { get { return A; } set { A = value; } }
+		public float Alpha { get { return A; } set { A = value; } }
 
 		/// <summary>White at the given opacity.</summary>
 		public static ColourRGBA a(float alpha)

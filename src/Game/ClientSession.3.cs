@@ -2171,6 +2171,32 @@ namespace Game
             Unlock();
         }
 
+        /// <summary>
+        /// The players' new rankings after a game, by seat: each becomes the current ranking and the
+        /// old one the previous; the host tells the others.
+        /// </summary>
+        public void A(short count, NetworkMessages.MatchInfo[] rankings)
+        {
+            for (sbyte pNum = 0; pNum < count && pNum < PlayerCount && rankings != null && pNum < rankings.Length; pNum++)
+            {
+                PlayerRankingEntry entry = GetRankingEntry(pNum, true);
+                if (entry == null || rankings[pNum] == null)
+                {
+                    continue;
+                }
+
+                ChannelPair change = new ChannelPair { Slot = pNum, PrimaryChannel = new NetworkMessages.MatchInfo(rankings[pNum]), SecondaryChannel = entry.Ranking != null ? new NetworkMessages.MatchInfo(entry.Ranking) : null };
+                entry.PreviousRanking = entry.Ranking;
+                entry.Ranking = new NetworkMessages.MatchInfo(rankings[pNum]);
+                if (IsServer)
+                {
+                    change.ResetChannels();
+                    SendTypedFlaggedToPlayer(LocalPlayerNum, MessageType.PlayerRankingChanged, change, true, NetworkMessages.CompressionMethod.Standard);
+                }
+            }
+            NotifyPlayersChanged(false);
+        }
+
         // Chat //
 
         public bool SendChatText(bool highlight, int first, int second, string text, ChatSession.ChatTextSetting? setting)

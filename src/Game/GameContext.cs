@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using App.Cameras;
 using App.Menus;
 using CardsCore;
 using Microsoft.Xna.Framework;
@@ -126,6 +127,8 @@ namespace Game
             public GamePhase State;
             public GameKind GameType;
             public bool GameAddedToStats;
+            public bool GameOver;
+            public SeatVars[] Players = NewArray<SeatVars>();
             public PassingVars PassingVars = new PassingVars();
             public PlayingVars PlayingVars = new PlayingVars();
         }
@@ -153,6 +156,7 @@ namespace Game
             public CardGroup bMo => Hand;
             public CardGroup bMQ => TrickPile;
             public CardGroup bMR => ScoreCards;
+            public CardGroup bMq => WonPile;
             public CardGroup Passed => PassPile;
             public CardGroup Played => TrickPile;
             public CardGroup Won => WonPile;
@@ -194,6 +198,146 @@ namespace Game
             public double PassDelay = 0.5;
         }
 
+        /// <summary>Logging levels of the controllers (0 off, 1 normal, 2 verbose).</summary>
+        public class DebugOptions
+        {
+            public sbyte m_sdpuLevel;
+            public sbyte ahp;
+            public sbyte aho;
+        }
+
+        /// <summary>What a seat's cards are doing on screen.</summary>
+        public class SeatVars
+        {
+            public sbyte SplitHandForAnimCardNum = -1;
+        }
+
+        /// <summary>Hints shown to the player at the table.</summary>
+        public class HintPanel
+        {
+            public bool Visible;
+
+            public void Show() => Visible = true;
+
+            public void A() => Visible = false;
+        }
+
+        /// <summary>The score lines shown during a game.</summary>
+        public class ScoreBoard
+        {
+            public readonly System.Collections.Generic.List<short[]> Lines = new System.Collections.Generic.List<short[]>();
+
+            public void Clear() => Lines.Clear();
+
+            public void Add(short[] scores) => Lines.Add(scores);
+        }
+
+        /// <summary>View modes of the in-game menu.</summary>
+        public enum dbq
+        {
+            bmm,
+            bmn,
+            bmo,
+            bmP,
+            bmO,
+            bmN
+        }
+
+        /// <summary>State of the four table effects: flash (J/i/I), timed flash (M/m/l/L), pulse (k/K/j) and burst (O/n/N).</summary>
+        public struct EffectState
+        {
+            public Vector3 bMJ;
+            public float bMi;
+            public bool bMI;
+            public Vector3 bMM;
+            public float bMm;
+            public float bMl;
+            public bool bML;
+            public Vector3 bMk;
+            public float bMK;
+            public bool bMj;
+            public Vector3 bMO;
+            public float bMn;
+            public bool bMN;
+        }
+
+        /// <summary>The card under the pointer.</summary>
+        public class HoverState
+        {
+            public Card Card;
+
+            public void clearHoverCard() => Card = null;
+        }
+
+        /// <summary>The idle animation of the seats waiting for their turn.</summary>
+        public class IdleState
+        {
+            public readonly bool[] Animating = new bool[GameTypes.PlayerCount];
+
+            public void stopAnimationIdle(int playerNum) => Animating[playerNum] = false;
+
+            public void startAnimationIdle(int playerNum) => Animating[playerNum] = true;
+        }
+
+        /// <summary>Computer players' pass choices, worked out from the server's state.</summary>
+        public class ComputerPlayers
+        {
+            private readonly GameContext context;
+
+            public ComputerPlayers(GameContext owner) => context = owner;
+
+            /// <summary>Puts the cards the computer player of a seat passes into its passing vars.</summary>
+            public bool constructCardPassingList(sbyte playerNum, bool logError)
+            {
+                if (!context.IsReady(logError))
+                    return false;
+                CardAtomGroup chosen = new HeartsPlayer(context.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, playerNum).GetPassCards();
+                if (chosen == null || chosen.NumCards != context.getVars().StartNumCardsToPass)
+                {
+                    if (logError)
+                        Log2.LogStep("Could not get cards to pass.");
+                    return false;
+                }
+                PassingPlayerVars pass = context.State.PassingVars.Players[playerNum];
+                for (int i = 0; i < chosen.NumCards; i++)
+                    pass.CardsToPass[i] = new CardBasic(chosen.CardAt(i));
+                return true;
+            }
+        }
+
+        /// <summary>The name and log sink the controllers' loggers take.</summary>
+        public class LogBase
+        {
+            private readonly GameContext context;
+
+            public LogBase(GameContext owner) => context = owner;
+
+            public string getName() => context.logName;
+
+            public string e() => getName();
+
+            public LogBase getSink() => this;
+
+            public LogBase A() => this;
+
+            public void write(Logger2 logger) => context.game?.GetProgram()?.Log(logger);
+
+            public void A(Logger2 logger) => write(logger);
+        }
+
+        /// <summary>Hover and selection of the local player's cards.</summary>
+        public class CardSelection
+        {
+            public bool Active;
+
+            /// <summary>The played card has arrived: the selection ends.</summary>
+            public void a(int count) => Active = false;
+
+            public void D() => Active = true;
+
+            public void E() => Active = false;
+        }
+
         /// <summary>A game in progress, as written to the player's saved-game file.</summary>
         [ProtoContract]
         public class HeartsSavedGame
@@ -207,7 +351,7 @@ namespace Game
 
         #endregion
 
-        public const string SavedGameFileName = "Hearts.sav";
+        public const string SavedGameExtension = ".sav";
         public const float Version = 3.22f;
 
         private readonly HeartsGame game;
@@ -223,12 +367,37 @@ namespace Game
         public Table m_table;
         public readonly ScoreLabel[] ScoreLabels = NewArray<ScoreLabel>();
         public readonly PlaySettings Settings = new PlaySettings();
+        public readonly DebugOptions m_options = new DebugOptions();
+        public EffectState aHh;
+        public readonly HoverState m_hover = new HoverState();
+        public readonly IdleState m_idle = new IdleState();
+        public readonly ComputerPlayers m_compAI;
+        public readonly LogBase m_logBase;
+        public readonly CardSelection agz = new CardSelection();
+        private readonly string logName = "HG";
+        private dbq menuMode;
+        private ReplayPage replayPage;
+        private int replayPageItem;
+        public readonly HintPanel Hints = new HintPanel();
+        public readonly ScoreBoard Scores = new ScoreBoard();
+        public MultiplayerController aHc;
+        public Card m_lastClickedCard;
+        public bool m_bSortHandsFromEdge;
+        public bool m_debugSortPassedCardsFromCenter;
+        private PlayerClient[] clients = new PlayerClient[GameTypes.PlayerCount];
+        private string statusText;
+        private double[] promptTimes = new double[GameTypes.PlayerCount];
+        private bool inputEnabled;
+        private bool cardsMoving;
+        private sbyte dealer = -1;
 
         public GameContext(HeartsGame heartsGame)
         {
             game = heartsGame;
             logger = new Logger2("HG", null, "Hearts::", 0, false);
             Options = new GameOptions(this);
+            m_compAI = new ComputerPlayers(this);
+            m_logBase = new LogBase(this);
             m_table = new Table(game?.GetCards());
         }
 
@@ -358,10 +527,15 @@ namespace Game
             return true;
         }
 
+        /// <summary>The game has ended: it goes into the player's statistics, which update the awards.</summary>
         private void OnGameOver()
         {
             gameOver = true;
             State.State = GamePhase.Finished;
+            State.GameOver = true;
+            game?.GetPlayMode()?.RecordGame();
+            if (sessionType != SessionType.Online)
+                DeleteGameData(null, false);
         }
 
         private bool MakeComputerPlayer(sbyte playerNum)
@@ -548,6 +722,507 @@ namespace Game
 
         #endregion
 
+        #region Session
+
+        public DebugOptions aHi => m_options;
+
+        public HighlightEffect aHC;
+
+        public SessionType GetSessionType() => sessionType;
+
+        public void SetSessionType(SessionType type) => sessionType = type;
+
+        /// <summary>Gets the table ready for a new game of the given kind.</summary>
+        public bool PrepareSession(SessionType type)
+        {
+            sessionType = type;
+            gameOver = false;
+            State.State = GamePhase.Idle;
+            State.GameOver = false;
+            State.GameAddedToStats = false;
+            Scores.Clear();
+            return true;
+        }
+
+        /// <summary>
+        /// Starts a new game: a saved game is replaced. Online games are run by the lobby's server,
+        /// so only local games get a server here.
+        /// </summary>
+        public bool StartSession(bool resume, string fileName, bool online)
+        {
+            if (online)
+            {
+                return aHc != null;
+            }
+            if (resume && LoadGameFile(fileName))
+            {
+                return true;
+            }
+            DeleteGameData(fileName, false);
+            return CreateLocalServer(game?.GetProgram(), sessionType == SessionType.None ? SessionType.Quick : sessionType, 4, 0, game?.GetUser()?.B());
+        }
+
+        /// <summary>Carries on the saved game, or the game in progress.</summary>
+        public bool ResumeSession(bool loadSaved)
+        {
+            if (server != null && !gameOver)
+            {
+                return true;
+            }
+            return loadSaved && LoadGameFile(null);
+        }
+
+        public void BeginSession()
+        {
+            inputEnabled = true;
+            State.State = server == null ? GamePhase.Idle : GamePhase.Dealing;
+        }
+
+        /// <summary>Leaves the game in progress (it stays in its saved file).</summary>
+        public void ResetSession()
+        {
+            server = null;
+            gameOver = false;
+            inputEnabled = false;
+            State.State = GamePhase.Idle;
+        }
+
+        public bool IsLoaded(bool logError) => IsReady(logError);
+
+        public bool IsInProgress(string fileName, bool logError, bool includeOnline)
+        {
+            if (server != null && !gameOver)
+                return includeOnline || sessionType != SessionType.Online;
+            return DoesGameExist(fileName, logError, includeOnline);
+        }
+
+        public bool IsMatchInProgress(string fileName, bool logError, bool includeOnline)
+        {
+            return sessionType == SessionType.Tournament && IsInProgress(fileName, logError, includeOnline);
+        }
+
+        public bool EndMatch(string fileName, bool logError)
+        {
+            ResetSession();
+            return DeleteGameData(fileName, logError);
+        }
+
+        public bool Reset(string fileName, bool logError)
+        {
+            ResetSession();
+            return DeleteGameData(fileName, logError);
+        }
+
+        #endregion
+
+        #region Players and table
+
+        public bool setPlayerDone(sbyte playerNum)
+        {
+            if (playerNum < 0)
+            {
+                for (int i = 0; i < promptTimes.Length; i++)
+                    promptTimes[i] = 0;
+                return true;
+            }
+            promptTimes[playerNum] = 0;
+            return true;
+        }
+
+        public void resetPromptTimer(sbyte playerNum)
+        {
+            double now = game?.GetProgram()?.CurrentTime ?? 0;
+            if (playerNum < 0)
+            {
+                for (int i = 0; i < promptTimes.Length; i++)
+                    promptTimes[i] = now;
+                return;
+            }
+            promptTimes[playerNum] = now;
+        }
+
+        public void setStatusText(string text, string detail)
+        {
+            statusText = detail == null ? text : text + " " + detail;
+        }
+
+        public string getStatusText() => statusText;
+
+        public void internalError()
+        {
+            Log2.LogStep("Internal error; the game asks the server again.");
+            J();
+        }
+
+        /// <summary>Asks the server for the whole game state again.</summary>
+        public void J()
+        {
+            server?.RequestSync();
+        }
+
+        public bool areAllPlayersSet(bool logError)
+        {
+            if (!IsReady(logError))
+                return false;
+            ref GameTypes.GameVariables v = ref getVars();
+            for (int i = 0; i < v.NumPlayers; i++)
+            {
+                if (v.Players[i].Kind == GameTypes.SlotKind.Unknown)
+                {
+                    if (logError)
+                        Log2.LogStep("Player " + i + " is not set.");
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>Seconds a card move takes when a group of num cards is animated.</summary>
+        public float avgTimerForAnims(int num) => 0.25f + 0.02f * Math.Max(0, num);
+
+        public void requestAllCardsInMotion(bool immediate, bool relayout)
+        {
+            cardsMoving = !immediate;
+            if (relayout)
+                q();
+        }
+
+        public void endMeldingOfCardsManually()
+        {
+            cardsMoving = false;
+        }
+
+        public void b(bool moving) => cardsMoving = moving;
+
+        public bool ae() => cardsMoving;
+
+        public sbyte cardClickedIdx(CardGroup group)
+        {
+            if (group == null || m_lastClickedCard == null)
+                return -1;
+            for (int i = 0; i < group.GetNumCards(); i++)
+            {
+                if (group.FM[i] != null && group.FM[i].Matches(m_lastClickedCard.Suit, m_lastClickedCard.Rank))
+                    return (sbyte)i;
+            }
+            return -1;
+        }
+
+        public void dumpState()
+        {
+            if (!IsReady(false))
+                return;
+            ref GameTypes.GameVariables v = ref getVars();
+            for (int i = 0; i < v.NumPlayers; i++)
+                Log2.LogStep($"P{i}: hand {v.PlayersCards[i].Hand} pass {v.PlayersCards[i].PassPile} won {v.PlayersCards[i].WinPile}");
+        }
+
+        /// <summary>The client of a seat played from this machine.</summary>
+        public PlayerClient getClient(sbyte playerNum) => playerNum >= 0 && playerNum < clients.Length ? clients[playerNum] : null;
+
+        public PlayerClient C(sbyte playerNum) => getClient(playerNum);
+
+        public bool b(sbyte playerNum) => getClient(playerNum) != null;
+
+        public bool E(sbyte playerNum) => isHandVisible(playerNum);
+
+        /// <summary>Whether the card has already been won in a trick this hand.</summary>
+        public bool A(in CardBasic card)
+        {
+            if (!IsReady(false))
+                return false;
+            ref GameTypes.GameVariables v = ref getVars();
+            for (int i = 0; i < v.NumPlayers; i++)
+            {
+                if (v.PlayersCards[i].WinPile.Cards.ContainsCard(card))
+                    return true;
+            }
+            return false;
+        }
+
+        public void A(sbyte dealerNum) => dealer = dealerNum;
+
+        /// <summary>Whether cards going from a seat's score pile to the deck turn to the deck's angle.</summary>
+        public bool? d(sbyte seat) => m_table.Deck.Fn.Angle != m_table.Hands[seat].ScoreCards.Fn.Angle;
+
+        /// <summary>The seat has played its card.</summary>
+        public void D(sbyte seat) => setPlayerDone(seat);
+
+        /// <summary>Starts a round: the current player's prompt starts.</summary>
+        public void c(sbyte curPlayer) => resetPromptTimer(curPlayer);
+
+        /// <summary>Shows a message at the table (null clears it).</summary>
+        public void C(string message) => setStatusText(message, null);
+
+        /// <summary>Sets the card under the pointer; selected 0 forgets the clicked card.</summary>
+        public void A(sbyte hoverCard, sbyte selected)
+        {
+            State.PassingVars.HoverCard = hoverCard;
+            if (selected == 0)
+                m_lastClickedCard = null;
+        }
+
+        /// <summary>Turns the table's input on or off (cards, menu, buttons).</summary>
+        public void A(bool cards, bool menu, bool buttons) => inputEnabled = cards || menu || buttons;
+
+        /// <summary>Sets the table's groups from the server's cards: each seat's hand and piles.</summary>
+        public void s()
+        {
+            if (!IsReady(false))
+                return;
+            ref GameTypes.GameVariables v = ref getVars();
+            for (sbyte i = 0; i < v.NumPlayers; i++)
+            {
+                CopyGroup(m_table.Hands[i].Hand, in v.PlayersCards[i].Hand.Cards, isHandVisible(i));
+                CopyGroup(m_table.Hands[i].TrickPile, in v.PlayersCards[i].PlayPile.Cards, true);
+                CopyGroup(m_table.Hands[i].WonPile, in v.PlayersCards[i].WinPile.Cards, false);
+            }
+        }
+
+        /// <summary>Makes a table group hold the given cards, face up or down.</summary>
+        public static void CopyGroup(CardGroup group, in CardBasicGroup cards, bool faceUp)
+        {
+            if (group == null || cards == null)
+            {
+                Log2.LogNoteD(null);
+                return;
+            }
+            group.B(false);
+            while (group.GetNumCards() > 0)
+                group.RemoveCard(group.GetNumCards() - 1, false);
+            group.allocate(cards.MaxCards);
+            for (int i = 0; i < cards.NumCards; i++)
+                group.add(new Card(in cards[i], faceUp), false, false, true);
+            group.o();
+        }
+
+        public static void A(CardGroup group, in CardBasicGroup cards, bool faceUp) => CopyGroup(group, in cards, faceUp);
+
+        /// <summary>Lays the table's groups out again.</summary>
+        public void q()
+        {
+            foreach (PlayerCardSet seat in m_table.Hands)
+            {
+                seat.Hand.o();
+                seat.PassPile.o();
+                seat.ReceivedPile.o();
+                seat.TrickPile.o();
+                seat.WonPile.o();
+                seat.ScoreCards.o();
+            }
+            m_table.Deck.o();
+        }
+
+        public void G() => q();
+
+        public void T() => q();
+
+        /// <summary>Moves the local game on (called every frame).</summary>
+        public void ai()
+        {
+            if (server != null && !gameOver)
+                Step();
+        }
+
+        public void N()
+        {
+            m_lastClickedCard = null;
+            State.PassingVars.HoverCard = -1;
+        }
+
+        public void P()
+        {
+            ResetSession();
+            Scores.Clear();
+        }
+
+        public bool aA() => true;
+
+        public void ab()
+        {
+            N();
+        }
+
+        public void A(bool quitting, string fileName)
+        {
+            if (server != null && !gameOver && sessionType != SessionType.Online)
+                SaveGameFile(fileName);
+            if (quitting)
+                ResetSession();
+        }
+
+        public void A()
+        {
+            if (server != null && !gameOver && sessionType != SessionType.Online)
+                SaveGameFile(null);
+        }
+
+        public bool a(string fileName, bool logError) => DoesGameExist(fileName, logError, false);
+
+        public void f()
+        {
+            q();
+        }
+
+        public bool E() => DoesGameExist(null, false, false);
+
+        /// <summary>Draws the cards of the table: shadows first, then every card of every group.</summary>
+        public void ad()
+        {
+            Cards cards = game?.GetCards();
+            if (cards == null || server == null)
+                return;
+            foreach (CardGroup group in AllGroups())
+                cards.DrawGroupCards(group);
+            foreach (CardGroup group in AllGroups())
+            {
+                if (!group.L() || group.Fn.Align == CardGroup.AlignType.Stacked)
+                    continue;
+                for (int i = 0; i < group.GetNumCards(); i++)
+                    cards.DrawCard(group, i, in group.FM[i]);
+            }
+            cards.ApplyStackTransform(m_table.Deck);
+        }
+
+        /// <summary>Draws the glow on the card under the pointer.</summary>
+        public void aD()
+        {
+            Cards cards = game?.GetCards();
+            if (cards == null || server == null || State.PassingVars.HoverCard < 0 || m_localPlayerNum < 0)
+                return;
+            cards.DrawGlow(m_table.Hands[m_localPlayerNum].Hand, State.PassingVars.HoverCard, State.PassingVars.HoverCard);
+        }
+
+        /// <summary>Draws the table effects (flashes and pulses).</summary>
+        public void aE()
+        {
+            if (server != null)
+                aHC?.Draw();
+        }
+
+        private System.Collections.Generic.IEnumerable<CardGroup> AllGroups()
+        {
+            foreach (PlayerCardSet seat in m_table.Hands)
+            {
+                yield return seat.Hand;
+                yield return seat.PassPile;
+                yield return seat.ReceivedPile;
+                yield return seat.TrickPile;
+                yield return seat.WonPile;
+                yield return seat.ScoreCards;
+            }
+            yield return m_table.Deck;
+        }
+
+        /// <summary>Marks the local player's turn as taken (the prompt stops).</summary>
+        public void i() => setPlayerDone(m_localPlayerNum);
+
+        /// <summary>Shows the status message for a kind of game view.</summary>
+        public void a(GameKind kind) => State.GameType = kind;
+
+        /// <summary>Hides the hints.</summary>
+        public HintPanel aHb => Hints;
+
+        /// <summary>Takes the table back after a menu: the cards are laid out again.</summary>
+        public void ah() => q();
+
+        /// <summary>Back to the table from a menu: input is on again.</summary>
+        public void z() => inputEnabled = true;
+
+        /// <summary>The lobby's game is starting: the local game gives way.</summary>
+        public void o() => ResetSession();
+
+        /// <summary>The lobby's game has ended.</summary>
+        public void aC()
+        {
+            gameOver = true;
+            State.State = GamePhase.Finished;
+        }
+
+        public LogBase agY => m_logBase;
+
+        public PlayerClient aHP => getClient(m_localPlayerNum);
+
+        public void A(dbq mode, string detail)
+        {
+            menuMode = mode;
+            if (detail != null)
+                setStatusText(detail, null);
+        }
+
+        public void RequestScreenRender() => q();
+
+        public void ClearScreensAndLoadProperBoardSetup()
+        {
+            N();
+            s();
+            q();
+        }
+
+        public void ShowReplayPage(ReplayPage page, int item)
+        {
+            replayPage = page;
+            replayPageItem = item;
+        }
+
+        public string GetReplaysDirectory()
+        {
+            if (game?.GetUser() == null)
+                return null;
+            return game.GetProgram().A("Replays", game.GetUser().B(), true);
+        }
+
+        public string GetReplayFilePath(string fileName)
+        {
+            string folder = GetReplaysDirectory();
+            return folder == null || fileName == null ? null : Path.Combine(folder, fileName);
+        }
+
+        /// <summary>Sets the table up from a replay, seen from the given seat.</summary>
+        public bool SetupWithReplayData(ReplayController.ReplaySave replay, sbyte seat)
+        {
+            if (replay == null)
+            {
+                Log2.LogNoteD(null);
+                return false;
+            }
+            ReplayController viewer = new ReplayController();
+            if (!viewer.LoadSaveState(replay))
+                return false;
+            sessionType = SessionType.Replay;
+            m_localPlayerNum = seat;
+            return true;
+        }
+
+        /// <summary>A message for a seat played on this machine, from the lobby's server.</summary>
+        public bool HandleUserMessage(sbyte player, ProtocolHelper.MessageType type, byte[] data)
+        {
+            PlayerClient client = getClient(player);
+            return client != null && client.ReceiveMessage(type, data);
+        }
+
+        public bool HandleBroadcastMessage(ProtocolHelper.MessageType type, byte[] data)
+        {
+            bool ok = true;
+            for (sbyte i = 0; i < clients.Length; i++)
+            {
+                if (clients[i] != null && !clients[i].ReceiveMessage(type, data))
+                    ok = false;
+            }
+            return ok;
+        }
+
+        /// <summary>Number of hands played in the game in progress.</summary>
+        public short j() => IsReady(false) ? getVars().NumHandScoresCounter : (short)0;
+
+        /// <summary>Whether the local player has the lowest score (is winning).</summary>
+        public bool? K() => IsReady(false) && m_localPlayerNum >= 0 ? ServerGame.IsLowestScore(getVars(), m_localPlayerNum) : (bool?)null;
+
+        /// <summary>How far the game has gone towards its score limit (0..1).</summary>
+        public float? k() => IsReady(false) ? server.GetHighestScoreRatio() : (float?)null;
+
+        #endregion
+
         #region Saved game
 
         /// <summary>The game in progress as a saved game.</summary>
@@ -580,6 +1255,55 @@ namespace Game
             if (!server.SetupVars((sbyte)saved.Session, saved.Vars.NumPlayers, saved.LocalPlayerNum))
                 return false;
             return server.ReplaceVars(in saved.Vars);
+        }
+
+        private string SavedGamePath(string fileName)
+        {
+            if (fileName != null)
+                return fileName;
+            if (game?.GetUser() == null)
+                return null;
+            return game.GetProgram().A("Users", game.GetUser().B() + SavedGameExtension, true);
+        }
+
+        public bool DoesGameExist(string fileName, bool logError, bool includeOnline)
+        {
+            string path = SavedGamePath(fileName);
+            bool found = path != null && File.Exists(path);
+            if (!found && logError)
+                Log2.LogStep("No saved game.");
+            return found;
+        }
+
+        public bool DeleteGameData(string fileName, bool logError)
+        {
+            string path = SavedGamePath(fileName);
+            if (path == null || !File.Exists(path))
+            {
+                if (logError)
+                    Log2.LogStep("No saved game.");
+                return false;
+            }
+            File.Delete(path);
+            return true;
+        }
+
+        public bool SaveGameFile(string fileName)
+        {
+            string path = SavedGamePath(fileName);
+            HeartsSavedGame saved = SaveGame();
+            if (path == null || saved == null)
+                return false;
+            File.WriteAllBytes(path, WriteSavedGame(saved));
+            return true;
+        }
+
+        public bool LoadGameFile(string fileName)
+        {
+            string path = SavedGamePath(fileName);
+            if (path == null || !File.Exists(path))
+                return false;
+            return LoadGame(ReadSavedGame(File.ReadAllBytes(path)), game?.GetProgram());
         }
 
         public static byte[] WriteSavedGame(HeartsSavedGame saved)

@@ -429,7 +429,7 @@ namespace Game
 			cardSpeed = 100f;
 
 			cards.A(new Cards.CardEntry(OnTimerElapsed));
-			gameScreen.IsOpen().C();
+			gameScreen.IsOpen().RefreshHearts();
 		}
 
 		public Screens.Eo GetGameView()
@@ -442,7 +442,7 @@ namespace Game
 			return GetStateMachine().n().a(false);
 		}
 
-		public DeckGenScreen GetCamera()
+		public Screens.DeckGenScreen GetCamera()
 		{
 			return GetStateMachine().N().a();
 		}
@@ -768,13 +768,13 @@ namespace Game
 			gameActions.A();
 			if (DeviceDetector.IsHybridPhoneOrTablet())
 			{
-				gameScreen.GetCurrentScreen().C();
+				gameScreen.GetGeneralOptions().ValidateGame();
 				ChangeScreen(program.ap(), true);
 			}
 
 			ApplyCardHandler();
-			gameScreen.GetCurrentScreen().b();
-			gameScreen.GetNextScreen().A((Button.ButtonSnapshot)null, true);
+			gameScreen.GetGeneralOptions().ApplyDefaultCardBack();
+			gameScreen.GetNextScreen().ApplyLayout((Button.ButtonSnapshot)null, true);
 			sounds.ApplyVolumes();
 			sounds.ApplyMusicVolumes(false);
 			windowManager.A(GameScreen.MainState, (object)null);
@@ -1303,7 +1303,7 @@ namespace Game
 		internal void ResetSession()
 		{
 			multiplayerSession?.LeavePreGame(IsLocalHost());
-			gameScreen.IsOpen().j();
+			gameScreen.IsOpen().ResetState();
 			multiplayerSession?.Disconnect();
 			GetNetwork()?.ClearSession();
 			if (gameMode == GameMode.Menu && !IsLoadingMode())
@@ -1355,10 +1355,10 @@ namespace Game
 
 			if (gameMode == GameMode.Ended || windowManager.J() == GameScreen.MainState)
 			{
-				gameScreen.Restart().a().e();
+				gameScreen.Restart().GetUserSelectScreen().e();
 			}
 
-			gameScreen.Restart().a().e();
+			gameScreen.Restart().GetUserSelectScreen().e();
 			TickSound.Initialize(program, HeartsSoundManager.GetEngine());
 			gameScreen.CheckScreensReady();
 			achievements.FlushAwards();
@@ -1420,17 +1420,17 @@ namespace Game
 
 			if (windowManager.J() == App.Core.UserScreenHost.UserSelectState)
 			{
-				return gameScreen.Restart().a().Cfa;
+				return gameScreen.Restart().GetUserSelectScreen().Cfa;
 			}
 
 			if (windowManager.J() == App.Core.UserScreenHost.LoadUserState)
 			{
-				return gameScreen.Restart().B().CFo;
+				return gameScreen.Restart().GetUserListScreen().CFo;
 			}
 
 			if (windowManager.J() == App.Core.UserScreenHost.NewUserState)
 			{
-				return gameScreen.Restart().b().CFU;
+				return gameScreen.Restart().GetNewUserScreen().CFU;
 			}
 
 			return null;
@@ -1531,7 +1531,7 @@ namespace Game
 			achievements.ResetAwards();
 			TickSound.Stop();
 			gameScreen.ResetScreens();
-			gameScreen.Restart().a().G();
+			gameScreen.Restart().GetUserSelectScreen().G();
 			scoreBgTexture.E();
 			backTexture.E();
 			miscTexture.E();

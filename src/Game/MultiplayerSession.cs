@@ -5970,14 +5970,18 @@ namespace Game
         public enum ClientEvent : sbyte {
             LoggedIn = 0,
             LoggedOut = 1,
-            Event2 = 2,
-            Event3 = 3,
-            Event4 = 4,
+            PlayerConnected = 2,
+            PlayerDisconnected = 3,
+            JoinRequestSent = 4,
             PlayerJoined = 5,
             ConnectFailed = 6,
-            Event7 = 7,
-            Event8 = 8,
-            Event9 = 9,
+            GameStarted = 7,
+            ForceLogout = 8,
+            ChatIn = 9,
+            JustLoggedOut = LoggedOut,
+            AllConnected = PlayerJoined,
+            GameAborted = ConnectFailed,
+            GameStarting = GameStarted,
         }
 
         public enum LobbyPhase : sbyte {

@@ -340,6 +340,20 @@ namespace Game
             return send_message_callback(num, NetworkMessages.BuildPacket<T>(msg, (byte)tipo, NetworkMessages.CompressionMethod.Default));
         }
 
+        public bool A<T>(MessageType tipo, T msg) where T : class, new() => SendMessage<T>(tipo, msg);
+
+        public bool A(MessageType tipo) => SendMessage(tipo);
+
+        public bool send<T>(MessageType tipo, T msg) where T : class, new() => SendMessage<T>(tipo, msg);
+
+        public bool send(MessageType tipo) => SendMessage(tipo);
+
+        /// <summary>Tells the server this player is ready to start playing (Message9).</summary>
+        public bool sendReady() => SendMessage(MessageType.Message9);
+
+        /// <summary>The replay recorder of this client's copy of the game.</summary>
+        public ReplayController b() => vars?.Sink;
+
         public bool SendMessage(MessageType tipo)
         {
             object obj = null;

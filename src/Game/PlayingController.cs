@@ -582,7 +582,7 @@ namespace Game
                 {
                     log.c($"Reverting to servers hand for P{msg.Flag}");
                     //Revert a deal we did not receive
-                    GameContext.A(cg, in msg.Pile.bHK, context.E(msg.Flag));
+                    GameContext.A(cg, in msg.Pile.Cards, context.E(msg.Flag));
                     pv.CardToPlay.A();
                     context.aHg.bMS[msg.Flag].bMQ.t();
 

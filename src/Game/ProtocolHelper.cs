@@ -253,7 +253,14 @@ namespace Game
             Message22,
             Message23,
             Message24,
-            Message25
+            Message25,
+
+            SeatInfo = Message1,
+            PassCards = Message6,
+            CardPlayed = Message11,
+            ShootType = Message15,
+            ResendPassCards = Message18,
+            RequestInfo = Message19
         }
     }
 }

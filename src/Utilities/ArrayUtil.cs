@@ -30,7 +30,12 @@ namespace Utilities
         public static Int32 B<T>(T[] a, Boolean logErr = false) => a.LengthOrZero(logErr);
         public static Int32 Count<T>(T[] a, Boolean logErr = false) => a.LengthOrZero(logErr);
         public static Int32 SafeLength<T>(T[] a, Boolean logErr = false) => a.LengthOrZero(logErr);
-        public static Int32 CountValid<T>(T[] a, Boolean logErr = false) => a.IsNullOrEmpty(logErr) ? 0 : Array.FindAll(a, x => x is CardsCore.CardBasic c ? c.IsValid() : x != null).Length;
+        /// <summary>Counts the items that are set: not null and, for items with an IsValid(), valid.</summary>
+        public static Int32 CountValid<T>(T[] a, Boolean logErr = false)
+        {
+            System.Reflection.MethodInfo isValid = typeof(T).GetMethod("IsValid", Type.EmptyTypes);
+            return a.IsNullOrEmpty(logErr) ? 0 : Array.FindAll(a, x => x != null && (isValid == null || (Boolean)isValid.Invoke(x, null))).Length;
+        }
 
         #region Items
 

@@ -172,6 +172,8 @@ namespace Utilities
             Window.Title = name ?? string.Empty;
             Window.ClientSizeChanged += OnClientSizeChanged;
             Window.TextInput += OnTextInput;
+            Window.KeyDown += (sender, e) => input.AddKey(e.Key, true);
+            Window.KeyUp += (sender, e) => input.AddKey(e.Key, false);
 
             deviceManager.IsFullScreen = !windowed;
             deviceManager.SynchronizeWithVerticalRetrace = vsync;
@@ -239,6 +241,7 @@ namespace Utilities
             OJ = new BlendModes(this);
             Oh = new TextRenderer(this, new TextRenderer.FontSettings(programFont));
             OO = new DimOverlay(this);
+            WatchMouseButtons();
             base.Initialize();
         }
 
@@ -281,7 +284,7 @@ namespace Utilities
             OO.Update(Op);
 
             events.Clear();
-            input.Collect(Keyboard.GetState(), Mouse.GetState(), Window.ClientBounds.Size, events);
+            input.Collect(Mouse.GetState(), Window.ClientBounds.Size, events);
             foreach (InputEvents.InputEvent ev in events)
             {
                 if (ev.BJZ != InputEvents.InputKind.BJt)
@@ -332,6 +335,11 @@ namespace Utilities
             {
                 finished = true;
                 f();
+                if (watchedInput == input)
+                {
+                    SDL_DelEventWatch(buttonWatch, IntPtr.Zero);
+                    watchedInput = null;
+                }
             }
             base.Dispose(disposing);
         }
@@ -383,6 +391,59 @@ namespace Utilities
             {
                 c();
             }
+        }
+
+        private delegate int SdlEventFilter(IntPtr userdata, IntPtr sdlEvent);
+
+        private const uint SdlMouseButtonDown = 0x401;
+        private const uint SdlMouseButtonUp = 0x402;
+
+        private static SdlEventFilter buttonWatch;
+        private static InputEvents watchedInput;
+        private static GameWindow watchedWindow;
+
+        [DllImport("libSDL2-2.0.so.0")]
+        private static extern void SDL_AddEventWatch(SdlEventFilter filter, IntPtr userdata);
+
+        [DllImport("libSDL2-2.0.so.0")]
+        private static extern void SDL_DelEventWatch(SdlEventFilter filter, IntPtr userdata);
+
+        /// <summary>
+        /// Takes the mouse buttons from the window's events rather than the state of each frame, so
+        /// a click shorter than a frame is not lost.
+        /// </summary>
+        private void WatchMouseButtons()
+        {
+            try
+            {
+                buttonWatch = OnSdlEvent;
+                watchedInput = input;
+                watchedWindow = Window;
+                SDL_AddEventWatch(buttonWatch, IntPtr.Zero);
+                input.ButtonsQueued = true;
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                watchedInput = null;
+                Log2.LogStep("Mouse buttons are read once a frame: " + ex.Message);
+            }
+        }
+
+        private static int OnSdlEvent(IntPtr userdata, IntPtr sdlEvent)
+        {
+            uint type = (uint)Marshal.ReadInt32(sdlEvent);
+            if ((type == SdlMouseButtonDown || type == SdlMouseButtonUp) && watchedInput != null)
+            {
+                byte button = Marshal.ReadByte(sdlEvent, 16);
+                sbyte id = button == 1 ? (sbyte)0 : button == 3 ? (sbyte)1 : button == 2 ? (sbyte)2 : (sbyte)-1;
+                if (id >= 0)
+                {
+                    Rectangle bounds = watchedWindow.ClientBounds;
+                    Vector2 position = new Vector2(Marshal.ReadInt32(sdlEvent, 20) / (float)Math.Max(1, bounds.Width), Marshal.ReadInt32(sdlEvent, 24) / (float)Math.Max(1, bounds.Height));
+                    watchedInput.AddButton(id, type == SdlMouseButtonDown, position);
+                }
+            }
+            return 1;
         }
 
         private void OnTextInput(object sender, TextInputEventArgs args)
@@ -498,7 +559,8 @@ namespace Utilities
         }
 
         /// <summary>
-        /// Ends the frame loop; MacSystemServices.FinishExit runs later from Shutdown.
+        /// Runs what waits for the end of the frame loop (pending popups, the exit callback) and
+        /// flushes the log. Called once, after Run and Dispose.
         /// </summary>
         public static void Shutdown()
         {
@@ -518,6 +580,8 @@ namespace Utilities
         public double CurrentTime { get { return oj; } }
 
         public double TotalTime { get { return oj; } }
+
+        public double TotalSeconds { get { return oj; } }
 
         public float DeltaSeconds { get { return Op; } }
 
@@ -685,7 +749,7 @@ namespace Utilities
         public void s()
         {
             List<InputEvents.InputEvent> now = new List<InputEvents.InputEvent>();
-            input.Collect(Keyboard.GetState(), Mouse.GetState(), Window.ClientBounds.Size, now);
+            input.Collect(Mouse.GetState(), Window.ClientBounds.Size, now);
             foreach (InputEvents.InputEvent ev in now)
             {
                 A(in ev);
@@ -824,7 +888,7 @@ namespace Utilities
             return B(which);
         }
 
-        public bool IsTabletLayout(Layout which)
+        public bool IsTabletLayout(Layout which = Layout.Unset)
         {
             return c(which);
         }
@@ -839,7 +903,7 @@ namespace Utilities
             return !E(which);
         }
 
-        public bool IsPortrait(Layout which)
+        public bool IsPortrait(Layout which = Layout.Unset)
         {
             return E(which);
         }
@@ -920,6 +984,14 @@ namespace Utilities
             return true;
         }
 
+        /// <summary>
+        /// True while the window shows its title bar, that is, while it is not full screen.
+        /// </summary>
+        public bool HasFrameTitle()
+        {
+            return !IsFullscreen();
+        }
+
         public bool IsInBackground()
         {
             return !IsActive;
@@ -954,6 +1026,11 @@ namespace Utilities
         public bool A(KeyCode key)
         {
             return Keyboard.GetState().IsKeyDown((Keys)key);
+        }
+
+        public bool IsKeyDown(KeyCode key)
+        {
+            return A(key);
         }
 
         public bool IsShiftHeld()
@@ -1306,6 +1383,15 @@ namespace Utilities
             }
 
             public bool IsPhone { get { return DeviceDetector.IsHybridPhoneActive(); } }
+
+            /// <summary>
+            /// True when the window is smaller than the virtual space, so layouts shrink.
+            /// </summary>
+            public bool IsCompact()
+            {
+                Vector2 scale = owner.k();
+                return Math.Min(scale.X, scale.Y) < 1f;
+            }
 
             public bool IsViewportScreen { get { return DeviceDetector.IsHybridPhoneOrTablet(); } }
 

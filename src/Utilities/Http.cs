@@ -108,6 +108,7 @@ namespace Utilities
                         {
                             byte[] buffer = new byte[81920];
                             long bytes = 0;
+                            long reported = 0;
                             long nextReport = progressStep;
                             int read;
                             while ((read = await input.ReadAsync(buffer, 0, buffer.Length, cancel.Token)) > 0)
@@ -117,10 +118,14 @@ namespace Utilities
                                 if (bytes >= nextReport)
                                 {
                                     nextReport = bytes + progressStep;
+                                    reported = bytes;
                                     progress?.Invoke(total > 0 ? (int)(bytes * 100 / total.Value) : 0, bytes, total);
                                 }
                             }
-                            progress?.Invoke(100, bytes, total);
+                            if (reported != bytes)
+                            {
+                                progress?.Invoke(100, bytes, total);
+                            }
                         }
                     }
                 }

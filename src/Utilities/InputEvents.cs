@@ -7,6 +7,8 @@ namespace Utilities
 
     /// <summary>
     /// Turns the MonoGame keyboard, mouse and text input of each frame into input events.
+    /// Keys, typed characters and (where the window reports them) mouse buttons arrive as they
+    /// happen and keep their order, so a press and release within one frame are both seen.
     /// </summary>
     public class InputEvents
     {
@@ -50,26 +52,42 @@ namespace Utilities
             public bool IsDown { get { return Bja; } }
         }
 
-        private KeyboardState lastKeys;
+        private readonly Queue<InputEvent> queued = new Queue<InputEvent>();
         private MouseState lastMouse;
         private bool started;
-        private readonly Queue<char> typed = new Queue<char>();
 
         /// <summary>
-        /// Queues a character typed into the window; it is handed out by the next Collect.
+        /// True once mouse buttons come through AddButton; until then they are read from the
+        /// mouse state of each frame.
         /// </summary>
+        public bool ButtonsQueued;
+
+        public void AddKey(Keys key, bool down)
+        {
+            queued.Enqueue(new InputEvent { BJZ = down ? InputKind.BJv : InputKind.BJV, Bja = down, BjB = (KeyCode)(int)key });
+        }
+
         public void AddText(char character)
         {
-            typed.Enqueue(character);
+            queued.Enqueue(new InputEvent { BJZ = InputKind.BJy, BjC = character });
         }
 
         /// <summary>
-        /// Adds the events between the previous states and these to events: a pointer move,
-        /// button changes (0 left, 1 right, 2 middle), key downs, key ups, then typed characters.
-        /// Positions are fractions (0 to 1) of the window size. The first call compares with
-        /// nothing held and always reports the pointer.
+        /// Queues a mouse button change (0 left, 1 right, 2 middle) at a position given in
+        /// fractions of the window.
         /// </summary>
-        public void Collect(in KeyboardState keys, in MouseState mouse, Point windowSize, List<InputEvent> events)
+        public void AddButton(sbyte button, bool pressed, Vector2 position)
+        {
+            ButtonsQueued = true;
+            queued.Enqueue(new InputEvent { BJZ = InputKind.BJU, BJz = position, BjA = button, Bja = pressed });
+        }
+
+        /// <summary>
+        /// Adds this frame's events to events: a pointer move when the pointer moved (always on
+        /// the first call), then the queued events in the order they happened. Key and text
+        /// events carry the pointer position. Positions are fractions (0 to 1) of the window.
+        /// </summary>
+        public void Collect(in MouseState mouse, Point windowSize, List<InputEvent> events)
         {
             Vector2 position = new Vector2(mouse.X / (float)System.Math.Max(1, windowSize.X), mouse.Y / (float)System.Math.Max(1, windowSize.Y));
 
@@ -78,37 +96,28 @@ namespace Utilities
                 events.Add(new InputEvent { BJZ = InputKind.BJt, BJz = position });
             }
 
-            AddButton(0, mouse.LeftButton, lastMouse.LeftButton, in position, events);
-            AddButton(1, mouse.RightButton, lastMouse.RightButton, in position, events);
-            AddButton(2, mouse.MiddleButton, lastMouse.MiddleButton, in position, events);
-
-            foreach (Keys key in keys.GetPressedKeys())
+            if (!ButtonsQueued)
             {
-                if (lastKeys.IsKeyUp(key))
+                AddButtonChange(0, mouse.LeftButton, lastMouse.LeftButton, in position, events);
+                AddButtonChange(1, mouse.RightButton, lastMouse.RightButton, in position, events);
+                AddButtonChange(2, mouse.MiddleButton, lastMouse.MiddleButton, in position, events);
+            }
+
+            while (queued.Count > 0)
+            {
+                InputEvent ev = queued.Dequeue();
+                if (ev.BJZ != InputKind.BJU)
                 {
-                    events.Add(new InputEvent { BJZ = InputKind.BJv, BJz = position, Bja = true, BjB = (KeyCode)(int)key });
+                    ev.BJz = position;
                 }
+                events.Add(ev);
             }
 
-            foreach (Keys key in lastKeys.GetPressedKeys())
-            {
-                if (keys.IsKeyUp(key))
-                {
-                    events.Add(new InputEvent { BJZ = InputKind.BJV, BJz = position, BjB = (KeyCode)(int)key });
-                }
-            }
-
-            while (typed.Count > 0)
-            {
-                events.Add(new InputEvent { BJZ = InputKind.BJy, BJz = position, BjC = typed.Dequeue() });
-            }
-
-            lastKeys = keys;
             lastMouse = mouse;
             started = true;
         }
 
-        private static void AddButton(sbyte button, ButtonState now, ButtonState before, in Vector2 position, List<InputEvent> events)
+        private static void AddButtonChange(sbyte button, ButtonState now, ButtonState before, in Vector2 position, List<InputEvent> events)
         {
             if (now != before)
             {

@@ -6,12 +6,32 @@ using System;
 namespace Utilities
 {
 	/// <summary>
-	/// The virtual 640x480 layout space mapped onto the game window. ScaleX/Sn and ScaleY/So are
-	/// window pixels per layout unit; ckn handlers are raised when the window size changes.
+	/// The virtual 640x480 layout space mapped onto the game window. ScaleX and ScaleY are window
+	/// pixels per layout unit; ckn handlers are raised when the window size changes.
 	/// </summary>
 	public class Metrics
 	{
 		public delegate void ckn(Metrics metrics);
+
+		/// <summary>A system status bar over the top of the screen (handhelds); its height in layout units.</summary>
+		public class StatusBarArea
+		{
+			public bool Shown;
+			public int Height;
+
+			public bool IsShown()
+			{
+				return Shown;
+			}
+
+			public int GetHeight()
+			{
+				return Height;
+			}
+		}
+
+		/// <summary>The status bar, or null where the system shows none (desktop windows).</summary>
+		public StatusBarArea StatusBar;
 
 		public const float LayoutWidth = 640f;
 		public const float LayoutHeight = 480f;
@@ -47,8 +67,9 @@ namespace Utilities
 
 		public float ScaleX { get { return Client.Width / LayoutWidth; } }
 		public float ScaleY { get { return Client.Height / LayoutHeight; } }
-		public float Sn { get { return ScaleX; } }
-		public float So { get { return ScaleY; } }
+		/// <summary>Horizontal and vertical stretch of the window against a uniform scale (1 and 1 at 4:3).</summary>
+		public float Sn { get { return ScaleX / Sm; } }
+		public float So { get { return ScaleY / Sm; } }
 
 		/// <summary>The smaller of the two scales, for drawing without distortion.</summary>
 		public float Sm { get { return Math.Min(ScaleX, ScaleY); } }

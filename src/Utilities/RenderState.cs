@@ -780,6 +780,12 @@ namespace Utilities
 			Device.Viewport = new Viewport(0, 0, pp.BackBufferWidth, pp.BackBufferHeight);
 		}
 
+		/// <summary>True while drawing is clipped to a viewport smaller than the back buffer.</summary>
+		public bool IsClipEnabled()
+		{
+			return !IsFullSize();
+		}
+
 		/// <summary>True when the viewport covers the whole back buffer.</summary>
 		public bool IsFullSize()
 		{

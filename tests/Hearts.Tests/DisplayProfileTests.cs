@@ -53,10 +53,10 @@ namespace Hearts.Tests
             }
         }
 
-        private static List<InputEvents.InputEvent> Collect(InputEvents input, KeyboardState keys, MouseState mouse)
+        private static List<InputEvents.InputEvent> Collect(InputEvents input, MouseState mouse)
         {
             List<InputEvents.InputEvent> events = new List<InputEvents.InputEvent>();
-            input.Collect(keys, mouse, new Point(800, 600), events);
+            input.Collect(mouse, new Point(800, 600), events);
             return events;
         }
 
@@ -83,41 +83,42 @@ namespace Hearts.Tests
         }
 
         [Fact]
-        public void KeysBecomeDownThenUpEventsWithTheirKeyCodes()
+        public void KeysAndTextKeepTheirOrderWithinAFrame()
         {
             InputEvents input = new InputEvents();
-            Collect(input, new KeyboardState(), Mouse(0, 0, false));
+            Collect(input, Mouse(400, 300, false));
 
-            List<InputEvents.InputEvent> down = Collect(input, new KeyboardState(Keys.Enter, Keys.A), Mouse(0, 0, false));
-            Assert.Equal(2, down.Count);
-            Assert.All(down, ev => Assert.Equal(InputEvents.InputKind.BJv, ev.BJZ));
-            Assert.Contains(down, ev => ev.BjB == KeyCode.mJ);
-            Assert.Contains(down, ev => (int)ev.BjB == 65);
+            input.AddKey(Keys.Enter, true);
+            input.AddKey(Keys.A, true);
+            input.AddText('a');
+            input.AddKey(Keys.Enter, false);
+            List<InputEvents.InputEvent> events = Collect(input, Mouse(400, 300, false));
 
-            Assert.Empty(Collect(input, new KeyboardState(Keys.Enter, Keys.A), Mouse(0, 0, false)));
-
-            List<InputEvents.InputEvent> up = Collect(input, new KeyboardState(Keys.A), Mouse(0, 0, false));
-            Assert.Single(up);
-            Assert.Equal(InputEvents.InputKind.BJV, up[0].BJZ);
-            Assert.Equal(KeyCode.Enter, up[0].BjB);
+            Assert.Equal(new[] { InputEvents.InputKind.BJv, InputEvents.InputKind.BJv, InputEvents.InputKind.BJy, InputEvents.InputKind.BJV }, events.ConvertAll(ev => ev.BJZ));
+            Assert.Equal(KeyCode.mJ, events[0].BjB);
+            Assert.Equal(65, (int)events[1].BjB);
+            Assert.Equal('a', events[2].BjC);
+            Assert.Equal(KeyCode.Enter, events[3].BjB);
+            Assert.Equal(new Vector2(0.5f, 0.5f), events[3].BJz);
+            Assert.Empty(Collect(input, Mouse(400, 300, false)));
         }
 
         [Fact]
         public void MouseBecomesMoveAndButtonEventsInWindowFractions()
         {
             InputEvents input = new InputEvents();
-            List<InputEvents.InputEvent> first = Collect(input, new KeyboardState(), Mouse(400, 150, false));
+            List<InputEvents.InputEvent> first = Collect(input, Mouse(400, 150, false));
             Assert.Single(first);
             Assert.Equal(InputEvents.InputKind.MouseMove, first[0].Kind);
             Assert.Equal(new Vector2(0.5f, 0.25f), first[0].Position);
 
-            List<InputEvents.InputEvent> press = Collect(input, new KeyboardState(), Mouse(400, 150, true));
+            List<InputEvents.InputEvent> press = Collect(input, Mouse(400, 150, true));
             Assert.Single(press);
             Assert.Equal(InputEvents.InputKind.BJU, press[0].BJZ);
             Assert.Equal(0, press[0].BjA);
             Assert.True(press[0].Bja);
 
-            List<InputEvents.InputEvent> release = Collect(input, new KeyboardState(), Mouse(800, 600, false));
+            List<InputEvents.InputEvent> release = Collect(input, Mouse(800, 600, false));
             Assert.Equal(2, release.Count);
             Assert.Equal(new Vector2(1f, 1f), release[0].BJz);
             Assert.Equal(InputEvents.InputKind.BJU, release[1].BJZ);
@@ -125,16 +126,19 @@ namespace Hearts.Tests
         }
 
         [Fact]
-        public void TypedCharactersFollowTheKeyEventsOnce()
+        public void AClickWithinOneFrameGivesPressAndRelease()
         {
             InputEvents input = new InputEvents();
-            input.AddText('h');
-            input.AddText('i');
-            List<InputEvents.InputEvent> events = Collect(input, new KeyboardState(Keys.H), Mouse(0, 0, false));
-            Assert.Equal(new[] { InputEvents.InputKind.BJt, InputEvents.InputKind.BJv, InputEvents.InputKind.BJy, InputEvents.InputKind.BJy }, events.ConvertAll(ev => ev.BJZ));
-            Assert.Equal('h', events[2].BjC);
-            Assert.Equal('i', events[3].BjC);
-            Assert.Empty(Collect(input, new KeyboardState(Keys.H), Mouse(0, 0, false)));
+            Collect(input, Mouse(0, 0, false));
+            input.AddButton(1, true, new Vector2(0.25f, 0.75f));
+            input.AddButton(1, false, new Vector2(0.25f, 0.75f));
+            List<InputEvents.InputEvent> events = Collect(input, Mouse(0, 0, false));
+            Assert.Equal(2, events.Count);
+            Assert.All(events, ev => Assert.Equal(1, ev.ButtonId));
+            Assert.True(events[0].IsPress);
+            Assert.False(events[1].IsPress);
+            Assert.Equal(new Vector2(0.25f, 0.75f), events[1].Position);
+            Assert.Empty(Collect(input, Mouse(0, 0, true)));
         }
 
         [Fact]

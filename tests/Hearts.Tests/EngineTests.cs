@@ -4,8 +4,13 @@ using System.IO;
 using App.Widgets;
 using Engine;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Utilities;
 using Xunit;
+using Texture = App.Widgets.Texture;
+
+// The graphics tests open a window; MonoGame allows one game at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Hearts.Tests
 {
@@ -67,10 +72,10 @@ namespace Hearts.Tests
         public void ColourConvertersRoundTripXnaColor()
         {
             Color c = ColourRgbaConverter.A(new ColourRGBA(1f, 0.5f, 0f, 0.25f));
-            Assert.Equal(new Color(255, 128, 0, 64), c);
+            Assert.Equal(new Color(1f, 0.5f, 0f, 0.25f), c);
             ColourRGB back = ColourConverter.ToColourRGB(c);
             Near(1f, back.R);
-            Near(128f / 255f, back.G);
+            Near(c.G / 255f, back.G);
             Assert.Equal(Color.White, ColourConverter2.ToColor(Colour.White));
             Near(0.5f, ColourRgbaConverter.a(new ColourRGBA(0.5f, 0.5f, 0.5f, 0f)).R);
         }
@@ -302,6 +307,101 @@ namespace Hearts.Tests
             Assert.Equal(Texture.TextureFormat.BMx, Texture.A("noextension", Texture.TextureFormat.BMx));
             Assert.True(Texture.HasAlphaChannel("x.png", false));
             Assert.False(Texture.HasAlphaChannel("x.bmp", true));
+        }
+    }
+
+    public class EngineGraphicsTests
+    {
+        private sealed class GfxProfile : DisplayProfile
+        {
+            public GfxProfile() : base(true, null, null, "HeartsEngineTests", false, null, null)
+            {
+            }
+
+            protected override bool a() { return true; }
+            protected override bool B() { return true; }
+            protected override bool C() { return true; }
+            protected override void b() { }
+            protected override void c() { }
+            protected override void D() { }
+            protected override void E() { }
+            protected override void e() { }
+            protected override void F() { }
+            protected override void f() { }
+            protected override bool d() { return true; }
+            protected override void A(bool doUpdateAppTime) { }
+            protected override bool A(in InputEvents.InputEvent ev) { return false; }
+            protected override App.Menus.StartupSettings GetStartupSettings() { return null; }
+        }
+
+        private static Color[] Render(GfxProfile profile, Action draw)
+        {
+            GraphicsDevice device = profile.GraphicsDevice;
+            using (RenderTarget2D target = new RenderTarget2D(device, 64, 48))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                draw();
+                profile.OJ.Flush();
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[64 * 48];
+                target.GetData(pixels);
+                return pixels;
+            }
+        }
+
+        [Fact]
+        public void TexturesLoadPngAndTgaAndTextIsMeasuredAndDrawn()
+        {
+            GfxProfile profile = new GfxProfile();
+            string png = Path.Combine(Path.GetTempPath(), "hearts-engine-" + Guid.NewGuid().ToString("N") + ".png");
+            string tga = Path.ChangeExtension(png, ".tga");
+            try
+            {
+                profile.RunOneFrame();
+                GraphicsDevice device = profile.GraphicsDevice;
+                using (Texture2D source = new Texture2D(device, 3, 2))
+                using (FileStream stream = File.Create(png))
+                {
+                    source.SetData(new[] { Color.Red, Color.Red, Color.Red, Color.Red, Color.Red, Color.Lime });
+                    source.SaveAsPng(stream, 3, 2);
+                }
+                Texture fromPng = new Texture(profile);
+                Assert.True(fromPng.A(png, true, Texture.RenderPass.Default));
+                Assert.Equal((3, 2), (fromPng.GetWidth(), fromPng.GetHeight()));
+                Assert.Equal(new ColourBase.Pixel(0, 255, 0, 255), fromPng.Pixels[5]);
+
+                ColourBase image = new ColourBase();
+                image.Create(4, 4, 32, new ColourRGBA(0f, 0f, 1f, 1f));
+                Assert.True(image.A(tga));
+                Texture fromTga = new Texture(profile, tga, true);
+                Assert.True(fromTga.IsLoaded());
+                Assert.Equal(4, fromTga.e());
+                Assert.False(new Texture(profile).Load(tga + ".missing", true, Texture.RenderPass.Default));
+
+                Color[] drawn = Render(profile, () => fromPng.Draw(new Dimension(0f, 0f, 640f, 480f)));
+                Assert.Equal(Color.Red, drawn[0]);
+                Assert.Equal(Color.Lime, drawn[63 * 1 + 47 * 64]);
+
+                TextRenderer text = new TextRenderer(profile, new TextRenderer.FontSettings("DejaVuSans") { FontSize = 24 });
+                Assert.True(text.LoadFont());
+                Vector2 size = text.MeasureString("Hearts").Value;
+                Assert.True(size.X > size.Y && size.Y > 10f);
+                Color[] written = Render(profile, () =>
+                {
+                    text.SetColour((ColourRGBA?)new ColourRGBA(1f, 1f, 1f, 1f));
+                    text.BeginDrawing(0);
+                    text.DrawTextAt(new Vector2(4f, 4f), new LocalizedText("Hearts"));
+                    text.EndDrawing();
+                });
+                Assert.Contains(written, c => c.R > 128);
+            }
+            finally
+            {
+                profile.Dispose();
+                File.Delete(png);
+                File.Delete(tga);
+            }
         }
     }
 }

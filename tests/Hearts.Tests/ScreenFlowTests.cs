@@ -4,6 +4,7 @@ using System.Reflection;
 using App.Cameras;
 using App.Core;
 using App.Menus;
+using App.Widgets;
 using Engine;
 using Microsoft.Xna.Framework;
 using Screens;
@@ -109,6 +110,63 @@ namespace Hearts.Tests
             Assert.Equal(BrowserHelper.SiteUrl + "hearts/forum", BrowserHelper.GetFullUrl("hearts/forum"));
             Assert.Equal(BrowserHelper.NetworkSiteUrl + "network/rankings", BrowserHelper.GetFullUrl("network/rankings"));
             Assert.Equal("https://cardpacks.example/pack1/pack1.html", BrowserHelper.GetFullUrl("https://cardpacks.example/pack1/pack1.html"));
+        }
+    }
+
+    /// <summary>
+    /// Moving between the screens GameScreen registers, through the screen host it derives from.
+    /// </summary>
+    public class ScreenHostFlowTests : IClassFixture<WindowProfileFixture>
+    {
+        private sealed class MenuScreen : Control
+        {
+            public readonly List<object> Data = new List<object>();
+
+            public MenuScreen(WindowManager manager) : base(manager)
+            {
+            }
+
+            public override bool OnHostReady(WindowManager e) { return e.N().AddCollection("Menu" + GetHashCode()) != null; }
+            public override void OnLoad() { }
+            public override void OnData(object e) { Data.Add(e); }
+            public override void OnRedraw() { }
+            public override void OnEvent(InputEvent e) { }
+            public override bool OnCommand(Button e, Button.ButtonSnapshot f) { return false; }
+        }
+
+        private readonly WindowProfileFixture fixture;
+
+        public ScreenHostFlowTests(WindowProfileFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void GoToAndBackRestoreThePreviousScreenAndUnknownIdsAreRefused()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            manager.a(true);
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            Assert.True(host.Initialize());
+            MenuScreen main = new MenuScreen(manager);
+            MenuScreen local = new MenuScreen(manager);
+            Assert.True(host.AddScreen(GameScreen.MainState, main));
+            Assert.True(host.AddScreen(GameScreen.LocalState, local));
+            Assert.False(host.AddScreen(GameScreen.MainState, new MenuScreen(manager)));
+
+            host.ShowScreen(GameScreen.MainState);
+            Assert.True(host.GetCurrentScreen() == GameScreen.MainState);
+            host.GoTo(GameScreen.LocalState, "data");
+            Assert.True(host.GetCurrentScreen() == GameScreen.LocalState);
+            Assert.Equal(new object[] { "data" }, local.Data);
+
+            host.GoTo(new ScreenId("NONE"), null);
+            Assert.True(host.GetCurrentScreen() == GameScreen.LocalState);
+
+            Assert.True(host.Back());
+            Assert.True(host.GetCurrentScreen() == GameScreen.MainState);
+            Assert.False(host.Back());
+            Assert.True(host.GetCurrentScreen() == GameScreen.MainState);
         }
     }
 }

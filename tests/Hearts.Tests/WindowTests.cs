@@ -74,6 +74,13 @@ namespace Hearts.Tests
             this.fixture = fixture;
         }
 
+        private WindowManager OpenManager()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            manager.a(true);
+            return manager;
+        }
+
         private static InputEvents.InputEvent Pointer(InputEvents.InputKind kind, float x, float y, bool down = false)
         {
             return new InputEvents.InputEvent { BJZ = kind, BJz = new Vector2(x, y), Bja = down };
@@ -95,17 +102,22 @@ namespace Hearts.Tests
             return window;
         }
 
-        private static bool Click(WindowManager manager, float x, float y)
+        /// <summary>
+        /// A mouse click at a point in layout units (the events carry window pixels).
+        /// </summary>
+        private bool Click(WindowManager manager, float x, float y)
         {
-            manager.A(Pointer(InputEvents.InputKind.BJt, x, y));
-            manager.A(Pointer(InputEvents.InputKind.BJU, x, y, true));
-            return manager.A(Pointer(InputEvents.InputKind.BJU, x, y, false));
+            float px = x * fixture.Profile.Oi.ScaleX;
+            float py = y * fixture.Profile.Oi.ScaleY;
+            manager.A(Pointer(InputEvents.InputKind.BJt, px, py));
+            manager.A(Pointer(InputEvents.InputKind.BJU, px, py, true));
+            return manager.A(Pointer(InputEvents.InputKind.BJU, px, py, false));
         }
 
         [Fact]
         public void ClickOnAButtonGivesItsCommandToTheWindowOwner()
         {
-            WindowManager manager = new WindowManager(fixture.Profile);
+            WindowManager manager = OpenManager();
             RecordingScreen screen = new RecordingScreen(manager);
             Window window = OpenWindow(manager, screen);
             Button ok = window.Bm().A("Ok", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "OK", 10f, 20f, 80f, 30f);
@@ -125,7 +137,7 @@ namespace Hearts.Tests
         [Fact]
         public void CentredWindowIsPlacedInTheMiddleOfTheDesignScreen()
         {
-            WindowManager manager = new WindowManager(fixture.Profile);
+            WindowManager manager = OpenManager();
             Window window = OpenWindow(manager, new RecordingScreen(manager), Window.WindowAnchor.Centre);
             Size screen = fixture.Profile.Oi.a();
 
@@ -137,7 +149,7 @@ namespace Hearts.Tests
         [Fact]
         public void EscapeClosesAQuestionWithItsNoAnswer()
         {
-            WindowManager manager = new WindowManager(fixture.Profile);
+            WindowManager manager = OpenManager();
             List<WindowManager.DialogResult> results = new List<WindowManager.DialogResult>();
             manager.ShowQuestion(null, "Leave the game?", result => results.Add(result));
             Assert.True(manager.IsDialogOpen());
@@ -152,7 +164,7 @@ namespace Hearts.Tests
         [Fact]
         public void EscapeClosesAMessageWithOk()
         {
-            WindowManager manager = new WindowManager(fixture.Profile);
+            WindowManager manager = OpenManager();
             WindowManager.DialogResult? got = null;
             manager.ShowMessage("Note", "Saved.", result => got = result);
 
@@ -166,7 +178,7 @@ namespace Hearts.Tests
         [Fact]
         public void ClickOnTheFirstDialogButtonAnswersYes()
         {
-            WindowManager manager = new WindowManager(fixture.Profile);
+            WindowManager manager = OpenManager();
             WindowManager.DialogResult? got = null;
             manager.SetDialogButtons("Delete", "Keep");
             manager.ShowConfirm(null, "Delete the deck?", result => got = result);
@@ -182,7 +194,7 @@ namespace Hearts.Tests
         [Fact]
         public void TabMovesTheKeyboardFocusAndEnterPressesIt()
         {
-            WindowManager manager = new WindowManager(fixture.Profile);
+            WindowManager manager = OpenManager();
             RecordingScreen screen = new RecordingScreen(manager);
             Window window = OpenWindow(manager, screen);
             Button first = window.Bm().A("First", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "1", 10f, 10f, 50f, 20f);
@@ -201,7 +213,7 @@ namespace Hearts.Tests
         [Fact]
         public void SwitchingScreensBuildsTheNewScreenAndRemovesTheOldOnesWorkspaces()
         {
-            WindowManager manager = new WindowManager(fixture.Profile);
+            WindowManager manager = OpenManager();
             ScreenManager screens = new ScreenManager(fixture.Profile, manager);
             RecordingScreen menu = new RecordingScreen(manager);
             RecordingScreen options = new RecordingScreen(manager);
@@ -222,6 +234,26 @@ namespace Hearts.Tests
             Assert.Equal(new ScreenId("MAIN"), screens.F());
             Assert.Equal(2, menu.Builds);
             Assert.False(screens.C());
+        }
+
+        [Fact]
+        public void AClosedManagerTakesNoInputUntilReopened()
+        {
+            WindowManager manager = OpenManager();
+            RecordingScreen screen = new RecordingScreen(manager);
+            Window window = OpenWindow(manager, screen);
+            Button ok = window.Bm().A("Ok", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "OK", 10f, 20f, 80f, 30f);
+            manager.ShowMessage("Note", "Saved.", null);
+
+            manager.P();
+            Assert.False(manager.p());
+            Assert.False(manager.IsDialogOpen());
+            Assert.False(Click(manager, 130f, 80f));
+            Assert.Empty(screen.Commands);
+
+            manager.C(true);
+            Click(manager, 130f, 80f);
+            Assert.Equal(new[] { ok }, screen.Commands);
         }
 
         [Fact]

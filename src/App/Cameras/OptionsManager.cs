@@ -242,6 +242,68 @@ namespace App.Cameras
 
             [ProtoBuf.ProtoMember(13)]
             public int Version = 0;
+
+            [ProtoBuf.ProtoMember(14)]
+            public sbyte TitlesNoticeLevel = 0;
+
+            [ProtoBuf.ProtoMember(15)]
+            public IntHolder TitlesPage = null;
+        }
+
+        [ProtoBuf.ProtoContract]
+        public class SoundOptions
+        {
+            [ProtoBuf.ProtoMember(1)]
+            public bool CardSoundsOn = true;
+
+            [ProtoBuf.ProtoMember(2)]
+            public float CardSoundsVolume = 1f;
+
+            [ProtoBuf.ProtoMember(3)]
+            public bool GameSoundsOn = true;
+
+            [ProtoBuf.ProtoMember(4)]
+            public float GameSoundsVolume = 1f;
+
+            [ProtoBuf.ProtoMember(5)]
+            public bool MenuSoundsOn = true;
+
+            [ProtoBuf.ProtoMember(6)]
+            public float MenuSoundsVolume = 1f;
+
+            [ProtoBuf.ProtoMember(7)]
+            public float MenuMusicVolume = 1f;
+
+            [ProtoBuf.ProtoMember(8)]
+            public float GameMusicVolume = 1f;
+
+            [ProtoBuf.ProtoMember(9)]
+            public bool MusicWhenInactive = false;
+        }
+
+        [ProtoBuf.ProtoContract]
+        public class StatisticsPrefs
+        {
+            [ProtoBuf.ProtoMember(1)]
+            public sbyte statisticsShowType = 0;
+
+            [ProtoBuf.ProtoMember(2)]
+            public sbyte statisticsShowDateSelection = 0;
+
+            [ProtoBuf.ProtoMember(3)]
+            public sbyte statisticsShowDateRange = 0;
+
+            [ProtoBuf.ProtoMember(4)]
+            public sbyte statisticsShowMonth = 0;
+
+            [ProtoBuf.ProtoMember(5)]
+            public sbyte statisticsShowYear = 0;
+
+            [ProtoBuf.ProtoMember(6)]
+            public sbyte statisticsShowGameRange = 0;
+
+            [ProtoBuf.ProtoMember(7)]
+            public sbyte statisticsGameTypeFilter = 0;
         }
 
         [ProtoBuf.ProtoContract]
@@ -394,6 +456,17 @@ namespace App.Cameras
 
             [ProtoBuf.ProtoMember(13)]
             public GameData.SaveData Extras = new GameData.SaveData();
+
+            [ProtoBuf.ProtoMember(14)]
+            public SoundOptions Sound = new SoundOptions();
+
+            [ProtoBuf.ProtoMember(15)]
+            public StatisticsPrefs Prefs = new StatisticsPrefs();
+
+            // Names the callers use
+            public DisplayOptions Settings { get => Display; set => Display = value; }
+            public GameplayOptions mainopts { get => Gameplay; set => Gameplay = value; }
+            public GameplayOptions Options { get => Gameplay; set => Gameplay = value; }
         };
 
         [System.Diagnostics.DebuggerStepThrough]

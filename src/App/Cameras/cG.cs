@@ -483,6 +483,23 @@ namespace App.Cameras
 			return mManageSessionView;
 		}
 
+		public TournamentSetupScreen GetSetupScreen() => GetNewSessionView();
+
+		public Tournament GetTournamentSetup() => CreateSession();
+
+		/// <summary>
+		/// Back to the setup screen after its rules were edited.
+		/// </summary>
+		public void Refresh(bool animated)
+		{
+			mHost.ShowScreen(NewSessionMode, animated);
+		}
+
+		public void ReturnToTournament()
+		{
+			mHost.ShowScreen(ManageSessionMode);
+		}
+
 		/// <summary>
 		/// Both screens are created here with the fixed ids below, so the same two instances are
 		/// returned for the life of the session.

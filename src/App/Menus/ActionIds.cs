@@ -106,6 +106,9 @@ namespace App.Menus
 			return optionsScreen;
 		}
 
+		public OptionsScreen GetAnimator(bool log) => A(log);
+		public OptionsScreen GetTracker(bool log) => A(log);
+
 		public KeyHelpScreen D(bool log)
 		{
 			if (log)
@@ -329,6 +332,8 @@ namespace App.Menus
 			{
 				CER = background;
 			}
+			public void Animate(Button background) => a(background);
+			public void SetTarget(Button background) => a(background);
 
 			/// <summary>
 			/// Moves on to the page after the current one (the first after the last).
@@ -396,6 +401,7 @@ namespace App.Menus
 				}
 				backButton = CEQ.GetBuilder().AddButton("Back", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Back", 565f, 2f, 73f, 20f);
 				CEQ.A(this);
+				OnData(null);
 				return true;
 			}
 

@@ -154,6 +154,12 @@ namespace App.Menus
 
         internal void ChangeToNewState(ScreenId target, object data) => base.GoTo(target, data);
 
+        internal WindowManager GUI() => ViewInfo;
+
+        internal void Update() => Relayout();
+
+        internal ScreenHost GetScreens() => GetManager();
+
         internal void EnsureLoaded()
         {
             base.GoTo(ActionIds.aWe, null);

@@ -251,8 +251,21 @@ namespace App.Menus {
 		public AccountScreens m() => this.GetAccountScreens();
 		public FileSystem n() => this.GetFileSystem();
 		public DeckIds N() => this.GetDeckIds();
+		public CabinetSession GetTournamentMenus() => this.GetCabinetSession();
+		public CabinetSession GetMenus() => this.GetCabinetSession();
+		public Boards.DisplayOptionsPage I() => this.GetNextScreen();
+		public HeartsRulesMenu f() => this.Back();
+		public HeartsRulesMenu GetRulesPanel() => this.Back();
+		public new PreMpGameController j() => this.IsOpen();
+		public PreMpGameController GetTable() => this.IsOpen();
+		public global::Screens.GameMenu GetOptionsMenu() => this.RequestLayout();
+		public InGameMenu GetGameScreen() => this.C();
+		public InGameMenu GetCornerButtons() => this.C();
+		public ActionIds GetLayout() => this.GetActionIds();
+		public ActionIds GetFocus() => this.GetActionIds();
+		public Core.UserScreenHost GetTextures() => this.Restart();
+		public ReplayScreen GetReplayPlayer() => this.Clear();
 
-		public void GoTo(ScreenId screen, object data) => base.SwitchTo(screen, data);
 
 
 		/// <summary>
@@ -285,7 +298,7 @@ namespace App.Menus {
 			this.SoundOptions = new SoundOptionsScreen(heartsGame, this);
 			this.Help = new TipsWindow(heartsGame, this, HelpState);
 			this.Pause = new global::Screens.CommandHandler(heartsGame, this);
-			this.Awards = new AwardsScreen(this, heartsGame.GetHudManager().A(), launcher);
+			this.Awards = new AwardsScreen(this, heartsGame.GetHudManager().GetAwardsList(), launcher);
 			this.PreMpGame = new PreMpGameController(heartsGame, this);
 			this.LayoutOptions = new LayoutOptionsPage(heartsGame, this);
 			this.UserScreens = new Core.UserScreenHost(profile, launcher, this, windows, Localization.D("Country_Note_Scores")?.CRz, true);

@@ -683,6 +683,36 @@ namespace App.Menus
 			public bool Loaded;
 			public bool IsPaused;
 			public bool Visible;
+			public Dimension TitleBounds;
+			public double TitleWidthScale;
+			public double TitleHeightScale;
+			public bool CustomTitle;
+			public bool LocalisedTitle;
+			public bool LanguageSelection;
+			public bool ShowCountryFlag;
+			public bool FlowLayout;
+			public bool AutoLayout;
+			public bool CCV;
+			public bool IsModal;
+			public bool UseCompactButtons;
+			public bool ShowSideButtons;
+
+			// Names the callers use (read and written through, so CopyMembers copies them too)
+			public bool ShowSplash { get => ShowLogo; set => ShowLogo = value; }
+			public EffectStyle TitleStyle { get => ShadowStyle; set => ShadowStyle = value; }
+			public string TitleTexture { get => Title; set => Title = value; }
+			public Vector2 TitleTextOffset { get => Offset; set => Offset = value; }
+			public ColourRGBA TitleTextColour { get => BackgroundColour; set => BackgroundColour = value; }
+			public bool CCv { get => UseAnimation; set => UseAnimation = value; }
+			public bool Animate { get => UseAnimation; set => UseAnimation = value; }
+			public bool Animated { get => UseAnimation; set => UseAnimation = value; }
+			public bool AnimateWindows { get => UseAnimation; set => UseAnimation = value; }
+			public bool UseQuickTransitions { get => UseAnimation; set => UseAnimation = value; }
+			public bool OpenEffect { get => UseAnimation; set => UseAnimation = value; }
+			public bool IntroDuration { get => UseAnimation; set => UseAnimation = value; }
+			public bool Time_ForFadeInOut__Quick { get => UseAnimation; set => UseAnimation = value; }
+			public bool IsReady { get => UseAnimation; set => UseAnimation = value; }
+			public bool IsBusy { get => UseAnimation; set => UseAnimation = value; }
 		}
 
 		//

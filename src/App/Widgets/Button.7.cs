@@ -1732,6 +1732,7 @@ namespace App.Widgets
         }
 
         public void g(float right) => SetRightX(right);
+        public void k(float right) => SetRightX(right);
         public void SetRightAnchor(float right) => SetRightX(right);
         public void MoveRightTo(float right) => SetRightX(right);
         public void H(float bottom) => SetBottomY(bottom);

@@ -1873,6 +1873,7 @@ namespace App.Widgets
         public void SetWrapText(bool value) => this.SetClipToParent(value);
         public void B(string text) => this.SetText(text);
         public void A(LocalizedText text) => this.SetTextSource(text);
+        public void A(string text) => this.SetText(text);
         internal void B(LocalizedText text) => this.TryApplySource(text);
         internal void ApplyTextSettings(LocalizedText text) => this.TryApplySource(text);
         public void A(bool enabled) => this.ApplyFocusState(enabled);
@@ -1889,6 +1890,10 @@ namespace App.Widgets
         public bool IsShown() => this.GetVisible();
         public void SetHidden(bool hidden) => this.SetVisible(!hidden);
         public bool IsHeld() => this.GetAttached();
+        public bool IsFocused() => this.GetAttached();
+        public void Focus() => this.Press();
+        public void Disable() => this.Deactivate();
+        public bool MakeLabel() => this.SetKind(Button.ButtonKind.Space);
         internal bool L() => this.GetReady();
         public Button.ButtonKind j() => this.GetKind();
         public void BringToFront() => this.AttachToParent();

@@ -33,6 +33,8 @@ namespace App.Widgets
 			this.display = display;
 			this.sound = sound;
 			this.textureName = textureName;
+			// Drawn (and advanced) with the profile's frames.
+			display?.AddHandler (new DisplayProfile.DrawHandler (this.Draw));
 		}
 
 		//	Loaded?
@@ -155,6 +157,7 @@ namespace App.Widgets
 		}
 		public void Draw ()
 		{
+			this.Update (this.display.FrameTime);
 			if (this.current <= 0f || this.texture == null || this.texture.IsLoaded () == false)
 			{
 				return;

@@ -311,7 +311,6 @@ namespace App.Widgets
 		bool isClosed;
 		bool showBorder;
 		bool borderFocus;
-		bool isLoaded;
 		Control owner;
 		Button.ContextHandler closeHandler;
 		Button.ContextHandler exitHandler;
@@ -320,12 +319,9 @@ namespace App.Widgets
 		Button secondButton;
 		Button backgroundButton;
 		Button focusedButton;
-		Button defaultButton;
 		Button captureButton;
 		ColourRGBA colour = new ColourRGBA (1f, 1f, 1f, 1f);
 		Vector2 textScale = new Vector2 (1f, 1f);
-		TextRenderer.HorizontalAlign textAlign = TextRenderer.HorizontalAlign.Centre;
-		Vector2 textOffset;
 		float alpha = 1f;
 		float fadeTarget = 1f;
 		float fadeSpeed;
@@ -586,6 +582,10 @@ namespace App.Widgets
 		public void A (float r, float g, float b, float a)
 		{
 			this.colour = new ColourRGBA (r, g, b, a);
+			if (this.titleButton != null)
+			{
+				this.titleButton.B (r, g, b, a);
+			}
 		}
 		public void SetColour (float r, float g, float b, float a) { this.A (r, g, b, a); }
 		public void SetTextColour (float r, float g, float b, float a) { this.A (r, g, b, a); }
@@ -598,6 +598,10 @@ namespace App.Widgets
 		public void A (float x, float y)
 		{
 			this.textScale = new Vector2 (x, y);
+			if (this.titleButton != null)
+			{
+				this.titleButton.b (x, y);
+			}
 		}
 		public void SetTextScale (float x, float y) { this.A (x, y); }
 		public void SetScale (float x, float y) { this.A (x, y); }
@@ -619,7 +623,6 @@ namespace App.Widgets
 
 		public void A (TextRenderer.HorizontalAlign align)
 		{
-			this.textAlign = align;
 			if (this.titleButton != null)
 			{
 				this.titleButton.A (align);
@@ -631,9 +634,13 @@ namespace App.Widgets
 		public void setLineJust (TextRenderer.HorizontalAlign align) { this.A (align); }
 		public void SetAlign (TextRenderer.HorizontalAlign align) { this.A (align); }
 
+		//	Moves the title text by x, y from its place at the top of the window.
 		public void B (float x, float y)
 		{
-			this.textOffset = new Vector2 (x, y);
+			if (this.titleButton != null)
+			{
+				this.titleButton.SetBounds (x, y, this.titleButton.Bounds2.W, this.titleButton.Bounds2.H);
+			}
 		}
 		public void SetTextOffset (float x, float y) { this.B (x, y); }
 		public void SetOffset (float x, float y) { this.B (x, y); }
@@ -1260,13 +1267,12 @@ namespace App.Widgets
 		//	Graphics
 		public bool LoadGraphics ()
 		{
-			this.isLoaded = true;
 			this.UpdateLayout ();
 			return true;
 		}
 		public void ReleaseGraphics ()
 		{
-			this.isLoaded = false;
+			this.captureButton = null;
 		}
 
 		public void Draw ()
@@ -1275,7 +1281,7 @@ namespace App.Widgets
 			{
 				return;
 			}
-			if (this.showBorder == true && (this.borderFocus == false || this.isFocused == true))
+			if (this.showBorder == true && (this.borderFocus == false || this.isFocused == true || this.isHighlighted == true))
 			{
 				this.Owner.DrawFrame (this.yp, this.colour, this.isFocused);
 			}
@@ -1370,20 +1376,8 @@ namespace App.Widgets
 			}
 			return this.focusedButton;
 		}
-		public Button GetDefaultButton (
-			bool report)
-		{
-			if (this.defaultButton == null && report == true)
-			{
-				Log2.LogStep ("No default button in window " + this.Id);
-			}
-			return this.defaultButton;
-		}
-		public void SetDefaultButton (
-			Button button)
-		{
-			this.defaultButton = button;
-		}
+		//	The control that answers the window's plain buttons.
+		public Control GetDefaultButton (bool report) { return this.e (report); }
 
 
 
@@ -1409,11 +1403,15 @@ namespace App.Widgets
 					return false;
 				}
 				this.SetFocusedButton (target);
+				if (target.Kind == Button.ButtonKind.Slash)
+				{
+					this.captureButton = target;
+				}
 				target.Press ();
 			}
 			else
 			{
-				target = this.focusedButton;
+				target = this.captureButton ?? this.focusedButton;
 				if (target == null)
 				{
 					return false;
@@ -1422,6 +1420,7 @@ namespace App.Widgets
 			bool handled = target.ProcessAction (action, isDown, code, repeat);
 			if (isDown == false)
 			{
+				this.captureButton = null;
 				target.Release ();
 				if (this.focusedButton == target && this.Owner.Input.CompactMode == false)
 				{
@@ -1433,12 +1432,14 @@ namespace App.Widgets
 		void SetFocusedButton (
 			Button button)
 		{
-			if (this.focusedButton != null && this.focusedButton != button)
+			Button previous = this.focusedButton;
+			if (previous != null && previous != button)
 			{
-				this.focusedButton.Release ();
+				previous.Release ();
 			}
 			this.focusedButton = button;
 			this.HasFocusedElement = button != null;
+			this.Owner?.NotifyFocus (previous, button);
 		}
 		public bool HandleAxis (
 			float amount)

@@ -151,7 +151,7 @@ namespace App.Widgets
 			public float Width { get { return this.BSZ; } }
 			public float MarkHeight { get { return this.BsG; } }
 			public float DropPadding { get { return this.Bsg; } }
-			public float TextScale { get { return 1f; } }
+			public Vector2 TextScale = Vector2.One;
 			public float RingGap { get { return this.BsN; } }
 			public float RingInset { get { return this.BsP; } }
 			public float CheckBoxGap { get { return this.Bsn; } }
@@ -199,25 +199,6 @@ namespace App.Widgets
 		{
 			//	0 pointer with hover, 1 keys, 2 touch (no hover)
 			public int Mode;
-		}
-
-		//	The pointer device: its scale and moving the pointer.
-		public class PointerDevice
-		{
-			readonly WindowManager owner;
-			public float So = 1f;
-
-			public PointerDevice (
-				WindowManager owner)
-			{
-				this.owner = owner;
-			}
-			public void A (
-				int x,
-				int y)
-			{
-				this.owner.MovePointer (x, y);
-			}
 		}
 
 		//	Stack of translations applied while drawing meshes.
@@ -289,11 +270,34 @@ namespace App.Widgets
 			public Stack <Dimension> ClipStack;
 		}
 
-		//	Clip rectangle for drawing buttons (screen units).
+		//	Clip rectangle for drawing buttons (screen units), set as the device's scissor.
 		public class CanvasState
 		{
+			readonly WindowManager owner;
 			readonly Stack <Dimension> clips = new Stack <Dimension> ();
 			Dimension? clip;
+
+			public CanvasState (
+				WindowManager owner)
+			{
+				this.owner = owner;
+			}
+			void Apply ()
+			{
+				GraphicsDevice device = this.owner.XnaDevice;
+				if (device == null)
+				{
+					return;
+				}
+				if (this.clip.HasValue == false)
+				{
+					device.ScissorRectangle = device.Viewport.Bounds;
+					return;
+				}
+				Vector2 scale = this.owner.GetScreenScale ();
+				Dimension area = this.clip.Value;
+				device.ScissorRectangle = new Rectangle ((int) (area.X * scale.X), (int) (area.Y * scale.Y), (int) (area.W * scale.X), (int) (area.H * scale.Y));
+			}
 
 			public bool UsesClipStack ()
 			{
@@ -304,6 +308,7 @@ namespace App.Widgets
 			{
 				this.clips.Push (area);
 				this.clip = area;
+				this.Apply ();
 			}
 			public void SetClip (
 				float x,
@@ -312,6 +317,7 @@ namespace App.Widgets
 				float height)
 			{
 				this.clip = new Dimension (x, y, width, height);
+				this.Apply ();
 			}
 			public bool IsClipped ()
 			{
@@ -324,6 +330,7 @@ namespace App.Widgets
 					this.clips.Pop ();
 				}
 				this.clip = this.clips.Count > 0 ? this.clips.Peek () : (Dimension?) null;
+				this.Apply ();
 			}
 			public Dimension? GetClip ()
 			{
@@ -393,6 +400,7 @@ namespace App.Widgets
 			{
 				return this.owner.Wu.GetStdTextureIndex (texture);
 			}
+			public int IndexOf (string name) { return this.GetTextureIndex (name); }
 			public int GetStandardTexture (App.Widgets.Renderer.StandardTexture texture) { return this.GetTextureIndex (texture); }
 			public int GetElementIndex (App.Widgets.Renderer.StandardTexture texture) { return this.GetTextureIndex (texture); }
 			public bool DrawTexture (
@@ -592,15 +600,15 @@ namespace App.Widgets
 		public InputState Input = new InputState ();
 		public ClockState Clock = new ClockState ();
 		public LayoutSettings Layout = new LayoutSettings ();
-		public CanvasState Canvas = new CanvasState ();
+		public CanvasState Canvas;
 		public SkinDrawer Renderer;
 		public ShadeState Shade;
 		public ShadeState WK;
 		public Utilities.Metrics Metrics;
+		public Utilities.Metrics WJ { get { return this.Metrics; } }
 		public ThemeSettings Theme = new ThemeSettings ();
 		public InputModeSettings InputSettings = new InputModeSettings ();
 		public TransformStack Transform = new TransformStack ();
-		public PointerDevice WJ;
 		public CameraView Camera;
 		public Vector2 PointerPosition;
 		public WindowWorkspace Xv;
@@ -618,6 +626,7 @@ namespace App.Widgets
 		readonly List <DialogControl> dialogs = new List <DialogControl> ();
 		string [] dialogButtonTexts;
 		bool isSetup;
+		bool isOpen;
 		bool isTerminating;
 		bool graphicsCreated;
 		bool isDrawing;
@@ -636,7 +645,7 @@ namespace App.Widgets
 		{
 			this.Wi = profile;
 			this.Renderer = new SkinDrawer (this);
-			this.WJ = new PointerDevice (this);
+			this.Canvas = new CanvasState (this);
 			this.Camera = new CameraView (this);
 			this.Shade = new ShadeState (this);
 			this.WK = this.Shade;
@@ -645,7 +654,7 @@ namespace App.Widgets
 			{
 				this.Wu = new Renderer (profile, this);
 				this.WV = new FontRegistry (profile, this);
-				this.Metrics = profile.GetMetrics ();
+				this.Metrics = profile.Oi;
 			}
 			this.isSetup = true;
 			Active = this;
@@ -668,7 +677,7 @@ namespace App.Widgets
 		public Renderer Textures { get { return this.Wu; } }
 		public Renderer GetRenderer () { return this.Wu; }
 		public Renderer O () { return this.Wu; }
-		public Renderer GetTextureLibrary () { return this.Wu; }
+		public SkinDrawer GetTextureLibrary () { return this.Renderer; }
 		public Vector2 Mouse { get { return this.PointerPosition; } }
 		public Vector2 MousePosition { get { return this.PointerPosition; } }
 		public Vector2 Ww { get { return this.PointerPosition; } }
@@ -678,7 +687,8 @@ namespace App.Widgets
 		public bool IsSetup () { return this.isSetup; }
 		public bool IsTerminating () { return this.isTerminating; }
 		public bool IsRunning () { return this.isSetup && this.isTerminating == false; }
-		public bool p () { return this.isSetup && this.isTerminating == false; }
+		//	Open: windows are shown and take input (a / C open or close, P closes).
+		public bool p () { return this.isSetup && this.isTerminating == false && this.isOpen; }
 		public bool IsGraphicsCreated () { return this.graphicsCreated; }
 		public bool IsDrawing () { return this.isDrawing; }
 		public bool IsDemoMode () { return this.demoMode; }
@@ -897,16 +907,18 @@ namespace App.Widgets
 			this.screenHost?.HandleEvent (InputEvent.Tick);
 			return handled;
 		}
-		public void Draw ()
+		//	Per frame: update, then the screens' draw event and the workspaces' windows.
+		public void ac ()
 		{
+			this.Update ();
 			this.isDrawing = true;
 			try
 			{
 				this.screenHost?.HandleEvent (InputEvent.Draw);
-				this.desktop.LayoutCollections ();
-				this.desktop.ShowPopupCollection ();
-				this.desktop.CloseInactive ();
-				this.screenHost?.HandleEvent (InputEvent.PostDraw);
+				if (this.p ())
+				{
+					this.desktop.LayoutCollections ();
+				}
 			}
 			finally
 			{
@@ -914,18 +926,22 @@ namespace App.Widgets
 				this.redrawRequested = false;
 			}
 		}
-		public void ac ()
-		{
-			this.Update ();
-			this.isDrawing = true;
-			this.desktop.LayoutCollections ();
-			this.isDrawing = false;
-		}
+		//	The focused windows' overlays (open lists), then the screens' post-draw event.
 		public void aD ()
 		{
 			this.isDrawing = true;
-			this.desktop.CloseInactive ();
-			this.isDrawing = false;
+			try
+			{
+				if (this.p ())
+				{
+					this.desktop.CloseInactive ();
+				}
+				this.screenHost?.HandleEvent (InputEvent.PostDraw);
+			}
+			finally
+			{
+				this.isDrawing = false;
+			}
 		}
 		public void ad ()
 		{
@@ -963,11 +979,11 @@ namespace App.Widgets
 			this.redrawRequested = true;
 		}
 		public void Relayout () { this.R (); }
-		//	Focus goes back to the top workspace.
+		//	Closes the windows: open dialogs are dismissed and input stops until reopened.
 		public void P ()
 		{
-			this.desktop.ReleaseActive ();
-			this.redrawRequested = true;
+			this.CloseAllDialogs ();
+			this.a (false);
 		}
 		public void SetDirty (bool dirty) { this.redrawRequested = dirty; }
 		//	Screen area of the focused window, if any.
@@ -1009,7 +1025,7 @@ namespace App.Widgets
 		public bool A (
 			in InputEvents.InputEvent input)
 		{
-			if (this.inputEnabled == false)
+			if (this.inputEnabled == false || this.p () == false)
 			{
 				return false;
 			}
@@ -1017,19 +1033,21 @@ namespace App.Widgets
 			{
 				return true;
 			}
+			Vector2 scale = this.Metrics != null ? new Vector2 (this.Metrics.ScaleX, this.Metrics.ScaleY) : Vector2.One;
+			Vector2 position = new Vector2 (input.Position.X / scale.X, input.Position.Y / scale.Y);
 			switch (input.Kind)
 			{
 				case InputEvents.InputKind.BJt:
 				case InputEvents.InputKind.BJw:
-					return this.MovePointer (input.Position.X, input.Position.Y);
+					return this.MovePointer (position.X, position.Y);
 				case InputEvents.InputKind.BJU:
-					this.MovePointer (input.Position.X, input.Position.Y);
+					this.MovePointer (position.X, position.Y);
 					return input.ButtonId == 0 && this.HandlePointerButton (input.IsDown);
 				case InputEvents.InputKind.BJW:
-					this.MovePointer (input.Position.X, input.Position.Y);
+					this.MovePointer (position.X, position.Y);
 					return this.HandlePointerButton (true);
 				case InputEvents.InputKind.BJX:
-					this.MovePointer (input.Position.X, input.Position.Y);
+					this.MovePointer (position.X, position.Y);
 					return this.HandlePointerButton (false);
 				case InputEvents.InputKind.BJv:
 					return this.HandleKey (input.BjB, true);
@@ -1070,7 +1088,7 @@ namespace App.Widgets
 			KeyCode key,
 			bool isDown)
 		{
-			if (this.inputEnabled == false)
+			if (this.inputEnabled == false || this.p () == false)
 			{
 				return false;
 			}
@@ -1090,12 +1108,12 @@ namespace App.Widgets
 		public bool HandleChar (
 			char character)
 		{
-			return this.inputEnabled && this.desktop.RouteCharInput (character);
+			return this.inputEnabled && this.p () && this.desktop.RouteCharInput (character);
 		}
 		public bool HandleGamepad (
 			GamepadInput input)
 		{
-			return this.inputEnabled && this.desktop.RouteCommand (input);
+			return this.inputEnabled && this.p () && this.desktop.RouteCommand (input);
 		}
 		public void A (
 			bool enabled)
@@ -1103,10 +1121,12 @@ namespace App.Widgets
 			this.inputEnabled = enabled;
 		}
 		public void a (
-			bool enabled)
+			bool open)
 		{
-			this.demoMode = enabled;
+			this.isOpen = open;
+			this.redrawRequested = true;
 		}
+		public void C (bool open) { this.a (open); }
 		public bool HasFocus (
 			bool any)
 		{
@@ -1128,6 +1148,12 @@ namespace App.Widgets
 			FocusHandler handler)
 		{
 			this.focusHandler = handler;
+		}
+		internal void NotifyFocus (
+			Button previous,
+			Button next)
+		{
+			this.focusHandler?.Invoke (previous, next, previous != next);
 		}
 
 		//	Pointer capture by a dragged button.

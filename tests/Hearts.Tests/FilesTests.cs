@@ -1,0 +1,300 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Account;
+using App.Cameras;
+using App.Core;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    [Collection("Files")]
+    public class FilesTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "HeartsFiles_" + Guid.NewGuid().ToString("N"));
+        private readonly string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+        public FilesTests()
+        {
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void OptionsFileRoundTripsAndDetectsAWrongSize()
+        {
+            string path = Path.Combine(folder, "Ann.opn");
+            OptionsManager.OptionsData options = new OptionsManager.OptionsData { Version = 2.84f, Revision = 7 };
+            Assert.True(OptionsManager.SaveOptions(path, options));
+
+            OptionsManager.OptionsData read = FileStore.a<OptionsManager.OptionsData>(null, path, out bool sizeMatch);
+            Assert.True(sizeMatch);
+            Assert.Equal(2.84f, read.Version);
+            Assert.Equal(7u, read.Revision);
+
+            File.AppendAllText(path, "\0");
+            FileStore.a<OptionsManager.OptionsData>(null, path, out sizeMatch);
+            Assert.False(sizeMatch);
+        }
+
+        [Fact]
+        public void StatisticsFileRoundTripsOnlyWithItsKey()
+        {
+            string path = Path.Combine(folder, "Ann.st3");
+            EncryptedStore store = new EncryptedStore("TestKey12", false);
+            GameStatistics.StatsFileData stats = new GameStatistics.StatsFileData
+            {
+                Version = 3f,
+                UserName = "Ann",
+                Games = new[] { new GameStatistics.GameRecord { Date = new CalendarDate(2024, 5, 6) } },
+            };
+            Assert.True(store.a(path, stats));
+
+            GameStatistics.StatsFileData read = store.B<GameStatistics.StatsFileData>(path);
+            Assert.Equal("Ann", read.UserName);
+            Assert.Equal(new CalendarDate(2024, 5, 6), read.Games.Single().Date);
+            Assert.DoesNotContain("Ann", Encoding.UTF8.GetString(File.ReadAllBytes(path)));
+            Assert.Null(new EncryptedStore("PRIMARY_KEY_PLACEHOLDER", true).B<GameStatistics.StatsFileData>(path));
+        }
+
+        [Fact]
+        public void AwardsFileRoundTripsTheProgress()
+        {
+            string path = Path.Combine(folder, "Ann.awd");
+            EncryptedStore store = new EncryptedStore("TestKey12", false);
+            AwardCatalog Catalog()
+            {
+                AwardCatalog catalog = new AwardCatalog(null, store, null, true, null, null);
+                catalog.e();
+                catalog.A(new ScreenId(7u), 1, 5, 10, 20, true, 0, 0, null, null, "Winner", null, "Win games");
+                catalog.b();
+                return catalog;
+            }
+            AwardCatalog saved = Catalog();
+            Assert.False(saved.a(2.2f, path, false));
+            saved.A(new ScreenId(7u), true).A(12u);
+            Assert.True(saved.F());
+
+            AwardCatalog read = Catalog();
+            Assert.True(read.a(2.2f, path, true));
+            Assert.Equal(AwardCatalog.Level.Silver, read.A(new ScreenId(7u), true).a());
+            Assert.Equal(20, read.A(new ScreenId(7u), true).B());
+            Assert.False(Catalog().a(2.1f, path, false));
+        }
+
+        [Fact]
+        public void LegacyAccountFileIsMigratedToTheNewAccountFile()
+        {
+            string oldPath = Path.Combine(folder, "Ann.acc");
+            string newPath = Path.Combine(folder, "Ann.acn");
+            File.WriteAllBytes(oldPath, LegacyRecord(100));
+            MethodInfo import = typeof(LegacyAccountMigrator).GetMethod("ImportLegacyAccount", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Assert.True((bool)import.Invoke(null, new object[] { oldPath, null, newPath, null }));
+            NetworkAccount.AccountData data = FileStore.K<NetworkAccount.AccountData>(newPath);
+            Assert.Equal("Ann", data.UserName);
+            Assert.Equal("secret", data.Password);
+            Assert.True(data.IsVerified);
+            Assert.Equal(NetworkAccount.AccountType.Facebook, data.AccountKind);
+            Assert.True(data.SkipPrompt);
+            Assert.Equal("X1", data.ExtraId);
+            Assert.Equal("ann@mail.test", data.Details.Email);
+            Assert.Equal("US", data.Details.CountryCode);
+            Assert.Equal(new CalendarDate(2030, 1, 2), data.Details.ExpiryDate);
+
+            File.WriteAllBytes(oldPath, LegacyRecord(99));
+            Assert.False((bool)import.Invoke(null, new object[] { oldPath, null, Path.Combine(folder, "Bob.acn"), null }));
+        }
+
+        private static byte[] LegacyRecord(int version)
+        {
+            MemoryStream record = new MemoryStream();
+            void Text(string s, int width) => record.Write(Encoding.UTF8.GetBytes(s.PadRight(width, '\0')));
+            record.Write(BitConverter.GetBytes(version));
+            Text("Ann", 20);
+            Text("secret", 49);
+            Text("", 22);
+            record.WriteByte(1);
+            MemoryStream extra = new MemoryStream();
+            extra.WriteByte(1);
+            extra.Write(Encoding.UTF8.GetBytes("ann@mail.test".PadRight(100, '\0')));
+            extra.Write(Encoding.UTF8.GetBytes("US\0"));
+            extra.Write(new byte[5]);
+            extra.WriteByte(0);
+            extra.Write(BitConverter.GetBytes(2030));
+            extra.WriteByte(1);
+            extra.WriteByte(2);
+            extra.WriteByte(0);
+            extra.Write(new byte[56]);
+            Assert.Equal(173, extra.Length);
+            record.Write(extra.ToArray());
+            record.WriteByte(1);
+            record.WriteByte(3);
+            record.WriteByte(0);
+            record.WriteByte(0);
+            record.WriteByte(1);
+            Text("X1", 50);
+            record.Write(new byte[12]);
+            Assert.Equal(336, record.Length);
+            return record.ToArray();
+        }
+
+        [Fact]
+        public void MovedFilesPassMovesTheOldAppsFilesOnce()
+        {
+            string oldUsers = Path.Combine(folder, "Old Hearts", "Users");
+            string users = Path.Combine(folder, "New Hearts", "Users");
+            Directory.CreateDirectory(oldUsers);
+            File.WriteAllText(Path.Combine(oldUsers, "Ann.acc"), "account");
+            File.WriteAllText(Path.Combine(oldUsers, "Ann.txt"), "other");
+            string[] apps = { "Old Hearts", "Missing App" };
+            string[] extensions = { ".acc", ".awd" };
+
+            Assert.Equal(1, MovedFilesService.A(apps, users, extensions, ".moved_files_v3"));
+            Assert.Equal("account", File.ReadAllText(Path.Combine(users, "Ann.acc")));
+            Assert.True(File.Exists(Path.Combine(oldUsers, "Ann.txt")));
+            Assert.True(File.Exists(Path.Combine(users, ".moved_files_v3")));
+
+            File.WriteAllText(Path.Combine(oldUsers, "Bob.awd"), "awards");
+            Assert.Equal(0, MovedFilesService.A(apps, users, extensions, ".moved_files_v3"));
+            Assert.False(File.Exists(Path.Combine(users, "Bob.awd")));
+        }
+
+        [Fact]
+        public void PlayerRecordIsSavedInThePlayersFolder()
+        {
+            FileSystem2 files = new FileSystem2(null, null, 2.84f, 2, null, null, null, null, null, null, "Test Hearts", null, null, null);
+            Account2 player = new Account2(null, null, null, "Ann", null, "Ann L", 42, null) { iI = "US", ii = 3 };
+            Assert.True(files.A(player, false, true));
+
+            string path = files.A("Ann", FileSystem2.RecordSuffix, false, false);
+            Assert.Equal(Path.Combine(folder, "Test Hearts", "Users").Replace('\\', '/') + "/Ann.usr", path);
+            Account2 read = FileStore.K<Account2>(path);
+            Assert.Equal((ushort)42, read.GetId());
+            Assert.Equal("Ann L", read.GetDisplayName(true));
+            Assert.Equal(3, read.ii);
+            Assert.Equal(App.Menus.LaunchManager.DateFormat.US, read.DateFormat);
+            Assert.False(read.A(30000));
+        }
+
+        [Fact]
+        public void PlayerNamesAreCheckedBeforeTheyBecomeFileNames()
+        {
+            Assert.True(FileSystem2.ValidateName("Ann Lee", 20, null, out _, false));
+            Assert.False(FileSystem2.ValidateName("../Ann", 20, null, out string reason, false));
+            Assert.Equal("bad characters", reason);
+            Assert.False(FileSystem2.ValidateName("Al", 20, null, out reason, false));
+            Assert.False(FileSystem2.ValidateName(" Ann", 20, null, out _, false));
+            Assert.False(FileSystem2.ValidateName(new string('a', 21), 20, null, out _, false));
+        }
+
+        [Fact]
+        public void CalendarDateRules()
+        {
+            CalendarDate date = new CalendarDate(2023, 2, 30);
+            Assert.True(date.IsValidFrom(2000, false));
+            date.Normalize();
+            Assert.Equal(new CalendarDate(2023, 3, 2), date);
+            Assert.False(new CalendarDate(1999, 1, 1).IsValidFrom(2000, false));
+            Assert.False(new CalendarDate(2023, 13, 1).IsValidFrom(2000, false));
+            Assert.Equal(new CalendarDate(2024, 2, 29), new CalendarDate(2024, 2, 10).EndOfMonth());
+            Assert.Equal(new CalendarDate(2024, 2, 1), new CalendarDate(2024, 2, 10).c());
+            Assert.Equal(366, new CalendarDate(2024, 12, 31).C());
+            Assert.Equal(new CalendarDate(2023, 12, 31), new CalendarDate(2024, 1, 1).B(-1));
+            Assert.True(new CalendarDate(2024, 1, 31) < new CalendarDate(2024, 2, 1));
+            Assert.Equal(8.0, (new CalendarDate(2024, 3, 1) - new CalendarDate(2024, 2, 22)).TotalDays);
+            Assert.Equal("3/1/24", new CalendarDate(2024, 3, 1).ToDisplayString(App.Menus.LaunchManager.DateFormat.US));
+        }
+
+        [Fact]
+        public void BlockExpiryRules()
+        {
+            BlockExpiry start = new BlockExpiry(2024, 2, 28, 23, 30, 0);
+            Assert.True(start.IsValid());
+            Assert.False(new BlockExpiry(2023, 2, 29, 10, 0, 0).IsValid());
+            Assert.False(new BlockExpiry(2024, 1, 1, 24, 0, 0).IsValid());
+
+            BlockExpiry later = start.AddHours(1);
+            Assert.Equal(new CalendarDate(2024, 2, 29), later.Date);
+            Assert.Equal(30 * 60, later.Time);
+            Assert.True(later >= start);
+            Assert.True(new BlockExpiry(2024, 2, 28, 0, 0, 1) < start);
+            Assert.Equal(DateTimeKind.Utc, start.ToDateTime().Kind);
+
+            Assert.Equal("2024-02-28 23:30:00", start.c());
+            Assert.Equal(start, DateParser.ParseDateStamp(start.c()));
+        }
+
+        [Fact]
+        public void ZlibCodecRoundTripsAndReadsStandardZlib()
+        {
+            byte[] data = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("Queen of spades. ", 50)));
+            byte[] packed = PayloadCodec.Deflate(data);
+            Assert.True(packed.Length < data.Length);
+            Assert.Equal(data, PayloadCodec.Inflate(packed));
+
+            MemoryStream standard = new MemoryStream();
+            using (ZLibStream zlib = new ZLibStream(standard, CompressionLevel.Optimal, true))
+            {
+                zlib.Write(data);
+            }
+            Assert.Equal(data, PayloadCodec.Inflate(standard.ToArray()));
+            Assert.Null(PayloadCodec.Inflate(new byte[] { 1, 2, 3 }));
+        }
+
+        [Fact]
+        public void FixedWidthRecordsRoundTripAndStopAtTheEnd()
+        {
+            ByteArrays.BinaryRecordWriter writer = new ByteArrays.BinaryRecordWriter(66);
+            writer.WriteString("203.0.113.10", 64);
+            writer.WriteUShort(50010);
+            byte[] bytes = writer.ToArray();
+            Assert.Equal(66, bytes.Length);
+
+            ByteArrays.BinaryRecordReader reader = new ByteArrays.BinaryRecordReader(bytes);
+            Assert.Equal("203.0.113.10", reader.ReadString(64));
+            Assert.Equal((ushort)50010, reader.ReadUShort());
+            Assert.True(reader.EndRead());
+            reader.ReadUShort();
+            Assert.False(reader.IsOk());
+            Assert.False(DataHelpers.IsByteArrayMode(false));
+        }
+
+        [Fact]
+        public void LocalizationLoadsEnglishFromAssets()
+        {
+            string root = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "Assets", "Hearts", "Texts"))) root = Path.GetDirectoryName(root);
+            string previous = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(root);
+            try
+            {
+                Localization.k();
+                Assert.True(Localization.A("Assets/Hearts/Texts", null, false));
+                Assert.True(Localization.A());
+                Assert.True(Localization.a());
+                Localization.B();
+                Assert.Equal(1, Localization.g());
+                Assert.Equal("UK", Localization.CurrentLanguageCode());
+                Assert.Equal("Off", Localization.D("Common_Off").Value);
+                Assert.Equal("Point", Localization.B("Lights_SystemList", 1).Value);
+                Assert.Equal("Select a language", Localization.Lookup("Users_SelectALanguage", "?", false).Value);
+                Assert.Equal("fallback", Localization.Get("No_SuchKey", "fallback", false).Value);
+            }
+            finally
+            {
+                Localization.k();
+                Directory.SetCurrentDirectory(previous);
+            }
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using CardsCore;
+using Game;
+using Utilities;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>
+    /// Two table sessions of the game over loopback (127.0.0.1 only): player 0 hosts, player 1 joins.
+    /// </summary>
+    public class NetworkSessionTests
+    {
+        private sealed class Table : IDisposable
+        {
+            public readonly ClientSession Host;
+
+            public readonly ClientSession Guest;
+
+            public readonly List<ClientSession.MessageArgs> HostGame = new List<ClientSession.MessageArgs>();
+
+            public readonly List<ClientSession.MessageArgs> GuestGame = new List<ClientSession.MessageArgs>();
+
+            private readonly DisplayProfile clock;
+
+            public Table(string guestKey)
+            {
+                clock = (DisplayProfile)RuntimeHelpers.GetUninitializedObject(typeof(App.Menus.HeartsForm));
+                Host = new ClientSession(clock, null, null, null, null, null, null, null, null, null);
+                Guest = new ClientSession(clock, null, null, null, null, null, null, null, null, null);
+                Host.Setup(NetworkMessages.GameType.Private, false, Seats(true), 0, 0, true);
+                Guest.Setup(NetworkMessages.GameType.Private, false, Seats(false), 1, 0, false);
+                Host.SetMessageHandlers((direct, mode, args) => { HostGame.Add(args); return true; }, null);
+                Guest.SetMessageHandlers((direct, mode, args) => { GuestGame.Add(args); return true; }, null);
+                Assert.True(Host.h().Start(0, false));
+                Assert.True(Guest.h().Start(0, false));
+                Guest.h().GetNetManager().Connect("127.0.0.1", Host.h().GetNetManager().LocalPort, guestKey);
+            }
+
+            private static ClientSession.PlayerSlot[] Seats(bool named)
+            {
+                return new[] { "Alice", "Bob" }.Select((name, i) => new ClientSession.PlayerSlot
+                {
+                    Id = new NetworkMessages.PlayerId(1, (ushort)(i + 10)),
+                    Statistics = new ClientSession.PlayerRankingEntry { ByY = named ? name : null }
+                }).ToArray();
+            }
+
+            public bool Run(Func<bool> done)
+            {
+                return NetworkTests.PollUntil(done, () => { clock.oj += 0.05; Host.p(); Guest.p(); });
+            }
+
+            public static string Text(ClientSession.MessageArgs line)
+            {
+                return Encoding.UTF8.GetString(line.Data);
+            }
+
+            public void Dispose()
+            {
+                Host.h().Destroy();
+                Guest.h().Destroy();
+            }
+        }
+
+        [Fact]
+        public void TableSessionsSeatThePlayerAndCarryChatAndCardsBothWays()
+        {
+            using (Table table = new Table("HeartsMpV322:1"))
+            {
+                Assert.True(table.Run(() => table.Guest.a((sbyte)0) == "Alice" && table.Host.b((sbyte)1, false)));
+                Assert.Equal("Bob", table.Guest.a((sbyte)1));
+
+                Assert.True(table.Guest.SendChatText(false, -1, -1, "Hello table", null));
+                Assert.True(table.Run(() => table.Host.ChatLines.Any(l => l.Sender == 1 && Table.Text(l) == "Hello table")
+                    && table.Guest.ChatLines.Any(l => l.Sender == 1 && Table.Text(l) == "Hello table")));
+
+                ProtocolHelper.CardPlay card = new ProtocolHelper.CardPlay { Turn = 1, Seat = 1, Card = new CardBasic(Cards.Suit.Hearts, Cards.Rank.Unset + 3) };
+                Assert.True(table.Guest.PostMessage(NetworkMessages.BuildPacket(card, (byte)ProtocolHelper.MessageType.Message11)));
+                Assert.True(table.Run(() => table.HostGame.Count > 0));
+                Assert.Equal(1, table.HostGame[0].Sender);
+                Assert.Equal(1, NetworkMessages.DeserializeObject<ProtocolHelper.CardPlay>(table.HostGame[0].Data).Seat);
+
+                card.Seat = 0;
+                Assert.True(table.Host.SendMessageToPlayer(1, NetworkMessages.BuildPacket(card, (byte)ProtocolHelper.MessageType.Message11)));
+                Assert.True(table.Run(() => table.GuestGame.Count > 0));
+                Assert.Equal(0, table.GuestGame[0].Sender);
+                Assert.Equal(Cards.Suit.Hearts, NetworkMessages.DeserializeObject<ProtocolHelper.CardPlay>(table.GuestGame[0].Data).Card.Suit);
+            }
+        }
+
+        [Fact]
+        public void HostRefusesAGuestOfAnotherVersion()
+        {
+            using (Table table = new Table("HeartsMpV100:1"))
+            {
+                Assert.False(table.Run(() => table.Host.C((sbyte)1).Peer != null));
+                Assert.Equal(0, table.Guest.h().GetPeerCount());
+                Assert.Null(table.Guest.a((sbyte)0));
+            }
+        }
+
+        [Fact]
+        public void HostTrackerNoticesAGuestThatDrops()
+        {
+            using (Table table = new Table("HeartsMpV322:1"))
+            {
+                Assert.True(table.Run(() => table.Host.b((sbyte)1, false)));
+                table.Guest.h().Destroy();
+                Assert.True(table.Run(() => table.Host.ChatLines.Any(l => Table.Text(l) == "Trying to connect to Bob...")));
+                Assert.False(table.Host.HasLeft(1));
+            }
+        }
+    }
+}

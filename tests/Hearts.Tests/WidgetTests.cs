@@ -1,0 +1,152 @@
+using System.Collections.Generic;
+using App.Menus;
+using App.Widgets;
+using Engine;
+using Utilities;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    public class WidgetTests : IClassFixture<WindowProfileFixture>
+    {
+        private readonly WindowManager manager;
+
+        public WidgetTests(WindowProfileFixture fixture)
+        {
+            this.manager = new WindowManager(fixture.Profile);
+        }
+
+        private ChatSource NewTable(float height = 100f)
+        {
+            return new ChatSource(this.manager, "Table", null, "MWIN_TEXBUT_NONE", 0f, 0f, 200f, height);
+        }
+
+        [Fact]
+        public void LayoutSettersStoreTheCaptionStyle()
+        {
+            Button button = new Button(this.manager, "Label", null, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "Text", 0f, 0f, 100f, 20f);
+            button.B(0f, 0.5f, 1f, 0.8f);
+            button.b(1.1f, 1.2f);
+            button.A(TextRenderer.HorizontalAlign.Right);
+            Assert.Equal(new ColourRGBA(0f, 0.5f, 1f, 0.8f), button.BaseColour);
+            Assert.Equal(1.1f, button.TextScaleX);
+            Assert.Equal(1.2f, button.TextScaleY);
+            Assert.Equal(TextRenderer.HorizontalAlign.Right, button.Alignment);
+        }
+
+        [Fact]
+        public void AlphaTravelsWithTheColourOverride()
+        {
+            Button button = new Button(this.manager, "Label", null, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "Text", 0f, 0f, 100f, 20f);
+            Assert.Equal(1f, button.GetAlpha());
+            button.n(0.4f);
+            Assert.Equal(0.4f, button.Bg());
+        }
+
+        [Fact]
+        public void TableAddsRowsAndSelectsOne()
+        {
+            ChatSource table = this.NewTable();
+            table.SetColumnCount(2);
+            Assert.Equal(0, table.AddRow(new string[] { "a", "1" }, true));
+            Assert.Equal(1, table.A(new string[] { "b", "2" }, true));
+            Assert.Equal(2, table.GetCount());
+            Assert.Equal("b", table.GetCellText(1, 0));
+            table.SelectRow(1, 0, false, 0);
+            Assert.Equal(1, table.GetSelectedRow());
+            table.SelectRow(5, 0, false, 0);
+            Assert.Equal(1, table.GetSelectedRow());
+            table.ClearRows();
+            Assert.Equal(0, table.L());
+            Assert.Equal(-1, table.GetSelectedRowI_or_MINUS1());
+        }
+
+        [Fact]
+        public void ColumnWidthsArePercentagesOfTheTable()
+        {
+            ChatSource table = this.NewTable();
+            table.SetColumnWidths(new int[] { 25, 75 });
+            table.AddRow(new string[] { "x", "y" }, true);
+            Dimension first;
+            Dimension second;
+            Assert.True(table.GetCellBounds(0, 0, out first));
+            Assert.True(table.GetCellBounds(0, 1, out second));
+            Assert.Equal(50f, first.W, 3);
+            Assert.Equal(first.X + 50f, second.X, 3);
+            Assert.Equal(150f, second.W, 3);
+            Assert.False(table.GetCellBounds(0, 2, out first));
+        }
+
+        [Fact]
+        public void FixedRowsScrollAndClampToTheLastPage()
+        {
+            ChatSource table = this.NewTable();
+            table.SetColumnCount(1);
+            table.SetSizing(GridControl.ColumnSizeMode.FixedRows, 4, null);
+            for (int i = 0; i < 10; i++)
+            {
+                table.AddRow(new string[] { i.ToString() }, true);
+            }
+            Assert.Equal(4, table.GetVisibleRowCount());
+            table.ScrollToRow(9);
+            Assert.Equal(6, table.P());
+            Assert.Equal(9, table.p());
+            Assert.False(table.IsRowVisible(5));
+            table.SetScrollOffset(50f);
+            Assert.Equal(6f, table.GetScrollOffset());
+            table.B(-3);
+            Assert.Equal(0, table.P());
+        }
+
+        [Fact]
+        public void StyleMarkersSplitTheText()
+        {
+            int style = 0;
+            List<DetailsBox.Segment> parts = DetailsBox.ParseStyles("<1<Game length: >2>100", ref style);
+            Assert.Equal(2, parts.Count);
+            Assert.Equal(1, parts[0].Style);
+            Assert.Equal("Game length: ", parts[0].Text);
+            Assert.Equal(2, parts[1].Style);
+            Assert.Equal("100", parts[1].Text);
+            Assert.Equal(2, style);
+            Assert.Equal("a<b", DetailsBox.ParseStyles("a<b", ref style)[0].Text);
+        }
+
+        [Fact]
+        public void SliderValueStaysWithinItsRange()
+        {
+            SliderControl slider = new SliderControl(this.manager, "Slider", null, "MWIN_TEXBUT_DEFAULT", "", 0f, 0f, 200f, 20f);
+            slider.SetFloatRange(0f, 10f);
+            slider.SetFloatValue(15f, false);
+            Assert.Equal(10f, slider.k());
+            slider.SetFloatValue(-5f, false);
+            Assert.Equal(0f, slider.GetFloat());
+            slider.MoveBy(0.25f, true);
+            Assert.Equal(2.5f, slider.GetFloat(), 3);
+        }
+
+        [Fact]
+        public void ColourPickerStepsThroughItsPaletteAndReports()
+        {
+            ColourPicker picker = new ColourPicker(this.manager, "Picker", null, "MWIN_TEXBUT_DEFAULT", "", 0f, 0f, 40f, 20f);
+            ColourRGB[] palette = new ColourRGB[] { Colour.White, Colour.Black, Colour.Gray };
+            List<int> picked = new List<int>();
+            picker.A(palette, 1, index => picked.Add(index));
+            Assert.Equal(Colour.Black, picker.j());
+            picker.Step(1);
+            picker.Step(1);
+            picker.Step(-1);
+            Assert.Equal(new List<int> { 2, 0, 2 }, picked);
+            Assert.Equal(Colour.Gray, picker.GetColour());
+        }
+
+        [Fact]
+        public void CandleTextShowsItsValues()
+        {
+            CellStyle candle = new CellStyle { Open = 1m, High = 2m, Low = 0.5m, Close = 1.5m, Volume = 10m };
+            string text = candle.ToText("N1");
+            Assert.Contains("O 1.0", text);
+            Assert.Contains("C 1.5", text);
+        }
+    }
+}
