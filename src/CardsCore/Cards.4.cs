@@ -1298,6 +1298,64 @@ namespace CardsCore
 
 		private bool UpdateAnimationSlot(int animation) => UpdateAnimation(animation);
 
+		private void Initialise() => InitCards();
+
+		private void InitialiseDecks() => InitializeMenuItems();
+
+		private void ReleaseCardImage() => ClearImageBuffer();
+
+		private bool GenerateCard(int suit, int rank) => DrawCard(suit, rank);
+
+		private void j(int renderNumber) => DrawSheetCell(renderNumber);
+
+		private float d() => GetCardWidth();
+
+		private float E() => GetCardHeight();
+
+		private bool SetSideSwapped(bool fourColours) => SetFourColumns(fourColours);
+
+		public bool UseFourSuitColours() => IsFourColumns();
+
+		public short GetDeckCount() => DeckCount();
+
+		private bool SetDefaultGenerationSettings(int deck) => SelectDeck(deck);
+
+		/// <summary>
+		/// Writes the base file: every generated face (suit rows, ranks from 1 in columns) on one
+		/// sheet, in the cell layout LoadSheet reads.
+		/// </summary>
+		private bool GenerateBaseFile()
+		{
+			App.Widgets.ColourBase sheet = null;
+			for (int suit = 0; suit < 4; suit++)
+			{
+				for (int rank = 1; rank <= MaxPartIndex; rank++)
+				{
+					App.Widgets.ColourBase face = new App.Widgets.ColourBase();
+					string path = OutputPath + "/" + GetRankSuitCode((Suit)suit, (Rank)rank) + ".tga";
+					if (!face.Load(path, false))
+					{
+						Log2.LogStep("Could not read " + path);
+						return false;
+					}
+					if (sheet == null && !(sheet = new App.Widgets.ColourBase()).Create(face.Width * MaxPartIndex, face.Height * 4, 32))
+					{
+						return false;
+					}
+					int left = (rank - 1) * face.Width;
+					int top = suit * face.Height;
+					for (int y = 0; y < face.Height && top + y < sheet.Height; y++)
+					{
+						for (int x = 0; x < face.Width && left + x < sheet.Width; x++)
+						{
+							sheet.Pixels[(top + y) * sheet.Width + left + x] = face.Pixels[y * face.Width + x];
+						}
+					}
+				}
+			}
+			return sheet.A(OutputPath + "/" + HeaderFileName);
+		}
+
 		public CardPile[] Piles => Animations;
 
 		public bool isAnimGoingOn(int animation) => IsAnimating(animation);
@@ -1308,7 +1366,15 @@ namespace CardsCore
 
 		public void prepareAnimation(int animation) => SetAnimationIndex(animation);
 
-		public void A(int animation) => SetAnimationIndex(animation);
+		public void A(sbyte animation) => SetAnimationIndex(animation);
+
+		public DeckInfo A(int deck) => GetDeckByIndex((short)deck);
+
+		public void A(CardFlagAction handler) => SetAnimationStateHandler(handler);
+
+		public void A(DragState handler) => SetAnimationStartHandler(handler);
+
+		public void A(CardEntry entry) => cardEntry = entry;
 
 		public bool moveCard(CardGroup fromGroup, int fromIndex, CardGroup toGroup, int toIndex, bool? resetRotation, float speed, CountAction callBack)
 			=> MoveCardBetweenGroups(fromGroup, fromIndex, toGroup, toIndex, resetRotation, speed, callBack);

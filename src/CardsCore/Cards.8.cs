@@ -822,7 +822,7 @@ namespace CardsCore {
 
     public struct CardFaceStyle {
       public float BorderWidth; public bool ShowBorder;
-      public ColourRGB FaceColour; public Engine.Dimension PaddingRect;
+      public ColourRGB BaseColour; public Engine.Dimension PaddingRect;
       public sbyte RankAlign, SuitAlign; public float TextScale;
       public sbyte IconAlign; public Engine.Dimension IconRect;
       public int FontIndex;
@@ -838,7 +838,7 @@ namespace CardsCore {
       public CardFaceStyle(bool defaults) {
         BorderWidth = 0;
         ShowBorder = false;
-        FaceColour = Colour.White;
+        BaseColour = Colour.White;
         PaddingRect = new Engine.Dimension(0, 0, 0.5f, 0.742f);
         RankAlign = 0;
         SuitAlign = 0;
@@ -868,6 +868,10 @@ namespace CardsCore {
         Layer = 2;
         OuterRect = new Engine.Dimension(0.16f, 0.15f, 1, 1);
       }
+
+      /// <summary>The base colour tints the metallic base part and is the card background.</summary>
+      public ColourRGB MetallicColour => BaseColour;
+      public ColourRGB Bar { get => BaseColour; set => BaseColour = value; }
 
       /// <summary>
       /// An unknown suit logs and returns 0.

@@ -367,11 +367,11 @@ namespace CardsCore
         {
             Option0,
             Option0Alt,
-            Option1,
-            Option1Alt,
-            Option2,
-            Option2Alt,
-            Option3,
+            Stacked2,
+            Spread,
+            Fanned,
+            Compact,
+            Single,
         }
 
         public class CardData
@@ -652,7 +652,10 @@ namespace CardsCore
             CardSpaceXfile,
             CardFacePics,
             CardSpacePic,
-            LettersPics
+            LettersPics,
+
+            CardSpacePics = CardSpacePic,
+            CardBlankPics = CardSpacePic
         }
 
         [System.Reflection.Obfuscation]

@@ -402,8 +402,6 @@ namespace Game
         {
             private readonly ClientSession session;
 
-            private double lastMessageTime;
-
             private double lastPingTime;
 
             public bool BXW;
@@ -419,7 +417,7 @@ namespace Game
 
             public void MessageReceived()
             {
-                lastMessageTime = session.Now();
+                lastPingTime = session.Now();
             }
 
             public void ResetTimeout()
@@ -473,7 +471,6 @@ namespace Game
 
             public void Reset()
             {
-                lastMessageTime = 0;
                 lastPingTime = 0;
                 BXW = false;
                 BXX = 0;
@@ -499,11 +496,6 @@ namespace Game
 
                 BXW = BXW && !session.G(false);
             }
-
-            public double GetLastMessageTime()
-            {
-                return lastMessageTime;
-            }
         }
 
         /// <summary>
@@ -516,19 +508,11 @@ namespace Game
 
             private readonly ChatPanel chat;
 
-            private readonly Window window;
-
             private readonly bool showInput;
-
-            private readonly float scale;
-
-            private readonly float alpha;
 
             private readonly bool rotate;
 
             private readonly TableCardCallback getArea;
-
-            private readonly Button anchor;
 
             private bool active;
 
@@ -539,13 +523,9 @@ namespace Game
             public ChatOverlay(ChatPanel chat, Window window, bool showInput, float scale, float alpha, bool rotate, TableCardCallback getArea, Button anchor)
             {
                 this.chat = chat;
-                this.window = window;
                 this.showInput = showInput;
-                this.scale = scale;
-                this.alpha = alpha;
                 this.rotate = rotate;
                 this.getArea = getArea;
-                this.anchor = anchor;
             }
 
             public ChatPanel GetChat()
@@ -655,8 +635,6 @@ namespace Game
 
         private readonly DisplayProfile GameClock;
 
-        private readonly LaunchManager launchManager;
-
         private readonly TextRenderer NetworkTransport;
 
         private readonly WindowManager menuWindow;
@@ -670,8 +648,6 @@ namespace Game
         private readonly MultiplayerSession2.PreGameProvider soundsProvider;
 
         private readonly ChatSession.ChatTextLoader chatTextLoader;
-
-        private readonly Logger2.LogSink logSink;
 
         private readonly Logger2 Log;
 
@@ -688,10 +664,6 @@ namespace Game
         private ChatPanel chat;
 
         private ChatOverlay chatOverlay;
-
-        private ChatSource playersList;
-
-        private Button chatButton;
 
         public sbyte LocalPlayerNum = -1;
 
@@ -787,8 +759,6 @@ namespace Game
 
         private PlayerDataHandler onListColumns;
 
-        private PlayerNameProvider onListCellText;
-
         private SessionStartHandler onEnterPreGame;
 
         private SessionStopHandler onBindControls;
@@ -806,8 +776,6 @@ namespace Game
         private SessionReadyPredicate onStartGame;
 
         private SessionEndedHandler onReturnToScreens;
-
-        private TryGetNameHandler onLowestScorer;
 
         private ReadyChangedHandler onReadyChanged;
 
@@ -831,7 +799,6 @@ namespace Game
             MultiplayerSession2.OptionsProvider optionsProvider, MultiplayerSession2.PreGameProvider soundsProvider, ChatSession.ChatTextLoader chatTextLoader, Logger2.LogSink logSink)
         {
             GameClock = displayProfile;
-            this.launchManager = launchManager;
             NetworkTransport = textRenderer;
             menuWindow = windowManager;
             this.game = game;
@@ -839,7 +806,6 @@ namespace Game
             this.optionsProvider = optionsProvider;
             this.soundsProvider = soundsProvider;
             this.chatTextLoader = chatTextLoader;
-            this.logSink = logSink;
             Log = new Logger2("MPG", logSink, "Game::", 0, false);
             DisconnectMonitor = new ConnectivityMonitor(this);
             DisconnectTracker = new DisconnectTracker2(displayProfile, this, logSink);
@@ -1163,11 +1129,6 @@ namespace Game
             results = new List<PlayerEntry>();
         }
 
-        public void AddResult(sbyte place, string name)
-        {
-            results.Add(new PlayerEntry { IDs = place, IDPlayer = name });
-        }
-
         public MultiplayerSession2.Options GetOptions()
         {
             return optionsProvider?.Invoke();
@@ -1263,7 +1224,6 @@ namespace Game
             onReadyData = readyData;
             onStartGame = startGame;
             onReturnToScreens = returnToScreens;
-            onLowestScorer = lowestScorer;
             onReadyChanged = readyChanged;
             onCanAccept = canAccept;
             onGameEnding = gameEnding;
@@ -1276,12 +1236,10 @@ namespace Game
         {
             listId = list;
             onListColumns = columns;
-            onListCellText = cellText;
         }
 
         public void A(ChatSource list)
         {
-            playersList = list;
             onListColumns?.Invoke(this, listId, list);
         }
 
@@ -1297,7 +1255,6 @@ namespace Game
 
         public void SetChatButton(Button button)
         {
-            chatButton = button;
             chat?.SetBubbleHighlight(button, false);
         }
 
@@ -1310,19 +1267,6 @@ namespace Game
         public void A(ParticipantFilter messages, GameNameProvider2 names)
         {
             SetMessageHandlers(messages, names);
-        }
-
-        public void SetGameCallback(GameCallback2 callback)
-        {
-            GameCallback = callback;
-        }
-
-        public void SetLogLevels(sbyte level, sbyte extra, sbyte gameLevel)
-        {
-            LogLevel = level;
-            LogLevelExtra = extra;
-            GameLogLevel = gameLevel;
-            DisconnectTracker.SetLogLevel(level);
         }
 
         /// <summary>
@@ -2297,8 +2241,7 @@ namespace Game
 
         public void C(Button button)
         {
-            chatButton = button;
-            chat?.SetBubbleHighlight(button, false);
+            SetChatButton(button);
         }
 
         public bool A(InputEvents.InputEvent input)
@@ -2373,13 +2316,18 @@ namespace Game
         }
 
         /// <summary>
-        /// The host has opened the rules: the players are told the table is changing.
+        /// The host has opened the rules: every player's start button is released.
         /// </summary>
         public void W()
         {
-            if (IsServer)
+            if (!IsServer)
             {
-                SendTypedMessage(MessageType.WantStartButtonC, new WantStartButtonMessage { PlayerNum = NoPlayerNum, Priority = 0 }, true, NetworkMessages.CompressionMethod.Standard);
+                return;
+            }
+            AllStartPressed = false;
+            for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
+            {
+                SendTypedMessage(MessageType.StartButtonC, new StartButtonMessage { ChannelIndex = pNum, IsActive = false }, true, NetworkMessages.CompressionMethod.Standard);
             }
         }
 
@@ -2439,14 +2387,41 @@ namespace Game
             onClearChatSource?.Invoke(this);
         }
 
-        public bool E(sbyte unused)
+        /// <summary>
+        /// Makes the table chat (once) and starts loading its canned texts; true when it is there.
+        /// </summary>
+        public bool E(sbyte debugLevel)
         {
-            return chat != null || chatTextLoader == null;
+            if (chat == null)
+            {
+                chat = new ChatPanel(GameClock, NetworkTransport, menuWindow, soundsProvider, pNum => GetSpeechBubble((sbyte)pNum, false), debugLevel);
+                chat.SetMessageSink((channel, name, text, setting) => SendChatText(false, channel, -1, text, setting), false);
+                chat.StartLoad(new[] { Account.NetworkController.CommonChatTextsPath }, Account.NetworkController.ChatTextsEncodingTag, GetChatNames, chatTextLoader, null, null, true, false, true, null);
+            }
+            return chat != null;
         }
 
-        public void e(sbyte unused)
+        private List<string> GetChatNames(ChatSession.ChatTextKind kind)
+        {
+            if (kind == ChatSession.ChatTextKind.None || kind == ChatSession.ChatTextKind.Custom)
+            {
+                return null;
+            }
+            List<string> names = new List<string>();
+            for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
+            {
+                if (pNum != LocalPlayerNum && !Players[pNum].IsDisconnected && StringUtil.HasText(a(pNum)))
+                {
+                    names.Add(a(pNum));
+                }
+            }
+            return names;
+        }
+
+        public void e(sbyte debugLevel)
         {
             chat = null;
+            chatOverlay = null;
         }
 
         public void A(NetworkMessages.DisconnectInfo2 info)

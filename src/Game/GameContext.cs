@@ -1139,6 +1139,67 @@ namespace Game
             State.State = GamePhase.Finished;
         }
 
+        /// <summary>The pointer moved: the card of the local player's hand under it becomes the hover card.</summary>
+        public void A(in Vector2 cursor)
+        {
+            Cards cards = game?.GetCards();
+            if (!inputEnabled || cards == null || m_localPlayerNum < 0 || !cards.TryProject(in cursor, 0f, out Vector3 point))
+                return;
+            CardGroup hand = m_table.Hands[m_localPlayerNum].Hand;
+            float halfWidth = cards.GetCardWidth() / 2f;
+            float halfHeight = cards.GetCardHeight() / 2f;
+            sbyte hover = -1;
+            for (int i = 0; i < hand.GetNumCards(); i++)
+            {
+                Vector3 at = hand.FM[i].Fa;
+                if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
+                    hover = (sbyte)i;
+            }
+            State.PassingVars.HoverCard = hover;
+        }
+
+        /// <summary>A pointer button: pressing the main button clicks the hover card.</summary>
+        public void A(sbyte button, bool pressed)
+        {
+            if (!inputEnabled || button != 0 || !pressed)
+                return;
+            ClickHoverCard();
+        }
+
+        /// <summary>Keys at the table: left and right move along the hand, enter or space clicks the card.</summary>
+        public bool A(KeyCode key)
+        {
+            if (!inputEnabled || m_localPlayerNum < 0)
+                return false;
+            int count = m_table.Hands[m_localPlayerNum].Hand.GetNumCards();
+            if (count == 0)
+                return false;
+            switch (key)
+            {
+                case KeyCode.Left:
+                    State.PassingVars.HoverCard = (sbyte)Math.Max(0, State.PassingVars.HoverCard - 1);
+                    return true;
+                case KeyCode.Right:
+                    State.PassingVars.HoverCard = (sbyte)Math.Min(count - 1, State.PassingVars.HoverCard + 1);
+                    return true;
+                case KeyCode.Enter:
+                case KeyCode.Space:
+                    return ClickHoverCard();
+                default:
+                    return false;
+            }
+        }
+
+        private bool ClickHoverCard()
+        {
+            sbyte hover = State.PassingVars.HoverCard;
+            CardGroup hand = m_table.Hands[m_localPlayerNum].Hand;
+            if (hover < 0 || hover >= hand.GetNumCards())
+                return false;
+            m_lastClickedCard = hand.FM[hover];
+            return true;
+        }
+
         public LogBase agY => m_logBase;
 
         public PlayerClient aHP => getClient(m_localPlayerNum);

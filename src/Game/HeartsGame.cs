@@ -470,6 +470,8 @@ namespace Game
 			SetMode(GameMode.Unset);
 		}
 
+		public void A(GameMode newMode) => SetMode(newMode);
+
 		public void SetMode(GameMode newMode)
 		{
 			if (gameMode == newMode)
@@ -1559,7 +1561,7 @@ namespace Game
 				return true;
 			}
 
-			if (gameScreen.A(in inputEvent))
+			if (gameScreen.HandleInput(in inputEvent))
 			{
 				return true;
 			}
@@ -1627,10 +1629,10 @@ namespace Game
 			if (gameMode == GameMode.Menu)
 			{
 				gameContext.A(in centeredCursor);
-				gameScreen.GetWindow().A(ref cursorPosition);
+				gameScreen.C().ConvertPoint(ref cursorPosition);
 				if (((App.Widgets.ScreenHost)gameScreen).GetCurrentScreen() == GameScreen.GameState)
 				{
-					gameScreen.GetWindow().A(cursorPosition.X, cursorPosition.Y);
+					gameScreen.C().HandleMouse(cursorPosition.X, cursorPosition.Y);
 				}
 			}
 		}
@@ -1798,11 +1800,11 @@ namespace Game
 			{
 				if (!show)
 				{
-					GetStateMachine().GetWindow().I();
+					GetStateMachine().C().GetHost();
 					return;
 				}
 
-				Dimension? area = GetStateMachine().GetWindow().h();
+				Dimension? area = GetStateMachine().C().GetResources();
 				if (!area.HasValue)
 				{
 					return;
@@ -2378,9 +2380,9 @@ namespace Game
 					break;
 			}
 
-			gameScreen.A(InputEvent.YC);
+			gameScreen.HandleEvent(InputEvent.YC);
 			windowManager.ac();
-			gameScreen.A(InputEvent.Yc);
+			gameScreen.HandleEvent(InputEvent.Yc);
 			windowManager.aD();
 			multiplayerSession?.Tick();
 			if (windowManager.aN())
@@ -2388,7 +2390,7 @@ namespace Game
 				windowManager.ad();
 			}
 
-			gameScreen.A(InputEvent.YD);
+			gameScreen.HandleEvent(InputEvent.YD);
 			achievements.GetAwardsList().g();
 		}
 

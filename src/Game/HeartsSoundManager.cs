@@ -66,6 +66,7 @@ namespace Game
 		public HeartsSoundManager(HeartsGame game)
 		{
 			this.game = game;
+			musicController = new MultiplayerSounds(game.GetProgram(), game.GetModules(), () => game.GetGameState(true)?.MultiplayerOptions);
 		}
 
 		public bool AreSoundsLoaded()
@@ -90,6 +91,7 @@ namespace Game
 			{
 				ids[i] = bank.Load(SoundPaths[i], i < FirstGameSound ? 4 : 1);
 			}
+			musicController.LoadSounds(engine, false);
 			ApplyVolumes();
 		}
 
@@ -104,6 +106,7 @@ namespace Game
 			}
 			if (unload)
 			{
+				musicController.UnloadSounds();
 				bank.B();
 				bank = null;
 				ids = null;

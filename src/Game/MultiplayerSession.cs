@@ -5560,6 +5560,17 @@ namespace Game
                 return this.DetailsState >= 2 && this.Status?.Available == false;
             }
 
+            public bool IsLocal => this.IsOurs;
+
+            public NetworkMessages.PlayerId Player => this.Id;
+
+            /// <summary>
+            /// In the lobby: known details and not away in a game.
+            /// </summary>
+            public bool IsInLobby() {
+                return this.DetailsState >= 2 && this.Status != null && this.Status.Status != PlayerStatus.Unknown && this.Status.Status != PlayerStatus.Busy;
+            }
+
             public string GetAvatarText() {
                 if (StringUtil.a(this.AvatarText2)) {
                     return this.AvatarText2;
@@ -5746,6 +5757,9 @@ namespace Game
             public DateTime? CheckTime;
             public List<LobbyGame> Games = new List<LobbyGame>();
             public List<NetworkMessages.PlayerId> SelectedPlayers = new List<NetworkMessages.PlayerId>();
+            public sbyte JoinState => (sbyte)(this.IsJoiningGame ? 1 : 0);
+            public bool IsHosting => this.HasCreatedGame;
+            public bool IsPlaying => this.StartingStage >= 2;
             public DateTime?[] LogTimes = new DateTime?[5];
             public DateTime?[] JoinLogTimes = new DateTime?[11];
         }
@@ -5883,6 +5897,8 @@ namespace Game
             public NetworkMessages.Room Room;
             public List<string> Names;
             public List<ushort> UserIds;
+            public List<string> PlayerNames => this.Names;
+            public List<ushort> PlayerIds => this.UserIds;
         }
 
         public enum ReadyStatus : sbyte {
@@ -6004,6 +6020,10 @@ namespace Game
             StartFailed = 2,
             StartFailedWithPeer = 3,
             Release = 4,
+            Create = 5,
+            Existing = Acquire,
+            Cancel = StartFailed,
+            Abort = StartFailedWithPeer,
         }
 
         private enum LoginStep : int {

@@ -32,6 +32,7 @@ namespace Game
 
 
         public string GetUserName() => this.userName;
+        public GameType b() => this.GetGameType();
         public GameType GetGameType() => this.room == null
                                     ? GameType.Unset 
                                     : this.room.GameType;
@@ -214,6 +215,9 @@ namespace Game
         }
         [DebuggerStepThrough]
         public ClientSession GetPreGame() => this.preGame;
+        public ClientSession GetClientSession() => this.GetPreGame();
+        public ClientSession GetSession() => this.GetPreGame();
+        public ClientSession H() => this.GetPreGame();
         public ChatPanel GetPreGameState() => this.preGame?.i();
 
         public bool IsInGameOrWaiting() => this.networkController != null && this.networkController.CanSendChat() || this.GetPreGameState()?.IsTypingOrRecent(true) == true;
@@ -975,6 +979,9 @@ namespace Game
 
         public static string FormatAddressWithPort(string address, ushort port)
             => string.Format("[{0:X}:{1}]", HashAddress(address), port);
+
+        public static string A(PeerHelper.PeerAddress address)
+            => address == null ? "[none]" : FormatAddressWithPort(address.Ip, address.Port);
         
         /// <summary>
         /// For an address shaped like "host|port", the last '|' before the final character splits

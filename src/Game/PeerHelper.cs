@@ -69,6 +69,14 @@ namespace Game
             return peerRef?.HasPeerObject() ?? false;
         }
 
+        public static void A(PeerHelper.PeerAddress address, string ip) {
+            address.Ip = ip;
+        }
+
+        public static void A(PeerHelper.PeerAddress address, ushort port, bool inPrint) {
+            address.Port = port;
+        }
+
         /// <summary>
         /// Whether the IP is empty.
         /// </summary>

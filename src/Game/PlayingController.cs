@@ -945,7 +945,7 @@ namespace Game
 
             if (fromPlayer >= 0)
             {
-                cards.A(0);
+                cards.A((sbyte)0);
                 
                 float h = TimeUtil.A(collectCardMovementMinSec, collectCardMovementMaxSec, false);
 

@@ -100,6 +100,10 @@ internal void ResetGameState() {
 }
 internal Tournament i() => GetTournament();
 internal void A(bool update) => FindWindow(update);
+/// <summary>
+/// Rebuilds the buttons, so Continue Game goes once the game has ended.
+/// </summary>
+internal void j() => Update();
 internal Tournament GetTournament() {
 	return Context.GetSavedGameStore();
 }

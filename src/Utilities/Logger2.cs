@@ -961,10 +961,12 @@ namespace Utilities
         public void L(string name = null) => WarnKindD(name);
         public void LogNullArgument() => WarnKindD();
         public void ReportNullArgument() => WarnKindD();
+        public void NullArgument(string name = null) => WarnKindD(name);
         public void S(string name = null) => WarnKindF(name);
         public void LogMissing(string name = null) => WarnKindF(name);
         public void LogNoTarget(string name = null) => WarnKindF(name);
         public void ReportMissingObject() => WarnKindF();
+        public void NullValue(string name = null) => WarnKindF(name);
         public void LogMissingData() => WarnKindK();
         public void n(string name = null) => WarnKindN(name);
         public void LogUnhandled() => WarnKindN();
@@ -976,6 +978,8 @@ namespace Utilities
         public void p(string name = null) => WarnKindS(name);
         public void LogUnexpected(string name = null) => WarnKindS(name);
         public void LogUnknown(string name = null) => WarnKindS(name);
+        public void Unexpected(string name = null) => WarnKindS(name);
+        public void InvalidState(string name = null) => WarnKindE(name);
         public void U(string name = null) => WarnAltKindE(name);
         public void B(bool condition, string text = "") => Assert(condition, text);
         public bool a(ref DateTime? tari, double offset, string text) => DebugThrottled(ref tari, offset, text);

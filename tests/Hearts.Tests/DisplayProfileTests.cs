@@ -49,6 +49,10 @@ namespace Hearts.Tests
                 {
                     MacSystemServices.ExitWithCallback(this, 7, null);
                 }
+                else if (Updates == 200)
+                {
+                    Exit();
+                }
                 return true;
             }
         }

@@ -133,7 +133,12 @@ namespace App.Cameras
 			}
 		}
 
+		private const int DiscSize = 32;
+
+		private readonly DisplayProfile profile;
 		private readonly EncryptedStore store;
+		private Texture plain;
+		private Texture disc;
 		private readonly List<Award> awards = new List<Award>();
 		private AwardsUpdateHandler updateHandler;
 		private AwardsTransferHandler transferHandler;
@@ -143,6 +148,7 @@ namespace App.Cameras
 
 		public AwardCatalog(DisplayProfile profile, EncryptedStore store, object unused, bool enabled, float? scale, AwardsMode? mode)
 		{
+			this.profile = profile;
 			this.store = store;
 		}
 
@@ -379,6 +385,18 @@ namespace App.Cameras
 		/// </summary>
 		public void A(in Dimension area, ColourRGBA colour)
 		{
+			if (plain == null)
+			{
+				int size = 4;
+				plain = new Texture(profile);
+				if (!plain.A(ref size, ref size, true, Microsoft.Xna.Framework.Color.White))
+				{
+					plain = null;
+					return;
+				}
+			}
+			plain.A(in colour);
+			plain.A(in area, true);
 		}
 
 		/// <summary>
@@ -386,6 +404,46 @@ namespace App.Cameras
 		/// </summary>
 		public void A(Level level, float x, float y, float size, bool outline, float scale, float alpha)
 		{
+			if (disc == null && !MakeDisc())
+			{
+				return;
+			}
+			float d = size * scale;
+			if (outline)
+			{
+				float o = d * 1.15f;
+				disc.A(new ColourRGBA(0f, 0f, 0f, alpha));
+				disc.A(new Dimension(x - o / 2f, y - o / 2f, o, o), true);
+			}
+			ColourRGB c = A(level);
+			disc.A(new ColourRGBA(c.R, c.G, c.B, alpha));
+			disc.A(new Dimension(x - d / 2f, y - d / 2f, d, d), true);
+		}
+
+		/// <summary>
+		/// A white disc on a transparent square, row by row.
+		/// </summary>
+		private bool MakeDisc()
+		{
+			int size = DiscSize;
+			Texture t = new Texture(profile);
+			if (!t.A(ref size, ref size, true, null))
+			{
+				return false;
+			}
+			float r = DiscSize / 2f;
+			ColourRGBA white = new ColourRGBA(1f, 1f, 1f, 1f);
+			for (int row = 0; row < DiscSize; row++)
+			{
+				float dy = row + 0.5f - r;
+				float half = (float)System.Math.Sqrt(System.Math.Max(0f, r * r - dy * dy));
+				if (half >= 0.5f && !t.A(r - half, row, half * 2f, 1f, in white))
+				{
+					return false;
+				}
+			}
+			disc = t;
+			return true;
 		}
 	}
 }

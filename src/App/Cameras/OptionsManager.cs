@@ -282,6 +282,26 @@ namespace App.Cameras
         }
 
         [ProtoBuf.ProtoContract]
+        public class InputPrefs
+        {
+            [ProtoBuf.ProtoMember(1)]
+            public sbyte ClickMode = 0; // 0 a click plays, 1 the play waits and a second click cancels it, 2 a first click selects
+        }
+
+        [ProtoBuf.ProtoContract]
+        public class ReplayPrefs
+        {
+            [ProtoBuf.ProtoMember(1)]
+            public sbyte PlayerOptions_GameTypeSet = 0;
+
+            [ProtoBuf.ProtoMember(2)]
+            public string PlayerOptions_ReplayFile = null;
+
+            [ProtoBuf.ProtoMember(3)]
+            public int PlayerOptions_ReplayState_i32 = 0;
+        }
+
+        [ProtoBuf.ProtoContract]
         public class StatisticsPrefs
         {
             [ProtoBuf.ProtoMember(1)]
@@ -463,8 +483,22 @@ namespace App.Cameras
             [ProtoBuf.ProtoMember(15)]
             public StatisticsPrefs Prefs = new StatisticsPrefs();
 
+            [ProtoBuf.ProtoMember(16)]
+            public uint bQp = 0; // elapsed time of the game in play, in seconds
+
+            [ProtoBuf.ProtoMember(17)]
+            public ReplayPrefs Value = new ReplayPrefs();
+
+            [ProtoBuf.ProtoMember(18)]
+            public InputPrefs Input = new InputPrefs();
+
             // Names the callers use
             public DisplayOptions Settings { get => Display; set => Display = value; }
+            public LightingSettings.Options bQS { get => InputSettings; set => InputSettings = value; }
+            public MultiplayerSession2.Options bQu { get => MultiplayerOptions; set => MultiplayerOptions = value; }
+            public MultiplayerSession2.Options betopts { get => MultiplayerOptions; set => MultiplayerOptions = value; }
+            public GameData.SaveData bQV { get => Extras; set => Extras = value; }
+            public GameplayOptions bQt { get => Gameplay; set => Gameplay = value; }
             public GameplayOptions mainopts { get => Gameplay; set => Gameplay = value; }
             public GameplayOptions Options { get => Gameplay; set => Gameplay = value; }
         };

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using App.Widgets;
 using Engine;
 using Utilities;
 
@@ -33,6 +34,7 @@ namespace App.Cameras
 		private float scale = 1f;
 		private bool visible;
 		private bool loaded;
+		private Texture plain;
 
 		public PanelLayout(DisplayProfile profile)
 		{
@@ -111,7 +113,42 @@ namespace App.Cameras
 		/// </summary>
 		public void b()
 		{
-			loaded = profile != null;
+			if (plain == null && profile != null)
+			{
+				int size = 4;
+				plain = new Texture(profile);
+				if (!plain.A(ref size, ref size, true, Microsoft.Xna.Framework.Color.White))
+				{
+					plain = null;
+				}
+			}
+			loaded = plain != null;
+		}
+
+		/// <summary>
+		/// Draws the battery in its area: a dark body with a tip on the far end, filled to the
+		/// charge (red at 20 % or less, green while charging, white while discharging).
+		/// </summary>
+		public void Draw()
+		{
+			if (!visible || !loaded || !state.bWi || area.W <= 0f || area.H <= 0f)
+			{
+				return;
+			}
+			float w = area.W * scale;
+			float h = area.H * scale;
+			float x = area.X + (area.W - w) / 2f;
+			float y = area.Y + (area.H - h) / 2f;
+			float edge = Math.Min(w, h) * 0.15f;
+			float charge = state.bWK < 0 ? 1f : Math.Min(100, state.bWK) / 100f;
+			plain.A(new ColourRGBA(0f, 0f, 0f, 0.6f * opacity));
+			plain.A(new Dimension(x, y, w, h), true);
+			plain.A(horizontal ? new Dimension(x + w, y + h / 4f, edge, h / 2f) : new Dimension(x + w / 4f, y - edge, w / 2f, edge), true);
+			ColourRGBA fill = charge <= 0.2f ? new ColourRGBA(1f, 0.2f, 0.2f, opacity) : state.bWj ? new ColourRGBA(1f, 1f, 1f, opacity) : new ColourRGBA(0.3f, 1f, 0.3f, opacity);
+			float iw = w - 2f * edge;
+			float ih = h - 2f * edge;
+			plain.A(in fill);
+			plain.A(horizontal ? new Dimension(x + edge, y + edge, iw * charge, ih) : new Dimension(x + edge, y + edge + ih * (1f - charge), iw, ih * charge), true);
 		}
 
 		/// <summary>
@@ -119,6 +156,8 @@ namespace App.Cameras
 		/// </summary>
 		public void C()
 		{
+			plain?.E();
+			plain = null;
 			loaded = false;
 			visible = false;
 		}

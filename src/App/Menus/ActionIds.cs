@@ -54,8 +54,8 @@ namespace App.Menus
 			bool f10, bool f11, bool f12, bool f13,
 			Func<LaunchManager.Options> optionsGetter, EngineConstants.ConditionCallback isPlaying, EngineConstants.ApplyCallback applyHybrid, KeyHelpScreen.BackAction keysBack,
 			EngineConstants.ApplyCallback showMainMenu, RegionHandler regionHandler, Func<App.Cameras.CameraController2> cameraGetter, Action cameraReset,
-			Func<App.Cameras.CameraController2.CameraOptions> cameraOptionsGetter, global::Screens.LightsPanel.ChangedHandler lightsChanged, KeyHelpScreen.KeyBindingsProvider keyBindings,
-			global::Screens.LightsPanel.OptionsProvider lightsOptions, ItemPurchaseScreen.ItemGetter itemGetter, ItemPurchaseScreen.ItemActivator itemActivator)
+			global::Screens.LightsPanel.OptionsProvider lightsOptions, global::Screens.LightsPanel.ChangedHandler lightsChanged, KeyHelpScreen.KeyBindingsProvider keyBindings,
+			Func<App.Cameras.CameraController2.CameraOptions> cameraOptionsGetter, ItemPurchaseScreen.ItemGetter itemGetter, ItemPurchaseScreen.ItemActivator itemActivator)
 		{
 			this.profile = profile;
 			this.launcher = launcher;

@@ -248,7 +248,7 @@ namespace App.Menus {
 		public global::Screens.MainMenuScreen GetOtherGamesScreen() => this.Refresh();
 		public ActionIds l() => this.GetActionIds();
 		public ActionIds GetScreenFactory() => this.GetActionIds();
-		public AccountScreens m() => this.GetAccountScreens();
+		public NetworkOptionsController m() => this.GetNetworkOptions();
 		public FileSystem n() => this.GetFileSystem();
 		public DeckIds N() => this.GetDeckIds();
 		public CabinetSession GetTournamentMenus() => this.GetCabinetSession();
@@ -577,7 +577,7 @@ namespace App.Menus {
 			game.GetGroup()?.SetMpsiFlags(true, true);
 			game.ApplyCursor(true);
 			if (game.GetMode() == HeartsGame.GameMode.Menu) {
-				game.GetStateMachine().GetWindow().Show(true);
+				game.GetStateMachine().C().Show(true);
 			}
 		}
 
@@ -602,7 +602,7 @@ namespace App.Menus {
 			}
 			game.ApplyCursor(false);
 			if (game.GetMode() == HeartsGame.GameMode.Menu) {
-				game.GetStateMachine().GetWindow().Hide(false);
+				game.GetStateMachine().C().Hide(false);
 			}
 			this.game.GetLayoutManager().A();
 		}

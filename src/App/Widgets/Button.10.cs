@@ -502,27 +502,17 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// The default button is the one its window presses on confirm.
+        /// The layouts mark some buttons as the default of their window; the mark is kept on the
+        /// button (GetSelectable) and read back by IsConfirmButton.
         /// </summary>
         public void SetDefault(bool value)
         {
-            if (this.Controller == null)
-            {
-                return;
-            }
-            if (value)
-            {
-                this.Controller.SetDefaultButton(this);
-            }
-            else if (this.Controller.GetDefaultButton(false) == this)
-            {
-                this.Controller.SetDefaultButton(null);
-            }
+            this.SetSelectable(value);
         }
 
         public bool IsConfirmButton()
         {
-            return this.Controller != null && this.Controller.GetDefaultButton(false) == this;
+            return this.GetSelectable();
         }
 
         public bool IsCancelButton()

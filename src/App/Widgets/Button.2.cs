@@ -1648,5 +1648,6 @@ namespace App.Widgets
         }
 
         public void SetHighlighted(bool on) => SetSelected(on);
+        public void BeginLoadComboBox() => RefreshSegments();
     }
 }

@@ -1906,7 +1906,7 @@ namespace App.Widgets
         public Dimension am() => this.GetScreenBoundsRef();
         public Dimension Area => this.Bounds;
         public Window T() => this.GetParent();
-        public Window J() => this.GetParent();
+        public WindowManager J() => this.GetScreen();
         public Window GetWindow() => this.GetParent();
         public Window GetFrame() => this.GetParent();
         public Window GetParentWindow() => this.GetParent();

@@ -117,17 +117,11 @@ namespace App.Widgets
 
         private ChatTextErrorHandler chosen;
 
-        private Button.DrawHandler drawItem;
-
         private bool closeOnChoose = true;
 
         private bool keepPage;
 
         private bool expandNames;
-
-        private object anchor;
-
-        private float scale = 1f;
 
         private int selected;
 
@@ -214,9 +208,11 @@ namespace App.Widgets
             chosen = choose;
         }
 
+        /// <summary>
+        /// Items are drawn by the pop-up's own buttons; a custom item painter is not used.
+        /// </summary>
         public void A(Button.DrawHandler draw)
         {
-            drawItem = draw;
         }
 
         public void A(bool expand, bool keep)
@@ -361,20 +357,19 @@ namespace App.Widgets
         public void A()
         {
             shown.Clear();
-            anchor = null;
         }
 
         public bool A(Button from, cln placement, float popupScale, object data, bool toggle, bool keep)
         {
-            return Open(from, popupScale, toggle);
+            return Open(toggle);
         }
 
         public bool A(WindowManager from, cln placement, float popupScale, object data, bool toggle, bool keep)
         {
-            return Open(from, popupScale, toggle);
+            return Open(toggle);
         }
 
-        private bool Open(object from, float popupScale, bool toggle)
+        private bool Open(bool toggle)
         {
             if (toggle && a())
             {
@@ -388,8 +383,6 @@ namespace App.Widgets
                 return false;
             }
 
-            anchor = from;
-            scale = popupScale;
             selected = 0;
             shown.Clear();
             shown.Push(main);
@@ -397,16 +390,11 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// The page shown and the item marked on it.
+        /// The page shown.
         /// </summary>
         public f GetShownPage()
         {
             return a() ? shown.Peek() : null;
-        }
-
-        public int GetSelected()
-        {
-            return selected;
         }
 
         /// <summary>

@@ -931,6 +931,7 @@ namespace App.Widgets
         public new void GetText(int row) => this.SetScrollOffset(row);
         public void d(int row) => this.ScrollToRow(row);
         public void b(int row) => this.ScrollToRow(row);
+        public void b() => this.Refresh(false);
         public void O() => this.ScrollToEnd();
         public float o() => this.GetScrollOffset();
         public void a(float offset) => this.SetScrollOffset(offset);

@@ -10,7 +10,7 @@ namespace App.Widgets
   /// <summary>
   /// Handles textures and button backgrounds.
   /// </summary>
-  public class Renderer
+  public partial class Renderer
   {
     //Number of button states
     public const int StateCount = (int)State.Disabled + 1;

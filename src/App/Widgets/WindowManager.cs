@@ -1136,6 +1136,11 @@ namespace App.Widgets
 		{
 			return this.desktop.GetActiveController ();
 		}
+		//	Whether a control holds the keyboard focus.
+		public bool G ()
+		{
+			return this.GetFocusedControl () != null;
+		}
 		public int? GetPointedIndex ()
 		{
 			return this.HighlightIndex >= 0 ? this.HighlightIndex : (int?) null;
@@ -1288,10 +1293,21 @@ namespace App.Widgets
 			return text != null ? text.Text () : key;
 		}
 		public string Translate (string key) { return this.a (key); }
+		//	Replaces a text that is a localisation key by its translation; false when it is none.
 		public bool A (
 			LocalizedText text)
 		{
-			return text != null && this.wc;
+			if (text == null || StringUtil.HasText (text.Value) == false)
+			{
+				return false;
+			}
+			string translated = this.a (text.Value);
+			if (translated == null || translated == text.Value)
+			{
+				return false;
+			}
+			text.SetValue (translated);
+			return true;
 		}
 		public int GetTextureId (
 			string name)
@@ -1429,6 +1445,7 @@ namespace App.Widgets
 			}
 			window.A (dialog);
 			window.A (new Button.ContextHandler (closed => this.CloseDialog (dialog, dialog.EscapeResult)));
+			window.a (new Button.ContextHandler (closed => this.CloseDialog (dialog, DialogResult.None)));
 			dialog.Workspace = workspace;
 			dialog.Window = window;
 			this.dialogs.Add (dialog);
@@ -1480,7 +1497,7 @@ namespace App.Widgets
 		public bool IsModalOpen () { return this.aN (); }
 		public bool HasDialog () { return this.aN (); }
 		public bool IsShowingMessage () { return this.aN (); }
-		public bool i () { return this.aN (); }
+		public bool i () { return this.IsActive (); }
 		public bool W () { return this.aN (); }
 		public bool CanShowDialog () { return this.aN () == false && this.isTerminating == false; }
 		public bool CanShow (bool force) { return force || this.CanShowDialog (); }
@@ -1517,6 +1534,7 @@ namespace App.Widgets
 			this.OpenDialog (title, text, this.TakeButtonTexts ("OK"), new DialogResult [] { DialogResult.BSO }, DialogResult.BSO, callback);
 		}
 		public void ShowMessage (string text) { this.ShowMessage (null, text, null); }
+		public void ShowMessage (LocalizedText text) { this.ShowMessage (null, text?.Value, null); }
 		public void ShowMessage (string title, string text) { this.ShowMessage (title, text, null); }
 		public void C (string text) { this.ShowMessage (null, text, null); }
 		public void c (string text) { this.ShowMessage (null, text, null); }
