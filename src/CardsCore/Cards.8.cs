@@ -284,7 +284,7 @@ namespace CardsCore {
       // Clearing happens before the path lookup, so any failure after this point leaves the target
       // texture empty.
       Texture.E();
-      string pre = this.BuildPath("CardSpace", PathType.CardSpacePics, true);
+      string pre = this.BuildPath("CardSpace", PathType.CardSpacePic, true);
       if (!StringUtil.a(pre)) { Log2.LogStep("Could not get card space name"); return false; }
       if (!Texture.A(pre, UseAlphaBlend, LoadFilter)) { Log2.LogStep("Could not load texture"); return false; }
       if (!BackSide) {
@@ -308,7 +308,7 @@ namespace CardsCore {
         if (Texture == null) { Log2.LogStep("Texture not specified"); return false; }
         Texture.E();
         if (Standard) {
-          string pre = this.BuildPath("CardSpace", PathType.CardSpacePics, true);
+          string pre = this.BuildPath("CardSpace", PathType.CardSpacePic, true);
           if (StringUtil.A(pre)) { Log2.LogStep("Could not get card space name"); return false; }
           if (!Texture.A(pre, UseAlphaBlend, LoadFilter)) { Log2.LogStep("Could not load texture"); return false; }
           // A temporary texture holds the custom image and is released after compositing. It is
@@ -506,9 +506,9 @@ namespace CardsCore {
       } else if (StringUtil.A(FileEncounteredButNotFoundInTheExtraCallbackFunction, "Back.bmp")) {
         return this.TextureProvider(GameProgram, this, TextureFilenameType.CardBack, false);
       } else if (StringUtil.A(FileEncounteredButNotFoundInTheExtraCallbackFunction, "Blank.png")) {
-        return this.BuildPath("Blank", PathType.CardBlankPics, false);
+        return this.BuildPath("Blank", PathType.CardSpacePic, false);
       } else if (StringUtil.A(FileEncounteredButNotFoundInTheExtraCallbackFunction, "Blank.bmp")) {
-        return this.BuildPath("Blank", PathType.CardBlankPics, false);
+        return this.BuildPath("Blank", PathType.CardSpacePic, false);
       }
       return null;
     }

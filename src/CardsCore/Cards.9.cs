@@ -555,13 +555,7 @@ namespace CardsCore
             King = 13,
 
             /// <summary>High ace.</summary>
-            AceHigh = 14,
-
-            Ace = AceHigh,
-            cfi = Two,
-            cfl = Ten,
-            cfm = Jack,
-            cfp = Queen
+            AceHigh = 14
         }
 
         [System.Reflection.Obfuscation]
@@ -572,12 +566,7 @@ namespace CardsCore
             Spades,
             Diamonds,
             Clubs,
-            Number,
-
-            cga = Spades,
-            cgb = Hearts,
-            cgc = Diamonds,
-            cgd = Clubs
+            Number
         }
 
         [System.Reflection.Obfuscation]
@@ -652,10 +641,7 @@ namespace CardsCore
             CardSpaceXfile,
             CardFacePics,
             CardSpacePic,
-            LettersPics,
-
-            CardSpacePics = CardSpacePic,
-            CardBlankPics = CardSpacePic
+            LettersPics
         }
 
         [System.Reflection.Obfuscation]

@@ -21,7 +21,7 @@ namespace Game
       {
          if (e == null) { Log2.LogNoteD(null); return false; }
          if (e.ContainsCard(Cards.Suit.Spades, Cards.Rank.King)) { return true; }
-         if (e.ContainsCard(Cards.Suit.Spades, Cards.Rank.Ace)) { return true; }
+         if (e.ContainsCard(Cards.Suit.Spades, Cards.Rank.AceHigh)) { return true; }
          return false;
       }
 

@@ -53,6 +53,22 @@ namespace Game {
 
 		}
 
+		public double IdleTime { get => NextScoreUpdate; set => NextScoreUpdate = value; }
+		public void A() => UnloadGameMenu();
+		public void a() => Idle();
+		public void a(bool focused) => UpdateFocus(focused);
+		public void Update() => UpdateBuyState();
+
+		// A layout change or a new game makes the next UpdateFocus refresh the scoreboard at once.
+		public void Invalidate() {
+			this.NextScoreUpdate = 0;
+		}
+
+		public void Reset() {
+			this.NextScoreUpdate = 0;
+			this.pulsing = false;
+		}
+
 
 		public void UpdateBuyState() {
 			if (this.game.GetScoreBoard() != null && this.game.GetGameState(true).bQt.bpK != 5 && this.game.GetScoreBoard().B().bWi) {

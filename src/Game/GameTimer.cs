@@ -109,6 +109,14 @@ namespace Game
 			UpdateDisplay(true);
 		}
 		
+		public void A() => Finish();
+		public bool A(bool force) => UpdateDisplay(force);
+		public Utilities.LocalizedText c() => GetDisplayText();
+		public void Show() => Restart();
+		public void Close() => Start();
+		public void Stop() => Pause();
+		public bool Reset(bool force) => UpdateDisplay(force);
+
 		/// <summary>
 		/// Gets the string representation of the time.
 		/// Updates.

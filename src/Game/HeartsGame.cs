@@ -525,7 +525,7 @@ namespace Game
 			ResetScene();
 			SetMode(GameMode.Ended);
 			((App.Widgets.ScreenHost)gameScreen).Initialize();
-			gameScreen.Restart().e();
+			gameScreen.Restart().ApplyCurrentState();
 			return true;
 		}
 
@@ -1422,7 +1422,7 @@ namespace Game
 
 			if (windowManager.J() == App.Core.UserScreenHost.UserSelectState)
 			{
-				return gameScreen.Restart().GetUserSelectScreen().Cfa;
+				return gameScreen.Restart().GetUserSelectScreen().LoadProgressLabel;
 			}
 
 			if (windowManager.J() == App.Core.UserScreenHost.LoadUserState)
@@ -2500,7 +2500,7 @@ namespace Game
 			if (result == WindowManager.DialogResult.BSO)
 			{
 				exitRequested = true;
-				GetStateMachine().RequestRedraw().B(false);
+				GetStateMachine().RequestRedraw().FindWindow(false);
 				GetStateMachine().GetSoundMenu().f();
 			}
 		}

@@ -21,6 +21,8 @@ namespace Game
 
         public PlayerEntry FindPlayer(int index, sbyte which, bool verbose) => this.GetPlayer(index, which, verbose);
 
+        public void AnswerJoinRequest(bool accept, bool busy) => this.RespondToRequest(accept, busy);
+
         public bool A(MultiplayerSession2.UserInfo info) => this.SetUserInfo(info);
 
         public bool A(out bool done) => this.UpdateLogin(out done);
@@ -106,6 +108,42 @@ namespace Game
                 this.logger.i("Game player not found: " + id + ".");
             }
             return -1;
+        }
+
+        /// <summary>
+        /// A game's details hold a named game and, for each of its players (1 to the array size),
+        /// a valid id. Count is in network order, as sent.
+        /// </summary>
+        public bool IsGameDetailsValid(GameDetailsMessage details, bool sending) {
+            if (details == null || details.Players == null || StringUtil.A(details.Name) || details.Name.Length > MaxRoomNameLength) {
+                this.logger.i("Bad game details (" + (sending ? "out" : "in") + ").");
+                return false;
+            }
+            int count = NetworkMessages.ToHostOrder(details.Count);
+            if (count < 1 || count > details.Players.Length) {
+                this.logger.i("Bad game details player count " + count + ".");
+                return false;
+            }
+            for (int i = 0; i < count; i++) {
+                if (details.Players[i] == null || !details.Players[i].Id.IsValid(true)) {
+                    this.logger.i("Bad game details player " + i + ".");
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Whether the local players list agrees with the server: with no entry, that our own player
+        /// is listed once the list has come; with an entry, that the player is listed under that
+        /// name.
+        /// </summary>
+        private bool CheckPlayerEntry(NetworkMessages.PlayerEntry entry) {
+            if (entry == null) {
+                return !this.playersReceived || this.FindOwnPlayerIndex(false) >= 0;
+            }
+            PlayerEntry player = this.FindPlayer(NetworkMessages.ToHostOrder(entry.Player), (sbyte)1, false);
+            return player != null && StringUtil.AreEqual(player.Name, entry.Name);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Game
 
     /// <summary>
     /// These indices must stay in the same order as the file names in LoadSounds. PlaySound uses
-    /// the ranges 0..8 (connection), 9..12 (chat) and 13 (alert), and PlayRandomChat adds to
+    /// the ranges 0..8 (connection), 9..12 (chat) and 13 (alert), and a (random chat) adds to
     /// MpIdxChat0, so the chat entries must stay contiguous.
     /// </summary>
     private const int MpIdxLogin         = 0;
@@ -178,14 +178,14 @@ namespace Game
       }
     }
 
-    public bool PlayRandomChat(int chatIdx = -1)
+    public bool a(int chatIdx = -1)
     {
       // An index that is too high is logged and replaced by a random chat sound. Any negative
       // index also picks one at random, from 0 to MpChatNum - 1.
       if (chatIdx >= MpChatNum)
       {
         Log2.LogStep("Bad num: " + chatIdx.ToString());
-        return this.PlayRandomChat(-1);
+        return this.a(-1);
       }
       if (chatIdx < 0)
       {
@@ -193,6 +193,8 @@ namespace Game
       }
       return this.PlaySound(MpIdxChat0 + chatIdx);
     }
+
+    public void ProcessEvent(MultiplayerSession.ClientEvent clientEvent) => this.PlayEvent(clientEvent);
 
     public bool PlayAlert()
     {

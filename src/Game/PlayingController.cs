@@ -821,14 +821,14 @@ namespace Game
             }
 
             //All hearts are points
-            if (g.ex == Cards.Suit.cgb)
+            if (g.ex == Cards.Suit.Hearts)
             {
                 return true;
             }
             
             // When the rule flag is set, one particular spade also counts as a point card besides
             // all hearts.
-            if (gameOptions.GetFlagX() > 0 && g.a(Cards.Suit.cga, Cards.Rank.cfp))
+            if (gameOptions.GetFlagX() > 0 && g.a(Cards.Suit.Spades, Cards.Rank.Queen))
                 return true;
             
             return false;
@@ -850,7 +850,7 @@ namespace Game
             }
 
             //All hearts are points
-            if (tc.Suit == Cards.Suit.cgb)
+            if (tc.Suit == Cards.Suit.Hearts)
             {
                 return true;
             }
@@ -859,7 +859,7 @@ namespace Game
             if (gameOptions.GetFlagX() > 0)
             {
                 g = tc;
-                if (g.HasSuitAndRank(Cards.Suit.cga, Cards.Rank.cfp))
+                if (g.HasSuitAndRank(Cards.Suit.Spades, Cards.Rank.Queen))
                     return true;
             }
             
@@ -896,18 +896,18 @@ namespace Game
             }
             
             //Queen of Spades
-            if (cr.a(Cards.Suit.cga, Cards.Rank.cfp))
+            if (cr.a(Cards.Suit.Spades, Cards.Rank.Queen))
             {
                 context.aHC.PlayFlashTimed(cr.O(), context.aHg.bMS[g].bMQ.Fn.Angle);
             }
             
             //Jack Diamonds
-            if (cr.a(Cards.Suit.cgc, Cards.Rank.cfm) && gameOptions.GetFlagZ() == 1)
+            if (cr.a(Cards.Suit.Diamonds, Cards.Rank.Jack) && gameOptions.GetFlagZ() == 1)
             {
                 context.aHC.PlayPulse(cr.O());
             }
 
-            if (cr.a(Cards.Suit.cgc, Cards.Rank.cfl) && gameOptions.GetFlagZ() == 2)
+            if (cr.a(Cards.Suit.Diamonds, Cards.Rank.Ten) && gameOptions.GetFlagZ() == 2)
             {
                 context.aHC.PlayPulse(cr.O());
             }
@@ -1165,10 +1165,10 @@ namespace Game
             //Test the 2C if its the first trick
             if (gameOptions.IsZeroFlag())
             {
-                if (t.a(Cards.Suit.cgd, Cards.Rank.cfi))
+                if (t.a(Cards.Suit.Clubs, Cards.Rank.Two))
                     return true;
             
-                if (hand.A(Cards.Suit.cgd, Cards.Rank.cfi))
+                if (hand.A(Cards.Suit.Clubs, Cards.Rank.Two))
                 {
                     if (showSounds)
                         context.C("You must lead with the two of clubs");
@@ -1192,12 +1192,12 @@ namespace Game
             //Completely disallow QoS, etc. on first trick
             if (playingVars.LocalNumRounds == 0 && gameOptions.GetFlagY() == 0)
             {
-                if ((sbyte) t.ex == 0 || t.a(Cards.Suit.cga, Cards.Rank.cfp))
+                if ((sbyte) t.ex == 0 || t.a(Cards.Suit.Spades, Cards.Rank.Queen))
                 {
                     bool allBad = true;
                     for (int i = 0; i < hand.Fn.NumCards; i++)
                     {
-                        if ((sbyte) hand.FM[i].ex != 0 && !hand.FM[i].a(Cards.Suit.cga, Cards.Rank.cfp))
+                        if ((sbyte) hand.FM[i].ex != 0 && !hand.FM[i].a(Cards.Suit.Spades, Cards.Rank.Queen))
                         {
                             allBad = false;
                         }

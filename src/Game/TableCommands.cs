@@ -194,7 +194,7 @@ namespace Game
 
 			if (game.IsBiddingState() && ((App.Widgets.ScreenHost)game.GetStateMachine()).GetCurrentScreen() == App.Menus.GameScreen.LocalState && !wasShowing) { ((App.Menus.ButtonScreenBase)game.GetStateMachine().D()).FindWindow(true); }
 			else if (game.IsBiddingState() && ((App.Widgets.ScreenHost)game.GetStateMachine()).GetCurrentScreen() == App.Menus.GameScreen.OnlineState && !wasShowing) { ((App.Menus.ButtonScreenBase)game.GetStateMachine().d()).FindWindow(false); }
-			else if (wasShowing && ((App.Widgets.ScreenHost)game.GetStateMachine()).GetCurrentScreen() != App.Menus.GameScreen.MenuState && !game.exitRequested) { game.GetStateMachine().c().B(true); }
+			else if (wasShowing && ((App.Widgets.ScreenHost)game.GetStateMachine()).GetCurrentScreen() != App.Menus.GameScreen.MenuState && !game.exitRequested) { game.GetStateMachine().c().FindWindow(true); }
 			// The exit request is cleared after it has blocked the restore branch above, so it
 			// applies to one call only.
 			if (game.exitRequested) { game.exitRequested = false; }

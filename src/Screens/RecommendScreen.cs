@@ -300,7 +300,7 @@ namespace Screens
 							button.SetCaption (Localization.Lookup ("Recommend_Verified",
 								"Verified!", false));
 							button.ClearTexture ();
-							button.SetTextColour (ThemeColours.Highlight (window.GetTheme ()));
+							button.SetTextColour (ThemeColours.Highlight);
 							button.ClearSource ();
 						}
 					}

@@ -22,6 +22,8 @@ namespace Utilities
             private set { this.value = value; }
         }
 
+        public String CRz => Value;
+
         public LocalizedText()
         {}
         public LocalizedText(string text)

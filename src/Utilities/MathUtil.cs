@@ -202,6 +202,11 @@ namespace Utilities
 			return x < min ? min : x > max ? max : x;
 		}
 
+		public static void Clamp(ref sbyte x, sbyte min, sbyte max)
+		{
+			Clamp<sbyte>(ref x, min, max);
+		}
+
 		public static void Clamp<T>(ref T x, T min, T max) where T : IComparable<T>
 		{
 			if (x.CompareTo(min) < 0)

@@ -1018,6 +1018,16 @@ namespace Utilities
 			this.DrawTextInternal(x, y, alignHor, alignVer, txt, 0.0f, useRendererEditStack);
 		}
 
+		public void DrawAligned(float x, float y, TextRenderer.HorizontalAlign alignHor, TextRenderer.VerticalAlign alignVer, LocalizedText txt, bool noMatrix = false)
+		{
+			this.DrawTextAligned(x, y, alignHor, alignVer, txt, noMatrix);
+		}
+
+		public void DrawText(float x, float y, TextRenderer.HorizontalAlign alignHor, TextRenderer.VerticalAlign alignVer, LocalizedText txt, bool noMatrix = false)
+		{
+			this.DrawTextAligned(x, y, alignHor, alignVer, txt, noMatrix);
+		}
+
 		public void DrawTextCentred(float x, float y, LocalizedText txt, bool noMatrix = false)
 		{
 			//simple default
@@ -1049,6 +1059,11 @@ namespace Utilities
 		public void DrawTextWithWidth(float x, float y, TextRenderer.HorizontalAlign alignHor, TextRenderer.VerticalAlign alignVer, LocalizedText txt, float rotation, bool noMatrix)
 		{
 			this.DrawTextInternal(x, y, alignHor, alignVer, txt, rotation, noMatrix);
+		}
+
+		public void DrawTextWithWidth(float x, float y, TextRenderer.HorizontalAlign alignHor, TextRenderer.VerticalAlign alignVer, LocalizedText txt, bool noMatrix)
+		{
+			this.DrawTextInternal(x, y, alignHor, alignVer, txt, 0.0f, noMatrix);
 		}
 
 		public bool HasSubstitutions(string txt)

@@ -29,7 +29,9 @@ namespace Hearts.Tests
 
             public Table(string guestKey)
             {
+                // Only the clock of the display is used; the window itself is never made.
                 clock = (DisplayProfile)RuntimeHelpers.GetUninitializedObject(typeof(App.Menus.HeartsForm));
+                GC.SuppressFinalize(clock);
                 Host = new ClientSession(clock, null, null, null, null, null, null, null, null, null);
                 Guest = new ClientSession(clock, null, null, null, null, null, null, null, null, null);
                 Host.Setup(NetworkMessages.GameType.Private, false, Seats(true), 0, 0, true);
@@ -111,7 +113,9 @@ namespace Hearts.Tests
             {
                 Assert.True(table.Run(() => table.Host.b((sbyte)1, false)));
                 table.Guest.h().Destroy();
-                Assert.True(table.Run(() => table.Host.ChatLines.Any(l => Table.Text(l) == "Trying to connect to Bob...")));
+                // Without a network the host does not try to reach the dropped guest again.
+                bool online = table.Host.G(false);
+                Assert.Equal(online, table.Run(() => table.Host.ChatLines.Any(l => Table.Text(l) == "Trying to connect to Bob...")));
                 Assert.False(table.Host.HasLeft(1));
             }
         }

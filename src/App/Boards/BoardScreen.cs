@@ -1172,6 +1172,8 @@ namespace App.Boards
       }
     }
 
+    public void K() => RefreshAll();
+
     /// <summary>
     /// Reloads the selected board and notifies the listeners.
     /// </summary>

@@ -264,13 +264,13 @@ namespace App.Boards
                     switch (this._subscription.Value.GetState())
                     {
                         case NetworkAccount.SubscriptionState.TrialExpired:
-                            this.SubscriptionInfoLabel.A((ColourRGBA?)ThemeColours.LC);
+                            this.SubscriptionInfoLabel.SetTextColour((ColourRGBA?)ThemeColours.LC);
                             break;
                         case NetworkAccount.SubscriptionState.SubscriptionExpired:
-                            this.SubscriptionInfoLabel.A((ColourRGBA?)ThemeColours.LC);
+                            this.SubscriptionInfoLabel.SetTextColour((ColourRGBA?)ThemeColours.LC);
                             break;
                         case NetworkAccount.SubscriptionState.SubscriptionActive:
-                            this.SubscriptionInfoLabel.A((ColourRGBA?)ThemeColours.Lb);
+                            this.SubscriptionInfoLabel.SetTextColour((ColourRGBA?)ThemeColours.Lb);
                             break;
                         default:
                             this.SubscriptionInfoLabel.A((ColourRGB?)Colour.White);
@@ -280,7 +280,7 @@ namespace App.Boards
                 else
                 {
                     this.SubscriptionInfoLabel.A("Could not connect to the server.");
-                    this.SubscriptionInfoLabel.A((ColourRGBA?)ThemeColours.LC);
+                    this.SubscriptionInfoLabel.SetTextColour((ColourRGBA?)ThemeColours.LC);
 
                     // With no status, the action button stays hidden because there is no state to
                     // act on.

@@ -225,6 +225,12 @@ namespace App.Cameras {
             this.StripeWidth = 1f;
         }
 
+        public string Name;
+
+        public void SetName(string name) {
+            this.Name = name;
+        }
+
         /// <summary>
         /// Forces every index field into its legal range, logging each fix. Returns false if any
         /// field had to change. Every check runs even after one fails, so all bad fields are

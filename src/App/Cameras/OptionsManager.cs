@@ -195,6 +195,23 @@ namespace App.Cameras
             /// </summary>
             [ProtoBuf.ProtoMember(35)]
             public CalendarDate? Region = null;
+
+            // Callers' names by field order: ProtoMember 1, 2, 3 ... = bpD, bpd, bpE, bpe ... (bpH = 9, bph = 10).
+            public bool bpd { get => ShowHints; set => ShowHints = value; }
+            public float bpF { get => CardScale; set => CardScale = value; }
+            public short bpf { get => Seed; set => Seed = value; }
+            public bool bpH { get => EnableSound; set => EnableSound = value; }
+            public bool bph { get => ShowTimer; set => ShowTimer = value; }
+            public sbyte bpI { get => Handicap; set => Handicap = value; }
+            public bool bpi { get => Vibrate; set => Vibrate = value; }
+            public float bpj { get => FontScale; set => FontScale = value; }
+            public sbyte bpK { get => TrickDelay; set => TrickDelay = value; }
+            public sbyte bpL { get => AnimationSpeed; set => AnimationSpeed = value; }
+            public sbyte bpl { get => Timeout; set => Timeout = value; }
+            public sbyte bpO { get => MaxPlayers; set => MaxPlayers = value; }
+            public sbyte bpP { get => Speed; set => Speed = value; }
+            public SkillLevel bpp { get => Skill; set => Skill = value; }
+            public bool bpt { get => Online; set => Online = value; }
         }
 
         [ProtoBuf.ProtoContract]

@@ -102,6 +102,8 @@ namespace App.Core {
       public bool TableLit;
       public float PlayAreaWidth;
       public float PlayAreaHeight;
+      public short BEX { get => BackgroundType; set => BackgroundType = value; }
+      public ref ColourRGB BEy => ref BackgroundColour1;
 
       #endregion Fields
 
@@ -224,6 +226,9 @@ namespace App.Core {
     public Board.BoardAppearance CurrentAppearance;
     public short BoardCount;
     public Board.SetsOptions Setup2;
+    public List<Board.BoardEntry> hw => BoardEntries;
+    public short hW => BoardCount;
+    public ref Board.SetsOptions hX => ref Setup2;
     private Engine.Dimension boardBounds;
     private sbyte textureQuality;
     private Engine.Dimension mobileBounds;
@@ -543,6 +548,81 @@ namespace App.Core {
       LoadSelectedBoard();
 
       return BoardCount;
+    }
+
+    /// <summary>
+    /// Slots below 9 take a built-in design; later slots read the file SaveBoard wrote.
+    /// </summary>
+    private bool LoadSelectedBoard()
+    {
+      int index = Setup2.CurSetDesktop;
+      if (index < 0 || index >= BoardCount)
+      {
+        return false;
+      }
+      if (index < MinSlotIndex)
+      {
+        CurrentAppearance.CopyFrom(Presets[index]);
+        return true;
+      }
+      string path = BuildBoardPath(BoardNames[index], false, BoardSources[index]);
+      if (StringUtil.A(path))
+      {
+        return false;
+      }
+      FileStore file = new FileStore();
+      if (!file.c(path, false))
+      {
+        return false;
+      }
+      Board.BoardAppearance appearance = new Board.BoardAppearance(false);
+      string line;
+      while ((line = file.C()) != null)
+      {
+        int colon = line.IndexOf(": ");
+        if (colon < 0)
+        {
+          continue;
+        }
+        string value = line.Substring(colon + 2);
+        string[] v = value.Split(' ');
+        switch (line.Substring(0, colon))
+        {
+          case "BG_TYPE": short.TryParse(value, out appearance.BackgroundType); break;
+          case "BG_FILENAME": appearance.BackgroundFilename = value; break;
+          case "BG_STD_TEX": appearance.BackgroundStdTexture = value; break;
+          case "BG_COL_1": appearance.BackgroundColour1 = ParseColour(v); break;
+          case "BG_COL_2": appearance.BackgroundColour2 = ParseColour(v); break;
+          case "BG_GRADIENT_TYPE": short.TryParse(value, out appearance.BackgroundGradientType); break;
+          case "BG_TILING": short.TryParse(v[0], out appearance.BackgroundTilingX); if (v.Length > 1) { short.TryParse(v[1], out appearance.BackgroundTilingY); } break;
+          case "TABLE_TYPE": short.TryParse(value, out appearance.TableType); break;
+          case "TABLE_FILENAME": appearance.TableFilename = value; break;
+          case "TABLE_STD_TEX": appearance.TableTextureName = value; break;
+          case "TABLE_COL_1": appearance.TableColour1 = ParseColour(v); break;
+          case "TABLE_COL_2": appearance.TableColour2 = ParseColour(v); break;
+          case "TABLE_GRADIENT_TYPE": short.TryParse(value, out appearance.TableGradientType); break;
+          case "TABLE_SHAPE": short.TryParse(value, out appearance.TableShape); break;
+          case "TABLE_TILING": short.TryParse(v[0], out appearance.TableTilingX); if (v.Length > 1) { short.TryParse(v[1], out appearance.TableTilingY); } break;
+          case "TABLE_EXTRA_SIZE": float.TryParse(v[0], out appearance.TableExtraWidth); if (v.Length > 1) { float.TryParse(v[1], out appearance.TableExtraHeight); } break;
+          case "TABLE_PLAYING_AREA": float.TryParse(v[0], out appearance.PlayAreaWidth); if (v.Length > 1) { float.TryParse(v[1], out appearance.PlayAreaHeight); } break;
+          case "TABLE_LIT": appearance.TableLit = value == "1"; break;
+        }
+      }
+      file.F();
+      CurrentAppearance.CopyFrom(appearance);
+      return true;
+    }
+
+    private static ColourRGB ParseColour(string[] v)
+    {
+      float r = 0f, g = 0f, b = 0f;
+      if (v.Length >= 3)
+      {
+        float.TryParse(v[0], out r);
+        float.TryParse(v[1], out g);
+        float.TryParse(v[2], out b);
+      }
+      return new ColourRGB(r, g, b);
     }
 
     /// <summary>
@@ -1064,6 +1144,14 @@ namespace App.Core {
       }
       Log2.LogNoteM(null);
     }
+
+    public bool A(sbyte quality) => SetTextureQuality(quality);
+    public bool B() => LoadSelectedBoard();
+    public bool a() => LoadTableTexture();
+    public bool G() => LoadBoardTexture();
+
+    public void A(short index) => SetSelectedIndex(index);
+    public void a(short index) => SetDesktopIndex(index);
 
     public bool SetTextureQuality(sbyte quality)
     {

@@ -198,28 +198,28 @@ namespace App.Core {
 		public class ProfileData {
 
 			[ProtoMember(2)]
-			public string Name;
+			public string Nickname;
 
 			[ProtoMember(3)]
-			public string Title;
+			public string AvatarUrl;
 
 			[ProtoMember(4)]
-			public string Label;
+			public string RankIndex;
 
 			[ProtoMember(5)]
-			public string Description;
+			public string Bio;
 
 			[ProtoMember(6)]
-			public string Note;
+			public string AuthType;
 
 			[ProtoMember(7)]
-			public sbyte Level;
+			public sbyte Tier;
 
 			[ProtoMember(13)]
-			public string Alias;
+			public string PasswordHash;
 
 			[ProtoMember(14)]
-			public string Locale;
+			public string CountryCode;
 
 		}
 
@@ -740,7 +740,7 @@ namespace App.Core {
 		public class RankingList {
 
 			[ProtoMember(1)]
-			public Game.NetworkMessages.MatchInfo[] Entries;
+			public Game.NetworkMessages.MatchInfo[] Rankings;
 
 			[ProtoMember(2)]
 			public string Error;
@@ -751,11 +751,11 @@ namespace App.Core {
 				if (StringUtil.a(Error)) {
 					return summary;
 				}
-				if (ArrayUtil.A<Game.NetworkMessages.MatchInfo>(Entries, false)) {
+				if (ArrayUtil.A<Game.NetworkMessages.MatchInfo>(Rankings, false)) {
 					return summary;
 				}
 				summary += ": ";
-				foreach (Game.NetworkMessages.MatchInfo entry in Entries) {
+				foreach (Game.NetworkMessages.MatchInfo entry in Rankings) {
 					summary += string.Format("[ {0} ], ", entry);
 				}
 				summary = summary.Substring(0, summary.Length - 2);
@@ -766,16 +766,16 @@ namespace App.Core {
 				if (StringUtil.a(Error)) {
 					return "Error: " + Error;
 				}
-				if (Entries == null) {
+				if (Rankings == null) {
 					return "(not set)";
 				}
-				if (ArrayUtil.A<Game.NetworkMessages.MatchInfo>(Entries, false)) {
+				if (ArrayUtil.A<Game.NetworkMessages.MatchInfo>(Rankings, false)) {
 					return "No rankings";
 				}
-				if (Entries.Length == 1) {
+				if (Rankings.Length == 1) {
 					return "1 ranking";
 				}
-				return string.Format("{0} rankings", Entries.Length);
+				return string.Format("{0} rankings", Rankings.Length);
 			}
 
 			public RankingList() {

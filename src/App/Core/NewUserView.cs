@@ -11,6 +11,11 @@ namespace App.Core
 	{
 		private readonly UserScreenHost userScreens;
 
+		/// <summary>
+		/// The line that shows the load progress while a player loads from this screen.
+		/// </summary>
+		public Button CFU => NameLabel;
+
 		public NewUserView(WindowManager windows, ScreenHost host, UserScreenHost userScreens) : base(windows, host)
 		{
 			this.userScreens = userScreens;

@@ -12,21 +12,71 @@ namespace App.Core
 	/// </summary>
 	public class UserListView : Control
 	{
+		private const int MaxShown = 10;
+
 		private readonly UserScreenHost userScreens;
 		private readonly List<string> users = new List<string>();
+		private readonly List<Button> userButtons = new List<Button>();
+		private Button backButton;
+
+		/// <summary>
+		/// The status line (title, and the load progress while a player loads from here).
+		/// </summary>
+		public Button CFo;
 
 		public UserListView(WindowManager windows, ScreenHost host, UserScreenHost userScreens) : base(windows, host)
 		{
 			this.userScreens = userScreens;
 		}
 
+		/// <summary>
+		/// One window: the status line, a button per player (the first MaxShown) and Back.
+		/// </summary>
 		public override bool OnHostReady(WindowManager host)
 		{
-			return host != null;
+			if (host == null)
+			{
+				return false;
+			}
+			window = host;
+			Refresh();
+			WindowWorkspace collection = host.N()?.AddCollection("UserList");
+			if (collection == null)
+			{
+				return false;
+			}
+			int shown = System.Math.Min(users.Count, MaxShown);
+			Window.WindowOptions options = new Window.WindowOptions
+			{
+				BWn = Window.WindowAnchor2.Standard,
+				BWQ = Window.WindowAnchor.Centre,
+				BWP = 300f,
+				BWp = 60f + shown * 26f + 30f,
+				BWs = "MWIN_TEXBUT_NONE",
+				BWT = "MWIN_TEXBUT_NONE",
+				BWt = "MWIN_FONT_DEFAULT"
+			};
+			Window list = collection.AddWindow("Users", in options);
+			if (list == null)
+			{
+				return false;
+			}
+			userButtons.Clear();
+			CFo = list.GetBuilder().AddButton("Title", Button.ButtonKind.Word, "MWIN_TEXBUT_NONE", "Load Player", 10f, 10f, 280f, 30f);
+			for (int i = 0; i < shown; i++)
+			{
+				userButtons.Add(list.GetBuilder().AddButton("User" + i, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", users[i], 20f, 50f + i * 26f, 260f, 24f));
+			}
+			backButton = list.GetBuilder().AddButton("Back", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Back", 100f, 56f + shown * 26f, 100f, 24f);
+			list.SetOwner(this);
+			return true;
 		}
 
 		public override void OnLoad()
 		{
+			userButtons.Clear();
+			backButton = null;
+			CFo = null;
 		}
 
 		public override void OnData(object data)
@@ -42,9 +92,27 @@ namespace App.Core
 		{
 		}
 
+		/// <summary>
+		/// A player's button goes back to the player screen and loads that player there; Back
+		/// only goes back.
+		/// </summary>
 		public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot)
 		{
-			return false;
+			if (button == null)
+			{
+				return false;
+			}
+			int index = userButtons.IndexOf(button);
+			if (index < 0 && button != backButton)
+			{
+				return false;
+			}
+			screen?.Back();
+			if (index >= 0 && index < users.Count)
+			{
+				userScreens?.GetUserSelectScreen()?.SetPendingUser(users[index]);
+			}
+			return true;
 		}
 
 		public string GetUsersFolder()

@@ -31,6 +31,8 @@ namespace App.Core
 
 		public T GetValue() { return _value; }
 		public void SetValue(T value) { _value = value; }
+		public T A() { return GetValue(); }
+		public void A(T value) { SetValue(value); }
 		
 		public override string ToString()
 		{

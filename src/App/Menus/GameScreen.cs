@@ -258,7 +258,7 @@ namespace App.Menus {
 		public HeartsRulesMenu GetRulesPanel() => this.Back();
 		public new PreMpGameController j() => this.IsOpen();
 		public PreMpGameController GetTable() => this.IsOpen();
-		public global::Screens.GameMenu GetOptionsMenu() => this.RequestLayout();
+		public PreMpGameController GetOptionsMenu() => this.IsOpen();
 		public InGameMenu GetGameScreen() => this.C();
 		public InGameMenu GetCornerButtons() => this.C();
 		public ActionIds GetLayout() => this.GetActionIds();

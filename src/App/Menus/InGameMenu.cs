@@ -291,7 +291,7 @@ namespace App.Menus
                 Engine.ColourRGBA? psiLogoColour = null;
                 if (DeviceDetector.IsHybridPhoneOrTablet() == true && this.heartsGame.GetStateMachine().I().C() < 1f)
                 {
-                    psiLogoColour = Engine.ColourRGBA.B(this.heartsGame.GetStateMachine().I().C());
+                    psiLogoColour = Engine.ColourRGBA.a(this.heartsGame.GetStateMachine().I().C());
                 }
                 game.SetBackdropButton(this.heartsGame.GetHeartsGame().aB(), new Engine.TexCoords(0f, 0.375f, 1f, 0.5f), new Texture.ckb(5f, 0f, 0.015f, 0f, true), psiLogoColour, true, new Engine.Margin(0f, margin));
             }

@@ -25,6 +25,8 @@ namespace App.Menus
         )
         { }
 
+        public void Abort() => this.Disconnect();
+
         public class ResponseStatus
         {
             public string   Info = null;

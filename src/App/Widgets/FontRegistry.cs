@@ -13,7 +13,7 @@ namespace App.Widgets
       /// Holds one standard font kept apart from a numbered list of named fonts. Index -1 always
       /// means the standard font, and list positions are the font numbers callers keep.
       /// </summary>
-      public class FontRegistry
+      public partial class FontRegistry
       {
             // Class to contain the information for an individual font
             internal class FontEntry

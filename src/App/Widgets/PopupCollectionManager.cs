@@ -236,6 +236,9 @@ namespace App.Widgets
         {
             ReleaseActive();
         }
+        public bool Close(string name) { return RemoveCollectionByName(name); }
+        public void Refresh() { Update(); }
+        public void SetTransition(float? amount) { SetFadeAmount(amount); }
         /// <summary>
         /// Active collections tick and inactive ones only update their windows. Returns true if any
         /// active tick returned true; every collection is still processed.

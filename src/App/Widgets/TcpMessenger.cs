@@ -180,7 +180,7 @@ namespace App.Widgets
         /// Decodes the specified Protocol Buffers payload into the requested type (unless it's an error), which the caller is responsible for validating.
         /// Caller should always validate the code first!
         /// </summary>
-        public static T AttemptDecode<T>(MessageServer.Response response) where T : class, new()
+        public static T UnpackMessage<T>(MessageServer.Response response) where T : class, new()
         {
             if (response == null)
             {

@@ -296,6 +296,11 @@ namespace App.Widgets
 			return Upload();
 		}
 
+		public bool A(float x, float y, float w, float h, in ColourRGB fill)
+		{
+			return A(x, y, w, h, new ColourRGBA(in fill, 1f));
+		}
+
 		/// <summary>
 		/// Copies the source's rectangle (sw or sh below 0: the whole) into this texture's
 		/// rectangle (dw or dh below 0: to the edge), scaled, and uploads; blend lays it over.

@@ -821,15 +821,19 @@ namespace App.Widgets
 		}
 		public Control GetAction (bool report) { return this.e (report); }
 
+		//	Handler of the back (F) button and of Escape.
 		public void A (Button.ContextHandler handler)
 		{
 			this.closeHandler = handler;
+			this.backButton?.SetListSource (new Button.ListSource2 (() => this.closeHandler?.Invoke (this)));
 		}
 		public void HelpAction (Button.ContextHandler handler) { this.A (handler); }
 		public void SetContextHandler (Button.ContextHandler handler) { this.A (handler); }
+		//	Handler of the second (H) button.
 		public void a (Button.ContextHandler handler)
 		{
 			this.exitHandler = handler;
+			this.secondButton?.SetListSource (new Button.ListSource2 (() => this.exitHandler?.Invoke (this)));
 		}
 		public void ExitCancelAction (Button.ContextHandler handler) { this.a (handler); }
 
@@ -1169,10 +1173,6 @@ namespace App.Widgets
 			this.isClosed = true;
 			this.isFocused = false;
 			this.ReleaseGraphics ();
-			if (this.exitHandler != null)
-			{
-				this.exitHandler (this);
-			}
 		}
 
 

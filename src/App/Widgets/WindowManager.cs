@@ -783,7 +783,7 @@ namespace App.Widgets
 		public PopupCollectionManager GetPopupManager () { return this.desktop; }
 		public PopupCollectionManager GetPopupCollections () { return this.desktop; }
 		public PopupCollectionManager GetStdDesktop () { return this.desktop; }
-		public List <WindowWorkspace> GetWorkspaces () { return this.desktop.collections; }
+		public PopupCollectionManager GetWorkspaces () { return this.desktop; }
 
 		public Window FindWindow (
 			string collection,
@@ -904,6 +904,14 @@ namespace App.Widgets
 			this.Clock.Now += delta;
 			this.desktop.Update ();
 			bool handled = this.desktop.ProcessCollections ();
+			//	A dialog that faded itself out (timed notice) is closed.
+			foreach (DialogControl dialog in this.dialogs.ToArray ())
+			{
+				if (dialog.Window.IsVisible () == false)
+				{
+					this.CloseDialog (dialog, DialogResult.None);
+				}
+			}
 			this.screenHost?.HandleEvent (InputEvent.Tick);
 			return handled;
 		}
@@ -1445,7 +1453,6 @@ namespace App.Widgets
 			}
 			window.A (dialog);
 			window.A (new Button.ContextHandler (closed => this.CloseDialog (dialog, dialog.EscapeResult)));
-			window.a (new Button.ContextHandler (closed => this.CloseDialog (dialog, DialogResult.None)));
 			dialog.Workspace = workspace;
 			dialog.Window = window;
 			this.dialogs.Add (dialog);
