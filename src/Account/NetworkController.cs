@@ -94,6 +94,8 @@ namespace Account
         {
             return this.windows;
         }
+        public DisplayProfile GetDisplay() => this.display;
+        public bool H() => this.ThreadExists();
         private readonly DateTime?[] timers = new DateTime?[3];
         private readonly object sync = new object();
         public NetworkController(DisplayProfile display, LaunchManager modules, ActionIds actionIds, AvatarTextures resources, string gameName, float gameVersion, string logName, MultiplayerSession2 session, TextRenderer textRenderer, WindowManager windows, NetworkOptionsController networkOptions, MultiplayerSession2.OptionsProvider optionsProvider, MultiplayerSession2.PreGameProvider preGameProvider, MultiplayerSession2.StateChangeHandler stateChangeHandler, MultiplayerSession2.TextCallback versionTooOldCallback, MultiplayerSession2.ReadyCheck readyCheck, MultiplayerSession2.LeaveHandler leaveHandler, MultiplayerSession2.ReleaseCallback releaseCallback, ScreenId homeScreen, ScreenId lobbyScreen, ChatSession.ChatTextLoader chatTextLoader, MultiplayerSession2.ActionCallback actionCallback, MultiplayerSession2.CanStartCheck canStartCheck, Logger2.LogSink logSink)
@@ -427,7 +429,7 @@ namespace Account
                         if (this.ChatIndex >= this.ChatTexts.Count)
                         {
                             this.ChatIndex = 0;
-                            if (DebugSettings.IsActive())
+                            if (DebugSettings.Pass())
                             {
                                 this.ChatTexts.Clear();
                                 button.SetCaption(string.Empty);
@@ -463,6 +465,31 @@ namespace Account
             }
 
             return this.readyCheck();
+        }
+
+        /// <summary>
+        /// A login waits while a logout is pending, and needs options with a usable port.
+        /// </summary>
+        private bool CanLogin()
+        {
+            if (this.logoutRequested)
+            {
+                return false;
+            }
+
+            var options = this.GetOptions(true);
+            if (options == null)
+            {
+                return false;
+            }
+
+            if (options.PortNum <= MultiplayerSession.MinPortNumber)
+            {
+                this.log.LogError("Bad port num: " + options.PortNum.ToString());
+                return false;
+            }
+
+            return true;
         }
 
         public void InvokeShutdown()
@@ -645,7 +672,7 @@ namespace Account
             }
 
             var offsetScales = new[] { 1f, 1f, 1f, 1f, 1f };
-            state.screenOffset = menu.GetOffset() * offsetScales[(int) this.display.GetLayout(DisplayProfile.Layout.Unset)];
+            state.screenOffset = new Microsoft.Xna.Framework.Vector2(menu.GetOffset() * offsetScales[(int) this.display.GetLayout(DisplayProfile.Layout.Unset)]);
             Microsoft.Xna.Framework.Vector2 styleOffset;
             ColourRGBA styleColour;
             if (menu.TryGetStyle("Main", "Buttons", out styleOffset, out styleColour))
@@ -966,7 +993,7 @@ namespace Account
                 }
                 else if (!((IWorker) this.thread).IsRunning())
                 {
-                    if (this.thread.GetState() != App.Menus.LoginSession.LoginState.Idle)
+                    if (this.thread.GetState() != App.Menus.LoginSession.LoginState.LoggedOut)
                     {
                         this.thread.Logout(new NetworkMessages.DisconnectInfo2(NetworkMessages.DisconnectArea.ThreadShutdown));
                     }
@@ -1599,7 +1626,7 @@ namespace Account
                 return;
             }
 
-            this.stateChangeHandler?.Invoke(true, false);
+            this.stateChangeHandler?.Invoke(true);
             this.UpdateLobbyFlags();
         }
 
@@ -1619,7 +1646,7 @@ namespace Account
             }
 
             this.ClearMatch();
-            this.stateChangeHandler?.Invoke(false, true);
+            this.stateChangeHandler?.Invoke(false);
             this.UpdateLobbyFlags();
         }
 

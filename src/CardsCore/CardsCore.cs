@@ -822,6 +822,24 @@ namespace CardsCore {
             return true;
         }
         //---------------------------------------------------------------------
+        private bool ReadSByteSetting( string text, string str, ref short v ) {
+            sbyte value = 0;
+            if( !ReadSByteSetting( text, str, ref value ) ) {
+                return false;
+            }
+            v = value;
+            return true;
+        }
+        //---------------------------------------------------------------------
+        private bool ReadBoolSetting( string text, string str, ref sbyte v ) {
+            bool value = v != 0;
+            if( !ReadBoolSetting( text, str, ref value ) ) {
+                return false;
+            }
+            v = (sbyte)( value ? 1 : 0 );
+            return true;
+        }
+        //---------------------------------------------------------------------
         private bool ReadBoolSetting( string text, string str, ref bool v ) {
             if( StringUtil.IsNullOrEmpty( text ) ) {
                 return false;

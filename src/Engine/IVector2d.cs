@@ -47,6 +47,11 @@ namespace Engine
             X = x; Y = y;
         }
 
+        public void Set(int x, int y)
+        {
+            SetValues(x, y);
+        }
+
         public void SetToZero()
         {
             X = 0; Y = 0;

@@ -980,6 +980,9 @@ namespace Utilities
 			return new Engine.Dimension (d.CenterX - w1 / 2, d.CenterY - h1 / 2, w1, h1);
 		}
 
+		public static Engine.Dimension ScaleBy (in this Engine.Dimension d, float wh) => ScaleUniformAroundCenter (in d, wh);
+		public static Engine.Dimension G (in this Engine.Dimension d, float wh) => ScaleUniformAroundCenter (in d, wh);
+
 		public static Engine.Dimension ScaleUniformAroundCenter (in this Engine.Dimension d, float wh)
 		{
 			float w1 = d.W * wh;

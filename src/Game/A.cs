@@ -170,6 +170,8 @@ namespace Game
             CurrentGame = null;
         }
 
+        public void Leave() => EndGame();
+
         public bool IsGameActive()
         {
             return CurrentGame != null ? true : false;

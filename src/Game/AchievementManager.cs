@@ -175,6 +175,7 @@ namespace Game
 		}
 
 		public bool b() => FinishAwards();
+		public void e() => ApplySettings();
 		
 		/// <summary>
 		/// Loads the user's awards file in the background.

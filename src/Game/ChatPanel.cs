@@ -291,6 +291,20 @@ namespace Game
             if (p) this.ClearLines();
         }
 
+        public void A(bool p, System.Nullable<int> q) => this.SetModeDirect(p, q);
+
+        public void a(bool p, System.Nullable<int> q) => this.SetModeSecondary(p, q);
+
+        public void A(bool p) => this.SetModeStandard(p);
+
+        public void A(System.Nullable<float> p) => this.SetTopOffset(p);
+
+        public void A(App.Menus.ChatSource p, App.Widgets.Button q, App.Widgets.Button r, App.Widgets.Button s, bool t) => this.Attach(p, q, r, s, t);
+
+        public void e() => this.Detach();
+
+        public void Enable(bool p) => this.SetInputPermissions(p, p);
+
         public void SetRotateSlots(bool p = true)
         {
             this.rotateSlots = p;

@@ -1109,6 +1109,20 @@ namespace Game
             return localLeftState > 0;
         }
 
+        public bool IsOver() => gameEndedState != 0;
+
+        public bool IsLeaving() => Y();
+
+        /// <summary>
+        /// Opens the chat settings from the in-game menu.
+        /// </summary>
+        public void a(Button button) => game?.GetNetworkController()?.OpenBlockList(button);
+
+        /// <summary>
+        /// Opens the blocked players from the in-game menu.
+        /// </summary>
+        public void B(Button button) => game?.GetNetworkController()?.OpenBlockedPlayers(button);
+
         public bool aO()
         {
             return endGameRequested;

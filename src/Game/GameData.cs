@@ -326,6 +326,8 @@ namespace Game
 		{
 			[ProtoMember(1)] public GameData.BoardState Board ;
 			[ProtoMember(2)] public GameData.PlayerRecord Players ;
+			public GameData.BoardState bNg { get => Board ; set => Board = value ; }
+			public GameData.PlayerRecord bNH { get => Players ; set => Players = value ; }
 
 			/// <summary>
 			/// The objects are created before ResetAll because ResetAll passes their fields by ref.

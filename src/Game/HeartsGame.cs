@@ -428,7 +428,7 @@ namespace Game
 			gameMode = GameMode.Unset;
 			cardSpeed = 100f;
 
-			cards.A(new Cards.CardEntry(OnTimerElapsed));
+			cards.A(new Cards.CardFlagAction(OnTimerElapsed));
 			gameScreen.IsOpen().RefreshHearts();
 		}
 
@@ -465,7 +465,7 @@ namespace Game
 		internal void ResetCards()
 		{
 			GetGameView().A(true);
-			cards.A(new Cards.CardFlagAction(HandleDlcAction));
+			cards.A(new Cards.CardEntry(HandleDlcAction));
 			heartsLayout.ApplyLayout(DisplayProfile.Layout.Unset);
 			SetMode(GameMode.Unset);
 		}

@@ -508,6 +508,10 @@ namespace Game
             ScheduleRemoval();
         }
 
+        public void H() => this.RemoveSession();
+        public bool A(NetworkMessages.GameType gType, string roomId, bool flg_enterLobby) => this.StartGame(gType, roomId, flg_enterLobby);
+        public void A(bool flg_mute) => this.SetSessionActive(flg_mute);
+
         public void SetSessionActive(bool flg_mute)
         {
             if(_mp != null)

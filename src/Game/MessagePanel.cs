@@ -156,100 +156,100 @@ public class MessagePanel
     MultiplayerSession.PendingUiUpdates cf = session.GetJoinClientState();
     if (cf == null)
       return;
-    if (cf.HasPending)
+    if (cf.Changed)
       {
-      if (cf.Reinit)
+      if (cf.ResetAll)
         {
-        cf.Reinit = false;
-        if (!cf.Relayout)
+        cf.ResetAll = false;
+        if (!cf.SetupChanged)
           _InitVars();
         i = true;
         }
-      if (cf.Relayout)
+      if (cf.SetupChanged)
         {
-        cf.Relayout = false;
+        cf.SetupChanged = false;
         UpdateLayout();
         }
-      if (cf.CancelMessage)
+      if (cf.UserDirty)
         {
-        cf.CancelMessage = false;
+        cf.UserDirty = false;
         _CancelMessage();
         }
       if (cf.StatusChanged)
         {
         cf.StatusChanged = false;
-        network.GetMatchSession()?.SetStatus(false, cf.Status);
+        network.GetMatchSession()?.SetStatus(false, cf.StatusText);
         }
-      if (cf.RefreshNeeded)
+      if (cf.RefreshRequested)
         {
-        cf.RefreshNeeded = false;
+        cf.RefreshRequested = false;
         network.GetMatchSession()?.Refresh();
         }
-      if (cf.DetailsChanged)
+      if (cf.GameChanged)
         {
-        cf.DetailsChanged = false;
-        network.GetMatchSession()?.SetDetails(cf.DetailFirst, cf.DetailSecond);
+        cf.GameChanged = false;
+        network.GetMatchSession()?.SetDetails(session.GetLobbyStateInfo()?.CurrentGame);
         }
-      if (cf.UpdateNeeded)
+      if (cf.GamesChanged)
         {
-        cf.UpdateNeeded = false;
+        cf.GamesChanged = false;
         Boolean lr = false;
         network.GetMatchSession()?.Poll(out lr);
         if (lr)
           {
-          cf.RedrawNeeded = false;
+          cf.PlayersDirty = false;
           network.GetMatchSession()?.Redraw();
           }
         i = true;
         }
-      if (cf.RedrawNeeded)
+      if (cf.PlayersDirty)
         {
-        cf.RedrawNeeded = false;
+        cf.PlayersDirty = false;
         network.GetMatchSession()?.Redraw();
         }
-      if (cf.HideNeeded)
+      if (cf.GameDirty)
         {
-        cf.HideNeeded = false;
+        cf.GameDirty = false;
         network.GetMatchSession()?.Hide();
         }
-      if (cf.PollNeeded)
+      if (cf.LobbyDirty)
         {
-        cf.PollNeeded = false;
+        cf.LobbyDirty = false;
         Boolean lr = false;
         network.GetMatchSession()?.Poll(out lr);
         }
-      if (cf.ShowingChanged)
+      if (cf.ConnectionChanged)
         {
-        cf.ShowingChanged = false;
-        this.SetShowing(cf.ShowingValue, cf.ShowingImmediate);
+        cf.ConnectionChanged = false;
+        this.SetShowing(cf.ConnectionState, cf.ConnectionShowDialog);
         }
-      if (cf.LocalMessages?.Count > 0)
+      if (cf.ChatEntries?.Count > 0)
         {
-        for (Int32 i2 = cf.LocalMessages.Count - 1; i2 >= 0; --i2)
+        for (Int32 i2 = cf.ChatEntries.Count - 1; i2 >= 0; --i2)
           {
-          MultiplayerSession.ChatEntry m = cf.LocalMessages[i2];
-          this._AddLocalMessage(m.Label, m.Icon, m.Detail, m.Device, m.Highlight);
+          MultiplayerSession.ChatEntry m = cf.ChatEntries[i2];
+          this._AddLocalMessage(m.Name, m.Text, m.Extra, m.Device, m.IsLocal);
           }
-        cf.LocalMessages.Clear();
+        cf.ChatEntries.Clear();
         }
       if (cf.MessageChanged)
         {
         cf.MessageChanged = false;
-        this.ShowMessageLines(cf.MessageLines[0], cf.MessageLines[1]);
+        this.ShowMessageLines(cf.Message[0], cf.Message[1]);
         }
-      if (cf.PopupPending)
-        if (this.ShowPopup(cf.PopupTexts[0], cf.PopupTexts[1], cf.PopupAlternate))
-          cf.PopupPending = false;
-      if (cf.ResetInput)
+      if (cf.InfoChanged)
+        if (this.ShowPopup(cf.InfoMessage[0], cf.InfoMessage[1], cf.InfoIsLocked))
+          cf.InfoChanged = false;
+      if (cf.DataReset)
         {
-        cf.ResetInput = false;
+        cf.DataReset = false;
         _ResetVars();
         i = true;
         }
-      cf.HasPending = false;
-      if (cf.CloseNeeded)
+      cf.Changed = false;
+      if (cf.Finished)
         {
-        cf.CloseNeeded = false;
+        cf.Finished = false;
         Close();
         i = true;
         return;
@@ -684,7 +684,7 @@ public class MessagePanel
     if (direction <= 0)
       {
       if (messages.Count > 0 || messageShowing ||
-          (session?.GetLobbyState()?.JoinRequest ?? MultiplayerSession.JoinRequestKind.None) > MultiplayerSession.JoinRequestKind.None ||
+          (session?.GetLobbyState()?.Kind ?? MultiplayerSession.JoinRequestKind.None) > MultiplayerSession.JoinRequestKind.None ||
           optionsOpen || (rvl.isReady && _IsOverPanel()))
         {
         SetShowing(true, false);
@@ -743,6 +743,9 @@ public class MessagePanel
 #endregion
 #region fixup
 
+  public void A(ColourRGB? i) => SetTint(i);
+  public void A(Single i) => SetMaxHeight(i);
+
   public void SetTint(ColourRGB? i)
     {
     tint = i;
@@ -771,7 +774,7 @@ public class MessagePanel
     if (messageShowing || optionsOpen)
       return true;
     if (session != null &&
-        session.GetLobbyState().JoinRequest > MultiplayerSession.JoinRequestKind.None &&
+        session.GetLobbyState().Kind > MultiplayerSession.JoinRequestKind.None &&
         session.GetUserState() == MultiplayerSession.UserState.JoinPending)
       return true;
     if (visible && level > 0f)
@@ -879,7 +882,7 @@ public class MessagePanel
       if (!optionsOpen && !messageShowing && messages.Count > 0)
         _PassTexts(1);
       }
-    if (!messageShowing && session.GetLobbyState().JoinRequest > MultiplayerSession.JoinRequestKind.None)
+    if (!messageShowing && session.GetLobbyState().Kind > MultiplayerSession.JoinRequestKind.None)
       {
       Boolean writechall = session.GetUserState() == MultiplayerSession.UserState.JoinPending;
       if (writechall)
@@ -896,9 +899,9 @@ public class MessagePanel
           rv.textPainter.BeginDrawingWithHost(1, true);
           Single row_y = rvl.popupTextY;
           rv.textPainter.DrawTextCentred(rvl.popupTextX, row_y,
-              new LocalizedText(session.GetLobbyState().RequesterName), false);
+              new LocalizedText(session.GetLobbyState().Name), false);
           row_y += rvl.lineHeight;
-          if (PeerHelper.HasPeer(session.GetLobbyState().RequesterPeer))
+          if (PeerHelper.HasPeer(session.GetLobbyState().Peer))
             rv.textPainter.DrawTextCentred(rvl.popupTextX, row_y,
               new LocalizedText("wants to join your game."), false);
           else
@@ -928,11 +931,11 @@ public class MessagePanel
         Dimension da = new Dimension(rvl.popupBounds.X + rvl.popupBounds.W
           - w3 - x1, dg.Y, w3, w1);
         dg.CenterY = da.CenterY;
-        PlatformIcons.DrawIcon(session.GetLobbyState().RequesterDevice, in dg,
+        PlatformIcons.DrawIcon(session.GetLobbyState().Device, in dg,
           1f, _ComputeColourAlpha());
         if (launcher != null)
           launcher.Overlay?.DrawFlag(
-              CountryFlagDisplay.CodeToIndex(session.GetLobbyState().RequesterCountry, true), in da,
+              CountryFlagDisplay.CodeToIndex(session.GetLobbyState().CountryCode, true), in da,
               null, _ComputeColourAlpha());
         }
       optionsOpen = false;
@@ -964,7 +967,7 @@ public class MessagePanel
       optionsOpen = false;
       }
 
-    if (optionsOpen && !messageShowing && session.GetLobbyState().JoinRequest == MultiplayerSession.JoinRequestKind.None
+    if (optionsOpen && !messageShowing && session.GetLobbyState().Kind == MultiplayerSession.JoinRequestKind.None
         && rv.textPainter != null)
       {
       for (Int32 i = 0; i < OptionCount; i++)
@@ -1063,8 +1066,8 @@ public class MessagePanel
         Button.GetPressScale(d.H));
       grcb.DrawTexture(Renderer.StandardTexture.PushButton,
           over ?
-            Renderer.State.Over
-            : Renderer.State.Down,
+            Renderer.State.High
+            : Renderer.State.Pressed,
           d2,
           c3);
       }
@@ -1145,7 +1148,7 @@ public class MessagePanel
     {
     if (session == null)
       return false;
-    if (session.GetUserState() == MultiplayerSession.UserState.None)
+    if (session.GetUserState() == MultiplayerSession.UserState.LoggedOutState)
       return false;
     if (!layout.isReady)
       return false;
@@ -1183,7 +1186,7 @@ public class MessagePanel
     for (Int32 i = 0; i < OptionCount; ++i)
       optionPressed[i] = false;
     PanelLayout rvl = layout;
-    if (session.GetLobbyState().JoinRequest > MultiplayerSession.JoinRequestKind.None
+    if (session.GetLobbyState().Kind > MultiplayerSession.JoinRequestKind.None
         && session.GetUserState() == MultiplayerSession.UserState.JoinPending)
       {
       Single x = pointer.X;
@@ -1451,7 +1454,7 @@ public class MessagePanel
       return false;
     if (state.window?.GetRenderer() == null)
       return false;
-    if (!messageShowing && session.GetLobbyState().JoinRequest > MultiplayerSession.JoinRequestKind.None
+    if (!messageShowing && session.GetLobbyState().Kind > MultiplayerSession.JoinRequestKind.None
         && session.GetUserState() == MultiplayerSession.UserState.JoinPending)
       return true;
     return false;

@@ -446,7 +446,7 @@ namespace Game
             }
         }
 
-        public void SetLookingForGame(bool looking) {
+        public void SetStatusScreenOpen(bool looking) {
             if (!this.IsLoggedIn() || this.UserInfo == null || !this.sessionId.IsValid(false) || this.UserInfo.UserId == 0) {
                 return;
             }
@@ -5151,7 +5151,7 @@ namespace Game
         /// STUN lookup runs once per session in the background. Poll until done is true, and
         /// GetStunAddress gives null until then.
         /// </summary>
-        public bool UpdateStunAddress(ushort localPort, out bool done) {
+        public bool RequestStunAddress(ushort localPort, out bool done) {
             done = true;
 
             if (this.stunDone) {

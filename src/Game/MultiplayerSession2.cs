@@ -219,6 +219,7 @@ namespace Game
         public ClientSession GetSession() => this.GetPreGame();
         public ClientSession H() => this.GetPreGame();
         public ChatPanel GetPreGameState() => this.preGame?.i();
+        public ChatPanel h() => this.networkController?.GetChatWindow();
 
         public bool IsInGameOrWaiting() => this.networkController != null && this.networkController.CanSendChat() || this.GetPreGameState()?.IsTypingOrRecent(true) == true;
         public ClientSession.ConnectionBridge GetPreGameInfo() => this.preGame?.h();
@@ -1420,7 +1421,7 @@ namespace Game
         }
 
         public delegate MultiplayerSounds PreGameProvider();
-        public delegate void StateChangeHandler(bool first, bool second);
+        public delegate void StateChangeHandler(bool active);
         public delegate bool ReadyCheck();
 
         public delegate void ResultHandler(bool success);

@@ -121,6 +121,8 @@ namespace Game
          public string FirstName, LastName, CountryCode;
          public char Code;
          public sbyte Rank, Tier, Weight;
+         public string Name => FirstName;
+         public string Country => CountryCode;
 
          public PlayerInfo(char code, string firstName, string lastName, string countryCode, sbyte rank, sbyte tier, sbyte weight)
          {

@@ -260,7 +260,9 @@ namespace Game
             CardPlayed = Message11,
             ShootType = Message15,
             ResendPassCards = Message18,
-            RequestInfo = Message19
+            RequestInfo = Message19,
+            SetPlayerType = Message19,
+            SaveReplay = Message24
         }
     }
 }

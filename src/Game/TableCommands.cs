@@ -123,6 +123,9 @@ namespace Game
 			App.Widgets.MacSystemServices.ExitWithCallback(displayProfile, 0, null);
 		}
 
+		public void A(bool changeBackdrop = true, bool restoreBackdrop = true) => ProgressGame(changeBackdrop, restoreBackdrop);
+		public void Show(bool changeBackdrop = true, bool restoreBackdrop = true) => ProgressGame(changeBackdrop, restoreBackdrop);
+
 		/// <summary>
 		/// Moves the game on to the table.
 		/// </summary>

@@ -22,6 +22,12 @@ namespace Screens
         private short[] PagePlayerIcon;
         private sbyte pageGResetS;
 
+        public App.Menus.PushButton bjg => this.FrameBackground;
+        public App.Widgets.Button bjh => this.PlayerCountText;
+        public App.Widgets.Button bji => this.Player2Picture;
+        public App.Widgets.Button bjK => this.Player3Picture;
+        public App.Widgets.Button bjl => this.Player4Picture;
+
         public AiPlayersPage(global::Game.HeartsGame c, App.Widgets.ScreenHost i)
             : base(i)
         {

@@ -104,59 +104,59 @@ namespace Screens
             PartPanel.SetValueWithFlag<int>(selectedPart, button => selectedPart = button.GetSelection(), false);
 
             // Colour-affecting settings also call a refresh of the matching colour set before
-            // redrawing. Settings that only change shape just call SetAnchorSide.
+            // redrawing. Settings that only change shape just call ApplySettings.
             SkinColourPicker.A(AvatarData.SkinColours, character.settings.SkinIndex, index =>
             {
                 character.settings.SkinIndex = index;
                 character.RefreshBaseColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             });
             SkinAdjustSlider1.SetFloatRange(0f, 1f, 0f, 0f);
             SkinAdjustSlider1.SetValueWithHandler<float>(character.settings.EyeSize, slider =>
             {
                 character.settings.EyeSize = slider.GetFloat();
                 character.RefreshBaseColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             SkinAdjustSlider2.SetFloatRange(0f, 1f, 0f, 0f);
             SkinAdjustSlider2.SetValueWithHandler<float>(character.settings.NoseSize, slider =>
             {
                 character.settings.NoseSize = slider.GetFloat();
                 character.RefreshBaseColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             SkinLinesSelector.SetStringProvider(5, noneOrNumber);
             SkinLinesSelector.SetValueWithFlag<int>(character.settings.DetailStyle, button =>
             {
                 character.settings.DetailStyle = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             SkinLinesFadeSlider.SetFloatRange(0f, 1f, 0f, 0f);
             SkinLinesFadeSlider.SetValueWithHandler<float>(character.settings.DetailAmount, slider =>
             {
                 character.settings.DetailAmount = slider.GetFloat();
                 character.RefreshBaseColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             SkinFrecklesSelector.SetStringProvider(5, noneOrNumber);
             SkinFrecklesSelector.SetValueWithFlag<int>(character.settings.MarkStyle, button =>
             {
                 character.settings.MarkStyle = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             SkinFrecklesFadeSlider.SetFloatRange(0f, 1f, 0f, 0f);
             SkinFrecklesFadeSlider.SetValueWithHandler<float>(character.settings.MarkAmount, slider =>
             {
                 character.settings.MarkAmount = slider.GetFloat();
                 character.RefreshBaseColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             HeadWidthSlider.SetFloatRange(0f, 2f, 0f, 0f);
             HeadWidthSlider.SetValueWithHandler<float>(character.settings.Face, slider =>
             {
                 character.settings.Face = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             JawTypeSelector.SetStringProvider(5, noLabel);
             JawTypeSelector.SetTextFormat((index, area) =>
@@ -164,19 +164,19 @@ namespace Screens
             JawTypeSelector.SetValueWithFlag<int>(character.settings.EyebrowStyle, button =>
             {
                 character.settings.EyebrowStyle = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             JawSizeSlider.SetFloatRange(0f, 2f, 0f, 0f);
             JawSizeSlider.SetValueWithHandler<float>(character.settings.ChinSize, slider =>
             {
                 character.settings.ChinSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             ShouldersSizeSlider.SetFloatRange(0f, 2f, 0f, 0f);
             ShouldersSizeSlider.SetValueWithHandler<float>(character.settings.MouthSize, slider =>
             {
                 character.settings.MouthSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             const int rowsPerColumn = 5;
@@ -232,7 +232,7 @@ namespace Screens
                 }
 
                 character.settings.Expression = index;
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
                 if (slot != 0)
                 {
                     HairStyleOne.SelectIndex(-1);
@@ -293,7 +293,7 @@ namespace Screens
             HairDirectionSelector.SetValueWithFlag<bool>(character.settings.HasGlasses, button =>
             {
                 character.settings.HasGlasses = button.GetBool();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             Engine.ColourRGB[] colours = new Engine.ColourRGB[AvatarData.Backgrounds.Length];
@@ -316,21 +316,21 @@ namespace Screens
             {
                 character.settings.BackgroundCode = AvatarData.Backgrounds[index].bUb;
                 character.RefreshAccentColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             });
             HairColourAdjustSlider1.SetFloatRange(0f, 1f, 0f, 0f);
             HairColourAdjustSlider1.SetValueWithHandler<float>(character.settings.EarSize, slider =>
             {
                 character.settings.EarSize = slider.GetFloat();
                 character.RefreshAccentColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             HairColourAdjustSlider2.SetFloatRange(0f, 1f, 0f, 0f);
             HairColourAdjustSlider2.SetValueWithHandler<float>(character.settings.CheekSize, slider =>
             {
                 character.settings.CheekSize = slider.GetFloat();
                 character.RefreshAccentColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             EyeShapeSelector.SetStringProvider(5, noLabel);
@@ -339,24 +339,24 @@ namespace Screens
             EyeShapeSelector.SetValueWithFlag<int>(character.settings.TopStyle, button =>
             {
                 character.settings.TopStyle = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             EyeColourPicker.A(AvatarData.ShirtColours, character.settings.ShirtColourIndex, index =>
             {
                 character.settings.ShirtColourIndex = index;
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             });
             EyesHeightSlider.SetFloatRange(0f, 2f, 0f, 0f);
             EyesHeightSlider.SetValueWithHandler<float>(character.settings.ArmLength, slider =>
             {
                 character.settings.ArmLength = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             EyesWidthSlider.SetFloatRange(0f, 2f, 0f, 0f);
             EyesWidthSlider.SetValueWithHandler<float>(character.settings.LegLength, slider =>
             {
                 character.settings.LegLength = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             EyebrowSelector.SetStringProvider(8, noLabel);
             EyebrowSelector.SetTextFormat((index, area) =>
@@ -364,27 +364,27 @@ namespace Screens
             EyebrowSelector.SetValueWithFlag<int>(character.settings.EyeStyle, button =>
             {
                 character.settings.EyeStyle = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             EyebrowDarkenSlider.SetFloatRange(0f, 1f, 0f, 0f);
             EyebrowDarkenSlider.SetValueWithHandler<float>(character.settings.EyeOpenness, slider =>
             {
                 character.settings.EyeOpenness = slider.GetFloat();
                 character.RefreshAccentColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             EyebrowFadeSlider.SetFloatRange(0f, 1f, 0f, 0f);
             EyebrowFadeSlider.SetValueWithHandler<float>(character.settings.EyeTilt, slider =>
             {
                 character.settings.EyeTilt = slider.GetFloat();
                 character.RefreshAccentColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             EyebrowThicknessSlider.SetFloatRange(0f, 2f, 0f, 0f);
             EyebrowThicknessSlider.SetValueWithHandler<float>(character.settings.EyeSpacing, slider =>
             {
                 character.settings.EyeSpacing = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             EarsShapeSelector.SetStringProvider(3, noLabel);
@@ -393,19 +393,19 @@ namespace Screens
             EarsShapeSelector.SetValueWithFlag<int>(character.settings.BootStyle, button =>
             {
                 character.settings.BootStyle = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             EarsHeightSlider.SetFloatRange(0f, 2f, 0f, 0f);
             EarsHeightSlider.SetValueWithHandler<float>(character.settings.HandSize, slider =>
             {
                 character.settings.HandSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             EarsWidthSlider.SetFloatRange(0f, 2f, 0f, 0f);
             EarsWidthSlider.SetValueWithHandler<float>(character.settings.FootSize, slider =>
             {
                 character.settings.FootSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             NoseTypeSelector.SetStringProvider(6, noLabel);
@@ -414,50 +414,50 @@ namespace Screens
             NoseTypeSelector.SetValueWithFlag<int>(character.settings.HatStyle, button =>
             {
                 character.settings.HatStyle = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             NosePosSlider.SetFloatRange(0f, 2f, 0f, 0f);
             NosePosSlider.SetValueWithHandler<float>(character.settings.HatSize, slider =>
             {
                 character.settings.HatSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             NoseLengthSlider.SetFloatRange(0f, 2f, 0f, 0f);
             NoseLengthSlider.SetValueWithHandler<float>(character.settings.ShoeSize, slider =>
             {
                 character.settings.ShoeSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             NoseWidthSlider.SetFloatRange(0f, 2f, 0f, 0f);
             NoseWidthSlider.SetValueWithHandler<float>(character.settings.BeltSize, slider =>
             {
                 character.settings.BeltSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             MouthHeightSlider.SetFloatRange(0f, 2f, 0f, 0f);
             MouthHeightSlider.SetValueWithHandler<float>(character.settings.AccentSize, slider =>
             {
                 character.settings.AccentSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             MouthWidthSlider.SetFloatRange(0f, 2f, 0f, 0f);
             MouthWidthSlider.SetValueWithHandler<float>(character.settings.ScarfSize, slider =>
             {
                 character.settings.ScarfSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             TopLipHeightSlider.SetFloatRange(0f, 2f, 0f, 0f);
             TopLipHeightSlider.SetValueWithHandler<float>(character.settings.CollarSize, slider =>
             {
                 character.settings.CollarSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             BottomLipHeightSlider.SetFloatRange(0f, 2f, 0f, 0f);
             BottomLipHeightSlider.SetValueWithHandler<float>(character.settings.CuffSize, slider =>
             {
                 character.settings.CuffSize = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             BeardSelector.SetStringProvider(16, noLabel);
@@ -467,21 +467,21 @@ namespace Screens
             {
                 character.settings.ShirtStyle = button.GetSelection();
                 character.RefreshAccentColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             BeardAgeSlider.SetFloatRange(0f, 1f, 0f, 0f);
             BeardAgeSlider.SetValueWithHandler<float>(character.settings.LipWidth, slider =>
             {
                 character.settings.LipWidth = slider.GetFloat();
                 character.RefreshAccentColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             BeardAlphaSlider.SetFloatRange(0f, 1f, 0f, 0f);
             BeardAlphaSlider.SetValueWithHandler<float>(character.settings.LipHeight, slider =>
             {
                 character.settings.LipHeight = slider.GetFloat();
                 character.RefreshAccentColours();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             MoustacheSelector.SetStringProvider(13, noLabel);
             MoustacheSelector.SetTextFormat((index, area) =>
@@ -489,7 +489,7 @@ namespace Screens
             MoustacheSelector.SetValueWithFlag<int>(character.settings.ShirtPattern, button =>
             {
                 character.settings.ShirtPattern = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             GlassesShapeSelector.SetStringProvider(17, noLabel);
@@ -498,26 +498,26 @@ namespace Screens
             GlassesShapeSelector.SetValueWithFlag<int>(character.settings.PatternStyle, button =>
             {
                 character.settings.PatternStyle = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             GlassesColourPicker.A(AvatarData.PaletteColours, character.settings.PaletteIndex, index =>
             {
                 character.settings.PaletteIndex = index;
                 character.RefreshFillColour();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             });
             GlassesFadeSlider.SetFloatRange(0f, 1f, 0f, 0f);
             GlassesFadeSlider.SetValueWithHandler<float>(character.settings.StripeSize, slider =>
             {
                 character.settings.StripeSize = slider.GetFloat();
                 character.RefreshFillColour();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             GlassesHeightSlider.SetFloatRange(0f, 2f, 0f, 0f);
             GlassesHeightSlider.SetValueWithHandler<float>(character.settings.StripeWidth, slider =>
             {
                 character.settings.StripeWidth = slider.GetFloat();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
 
             ShirtSelector.SetStringProvider(26, noLabel);
@@ -529,12 +529,12 @@ namespace Screens
             ShirtSelector.SetValueWithFlag<int>(character.settings.HairStyle - 1, button =>
             {
                 character.settings.HairStyle = button.GetSelection() + 1;
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             ShirtColourPicker.A<Engine.ColourRGB>(character.settings.PrimaryColour, picker =>
             {
                 picker.A(out character.settings.PrimaryColour);
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             });
             JacketSelector.SetStringProvider(23, noLabel);
             // Jacket previews are drawn from index 31 onward, so cell 0 draws item 31. The stored
@@ -544,12 +544,12 @@ namespace Screens
             JacketSelector.SetValueWithFlag<int>(character.settings.HairColourIndex, button =>
             {
                 character.settings.HairColourIndex = button.GetSelection();
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             }, false);
             JacketColourPicker.A<Engine.ColourRGB>(character.settings.SecondaryColour, picker =>
             {
                 picker.A(out character.settings.SecondaryColour);
-                character.SetAnchorSide(true);
+                character.ApplySettings(true);
             });
 
             LayoutControls();
@@ -932,10 +932,10 @@ namespace Screens
                 return;
             }
             
-            // The saved text is parsed back first, then SetAnchorSide(false) and RefreshAll
+            // The saved text is parsed back first, then ApplySettings(false) and RefreshAll
             // rebuild the character from it. The snapshot is cleared only after that.
             getCharacter?.Invoke()?.settings.ParseAvatarText(savedAvatarText);
-            getCharacter?.Invoke()?.SetAnchorSide(false);
+            getCharacter?.Invoke()?.ApplySettings(false);
             
             getCharacter?.Invoke()?.RefreshAll();
             savedAvatarText = null;

@@ -91,7 +91,7 @@ internal new void Unload() {
 }
 private void ContinueSavedGame() {
 	// ResetGameState runs after the transition to Playing.
-	Context.GetStateMachine().GetMenuScreen().QueueTransition(GameContext.SaveState.Playing, true, null, new App.Menus.MainMenuScreen.AfterCallback(ResetGameState));
+	Context.GetStateMachine().GetMenuScreen().QueueTransition(GameContext.SessionType.Quick, true, null, new App.Menus.MainMenuScreen.AfterCallback(ResetGameState));
 }
 internal void ResetGameState() {
 	Context.GetHelpOverlay().Close();

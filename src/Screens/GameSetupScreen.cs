@@ -207,7 +207,7 @@ namespace Screens
         {
             Context.GetHeartsGame().A(true, null, false, false);
             // StartGameNow runs only after the queued transition, not immediately.
-            Context.GetStateMachine().c().QueueTransition(GameContext.dbm.bMU, false, null, new App.Menus.MainMenuScreen.AfterCallback(this.StartGameNow));
+            Context.GetStateMachine().c().QueueTransition(GameContext.SessionType.Quick, false, null, new App.Menus.MainMenuScreen.AfterCallback(this.StartGameNow));
         }
 
         // Private Methods (2) 
@@ -230,7 +230,7 @@ namespace Screens
         private void FinishSetup()
         {
             // The save state is recorded before leaving for the rules screen.
-            Context.SetSaveState(GameContext.dbm.bMU);
+            Context.SetSaveState(GameContext.GameKind.bMU);
             this.GoTo(GameScreen.RuleState, null);
         }
 

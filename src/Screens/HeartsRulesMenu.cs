@@ -549,6 +549,10 @@ namespace Screens
 			}
 		}
 
+		public void d() => ShowScreen();
+		public void Show() => ShowScreen();
+		public void Attach(DetailsBox b) => BuildContent(b);
+
 		public void ShowScreen()
 		{
 			window.OpenDialog("Game Rules", null, null, "StdButtonBack2", 300.0F, 210.0F, 1, 0, false, null);

@@ -26,6 +26,12 @@ namespace Screens
         private const  int       WinsColumn = 6;
         public ServerState GetServerState() => this.serverState;
         public void RefreshHearts() => this.context = this.game.GetHeartsGame();
+        public void Reset() => this.ResetState();
+        public void Reopen() => this.ConfirmRules();
+        public void A(ClientSession session) => this.ConfigureTable(session);
+        public void B(bool suspend) => this.ShowWaitScreen(suspend);
+        public void i() => this.LeaveOnGameOver();
+        public void J() => this.OpenMainMenu();
         public PreMpGameController(HeartsGame game, ScreenHost host): base(host)
         {
             this.log = new Logger2(game.GetGameNamePrefix() + "PreCC", new Logger2.LogSink(game.GetProgram().A), "PreMpGameCC::", 0, false);
@@ -712,7 +718,7 @@ namespace Screens
             {
                 if(((ScreenHost)this.game.GetStateMachine()).GetCurrentScreen() == GameScreen.GameState)
                 {
-                    ((ScreenBase)this.game.GetStateMachine().GetWindow()).GoTo(GameScreen.PromptState, null);
+                    ((ScreenBase)this.game.GetStateMachine().C()).GoTo(GameScreen.PromptState, null);
                     return;
                 }
                 ((ScreenHost)this.game.GetStateMachine()).A(GameScreen.PromptState, (object)null);

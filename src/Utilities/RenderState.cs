@@ -167,9 +167,10 @@ namespace Utilities
 			smoothing = true;
 		}
 
-		public void BeginBatch()
+		/// <summary>Opens the sprite batch when begin is set; true when this call opened it.</summary>
+		public bool BeginBatch(bool begin)
 		{
-			A();
+			return begin && EnsureBegun();
 		}
 
 		public void EndBatch()

@@ -168,5 +168,19 @@ namespace Hearts.Tests
             Assert.False(host.Back());
             Assert.True(host.GetCurrentScreen() == GameScreen.MainState);
         }
+
+        [Fact]
+        public void LobbyResultOnOptionsReachesTheShownPage()
+        {
+            List<string> log = new List<string>();
+            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(null, null, () => true);
+            Assert.False(options.Activate(null, null));
+            EngineConstants.PageDescriptor page = Page("MPLo", log);
+            page.CRI = (button, snapshot) => { log.Add("command"); return true; };
+            Assert.True(options.A(page));
+            Assert.True(options.B(new ScreenId("MPLo")));
+            Assert.True(options.Activate(null, null));
+            Assert.Equal("command", log.Last());
+        }
     }
 }

@@ -148,5 +148,86 @@ namespace Hearts.Tests
             Assert.Contains("O 1.0", text);
             Assert.Contains("C 1.5", text);
         }
+
+        [Fact]
+        public void DraggingTheThumbSetsTheValueWithinItsBounds()
+        {
+            SliderControl slider = new SliderControl(this.manager, "Slider", null, "MWIN_TEXBUT_DEFAULT", "", 0f, 0f, 200f, 20f);
+            slider.SetArrowVisibility(false);
+            slider.SetFloatRange(0f, 10f);
+            WindowManager.DialogListItem style = slider.Bo();
+            float track = 200f - style.Bsh - style.BsK * 2f;
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(style.BsK + style.Bsh / 2f, 10f);
+            slider.Press();
+            Assert.True(slider.ProcessAction(0, true, 0, false));
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(style.BsK + style.Bsh / 2f + track / 2f, 10f);
+            Assert.True(slider.UpdateChoice());
+            Assert.Equal(5f, slider.GetFloat(), 3);
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(900f, 10f);
+            slider.UpdateChoice();
+            Assert.Equal(10f, slider.GetFloat(), 3);
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(-900f, 10f);
+            slider.UpdateChoice();
+            Assert.Equal(0f, slider.GetFloat(), 3);
+            slider.ProcessAction(0, false, 0, false);
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(900f, 10f);
+            Assert.False(slider.UpdateChoice());
+            Assert.Equal(0f, slider.GetFloat(), 3);
+        }
+
+        [Fact]
+        public void PressThenReleaseRunsTheCallbackOnce()
+        {
+            int clicks = 0;
+            Button button = new Button(this.manager, "Ok", null, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "OK", 0f, 0f, 100f, 20f);
+            button.SetListSource(() => clicks++);
+            button.Press();
+            Assert.True(button.ProcessAction(0, true, 0, false));
+            Assert.Equal(Renderer.State.Pressed, button.GetDrawState());
+            Assert.Equal(0, clicks);
+            button.ProcessAction(0, false, 0, false);
+            button.Release();
+            Assert.Equal(1, clicks);
+            Assert.NotEqual(Renderer.State.Pressed, button.GetDrawState());
+            button.ProcessAction(0, false, 0, false);
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
+        public void ListTakesItsValueAndClearsForARefill()
+        {
+            Button list = new Button(this.manager, "List", null, Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 0f, 0f, 100f, 100f);
+            list.A(3, -1, new string[] { "a", "b", "c" });
+            list.SetValue<short>(2, button => { });
+            Assert.Equal(2, list.by());
+            list.q();
+            Assert.Equal(0, list.bx());
+        }
+
+        [Fact]
+        public void MarkedBackButtonCountsAsCancel()
+        {
+            Button back = new Button(this.manager, "Back", null, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Back", 0f, 0f, 100f, 20f);
+            Assert.False(back.aX());
+            back.aU();
+            Assert.True(back.aX());
+        }
+
+        [Fact]
+        public void AButtonOutsideAGroupContinuesToItsLinkedButton()
+        {
+            Button info = new Button(this.manager, "Info", null, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "i", 0f, 0f, 20f, 20f);
+            Button row = new Button(this.manager, "Row", null, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Go", 0f, 0f, 20f, 20f);
+            Assert.Null(row.GetNext());
+            row.SetNextButton(info);
+            Assert.Same(info, row.GetNext());
+        }
+
+        [Fact]
+        public void PressedPictureIsInsetTwoUnitsEachSide()
+        {
+            Assert.Equal(36f / 40f, Button.GetPressScale(40f), 4);
+            Assert.Equal(1f, Button.GetPressScale(3f));
+        }
     }
 }

@@ -211,6 +211,22 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void PadDownMovesTheFocusAndConfirmPressesIt()
+        {
+            WindowManager manager = OpenManager();
+            RecordingScreen screen = new RecordingScreen(manager);
+            Window window = OpenWindow(manager, screen);
+            Button first = window.Bm().A("First", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "1", 10f, 10f, 50f, 20f);
+
+            manager.HandleGamepad(new WindowManager.GamepadInput { Button = WindowManager.GamepadButton.DPadDown, IsDown = true });
+            Assert.Same(first, window.GetFocusedButton(false));
+
+            manager.HandleGamepad(new WindowManager.GamepadInput { Button = WindowManager.GamepadButton.A, IsDown = true });
+            manager.HandleGamepad(new WindowManager.GamepadInput { Button = WindowManager.GamepadButton.A, IsDown = false });
+            Assert.Equal(new[] { first }, screen.Commands);
+        }
+
+        [Fact]
         public void SwitchingScreensBuildsTheNewScreenAndRemovesTheOldOnesWorkspaces()
         {
             WindowManager manager = OpenManager();

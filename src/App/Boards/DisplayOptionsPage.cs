@@ -33,6 +33,8 @@ namespace App.Boards
         /// </summary>
         private bool cfrAutoHideShown;
 
+        private App.Menus.SliderControl MgrAutoHideTable => this.ScoresBlendValue;
+
         public DisplayOptionsPage(global::Game.HeartsGame h, App.Widgets.ScreenHost i)
             : base(i)
         {
@@ -293,6 +295,8 @@ namespace App.Boards
 
             this.CardCore.GetHeartsGame().RequestScreenRender();
         }
+
+        public float C() => GetBrightness();
 
         public float GetBrightness()
         {

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Account;
+using Game;
 using App.Menus;
 using App.Widgets;
 using Utilities;
@@ -72,11 +74,69 @@ namespace App.Boards
             dirty = true;
         }
 
-        public void SetDetails(string first, string second)
+        /// <summary>
+        /// Shows the game being set up: its name, then its players.
+        /// </summary>
+        public void SetDetails(MultiplayerSession.LobbyGame game)
         {
-            detailFirst = first;
-            detailSecond = second;
+            MultiplayerSession lobby = sessionProvider?.Invoke()?.GetLobbySession();
+            detailFirst = game?.Name;
+            detailSecond = game == null || game.CountPlayers() == 0 ? null : string.Join(", ", game.Players.ConvertAll(player => PlayerName(lobby, player.Id)));
             dirty = true;
+        }
+
+        private static string PlayerName(MultiplayerSession lobby, NetworkMessages.PlayerId id)
+        {
+            return lobby?.FindPlayer(id, (sbyte)1, false)?.Name ?? id.ToString();
+        }
+
+        /// <summary>
+        /// The games of the lobby, the players of our game and the players in the lobby.
+        /// </summary>
+        private void FillLists()
+        {
+            MultiplayerSession lobby = sessionProvider?.Invoke()?.GetLobbySession();
+            if (lobby == null)
+            {
+                return;
+            }
+
+            if (ExistingGamesList != null)
+            {
+                ExistingGamesList.ClearRows();
+                for (int i = 0; i < lobby.GetLobbyGameCountValue(); i++)
+                {
+                    MultiplayerSession.LobbyGame game = lobby.GetLobbyGame(i);
+                    ExistingGamesList.AddRow(new[] { string.Format("{0} ({1})", game.Name, game.CountPlayers()) }, false);
+                }
+                ExistingGamesList.Refresh(false);
+            }
+
+            if (CurrentGamePlayers != null)
+            {
+                CurrentGamePlayers.ClearRows();
+                foreach (MultiplayerSession.GamePlayer player in lobby.GetLobbyGameData()?.Players ?? new List<MultiplayerSession.GamePlayer>())
+                {
+                    CurrentGamePlayers.AddRow(new[] { PlayerName(lobby, player.Id) }, false);
+                }
+                CurrentGamePlayers.Refresh(false);
+            }
+
+            if (LobbyPlayersList != null)
+            {
+                LobbyPlayersList.ClearRows();
+                lock (lobby.PlayersLock)
+                {
+                    foreach (MultiplayerSession.PlayerEntry player in lobby.Players)
+                    {
+                        if (player != null && player.IsInLobby())
+                        {
+                            LobbyPlayersList.AddRow(new[] { player.Name }, false);
+                        }
+                    }
+                }
+                LobbyPlayersList.Refresh(false);
+            }
         }
 
         public void OnLoggedIn()
@@ -107,6 +167,7 @@ namespace App.Boards
                 return;
             }
 
+            FillLists();
             StatusLabel?.SetText(status ?? (loggedIn ? "" : "Connecting..."));
             InfoLabel?.SetText(StringUtil.HasText(detailSecond) ? detailFirst + "\n" + detailSecond : detailFirst ?? "");
             foreach (Button button in new[] { ChatSendButton, ChatFaceButton, ChatActivityLabel })

@@ -84,6 +84,15 @@ namespace App.Boards
                 );
         }
 
+        /// <summary>
+        /// The login thread came or went: the controls are bound again and the screen redrawn.
+        /// </summary>
+        public void Invalidate(bool verbose)
+        {
+            this.SaveIfConfirmed(verbose);
+            this.window?.Invalidate();
+        }
+
         private NetworkController GetController()
         {
             return _coreF?.Invoke();

@@ -368,6 +368,7 @@ namespace App.Boards
         {
             this._defaultAccountMessage = k;
         }
+        public void A(string k) => SetPendingRequest(k);
 
         public override void OnRedraw()
         {

@@ -575,6 +575,9 @@ namespace App.Boards
             }
         }
 
+        public bool e() => ApplyFileBindings();
+        public void G() => ResetAssets();
+
         /// <summary>
         /// Loads the title and text art for the current style and language. Each asset loads only
         /// if it is not already loaded, so ResetAssets must run first to pick up a language change.

@@ -405,6 +405,10 @@ namespace App.Cameras {
             }
         }
 
+        public string Serialize(int? _version) => ToAvatarText(_version);
+        public string A(int? _version) => ToAvatarText(_version);
+        public bool Deserialize(string _text) => ParseAvatarText(_text);
+
         /// <summary>
         /// Builds the text code. A null version means 2. Any version other than 1 or 2 returns
         /// null. Field order here must match ParseAvatarText exactly, because the parser reads by
@@ -788,6 +792,8 @@ namespace App.Cameras {
         public struct SkinTone {
             public Engine.ColourRGB Colour;
             public ScreenId Code;
+            public Engine.ColourRGB bUB => Colour;
+            public ScreenId bUb => Code;
 
             public SkinTone(Engine.ColourRGB _colour, ScreenId _code) {
                 this.Colour = _colour;

@@ -29,6 +29,7 @@ namespace App.Cameras
         public Vector3 LookFrom = new Vector3(0f, 1f, 1f);
         public Vector3 LookAt = new Vector3(0f, 0f, 0f);
         public CameraOptions Options = null;
+        public CameraOptions aVz => Options;
 
         /// <summary>
         /// Field of view of the camera
@@ -253,6 +254,9 @@ namespace App.Cameras
             cameraSetting12.FOV = 31.1f;
             cameraSetting12.Aspect = 1.0226424f;
         }
+        public void A(int camera, float? aspectScale) => ApplyCamera(camera, aspectScale);
+        public void Cancel(int camera) => ApplyCamera(camera);
+
         /// <summary>
         /// Sets the camera lookFrom and lookAt settings
         /// </summary>
@@ -690,6 +694,8 @@ namespace App.Cameras
                 // because ApplyPresetsTo indexes them without checking.
                 CameraController2.ApplyPresetsTo(this, -1);
             }
+
+            public void A(CameraOptions other) => CopyFrom(other);
 
             public void CopyFrom(CameraOptions other)
             {

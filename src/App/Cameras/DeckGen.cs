@@ -891,6 +891,8 @@ public class DeckManager
 
     // settings and files
 
+    public void Apply() => EnsureSettingsLoaded();
+
     public void EnsureSettingsLoaded()
     {
         if (!_cards.LoadDeckSettings(Options.CurDeckNameDesktop))
@@ -1190,15 +1192,15 @@ public class DeckManager
 
 				if (reason == 2)
 				{
-					message = Localization.Find("Decks_ChangingCardBack")?.Text;
+					message = Localization.Find("Decks_ChangingCardBack")?.Text();
 				}
 				else if (reason == 1)
 				{
-					message = Localization.Find("Decks_ApplyingNewDeck")?.Text;
+					message = Localization.Find("Decks_ApplyingNewDeck")?.Text();
 				}
 				else
 				{
-					message = Localization.Find("Decks_PleaseWait")?.Text;
+					message = Localization.Find("Decks_PleaseWait")?.Text();
 				}
 
 				if (message == null)
@@ -1486,6 +1488,7 @@ public class DeckManager
     // data ----
 
     public DecksOptions Options;
+    public DecksOptions auG => Options;
 
     DisplayProfile _program;
     LaunchManager _data;

@@ -62,6 +62,8 @@ namespace App.Cameras
                 Reset();
             }
 
+            public void A() => Reset();
+
             public void Reset()
             {
                 // Stores the number as text, so the field holds "3220" rather than a number.

@@ -204,6 +204,8 @@ namespace App.Cameras
       Start(true, true);
     }
 
+    public void c() => Update();
+
     public void Update()
     {
       if(particlesModel?.IsCreated() != true)

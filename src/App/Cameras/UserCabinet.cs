@@ -249,6 +249,7 @@ namespace App.Cameras
 
       [ProtoMember(3)]
       public Trophy[] Trophies;
+      public Trophy[] bTa => Trophies;
 
       public CabinetData()
       {

@@ -113,6 +113,7 @@ namespace App.Cameras {
     private int jawIndex = 0;
     internal bool isShown = false;
     public AvatarData settings;
+    public AvatarData aOD => settings;
     private BubbleDecor decor = new BubbleDecor();
 
     internal const int DefaultVariant = 1;

@@ -103,7 +103,6 @@ namespace App.Core {
       public float PlayAreaWidth;
       public float PlayAreaHeight;
       public short BEX { get => BackgroundType; set => BackgroundType = value; }
-      public ref ColourRGB BEy => ref BackgroundColour1;
 
       #endregion Fields
 
@@ -1961,4 +1960,10 @@ namespace App.Core {
   }
 
   #endregion Board
+  public static class BoardAppearanceNames {
+    // An extension, so DataHelpers.CopyMembers (which copies public properties) does not meet it.
+    extension(Board.BoardAppearance appearance) {
+      public ref ColourRGB BEy => ref appearance.BackgroundColour1;
+    }
+  }
 }

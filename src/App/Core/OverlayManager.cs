@@ -14,6 +14,8 @@ namespace App.Core
 		private bool loaded;
 		private bool prepared;
 		private bool running;
+		private string openedFolder;
+		private string openedPath;
 
 		public OverlayManager(DisplayProfile profile, LaunchManager launcher)
 		{
@@ -26,6 +28,8 @@ namespace App.Core
 		public bool Open(string folder, string path, object a, object b, float offsetX, float offsetY, object c, object d, object e, Control owner)
 		{
 			Close();
+			openedFolder = folder;
+			openedPath = path;
 			loaded = pictures.LoadFromFile(folder, path, false, true);
 			if (!loaded)
 			{
@@ -67,6 +71,38 @@ namespace App.Core
 		public void Pause()
 		{
 			running = false;
+		}
+
+		/// <summary>
+		/// Shows the animation again on the menus, reloading the last opened file after a Close.
+		/// </summary>
+		public void Show()
+		{
+			Reload();
+			Start();
+		}
+
+		private void Reload()
+		{
+			if (!loaded && openedPath != null)
+			{
+				loaded = pictures.LoadFromFile(openedFolder, openedPath, false, true);
+			}
+		}
+
+		public void Hide()
+		{
+			Pause();
+		}
+
+		/// <summary>
+		/// The first picture of the animation, used as the game logo; null when nothing is loaded.
+		/// </summary>
+		public Texture GetLogoTexture()
+		{
+			Reload();
+			Prepare();
+			return prepared ? pictures.GetTexture(0)?.Picture : null;
 		}
 
 		public bool IsActive()

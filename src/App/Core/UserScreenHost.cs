@@ -50,6 +50,11 @@ namespace App.Core
             Log2.LogCondition(ContentScreen != null, "");
             return ContentScreen;
         }
+        public OverlayManager GetBackground()
+        {
+            Log2.LogCondition(OverlayManager != null, "");
+            return OverlayManager;
+        }
 
         public UserScreenHost(DisplayProfile f, LaunchManager g, App.Widgets.ScreenHost h, WindowManager i, string j, bool k)
         {
@@ -112,7 +117,7 @@ namespace App.Core
 
         public void ApplyCurrentState()
         {
-            screens.ShowScreen(this.CurrentState(), null);
+            screens.ShowScreen(this.CurrentState(), (bool?)null);
         }
 
         /// <summary>

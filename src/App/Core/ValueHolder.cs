@@ -30,6 +30,7 @@ namespace App.Core
 		[ProtoMember(1)] private T _value;
 
 		public T GetValue() { return _value; }
+		public T Get() => GetValue();
 		public void SetValue(T value) { _value = value; }
 		public T A() { return GetValue(); }
 		public void A(T value) { SetValue(value); }

@@ -106,6 +106,7 @@ namespace App.Menus
 			return optionsScreen;
 		}
 
+		public OptionsScreen GetButton(bool log) => A(log);
 		public OptionsScreen GetAnimator(bool log) => A(log);
 		public OptionsScreen GetTracker(bool log) => A(log);
 
@@ -332,6 +333,7 @@ namespace App.Menus
 			{
 				CER = background;
 			}
+			public bool Activate(Button button, Button.ButtonSnapshot snapshot) => OnCommand(button, snapshot);
 			public void Animate(Button background) => a(background);
 			public void SetTarget(Button background) => a(background);
 

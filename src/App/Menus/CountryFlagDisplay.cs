@@ -147,6 +147,8 @@ namespace App.Menus
 			return CountryFlagDisplay.Countries[num1].Name;
 		}
 
+		public string c() => GetLocalCountryCode();
+
 		public string GetLocalCountryCode()
 		{
 			int num1 = this.FindLocalCountryIndex();

@@ -859,6 +859,8 @@ namespace App.Menus
         {
         }
 
+        public void ResetView() => Relayout();
+
         /// <summary>
         /// Apply the full screen menu area
         /// </summary>
@@ -1063,6 +1065,11 @@ namespace App.Menus
             this.heartsGame.GetAnimator().a();
         }
 
+        public void SetVisible(bool visible)
+        {
+            if (visible) { Show(true); } else { Hide(true); }
+        }
+
         /// <summary>
         /// Fade out the menu options
         /// </summary>
@@ -1212,7 +1219,7 @@ namespace App.Menus
             this.contextMenu.A("Rules", new ChatSession.ChatTextErrorHandler(this.OnRulesChosen), false);
             // End Game is offered only when the save state is bMU or in network play, and never
             // when a saved state exists.
-            if (this.heartsGame.GetSaveState() == GameContext.dbm.bMU || this.heartsGame.IsNetworkReady() == true)
+            if (this.heartsGame.GetSaveState() == GameContext.GameKind.bMU || this.heartsGame.IsNetworkReady() == true)
             {
                 if (this.heartsGame.HasSavedState() == false)
                 {

@@ -472,7 +472,7 @@ namespace App.Menus
         {
           player.Avatar = new SpeechBubble( this.DefBase, null, this._displayDetailsA_GetValueFunc?.Invoke() );
           player.Avatar.settings.Deserialize( p_data.Names[ playerI ] );
-          player.Avatar.SetAnchorSide( null );
+          player.Avatar.ApplySettings( null );
         }
         if( player.Player.Position == GameTypes.SlotKind.Primary )
         {
@@ -608,6 +608,8 @@ namespace App.Menus
     public bool GetManager() => this._tempCustomReplayData != null;
 
     public void GetWindowHost() => this._tempCustomReplayData = null;
+    public bool i() => GetManager();
+    public void J() => GetWindowHost();
 
     private bool _ContinueWithData( ReplayController.ReplaySave p_replayData, sbyte p_playerMappingSlotI )
     {
@@ -624,7 +626,7 @@ namespace App.Menus
       }
       // The transition must be queued before RunPendingTransition, and the board is loaded only
       // after it has run.
-      this.Core.GetStateMachine().GetMenuScreen().QueueTransition( GameContext.PlayMode.Replay, false,
+      this.Core.GetStateMachine().GetMenuScreen().QueueTransition( GameContext.SessionType.Replay, false,
         null, this._handler_AfterReplayTransition );
       this.Core.GetStateMachine().GetMenuScreen().RunPendingTransition();
 
@@ -855,7 +857,7 @@ namespace App.Menus
 
     public void Relayout()
     {
-      this.Core.SetSaveState( GameContext.PlayMode.SinglePlayer );
+      this.Core.SetSaveState( GameContext.GameKind.bMU );
       this.GoBack();
     }
 

@@ -184,6 +184,8 @@ namespace App.Menus
             return;
         }
 
+        public bool Open(bool changeFade = true, float? fadeAmount = null, object data = null) => Show(changeFade, fadeAmount, data);
+
         public void SetCompletionCallback(Action callback)
         {
             completionCallback = callback;

@@ -7,6 +7,13 @@ namespace App.Widgets
     public partial class Button
     {
         private bool shrinkToFit;
+        private float minTextScale;
+        private float maxTextScale;
+        private Microsoft.Xna.Framework.Vector2 textOffset;
+        private bool cancelMark;
+        private Button nextButton;
+        private DateTime? focusStart;
+        private const double FocusGrowSeconds = 0.25;
 
         /// <summary>
         /// Colour of the caption (and of the skin texture behind it).
@@ -221,12 +228,16 @@ namespace App.Widgets
             {
                 float width = renderer.MeasureTextWidth(this.GetDisplayText(), true, true);
                 float room = this.Bounds.W - metrics.Bsd * 2f;
-                if (room > 0f && width > room)
+                float factor = room > 0f && width > room ? room / width : 1f;
+                if (factor < 1f || this.maxTextScale > 0f)
                 {
-                    renderer.SetScale(this.TextScaleX * this.@as() * room / width, this.TextScaleY * this.aT() * room / width);
+                    renderer.SetScale(this.FitScale(this.TextScaleX, factor) * this.@as(), this.FitScale(this.TextScaleY, factor) * this.aT());
                 }
             }
-            this.Host.A(this.Layer, this.Alignment, metrics.Bsd, this.Bounds, null, this.Buffers[0], this.Controller == null || this.Controller.Yz, true, this.WrapText);
+            Dimension area = this.Bounds;
+            area.X += this.textOffset.X;
+            area.Y += this.textOffset.Y;
+            this.Host.A(this.Layer, this.Alignment, metrics.Bsd, area, null, this.Buffers[0], this.Controller == null || this.Controller.Yz, true, this.WrapText);
         }
 
         /// <summary>
@@ -517,8 +528,98 @@ namespace App.Widgets
 
         public bool IsCancelButton()
         {
-            return this.Controller != null && this.Controller.IsBackButton(this);
+            return this.cancelMark || (this.Controller != null && this.Controller.IsBackButton(this));
         }
+
+        /// <summary>
+        /// Marks a button a screen made itself as its way back: IsCancelButton (aX) answers true,
+        /// so the screen's command handler goes back, and its window presses it on Escape.
+        /// </summary>
+        public void MarkAsBack()
+        {
+            this.cancelMark = true;
+        }
+
+        /// <summary>
+        /// A caption scaled within min..max: shrunk to fit the button, never below min.
+        /// </summary>
+        public void SetScaleRange(float min, float max)
+        {
+            this.minTextScale = min;
+            this.maxTextScale = max;
+            this.shrinkToFit = true;
+        }
+
+        private float FitScale(float scale, float factor)
+        {
+            float fitted = scale * factor;
+            if (this.maxTextScale > 0f)
+            {
+                fitted = Math.Min(fitted, this.maxTextScale);
+            }
+            return Math.Max(fitted, this.minTextScale);
+        }
+
+        /// <summary>
+        /// Moves the caption from where its alignment puts it.
+        /// </summary>
+        public void SetTextOffset(float x, float y)
+        {
+            this.textOffset = new Microsoft.Xna.Framework.Vector2(x, y);
+        }
+
+        /// <summary>
+        /// The button that follows this one when it stands in no group (GetNext).
+        /// </summary>
+        public void SetNextButton(Button next)
+        {
+            this.nextButton = next;
+        }
+
+        /// <summary>
+        /// How far the focus highlight has grown since the button took the focus: 0 while it is
+        /// not focused, rising to 1 over FocusGrowSeconds.
+        /// </summary>
+        public float GetFocusProgress()
+        {
+            if (!this.IsFocused())
+            {
+                this.focusStart = null;
+                return 0f;
+            }
+            DateTime now = DateTime.UtcNow;
+            if (!this.focusStart.HasValue)
+            {
+                this.focusStart = now;
+            }
+            return (float)Math.Min(1.0, (now - this.focusStart.Value).TotalSeconds / FocusGrowSeconds);
+        }
+
+        /// <summary>
+        /// The scale of a pressed or pointed-at button's picture: 2 units in on each side.
+        /// </summary>
+        public static float GetPressScale(float height)
+        {
+            return height > 4f ? (height - 4f) / height : 1f;
+        }
+
+        /// <summary>
+        /// The window lays out and animates its buttons.
+        /// </summary>
+        public Window GetLayout() => this.GetParent();
+        public Window GetAnimator() => this.GetParent();
+        /// <summary>
+        /// aV gives the button its window's keyboard focus.
+        /// </summary>
+        public void aV() => this.Controller?.Focus(this, null);
+        public void aU() => this.MarkAsBack();
+        public void SetAsCancel() => this.MarkAsBack();
+        public void au() => this.SetDefault(true);
+        public void q() => this.Reset();
+        public void i() => this.SetAutoWidth();
+        public void Bd() => this.SetAutoHeight();
+        public bool O() => !this.GetVisible();
+        public bool Bk() => this.HasAnimation();
 
         public bool IsCloseButton()
         {

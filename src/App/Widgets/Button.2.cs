@@ -273,7 +273,7 @@ namespace App.Widgets
         {
             int index = GetIndex();
             if (index < 0)
-                return null;
+                return nextButton;
 
             if (index >= Group.Buttons.Count - 1)
                 return null;
@@ -744,6 +744,16 @@ namespace App.Widgets
         /// </summary>
         public void SetValue<T>(T check, ButtonCallback handler)
         {
+            if (Kind == ButtonKind.Slash)
+            {
+                SetEntryValue(check, handler);
+                return;
+            }
+            if (Kind == ButtonKind.Dash)
+            {
+                SetValue(check, handler, false);
+                return;
+            }
             SetUpdateHandler(null);
             SetCheckedFrom(check, false);
             SetUpdateHandler(handler); 

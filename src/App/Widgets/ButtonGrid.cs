@@ -26,6 +26,7 @@ namespace App.Widgets {
 		/// </summary>
 		public class GridCell {
 			public Button Button;
+			public Button BwI { get { return Button; } }
 			public ButtonGrid SubGrid;
 			public CellOptions Options = new CellOptions();
 			public override string ToString() {
@@ -833,7 +834,7 @@ namespace App.Widgets {
 		}
 		#endregion
 		#region Scrollers
-		public GridCell AddScrollerButton(int column, int row, string[] items = null, int? value = null, Button.ButtonCallback callback = null, int limit = -1, string style = "MWIN_TEXBUT_DEFAULT", string section = "Main", string category = "Buttons",
+		public GridCell AddDropDownButton(int column, int row, string[] items = null, int? value = null, Button.ButtonCallback callback = null, int limit = -1, string style = "MWIN_TEXBUT_DEFAULT", string section = "Main", string category = "Buttons",
 			ColourRGBA? colour = null, Button.ListSource2 source = null, CellOptions options = null) {
 			ButtonSpec data = new ButtonSpec {
 				Kind = Button.ButtonKind.Slash,

@@ -359,12 +359,12 @@ namespace App.Widgets
             shown.Clear();
         }
 
-        public bool A(Button from, cln placement, float popupScale, object data, bool toggle, bool keep)
+        public bool A(Button from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
             return Open(toggle);
         }
 
-        public bool A(WindowManager from, cln placement, float popupScale, object data, bool toggle, bool keep)
+        public bool A(WindowManager from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
             return Open(toggle);
         }

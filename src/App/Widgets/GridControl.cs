@@ -486,11 +486,16 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// Of the behaviour flags only the fourth (rows can be selected) changes the table; the
-        /// others are accepted as the callers pass them.
+        /// Of the behaviour flags the first shows the title row (the tables with column titles
+        /// pass true) and the fourth lets rows be selected; the others are accepted as the
+        /// callers pass them.
         /// </summary>
         public void SetOptions(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh)
         {
+            if (first.HasValue)
+            {
+                this.showTitles = first.Value;
+            }
             if (selectable.HasValue)
             {
                 this.rowsSelectable = selectable.Value;

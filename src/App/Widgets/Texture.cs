@@ -477,6 +477,11 @@ namespace App.Widgets
 			Draw();
 		}
 
+		public void B(float u1, float v1, float u2, float v2, bool flipU)
+		{
+			B(new TexCoords(u1, v1, u2, v2), flipU);
+		}
+
 		public void A(ColourRGBA? tint)
 		{
 			colour = tint ?? new ColourRGBA(1f, 1f, 1f, 1f);

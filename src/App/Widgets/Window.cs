@@ -944,6 +944,18 @@ namespace App.Widgets
 		{
 			this.isFocused = true;
 		}
+		//	Focuses the window and gives the button its keyboard focus (pointer moved there when given).
+		public void Focus (
+			Button button,
+			Vector2? pointer)
+		{
+			this.Focus ();
+			this.SetFocusedButton (button);
+			if (pointer.HasValue && this.Owner != null)
+			{
+				this.Owner.MovePointer (pointer.Value.X, pointer.Value.Y);
+			}
+		}
 		public void Unfocus ()
 		{
 			this.isFocused = false;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Engine;
 using Utilities;
 using App.Core;
@@ -30,17 +31,21 @@ namespace App.Widgets
 			ConfirmAlert_Yes2 = BSP
 		}
 
+		//	Pad buttons; names of one physical button share its value.
 		public enum GamepadButton
 		{
-			None, Up, Down, Left, Right, Confirm, Cancel, Back, Alternate,
-			A, B, X, Y, ButtonA, ButtonB, ButtonX,
+			None,
 			DPadUp, DPadDown, DPadLeft, DPadRight,
+			A, B, X, Y, Back,
+			LeftShoulder, RightShoulder, TriggerLeft,
 			StickUp, StickDown, StickLeft, StickRight,
-			LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight,
-			LeftThumbUp, LeftThumbDown, LeftThumbLeft, LeftThumbRight,
 			RightThumbUp, RightThumbDown,
-			LeftShoulder, RightShoulder, ShoulderLeft, TriggerLeft,
-			BRR, BRr
+			BRR, BRr,
+			Up = DPadUp, Down = DPadDown, Left = DPadLeft, Right = DPadRight,
+			Confirm = A, ButtonA = A, Cancel = B, ButtonB = B, Alternate = X, ButtonX = X,
+			ShoulderLeft = LeftShoulder,
+			LeftStickUp = StickUp, LeftStickDown = StickDown, LeftStickLeft = StickLeft, LeftStickRight = StickRight,
+			LeftThumbUp = StickUp, LeftThumbDown = StickDown, LeftThumbLeft = StickLeft, LeftThumbRight = StickRight
 		}
 
 		public enum ControlEvent
@@ -199,6 +204,30 @@ namespace App.Widgets
 		{
 			//	0 pointer with hover, 1 keys, 2 touch (no hover)
 			public int Mode;
+		}
+
+		//	The pointer on the display: its scale and moving it (layout units).
+		public class PointerDevice
+		{
+			readonly WindowManager owner;
+
+			public PointerDevice (
+				WindowManager owner)
+			{
+				this.owner = owner;
+			}
+			public float So
+			{
+				get { return this.owner.Metrics != null ? this.owner.Metrics.So : 1f; }
+			}
+			public void A (
+				int x,
+				int y)
+			{
+				Vector2 point = new Vector2 (x, y);
+				this.owner.Metrics?.MovePointer (in point);
+				this.owner.MovePointer (x, y);
+			}
 		}
 
 		//	Stack of translations applied while drawing meshes.
@@ -605,7 +634,7 @@ namespace App.Widgets
 		public ShadeState Shade;
 		public ShadeState WK;
 		public Utilities.Metrics Metrics;
-		public Utilities.Metrics WJ { get { return this.Metrics; } }
+		public PointerDevice WJ;
 		public ThemeSettings Theme = new ThemeSettings ();
 		public InputModeSettings InputSettings = new InputModeSettings ();
 		public TransformStack Transform = new TransformStack ();
@@ -647,6 +676,7 @@ namespace App.Widgets
 			this.Renderer = new SkinDrawer (this);
 			this.Canvas = new CanvasState (this);
 			this.Camera = new CameraView (this);
+			this.WJ = new PointerDevice (this);
 			this.Shade = new ShadeState (this);
 			this.WK = this.Shade;
 			this.desktop = new PopupCollectionManager (this);
@@ -903,6 +933,7 @@ namespace App.Widgets
 			this.Clock.Delta = delta;
 			this.Clock.Now += delta;
 			this.desktop.Update ();
+			this.PollGamepad ();
 			bool handled = this.desktop.ProcessCollections ();
 			//	A dialog that faded itself out (timed notice) is closed.
 			foreach (DialogControl dialog in this.dialogs.ToArray ())
@@ -1122,6 +1153,59 @@ namespace App.Widgets
 			GamepadInput input)
 		{
 			return this.inputEnabled && this.p () && this.desktop.RouteCommand (input);
+		}
+
+		//	The first pad's buttons, sticks and triggers as pressed (true) or not, each frame;
+		//	every change is handed to the windows.
+		readonly Dictionary <GamepadButton, bool> padState = new Dictionary <GamepadButton, bool> ();
+		void PollGamepad ()
+		{
+			GamePadState pad;
+			try
+			{
+				pad = GamePad.GetState (PlayerIndex.One);
+			}
+			catch (Exception)
+			{
+				return;
+			}
+			if (pad.IsConnected == false)
+			{
+				return;
+			}
+			Vector2 stick = pad.ThumbSticks.Left;
+			Vector2 rightStick = pad.ThumbSticks.Right;
+			var now = new Dictionary <GamepadButton, bool>
+			{
+				[GamepadButton.DPadUp] = pad.DPad.Up == ButtonState.Pressed,
+				[GamepadButton.DPadDown] = pad.DPad.Down == ButtonState.Pressed,
+				[GamepadButton.DPadLeft] = pad.DPad.Left == ButtonState.Pressed,
+				[GamepadButton.DPadRight] = pad.DPad.Right == ButtonState.Pressed,
+				[GamepadButton.A] = pad.Buttons.A == ButtonState.Pressed,
+				[GamepadButton.B] = pad.Buttons.B == ButtonState.Pressed,
+				[GamepadButton.X] = pad.Buttons.X == ButtonState.Pressed,
+				[GamepadButton.Y] = pad.Buttons.Y == ButtonState.Pressed,
+				[GamepadButton.Back] = pad.Buttons.Back == ButtonState.Pressed,
+				[GamepadButton.LeftShoulder] = pad.Buttons.LeftShoulder == ButtonState.Pressed,
+				[GamepadButton.RightShoulder] = pad.Buttons.RightShoulder == ButtonState.Pressed,
+				[GamepadButton.TriggerLeft] = pad.Triggers.Left > 0.5f,
+				[GamepadButton.StickUp] = stick.Y > 0.5f,
+				[GamepadButton.StickDown] = stick.Y < -0.5f,
+				[GamepadButton.StickLeft] = stick.X < -0.5f,
+				[GamepadButton.StickRight] = stick.X > 0.5f,
+				[GamepadButton.RightThumbUp] = rightStick.Y > 0.5f,
+				[GamepadButton.RightThumbDown] = rightStick.Y < -0.5f
+			};
+			foreach (KeyValuePair <GamepadButton, bool> entry in now)
+			{
+				bool before;
+				this.padState.TryGetValue (entry.Key, out before);
+				if (before != entry.Value)
+				{
+					this.HandleGamepad (new GamepadInput { Button = entry.Key, IsDown = entry.Value });
+				}
+				this.padState [entry.Key] = entry.Value;
+			}
 		}
 		public void A (
 			bool enabled)

@@ -142,15 +142,15 @@ namespace App.Widgets
 			this.ClipViewport = new Viewport (
 				0,
 				0,
-				this.Owner.Device.Display.GetSize ().W,
-				this.Owner.Device.Display.GetSize ().H,
+				(int) this.Owner.Device.Display.GetSize ().W,
+				(int) this.Owner.Device.Display.GetSize ().H,
 				0f,
 				1f);
 			this.RenderViewport = new Viewport (
 				0,
 				0,
-				this.Owner.Device.Display.GetSize ().W,
-				this.Owner.Device.Display.GetSize ().H,
+				(int) this.Owner.Device.Display.GetSize ().W,
+				(int) this.Owner.Device.Display.GetSize ().H,
 				0f,
 				1f);
 
@@ -254,7 +254,7 @@ namespace App.Widgets
 		{
 			if (area.HasValue == false)
 			{
-				this.SetClip (0, 0, this.Owner.Device.Display.GetSize ().W, this.Owner.Device.Display.GetSize ().H, belowStatusBar);
+				this.SetClip (0, 0, (int) this.Owner.Device.Display.GetSize ().W, (int) this.Owner.Device.Display.GetSize ().H, belowStatusBar);
 				return;
 			}
 
