@@ -1376,6 +1376,10 @@ namespace CardsCore
 
 		public void A(CardEntry entry) => cardEntry = entry;
 
+		public void A(in Engine.IDimension area) => SetViewportArea(in area);
+
+		public void D() => ClearViewport();
+
 		public bool moveCard(CardGroup fromGroup, int fromIndex, CardGroup toGroup, int toIndex, bool? resetRotation, float speed, CountAction callBack)
 			=> MoveCardBetweenGroups(fromGroup, fromIndex, toGroup, toIndex, resetRotation, speed, callBack);
 

@@ -132,7 +132,7 @@ namespace CardsCore
             Glyph9,
         }
 
-        public class ElementSpec
+        public partial class ElementSpec
         {
             public string Key;
             public string Value;
@@ -677,9 +677,14 @@ namespace CardsCore
 
             /// <summary>Like IsActivated but more permissive, to allow session only activation.</summary>
             HasJustBeenPurchased,
+
+            Initial = IsAvailable,
+
+            /// <summary>Whether the pack is already bought (store entry hidden then).</summary>
+            PurchaseStore = IsActivated,
         }
 
-        public struct CardLayout
+        public partial struct CardLayout
         {
             public short LeftX;
             public short LeftY;

@@ -220,6 +220,8 @@ namespace Game
             public void Show() => Visible = true;
 
             public void A() => Visible = false;
+
+            public void B() => A();
         }
 
         /// <summary>The score lines shown during a game.</summary>
@@ -502,7 +504,10 @@ namespace Game
             }
             State.State = GamePhase.Dealing;
             State.GameAddedToStats = false;
-            return server.StartNewGame();
+            if (!server.StartNewGame())
+                return false;
+            CreateLocalPlayer(form, localPlayer);
+            return true;
         }
 
         private bool SetComputerPlayer(sbyte seat, string filename, GameTypes.GameContext context, out string name, out sbyte level, out sbyte style, ref HeuristicWeights weights)
@@ -521,9 +526,14 @@ namespace Game
             State.State = GamePhase.Dealing;
         }
 
-        /// <summary>Messages for the computer players are not needed: they read the server's state.</summary>
+        /// <summary>
+        /// A message from the server to a seat: the computer players read the server's state, the
+        /// local player's client gets it on the next step.
+        /// </summary>
         private bool SendToPlayer(sbyte playerNum, NetworkMessages.NetworkPacket packet)
         {
+            if (getClient(playerNum) != null)
+                toLocalClient.Enqueue(packet);
             return true;
         }
 
@@ -534,6 +544,8 @@ namespace Game
             State.State = GamePhase.Finished;
             State.GameOver = true;
             game?.GetPlayMode()?.RecordGame();
+            if (sessionType == SessionType.Tournament)
+                RecordTournamentResult();
             if (sessionType != SessionType.Online)
                 DeleteGameData(null, false);
         }
@@ -555,6 +567,7 @@ namespace Game
                 return false;
             server.UpdateGameState();
             ref GameTypes.GameVariables v = ref server.GetVars();
+            StepLocalPlayer(ref v);
             switch (v.MainState)
             {
                 case GameTypes.MainState.Dealing:
@@ -593,7 +606,8 @@ namespace Game
                     }
                     break;
                 case GameTypes.MainState.RoundOver:
-                    server.StartNextHand(true);
+                    if (playing == null || State.PlayingVars.State == PlayingController.PlayingPhase.Finished)
+                        server.StartNextHand(true);
                     break;
             }
             return true;
@@ -654,17 +668,7 @@ namespace Game
                 leaderIndex = v.RoundState.LeaderIndex,
                 startingPlayer = v.RoundState.StartingPlayer,
                 passRules = new HeartsPlayer.PassRules() { passCount = v.StartNumCardsToPass },
-                options = new HeartsPlayer.PlayerOptions()
-                {
-                    gameLength = (short)Options.GetWinScore(),
-                    extendedScoring = Options.IsBonusEnabled() > 0,
-                    strictHeartsLead = Options.GetFlagW() > 0,
-                    queenIsPoint = Options.GetFlagX() > 0,
-                    pointLeadBlocked = Options.GetFlagY() > 0,
-                    bonusCard = Options.GetSpecialCard(),
-                    twoOfClubsStarts = Options.IsZeroFlag(),
-                    shootRule = (HeartsPlayer.ShootRule)Options.GetFlagR(),
-                },
+                options = MakePlayerOptions(),
                 playerInfos = new HeartsPlayer.PlayerInfo[v.NumPlayers],
                 deck = Atoms(v.StartDeck.Cards),
                 hands = new CardAtomGroup[v.NumPlayers],
@@ -713,6 +717,21 @@ namespace Game
                 input.trickHistory.Add(record);
             }
             return input;
+        }
+
+        private HeartsPlayer.PlayerOptions MakePlayerOptions()
+        {
+            return new HeartsPlayer.PlayerOptions()
+            {
+                gameLength = (short)Options.GetWinScore(),
+                extendedScoring = Options.IsBonusEnabled() > 0,
+                strictHeartsLead = Options.GetFlagW() > 0,
+                queenIsPoint = Options.GetFlagX() > 0,
+                pointLeadBlocked = Options.GetFlagY() > 0,
+                bonusCard = Options.GetSpecialCard(),
+                twoOfClubsStarts = Options.IsZeroFlag(),
+                shootRule = (HeartsPlayer.ShootRule)Options.GetFlagR(),
+            };
         }
 
         private static CardAtomGroup Atoms(CardBasicGroup group)
@@ -1145,25 +1164,69 @@ namespace Game
             Cards cards = game?.GetCards();
             if (!inputEnabled || cards == null || m_localPlayerNum < 0 || !cards.TryProject(in cursor, 0f, out Vector3 point))
                 return;
-            CardGroup hand = m_table.Hands[m_localPlayerNum].Hand;
+            sbyte hover = CardAt(cards, m_table.Hands[m_localPlayerNum].Hand, in point);
+            if (passing != null && IsReady(false) && getVars().MainState == GameTypes.MainState.Passing)
+            {
+                // The passing controller raises the card under the pointer, and a passed card
+                // under it can be taken back.
+                CardGroup pile = m_table.Hands[m_localPlayerNum].PassPile;
+                sbyte passed = CardAt(cards, pile, in point);
+                m_lastClickedCard = hover >= 0 ? m_table.Hands[m_localPlayerNum].Hand.FM[hover] : passed >= 0 ? pile.FM[passed] : null;
+                passing.CheckHoverPass();
+            }
+            SetPointerCard(hover);
+        }
+
+        private static sbyte CardAt(Cards cards, CardGroup group, in Vector3 point)
+        {
             float halfWidth = cards.GetCardWidth() / 2f;
             float halfHeight = cards.GetCardHeight() / 2f;
-            sbyte hover = -1;
-            for (int i = 0; i < hand.GetNumCards(); i++)
+            sbyte hit = -1;
+            for (int i = 0; i < group.GetNumCards(); i++)
             {
-                Vector3 at = hand.FM[i].Fa;
+                Vector3 at = group.FM[i].Fa;
                 if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
-                    hover = (sbyte)i;
+                    hit = (sbyte)i;
             }
-            State.PassingVars.HoverCard = hover;
+            return hit;
         }
+
+        /// <summary>
+        /// The card under the pointer: while passing, the passing controller raises the clicked
+        /// card itself; while playing, it is the card the playing controller plays.
+        /// </summary>
+        private void SetPointerCard(sbyte index)
+        {
+            pointerCard = index;
+            if (!IsReady(false) || (passing != null && getVars().MainState == GameTypes.MainState.Passing))
+                return;
+            State.PassingVars.HoverCard = index;
+            if (playing != null && getVars().MainState == GameTypes.MainState.Scoring)
+                playing.PlayHoveredCard();
+        }
+
+        private sbyte pointerCard = -1;
 
         /// <summary>A pointer button: pressing the main button clicks the hover card.</summary>
         public void A(sbyte button, bool pressed)
         {
             if (!inputEnabled || button != 0 || !pressed)
                 return;
-            ClickHoverCard();
+            if (passing == null || !IsReady(false) || getVars().MainState != GameTypes.MainState.Passing)
+                ClickHoverCard();
+            PassInput(button, pressed);
+        }
+
+        /// <summary>A click goes to the controller of the phase: a pass selection or a card played.</summary>
+        private bool PassInput(sbyte button, bool pressed)
+        {
+            if (!IsReady(false))
+                return false;
+            if (passing != null && getVars().MainState == GameTypes.MainState.Passing)
+                return passing.HandleInput(button, pressed);
+            if (playing != null && (getVars().MainState == GameTypes.MainState.Scoring || getVars().MainState == GameTypes.MainState.RoundOver))
+                return playing.UpdateStateMachine(button, pressed);
+            return false;
         }
 
         /// <summary>Keys at the table: left and right move along the hand, enter or space clicks the card.</summary>
@@ -1177,14 +1240,18 @@ namespace Game
             switch (key)
             {
                 case KeyCode.Left:
-                    State.PassingVars.HoverCard = (sbyte)Math.Max(0, State.PassingVars.HoverCard - 1);
+                    SetPointerCard((sbyte)Math.Max(0, pointerCard - 1));
                     return true;
                 case KeyCode.Right:
-                    State.PassingVars.HoverCard = (sbyte)Math.Min(count - 1, State.PassingVars.HoverCard + 1);
+                    SetPointerCard((sbyte)Math.Min(count - 1, pointerCard + 1));
                     return true;
                 case KeyCode.Enter:
                 case KeyCode.Space:
-                    return ClickHoverCard();
+                    if (!ClickHoverCard())
+                        return false;
+                    if (passing != null && getVars().MainState == GameTypes.MainState.Passing)
+                        passing.CheckHoverPass();
+                    return PassInput(0, true);
                 default:
                     return false;
             }
@@ -1192,12 +1259,26 @@ namespace Game
 
         private bool ClickHoverCard()
         {
-            sbyte hover = State.PassingVars.HoverCard;
+            sbyte hover = pointerCard;
             CardGroup hand = m_table.Hands[m_localPlayerNum].Hand;
             if (hover < 0 || hover >= hand.GetNumCards())
                 return false;
             m_lastClickedCard = hand.FM[hover];
             return true;
+        }
+
+        /// <summary>The game's misc texture, whose logo strip the in-game menu shows.</summary>
+        public App.Widgets.Texture aB() => game?.miscTexture;
+
+        /// <summary>The hints panel; play starting hides the passing hints.</summary>
+        public HintPanel b() => Hints;
+
+        /// <summary>A player's ranking has changed in the lobby: the table says so.</summary>
+        public void UpdatePlayerRanking(ushort userId, string name, NetworkMessages.MatchInfo ranking, NetworkMessages.MatchInfo previousRanking)
+        {
+            if (ranking == null)
+                return;
+            setStatusText(name + ": " + (previousRanking?.Round ?? 0) + " -> " + ranking.Round, null);
         }
 
         public LogBase agY => m_logBase;
@@ -1284,6 +1365,299 @@ namespace Game
 
         #endregion
 
+        #region Local player's seat
+
+        private PassingController passing;
+        private PlayingController playing;
+        private readonly System.Collections.Generic.Queue<NetworkMessages.NetworkPacket> toLocalClient = new System.Collections.Generic.Queue<NetworkMessages.NetworkPacket>();
+        private GameTypes.MainState lastMainState;
+        private bool readySent;
+
+        /// <summary>
+        /// The seat played at the screen gets its client (its moves go to the server through it,
+        /// and the server's messages come back to it) and the passing and playing controllers.
+        /// </summary>
+        private void CreateLocalPlayer(HeartsForm form, sbyte seat)
+        {
+            clients = new PlayerClient[GameTypes.PlayerCount];
+            passing = null;
+            playing = null;
+            toLocalClient.Clear();
+            lastMainState = GameTypes.MainState.NotStarted;
+            if (seat < 0 || form == null || game == null)
+                return;
+            clients[seat] = new PlayerClient(form, seat, OnVersionMismatch, OnSeatNumber, OnGotVars, OnReadyToPass, OnTurn, OnDealingDonePlease,
+                OnPassRequest, OnPlayRequest, OnTakeAllTricks, OnShootTypeRequest, SendFromClient, OnPlayerState, OnReplay);
+            passing = new PassingController(this);
+            playing = new PlayingController(this);
+            clients[seat].StartSetup();
+        }
+
+        /// <summary>The local seat's messages arrive, its controller for the server's phase moves on.</summary>
+        private void StepLocalPlayer(ref GameTypes.GameVariables v)
+        {
+            PlayerClient client = getClient(m_localPlayerNum);
+            if (client == null)
+                return;
+            while (toLocalClient.Count > 0)
+            {
+                NetworkMessages.NetworkPacket packet = NetworkMessages.ParsePacket(NetworkMessages.ToBytes(toLocalClient.Dequeue()));
+                if (packet != null)
+                    client.ReceiveMessage((ProtocolHelper.MessageType)packet.Priority, packet.Body);
+            }
+            client.UpdateState();
+            if (v.MainState != lastMainState)
+            {
+                if (v.MainState == GameTypes.MainState.Passing)
+                {
+                    s();
+                    A(true, false, false);
+                    passing.ResetPassing();
+                }
+                else if (v.MainState == GameTypes.MainState.Scoring && lastMainState != GameTypes.MainState.WaitingForShoot)
+                {
+                    s();
+                    playing.InitializePlaying(false);
+                }
+                else if (v.MainState == GameTypes.MainState.RoundOver && State.PlayingVars.State == PlayingController.PlayingPhase.Unset)
+                {
+                    playing.InitializePlaying(false);
+                }
+                readySent = false;
+                lastMainState = v.MainState;
+            }
+            switch (v.MainState)
+            {
+                case GameTypes.MainState.Dealing:
+                    if (v.Players[m_localPlayerNum].Rounds == 0)
+                        client.SendDealingDone();
+                    break;
+                case GameTypes.MainState.Passing:
+                    State.State = GamePhase.Passing;
+                    passing.Update();
+                    break;
+                case GameTypes.MainState.Playing:
+                    if (!v.Players[m_localPlayerNum].HasPassed && !readySent)
+                        readySent = client.sendReady();
+                    break;
+                case GameTypes.MainState.Scoring:
+                case GameTypes.MainState.RoundOver:
+                    State.State = GamePhase.Playing;
+                    if (v.RoundState.WaitingForShootType == m_localPlayerNum + 1)
+                        SendLocalShootType(client);
+                    playing.Tick();
+                    break;
+            }
+        }
+
+        /// <summary>The local player took every point: the shoot type the player's hand suggests is sent through its client.</summary>
+        private void SendLocalShootType(PlayerClient client)
+        {
+            ref GameTypes.GameVariables v = ref getVars();
+            sbyte? type = new HeartsPlayer(BuildMoveData(), HeartsPlayer.PlayerAction.ChooseShoot, m_localPlayerNum).ChooseScoreDirection();
+            ProtocolHelper.ScoreInfo msg = new ProtocolHelper.ScoreInfo();
+            msg.Id = v.RoundState.NumRounds;
+            msg.Count = m_localPlayerNum;
+            msg.Level = type ?? 0;
+            client.A(ProtocolHelper.MessageType.ShootType, msg);
+        }
+
+        /// <summary>A message from the local player's client to the server.</summary>
+        private bool SendFromClient(sbyte playerNum, NetworkMessages.NetworkPacket packet)
+        {
+            if (server == null || packet == null)
+                return false;
+            NetworkMessages.NetworkPacket parsed = NetworkMessages.ParsePacket(NetworkMessages.ToBytes(packet));
+            return parsed != null && server.HandleIncomingMessage(playerNum, (ProtocolHelper.MessageType)parsed.Priority, parsed.Body);
+        }
+
+        private void OnVersionMismatch(float gotVersion, float ourVersion)
+        {
+            Log2.LogStep("Server version " + gotVersion + " is not ours (" + ourVersion + ").");
+        }
+
+        private void OnSeatNumber(sbyte playerNum) => m_localPlayerNum = playerNum;
+
+        private void OnGotVars(sbyte playerNum, ProtocolHelper.MessageType type)
+        {
+            s();
+            q();
+        }
+
+        private bool OnReadyToPass(sbyte playerNum) => true;
+
+        private bool OnTurn(sbyte playerNum, in ProtocolHelper.TurnPair msg) => playing == null || playing.OnMessage(playerNum, "turn", in msg);
+
+        private bool OnDealingDonePlease(sbyte playerNum) => !ae();
+
+        private void OnPassRequest(sbyte playerNum, in ProtocolHelper.DealInfo msg) => passing?.ProcessPassMessage(in msg);
+
+        private void OnPlayRequest(sbyte playerNum, in ProtocolHelper.ActionInfo msg) => playing?.HandlePlayCardRequest(msg);
+
+        private void OnTakeAllTricks(sbyte playerNum) => getClient(playerNum)?.send(ProtocolHelper.MessageType.Message13);
+
+        private void OnShootTypeRequest(sbyte playerNum)
+        {
+            if (playing != null && playing.HandleShootTypeRequest(playerNum))
+                SendLocalShootType(getClient(playerNum));
+        }
+
+        private void OnPlayerState(sbyte playerNum, ref GameTypes.PlayerState player)
+        {
+            State.PlayingVars.Players[playerNum].NameNew = player.GetName();
+        }
+
+        private void OnReplay(ReplayController.ReplaySave save)
+        {
+            string folder = GetReplaysDirectory();
+            if (folder == null)
+                return;
+            Directory.CreateDirectory(folder);
+            game.GetProgram().GetPrimaryKey().SaveObjectFile(GetReplayFilePath(DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".rep"), save);
+        }
+
+        #endregion
+
+        #region Tournament
+
+        private Tournament tournamentPlaying;
+
+        /// <summary>The players of a new tournament: the local player first, then computer players.</summary>
+        public App.Cameras.Schedule.PlayerEntry[] d(int num)
+        {
+            App.Cameras.Schedule.PlayerEntry[] players = new App.Cameras.Schedule.PlayerEntry[num];
+            for (int i = 0; i < num; i++)
+            {
+                players[i] = new App.Cameras.Schedule.PlayerEntry();
+                players[i].Id = i;
+                players[i].Name = i == 0 ? game?.GetUser()?.B() ?? "You" : TournamentNames[(i - 1) % TournamentNames.Length];
+            }
+            return players;
+        }
+
+        private static readonly string[] TournamentNames = { "Emma", "Jack", "Olivia", "Ben", "Mia", "Leo", "Ava", "Noah", "Isla", "Oscar", "Ruby", "Finn", "Zoe", "Max", "Lily" };
+
+        /// <summary>A tournament player's picture: the portrait of their avatar folder, when there is one.</summary>
+        public bool A(App.Cameras.Schedule.PlayerEntry player)
+        {
+            App.Widgets.Texture texture = A(player.Name, out Engine.TexCoords coords, out float heightPerWidth);
+            player.Texture = texture;
+            player.Portrait = coords;
+            player.Rating = texture == null ? 0f : heightPerWidth;
+            return true;
+        }
+
+        /// <summary>A player's portrait texture; none is stored with this game's data.</summary>
+        public App.Widgets.Texture A(string avatarDir, out Engine.TexCoords texCoords, out float heightPerWidth)
+        {
+            texCoords = default(Engine.TexCoords);
+            heightPerWidth = 0f;
+            return null;
+        }
+
+        /// <summary>The tournament's own data: the rules its games are played with.</summary>
+        public byte[] A(Tournament tournament)
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                Serializer.Serialize(stream, Options.GetCurrentRules(true));
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>Sets the tournament's rules: the rules screen opens for the tournament's game kind.</summary>
+        public void A(Tournament tournament, TournamentSetupScreen setupScreen, TournamentScreen tournamentScreen)
+        {
+            SetSessionType(SessionType.Tournament);
+            game?.SetSaveState(GameKind.bMU);
+            if (setupScreen != null)
+                setupScreen.GoTo(GameScreen.RuleState, null);
+            else
+                tournamentScreen?.GoTo(GameScreen.RuleState, null);
+        }
+
+        /// <summary>Starts (or carries on) the local table's game of the tournament's current round.</summary>
+        public bool A(Tournament tournament, bool local, Tournament.ScoreReporter setup)
+        {
+            App.Cameras.Schedule.Match2 table = tournament.GetLocalPlayerTable(out int? localIndex);
+            if (table == null)
+                return false;
+            if (tournament.Data != null && tournament.Data.Length > 0)
+            {
+                using (MemoryStream stream = new MemoryStream(tournament.Data))
+                {
+                    Options.GetRules(true) = Serializer.Deserialize<GameData.CellGrid>(stream);
+                }
+            }
+            tournamentPlaying = tournament;
+            if (!local)
+                DeleteGameData(null, false);
+            game?.GetStateMachine().GetMenuScreen().QueueTransition(SessionType.Tournament, local, null, null);
+            setup?.Invoke(GameScreen.GameState);
+            return true;
+        }
+
+        /// <summary>The computer tables of the current round are played out by the simulator.</summary>
+        public bool A(Tournament tournament, out bool didFill)
+        {
+            didFill = false;
+            App.Cameras.Schedule.Round2 round = tournament.GetCurrentGame();
+            if (round?.Matches == null)
+                return false;
+            for (int m = 1; m < round.Matches.Length; m++)
+            {
+                App.Cameras.Schedule.Match2 match = round.Matches[m];
+                if (match.StartSide == App.Cameras.Schedule.StartSide.Neutral)
+                    continue;
+                sbyte count = (sbyte)match.Seats.Length;
+                HeartsPlayer.PlayerInfo[] infos = new HeartsPlayer.PlayerInfo[count];
+                for (int i = 0; i < count; i++)
+                    infos[i] = new HeartsPlayer.PlayerInfo() { name = tournament.Players[match.Seats[i].PlayerNumber].Name, score = 0 };
+                short[] scores = GameSimulator.SimulateGame(count, new HeartsPlayer.PassRules() { passCount = 3 }, MakePlayerOptions(), infos);
+                if (scores == null)
+                    return false;
+                for (int i = 0; i < count; i++)
+                    match.Seats[i].Table = scores[i];
+                match.StartSide = App.Cameras.Schedule.StartSide.Neutral;
+                didFill = true;
+            }
+            return true;
+        }
+
+        /// <summary>The tournament has been closed: its game in progress goes with it.</summary>
+        public void B(Tournament tournament)
+        {
+            if (sessionType == SessionType.Tournament)
+                ResetSession();
+            if (tournamentPlaying == tournament)
+                tournamentPlaying = null;
+            DeleteGameData(null, false);
+        }
+
+        /// <summary>A trophy is being added: it counts in the player's statistics and awards.</summary>
+        public bool A(Tournament tournament, UserCabinet.Trophy trophy)
+        {
+            game?.GetPlayMode()?.RecordGame();
+            return true;
+        }
+
+        /// <summary>The local table's result goes into the tournament when its game ends.</summary>
+        private void RecordTournamentResult()
+        {
+            Tournament tournament = tournamentPlaying ?? game?.GetSavedGameStore();
+            int? localIndex = null;
+            App.Cameras.Schedule.Match2 table = tournament?.GetLocalPlayerTable(out localIndex);
+            if (table == null || localIndex == null || !IsReady(false))
+                return;
+            ref GameTypes.GameVariables v = ref getVars();
+            for (int k = 0; k < table.Seats.Length && k < v.NumPlayers; k++)
+                table.Seats[(localIndex.Value + k) % table.Seats.Length].Table = v.Players[k].Score;
+            table.StartSide = App.Cameras.Schedule.StartSide.Neutral;
+            tournament.Save();
+        }
+
+        #endregion
+
         #region Saved game
 
         /// <summary>The game in progress as a saved game.</summary>
@@ -1315,7 +1689,10 @@ namespace Game
             server = new ServerGame(form, Version, Options, SetComputerPlayer, OnDealt, SendToPlayer, OnGameOver, MakeComputerPlayer);
             if (!server.SetupVars((sbyte)saved.Session, saved.Vars.NumPlayers, saved.LocalPlayerNum))
                 return false;
-            return server.ReplaceVars(in saved.Vars);
+            if (!server.ReplaceVars(in saved.Vars))
+                return false;
+            CreateLocalPlayer(form, saved.LocalPlayerNum);
+            return true;
         }
 
         private string SavedGamePath(string fileName)

@@ -151,9 +151,13 @@ namespace Game
         }
 
         /// <summary>
-        /// A peer reached us: kept while we host or join, its request follows as a PlayerAction.
+        /// A peer reached us: it is our join client's host, or it is kept while we host or join and
+        /// its request follows as a PlayerAction.
         /// </summary>
         private bool HandlePeerAccepted(PeerHelper.PeerRef peer, PeerHelper.PeerAddress address) {
+            if (this.lobby.JoinClient?.Step == JoinClientStep.WaitingForConnection) {
+                return this.HandlePeerConnected(peer, address, null);
+            }
             if (!this.lobby.HasCreatedGame && !this.lobby.IsJoiningGame && this.lobby.JoinClient == null && !this.CanJoinGame(false)) {
                 return false;
             }
@@ -299,14 +303,18 @@ namespace Game
         }
 
         /// <summary>
-        /// A joiner whose host has no peer yet starts its join client; a join left unanswered
-        /// past its time ends.
+        /// A joiner still waiting (own slot State2) whose host has no peer yet starts its join
+        /// client; a join left unanswered past its time ends.
         /// </summary>
         private bool? CheckGamePlayer(int playerNumber, out sbyte flags) {
             flags = 0;
             LobbyGame game = this.lobby.CurrentGame;
             GamePlayer player = game?.GetPlayer(playerNumber);
             if (player == null || game.IsHost || !this.lobby.IsJoiningGame) {
+                return null;
+            }
+            GamePlayer own = this.SetLobbyDebug(false);
+            if (own == null || own.State != NetworkMessages.SlotState.State2) {
                 return null;
             }
             if (playerNumber == 0 && !PeerHelper.HasPeer(player.Peer) && this.lobby.JoinClient == null) {
@@ -317,7 +325,7 @@ namespace Game
                 flags = 10;
                 return true;
             }
-            if (this.IsOwnGamePlayer(player) && player.State == NetworkMessages.SlotState.State2 && DateTime.UtcNow >= this.lobby.GameStartTime.AddSeconds(JoinConnectTimeoutSeconds + JoinResponseTimeoutSeconds)) {
+            if (player == own && DateTime.UtcNow >= this.lobby.GameStartTime.AddSeconds(JoinConnectTimeoutSeconds + JoinResponseTimeoutSeconds)) {
                 this.SetStatus("The host did not answer.", false);
                 this.EndGame();
                 flags = 1;

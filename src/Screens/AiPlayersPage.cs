@@ -27,6 +27,8 @@ namespace Screens
         public App.Widgets.Button bji => this.Player2Picture;
         public App.Widgets.Button bjK => this.Player3Picture;
         public App.Widgets.Button bjl => this.Player4Picture;
+        public bool A(global::Utilities.DisplayProfile.Layout view, App.Widgets.Window win) => this.ApplyLayout(view, win);
+        public void A() => this.OnLoad();
 
         public AiPlayersPage(global::Game.HeartsGame c, App.Widgets.ScreenHost i)
             : base(i)
@@ -114,7 +116,7 @@ namespace Screens
             }
 
             // With 4 players currAmount is 1, which shows the fourth seat.
-            this.currAmount = CardCore.GetPlayMode().PlayerCount - 3;
+            this.currAmount = CardCore.GetDisplayOptions().PlayerCount - 3;
             this.PlayerCountText.SetStrings(2, this.optPage);
             this.PlayerCountText.SelectIndex(this.currAmount);
 
@@ -318,7 +320,7 @@ namespace Screens
                 {
                     // GetCell maps a seat index to a roster index, which must lie between 0 and
                     // 16.
-                    TOP_NCOL[i].SetCaption(global::Game.PlayerSetup.PlayerRoster[(int) this.CardCore.GetPlayMode().GetCell(i)].Name);
+                    TOP_NCOL[i].SetCaption(global::Game.PlayerSetup.PlayerRoster[(int) this.CardCore.GetDisplayOptions().GetCell(i)].Name);
                 }
             }
             this.Player2Label.GetWindow()
@@ -387,7 +389,7 @@ namespace Screens
         {
             // The selection is the index, so the player count is index + 3.
             this.currAmount = this.PlayerCountText.GetSelection();
-            this.CardCore.GetPlayMode().PlayerCount = (sbyte) (this.currAmount + 3);
+            this.CardCore.GetDisplayOptions().PlayerCount = (sbyte) (this.currAmount + 3);
 
             this.ApplyPlayerCount(-1);
 
@@ -427,7 +429,7 @@ namespace Screens
             }
             else
             {
-                this.pageOut.SetValue((int) this.CardCore.GetPlayMode().GetCell(pageItem));
+                this.pageOut.SetValue((int) this.CardCore.GetDisplayOptions().GetCell(pageItem));
             }
 
             this.window.ShowChooser("CHOOSE PLAYER",
@@ -477,7 +479,7 @@ namespace Screens
             float[] renderSpinHeigh = new float[] { 30, 40, 60, 40, 50 };
 
             if (this.CardCore == null ||
-                this.CardCore.GetPlayMode() == null)
+                this.CardCore.GetDisplayOptions() == null)
             {
                 global::Utilities.Log2.LogStep("No game.");
                 return;
@@ -492,7 +494,7 @@ namespace Screens
                 pageY <= 94)
             {
                 pageY = pageY - 91;
-                pageY = this.CardCore.GetPlayMode().GetCell(pageY);
+                pageY = this.CardCore.GetDisplayOptions().GetCell(pageY);
                 LOC_GET_90 = true;
             }
             else
@@ -598,7 +600,7 @@ namespace Screens
         private void CallBack_Child(App.Widgets.WindowManager.DialogResult r)
         {
             if (this.CardCore == null ||
-                this.CardCore.GetPlayMode() == null)
+                this.CardCore.GetDisplayOptions() == null)
             {
                 global::Utilities.Log2.LogNoteR(null);
                 return;
@@ -637,7 +639,7 @@ namespace Screens
                 }
 
                 // Without a callback, OK writes straight to the play mode and refreshes the seats.
-                this.CardCore.GetPlayMode().SetCell(this.pageF, (sbyte) this.pageOut.GetValue());
+                this.CardCore.GetDisplayOptions().SetCell(this.pageF, (sbyte) this.pageOut.GetValue());
                 this.ApplyPlayerCount(-1);
             }
         }

@@ -42,7 +42,7 @@ namespace Screens
         public AwardsScreen(App.Widgets.ScreenHost host,
             App.Cameras.AwardCatalog catalog, App.Menus.LaunchManager launcher) : base(host)
         {
-            _ = Utilities.Log2.LogCondition(catalog != null, "No awards.");
+            Utilities.Log2.LogCondition(catalog != null, "No awards.");
             awards = catalog;
             launchManager = launcher;
             nameColumn = 0;
@@ -55,8 +55,8 @@ namespace Screens
 
         public override void OnData(object e)
         {
-            _ = MainWindow.Z();
-            _ = MainWindow.Y();
+            MainWindow.Z();
+            MainWindow.Y();
             // The compact layout drops the next-task column. A column index of -1 means "not
             // shown", and every use below checks for it.
             if (Utilities.DeviceDetector.IsHybridPhoneActive() && DeviceInfo.ar())
@@ -185,7 +185,7 @@ namespace Screens
         {
             if (TasksList == null)
             {
-                _ = Utilities.Log2.LogNoteR(null);
+                Utilities.Log2.LogNoteR(null);
                 return;
             }
             int selectedRow = TasksList.P();
@@ -308,7 +308,7 @@ namespace Screens
         {
             if (TasksList == null)
             {
-                _ = Utilities.Log2.LogNoteR(null);
+                Utilities.Log2.LogNoteR(null);
                 return;
             }
             if (awardList == null)

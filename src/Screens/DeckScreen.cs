@@ -330,7 +330,7 @@ namespace Screens {
 			// only. Any slot between these two ranges has no path and returns false.
 			if (index < decks.GetCardBackCount()) {
 				if (cards.e()) {
-					path = CardDeckLoader.CardBacksFolder + "/" + decks.ReducedCardBacks[index];
+					path = CardDeckLoader.CardBacksFolder + "/" + decks.ReducedCardBacks[index].Bch;
 				} else {
 					path = CardDeckLoader.CardBacksFolder + "/" + decks.DesktopCardBacks[index].Bch;
 					extension = decks.DesktopCardBacks[index].BcI;

@@ -126,7 +126,7 @@ namespace Screens
 
             playersButton = grid.AddPlainButton(0, 0, "Players", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.BwI;
             rulesButton = grid.AddPlainButton(0, 1, "Rules", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.BwI;
-            rulesLabel = FindWindow(true).Bm().A("Rules", "Setup Game Rules", new Dimension(0.0f, 0.0f, metrics.MenuWidth, rulesHeight), "MWIN_TEXBUT_DEFAULT");
+            rulesLabel = ((Game.ScreenBase)this).FindWindow(true).Bm().A("Rules", "Setup Game Rules", new Dimension(0.0f, 0.0f, metrics.MenuWidth, rulesHeight), "MWIN_TEXBUT_DEFAULT");
             rulesLabel.CopyStyleFrom(rulesButton);
             rulesLabel.A(TextRenderer.HorizontalAlign.Centre);
             rulesLabel.SetListSource(new Button.ListSource2(FinishSetup));
@@ -144,7 +144,7 @@ namespace Screens
             App.Menus.MainMenuScreen.AddBackButton(Handle, buttonRow, 0, new Button.ListSource2(Unload), 2, "Back");
 
             // After measuring, the page is rebound to this screen's own window.
-            aiPlayers.A(Handle.A(DisplayProfile.Layout.Unset), FindWindow(true));
+            aiPlayers.A(Handle.A(DisplayProfile.Layout.Unset), ((Game.ScreenBase)this).FindWindow(true));
             // All four page buttons send their changes to OnCommand with no extra argument.
             aiPlayers.bjh.SetTextSource(new Button.ChangedHandler(button => aiPlayers.OnCommand(button, null)), false);
             aiPlayers.bji.SetTextSource(new Button.ChangedHandler(button => aiPlayers.OnCommand(button, null)), false);

@@ -721,6 +721,11 @@ namespace Utilities
 
         public Dimension ScreenArea { get { return L(); } }
 
+        public Dimension GetScreenArea()
+        {
+            return L();
+        }
+
         /// <summary>
         /// A window position (fractions of the window) in virtual units.
         /// </summary>

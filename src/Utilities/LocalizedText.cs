@@ -24,6 +24,8 @@ namespace Utilities
 
         public String CRz => Value;
 
+        public String Text => Value;
+
         public LocalizedText()
         {}
         public LocalizedText(string text)

@@ -2,7 +2,6 @@ namespace Utilities
 {
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;
-    using Microsoft.Xna.Framework.Graphics;
     using Engine;
 
     /// <summary>

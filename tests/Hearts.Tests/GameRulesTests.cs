@@ -265,5 +265,29 @@ namespace Hearts.Tests
             Assert.Null(GameContext.ReadSavedGame(new byte[] { 0xFF, 0xFF, 0xFF }));
             Assert.False(new GameContext(null).LoadGame(null, Form()));
         }
+
+        /// <summary>A tournament round: the computer tables are played out by the simulator, the local table waits.</summary>
+        [Fact]
+        public void TournamentRoundFillsTheComputerTables()
+        {
+            GameContext context = new GameContext(null);
+            App.Cameras.Tournament tournament = new App.Cameras.Tournament();
+            tournament.PlayerCount = 4;
+            tournament.Games = App.Cameras.Schedule.CreateLargeSchedule(true);
+            tournament.Players = context.d(16);
+
+            Assert.True(context.A(tournament, out bool didFill));
+            Assert.True(didFill);
+            App.Cameras.Schedule.Round2 round = tournament.GetCurrentGame();
+            Assert.Equal(App.Cameras.Schedule.StartSide.Home, round.Matches[0].StartSide);
+            for (int m = 1; m < round.Matches.Length; m++)
+            {
+                Assert.Equal(App.Cameras.Schedule.StartSide.Neutral, round.Matches[m].StartSide);
+                Assert.True(round.Matches[m].Seats.Max(seat => seat.Table) > 0);
+            }
+
+            Assert.True(context.A(tournament, out didFill));
+            Assert.False(didFill);
+        }
     }
 }

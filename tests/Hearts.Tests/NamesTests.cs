@@ -1,6 +1,7 @@
 using App.Cameras;
 using App.Core;
 using Engine;
+using Utilities;
 using Xunit;
 
 namespace Hearts.Tests

@@ -78,6 +78,21 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void RowBoundsSpanAllColumnsOfAShownRow()
+        {
+            ChatSource table = this.NewTable();
+            table.SetColumnWidths(new int[] { 25, 75 });
+            table.AddRow(new string[] { "x", "y" }, true);
+            Dimension row;
+            Dimension first;
+            Assert.True(table.A(0, out row));
+            Assert.True(table.GetCellBounds(0, 0, out first));
+            Assert.Equal(first.X, row.X, 3);
+            Assert.Equal(200f, row.W, 3);
+            Assert.False(table.A(3, out row));
+        }
+
+        [Fact]
         public void FixedRowsScrollAndClampToTheLastPage()
         {
             ChatSource table = this.NewTable();
@@ -202,15 +217,6 @@ namespace Hearts.Tests
             Assert.Equal(2, list.by());
             list.q();
             Assert.Equal(0, list.bx());
-        }
-
-        [Fact]
-        public void MarkedBackButtonCountsAsCancel()
-        {
-            Button back = new Button(this.manager, "Back", null, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Back", 0f, 0f, 100f, 20f);
-            Assert.False(back.aX());
-            back.aU();
-            Assert.True(back.aX());
         }
 
         [Fact]

@@ -78,7 +78,7 @@ namespace App.Boards
         /// </summary>
         public void BindContext(ScreenHost win)
         {
-            _ = Log2.LogCondition(win != null && win.GetWindow() != null, "");
+            Log2.LogCondition(win != null && win.GetWindow() != null, "");
             base.BindContext(win);
             window = win.GetWindow();
             uiContext = window.Wi;
@@ -86,7 +86,7 @@ namespace App.Boards
 
         public bool TryOpenCollection(ScreenHost win, App.Core.ScreenId seed)
         {
-            _ = Log2.LogCondition(win != null, "");
+            Log2.LogCondition(win != null, "");
             BindContext(win);
             return win.A(seed, this);
         }
@@ -234,10 +234,10 @@ namespace App.Boards
                 Log2.LogStep("Could not add window");
                 return null;
             }
-            _ = mainWindow.A(1f, 1f, 1f, 1f);
+            mainWindow.A(1f, 1f, 1f, 1f);
             mainWindow.A(1f, 1f);
             mainWindow.A(TextRenderer.HorizontalAlign.None);
-            _ = mainWindow.B(0f, 0f);
+            mainWindow.B(0f, 0f);
             // A button failure is only logged. The window is still returned and registered.
             if (!CreateAceButtons(mainWindow))
             {
@@ -249,7 +249,7 @@ namespace App.Boards
             {
                 mainWindow.A(true, true);
             }
-            _ = mainWindow.A(this);
+            mainWindow.A(this);
             return mainWindow;
         }
 
@@ -286,11 +286,11 @@ namespace App.Boards
                 15f, 80f, 114f, 19f);
             if (AcesLabel != null)
             {
-                _ = AcesLabel.a("Main");
-                _ = AcesLabel.B(1f, 1f, 1f, 0.8f);
-                _ = AcesLabel.b(1f, 1f);
+                AcesLabel.a("Main");
+                AcesLabel.B(1f, 1f, 1f, 0.8f);
+                AcesLabel.b(1f, 1f);
                 AcesLabel.A(TextRenderer.HorizontalAlign.Right);
-                _ = AcesLabel.C("DeckGen_AcesText");
+                AcesLabel.C("DeckGen_AcesText");
             }
             else
             {
@@ -300,9 +300,9 @@ namespace App.Boards
                 "", 132f, 80f, 384f, 19f);
             if (AcesValue != null)
             {
-                _ = AcesValue.a("Main");
-                _ = AcesValue.B(1f, 1f, 1f, 0.8f);
-                _ = AcesValue.b(1f, 1f);
+                AcesValue.a("Main");
+                AcesValue.B(1f, 1f, 1f, 0.8f);
+                AcesValue.b(1f, 1f);
                 AcesValue.A(TextRenderer.HorizontalAlign.Centre);
             }
             else
@@ -313,9 +313,9 @@ namespace App.Boards
                 "", 524f, 80f, 109f, 355f);
             if (SysAcesValue != null)
             {
-                _ = SysAcesValue.a("Main");
-                _ = SysAcesValue.B(1f, 1f, 1f, 0.8f);
-                _ = SysAcesValue.b(1f, 1f);
+                SysAcesValue.a("Main");
+                SysAcesValue.B(1f, 1f, 1f, 0.8f);
+                SysAcesValue.b(1f, 1f);
                 SysAcesValue.A(TextRenderer.HorizontalAlign.None);
             }
             else
@@ -328,11 +328,11 @@ namespace App.Boards
                 126f, 114f, 80.6f, 19f);
             if (CenterPipLabel != null)
             {
-                _ = CenterPipLabel.a("Main");
-                _ = CenterPipLabel.B(1f, 1f, 1f, 0.8f);
-                _ = CenterPipLabel.b(1f, 1f);
+                CenterPipLabel.a("Main");
+                CenterPipLabel.B(1f, 1f, 1f, 0.8f);
+                CenterPipLabel.b(1f, 1f);
                 CenterPipLabel.A(TextRenderer.HorizontalAlign.Right);
-                _ = CenterPipLabel.C("DeckGen_AcesCenterPipText");
+                CenterPipLabel.C("DeckGen_AcesCenterPipText");
             }
             else
             {
@@ -342,9 +342,9 @@ namespace App.Boards
                 "MWIN_TEXBUT_DEFAULT", "", 210.6f, 114f, 125.6f, 19f);
             if (CenterPipValue != null)
             {
-                _ = CenterPipValue.a("Main");
-                _ = CenterPipValue.B(1f, 1f, 1f, 0.8f);
-                _ = CenterPipValue.b(1f, 1f);
+                CenterPipValue.a("Main");
+                CenterPipValue.B(1f, 1f, 1f, 0.8f);
+                CenterPipValue.b(1f, 1f);
                 CenterPipValue.A(TextRenderer.HorizontalAlign.Centre);
             }
             else
@@ -356,11 +356,11 @@ namespace App.Boards
                 126f, 140f, 80.6f, 19f);
             if (HeartsYLabel != null)
             {
-                _ = HeartsYLabel.a("Main");
-                _ = HeartsYLabel.B(1f, 1f, 1f, 0.8f);
-                _ = HeartsYLabel.b(1f, 1f);
+                HeartsYLabel.a("Main");
+                HeartsYLabel.B(1f, 1f, 1f, 0.8f);
+                HeartsYLabel.b(1f, 1f);
                 HeartsYLabel.A(TextRenderer.HorizontalAlign.Right);
-                _ = HeartsYLabel.C("DeckGenAces_AcesHeartsYText");
+                HeartsYLabel.C("DeckGenAces_AcesHeartsYText");
             }
             else
             {
@@ -371,9 +371,9 @@ namespace App.Boards
             HeartsYValue = win.Bm().A("AcesHeartsY", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 140f, 125.6f, 19f);
             if (HeartsYValue != null)
             {
-                _ = HeartsYValue.a("Main");
-                _ = HeartsYValue.B(1f, 1f, 1f, 0.8f);
-                _ = HeartsYValue.b(1f, 1f);
+                HeartsYValue.a("Main");
+                HeartsYValue.B(1f, 1f, 1f, 0.8f);
+                HeartsYValue.b(1f, 1f);
                 ((Button)HeartsYValue).A(TextRenderer.HorizontalAlign.Centre);
             }
             else
@@ -385,11 +385,11 @@ namespace App.Boards
                 125.6f, 165f, 80.6f, 19f);
             if (SpadesYLabel != null)
             {
-                _ = SpadesYLabel.a("Main");
-                _ = SpadesYLabel.B(1f, 1f, 1f, 0.8f);
-                _ = SpadesYLabel.b(1f, 1f);
+                SpadesYLabel.a("Main");
+                SpadesYLabel.B(1f, 1f, 1f, 0.8f);
+                SpadesYLabel.b(1f, 1f);
                 SpadesYLabel.A(TextRenderer.HorizontalAlign.Right);
-                _ = SpadesYLabel.C("DeckGenAces_AcesSpadesYText");
+                SpadesYLabel.C("DeckGenAces_AcesSpadesYText");
             }
             else
             {
@@ -398,9 +398,9 @@ namespace App.Boards
             SpadesYValue = win.Bm().A("AcesSpadesY", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 165f, 125.6f, 19f);
             if (SpadesYValue != null)
             {
-                _ = SpadesYValue.a("Main");
-                _ = SpadesYValue.B(1f, 1f, 1f, 0.8f);
-                _ = SpadesYValue.b(1f, 1f);
+                SpadesYValue.a("Main");
+                SpadesYValue.B(1f, 1f, 1f, 0.8f);
+                SpadesYValue.b(1f, 1f);
                 ((Button)SpadesYValue).A(TextRenderer.HorizontalAlign.Centre);
             }
             else
@@ -412,11 +412,11 @@ namespace App.Boards
                 126f, 190f, 80.6f, 19f);
             if (ClubsYLabel != null)
             {
-                _ = ClubsYLabel.a("Main");
-                _ = ClubsYLabel.B(1f, 1f, 1f, 0.8f);
-                _ = ClubsYLabel.b(1f, 1f);
+                ClubsYLabel.a("Main");
+                ClubsYLabel.B(1f, 1f, 1f, 0.8f);
+                ClubsYLabel.b(1f, 1f);
                 ClubsYLabel.A(TextRenderer.HorizontalAlign.Right);
-                _ = ClubsYLabel.C("DeckGenAces_AcesClubsText");
+                ClubsYLabel.C("DeckGenAces_AcesClubsText");
             }
             else
             {
@@ -425,9 +425,9 @@ namespace App.Boards
             ClubsYValue = win.Bm().A("AcesClubsY", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 190f, 125.6f, 19f);
             if (ClubsYValue != null)
             {
-                _ = ClubsYValue.a("Main");
-                _ = ClubsYValue.B(1f, 1f, 1f, 0.8f);
-                _ = ClubsYValue.b(1f, 1f);
+                ClubsYValue.a("Main");
+                ClubsYValue.B(1f, 1f, 1f, 0.8f);
+                ClubsYValue.b(1f, 1f);
                 ((Button)ClubsYValue).A(TextRenderer.HorizontalAlign.Centre);
             }
             else
@@ -439,11 +439,11 @@ namespace App.Boards
                 126f, 215f, 80.6f, 19f);
             if (DiamondsYLabel != null)
             {
-                _ = DiamondsYLabel.a("Main");
-                _ = DiamondsYLabel.B(1f, 1f, 1f, 0.8f);
-                _ = DiamondsYLabel.b(1f, 1f);
+                DiamondsYLabel.a("Main");
+                DiamondsYLabel.B(1f, 1f, 1f, 0.8f);
+                DiamondsYLabel.b(1f, 1f);
                 DiamondsYLabel.A(TextRenderer.HorizontalAlign.Right);
-                _ = DiamondsYLabel.C("DeckGenAces_AcesDiamondsYText");
+                DiamondsYLabel.C("DeckGenAces_AcesDiamondsYText");
             }
             else
             {
@@ -452,9 +452,9 @@ namespace App.Boards
             DiamondsYValue = win.Bm().A("AcesDiamondsY", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 215f, 125.6f, 19f);
             if (DiamondsYValue != null)
             {
-                _ = DiamondsYValue.a("Main");
-                _ = DiamondsYValue.B(1f, 1f, 1f, 0.8f);
-                _ = DiamondsYValue.b(1f, 1f);
+                DiamondsYValue.a("Main");
+                DiamondsYValue.B(1f, 1f, 1f, 0.8f);
+                DiamondsYValue.b(1f, 1f);
                 ((Button)DiamondsYValue).A(TextRenderer.HorizontalAlign.Centre);
             }
             else

@@ -176,7 +176,7 @@ namespace App.Cameras
 			defining = false;
 		}
 
-		public void A(bool enabled)
+		public void A(float setting)
 		{
 		}
 

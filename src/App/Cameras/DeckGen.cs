@@ -149,7 +149,7 @@ private DeckManager.DecksOptions _LinkedDecksOptions()
 			if (FileStore.DirectoryExists(oldPath, false)) {
 				string error;
 				
-				List<string> folders = ArchiveReader.GetFolders(oldPath, out error);
+				string[] folders = ArchiveReader.GetFolders(oldPath, out error);
 				
 				if (folders != null)
 				{
@@ -160,7 +160,7 @@ private DeckManager.DecksOptions _LinkedDecksOptions()
 						string fullFolder = oldPath + "/" + folder;
 
 						// Only .tga files are deleted before the folder itself is removed.
-						List<string> files = ArchiveReader.GetFiles(fullFolder, new string[] { "tga" }, out error);
+						string[] files = ArchiveReader.GetFiles(fullFolder, new string[] { "tga" }, out error);
 
 						if (files != null) {
 							foreach (string file in files) {
@@ -1192,15 +1192,15 @@ public class DeckManager
 
 				if (reason == 2)
 				{
-					message = Localization.Find("Decks_ChangingCardBack")?.Text();
+					message = Localization.Find("Decks_ChangingCardBack")?.Text;
 				}
 				else if (reason == 1)
 				{
-					message = Localization.Find("Decks_ApplyingNewDeck")?.Text();
+					message = Localization.Find("Decks_ApplyingNewDeck")?.Text;
 				}
 				else
 				{
-					message = Localization.Find("Decks_PleaseWait")?.Text();
+					message = Localization.Find("Decks_PleaseWait")?.Text;
 				}
 
 				if (message == null)

@@ -85,7 +85,7 @@ if ( info != null && info.IsOutdated ) {
 label.SetLabel ( "V" + TimeUtil.FormatVersion ( version ) + " - New Version Available!" );
 return;
 }
-label.SetLabel ( string.Format ( "{0} {1} ({2})", Localization.Get ( "Startup_Version", "Version", false ), TimeUtil.FormatVersion ( version ), Localization.Get ( "Startup_VersionUpToDate", "up to date", false )?.Text ()?.ToLower () ) );
+label.SetLabel ( string.Format ( "{0} {1} ({2})", Localization.Get ( "Startup_Version", "Version", false ), TimeUtil.FormatVersion ( version ), Localization.Get ( "Startup_VersionUpToDate", "up to date", false )?.Text?.ToLower () ) );
 }
 
 public static void AnimateVersionLabel ( DisplayProfile display, Button label, AppUpdater.UpdateInfo info ) {

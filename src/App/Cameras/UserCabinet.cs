@@ -249,7 +249,7 @@ namespace App.Cameras
 
       [ProtoMember(3)]
       public Trophy[] Trophies;
-      public Trophy[] bTa => Trophies;
+      public Trophy[] bTa { get => Trophies; set => Trophies = value; }
 
       public CabinetData()
       {

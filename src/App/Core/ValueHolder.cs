@@ -32,6 +32,7 @@ namespace App.Core
 		public T GetValue() { return _value; }
 		public T Get() => GetValue();
 		public void SetValue(T value) { _value = value; }
+		public void Set(T value) => SetValue(value);
 		public T A() { return GetValue(); }
 		public void A(T value) { SetValue(value); }
 		

@@ -35,7 +35,7 @@ namespace App.Menus
 		TextureCoordinateSet mDecorRendersData;
 		LayoutRects mDecorRenders;
 		GridLayout mGrid;
-		System.Nullable<Engine.ISize> mLastWindowSize;
+		System.Nullable<Engine.Size> mLastWindowSize;
 		int mSortedPages;
 		int mSortedID;
 		sbyte mSortDate;

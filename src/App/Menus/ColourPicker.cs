@@ -72,12 +72,12 @@ namespace App.Menus
         /// <summary>
         /// Picks from a palette: the handler gets the new palette index.
         /// </summary>
-        public void SetPalette(ColourRGB[] colours, int selected, Action<int> handler)
+        public void SetPalette(ColourRGB[] colours, int? selected, Action<int> handler)
         {
             this.palette = colours ?? StandardColours;
             this.colourHandler = null;
             this.indexHandler = handler;
-            this.index = selected >= 0 && selected < this.palette.Length ? selected : 0;
+            this.index = selected >= 0 && selected < this.palette.Length ? selected.Value : 0;
             if (this.palette.Length > 0)
             {
                 this.colour = this.palette[this.index];
@@ -140,6 +140,6 @@ namespace App.Menus
         public ColourRGB j() => this.GetColour();
         public void A(out ColourRGB value) => value = this.GetColour();
         public void A<T>(T value, cnm handler) => this.SetValueWithHandler(value, handler == null ? null : new ColourChangedHandler(handler));
-        public void A(ColourRGB[] colours, int selected, Action<int> handler) => this.SetPalette(colours, selected, handler);
+        public void A(ColourRGB[] colours, int? selected, Action<int> handler) => this.SetPalette(colours, selected, handler);
     }
 }

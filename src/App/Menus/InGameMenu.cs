@@ -1108,6 +1108,8 @@ namespace App.Menus
             return this.menuVisible;
         }
 
+        public void B(ScreenId? next) => SetState(next);
+
         /// <summary>
         /// Input events are not handled by the menu
         /// </summary>

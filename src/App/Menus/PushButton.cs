@@ -99,6 +99,8 @@ namespace App.Menus
             }
 
             // Get the height of the title
+            public void A(float? ratio) => SetHeightRatio(ratio);
+
             public float GetWidth(WindowManager.DialogListItem item = null)
             {
                   // With no item given, the current Bo() item is used. The result is BTC, times

@@ -564,20 +564,20 @@ namespace App.Menus
 			game.GetPlayMode().Clear();
 			if (selectedGameTypeSet == (sbyte)GameTypeSet.LocalGames)
 			{
-				game.GetPlayMode().LoadGamesOfType( GameType.Local );
+				game.GetPlayMode().LoadGamesOfType( GameType.Comp );
 			}
 			else if (selectedGameTypeSet == (sbyte)GameTypeSet.OnlinePublicGames)
 			{
-				game.GetPlayMode().LoadGamesOfType( GameType.OnlinePublic );
+				game.GetPlayMode().LoadGamesOfType( GameType.MpCompetitive );
 			}
 			else if (selectedGameTypeSet == (sbyte)GameTypeSet.OnlinePrivateGames)
 			{
-				game.GetPlayMode().LoadGamesOfType( GameType.OnlinePrivate );
+				game.GetPlayMode().LoadGamesOfType( GameType.MpPrivate );
 			}
 			else
 			{
 				Log2.LogNoteH(null);
-				game.GetPlayMode().LoadGamesOfType( GameType.None );
+				game.GetPlayMode().LoadGamesOfType( GameType.Unset );
 			}
 			
 			lastShownGameType = selectedGameTypeSet;
@@ -602,7 +602,7 @@ namespace App.Menus
 			{
 				return;
 			}
-			game.GetLobbyHost()?.Refresh();
+			game.GetLobbyHost()?.Pump();
 		}
 
 		// Filter the games with dates within the selected range.

@@ -514,30 +514,39 @@ namespace App.Widgets
 
         /// <summary>
         /// The layouts mark some buttons as the default of their window; the mark is kept on the
-        /// button (GetSelectable) and read back by IsConfirmButton.
+        /// button (GetSelectable).
         /// </summary>
         public void SetDefault(bool value)
         {
             this.SetSelectable(value);
         }
 
+        /// <summary>
+        /// The window's own second button (H): the screens handle it as their confirm or next
+        /// action, beside the button of their own layout that does the same.
+        /// </summary>
         public bool IsConfirmButton()
         {
-            return this.GetSelectable();
+            return this.Controller != null && this.Controller.GetSecondaryButton() == this;
         }
 
         public bool IsCancelButton()
         {
-            return this.cancelMark || (this.Controller != null && this.Controller.IsBackButton(this));
+            return this.Controller != null && this.Controller.IsBackButton(this);
         }
 
         /// <summary>
-        /// Marks a button a screen made itself as its way back: IsCancelButton (aX) answers true,
-        /// so the screen's command handler goes back, and its window presses it on Escape.
+        /// Marks a button a screen made itself as its way back, the one its window presses on
+        /// Escape when the window has no back button of its own.
         /// </summary>
         public void MarkAsBack()
         {
             this.cancelMark = true;
+        }
+
+        public bool IsMarkedBack()
+        {
+            return this.cancelMark;
         }
 
         /// <summary>
@@ -613,6 +622,19 @@ namespace App.Widgets
         /// </summary>
         public void aV() => this.Controller?.Focus(this, null);
         public void aU() => this.MarkAsBack();
+        public void B(bool visible) => this.SetVisible(visible);
+        public void a(bool inactive) => this.ApplyHoverState(inactive);
+        public void j(float width) => this.SetWidth(width);
+        public void b(bool resetHover) => this.Deactivate(resetHover);
+
+        /// <summary>
+        /// The caption's text scale across (true) or down (false).
+        /// </summary>
+        public float F(bool horizontal)
+        {
+            return horizontal ? this.TextScaleX : this.TextScaleY;
+        }
+
         public void SetAsCancel() => this.MarkAsBack();
         public void au() => this.SetDefault(true);
         public void q() => this.Reset();

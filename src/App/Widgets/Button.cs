@@ -1880,7 +1880,12 @@ namespace App.Widgets
         public void SetEnabled(bool enabled) => this.ApplyFocusState(enabled);
         public bool IsEnabled() => this.GetEnabled();
         internal bool IsReady() => this.GetLocked();
-        public void at() => this.Hide();
+        public bool at()
+        {
+            bool shown = this.GetVisible();
+            this.Hide();
+            return shown;
+        }
         public void SetSticky() => this.Hide();
         public void SetTempAlpha() => this.Hide();
         public void ShrinkToFit() => this.Hide();

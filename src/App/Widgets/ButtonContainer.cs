@@ -115,6 +115,7 @@ namespace App.Widgets
 		public Button AddButton (string name, Button.ButtonKind kind, string texture, string text, float x, float y, float width, float height) { return this.A (name, kind, texture, text, x, y, width, height); }
 		public Button Add (string name, Button.ButtonKind kind, string texture, string text, float x, float y, float width, float height) { return this.A (name, kind, texture, text, x, y, width, height); }
 		public Button AddLabel (string name, Button.ButtonKind kind, string texture, string text, in Dimension area) { return this.A (name, kind, texture, text, area); }
+		public Button A (string name, string text, in Dimension area, string texture) { return this.A (name, Button.ButtonKind.Word, texture, text, area); }
 		public SliderControl AddButton (string name, string texture, string text, float x, float y, float width, float height) { return this.A (name, texture, text, x, y, width, height); }
 
 		//	Sliders / value fields (Colon)

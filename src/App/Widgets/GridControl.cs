@@ -40,6 +40,7 @@ namespace App.Widgets
             public ColourRGBA? Colour;
             public float? Scale;
             public ColourRGBA?[] CellColours;
+            public Vector2?[] CellScales;
             public ChatSource.cqf[] Drawers;
             public object[] DrawData;
             public Button[] Children;
@@ -300,6 +301,19 @@ namespace App.Widgets
             {
                 target.CellColours = EnsureSize(target.CellColours, target.Cells.Length);
                 target.CellColours[column] = colour;
+            }
+        }
+
+        /// <summary>
+        /// A text scale for one cell, in place of its column's; null goes back to the column's.
+        /// </summary>
+        public void SetCellScale(int row, int column, Vector2? scale)
+        {
+            Row target = this.GetCellRow(row, column);
+            if (target != null)
+            {
+                target.CellScales = EnsureSize(target.CellScales, target.Cells.Length);
+                target.CellScales[column] = scale;
             }
         }
 
@@ -643,6 +657,20 @@ namespace App.Widgets
             return true;
         }
 
+        /// <summary>
+        /// The area of a shown row across all its columns.
+        /// </summary>
+        public bool GetRowBounds(int row, out Dimension bounds)
+        {
+            Dimension last;
+            if (!this.GetCellBounds(row, 0, out bounds) || !this.GetCellBounds(row, this.columnCount - 1, out last))
+            {
+                return false;
+            }
+            bounds.W = last.X + last.W - bounds.X;
+            return true;
+        }
+
         public int GetRowAt(float y)
         {
             float height = this.GetRowHeight();
@@ -775,7 +803,8 @@ namespace App.Widgets
                 {
                     continue;
                 }
-                Vector2 scale = (this.columnScales[column] ?? this.defaultScale) * rowScale;
+                Vector2? cellScale = row != null && row.CellScales != null && column < row.CellScales.Length ? row.CellScales[column] : null;
+                Vector2 scale = (cellScale ?? this.columnScales[column] ?? this.defaultScale) * rowScale;
                 renderer.SetColourValue(colour.Value);
                 renderer.SetScale(this.TextScaleX * scale.X * this.@as(), this.TextScaleY * scale.Y * this.aT());
                 this.Host.A(this.Layer, this.columnAligns[column], padding, cell, null, text, this.Controller == null || this.Controller.Yz, true, this.WrapText);
@@ -908,6 +937,8 @@ namespace App.Widgets
         }
         public void A(int row, int column, string text) => this.SetCellText(row, column, text);
         public void A(int row, int column, ColourRGBA? colour) => this.SetCellColour(row, column, colour);
+        public void A(int row, int column, Vector2? scale) => this.SetCellScale(row, column, scale);
+        public void A(int row, float scale) => this.SetRowScale(row, scale);
         public void A(int row, ColourRGBA? colour) => this.SetRowColour(row, colour);
         public void a(int row, ColourRGBA colour) => this.SetRowColour(row, colour);
         public void A(int row, int column, ChatSource.cqf drawer, object data) => this.SetCellDrawer(row, column, drawer, data);
@@ -965,5 +996,6 @@ namespace App.Widgets
         public void AutoUpdateCache_Finish() => this.EndCellDrawing();
         public float AlphaStateMod() => this.GetDrawAlpha();
         public bool a(int row, int column, out Dimension bounds) => this.GetCellBounds(row, column, out bounds);
+        public bool A(int row, out Dimension bounds) => this.GetRowBounds(row, out bounds);
     }
 }

@@ -541,6 +541,7 @@ namespace App.Widgets
 		{
 			return button != null && button == this.backButton;
 		}
+		public bool A (Button button) { return this.IsBackButton (button); }
 		public bool IsCloseButton (
 			Button button)
 		{
@@ -605,6 +606,7 @@ namespace App.Widgets
 		}
 		public void SetTextScale (float x, float y) { this.A (x, y); }
 		public void SetScale (float x, float y) { this.A (x, y); }
+		public void SetScale (float scale) { this.A (scale, scale); }
 		public void SetAlpha (float x, float y) { this.A (x, y); }
 		public void setLineSpacing (float x, float y) { this.A (x, y); }
 		public void SetBottomLegacyColor (float x, float y) { this.A (x, y); }
@@ -644,6 +646,7 @@ namespace App.Widgets
 		}
 		public void SetTextOffset (float x, float y) { this.B (x, y); }
 		public void SetOffset (float x, float y) { this.B (x, y); }
+		public void SetOffset (float offset) { this.B (offset, offset); }
 		public void SetPos (float x, float y) { this.B (x, y); }
 		public void setPos (float x, float y) { this.B (x, y); }
 
@@ -751,6 +754,16 @@ namespace App.Widgets
 				bottom = Math.Max (bottom, button.Bounds2.Y + button.Bounds2.H);
 			}
 			this.A (new Dimension (this.yo.BWO, this.yo.BWo, right, bottom), false);
+		}
+		//	Bottom button bar (back and second button) on or off.
+		public void A (
+			bool buttons)
+		{
+			this.yo.BWr = buttons;
+			this.yo.BWR = buttons;
+			this.backButton?.SetVisible (buttons);
+			this.secondButton?.SetVisible (buttons);
+			this.UpdateLayout ();
 		}
 		public bool aO ()
 		{
@@ -900,9 +913,9 @@ namespace App.Widgets
 		{
 			get { return this.yp; }
 		}
-		public Dimension yp
+		public ref Dimension yp
 		{
-			get { return this.Bounds; }
+			get { return ref this.Bounds; }
 		}
 		public Dimension GetBounds ()
 		{
@@ -1151,6 +1164,10 @@ namespace App.Widgets
 		public void FadeIn_Start (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
 		public void PlaySound (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
 		public void SetBackdropVisible (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		public void Animate (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
+		public void A (bool show, double delay) { this.A (show, delay, false, 1f, false); }
+		public void A (bool show, double delay, bool closeAfter, float speed) { this.A (show, delay, closeAfter, speed, false); }
+		public void Start (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
 		void EndFade ()
 		{
 			if (this.alpha <= 0f)
@@ -1164,7 +1181,7 @@ namespace App.Widgets
 			}
 		}
 		public void Z () { this.A (true, 0.0, false, 4f, false); }
-		public void Y () { this.A (false, 0.0, false, 4f, false); }
+		public void Y () { this.UpdateLayout (); }
 		public void aX () { this.A (true, 0.0, false, 0f, true); }
 		public void aT () { this.A (false, 0.0, false, 0f, true); }
 		public void aW () { this.UpdateLayout (); }
@@ -1218,15 +1235,17 @@ namespace App.Widgets
 			bool horizontal,
 			bool vertical)
 		{
-			this.CentreGroup (new List <Button> (buttons), horizontal, vertical, 0);
+			this.Arrange (new List <Button> (buttons), horizontal, vertical, null);
 		}
 		public void CentreGroup (Button [] buttons, bool horizontal, bool vertical) { this.A (buttons, horizontal, vertical); }
 		public void AlignButtons (Button [] buttons, bool horizontal, bool vertical) { this.A (buttons, horizontal, vertical); }
-		public void CentreGroup (
+		//	Centres a set of buttons as one block in the window (horizontally and/or vertically),
+		//	then moves it by offset along the centred axes.
+		public void Arrange (
 			List <Button> buttons,
 			bool horizontal,
 			bool vertical,
-			int gap)
+			float? offset)
 		{
 			buttons = buttons.FindAll (button => button != null);
 			if (buttons.Count == 0)
@@ -1241,21 +1260,16 @@ namespace App.Widgets
 				right = Math.Max (right, button.Bounds2.X + button.Bounds2.W);
 				bottom = Math.Max (bottom, button.Bounds2.Y + button.Bounds2.H);
 			}
-			float dx = horizontal ? (this.yP.W - (right - left)) / 2f - left : 0f;
-			float dy = vertical ? (this.yP.H - (bottom - top)) / 2f - top : 0f;
+			float shift = offset ?? 0f;
+			float dx = horizontal ? (this.yP.W - (right - left)) / 2f - left + shift : 0f;
+			float dy = vertical ? (this.yP.H - (bottom - top)) / 2f - top + shift : 0f;
 			foreach (Button button in buttons)
 			{
 				button.SetBounds (button.Bounds2.X + dx, button.Bounds2.Y + dy, button.Bounds2.W, button.Bounds2.H);
 			}
 		}
-		public void A (
-			List <Button> buttons,
-			bool horizontal,
-			bool vertical,
-			float gap)
-		{
-			this.CentreGroup (buttons, horizontal, vertical, (int) gap);
-		}
+		public void CentreGroup (List <Button> buttons, bool horizontal, bool vertical, int offset) { this.Arrange (buttons, horizontal, vertical, offset); }
+		public void A (List <Button> buttons, bool horizontal, bool vertical, float? offset) { this.Arrange (buttons, horizontal, vertical, offset); }
 		//	Lines buttons up in a row from x = gap, each gap apart, centred vertically at y.
 		public void A (
 			List <Button> buttons,

@@ -1382,7 +1382,7 @@ namespace App.Widgets
 				return key;
 			}
 			LocalizedText text = Localization.Lookup (key, key, false);
-			return text != null ? text.Text () : key;
+			return text != null ? text.Text : key;
 		}
 		public string Translate (string key) { return this.a (key); }
 		//	Replaces a text that is a localisation key by its translation; false when it is none.
@@ -1440,9 +1440,34 @@ namespace App.Widgets
 		{
 			return this.TryGetStyle (null, style, out scale, out colour);
 		}
+		//	Whether the machine has a network (warn: log when it has none).
+		public bool IsOnline (
+			bool warn)
+		{
+			bool online = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable ();
+			if (online == false && warn == true)
+			{
+				Log2.LogStep ("No network.");
+			}
+			return online;
+		}
+		//	Menu music (the song the sound manager started): playing, volume (and a song to start), stop.
+		public bool IsPlaying () { return Microsoft.Xna.Framework.Media.MediaPlayer.State == Microsoft.Xna.Framework.Media.MediaState.Playing; }
+		public void Play (
+			float volume,
+			Microsoft.Xna.Framework.Media.Song song)
+		{
+			Microsoft.Xna.Framework.Media.MediaPlayer.Volume = MathHelper.Clamp (volume, 0f, 1f);
+			if (song != null)
+			{
+				Microsoft.Xna.Framework.Media.MediaPlayer.Play (song);
+			}
+		}
+		public void Stop () { Microsoft.Xna.Framework.Media.MediaPlayer.Stop (); }
 		public bool IsDarkTheme () { return false; }
 		public bool g () { return this.IsDarkTheme (); }
 		public bool IsLightTheme () { return this.IsDarkTheme () == false; }
+		public ColourRGBA A (ColourRGBA dark, ColourRGBA light) { return this.IsDarkTheme () ? dark : light; }
 
 
 
@@ -1627,6 +1652,9 @@ namespace App.Widgets
 		public void ShowMessage (string text) { this.ShowMessage (null, text, null); }
 		public void ShowMessage (LocalizedText text) { this.ShowMessage (null, text?.Value, null); }
 		public void ShowMessage (string title, string text) { this.ShowMessage (title, text, null); }
+		public void A (LocalizedText title, LocalizedText text) { this.ShowMessage (title?.Value, text?.Value, null); }
+		public void ShowError (LocalizedText title, LocalizedText text) { this.ShowMessage (title?.Value, text?.Value, null); }
+		public void ShowNotice (LocalizedText text) { this.ShowMessage (null, text?.Value, null); }
 		public void C (string text) { this.ShowMessage (null, text, null); }
 		public void c (string text) { this.ShowMessage (null, text, null); }
 		public void ShowError (string text) { this.ShowMessage (null, text, null); }
@@ -1636,6 +1664,7 @@ namespace App.Widgets
 		public void a (string first, string second) { this.SetDialogButtons (first, second); }
 		public void b (string title, string text) { this.ShowMessage (title, text, null); }
 		public void B (string title, string text) { this.ShowMessage (title, text, null); }
+		public void B (LocalizedText text) { this.ShowMessage (null, text?.Value, null); }
 		public void c (string title, string text) { this.ShowProgress (title, text); }
 		public void C (string title, string text) { this.ShowMessage (title, text, null); }
 		public void ShowInfo (string title, string text) { this.ShowMessage (title, text, null); }
@@ -1717,8 +1746,9 @@ namespace App.Widgets
 		}
 		public void ShowTimedNotice (string title, string text, double seconds, bool modal) { this.A (title, text, seconds, modal); }
 		public void TimedAlert (string title, string text, double seconds, bool modal) { this.A (title, text, seconds, modal); }
-		public void A (string text, double seconds, bool modal) { this.A (null, text, seconds, modal); }
-		public void A (string text, int seconds) { this.A (null, text, seconds, false); }
+		public void A (string text, double seconds, bool modal) { this.A ((string) null, text, seconds, modal); }
+		public void A (LocalizedText title, string text, double seconds, bool modal) { this.A (title?.Value, text, seconds, modal); }
+		public void A (string text, int seconds) { this.A ((string) null, text, seconds, false); }
 		public void A (string title, string text, int seconds) { this.A (title, text, seconds, false); }
 
 		//	Text scale of the next dialog's message (null: normal).
@@ -1728,7 +1758,7 @@ namespace App.Widgets
 		{
 			this.dialogTextScale = scale;
 		}
-		public void ShowToast (string text, double seconds, bool modal) { this.A (null, text, seconds, modal); }
+		public void ShowToast (string text, double seconds, bool modal) { this.A ((string) null, text, seconds, modal); }
 
 		//	Text box: OK stores the text in the holder (if the validator accepts it).
 		public void A (

@@ -1,0 +1,158 @@
+using CardsCore;
+using Utilities;
+
+namespace Game
+{
+    public partial class PlayingController
+    {
+        /// <summary>
+        /// Plays the round: the local view follows the server's tricks, and on the local player's
+        /// turn a card is waited for (clicked, delayed on touch screens, or played when time is up).
+        /// </summary>
+        private void UpdateRound()
+        {
+            ref GameTypes.GameVariables v = ref context.e();
+            if (!v.IsSetUp(false))
+                return;
+
+            if (v.MainState == GameTypes.MainState.RoundOver || v.MainState == GameTypes.MainState.GameOver || v.GameOver)
+            {
+                context.s();
+                ResetDelays(-1);
+                SetState(PlayingPhase.RoundEnding);
+                SetEndRoundState(EndRoundPhase.Scoring);
+                return;
+            }
+            if (v.MainState != GameTypes.MainState.Scoring)
+                return;
+
+            ref GameTypes.RoundState rs = ref v.RoundState;
+            if (rs.NumRounds != playingVars.LocalNumRounds || rs.CurPlayer != playingVars.LocalCurPlayer)
+            {
+                // The server has moved on: a card has been played, or a trick has been won.
+                bool trickWon = rs.NumRounds != playingVars.LocalNumRounds;
+                playingVars.LocalNumRounds = rs.NumRounds;
+                playingVars.LocalCurPlayer = rs.CurPlayer;
+                playingVars.LocalLeader = rs.Leader;
+                playingVars.LocalRoundWinner = rs.RoundWinner;
+                context.s();
+                context.q();
+                if (trickWon)
+                {
+                    postRoundDelay = displayProfile.oj + showWinner1Sec;
+                    SetRoundState(RoundPhase.Resolving);
+                }
+                else
+                {
+                    SetRoundState(RoundPhase.AwaitingCard);
+                }
+                return;
+            }
+
+            switch (playingVars.RoundState)
+            {
+                case RoundPhase.Starting:
+                case RoundPhase.AwaitingCard:
+                {
+                    if (playingVars.LocalCurPlayer == context.aHH && !rs.Players[context.aHH].HasPlayed)
+                    {
+                        context.c(context.aHH);
+                        context.A(true, false, false);
+                        context.C("Your turn: play a card.");
+                        CheckPlayTimeout(true);
+                        SetRoundState(RoundPhase.AwaitingHumanCard);
+                    }
+                    break;
+                }
+
+                case RoundPhase.AwaitingHumanCard:
+                {
+                    if (delayedPlayCard >= 0 && HasTimePassed(delayedPlayTime))
+                    {
+                        passingVars.HoverCard = delayedPlayCard;
+                        delayedPlayCard = -1;
+                        delayedPlayTime = 0;
+                        PlaySelectedCard();
+                    }
+                    else if (CheckPlayTimeout(false))
+                    {
+                        // Out of time: the first card that may be played goes.
+                        CardGroup hand = context.aHg.bMS[context.aHH].bMo;
+                        for (int i = 0; i < hand.Fn.NumCards; i++)
+                        {
+                            if (IsLegalPlay(i, false))
+                            {
+                                passingVars.HoverCard = (sbyte)i;
+                                PlaySelectedCard();
+                                break;
+                            }
+                        }
+                    }
+                    break;
+                }
+
+                case RoundPhase.CardPlayed:
+                {
+                    // The server takes the card at once; still the same turn means it was refused.
+                    SetRoundState(RoundPhase.AwaitingCard);
+                    break;
+                }
+
+                case RoundPhase.Resolving:
+                {
+                    if (HasTimePassed(postRoundDelay))
+                        SetRoundState(RoundPhase.AwaitingCard);
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Ends the hand: the point cards go to their takers' score piles, the scores are shown,
+        /// and a click (UpdateStateMachine) starts the next hand unless the game is over.
+        /// </summary>
+        private void UpdateRoundEnd()
+        {
+            ref GameTypes.GameVariables v = ref context.e();
+            switch (playingVars.EndRoundState)
+            {
+                case EndRoundPhase.None:
+                case EndRoundPhase.Scoring:
+                {
+                    context.s();
+                    AnimateScores();
+                    string text = "Scores:";
+                    for (int i = 0; i < v.NumPlayers; i++)
+                        text += " " + v.Players[i].GetName() + " " + v.Players[i].Score + (i < v.NumPlayers - 1 ? "," : "");
+                    context.C(text);
+                    postEndHandDelay = displayProfile.oj + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
+                    SetEndRoundState(EndRoundPhase.Tallying);
+                    break;
+                }
+
+                case EndRoundPhase.Tallying:
+                {
+                    if (!HasTimePassed(postEndHandDelay))
+                        break;
+                    context.A(true, false, false);
+                    if (context.c().GameOver || v.GameOver)
+                    {
+                        SetEndRoundState(EndRoundPhase.GameOver);
+                    }
+                    else
+                    {
+                        SetEndRoundState(EndRoundPhase.AwaitingNext);
+                    }
+                    break;
+                }
+
+                case EndRoundPhase.Confirmed:
+                {
+                    context.C(null);
+                    SetState(PlayingPhase.Finished);
+                    break;
+                }
+            }
+        }
+    }
+}
