@@ -99,6 +99,14 @@ namespace CardsCore
 
         public bool B(int suit, int rank) => DrawCard(suit, rank);
 
+        public bool h() => IsAnyAnimating();
+
+        public void C() => InitAnimations();
+
+        public void B(float lift) => SetSpacing(lift);
+
+        public void ApplyScale(float cardsPerSecond) => SetAnimationSpeed(cardsPerSecond);
+
         public void aA() => ResetSlots();
 
         public partial class ElementSpec

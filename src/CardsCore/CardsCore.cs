@@ -365,7 +365,7 @@ namespace CardsCore {
             }
             // Sorting happens before user decks are added, so user-folder decks and then custom
             // decks come after the sorted standard ones, in the order found.
-            Decks.Sort( ( ax, ay ) => ax.GetPath().CompareTo( ay.GetPath() ) );
+            Decks.Sort( ( ax, ay ) => ax.Name.CompareTo( ay.Name ) );
 
             if( !HasUpdateHandler() && DeviceDetector.CanUseAudio() ) {
                 if( !DeviceDetector.CanUseFullscreen() && !DeviceDetector.CanUseNetwork() ) {

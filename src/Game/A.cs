@@ -482,9 +482,9 @@ namespace Game
             }
 
             serverState = new Screens.PreMpGameController.ServerState(game.GetStateMachine().GetPreMpGameController().GetServerState());
-            // Scores is indexed by player count. For example, with three players it reads
-            // Scores[3], so the array must have an entry at every possible player count.
-            trickCount = serverState.GameVars.Scores[playerCount];
+            // TrickCounts is indexed by player count. For example, with three players it reads
+            // TrickCounts[3], so the array must have an entry at every possible player count.
+            trickCount = serverState.GameVars.TrickCounts[playerCount];
         }
 
         public bool IsLocalTurn()

@@ -2258,6 +2258,23 @@ namespace Game
             SetChatButton(button);
         }
 
+        public void A(in SyncIndices levels)
+        {
+            LogLevel = levels.RoomIndex;
+            LogLevelExtra = levels.RoomSlot;
+            GameLogLevel = levels.TeamSlot;
+            DisconnectTracker.SetLogLevel(LogLevel);
+            NetClient?.SetLevels(levels.PlayerIndex, levels.PlayerSlot);
+        }
+
+        public void A(App.Widgets.InputEvent inputEvent)
+        {
+            if (inputEvent == App.Widgets.InputEvent.Draw)
+            {
+                chat?.Draw();
+            }
+        }
+
         public bool A(InputEvents.InputEvent input)
         {
             return chat != null && chat.HandleInput(in input);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using App.Cameras;
 using App.Menus;
+using App.Widgets;
 using CardsCore;
 using Microsoft.Xna.Framework;
 using ProtoBuf;
@@ -378,6 +379,12 @@ namespace Game
         public readonly CardSelection agz = new CardSelection();
         private readonly string logName = "HG";
         private dbq menuMode;
+        private static readonly string[] ReplaySpeedNames = { "Slow", "Medium", "Fast" };
+        private static readonly float[] ReplaySpeedDelays = { 2f, 1f, 0.5f };
+        private bool replayPlaying;
+        private sbyte replaySpeed = 1;
+        private bool replayShowHands;
+        private double replayStepTime;
         private ReplayPage replayPage;
         private int replayPageItem;
         public readonly HintPanel Hints = new HintPanel();
@@ -462,7 +469,7 @@ namespace Game
 
         public bool isLocalPlayerNum(sbyte playerNum) => playerNum >= 0 && playerNum == m_localPlayerNum;
 
-        public bool isHandVisible(sbyte playerNum) => isLocalPlayerNum(playerNum) || State.GameType == GameKind.Spectate;
+        public bool isHandVisible(sbyte playerNum) => isLocalPlayerNum(playerNum) || State.GameType == GameKind.Spectate || (replayShowHands && sessionType == SessionType.Replay);
 
         public bool isThreeCards() => IsReady(false) && getVars().StartNumCardsToPass == 3;
 
@@ -512,7 +519,7 @@ namespace Game
 
         private bool SetComputerPlayer(sbyte seat, string filename, GameTypes.GameContext context, out string name, out sbyte level, out sbyte style, ref HeuristicWeights weights)
         {
-            name = ComputerNames[seat % ComputerNames.Length];
+            name = TournamentSeatName(seat) ?? ComputerNames[seat % ComputerNames.Length];
             level = 2;
             style = 0;
             weights = default(HeuristicWeights);
@@ -565,6 +572,11 @@ namespace Game
         {
             if (server == null || !server.AreVarsValid())
                 return false;
+            if (ViewedReplay() != null)
+            {
+                AdvanceReplay(ref server.GetVars());
+                return true;
+            }
             server.UpdateGameState();
             ref GameTypes.GameVariables v = ref server.GetVars();
             StepLocalPlayer(ref v);
@@ -767,13 +779,13 @@ namespace Game
         /// Starts a new game: a saved game is replaced. Online games are run by the lobby's server,
         /// so only local games get a server here.
         /// </summary>
-        public bool StartSession(bool resume, string fileName, bool online)
+        public bool StartSession(bool newGame, string fileName, bool online)
         {
             if (online)
             {
                 return aHc != null;
             }
-            if (resume && LoadGameFile(fileName))
+            if (!newGame && LoadGameFile(fileName))
             {
                 return true;
             }
@@ -793,6 +805,8 @@ namespace Game
 
         public void BeginSession()
         {
+            if (server == null && (sessionType == SessionType.Quick || sessionType == SessionType.Tournament))
+                StartSession(true, null, false);
             inputEnabled = true;
             State.State = server == null ? GamePhase.Idle : GamePhase.Dealing;
         }
@@ -1076,6 +1090,18 @@ namespace Game
                 SaveGameFile(null);
         }
 
+        /// <summary>A new game is asked for: the game in progress and its saved file go.</summary>
+        public bool A(bool newGame, string fileName, bool logError, bool includeOnline)
+        {
+            if (!newGame || (sessionType == SessionType.Online && !includeOnline))
+                return false;
+            ResetSession();
+            return !DoesGameExist(fileName, false, includeOnline) || DeleteGameData(fileName, logError);
+        }
+
+        /// <summary>Whether the local game is ready.</summary>
+        public bool A(bool logError) => IsReady(logError);
+
         public bool a(string fileName, bool logError) => DoesGameExist(fileName, logError, false);
 
         public void f()
@@ -1156,6 +1182,34 @@ namespace Game
         {
             gameOver = true;
             State.State = GamePhase.Finished;
+        }
+
+        /// <summary>Whether every player of the lobby's game is ready: the table takes input again (aC is the not-ready side).</summary>
+        public void E(bool ready)
+        {
+            gameOver = !ready;
+            inputEnabled = ready;
+        }
+
+        /// <summary>Whether a player may connect: a new one only before the game starts, a returning one until it is over.</summary>
+        public bool B(bool reconnecting) => reconnecting ? !gameOver : State.State == GamePhase.Idle;
+
+        /// <summary>Whether a departed player's seat can be taken over now: not the local seat, and no cards on the move.</summary>
+        public bool a(sbyte player) => player >= 0 && player < GameTypes.PlayerCount && player != m_localPlayerNum && !cardsMoving;
+
+        /// <summary>The departed player ran the game: a server on this machine carries it on from the local player's copy.</summary>
+        public bool A(int player)
+        {
+            PlayerClient client = getClient(m_localPlayerNum);
+            HeartsForm form = game?.GetProgram();
+            if (player == m_localPlayerNum || client == null || !client.HasValidVars() || form == null)
+                return false;
+            ref GameTypes.GameVariables v = ref client.GetVarsRef();
+            ServerGame taken = new ServerGame(form, Version, Options, SetComputerPlayer, OnDealt, SendToPlayer, OnGameOver, MakeComputerPlayer);
+            if (!taken.SetupVars((sbyte)sessionType, v.NumPlayers, m_localPlayerNum) || !taken.ReplaceVars(in v))
+                return false;
+            server = taken;
+            return true;
         }
 
         /// <summary>The pointer moved: the card of the local player's hand under it becomes the hover card.</summary>
@@ -1285,11 +1339,81 @@ namespace Game
 
         public PlayerClient aHP => getClient(m_localPlayerNum);
 
+        /// <summary>A replay control of the in-game menu: first step, previous/next hand, previous/next step, last step.</summary>
         public void A(dbq mode, string detail)
         {
             menuMode = mode;
             if (detail != null)
                 setStatusText(detail, null);
+            ReplayController replay = ViewedReplay();
+            if (replay == null)
+                return;
+            ref GameTypes.GameVariables v = ref server.GetVars();
+            switch (mode)
+            {
+                case dbq.bmm: replay.GoToStart(ref v); break;
+                case dbq.bmn: replay.StepBackward(ref v); break;
+                case dbq.bmo: replay.PreviousStep(ref v); break;
+                case dbq.bmP: replay.NextStep(ref v); break;
+                case dbq.bmO: replay.NextRound(ref v); break;
+                case dbq.bmN: replay.GoToEnd(ref v); break;
+            }
+            replayStepTime = game?.GetProgram()?.CurrentTime ?? 0;
+            s();
+        }
+
+        /// <summary>Replay play/pause: a click switches it, the button shows what a click does next.</summary>
+        public void A(Button button, bool toggle)
+        {
+            if (toggle)
+            {
+                replayPlaying = !replayPlaying;
+                replayStepTime = game?.GetProgram()?.CurrentTime ?? 0;
+            }
+            button?.A(replayPlaying ? "Pause" : "Play");
+        }
+
+        /// <summary>Replay speed: a click moves to the next of slow, medium and fast.</summary>
+        public void a(Button button, bool toggle)
+        {
+            if (toggle)
+                replaySpeed = (sbyte)((replaySpeed + 1) % ReplaySpeedNames.Length);
+            button?.A(ReplaySpeedNames[replaySpeed]);
+        }
+
+        /// <summary>Replay: every seat's hand shown or only the viewed seat's.</summary>
+        public void B(Button button, bool toggle)
+        {
+            if (toggle)
+            {
+                replayShowHands = !replayShowHands;
+                s();
+            }
+            button?.A(replayShowHands ? "Hide" : "Show");
+        }
+
+        private ReplayController ViewedReplay()
+        {
+            if (server == null || !server.AreVarsValid())
+                return null;
+            ReplayController replay = server.GetClientNotifier();
+            return replay != null && replay.IsViewingReplay() ? replay : null;
+        }
+
+        /// <summary>A playing replay moves one step on each time its delay (by speed) has passed.</summary>
+        private void AdvanceReplay(ref GameTypes.GameVariables v)
+        {
+            ReplayController replay = replayPlaying ? ViewedReplay() : null;
+            if (replay == null)
+                return;
+            double now = game?.GetProgram()?.CurrentTime ?? 0;
+            if (now - replayStepTime < GameTypes.ReplayDelaySeconds * ReplaySpeedDelays[replaySpeed])
+                return;
+            replayStepTime = now;
+            if (replay.CurrentStepIndex() >= replay.StepCount() - 1)
+                replayPlaying = false;
+            else if (replay.NextStep(ref v))
+                s();
         }
 
         public void RequestScreenRender() => q();
@@ -1328,11 +1452,23 @@ namespace Game
                 Log2.LogNoteD(null);
                 return false;
             }
-            ReplayController viewer = new ReplayController();
-            if (!viewer.LoadSaveState(replay))
+            HeartsForm form = game?.GetProgram();
+            if (form == null)
+                return false;
+            ServerGame viewer = new ServerGame(form, Version, Options, SetComputerPlayer, OnDealt, SendToPlayer, OnGameOver, MakeComputerPlayer);
+            if (!viewer.SetupVars((sbyte)SessionType.Replay, GameTypes.PlayerCount, seat))
+                return false;
+            ReplayController steps = viewer.GetClientNotifier();
+            if (steps == null || !steps.LoadSaveState(replay))
+                return false;
+            steps.SetStepChanged((hand, count) => game.GetStateMachine()?.GetGameScreen()?.SetHandCount(hand, count));
+            if (!steps.GoToStart(ref viewer.GetVars()))
                 return false;
             sessionType = SessionType.Replay;
             m_localPlayerNum = seat;
+            gameOver = false;
+            replayPlaying = false;
+            server = viewer;
             return true;
         }
 
@@ -1384,12 +1520,15 @@ namespace Game
             playing = null;
             toLocalClient.Clear();
             lastMainState = GameTypes.MainState.NotStarted;
-            if (seat < 0 || form == null || game == null)
+            if (seat < 0 || form == null)
                 return;
             clients[seat] = new PlayerClient(form, seat, OnVersionMismatch, OnSeatNumber, OnGotVars, OnReadyToPass, OnTurn, OnDealingDonePlease,
                 OnPassRequest, OnPlayRequest, OnTakeAllTricks, OnShootTypeRequest, SendFromClient, OnPlayerState, OnReplay);
-            passing = new PassingController(this);
-            playing = new PlayingController(this);
+            if (game != null)
+            {
+                passing = new PassingController(this);
+                playing = new PlayingController(this);
+            }
             clients[seat].StartSetup();
         }
 
@@ -1412,16 +1551,16 @@ namespace Game
                 {
                     s();
                     A(true, false, false);
-                    passing.ResetPassing();
+                    passing?.ResetPassing();
                 }
                 else if (v.MainState == GameTypes.MainState.Scoring && lastMainState != GameTypes.MainState.WaitingForShoot)
                 {
                     s();
-                    playing.InitializePlaying(false);
+                    playing?.InitializePlaying(false);
                 }
                 else if (v.MainState == GameTypes.MainState.RoundOver && State.PlayingVars.State == PlayingController.PlayingPhase.Unset)
                 {
-                    playing.InitializePlaying(false);
+                    playing?.InitializePlaying(false);
                 }
                 readySent = false;
                 lastMainState = v.MainState;
@@ -1434,7 +1573,7 @@ namespace Game
                     break;
                 case GameTypes.MainState.Passing:
                     State.State = GamePhase.Passing;
-                    passing.Update();
+                    passing?.Update();
                     break;
                 case GameTypes.MainState.Playing:
                     if (!v.Players[m_localPlayerNum].HasPassed && !readySent)
@@ -1445,7 +1584,7 @@ namespace Game
                     State.State = GamePhase.Playing;
                     if (v.RoundState.WaitingForShootType == m_localPlayerNum + 1)
                         SendLocalShootType(client);
-                    playing.Tick();
+                    playing?.Tick();
                     break;
             }
         }
@@ -1592,9 +1731,11 @@ namespace Game
             tournamentPlaying = tournament;
             if (!local)
                 DeleteGameData(null, false);
-            game?.GetStateMachine().GetMenuScreen().QueueTransition(SessionType.Tournament, local, null, null);
-            setup?.Invoke(GameScreen.GameState);
-            return true;
+            MainMenuScreen menu = game?.GetStateMachine().GetMenuScreen();
+            if (menu == null)
+                return false;
+            menu.QueueTransition(SessionType.Tournament, local, () => setup?.Invoke(GameScreen.GameState), null);
+            return menu.RunPendingTransition();
         }
 
         /// <summary>The computer tables of the current round are played out by the simulator.</summary>
@@ -1639,6 +1780,18 @@ namespace Game
         {
             game?.GetPlayMode()?.RecordGame();
             return true;
+        }
+
+        /// <summary>The name of the tournament player at a seat of the local table (seat 0 is the local player).</summary>
+        private string TournamentSeatName(sbyte seat)
+        {
+            if (sessionType != SessionType.Tournament || tournamentPlaying == null)
+                return null;
+            int? localIndex = null;
+            App.Cameras.Schedule.Match2 table = tournamentPlaying.GetLocalPlayerTable(out localIndex);
+            if (table == null || localIndex == null)
+                return null;
+            return tournamentPlaying.Players[table.Seats[(localIndex.Value + seat) % table.Seats.Length].PlayerNumber].Name;
         }
 
         /// <summary>The local table's result goes into the tournament when its game ends.</summary>

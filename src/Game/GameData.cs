@@ -301,6 +301,7 @@ namespace Game
 		{
 			[ProtoMember(1)] public GameData.CellGrid Grid ;
 			[ProtoMember(2)] public sbyte[] Scores = new sbyte[5] ;
+			public sbyte[] TrickCounts => Scores ;
 
 			public BoardState()
 			{

@@ -198,6 +198,7 @@ namespace Game
                                     this.reconnectSetting, this.reconnectSettingAlt,
                                     this.maxRetriesSetting);
         public NetworkController GetNetworkController() => this.networkController;
+        public void BackSelection() => this.windowManager?.GoBack();
 		
 		
         private void CreatePreGame(Logger2.LogSink logSink)
@@ -307,6 +308,7 @@ namespace Game
 
         public void SetNetworkControl(bool enabled) => this.networkController?.SetGameFlag(enabled);
 
+        public void Refresh() => this.Pump();
         public void Pump()
         {
             this.networkController?.RefreshUi();

@@ -176,7 +176,7 @@ namespace Game {
 		/// runs.
 		/// </summary>
 		internal void Activate(object e) {
-			screenHost.A(new ScreenHost.ScreenState(HandleInput,
+			screenHost.A(new ScreenHost.ScreenState(GoTo,
 				GoBack,
 				Reload), true);
 

@@ -1906,6 +1906,7 @@ namespace Screens
 			this.savedLayout = this.cards.DeckSettingsData;
 		}
 
+		public void X() => RequestClose(true);
 		private void RequestClose(bool leave = true)
 		{
 			this.StartClose(true, leave);

@@ -1775,6 +1775,7 @@ namespace Screens {
 				}
 			}
 		}
+		public void r() => OnCloseClicked();
 		public void OnCloseClicked() {
 			// On desktop, closing is refused until saveGameState has been set. It starts at -1 and
 			// is not set anywhere in this class.

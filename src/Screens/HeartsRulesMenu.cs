@@ -552,6 +552,7 @@ namespace Screens
 		public void d() => ShowScreen();
 		public void Show() => ShowScreen();
 		public void Attach(DetailsBox b) => BuildContent(b);
+		public void A(DetailsBox b) => BuildContent(b);
 
 		public void ShowScreen()
 		{

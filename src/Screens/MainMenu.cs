@@ -142,6 +142,11 @@ public class MainMenu : ButtonScreenBase {
 		contactOptions = new ContactOptions(Handle, ContactOptions.AppInfo.Hearts, false, RecommendLauncher.identifier);
 	}
 
+	// Compile-only step: HeartsGame hands i().a to the online chat as its ChatTextLoader; what the
+	// original did with a chosen chat item's effect name is not known yet.
+	public MainMenu i() => this;
+	public void a(string name) { }
+
 	public ContactOptions GetAdBanner() {
 		EnsureContactOptions();
 		return contactOptions;

@@ -35,7 +35,7 @@ namespace Screens
 
 			if (launchManager.Module != null)
 			{
-				alwaysContinueList?.SetValueWithFlag<bool>(launchManager.Module.Settings.AlwaysLoadLastUser, new Button.ButtonCallback(OnToggle), false);
+				alwaysContinueList?.SetValueWithFlag<bool>(launchManager.Module.Settings.AlwaysLoadLastUser, new Button.ButtonCallback(b => OnToggle(b.GetBool(), out _)), false);
 			}
 			else
 			{

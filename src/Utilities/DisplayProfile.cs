@@ -1194,11 +1194,24 @@ namespace Utilities
             Log(logger);
         }
 
+        public void A(Logger2 logger)
+        {
+            Log(logger);
+        }
+
         /// <summary>
         /// Shows a one-line message banner at once, drawing a frame for it so it is seen during the
         /// blocking work that follows, and drops it a second later.
         /// </summary>
         public void A(string text, TextBanner.Anchor anchor, float scale)
+        {
+            A(text, 1d, anchor, scale);
+        }
+
+        /// <summary>
+        /// Shows a one-line message banner for the given seconds.
+        /// </summary>
+        public void A(string text, double seconds, TextBanner.Anchor anchor, float scale)
         {
             if (banner != null && !banner.IsDisposed())
             {
@@ -1207,7 +1220,7 @@ namespace Utilities
             banner = new TextBanner(this, Oh, text, null, anchor, scale);
             banner.Show();
             Y();
-            banner.DisposeAfter(1d);
+            banner.DisposeAfter(seconds);
         }
 
         public void BeginDim(double seconds, ColourRGBA? colour)

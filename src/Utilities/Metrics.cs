@@ -56,7 +56,9 @@ namespace Utilities
 		{
 			get
 			{
-				Rectangle bounds = game.Window.ClientBounds;
+				Rectangle bounds;
+				try { bounds = game.Window.ClientBounds; }
+				catch (NullReferenceException) { bounds = Rectangle.Empty; } // the window is gone once the game is disposed
 				if (bounds.Width <= 0 || bounds.Height <= 0)
 				{
 					return new Rectangle(0, 0, (int)LayoutWidth, (int)LayoutHeight);

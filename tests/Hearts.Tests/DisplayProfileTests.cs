@@ -6,6 +6,8 @@ using Microsoft.Xna.Framework.Input;
 using Utilities;
 using Xunit;
 
+[assembly: Xunit.TestCollectionOrderer("Hearts.Tests.FrameLoopFirst", "Hearts.Tests")]
+
 namespace Hearts.Tests
 {
     public class DisplayProfileTests
@@ -166,6 +168,18 @@ namespace Hearts.Tests
             Assert.False(result.Success);
             Assert.False(string.IsNullOrEmpty(result.Error));
             Assert.Null(result.Text);
+        }
+    }
+
+    /// <summary>
+    /// Runs the class whose test calls Game.Run() first: SDL cannot start a Game's Run() once
+    /// another Game in the same process has been disposed.
+    /// </summary>
+    public class FrameLoopFirst : Xunit.ITestCollectionOrderer
+    {
+        public System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> collections)
+        {
+            return System.Linq.Enumerable.OrderBy(collections, c => c.DisplayName.Contains("DisplayProfileTests") ? 0 : 1);
         }
     }
 }

@@ -266,6 +266,43 @@ namespace Hearts.Tests
             Assert.False(new GameContext(null).LoadGame(null, Form()));
         }
 
+        /// <summary>
+        /// The seat at the screen gets its own client: the server's messages reach it, and the
+        /// player's passes and cards go to the server through it until the game is over.
+        /// </summary>
+        [Fact]
+        public void LocalSeatPlaysThroughItsClient()
+        {
+            GameContext context = new GameContext(null);
+            Assert.True(context.CreateLocalServer(Form(), GameContext.SessionType.Quick, 4, 0, "Me"));
+            PlayerClient client = context.getClient(0);
+            Assert.NotNull(client);
+            Assert.Null(context.getClient(1));
+            int plays = 0;
+            for (int i = 0; i < 20000 && !context.IsOver(); i++)
+            {
+                context.Step();
+                ref GameTypes.GameVariables v = ref context.getVars();
+                if (v.MainState == GameTypes.MainState.Passing && v.PassState.Players[0].PassedCount < v.StartNumCardsToPass)
+                {
+                    CardAtomGroup chosen = new HeartsPlayer(context.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
+                    ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = 0, Group = new CardBasicGroup(chosen.NumCards, null, false) };
+                    for (int k = 0; k < chosen.NumCards; k++)
+                        pass.Group.AddCard(new CardBasic(chosen.CardAt(k)), false);
+                    Assert.True(client.send(ProtocolHelper.MessageType.PassCards, pass));
+                }
+                if (v.MainState == GameTypes.MainState.Scoring && v.RoundState.WaitingForShootType == 0 && v.RoundState.CurPlayer == 0 && !v.RoundState.Players[0].HasPlayed)
+                {
+                    CardAtom card = new HeartsPlayer(context.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay();
+                    Assert.True(client.send(ProtocolHelper.MessageType.CardPlayed, new ProtocolHelper.CardPlay { Seat = 0, Turn = v.RoundState.NumRounds, Card = new CardBasic(card) }));
+                    plays++;
+                }
+            }
+            Assert.True(context.IsOver());
+            Assert.True(client.HasValidVars());
+            Assert.True(plays >= 13);
+        }
+
         /// <summary>A tournament round: the computer tables are played out by the simulator, the local table waits.</summary>
         [Fact]
         public void TournamentRoundFillsTheComputerTables()

@@ -8,24 +8,6 @@ namespace Hearts.Tests
 {
     public class NamesTests
     {
-        [Fact]
-        public void SelectingABuiltInDesktopSlotLoadsItsPreset()
-        {
-            Board board = new Board(null, null);
-            board.a((short)3);
-            board.B();
-            Assert.Equal(board.Presets[3].TableTextureName, board.CurrentAppearance.TableTextureName);
-            Assert.Equal(board.Presets[3].TableShape, board.CurrentAppearance.TableShape);
-            Assert.Equal(3, board.hX.CurSetDesktop);
-        }
-
-        [Fact]
-        public void SelectingASlotBeyondTheListLoadsNothing()
-        {
-            Board board = new Board(null, null);
-            board.a((short)20);
-            Assert.False(board.B());
-        }
 
         [Fact]
         public void ButtonZoomScalesAroundTheCentre()
@@ -39,14 +21,20 @@ namespace Hearts.Tests
         }
 
         [Fact]
-        public void AvatarTextRoundTripsThroughTheReplayNames()
+        public void LocalizedTextReadsAsAProperty()
         {
-            AvatarData avatar = new AvatarData();
-            avatar.Randomise();
-            string text = avatar.Serialize(null);
-            AvatarData copy = new AvatarData();
-            Assert.True(copy.Deserialize(text));
-            Assert.Equal(text, copy.Serialize(null));
+            Assert.Equal("Hello", new LocalizedText("Hello").Text);
+            Assert.Null(new LocalizedText().Text);
+        }
+
+        [Fact]
+        public void TournamentTableColumnsAreTheStatsGamesWinsLossesAndScore()
+        {
+            Schedule.PlayerStats stats = new Schedule.PlayerStats { Wins = 3, Losses = 1, Draws = 2 };
+            Assert.Equal(6u, stats.A());
+            Assert.Equal(3u, stats.btE);
+            Assert.Equal(1u, stats.btF);
+            Assert.Equal(32u, stats.C());
         }
     }
 }

@@ -670,6 +670,8 @@ namespace App.Boards
             return textBackgroundPictures;
         }
 
+        public void A(Button i, bool j) => LayoutUserPanel(i, j);
+
         /// <summary>
         /// Applies the title art to i: the image first, else the background picture set. It uses
         /// the configured bounds when they are positive, otherwise per-layout defaults. j is not

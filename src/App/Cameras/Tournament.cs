@@ -45,6 +45,7 @@ namespace App.Cameras
 		public bool							Added;
 		[ProtoMember(9)]
 		public byte							[]Data;
+		public byte[] RulesData { get { return Data; } set { Data = value; } }
 
 		readonly string					folderName;
 		readonly string					name;

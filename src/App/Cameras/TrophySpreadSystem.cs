@@ -214,7 +214,7 @@ namespace App.Cameras
         return;
       }
 
-      spreadTime += game.Time;
+      spreadTime += game.DeltaSeconds;
       if(particlesModel.Update(spreadTime, 0) == 0)
       {
         Restart();

@@ -113,6 +113,8 @@ namespace App.Cameras
 			[ProtoBuf.ProtoMemberAttribute(1)]
 			public bool IsEnabled;
 
+			public bool bTV { get { return IsEnabled; } set { IsEnabled = value; } }
+
 			/// <summary>
 			/// A null source leaves the default values in place instead of failing.
 			/// </summary>
@@ -385,6 +387,10 @@ namespace App.Cameras
 
 			public uint Draws;
 
+			public uint btE => Wins;
+
+			public uint btF => Losses;
+
 			public PlayerStats()
 			{
 			}
@@ -456,6 +462,10 @@ namespace App.Cameras
 				}
 				return (uint)e;
 			}
+
+			public uint A() => GetTotalGames();
+
+			public uint C() => GetScore();
 		}
 		public enum StartSide : sbyte
 		{

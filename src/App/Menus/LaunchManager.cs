@@ -45,6 +45,8 @@ namespace App.Menus
 		public App.Core.FileSystem2 Display;
 		public CountryFlagDisplay Overlay;
 		public LaunchManager.LaunchState State = new LaunchManager.LaunchState();
+		public LaunchManager.LaunchState avt => State;
+		public LaunchManager.LaunchState Sounds => State;
 		private App.Widgets.PictureSetManager.PathResolver fileResolver;
 
 		//
@@ -704,6 +706,7 @@ namespace App.Menus
 			public Vector2 TitleTextOffset { get => Offset; set => Offset = value; }
 			public ColourRGBA TitleTextColour { get => BackgroundColour; set => BackgroundColour = value; }
 			public bool CCv { get => UseAnimation; set => UseAnimation = value; }
+			public bool PageOpen { get => UseAnimation; set => UseAnimation = value; }
 			public bool Animate { get => UseAnimation; set => UseAnimation = value; }
 			public bool Animated { get => UseAnimation; set => UseAnimation = value; }
 			public bool AnimateWindows { get => UseAnimation; set => UseAnimation = value; }

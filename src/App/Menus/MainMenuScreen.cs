@@ -409,7 +409,7 @@ namespace App.Menus
 
             // The current user is selected in settings on every menu entry, before the online
             // check.
-            game.GetRequiredSettings(true).SelectUser(game.GetUser().GetId(), true, false);
+            game.GetRequiredSettings(true).SelectUser(game.GetUser().B(), true, false);
             var online = game.GetMenu()?.IsOnline(false) ?? false;
             // The weekly message needs both an online menu and an updater that can check for
             // updates. Offline sessions never reach the date check.
@@ -467,6 +467,8 @@ namespace App.Menus
                           PostAction = after
                       };
         }
+
+        internal bool f() => RunPendingTransition();
 
         internal bool RunPendingTransition()
         {

@@ -602,7 +602,7 @@ namespace App.Menus
 			{
 				return;
 			}
-			game.GetLobbyHost()?.Pump();
+			game.GetLobbyHost()?.Refresh();
 		}
 
 		// Filter the games with dates within the selected range.

@@ -247,6 +247,8 @@ UsesDefaultTexture=false;
 return true;}//SetStandardTexture
 
 
+public bool A(Renderer.StdOverlay overlay) => SetStandardOverlay(overlay);
+
 public bool SetStandardOverlay(Renderer.StdOverlay overlay) {
 if(Host==null || Host.Wu==null) {
 	Log2.LogNoteR(null);

@@ -196,6 +196,7 @@ namespace App.Widgets
         public bool Attach(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
         public bool Setup(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
         public bool ShowScreen(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        public void ShowScreen(ScreenId screenID, object iP) { SwitchTo(screenID, iP); }
         public bool registerAndLoad(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
         public bool RunPref(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
         public bool Open(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }

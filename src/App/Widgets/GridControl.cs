@@ -46,6 +46,8 @@ namespace App.Widgets
             public Button[] Children;
             public ButtonContainer[] Groups;
             public Vector2?[] Padding;
+            public ColourRGBA? BackColour;
+            public Renderer.StandardTexture BackTexture;
         }
 
         private int columnCount;
@@ -279,6 +281,15 @@ namespace App.Widgets
             else if (this.IsRow(row))
             {
                 this.rows[row].Colour = colour;
+            }
+        }
+
+        public void SetRowBackground(int row, ColourRGBA? colour, Renderer.StandardTexture texture)
+        {
+            if (this.IsRow(row))
+            {
+                this.rows[row].BackColour = colour;
+                this.rows[row].BackTexture = texture;
             }
         }
 
@@ -766,6 +777,10 @@ namespace App.Widgets
                 for (int row = this.GetFirstVisibleRow(); row <= last; row++)
                 {
                     float y = this.GetRowsTop() + (row - this.GetFirstVisibleRow()) * height;
+                    if (this.rows[row].BackColour.HasValue)
+                    {
+                        this.Host.Wu.DrawStdButton(this.rows[row].BackTexture, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.rows[row].BackColour));
+                    }
                     if (row == this.selectedRow && this.rowsSelectable)
                     {
                         this.Host.Wu.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.High, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
@@ -940,6 +955,7 @@ namespace App.Widgets
         public void A(int row, int column, Vector2? scale) => this.SetCellScale(row, column, scale);
         public void A(int row, float scale) => this.SetRowScale(row, scale);
         public void A(int row, ColourRGBA? colour) => this.SetRowColour(row, colour);
+        public void A(int row, ColourRGBA? colour, Renderer.StandardTexture texture) => this.SetRowBackground(row, colour, texture);
         public void a(int row, ColourRGBA colour) => this.SetRowColour(row, colour);
         public void A(int row, int column, ChatSource.cqf drawer, object data) => this.SetCellDrawer(row, column, drawer, data);
         public void A(int row, int column, Button child, Vector2? padding) => this.SetCellButton(row, column, child, padding);

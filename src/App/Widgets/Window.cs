@@ -244,6 +244,23 @@ namespace App.Widgets
 			public float? BWZ;
 			public float? BWz;
 
+			//	Placement in field order (BWn, BWO, BWo, BWP, BWp, BWQ); null keeps the value.
+			public void A (
+				WindowAnchor2? placement,
+				float? x,
+				float? y,
+				float? width,
+				float? height,
+				WindowAnchor? anchor)
+			{
+				this.BWn = placement ?? this.BWn;
+				this.BWO = x ?? this.BWO;
+				this.BWo = y ?? this.BWo;
+				this.BWP = width ?? this.BWP;
+				this.BWp = height ?? this.BWp;
+				this.BWQ = anchor ?? this.BWQ;
+			}
+
 			public void A (
 				in Dimension area)
 			{
@@ -1132,28 +1149,37 @@ namespace App.Widgets
 
 
 
-		//	Show / hide with a fade: (show, delay, close after, speed, instant).
+		//	Opening animation (animate, delay, third flag, speed, instant): the window shows, fading
+		//	in from clear after the delay when animate is set (callers pass the animation setting).
+		//	The third flag's meaning is not known; it changes nothing.
 		public void A (
-			bool show,
+			bool animate,
 			double delay,
-			bool closeAfter,
+			bool flag,
 			float speed,
 			bool instant)
 		{
-			this.fadeTarget = show ? 1f : 0f;
-			this.closeAfterFade = closeAfter;
+			this.fadeTarget = 1f;
+			this.closeAfterFade = false;
 			this.fadeDelay = delay;
-			if (show == true)
+			this.isVisible = true;
+			if (animate == false || instant == true || speed <= 0f)
 			{
-				this.isVisible = true;
-			}
-			if (instant == true || speed <= 0f)
-			{
-				this.alpha = this.fadeTarget;
+				this.alpha = 1f;
 				this.fadeSpeed = 0f;
-				this.EndFade ();
 				return;
 			}
+			this.alpha = 0f;
+			this.fadeSpeed = speed;
+		}
+		//	Fades out after some seconds, then closes (timed notices).
+		public void FadeOutAndClose (
+			double delay,
+			float speed)
+		{
+			this.fadeTarget = 0f;
+			this.closeAfterFade = true;
+			this.fadeDelay = delay;
 			this.fadeSpeed = speed;
 		}
 		public void StartTransition (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
@@ -1165,8 +1191,8 @@ namespace App.Widgets
 		public void PlaySound (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
 		public void SetBackdropVisible (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
 		public void Animate (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
-		public void A (bool show, double delay) { this.A (show, delay, false, 1f, false); }
-		public void A (bool show, double delay, bool closeAfter, float speed) { this.A (show, delay, closeAfter, speed, false); }
+		public void A (bool animate, double delay) { this.A (animate, delay, false, 1f, false); }
+		public void A (bool animate, double delay, bool flag, float speed) { this.A (animate, delay, flag, speed, false); }
 		public void Start (bool show, double delay, bool closeAfter, float speed, bool instant) { this.A (show, delay, closeAfter, speed, instant); }
 		void EndFade ()
 		{
@@ -1183,7 +1209,7 @@ namespace App.Widgets
 		public void Z () { this.A (true, 0.0, false, 4f, false); }
 		public void Y () { this.UpdateLayout (); }
 		public void aX () { this.A (true, 0.0, false, 0f, true); }
-		public void aT () { this.A (false, 0.0, false, 0f, true); }
+		public void aT () { this.UpdateLayout (); }
 		public void aW () { this.UpdateLayout (); }
 		public void aV () { this.ResetState (true, true, false); }
 		public void p () { this.CentreOnScreen (); }
@@ -1635,9 +1661,10 @@ namespace App.Widgets
 				this.closeHandler (this);
 				return true;
 			}
-			if (this.backButton != null && this.owner != null)
+			Button back = this.backButton ?? this.Bq ().Find (button => button.IsMarkedBack () && button.IsVisible ());
+			if (back != null && this.owner != null)
 			{
-				return this.owner.A (this.backButton, this.backButton.CreateRequest ());
+				return this.owner.A (back, back.CreateRequest ());
 			}
 			if (this.owner != null)
 			{

@@ -1741,7 +1741,7 @@ namespace App.Widgets
 			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("OK"), new DialogResult [] { DialogResult.BSO }, DialogResult.BSO, null);
 			if (dialog != null && seconds > 0.0)
 			{
-				dialog.Window.A (false, seconds, true, 4f, false);
+				dialog.Window.FadeOutAndClose (seconds, 4f);
 			}
 		}
 		public void ShowTimedNotice (string title, string text, double seconds, bool modal) { this.A (title, text, seconds, modal); }
