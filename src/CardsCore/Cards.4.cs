@@ -1298,7 +1298,7 @@ namespace CardsCore
 
 		private bool UpdateAnimationSlot(int animation) => UpdateAnimation(animation);
 
-		private void Initialise() => InitCards();
+		private void Initialise() { InitCards(); Restart(); }
 
 		private void InitialiseDecks() => InitializeMenuItems();
 

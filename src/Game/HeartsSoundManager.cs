@@ -128,7 +128,7 @@ namespace Game
 		/// </summary>
 		public void ApplyVolumes()
 		{
-			if (bank == null)
+			if (bank == null || game.GetGameState(false) == null)
 			{
 				return;
 			}
