@@ -190,10 +190,11 @@ namespace Hearts.Tests
             Assert.Equal(0f, slider.GetFloat(), 3);
         }
 
-        [Fact(Skip = "Fails: the release does not run the callback yet (issue 6 open)")]
+        [Fact]
         public void PressThenReleaseRunsTheCallbackOnce()
         {
             int clicks = 0;
+            this.manager.a(true);
             Button button = new Button(this.manager, "Ok", null, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "OK", 0f, 0f, 100f, 20f);
             button.SetListSource(() => clicks++);
             button.Press();

@@ -78,6 +78,7 @@ namespace Hearts.Tests
         {
             WindowManager manager = new WindowManager(fixture.Profile);
             manager.a(true);
+            manager.k();
             return manager;
         }
 
@@ -146,7 +147,7 @@ namespace Hearts.Tests
             Assert.Equal(200f, window.ad());
         }
 
-        [Fact(Skip = "Fails: keyboard/pad focus and Escape do not reach the dialog yet (issue 5 open)")]
+        [Fact]
         public void EscapeClosesAQuestionWithItsNoAnswer()
         {
             WindowManager manager = OpenManager();
@@ -161,7 +162,7 @@ namespace Hearts.Tests
             Assert.Equal(new[] { WindowManager.DialogResult.No }, results);
         }
 
-        [Fact(Skip = "Fails: keyboard/pad focus and Escape do not reach the dialog yet (issue 5 open)")]
+        [Fact]
         public void EscapeClosesAMessageWithOk()
         {
             WindowManager manager = OpenManager();
@@ -191,7 +192,7 @@ namespace Hearts.Tests
             Assert.False(manager.IsDialogOpen());
         }
 
-        [Fact(Skip = "Fails: keyboard/pad focus and Escape do not reach the dialog yet (issue 5 open)")]
+        [Fact]
         public void TabMovesTheKeyboardFocusAndEnterPressesIt()
         {
             WindowManager manager = OpenManager();
@@ -210,7 +211,7 @@ namespace Hearts.Tests
             Assert.Equal(new[] { second }, screen.Commands);
         }
 
-        [Fact(Skip = "Fails: keyboard/pad focus and Escape do not reach the dialog yet (issue 5 open)")]
+        [Fact]
         public void PadDownMovesTheFocusAndConfirmPressesIt()
         {
             WindowManager manager = OpenManager();
