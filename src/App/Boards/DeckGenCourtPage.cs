@@ -99,17 +99,17 @@ namespace App.Boards
 			bool ok = true;
 			bzd = win.GetBuilder().AddButton("Courtbzd", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= bzd != null;
-			ok &= AddLabel(win, "CourtbzhText", "Jacks", 80.0f);
+			ok &= de.AddPageLabel(win, "CourtbzhText", "Jacks", 80.0f);
 			bzh = win.GetBuilder().AddButton("Courtbzh", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= bzh != null;
 			bze = win.GetBuilder().AddButton("Courtbze", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 156.0f, 109f, 71f);
 			ok &= bze != null;
-			ok &= AddLabel(win, "CourtbzgText", "Kings", 105.0f);
+			ok &= de.AddPageLabel(win, "CourtbzgText", "Kings", 105.0f);
 			bzg = win.GetBuilder().AddButton("Courtbzg", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 105.0f, 300f, 19f);
 			ok &= bzg != null;
 			bzE = win.GetBuilder().AddButton("CourtbzE", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 232.0f, 109f, 71f);
 			ok &= bzE != null;
-			ok &= AddLabel(win, "CourtbzHText", "Queens", 130.0f);
+			ok &= de.AddPageLabel(win, "CourtbzHText", "Queens", 130.0f);
 			bzH = win.GetBuilder().AddButton("CourtbzH", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 130.0f, 300f, 19f);
 			ok &= bzH != null;
 			bzf = win.GetBuilder().AddButton("Courtbzf", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Kings", 15f, 155.0f, 100f, 19f);
@@ -118,52 +118,40 @@ namespace App.Boards
 			ok &= bzF != null;
 			bzG = win.GetBuilder().AddButton("CourtbzG", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Jacks", 15f, 205.0f, 100f, 19f);
 			ok &= bzG != null;
-			ok &= AddLabel(win, "CourtbzIText", "Padding W", 230.0f);
+			ok &= de.AddPageLabel(win, "CourtbzIText", "Padding W", 230.0f);
 			bzI = win.GetBuilder().AddSlider("CourtbzI", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 230.0f, 300f, 19f);
 			ok &= bzI != null;
-			ok &= AddLabel(win, "CourtbziText", "Padding H", 255.0f);
+			ok &= de.AddPageLabel(win, "CourtbziText", "Padding H", 255.0f);
 			bzi = win.GetBuilder().AddSlider("Courtbzi", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 255.0f, 300f, 19f);
 			ok &= bzi != null;
-			ok &= AddLabel(win, "CourtbzJText", "Padding X", 280.0f);
+			ok &= de.AddPageLabel(win, "CourtbzJText", "Padding X", 280.0f);
 			bzJ = win.GetBuilder().AddSlider("CourtbzJ", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 280.0f, 300f, 19f);
 			ok &= bzJ != null;
-			ok &= AddLabel(win, "CourtbzjText", "Padding Y", 305.0f);
+			ok &= de.AddPageLabel(win, "CourtbzjText", "Padding Y", 305.0f);
 			bzj = win.GetBuilder().AddSlider("Courtbzj", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 305.0f, 300f, 19f);
 			ok &= bzj != null;
-			ok &= AddLabel(win, "CourtbzKText", "Text Scale", 330.0f);
+			ok &= de.AddPageLabel(win, "CourtbzKText", "Text Scale", 330.0f);
 			bzK = win.GetBuilder().AddSlider("CourtbzK", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 330.0f, 300f, 19f);
 			ok &= bzK != null;
-			ok &= AddLabel(win, "CourtbzkText", "Rank Align", 355.0f);
+			ok &= de.AddPageLabel(win, "CourtbzkText", "Rank Align", 355.0f);
 			bzk = win.GetBuilder().AddButton("Courtbzk", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 355.0f, 300f, 19f);
 			ok &= bzk != null;
-			ok &= AddLabel(win, "CourtbzLText", "Pips", 380.0f);
+			ok &= de.AddPageLabel(win, "CourtbzLText", "Pips", 380.0f);
 			bzL = win.GetBuilder().AddButton("CourtbzL", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 380.0f, 300f, 19f);
 			ok &= bzL != null;
-			ok &= AddLabel(win, "CourtbzlText", "Icon X", 405.0f);
+			ok &= de.AddPageLabel(win, "CourtbzlText", "Icon X", 405.0f);
 			bzl = win.GetBuilder().AddSlider("Courtbzl", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 405.0f, 300f, 19f);
 			ok &= bzl != null;
-			ok &= AddLabel(win, "CourtbzMText", "Icon Y", 430.0f);
+			ok &= de.AddPageLabel(win, "CourtbzMText", "Icon Y", 430.0f);
 			bzM = win.GetBuilder().AddSlider("CourtbzM", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 430.0f, 300f, 19f);
 			ok &= bzM != null;
-			ok &= AddLabel(win, "CourtbzmText", "Icon W", 455.0f);
+			ok &= de.AddPageLabel(win, "CourtbzmText", "Icon W", 455.0f);
 			bzm = win.GetBuilder().AddSlider("Courtbzm", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 455.0f, 300f, 19f);
 			ok &= bzm != null;
-			ok &= AddLabel(win, "CourtbzNText", "Icon H", 480.0f);
+			ok &= de.AddPageLabel(win, "CourtbzNText", "Icon H", 480.0f);
 			bzN = win.GetBuilder().AddSlider("CourtbzN", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 480.0f, 300f, 19f);
 			ok &= bzN != null;
 			return ok;
-		}
-
-		private static bool AddLabel(Window win, string name, string caption, float y)
-		{
-			Button label = win.GetBuilder().AddButton(name, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", caption, 15f, y, 191.6f, 19f);
-			if (label == null)
-			{
-				return false;
-			}
-			label.SetGroup("Main");
-			label.SetTextAlign(TextRenderer.HorizontalAlign.Right);
-			return true;
 		}
 	}
 }

@@ -15,6 +15,19 @@ namespace App.Boards
 		public const int FirstRowSlots = 14;
 		public const int SecondRowSlots = 9;
 
+		/// <summary>A page's right-aligned row label in the generator's window.</summary>
+		internal static bool AddPageLabel(Window win, string name, string caption, float y)
+		{
+			Button label = win.GetBuilder().AddButton(name, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", caption, 15f, y, 191.6f, 19f);
+			if (label == null)
+			{
+				return false;
+			}
+			label.SetGroup("Main");
+			label.SetTextAlign(TextRenderer.HorizontalAlign.Right);
+			return true;
+		}
+
 		public DisplayProfile bZK;
 		public WindowManager bZk;
 		public WindowWorkspace deckCollection;

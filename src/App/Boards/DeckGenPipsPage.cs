@@ -81,55 +81,43 @@ namespace App.Boards
 				return false;
 			}
 			bool ok = true;
-			ok &= AddLabel(win, "MainPipsbzPText", "Edges", 80.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzPText", "Edges", 80.0f);
 			bzP = win.GetBuilder().AddButton("MainPipsbzP", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= bzP != null;
-			ok &= AddLabel(win, "MainPipsbzQText", "Inner W", 105.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzQText", "Inner W", 105.0f);
 			bzQ = win.GetBuilder().AddSlider("MainPipsbzQ", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 105.0f, 300f, 19f);
 			ok &= bzQ != null;
-			ok &= AddLabel(win, "MainPipsbzqText", "Inner H", 130.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzqText", "Inner H", 130.0f);
 			bzq = win.GetBuilder().AddSlider("MainPipsbzq", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 130.0f, 300f, 19f);
 			ok &= bzq != null;
-			ok &= AddLabel(win, "MainPipsbzRText", "Rect W", 155.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzRText", "Rect W", 155.0f);
 			bzR = win.GetBuilder().AddSlider("MainPipsbzR", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 155.0f, 300f, 19f);
 			ok &= bzR != null;
-			ok &= AddLabel(win, "MainPipsbzrText", "Rect H", 180.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzrText", "Rect H", 180.0f);
 			bzr = win.GetBuilder().AddSlider("MainPipsbzr", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 180.0f, 300f, 19f);
 			ok &= bzr != null;
-			ok &= AddLabel(win, "MainPipsbzSText", "Rect X", 205.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzSText", "Rect X", 205.0f);
 			bzS = win.GetBuilder().AddSlider("MainPipsbzS", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 205.0f, 300f, 19f);
 			ok &= bzS != null;
-			ok &= AddLabel(win, "MainPipsbzsText", "Rect Y", 230.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzsText", "Rect Y", 230.0f);
 			bzs = win.GetBuilder().AddSlider("MainPipsbzs", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 230.0f, 300f, 19f);
 			ok &= bzs != null;
-			ok &= AddLabel(win, "MainPipsbzTText", "Side Pips", 255.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzTText", "Side Pips", 255.0f);
 			bzT = win.GetBuilder().AddButton("MainPipsbzT", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 255.0f, 300f, 19f);
 			ok &= bzT != null;
-			ok &= AddLabel(win, "MainPipsbztText", "Outer X", 280.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbztText", "Outer X", 280.0f);
 			bzt = win.GetBuilder().AddSlider("MainPipsbzt", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 280.0f, 300f, 19f);
 			ok &= bzt != null;
-			ok &= AddLabel(win, "MainPipsbzUText", "Outer Y", 305.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzUText", "Outer Y", 305.0f);
 			bzU = win.GetBuilder().AddSlider("MainPipsbzU", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 305.0f, 300f, 19f);
 			ok &= bzU != null;
-			ok &= AddLabel(win, "MainPipsbzuText", "Outer W", 330.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzuText", "Outer W", 330.0f);
 			bzu = win.GetBuilder().AddSlider("MainPipsbzu", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 330.0f, 300f, 19f);
 			ok &= bzu != null;
-			ok &= AddLabel(win, "MainPipsbzVText", "Outer H", 355.0f);
+			ok &= de.AddPageLabel(win, "MainPipsbzVText", "Outer H", 355.0f);
 			bzV = win.GetBuilder().AddSlider("MainPipsbzV", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 355.0f, 300f, 19f);
 			ok &= bzV != null;
 			return ok;
-		}
-
-		private static bool AddLabel(Window win, string name, string caption, float y)
-		{
-			Button label = win.GetBuilder().AddButton(name, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", caption, 15f, y, 191.6f, 19f);
-			if (label == null)
-			{
-				return false;
-			}
-			label.SetGroup("Main");
-			label.SetTextAlign(TextRenderer.HorizontalAlign.Right);
-			return true;
 		}
 	}
 }

@@ -77,43 +77,31 @@ namespace App.Boards
 			bool ok = true;
 			bzX = win.GetBuilder().AddButton("RanksbzX", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= bzX != null;
-			ok &= AddLabel(win, "RanksbzYText", "Rank Set", 80.0f);
+			ok &= de.AddPageLabel(win, "RanksbzYText", "Rank Set", 80.0f);
 			bzY = win.GetBuilder().AddButton("RanksbzY", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= bzY != null;
-			ok &= AddLabel(win, "RanksbzyText", "Ranks On", 105.0f);
+			ok &= de.AddPageLabel(win, "RanksbzyText", "Ranks On", 105.0f);
 			bzy = win.GetBuilder().AddButton("Ranksbzy", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 105.0f, 300f, 19f);
 			ok &= bzy != null;
-			ok &= AddLabel(win, "RanksbzzText", "Shade", 130.0f);
+			ok &= de.AddPageLabel(win, "RanksbzzText", "Shade", 130.0f);
 			bzz = win.GetBuilder().AddButton("Ranksbzz", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 130.0f, 300f, 19f);
 			ok &= bzz != null;
-			ok &= AddLabel(win, "RanksbzZText", "Rotation", 155.0f);
+			ok &= de.AddPageLabel(win, "RanksbzZText", "Rotation", 155.0f);
 			bzZ = win.GetBuilder().AddSlider("RanksbzZ", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 155.0f, 300f, 19f);
 			ok &= bzZ != null;
-			ok &= AddLabel(win, "RanksCAaText", "Margin X", 180.0f);
+			ok &= de.AddPageLabel(win, "RanksCAaText", "Margin X", 180.0f);
 			CAa = win.GetBuilder().AddSlider("RanksCAa", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 180.0f, 300f, 19f);
 			ok &= CAa != null;
-			ok &= AddLabel(win, "RanksCABText", "Margin Y", 205.0f);
+			ok &= de.AddPageLabel(win, "RanksCABText", "Margin Y", 205.0f);
 			CAB = win.GetBuilder().AddSlider("RanksCAB", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 205.0f, 300f, 19f);
 			ok &= CAB != null;
-			ok &= AddLabel(win, "RanksCAbText", "Margin W", 230.0f);
+			ok &= de.AddPageLabel(win, "RanksCAbText", "Margin W", 230.0f);
 			CAb = win.GetBuilder().AddSlider("RanksCAb", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 230.0f, 300f, 19f);
 			ok &= CAb != null;
-			ok &= AddLabel(win, "RanksCACText", "Margin H", 255.0f);
+			ok &= de.AddPageLabel(win, "RanksCACText", "Margin H", 255.0f);
 			CAC = win.GetBuilder().AddSlider("RanksCAC", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 255.0f, 300f, 19f);
 			ok &= CAC != null;
 			return ok;
-		}
-
-		private static bool AddLabel(Window win, string name, string caption, float y)
-		{
-			Button label = win.GetBuilder().AddButton(name, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", caption, 15f, y, 191.6f, 19f);
-			if (label == null)
-			{
-				return false;
-			}
-			label.SetGroup("Main");
-			label.SetTextAlign(TextRenderer.HorizontalAlign.Right);
-			return true;
 		}
 	}
 }

@@ -65,24 +65,12 @@ namespace App.Boards
 			bool ok = true;
 			CAE = win.GetBuilder().AddButton("ShapeCAE", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= CAE != null;
-			ok &= AddLabel(win, "ShapeText", "Shape", 80.0f);
+			ok &= de.AddPageLabel(win, "ShapeText", "Shape", 80.0f);
 			CAe = win.GetBuilder().AddButton("ShapeCAe", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= CAe != null;
 			CAF = win.GetBuilder().AddButton("ShapeCAF", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 156.0f, 109f, 71f);
 			ok &= CAF != null;
 			return ok;
-		}
-
-		private static bool AddLabel(Window win, string name, string caption, float y)
-		{
-			Button label = win.GetBuilder().AddButton(name, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", caption, 15f, y, 191.6f, 19f);
-			if (label == null)
-			{
-				return false;
-			}
-			label.SetGroup("Main");
-			label.SetTextAlign(TextRenderer.HorizontalAlign.Right);
-			return true;
 		}
 	}
 }

@@ -89,25 +89,25 @@ namespace App.Boards
 			bool ok = true;
 			CAH = win.GetBuilder().AddButton("SuitsCAH", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= CAH != null;
-			ok &= AddLabel(win, "SuitsCAIText", "Suit Set", 80.0f);
+			ok &= de.AddPageLabel(win, "SuitsCAIText", "Suit Set", 80.0f);
 			CAI = win.GetBuilder().AddButton("SuitsCAI", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= CAI != null;
-			ok &= AddLabel(win, "SuitsCAJText", "Highlight", 105.0f);
+			ok &= de.AddPageLabel(win, "SuitsCAJText", "Highlight", 105.0f);
 			CAJ = win.GetBuilder().AddButton("SuitsCAJ", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 105.0f, 300f, 19f);
 			ok &= CAJ != null;
-			ok &= AddLabel(win, "SuitsCAKText", "Text", 130.0f);
+			ok &= de.AddPageLabel(win, "SuitsCAKText", "Text", 130.0f);
 			CAK = win.GetBuilder().AddButton("SuitsCAK", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 130.0f, 300f, 19f);
 			ok &= CAK != null;
-			ok &= AddLabel(win, "SuitsCALText", "Hearts", 155.0f);
+			ok &= de.AddPageLabel(win, "SuitsCALText", "Hearts", 155.0f);
 			CAL = win.GetBuilder().AddColourPicker("SuitsCAL", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 155.0f, 300f, 19f);
 			ok &= CAL != null;
-			ok &= AddLabel(win, "SuitsCANText", "Diamonds", 180.0f);
+			ok &= de.AddPageLabel(win, "SuitsCANText", "Diamonds", 180.0f);
 			CAN = win.GetBuilder().AddColourPicker("SuitsCAN", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 180.0f, 300f, 19f);
 			ok &= CAN != null;
-			ok &= AddLabel(win, "SuitsCAMText", "Clubs", 205.0f);
+			ok &= de.AddPageLabel(win, "SuitsCAMText", "Clubs", 205.0f);
 			CAM = win.GetBuilder().AddColourPicker("SuitsCAM", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 205.0f, 300f, 19f);
 			ok &= CAM != null;
-			ok &= AddLabel(win, "SuitsCAOText", "Spades", 230.0f);
+			ok &= de.AddPageLabel(win, "SuitsCAOText", "Spades", 230.0f);
 			CAO = win.GetBuilder().AddColourPicker("SuitsCAO", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 230.0f, 300f, 19f);
 			ok &= CAO != null;
 			CAo = win.GetBuilder().AddButton("SuitsCAo", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Red", 15f, 255.0f, 100f, 19f);
@@ -125,18 +125,6 @@ namespace App.Boards
 			CAp = win.GetBuilder().AddButton("SuitsCAp", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 460.0f, 109f, 71f);
 			ok &= CAp != null;
 			return ok;
-		}
-
-		private static bool AddLabel(Window win, string name, string caption, float y)
-		{
-			Button label = win.GetBuilder().AddButton(name, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", caption, 15f, y, 191.6f, 19f);
-			if (label == null)
-			{
-				return false;
-			}
-			label.SetGroup("Main");
-			label.SetTextAlign(TextRenderer.HorizontalAlign.Right);
-			return true;
 		}
 	}
 }
