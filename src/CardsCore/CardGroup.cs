@@ -37,7 +37,7 @@ namespace CardsCore
 
         /// <summary>Count, alignment and placement of the group.</summary>
         public GroupState Fn = new GroupState();
-        /// <summary>The cards; the first Fn.NumCards are in the group.</summary>
+        /// <summary>The card slots; the first Fn.NumCards hold the group's cards, the rest are empty slots at their places.</summary>
         public Card[] FM = new Card[0];
         /// <summary>The group's world matrix (made by k()).</summary>
         public Matrix FN = Matrix.Identity;
@@ -122,7 +122,24 @@ namespace CardsCore
                 num = Fn.NumCards;
             Card[] grown = new Card[num];
             Array.Copy(FM, grown, Math.Min(FM.Length, num));
+            for (int i = 0; i < num; i++)
+            {
+                if (grown[i] == null)
+                    grown[i] = new Card(deck);
+            }
             FM = grown;
+        }
+
+        /// <summary>An empty slot where the given card rests: a card moved into the slot lands there.</summary>
+        private Card EmptySlot(Card at)
+        {
+            Card slot = new Card(deck);
+            if (at != null)
+            {
+                slot.A(at.Fa, at.FA, at.Fb);
+                slot.FC = at.FC;
+            }
+            return slot;
         }
 
         public void A(short num)
@@ -171,9 +188,10 @@ namespace CardsCore
 
         #region Cards
 
+        /// <summary>The card in a slot; a slot past the cards gives the empty slot a move lands in.</summary>
         public Card GetCard(int index, bool report = true)
         {
-            if (index < 0 || index >= Fn.NumCards)
+            if (index < 0 || index >= FM.Length)
             {
                 if (report)
                     Log2.LogStep(string.Format("Bad card {0} in {1} ({2}).", index, name, Fn.NumCards));
@@ -243,9 +261,10 @@ namespace CardsCore
                 Log2.LogStep(string.Format("Bad card {0} in {1} ({2}).", index, name, Fn.NumCards));
                 return false;
             }
+            Card last = FM[Fn.NumCards - 1];
             for (int i = index; i < Fn.NumCards - 1; i++)
                 FM[i] = FM[i + 1];
-            FM[--Fn.NumCards] = null;
+            FM[--Fn.NumCards] = EmptySlot(last);
             if (position)
                 o();
             return true;
@@ -270,7 +289,7 @@ namespace CardsCore
                 FM[kept++] = FM[i];
             }
             for (int i = kept; i < FM.Length; i++)
-                FM[i] = null;
+                FM[i] = EmptySlot(FM[i]);
             Fn.NumCards = kept;
             if (position)
                 o();
@@ -298,7 +317,7 @@ namespace CardsCore
         public void t()
         {
             for (int i = 0; i < FM.Length; i++)
-                FM[i] = null;
+                FM[i] = EmptySlot(FM[i]);
             Fn.NumCards = 0;
         }
 
@@ -405,8 +424,9 @@ namespace CardsCore
         }
 
         /// <summary>
-        /// Works out each card's resting place (FC) from the alignment; with immediate the cards
-        /// are put there at once. The spin itself is run by the deck's deal animation.
+        /// Works out each card's resting place (FC) from the alignment, and the empty slots' after
+        /// them; with immediate the cards are put there at once. The spin itself is run by the
+        /// deck's deal animation.
         /// </summary>
         public void PositionCards(int num, bool spin, float up, float between, float down, float maxSecs, bool immediate, int first = 0)
         {
@@ -415,8 +435,12 @@ namespace CardsCore
             float step = spacingX;
             if (boundsMaxX > boundsMinX && num > 1)
                 step = Math.Min(step, (boundsMaxX - boundsMinX) / (num - 1));
-            for (int i = first; i < num; i++)
+            for (int i = first; i < FM.Length; i++)
             {
+                if (i == num)
+                    i = Math.Max(i, Fn.NumCards);
+                if (i >= FM.Length)
+                    break;
                 Card card = FM[i];
                 if (card == null)
                     continue;

@@ -620,8 +620,6 @@ namespace Game
 
         private const sbyte NoPlayerNum = -1;
 
-        private const string ConnectionKey = "HeartsMpV322";
-
         /// <summary>
         /// Chat prompt spacing per display layout (DisplayProfile.Layout): margin and gap.
         /// </summary>
@@ -759,6 +757,18 @@ namespace Game
 
         private PlayerDataHandler onListColumns;
 
+        private PlayerNameProvider onCellText;
+
+        private ChatSource playersList;
+
+        /// <summary>
+        /// The players list's columns (percent widths): start pressed, name, ranking, level, host,
+        /// state, and one for the screen's own cells.
+        /// </summary>
+        private static readonly int[] PlayerListWidths = new int[] { 8, 30, 12, 12, 10, 14, 14 };
+
+        private static readonly string[] PlayerListTitles = new string[] { "", "Player", "Rank", "Level", "", "" };
+
         private SessionStartHandler onEnterPreGame;
 
         private SessionStopHandler onBindControls;
@@ -810,6 +820,23 @@ namespace Game
             DisconnectMonitor = new ConnectivityMonitor(this);
             DisconnectTracker = new DisconnectTracker2(displayProfile, this, logSink);
             NetClient = new ConnectionBridge(this, "MPG", 0, 0, logSink);
+            GameCallback = HandleRelayedMessage;
+        }
+
+        /// <summary>
+        /// A message a player sent to everyone through the host (SendTypedMessageToAll): the packet
+        /// it carries is handled as though it had come directly.
+        /// </summary>
+        private bool HandleRelayedMessage(ClientSession session, bool sentLocally, sbyte fromPlayerNum, byte[] data)
+        {
+            ServerDataMessage relayed = NetworkMessages.DeserializeObject<ServerDataMessage>(data);
+            NetworkPacket packet = relayed?.Data != null ? NetworkMessages.ParsePacket(relayed.Data) : null;
+            if (packet == null)
+            {
+                Log.Error("Bad relayed message.");
+                return false;
+            }
+            return DispatchMessage(null, false, fromPlayerNum, packet.Priority, packet.Body);
         }
 
         // Time and locking //
@@ -1114,9 +1141,29 @@ namespace Game
         public bool IsLeaving() => Y();
 
         /// <summary>
-        /// Opens the chat settings from the in-game menu.
+        /// Opens the chat settings from the in-game menu (not the lobby's): the table chat follows
+        /// them as they change.
         /// </summary>
-        public void a(Button button) => game?.GetNetworkController()?.OpenBlockList(button);
+        public void a(Button button)
+        {
+            new Account.ChatSettingsMenu(menuWindow, button, GetOptions(), false, options => ApplyChatSettings(), ApplyChatSettings);
+        }
+
+        /// <summary>
+        /// The table chat's sizes, transparency and time shown from the player's options, as the
+        /// lobby applies them to its chat.
+        /// </summary>
+        private void ApplyChatSettings()
+        {
+            MultiplayerSession2.Options options = GetOptions();
+            if (chat == null || options == null)
+            {
+                return;
+            }
+            chat.SetScale(options.ListsChatTextsSize_100 / 100f, options.AvatarChatTextsSize_100 / 100f);
+            chat.SetBackdropAlpha(options.ListsChatTextsAlpha_100 / 100f, options.AvatarChatTextsAlpha_100 / 100f);
+            chat.SetFadeFactor(options.AvatarChatTextsTimeShown_100 / 100f);
+        }
 
         /// <summary>
         /// Opens the blocked players from the in-game menu.
@@ -1136,6 +1183,18 @@ namespace Game
         public List<PlayerEntry> aE()
         {
             return results;
+        }
+
+        /// <summary>
+        /// The results the host submits after the game (aE): each player who left the started game
+        /// for a reason that counts as quitting, with that reason and the player's id.
+        /// </summary>
+        private void RecordLeave(sbyte pNum, DisconnectReason reason)
+        {
+            if (G() && IsLeaveReasonPlayable(reason))
+            {
+                results.Add(new PlayerEntry { IDs = (sbyte)reason, IDPlayer = Players[pNum].Id.ToString() });
+            }
         }
 
         public void ae()
@@ -1189,6 +1248,7 @@ namespace Game
 
         public void NotifyPlayersChanged(bool force)
         {
+            FillPlayersList();
             onUpdateControls?.Invoke(this);
             if (force)
             {
@@ -1250,11 +1310,81 @@ namespace Game
         {
             listId = list;
             onListColumns = columns;
+            onCellText = cellText;
         }
 
+        /// <summary>
+        /// The table's players list: its columns are set (the screen then sets its own) and it is
+        /// filled now and whenever the players change.
+        /// </summary>
         public void A(ChatSource list)
         {
+            playersList = list;
+            if (list == null)
+            {
+                return;
+            }
+            list.SetColumnWidths(PlayerListWidths);
+            list.ShowHeader(true);
             onListColumns?.Invoke(this, listId, list);
+            FillPlayersList();
+        }
+
+        /// <summary>
+        /// One row a seat: a mark once the player pressed Start, the name, the ranking and level in
+        /// rated games, the host and whether the player left; the other columns (and their titles, row
+        /// -1) come from the screen.
+        /// </summary>
+        private void FillPlayersList()
+        {
+            ChatSource list = playersList;
+            if (list == null || !X())
+            {
+                return;
+            }
+
+            int columns = list.GetColumnCount();
+            string[] titles = new string[columns];
+            for (int column = 0; column < columns; column++)
+            {
+                titles[column] = column < PlayerListTitles.Length ? PlayerListTitles[column] : onCellText?.Invoke(this, listId, list, -1, column);
+            }
+            list.SetColumnTitles(titles);
+            list.ClearRows();
+            for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
+            {
+                PlayerSlot player = Players[pNum];
+                string[] cells = new string[columns];
+                for (int column = 0; column < columns; column++)
+                {
+                    switch (column)
+                    {
+                        case 0:
+                            cells[column] = player.IsFrozen() ? "*" : "";
+                            break;
+                        case 1:
+                            cells[column] = a(pNum) ?? "";
+                            break;
+                        case 2:
+                            cells[column] = ranked && player.Statistics?.Ranking != null ? player.Statistics.Ranking.GetMatchId().ToString() : "";
+                            break;
+                        case 3:
+                            cells[column] = ranked && player.Statistics?.Ranking != null ? player.Statistics.Ranking.GetRound().ToString() : "";
+                            break;
+                        case 4:
+                            cells[column] = pNum == HostPlayerNum ? "Host" : "";
+                            break;
+                        case 5:
+                            cells[column] = player.IsDisconnected ? "Left" : "";
+                            break;
+                        default:
+                            cells[column] = onCellText?.Invoke(this, listId, list, pNum, column) ?? "";
+                            break;
+                    }
+                }
+                list.AddRow(cells, false);
+            }
+            list.Refresh(false);
         }
 
         public void A(ChatOverlay overlay)
@@ -1395,20 +1525,24 @@ namespace Game
         // Connection //
 
         /// <summary>
-        /// Accepts a player's connection when its key names this protocol version and a seat that is
-        /// free (or being reconnected), and the screen agrees.
+        /// Accepts a player's connection when its key is the one this game's two seats share (A(from,
+        /// to): the key the reconnection's NAT introduction carries), the seat has not left, and the
+        /// screen agrees.
         /// </summary>
         public bool A(PeerHelper.PeerAddress address, string key)
         {
-            if (!IsServer || key == null || !key.StartsWith(ConnectionKey + ":", StringComparison.Ordinal))
+            sbyte pNum = NoPlayerNum;
+            for (sbyte other = 0; IsServer && key != null && other < PlayerCount; other++)
             {
-                Log.Warn($"Refusing connection from {address} ({key}): wrong version or not hosting.");
-                return false;
+                if (other != LocalPlayerNum && key == A(LocalPlayerNum, other))
+                {
+                    pNum = other;
+                }
             }
 
-            if (!sbyte.TryParse(key.Substring(ConnectionKey.Length + 1), out sbyte pNum) || !IsPlayerValid(pNum, true) || pNum == LocalPlayerNum || Players[pNum].IsDisconnected)
+            if (pNum == NoPlayerNum || Players[pNum].IsDisconnected)
             {
-                Log.Warn($"Refusing connection from {address} ({key}): bad seat.");
+                Log.Warn($"Refusing connection from {address} ({key}): not a player of this game or not hosting.");
                 return false;
             }
 
@@ -1764,7 +1898,10 @@ namespace Game
                 }
 
                 case MessageType.GameMessage:
-                    return SendByteTypeToPlayer(fromPlayerNum, type, new ServerDataMessage { Data = buf }, true);
+                {
+                    ServerDataMessage relayed = NetworkMessages.DeserializeObject<ServerDataMessage>(buf);
+                    return relayed?.Data != null && SendByteTypeToPlayer(-1, type, relayed, true);
+                }
 
                 default:
                     if (type >= UserMessageMinId && type <= UserMessageMaxId)
@@ -1912,7 +2049,7 @@ namespace Game
             }
 
             Lock();
-            if (response == 0)
+            if (response == NoPlayerNum)
             {
                 endGameRequested = true;
                 endGameRequester = requester;
@@ -1975,7 +2112,7 @@ namespace Game
             }
 
             Lock();
-            if (reason == 0)
+            if (reason == NoPlayerNum)
             {
                 leaveRequested = true;
                 leaveRequester = who;
@@ -2040,7 +2177,7 @@ namespace Game
         /// </summary>
         public void a(bool answer, bool accepted)
         {
-            ConfigMessage request = new ConfigMessage { MaxPlayers = answer ? endGameRequester : LocalPlayerNum, TickRate = answer ? LocalPlayerNum : (sbyte)0, AllowSpectators = accepted };
+            ConfigMessage request = new ConfigMessage { MaxPlayers = answer ? endGameRequester : LocalPlayerNum, TickRate = answer ? LocalPlayerNum : NoPlayerNum, AllowSpectators = accepted };
             lastRequestTime = DateTime.Now.AddSeconds(30);
             if (!SendTypedToServer(MessageType.GameEaten, request))
             {
@@ -2053,7 +2190,7 @@ namespace Game
         /// </summary>
         public void B(bool answer, bool accepted)
         {
-            PlayerLeftMessage request = new PlayerLeftMessage { TurnIndex = answer ? leaveRequester : LocalPlayerNum, NextPlayer = answer ? LocalPlayerNum : (sbyte)0, IsFinal = accepted };
+            PlayerLeftMessage request = new PlayerLeftMessage { TurnIndex = answer ? leaveRequester : LocalPlayerNum, NextPlayer = answer ? LocalPlayerNum : NoPlayerNum, IsFinal = accepted };
             lastRequestTime = DateTime.Now.AddSeconds(30);
             if (!SendTypedMessageToAll(MessageType.PlayerHasQuit, request))
             {
@@ -2428,6 +2565,7 @@ namespace Game
                 chat = new ChatPanel(GameClock, NetworkTransport, menuWindow, soundsProvider, pNum => GetSpeechBubble((sbyte)pNum, false), debugLevel);
                 chat.SetMessageSink((channel, name, text, setting) => SendChatText(false, channel, -1, text, setting), false);
                 chat.StartLoad(new[] { Account.NetworkController.CommonChatTextsPath }, Account.NetworkController.ChatTextsEncodingTag, GetChatNames, chatTextLoader, null, null, true, false, true, null);
+                ApplyChatSettings();
             }
             return chat != null;
         }
@@ -2438,10 +2576,11 @@ namespace Game
             {
                 return null;
             }
+            bool away = kind == ChatSession.ChatTextKind.GamePlayersAway;
             List<string> names = new List<string>();
             for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
             {
-                if (pNum != LocalPlayerNum && !Players[pNum].IsDisconnected && StringUtil.HasText(a(pNum)))
+                if (pNum != LocalPlayerNum && !Players[pNum].IsDisconnected && (!away || Players[pNum].IsVerified) && StringUtil.HasText(a(pNum)))
                 {
                     names.Add(a(pNum));
                 }
@@ -2449,8 +2588,12 @@ namespace Game
             return names;
         }
 
+        /// <summary>
+        /// Releases the table chat (made again by E).
+        /// </summary>
         public void e(sbyte debugLevel)
         {
+            chat?.ReleaseResources();
             chat = null;
             chatOverlay = null;
         }

@@ -517,6 +517,7 @@ namespace Game
                 this.A();
                 Players[pNum].IsDisconnected = true;
                 Players[pNum].DisconnectReason = reason;
+                RecordLeave(pNum, reason);
                 ClearSuspended(pNum);
                 this.d(false);
                 this.a();

@@ -1007,6 +1007,7 @@ namespace Game
             for (sbyte i = 0; i < v.NumPlayers; i++)
             {
                 CopyGroup(m_table.Hands[i].Hand, in v.PlayersCards[i].Hand.Cards, isHandVisible(i));
+                CopyGroup(m_table.Hands[i].PassPile, in v.PlayersCards[i].PassPile.Cards, isHandVisible(i));
                 CopyGroup(m_table.Hands[i].TrickPile, in v.PlayersCards[i].PlayPile.Cards, true);
                 CopyGroup(m_table.Hands[i].WonPile, in v.PlayersCards[i].WinPile.Cards, false);
             }
@@ -1050,11 +1051,13 @@ namespace Game
 
         public void T() => q();
 
-        /// <summary>Moves the local game on (called every frame).</summary>
+        /// <summary>Moves the local game on (called every frame): the cards' moves go on, then the game.</summary>
         public void ai()
         {
-            if (server != null && !gameOver)
-                Step();
+            if (server == null || gameOver)
+                return;
+            game?.GetCards()?.UpdateAll();
+            Step();
         }
 
         public void N()
@@ -1301,6 +1304,8 @@ namespace Game
                     return true;
                 case KeyCode.Enter:
                 case KeyCode.Space:
+                    // The card under the key pointer is hovered again: a card played clears the hover.
+                    SetPointerCard((sbyte)Math.Min(pointerCard, count - 1));
                     if (!ClickHoverCard())
                         return false;
                     if (passing != null && getVars().MainState == GameTypes.MainState.Passing)

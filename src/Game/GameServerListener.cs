@@ -62,7 +62,7 @@ namespace Game
             NetworkMessages.NetworkPacket packet = NetworkMessages.ParsePacket(buffer);
             if (packet != null)
             {
-                session?.OnServerMessage(peer, packet);
+                session?.OnLobbyServerMessage(peer, packet);
             }
         }
     }

@@ -13,6 +13,21 @@ namespace Game
     public partial class MultiplayerSession
     {
         /// <summary>
+        /// A packet from the online server over the lobby client: the login replies while logging
+        /// in, then a starting game's messages and the lobby's.
+        /// </summary>
+        internal void OnLobbyServerMessage(PeerHelper.PeerRef peer, NetworkMessages.NetworkPacket packet) {
+            if (this.loginStep == LoginStep.WaitForInitResponse || this.loginStep == LoginStep.WaitForLogin) {
+                this.HandleLoginMessage(peer, packet);
+                return;
+            }
+            if (this.IsStartingOrStarted() && this.HandleStartingGameMessage(peer, packet)) {
+                return;
+            }
+            this.SetSessionEvent(this.HandleLobbyMessage(peer, packet));
+        }
+
+        /// <summary>
         /// The server tells that a game was created in the lobby: the games list is fetched again.
         /// </summary>
         private void HandleLobbyGameCreated(PeerHelper.PeerRef peer, NetworkMessages.NetworkPacket packet) {

@@ -9,7 +9,7 @@ namespace Game
   {
     //===============================================================
     #region Public Types and Constants...
-    private const string MpSoundsFolder = @"Common/Sounds/Mp";
+    private const string MpSoundsFolder = @"Content/Common/Sounds/Mp";
 
     /// <summary>
     /// These indices must stay in the same order as the file names in LoadSounds. PlaySound uses

@@ -1,10 +1,11 @@
-using System.Collections.Generic;
 using Utilities;
 
 namespace Game
 {
     /// <summary>
-    /// Keeps the router port mappings the game has opened so they can be closed again on exit.
+    /// Stand-in for the router port mapping (UPnP) that the network options open at login and close
+    /// on exit: no UPnP package is served here, so the game never maps a port and there is no
+    /// mapping to close. The game still runs through it on exit (MultiplayerSession2.SetDebugMode).
     /// </summary>
     public static class PortMapper
     {
@@ -19,23 +20,15 @@ namespace Game
             public bool Success;
         }
 
-        private static readonly List<PortMapResult> mappings = new List<PortMapResult>();
-
         /// <summary>
-        /// Forgets the mappings; with remove set they are closed (logged) first.
+        /// Closes the game's port mappings when remove is set: with no UPnP there are none, which is
+        /// logged.
         /// </summary>
         public static void RemoveMappings(bool remove)
         {
-            lock (mappings)
+            if (remove)
             {
-                if (remove)
-                {
-                    foreach (PortMapResult mapping in mappings)
-                    {
-                        Log2.LogStep("Closing port mapping " + mapping.ExternalPort + " -> " + mapping.InternalPort + ".");
-                    }
-                }
-                mappings.Clear();
+                Log2.LogStep("No router port mappings to close (no UPnP).");
             }
         }
     }

@@ -260,7 +260,7 @@ namespace Game
             CardPlayed = Message11,
             ShootType = Message15,
             ResendPassCards = Message18,
-            RequestInfo = Message19,
+            RequestInfo = Message18,
             SetPlayerType = Message19,
             SaveReplay = Message24
         }

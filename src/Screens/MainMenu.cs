@@ -142,10 +142,18 @@ public class MainMenu : ButtonScreenBase {
 		contactOptions = new ContactOptions(Handle, ContactOptions.AppInfo.Hearts, false, RecommendLauncher.identifier);
 	}
 
-	// Compile-only step: HeartsGame hands i().a to the online chat as its ChatTextLoader; what the
-	// original did with a chosen chat item's effect name is not known yet.
+	/// <summary>
+	/// The source of the online chat's canned texts (HeartsGame hands i().a to the chat).
+	/// </summary>
 	public MainMenu i() => this;
-	public void a(string name) { }
+
+	/// <summary>
+	/// The lines of the chat texts page of that name (Assets/Common/ChatTexts/Name.txt), or null.
+	/// </summary>
+	public string[] a(string name) {
+		string path = DeviceDetector.AssetsFolder + "/Common/ChatTexts/" + name + ".txt";
+		return StringUtil.HasText(name) && FileStore.h(path, false) ? FileStore.E(path) : null;
+	}
 
 	public ContactOptions GetAdBanner() {
 		EnsureContactOptions();

@@ -104,6 +104,7 @@ namespace Utilities
         private bool started;
         private bool finished;
         private bool idle;
+        private int deviceResets;
         private TimeSpan activeFrameTime;
         private GameTime lastGameTime = new GameTime();
         private string screenshotPath;
@@ -159,7 +160,7 @@ namespace Utilities
         /// <param name="name">Window title and the name of the data folder.</param>
         /// <param name="vsync">Synchronizes presents with the vertical retrace.</param>
         /// <param name="fallbackProfile">The graphics profile used when the device refuses the first.</param>
-        /// <param name="mainFont">Font asset of the program font Oh; null leaves Oh without a font.</param>
+        /// <param name="mainFont">Font asset of the program font Oh; null is the default TrueType font.</param>
         protected DisplayProfile(bool windowed, HostOption? graphicsProfile, string contentRoot, string name, bool vsync, HostOption? fallbackProfile, string mainFont)
         {
             appName = name;
@@ -239,7 +240,7 @@ namespace Utilities
         protected override void Initialize()
         {
             OJ = new BlendModes(this);
-            Oh = new TextRenderer(this, new TextRenderer.FontSettings(programFont));
+            Oh = new TextRenderer(this, new TextRenderer.FontSettings(programFont ?? DynamicFontFactory.DefaultFont) { FontSize = DynamicFontFactory.DefaultSize });
             OO = new DimOverlay(this);
             WatchMouseButtons();
             base.Initialize();
@@ -369,22 +370,31 @@ namespace Utilities
             {
                 return;
             }
+            // A size change resets the device, and OnDeviceReset then does the re-layout once.
+            int resets = deviceResets;
             if (!deviceManager.IsFullScreen && (deviceManager.PreferredBackBufferWidth != bounds.Width || deviceManager.PreferredBackBufferHeight != bounds.Height))
             {
                 deviceManager.PreferredBackBufferWidth = bounds.Width;
                 deviceManager.PreferredBackBufferHeight = bounds.Height;
                 deviceManager.ApplyChanges();
             }
-            RaiseHostUpdate();
+            if (resets == deviceResets)
+            {
+                RaiseHostUpdate();
+                if (started)
+                {
+                    c();
+                }
+            }
             if (started)
             {
-                c();
                 D();
             }
         }
 
         private void OnDeviceReset(object sender, EventArgs args)
         {
+            deviceResets++;
             resetHandlers?.Invoke();
             RaiseHostUpdate();
             if (started)
@@ -425,7 +435,7 @@ namespace Utilities
             catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
             {
                 watchedInput = null;
-                Log2.LogStep("Mouse buttons are read once a frame: " + ex.Message);
+                Log2.LogHint("Mouse buttons are read once a frame: " + ex.Message);
             }
         }
 
@@ -1332,7 +1342,7 @@ namespace Utilities
                     shot.SetData(pixels);
                     shot.SaveAsPng(file, width, height);
                 }
-                Log2.LogStep("Saved screenshot " + path);
+                Log2.LogSuccess("Saved screenshot " + path);
             }
             catch (Exception ex)
             {

@@ -16,6 +16,9 @@ namespace Utilities
 	{
 		public const int DefaultSize = 18;
 
+		/// <summary>The program font when the program names none.</summary>
+		public const string DefaultFont = "DejaVuSans";
+
 		/// <summary>DejaVu Sans from Debian's fonts-dejavu-core, then from its other usual places.</summary>
 		public static readonly string[] FallbackFonts =
 		{

@@ -350,15 +350,17 @@ namespace Utilities
 
 		// Camera
 
-		/// <summary>Closes the sprite batch for other drawing; true when it was open (u() opens it again).</summary>
+		/// <summary>Turns lighting off for unlit drawing; true when it was on (u() turns it on again).</summary>
 		public bool W()
 		{
-			return q();
+			bool wasLit = lighting;
+			lighting = false;
+			return wasLit;
 		}
 
 		public void u()
 		{
-			A();
+			lighting = true;
 		}
 
 		/// <summary>Ends a run of drawing: the batch is flushed.</summary>
@@ -561,12 +563,15 @@ namespace Utilities
 		{
 			lighting = true;
 			lj.DirectionalLight0.Enabled = true;
+			lj.DirectionalLight1.Enabled = false;
+			lj.DirectionalLight2.Enabled = false;
 		}
 
 		/// <summary>Turns point lighting on (approximated by the effect's second light).</summary>
 		public void x()
 		{
 			lighting = true;
+			lj.DirectionalLight0.Enabled = false;
 			lj.DirectionalLight1.Enabled = true;
 		}
 
@@ -626,18 +631,20 @@ namespace Utilities
 			return previous;
 		}
 
-		/// <summary>Sets depth testing and lighting for the next triangles; true when a device exists.</summary>
-		public bool A(bool depth, bool lit)
+		/// <summary>
+		/// Sets depth testing for the next triangles; true when a device exists. Lighting keeps its
+		/// own switches (X, x, V, W, u): the board turns it off with V before this call.
+		/// </summary>
+		public bool A(bool depth, bool flag)
 		{
 			Flush();
 			depthTest = depth;
-			lighting = lit;
 			return Device != null && !Device.IsDisposed;
 		}
 
-		public bool SetStates(bool depth, bool lit)
+		public bool SetStates(bool depth, bool flag)
 		{
-			return A(depth, lit);
+			return A(depth, flag);
 		}
 
 		public void B(bool lit)
@@ -798,10 +805,47 @@ namespace Utilities
 		// Triangles
 
 		/// <summary>
-		/// Flushes the batch, sets the device states and the effect (world, view, projection,
-		/// texture, lighting) for drawing triangles, and returns the effect.
+		/// A vertex with a normal for lit drawing. The engine's normals point away from the viewer
+		/// (the board's is (0, 0, -1)), so the effect is given them reversed.
 		/// </summary>
-		public BasicEffect BeginTriangles(Texture2D withTexture, bool screen)
+		public struct LitVertex : IVertexType
+		{
+			public Vector3 Position;
+			public Vector3 Normal;
+			public Color Color;
+			public Vector2 TextureCoordinate;
+
+			public static readonly VertexDeclaration Declaration = new VertexDeclaration(
+				new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+				new VertexElement(12, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+				new VertexElement(24, VertexElementFormat.Color, VertexElementUsage.Color, 0),
+				new VertexElement(28, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0));
+
+			public LitVertex(Vector3 position, Vector3 normal, Color color, Vector2 textureCoordinate)
+			{
+				Position = position;
+				Normal = -normal;
+				Color = color;
+				TextureCoordinate = textureCoordinate;
+			}
+
+			public void SetNormal(Vector3 normal)
+			{
+				Normal = -normal;
+			}
+
+			VertexDeclaration IVertexType.VertexDeclaration
+			{
+				get { return Declaration; }
+			}
+		}
+
+		/// <summary>
+		/// Flushes the batch, sets the device states and the effect (world, view, projection,
+		/// texture, and lighting for world triangles with normals) for drawing triangles, and
+		/// returns the effect.
+		/// </summary>
+		public BasicEffect BeginTriangles(Texture2D withTexture, bool screen, bool withNormals = false)
 		{
 			Flush();
 			Device.BlendState = blend;
@@ -815,7 +859,7 @@ namespace Utilities
 			lj.Texture = useTexture;
 			lj.TextureEnabled = useTexture != null;
 			lj.VertexColorEnabled = true;
-			lj.LightingEnabled = false;
+			lj.LightingEnabled = lighting && withNormals && !screen;
 			return lj;
 		}
 

@@ -164,13 +164,7 @@ namespace Utilities
 		/// </summary>
 		public static float AdvanceThrob(ref float phase, float amount, out bool wrapped)
 		{
-			phase += amount / 1000f;
-			wrapped = phase >= 1f;
-			if (wrapped)
-			{
-				phase %= 1f;
-			}
-			return 0.5f + 0.5f * (float)Math.Cos(phase * 2.0 * Math.PI);
+			return 0.5f + 0.5f * (float)Math.Cos(AdvanceCycle(ref phase, amount, out wrapped) * 2.0 * Math.PI);
 		}
 
 		public static void ResetCycle(out float accumulator)

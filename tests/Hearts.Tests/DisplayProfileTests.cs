@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
 using App.Widgets;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -169,6 +174,118 @@ namespace Hearts.Tests
             Assert.False(string.IsNullOrEmpty(result.Error));
             Assert.Null(result.Text);
         }
+    }
+
+    /// <summary>
+    /// Runs the program itself (Hearts.dll from the repo root, with its own data folder) and checks
+    /// how it ends.
+    /// </summary>
+    public class ProgramRunTests
+    {
+        private static Process Start(string argument, out Task<string> output)
+        {
+            string root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "src", "Hearts.csproj")))
+            {
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            }
+            string dotnet = Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet" ? Environment.ProcessPath : "dotnet";
+            ProcessStartInfo info = new ProcessStartInfo(dotnet) { WorkingDirectory = root, RedirectStandardOutput = true, RedirectStandardError = true };
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Hearts.dll"));
+            if (argument != null)
+            {
+                info.ArgumentList.Add(argument);
+            }
+            info.Environment["XDG_CONFIG_HOME"] = Directory.CreateTempSubdirectory("hearts-run").FullName;
+            Process program = Process.Start(info);
+            Task<string> error = program.StandardError.ReadToEndAsync();
+            Task<string> text = program.StandardOutput.ReadToEndAsync();
+            output = Task.WhenAll(text, error).ContinueWith(t => t.Result[0] + t.Result[1]);
+            return program;
+        }
+
+        [Fact]
+        public void PublishTestExitsByItselfWithTheCodeItComputes()
+        {
+            using Process program = Start("Publish_Test", out Task<string> output);
+            Assert.True(program.WaitForExit(90000), "Publish_Test did not exit by itself");
+            string log = output.GetAwaiter().GetResult();
+            Assert.Contains("Doing publish testing.", log);
+            Assert.Contains("screenshot /Projects/Publish_Screenshot.png", log);
+            // -1 (255 for the process) once an error was logged, else 100.
+            Assert.Equal(log.Contains("|Error|") ? 255 : 100, program.ExitCode);
+        }
+
+        [Fact]
+        public void ClosingTheWindowEndsTheProgramWithZero()
+        {
+            using Process program = Start(null, out Task<string> output);
+            IntPtr display = XOpenDisplay(null);
+            Assert.NotEqual(IntPtr.Zero, display);
+            IntPtr window = IntPtr.Zero;
+            for (int i = 0; i < 120 && window == IntPtr.Zero && !program.HasExited; i++)
+            {
+                Thread.Sleep(250);
+                window = FindWindow(display, "TelriLia Hearts");
+            }
+            // SDL replaces its first window once the graphics device exists.
+            Thread.Sleep(3000);
+            window = FindWindow(display, "TelriLia Hearts");
+            Assert.NotEqual(IntPtr.Zero, window);
+
+            // What a window manager sends when the window's close button is pressed.
+            XClientMessageEvent close = new XClientMessageEvent { type = 33, window = window, message_type = XInternAtom(display, "WM_PROTOCOLS", false), format = 32, l0 = XInternAtom(display, "WM_DELETE_WINDOW", false) };
+            XSendEvent(display, window, false, IntPtr.Zero, ref close);
+            XFlush(display);
+            XCloseDisplay(display);
+
+            Assert.True(program.WaitForExit(30000), "the program did not end when its window closed");
+            Assert.Equal(0, program.ExitCode);
+            Assert.DoesNotContain("Exception", output.GetAwaiter().GetResult());
+        }
+
+        private static IntPtr FindWindow(IntPtr display, string title)
+        {
+            XQueryTree(display, XDefaultRootWindow(display), out _, out _, out IntPtr children, out uint count);
+            IntPtr found = IntPtr.Zero;
+            for (int i = 0; i < count && found == IntPtr.Zero; i++)
+            {
+                IntPtr child = Marshal.ReadIntPtr(children, i * IntPtr.Size);
+                if (XFetchName(display, child, out IntPtr name) != 0 && name != IntPtr.Zero)
+                {
+                    found = Marshal.PtrToStringAnsi(name) == title ? child : IntPtr.Zero;
+                    XFree(name);
+                }
+            }
+            if (children != IntPtr.Zero)
+            {
+                XFree(children);
+            }
+            return found;
+        }
+
+        [StructLayout(LayoutKind.Sequential, Size = 192)]
+        private struct XClientMessageEvent
+        {
+            public int type;
+            public IntPtr serial;
+            public int send_event;
+            public IntPtr display;
+            public IntPtr window;
+            public IntPtr message_type;
+            public int format;
+            public IntPtr l0;
+        }
+
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+        [DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libX11.so.6")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")] private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out uint count);
+        [DllImport("libX11.so.6")] private static extern int XFetchName(IntPtr display, IntPtr window, out IntPtr name);
+        [DllImport("libX11.so.6")] private static extern int XFree(IntPtr data);
+        [DllImport("libX11.so.6")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")] private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, ref XClientMessageEvent ev);
+        [DllImport("libX11.so.6")] private static extern int XFlush(IntPtr display);
     }
 
     /// <summary>

@@ -91,6 +91,8 @@ namespace Hearts.Tests
             Assert.Equal(1.2f, title.Value.Size.X);
             Assert.Equal(new ColourRGBA(0f, 0f, 0f, 0.8f), title.Value.Colour);
             Assert.Equal(-1, fonts.A(5, "Title", 1f, 1f, new ColourRGBA(0f, 0f, 0f, 1f)));
+            Assert.Equal(0, this.manager.A("Main"));
+            Assert.Equal(-1, this.manager.A("MWIN_FONT_DEFAULT"));
         }
     }
 }

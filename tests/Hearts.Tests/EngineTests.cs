@@ -310,9 +310,9 @@ namespace Hearts.Tests
         }
     }
 
-    public class EngineGraphicsTests
+    public sealed class GfxFixture : IDisposable
     {
-        private sealed class GfxProfile : DisplayProfile
+        public sealed class GfxProfile : DisplayProfile
         {
             public GfxProfile() : base(true, null, null, "HeartsEngineTests", false, null, null)
             {
@@ -334,7 +334,29 @@ namespace Hearts.Tests
             protected override App.Menus.StartupSettings GetStartupSettings() { return null; }
         }
 
-        private static Color[] Render(GfxProfile profile, Action draw)
+        public readonly GfxProfile Profile = new GfxProfile();
+
+        public GfxFixture()
+        {
+            Profile.RunOneFrame();
+        }
+
+        public void Dispose()
+        {
+            Profile.Dispose();
+        }
+    }
+
+    public class EngineGraphicsTests : IClassFixture<GfxFixture>
+    {
+        private readonly GfxFixture.GfxProfile profile;
+
+        public EngineGraphicsTests(GfxFixture fixture)
+        {
+            profile = fixture.Profile;
+        }
+
+        private static Color[] Render(GfxFixture.GfxProfile profile, Action draw)
         {
             GraphicsDevice device = profile.GraphicsDevice;
             using (RenderTarget2D target = new RenderTarget2D(device, 64, 48))
@@ -353,12 +375,10 @@ namespace Hearts.Tests
         [Fact]
         public void TexturesLoadPngAndTgaAndTextIsMeasuredAndDrawn()
         {
-            GfxProfile profile = new GfxProfile();
             string png = Path.Combine(Path.GetTempPath(), "hearts-engine-" + Guid.NewGuid().ToString("N") + ".png");
             string tga = Path.ChangeExtension(png, ".tga");
             try
             {
-                profile.RunOneFrame();
                 GraphicsDevice device = profile.GraphicsDevice;
                 using (Texture2D source = new Texture2D(device, 3, 2))
                 using (FileStream stream = File.Create(png))
@@ -374,8 +394,9 @@ namespace Hearts.Tests
                 ColourBase image = new ColourBase();
                 image.Create(4, 4, 32, new ColourRGBA(0f, 0f, 1f, 1f));
                 Assert.True(image.A(tga));
-                Texture fromTga = new Texture(profile, tga, true);
-                Assert.True(fromTga.IsLoaded());
+                Texture fromTga = new Texture(profile, "Tga", true);
+                Assert.False(fromTga.IsLoaded());
+                Assert.True(fromTga.A(tga));
                 Assert.Equal(4, fromTga.e());
                 Assert.False(new Texture(profile).Load(tga + ".missing", true, Texture.RenderPass.Default));
 
@@ -398,10 +419,40 @@ namespace Hearts.Tests
             }
             finally
             {
-                profile.Dispose();
                 File.Delete(png);
                 File.Delete(tga);
             }
+        }
+
+        [Fact]
+        public void ProgramFontWithoutANameIsTheDefaultTrueTypeFont()
+        {
+            Assert.True(profile.Oh.EnsureFontLoaded());
+            Assert.True(profile.Oh.HasFont());
+            Assert.Equal(DynamicFontFactory.DefaultSize, profile.Oh.GetTextHeight(false, true));
+        }
+
+        [Fact]
+        public void LightingShadesWorldTrianglesByTheirNormals()
+        {
+            BlendModes state = profile.OJ;
+            Mesh mesh = new Mesh(profile, Mesh.MeshKind.Triangles, 2, null);
+            mesh.SetRect(0, 1, new Vector3(-1f, -1f, 0f), new Vector3(1f, 1f, 0f));
+            ColourRGB white = Colour.White;
+            state.A(0.2f);
+            state.X();
+            state.B(in white);
+            state.a(0f, 0f, 10f);
+            Assert.Equal(255, Render(profile, mesh.D)[0].R);
+
+            Vector3 away = -Mesh.FacingNormal;
+            mesh.B(0, away, away, away);
+            mesh.B(1, away, away, away);
+            Assert.InRange(Render(profile, mesh.D)[0].R, 40, 60);
+
+            Assert.True(state.W());
+            Assert.Equal(255, Render(profile, mesh.D)[0].R);
+            state.V();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using Account;
 using App.Cameras;
@@ -34,12 +35,16 @@ namespace Hearts.Tests
         {
             string path = Path.Combine(folder, "Ann.opn");
             OptionsManager.OptionsData options = new OptionsManager.OptionsData { Version = 2.84f, Revision = 7 };
+            options.Gameplay.ScoreHolder = new Engine.IntHolder(5);
+            options.DeckOptions = new DeckManager.DecksOptions();
             Assert.True(OptionsManager.SaveOptions(path, options));
 
             OptionsManager.OptionsData read = FileStore.a<OptionsManager.OptionsData>(null, path, out bool sizeMatch);
             Assert.True(sizeMatch);
             Assert.Equal(2.84f, read.Version);
             Assert.Equal(7u, read.Revision);
+            Assert.Equal(5, read.Gameplay.ScoreHolder.GetValue());
+            Assert.Equal(options.DeckOptions.UserCardBacksDesktop.Length, read.DeckOptions.UserCardBacksDesktop.Length);
 
             File.AppendAllText(path, "\0");
             FileStore.a<OptionsManager.OptionsData>(null, path, out sizeMatch);
@@ -187,6 +192,56 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void PlayerCreatedThroughFileSystem2IsLoadedOnTheNextStart()
+        {
+            LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
+            Account2 started = null;
+            FileSystem2.cel startSession = (account, newUser, cancel) => { started = account; return true; };
+            App.Menus.LaunchManager launcher = new App.Menus.LaunchManager(null, "Hearts", 3.22f, null);
+            FileSystem2 firstStart = new FileSystem2(null, launcher, 2.84f, 2, null, null, null, typeof(OptionsManager.UserExtraData), startSession, null, "Test Hearts", null, null, null);
+            Assert.True(firstStart.TryLoadUser("Ann", "Ann L", true, out _, out bool converted, out bool newUser, out Account2 created));
+            Assert.True(newUser);
+            Assert.False(converted);
+
+            FileSystem2 nextStart = new FileSystem2(null, launcher, 2.84f, 2, null, null, null, typeof(OptionsManager.UserExtraData), startSession, null, "Test Hearts", null, null, null);
+            Assert.True(nextStart.TryLoadUser("Ann", null, true, out _, out _, out newUser, out Account2 loaded));
+            Assert.False(newUser);
+            Assert.Equal(created.GetId(), loaded.GetId());
+            Assert.Equal("Ann L", loaded.GetDisplayName(true));
+            Assert.True(loaded.iK);
+            Assert.IsType<OptionsManager.UserExtraData>(loaded.ij);
+            Assert.True(loaded.Handlers.LoadHandler(loaded, newUser, false));
+            Assert.Same(loaded, started);
+        }
+
+        [Fact]
+        public void LegacyPlayerFileIsConvertedWhenThePlayerLoads()
+        {
+            LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
+            App.Menus.LaunchManager launcher = new App.Menus.LaunchManager(null, "Hearts", 3.22f, null);
+            EncryptedStore oldStore = new EncryptedStore("TestKey12", false);
+            FileSystem2 files = new FileSystem2(null, launcher, 2.84f, 2, null, oldStore, null, typeof(OptionsManager.UserExtraData), null, UserFileConverter.ConvertUserFile, "Test Hearts", null, null, null);
+
+            Type userFile = typeof(UserFileConverter).GetNestedType("UserFile", BindingFlags.NonPublic);
+            byte[] record = new byte[Marshal.SizeOf(userFile)];
+            void Put(string field, byte[] value) => value.CopyTo(record, (int)Marshal.OffsetOf(userFile, field));
+            Put("Version", BitConverter.GetBytes(2f));
+            Put("Id", BitConverter.GetBytes(42u));
+            Put("Size", BitConverter.GetBytes(42u));
+            Put("PublishNameBytes", Encoding.ASCII.GetBytes("AL"));
+            Put("UserNameBytes", Encoding.ASCII.GetBytes("Ann"));
+            Put("GameVersionBytes", Encoding.ASCII.GetBytes("2840"));
+            File.WriteAllBytes(files.A("Ann", FileSystem2.LegacyRecordSuffix, true, false), oldStore.Encrypt(record));
+
+            Assert.True(files.TryLoadUser("Ann", null, true, out _, out bool converted, out bool newUser, out Account2 player));
+            Assert.True(converted);
+            Assert.False(newUser);
+            Assert.Equal((ushort)42, player.GetId());
+            Assert.Equal("AL", player.GetDisplayName(true));
+            Assert.Equal(2.84f, FileStore.a<OptionsManager.OptionsData>(null, files.A("Ann", ".opn", false, false), out _).Version);
+        }
+
+        [Fact]
         public void PlayerNamesAreCheckedBeforeTheyBecomeFileNames()
         {
             Assert.True(FileSystem2.ValidateName("Ann Lee", 20, null, out _, false));
@@ -267,6 +322,20 @@ namespace Hearts.Tests
             reader.ReadUShort();
             Assert.False(reader.IsOk());
             Assert.False(DataHelpers.IsByteArrayMode(false));
+        }
+
+        [Fact]
+        public void ChatTextFilesReadAsTheChatLoaderReadsThem()
+        {
+            string root = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "Assets", "Common", "ChatTexts"))) root = Path.GetDirectoryName(root);
+            foreach (string path in new[] { NetworkController.CommonChatTextsPath, NetworkController.LobbyChatTextsPath })
+            {
+                byte[] data = PayloadCodec.DecryptAndInflate(NetworkController.ChatTextsEncodingTag, File.ReadAllBytes(Path.Combine(root, path)));
+                string[] lines = DataHelpers.Utf8BytesToString(data, false).Split('\n');
+                Assert.StartsWith(">", lines[0]);
+                Assert.Contains("[" + lines[0].Substring(1) + "]", lines);
+            }
         }
 
         [Fact]

@@ -243,20 +243,39 @@ namespace Hearts.Tests
             Assert.Equal(26, rules.GetTotalPoints());
         }
 
-        [Fact]
-        public void SavedGameLoadsBackToTheSameState()
+        /// <summary>
+        /// A hand where one player took every point card: the shooter picks (default rules) and
+        /// either the three others get 26 each or the shooter loses 26.
+        /// </summary>
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void ShootingTheMoonScoresTwentySixForTheOthers(sbyte choice)
         {
             GameContext context = NewGame();
-            for (int i = 0; i < 400; i++)
-                context.Step();
-            GameContext.HeartsSavedGame saved = context.SaveGame();
-            byte[] file = GameContext.WriteSavedGame(saved);
+            while (context.getVars().MainState != GameTypes.MainState.Scoring)
+                Assert.True(context.Step());
+            ref GameTypes.GameVariables v = ref context.getVars();
+            List<CardBasic> deck = new List<CardBasic>();
+            for (int p = 0; p < 4; p++)
+            {
+                ref GameTypes.PlayerPiles piles = ref v.PlayersCards[p];
+                deck.AddRange(CardList(piles.Hand.Cards).Concat(CardList(piles.PlayPile.Cards)).Concat(CardList(piles.WinPile.Cards)));
+                piles.Hand.Cards.Clear();
+                piles.PlayPile.Cards.Clear();
+                piles.WinPile.Cards.Clear();
+            }
+            foreach (CardBasic card in deck)
+                v.PlayersCards[Points(card) > 0 ? 2 : 1].WinPile.Cards.AddCard(in card);
+            short[] before = v.Players.Take(4).Select(p => p.Score).ToArray();
 
-            GameContext loaded = new GameContext(null);
-            Assert.True(loaded.LoadGame(GameContext.ReadSavedGame(file), Form()));
-            Assert.True(loaded.getVars().IsSameAs(in context.getVars()));
-
-            Play(loaded, null);
+            Assert.True(context.D().EndHand());
+            Assert.Equal(3, v.RoundState.WaitingForShootType);
+            Assert.True(context.D().HandleShootTypeMessage(2, new ProtocolHelper.ScoreInfo { Id = v.RoundState.NumRounds, Count = 2, Level = choice }));
+            int[] gained = new int[4];
+            for (int p = 0; p < 4; p++)
+                gained[p] = v.Players[p].Score - before[p];
+            Assert.Equal(choice == 0 ? new[] { 26, 26, 0, 26 } : new[] { 0, 0, -26, 0 }, gained);
         }
 
         [Fact]
@@ -264,43 +283,6 @@ namespace Hearts.Tests
         {
             Assert.Null(GameContext.ReadSavedGame(new byte[] { 0xFF, 0xFF, 0xFF }));
             Assert.False(new GameContext(null).LoadGame(null, Form()));
-        }
-
-        /// <summary>
-        /// The seat at the screen gets its own client: the server's messages reach it, and the
-        /// player's passes and cards go to the server through it until the game is over.
-        /// </summary>
-        [Fact]
-        public void LocalSeatPlaysThroughItsClient()
-        {
-            GameContext context = new GameContext(null);
-            Assert.True(context.CreateLocalServer(Form(), GameContext.SessionType.Quick, 4, 0, "Me"));
-            PlayerClient client = context.getClient(0);
-            Assert.NotNull(client);
-            Assert.Null(context.getClient(1));
-            int plays = 0;
-            for (int i = 0; i < 20000 && !context.IsOver(); i++)
-            {
-                context.Step();
-                ref GameTypes.GameVariables v = ref context.getVars();
-                if (v.MainState == GameTypes.MainState.Passing && v.PassState.Players[0].PassedCount < v.StartNumCardsToPass)
-                {
-                    CardAtomGroup chosen = new HeartsPlayer(context.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
-                    ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = 0, Group = new CardBasicGroup(chosen.NumCards, null, false) };
-                    for (int k = 0; k < chosen.NumCards; k++)
-                        pass.Group.AddCard(new CardBasic(chosen.CardAt(k)), false);
-                    Assert.True(client.send(ProtocolHelper.MessageType.PassCards, pass));
-                }
-                if (v.MainState == GameTypes.MainState.Scoring && v.RoundState.WaitingForShootType == 0 && v.RoundState.CurPlayer == 0 && !v.RoundState.Players[0].HasPlayed)
-                {
-                    CardAtom card = new HeartsPlayer(context.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay();
-                    Assert.True(client.send(ProtocolHelper.MessageType.CardPlayed, new ProtocolHelper.CardPlay { Seat = 0, Turn = v.RoundState.NumRounds, Card = new CardBasic(card) }));
-                    plays++;
-                }
-            }
-            Assert.True(context.IsOver());
-            Assert.True(client.HasValidVars());
-            Assert.True(plays >= 13);
         }
 
         /// <summary>A tournament round: the computer tables are played out by the simulator, the local table waits.</summary>

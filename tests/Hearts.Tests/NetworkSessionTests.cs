@@ -13,8 +13,15 @@ namespace Hearts.Tests
     /// <summary>
     /// Two table sessions of the game over loopback (127.0.0.1 only): player 0 hosts, player 1 joins.
     /// </summary>
-    public class NetworkSessionTests
+    public class NetworkSessionTests : IClassFixture<WindowProfileFixture>
     {
+        private readonly WindowProfileFixture fixture;
+
+        public NetworkSessionTests(WindowProfileFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         private sealed class Table : IDisposable
         {
             public readonly ClientSession Host;
@@ -27,7 +34,11 @@ namespace Hearts.Tests
 
             private readonly DisplayProfile clock;
 
-            public Table(string guestKey)
+            /// <summary>
+            /// The guest dials the host with the key the two seats share (the host's, or its own
+            /// before it has heard of the host's game).
+            /// </summary>
+            public Table(bool keyOfThisGame)
             {
                 // Only the clock of the display is used; the window itself is never made.
                 clock = (DisplayProfile)RuntimeHelpers.GetUninitializedObject(typeof(App.Menus.HeartsForm));
@@ -40,7 +51,8 @@ namespace Hearts.Tests
                 Guest.SetMessageHandlers((direct, mode, args) => { GuestGame.Add(args); return true; }, null);
                 Assert.True(Host.h().Start(0, false));
                 Assert.True(Guest.h().Start(0, false));
-                Guest.h().GetNetManager().Connect("127.0.0.1", Host.h().GetNetManager().LocalPort, guestKey);
+                string key = (keyOfThisGame ? Host : Guest).A((sbyte)1, (sbyte)0);
+                Guest.h().GetNetManager().Connect("127.0.0.1", Host.h().GetNetManager().LocalPort, key);
             }
 
             private static ClientSession.PlayerSlot[] Seats(bool named)
@@ -72,7 +84,7 @@ namespace Hearts.Tests
         [Fact]
         public void TableSessionsSeatThePlayerAndCarryChatAndCardsBothWays()
         {
-            using (Table table = new Table("HeartsMpV322:1"))
+            using (Table table = new Table(true))
             {
                 Assert.True(table.Run(() => table.Guest.a((sbyte)0) == "Alice" && table.Host.b((sbyte)1, false)));
                 Assert.Equal("Bob", table.Guest.a((sbyte)1));
@@ -96,9 +108,9 @@ namespace Hearts.Tests
         }
 
         [Fact]
-        public void HostRefusesAGuestOfAnotherVersion()
+        public void HostRefusesAGuestWithTheKeyOfAnotherGame()
         {
-            using (Table table = new Table("HeartsMpV100:1"))
+            using (Table table = new Table(false))
             {
                 Assert.False(table.Run(() => table.Host.C((sbyte)1).Peer != null));
                 Assert.Equal(0, table.Guest.h().GetPeerCount());
@@ -109,14 +121,69 @@ namespace Hearts.Tests
         [Fact]
         public void HostTrackerNoticesAGuestThatDrops()
         {
-            using (Table table = new Table("HeartsMpV322:1"))
+            using (Table table = new Table(true))
             {
                 Assert.True(table.Run(() => table.Host.b((sbyte)1, false)));
                 table.Guest.h().Destroy();
                 // Without a network the host does not try to reach the dropped guest again.
                 bool online = table.Host.G(false);
                 Assert.Equal(online, table.Run(() => table.Host.ChatLines.Any(l => Table.Text(l) == "Trying to connect to Bob...")));
-                Assert.False(table.Host.HasLeft(1));
+                // After its reconnection window the tracker gives the guest up.
+                Assert.Equal(online, table.Run(() => table.Host.HasLeft(1)));
+            }
+        }
+
+        [Fact]
+        public void TheTablesPlayersListShowsEverySeatWithTheScreensColumn()
+        {
+            using (Table table = new Table(true))
+            {
+                App.Widgets.WindowManager manager = new App.Widgets.WindowManager(fixture.Profile);
+                manager.a(true);
+                manager.k();
+                App.Widgets.Window window = manager.N().AddCollection("Main").AddWindow("Win", new App.Widgets.Window.WindowOptions { Placement = App.Widgets.Window.WindowAnchor2.Standard, Width = 400f, Height = 300f });
+                App.Menus.ChatSource list = window.GetFactory().AddList("Players", "Back4", 15f, 50f, 355f, 225f);
+                table.Host.A((sbyte)1, (session, id, source) => source.A(6, 15, true), (session, id, source, row, column) => row < 0 ? "Wins" : "3");
+                table.Host.A(list);
+                Assert.True(table.Run(() => table.Host.b((sbyte)1, false)));
+
+                Assert.Equal(2, list.GetRowCount());
+                Assert.Equal("Alice", list.GetCellText(0, 1));
+                Assert.Equal("Host", list.GetCellText(0, 4));
+                Assert.Equal("Bob", list.GetCellText(1, 1));
+                Assert.Equal("3", list.GetCellText(1, 6));
+            }
+        }
+
+        [Fact]
+        public void AGuestsLeaveRequestGoesThroughTheHostAndLeavingByAgreementIsNoQuit()
+        {
+            using (Table table = new Table(true))
+            {
+                Assert.True(table.Run(() => table.Host.b((sbyte)1, false) && table.Guest.a((sbyte)0) == "Alice"));
+                Assert.True(table.Host.HandleGameStart(0, null));
+                table.Guest.B(false, true);
+                Assert.True(table.Run(() => table.Host.ao()));
+
+                table.Host.B(true, true);
+                Assert.True(table.Run(() => table.Host.HasLeft(1)));
+                Assert.Contains(table.Host.ChatLines, l => Table.Text(l) == "Bob may leave the game.");
+                Assert.Empty(table.Host.aE());
+            }
+        }
+
+        [Fact]
+        public void AGuestQuittingTheStartedGameGoesIntoTheHostsResults()
+        {
+            using (Table table = new Table(true))
+            {
+                Assert.True(table.Run(() => table.Host.b((sbyte)1, false) && table.Guest.a((sbyte)0) == "Alice"));
+                Assert.True(table.Host.HandleGameStart(0, null));
+                table.Guest.LeaveLocal(ClientSession.DisconnectReason.Quit);
+                Assert.True(table.Run(() => table.Host.HasLeft(1)));
+                ClientSession.PlayerEntry result = Assert.Single(table.Host.aE());
+                Assert.Equal((sbyte)ClientSession.DisconnectReason.Quit, result.IDs);
+                Assert.Equal("1_11", result.IDPlayer);
             }
         }
     }

@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using App.Cameras;
 using App.Core;
 using App.Menus;
 using App.Widgets;
 using Engine;
+using Game;
 using Microsoft.Xna.Framework;
 using Screens;
 using Utilities;
@@ -14,10 +16,75 @@ using Xunit;
 namespace Hearts.Tests
 {
     /// <summary>
-    /// Screen flow: the ids GameScreen registers, the options host's pages, awards, swipe, links.
+    /// Screen flow: screen ids, moving between GameScreen's screens, the options host's pages,
+    /// awards, swipe, links.
     /// </summary>
-    public class ScreenFlowTests
+    public class ScreenFlowTests : IClassFixture<WindowProfileFixture>
     {
+        private readonly WindowProfileFixture fixture;
+
+        public ScreenFlowTests(WindowProfileFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void ScreenIdPacksFourCharactersIntoUintComparesAndKnowsNone()
+        {
+            ScreenId game = new ScreenId("GAME");
+            Assert.Equal(0x47414D45u, (uint)game);
+            Assert.Equal("GAME", ((ScreenId)0x47414D45u).ToString());
+            Assert.True(game == new ScreenId((uint)game));
+            Assert.True(new ScreenId("GENL") != new ScreenId("GENo"));
+            Assert.Equal(game.GetHashCode(), ((ScreenId)(uint)game).GetHashCode());
+            Assert.True(game.IsValid());
+            Assert.False(ScreenId.KQ.IsValid());
+            Assert.False(default(ScreenId).IsValid());
+            Assert.False(new ScreenId(null).IsValid());
+            game.A();
+            Assert.True(game == ScreenId.KQ);
+        }
+
+        private static T Blank<T>()
+        {
+            return (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
+        }
+
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        [Fact]
+        public void GameScreenGoesToAScreenAndBackAndRefusesUnknownIds()
+        {
+            HeartsGame game = Blank<HeartsGame>();
+            AchievementManager achievements = Blank<AchievementManager>();
+            Set(achievements, "awards", new AwardCatalog(null, null, null, true, null, null));
+            Set(game, "achievements", achievements);
+            Set(game, "program", Blank<HeartsForm>());
+            WindowManager manager = new WindowManager(fixture.Profile);
+            manager.a(true);
+            ScreenHost screens = new GameScreen(fixture.Profile, Blank<LaunchManager>(), game, manager);
+            Assert.True(screens.Initialize());
+
+            screens.GoTo(ActionIds.Credits, null);
+            Assert.True(screens.GetCurrentScreen() == ActionIds.Credits);
+            screens.GoTo(GameScreen.AwardState, null);
+            int awardsCollections = manager.N().collections.Count;
+            screens.GoTo(GameScreen.PauseState, null);
+            Assert.True(screens.GetCurrentScreen() == GameScreen.PauseState);
+            screens.GoTo(new ScreenId("NONE"), null);
+            Assert.True(screens.GetCurrentScreen() == GameScreen.PauseState);
+
+            Assert.True(screens.Back());
+            Assert.True(screens.GetCurrentScreen() == GameScreen.AwardState);
+            Assert.Equal(awardsCollections, manager.N().collections.Count);
+            Assert.True(screens.Back());
+            Assert.True(screens.GetCurrentScreen() == ActionIds.Credits);
+            Assert.False(screens.Back());
+        }
+
         [Fact]
         public void GameScreenIdsAreValidAndDistinct()
         {
@@ -43,10 +110,11 @@ namespace Hearts.Tests
         }
 
         [Fact]
-        public void OptionsHostMovesBetweenPagesAndRefusesUnknownIds()
+        public void OptionsHostMovesBetweenPagesRefusesUnknownIdsAndReopensTheLastPage()
         {
             List<string> log = new List<string>();
-            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(null, null, () => true);
+            LaunchManager.Options saved = new LaunchManager.Options();
+            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(null, null, () => true, () => saved);
             Assert.True(options.A(Page("GENo", log)));
             Assert.True(options.A(Page("DISo", log)));
             Assert.False(options.A(Page("GENo", log)));
@@ -57,14 +125,40 @@ namespace Hearts.Tests
             Assert.False(options.B(new ScreenId("NONE")));
             Assert.True(options.C() == new ScreenId("DISo"));
 
+            Assert.True(saved.OptionsSubScreenId == new ScreenId("DISo"));
+
             options.f();
             Assert.True(options.C() == new ScreenId("GENo"));
+
+            ActionIds.OptionsScreen later = new ActionIds.OptionsScreen(null, null, () => true, () => saved);
+            later.A(Page("GENo", log));
+            later.A(Page("SNDo", log));
+            later.OnData(null);
+            Assert.True(later.C() == new ScreenId("GENo"));
+            saved.OptionsSubScreenId = new ScreenId("SNDo");
+            later.OnLoad();
+            later.OnData(null);
+            Assert.True(later.C() == new ScreenId("SNDo"));
+        }
+
+        [Fact]
+        public void OptionsHostPassesCommandsToTheShownPage()
+        {
+            List<string> log = new List<string>();
+            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(null, null, () => true, null);
+            Assert.False(options.Activate(null, null));
+            EngineConstants.PageDescriptor page = Page("MPLo", log);
+            page.CRI = (button, snapshot) => { log.Add("command"); return true; };
+            Assert.True(options.A(page));
+            Assert.True(options.B(new ScreenId("MPLo")));
+            Assert.True(options.Activate(null, null));
+            Assert.Equal("command", log.Last());
         }
 
         [Fact]
         public void OptionsHostStaysOnAPageThatRefusesToClose()
         {
-            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(null, null, () => true);
+            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(null, null, () => true, null);
             EngineConstants.PageDescriptor keep = Page("KEEP", new List<string>());
             keep.CRJ = (bool force, out bool allow) => allow = false;
             options.A(keep);
@@ -110,77 +204,6 @@ namespace Hearts.Tests
             Assert.Equal(BrowserHelper.SiteUrl + "hearts/forum", BrowserHelper.GetFullUrl("hearts/forum"));
             Assert.Equal(BrowserHelper.NetworkSiteUrl + "network/rankings", BrowserHelper.GetFullUrl("network/rankings"));
             Assert.Equal("https://cardpacks.example/pack1/pack1.html", BrowserHelper.GetFullUrl("https://cardpacks.example/pack1/pack1.html"));
-        }
-    }
-
-    /// <summary>
-    /// Moving between the screens GameScreen registers, through the screen host it derives from.
-    /// </summary>
-    public class ScreenHostFlowTests : IClassFixture<WindowProfileFixture>
-    {
-        private sealed class MenuScreen : Control
-        {
-            public readonly List<object> Data = new List<object>();
-
-            public MenuScreen(WindowManager manager) : base(manager)
-            {
-            }
-
-            public override bool OnHostReady(WindowManager e) { return e.N().AddCollection("Menu" + GetHashCode()) != null; }
-            public override void OnLoad() { }
-            public override void OnData(object e) { Data.Add(e); }
-            public override void OnRedraw() { }
-            public override void OnEvent(InputEvent e) { }
-            public override bool OnCommand(Button e, Button.ButtonSnapshot f) { return false; }
-        }
-
-        private readonly WindowProfileFixture fixture;
-
-        public ScreenHostFlowTests(WindowProfileFixture fixture)
-        {
-            this.fixture = fixture;
-        }
-
-        [Fact]
-        public void GoToAndBackRestoreThePreviousScreenAndUnknownIdsAreRefused()
-        {
-            WindowManager manager = new WindowManager(fixture.Profile);
-            manager.a(true);
-            ScreenHost host = new ScreenHost(fixture.Profile, manager);
-            Assert.True(host.Initialize());
-            MenuScreen main = new MenuScreen(manager);
-            MenuScreen local = new MenuScreen(manager);
-            Assert.True(host.AddScreen(GameScreen.MainState, main));
-            Assert.True(host.AddScreen(GameScreen.LocalState, local));
-            Assert.False(host.AddScreen(GameScreen.MainState, new MenuScreen(manager)));
-
-            host.ShowScreen(GameScreen.MainState);
-            Assert.True(host.GetCurrentScreen() == GameScreen.MainState);
-            host.GoTo(GameScreen.LocalState, "data");
-            Assert.True(host.GetCurrentScreen() == GameScreen.LocalState);
-            Assert.Equal(new object[] { "data" }, local.Data);
-
-            host.GoTo(new ScreenId("NONE"), null);
-            Assert.True(host.GetCurrentScreen() == GameScreen.LocalState);
-
-            Assert.True(host.Back());
-            Assert.True(host.GetCurrentScreen() == GameScreen.MainState);
-            Assert.False(host.Back());
-            Assert.True(host.GetCurrentScreen() == GameScreen.MainState);
-        }
-
-        [Fact]
-        public void LobbyResultOnOptionsReachesTheShownPage()
-        {
-            List<string> log = new List<string>();
-            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(null, null, () => true);
-            Assert.False(options.Activate(null, null));
-            EngineConstants.PageDescriptor page = Page("MPLo", log);
-            page.CRI = (button, snapshot) => { log.Add("command"); return true; };
-            Assert.True(options.A(page));
-            Assert.True(options.B(new ScreenId("MPLo")));
-            Assert.True(options.Activate(null, null));
-            Assert.Equal("command", log.Last());
         }
     }
 }

@@ -231,6 +231,132 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void ASortableTitlePressSortsAndSendsALinkedCommand()
+        {
+            this.manager.a(true);
+            ChatSource table = this.NewTable();
+            table.SetColumnTitles(new string[] { "Name", "Score" });
+            table.AddRow(new string[] { "a", "1" }, true);
+            List<bool> linked = new List<bool>();
+            table.SetActionHandler((host, snapshot, first, second) => linked.Add(snapshot.IsLinked), 0, 0, false);
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(150f, 1f);
+            table.Press();
+            table.ProcessAction(0, true, 0, false);
+            table.ProcessAction(0, false, 0, false);
+            table.Release();
+            Assert.Equal(new List<bool> { false }, linked);
+            Assert.Equal(0, table.s().CJZ);
+
+            table.SetOptions(true, false, false, true, 0, true, null);
+            table.Press();
+            table.ProcessAction(0, true, 0, false);
+            Assert.Equal(new List<bool> { false, true }, linked);
+            Assert.Equal(1, table.s().CJZ);
+            Assert.Equal(0, table.s().CJz);
+            table.ProcessAction(0, true, 0, false);
+            Assert.Equal(1, table.s().CJz);
+            Assert.Equal(3, linked.Count);
+        }
+
+        [Fact]
+        public void RowOptionsSetTheTitleRowAndSelection()
+        {
+            this.manager.a(true);
+            ChatSource table = this.NewTable();
+            table.SetColumnTitles(new string[] { "Name" });
+            table.AddRow(new string[] { "a" }, true);
+            table.A(new ChatSource.RowOptions { CJJ = false, CJk = false });
+            Dimension area = table.i();
+            Assert.Equal(0f, area.Y);
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(10f, 5f);
+            table.ProcessAction(0, true, 0, false);
+            Assert.Equal(-1, table.GetSelectedRow());
+            table.A(new ChatSource.RowOptions { CJJ = true, CJk = true });
+            Assert.True(table.i().Y > 0f);
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(10f, table.i().Y + 1f);
+            table.ProcessAction(0, true, 0, false);
+            Assert.Equal(0, table.GetSelectedRow());
+        }
+
+        [Fact]
+        public void EnterWithoutAFocusPressesTheWindowsDefaultButton()
+        {
+            this.manager.a(true);
+            this.manager.k();
+            Window window = this.manager.N().AddCollection("Main").AddWindow("Win", new Window.WindowOptions { Placement = Window.WindowAnchor2.Standard, X = 0f, Y = 0f, Width = 200f, Height = 100f });
+            Button back = window.Bm().A("Back", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Back", 10f, 10f, 50f, 20f);
+            Button start = window.Bm().A("Start", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Start", 70f, 10f, 50f, 20f);
+            List<Button> pressed = new List<Button>();
+            back.SetListSource(() => pressed.Add(back));
+            start.SetListSource(() => pressed.Add(start));
+            this.manager.HandleKey(KeyCode.Enter, true);
+            this.manager.HandleKey(KeyCode.Enter, false);
+            Assert.Empty(pressed);
+            start.au();
+            this.manager.HandleKey(KeyCode.Enter, true);
+            this.manager.HandleKey(KeyCode.Enter, false);
+            Assert.Equal(new List<Button> { start }, pressed);
+        }
+
+        [Fact]
+        public void APushButtonsCloseBoxRunsItsActionOnRelease()
+        {
+            this.manager.a(true);
+            this.manager.k();
+            Window window = this.manager.N().AddCollection("Main").AddWindow("Win", new Window.WindowOptions { Placement = Window.WindowAnchor2.Standard, X = 0f, Y = 0f, Width = 300f, Height = 200f });
+            PushButton panel = window.Bm().C("Panel", "MWIN_TEXBUT_DEFAULT", "Title", 0f, 0f, 200f, 100f);
+            int closes = 0;
+            panel.SetAction(() => closes++, false);
+            panel.Press();
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(panel.Bounds.X + 5f, panel.Bounds.Y + 50f);
+            panel.UpdateChoice();
+            Assert.False(panel.ProcessAction(0, false, 0, false));
+            WindowManager.DialogListItem item = panel.Bo();
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(panel.Bounds.X + panel.Bounds.W - item.BTD - item.BTc / 2f, panel.Bounds.Y + 1f);
+            panel.UpdateChoice();
+            Assert.True(panel.ProcessAction(0, true, 0, false));
+            Assert.Equal(0, closes);
+            Assert.True(panel.ProcessAction(0, false, 0, false));
+            Assert.Equal(1, closes);
+        }
+
+        [Fact]
+        public void PressingTheColourPickerStepsItsColour()
+        {
+            this.manager.a(true);
+            ColourPicker picker = new ColourPicker(this.manager, "Picker", null, "MWIN_TEXBUT_DEFAULT", "", 0f, 0f, 40f, 20f);
+            picker.A(new ColourRGB[] { Colour.White, Colour.Black }, 0, index => { });
+            picker.Press();
+            picker.ProcessAction(0, true, 0, false);
+            picker.ProcessAction(0, false, 0, false);
+            Assert.Equal(Colour.Black, picker.GetColour());
+        }
+
+        [Fact]
+        public void AWideCaptionShrinksToFitWithinItsScaleRange()
+        {
+            Button button = new Button(this.manager, "Label", null, Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "Text", 0f, 0f, 100f, 20f);
+            button.SetScaleRange(0.5f, 0.9f);
+            Assert.Equal(0.5f, button.GetFittedScale(1f, 200f, 100f), 4);
+            Assert.Equal(0.5f, button.GetFittedScale(1f, 400f, 100f), 4);
+            Assert.Equal(0.8f, button.GetFittedScale(1f, 125f, 100f), 4);
+            Assert.Equal(0.9f, button.GetFittedScale(1f, 50f, 100f), 4);
+        }
+
+        [Fact]
+        public void DetailsLinesStartWhereTheAlignmentPutsThem()
+        {
+            DetailsBox box = new DetailsBox(this.manager, "Rules", null, "MWIN_TEXBUT_NONE", 10f, 0f, 200f, 40f);
+            box.SetWidthFactor(0.5f);
+            box.SetTextAlign(TextRenderer.HorizontalAlign.None);
+            Assert.Equal(60f, box.GetLineLeft(40f));
+            box.SetTextAlign(TextRenderer.HorizontalAlign.Centre);
+            Assert.Equal(90f, box.GetLineLeft(40f));
+            box.SetTextAlign(TextRenderer.HorizontalAlign.Right);
+            Assert.Equal(120f, box.GetLineLeft(40f));
+        }
+
+        [Fact]
         public void PressedPictureIsInsetTwoUnitsEachSide()
         {
             Assert.Equal(36f / 40f, Button.GetPressScale(40f), 4);

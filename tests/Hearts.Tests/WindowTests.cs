@@ -104,12 +104,12 @@ namespace Hearts.Tests
         }
 
         /// <summary>
-        /// A mouse click at a point in layout units (the events carry window pixels).
+        /// A mouse click at a point in layout units (the events carry fractions of the window).
         /// </summary>
         private bool Click(WindowManager manager, float x, float y)
         {
-            float px = x * fixture.Profile.Oi.ScaleX;
-            float py = y * fixture.Profile.Oi.ScaleY;
+            float px = x / fixture.Profile.Oi.a().W;
+            float py = y / fixture.Profile.Oi.a().H;
             manager.A(Pointer(InputEvents.InputKind.BJt, px, py));
             manager.A(Pointer(InputEvents.InputKind.BJU, px, py, true));
             return manager.A(Pointer(InputEvents.InputKind.BJU, px, py, false));
@@ -136,14 +136,39 @@ namespace Hearts.Tests
         }
 
         [Fact]
-        public void CentredWindowIsPlacedInTheMiddleOfTheDesignScreen()
+        public void OptionsMakeTheTitleAndABackButtonThatCallsTheCloseHandler()
+        {
+            WindowManager manager = OpenManager();
+            Window window = manager.N().AddCollection("Framed").AddWindow("Framed", new Window.WindowOptions
+            {
+                Width = 300f,
+                Height = 200f,
+                Anchor = Window.WindowAnchor.TopLeft,
+                BWr = true,
+                BWS = "Options",
+                BWq = true,
+                BWV = "Back"
+            });
+            Window closed = null;
+            window.A(new Button.ContextHandler(w => closed = w));
+
+            Assert.Equal("Options", window.FindButton("WIN_TITLE").GetText());
+            Assert.Equal("Back", window.F().GetText());
+            Assert.Null(window.H());
+
+            Click(manager, window.F().Extent.X + 2f, window.F().Extent.Y + 2f);
+            Assert.Same(window, closed);
+        }
+
+        [Fact]
+        public void CentredWindowIsPlacedInTheMiddleOfTheScreenPastItsOffset()
         {
             WindowManager manager = OpenManager();
             Window window = OpenWindow(manager, new RecordingScreen(manager), Window.WindowAnchor.Centre);
             Size screen = fixture.Profile.Oi.a();
 
-            Assert.Equal(100f + (screen.W - 200f) / 2f, window.Bounds.X);
-            Assert.Equal(50f + (screen.H - 100f) / 2f, window.Bounds.Y);
+            Assert.Equal(100f + (screen.W - 100f - 200f) / 2f, window.Bounds.X);
+            Assert.Equal(50f + (screen.H - 50f - 100f) / 2f, window.Bounds.Y);
             Assert.Equal(200f, window.ad());
         }
 
@@ -209,6 +234,20 @@ namespace Hearts.Tests
             manager.HandleKey(KeyCode.Enter, true);
             manager.HandleKey(KeyCode.Enter, false);
             Assert.Equal(new[] { second }, screen.Commands);
+        }
+
+        [Fact]
+        public void AClickedTextFieldKeepsTheTypedCharacters()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button name = window.Bm().A("Name", Button.ButtonKind.Comma, "MWIN_TEXBUT_DEFAULT", "", 10f, 10f, 120f, 30f);
+
+            Click(manager, name.Extent.X + 2f, name.Extent.Y + 2f);
+            manager.HandleChar('A');
+            manager.HandleChar('n');
+
+            Assert.Equal("An", name.GetText());
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using App.Menus;
 using App.Widgets;
-using Utilities;
 
 namespace App.Boards
 {
@@ -8,9 +7,8 @@ namespace App.Boards
 	/// Layout of the deck generator's Base page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dE : Control
+	public class dE : DeckGenPage
 	{
-		public DisplayProfile uiContext;
 		public Button bZg;
 		public Button bZh;
 		public ColourPicker bZi;
@@ -18,16 +16,6 @@ namespace App.Boards
 
 		public dE(WindowManager host, ScreenHost win) : base(host, win)
 		{
-			if (win != null)
-			{
-				BindContext(win);
-				uiContext = window?.B();
-			}
-		}
-
-		public override bool OnHostReady(WindowManager host)
-		{
-			return host != null;
 		}
 
 		public override void OnLoad()
@@ -38,32 +26,8 @@ namespace App.Boards
 			bZj = null;
 		}
 
-		public override void OnData(object e)
+		protected override bool AddControls(Window win)
 		{
-		}
-
-		public override void OnRedraw()
-		{
-		}
-
-		public override void OnEvent(InputEvent e)
-		{
-		}
-
-		public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot) => false;
-
-		/// <summary>
-		/// Adds the page's controls to the window. A control that cannot be made makes the result
-		/// false; the others are still made.
-		/// </summary>
-		public bool A(Window win)
-		{
-			OnLoad();
-			if (win == null)
-			{
-				Log2.LogStep("No window");
-				return false;
-			}
 			bool ok = true;
 			bZg = win.GetBuilder().AddButton("BasebZg", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= bZg != null;

@@ -1,6 +1,5 @@
 using App.Menus;
 using App.Widgets;
-using Utilities;
 
 namespace App.Boards
 {
@@ -8,9 +7,8 @@ namespace App.Boards
 	/// Layout of the deck generator's MainPips page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class df : Control
+	public class df : DeckGenPage
 	{
-		public DisplayProfile uiContext;
 		public Button bzP;
 		public SliderControl bzQ;
 		public SliderControl bzq;
@@ -26,16 +24,6 @@ namespace App.Boards
 
 		public df(WindowManager host, ScreenHost win) : base(host, win)
 		{
-			if (win != null)
-			{
-				BindContext(win);
-				uiContext = window?.B();
-			}
-		}
-
-		public override bool OnHostReady(WindowManager host)
-		{
-			return host != null;
 		}
 
 		public override void OnLoad()
@@ -54,32 +42,8 @@ namespace App.Boards
 			bzV = null;
 		}
 
-		public override void OnData(object e)
+		protected override bool AddControls(Window win)
 		{
-		}
-
-		public override void OnRedraw()
-		{
-		}
-
-		public override void OnEvent(InputEvent e)
-		{
-		}
-
-		public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot) => false;
-
-		/// <summary>
-		/// Adds the page's controls to the window. A control that cannot be made makes the result
-		/// false; the others are still made.
-		/// </summary>
-		public bool A(Window win)
-		{
-			OnLoad();
-			if (win == null)
-			{
-				Log2.LogStep("No window");
-				return false;
-			}
 			bool ok = true;
 			ok &= de.AddPageLabel(win, "MainPipsbzPText", "Edges", 80.0f);
 			bzP = win.GetBuilder().AddButton("MainPipsbzP", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);

@@ -1,6 +1,5 @@
 using App.Menus;
 using App.Widgets;
-using Utilities;
 
 namespace App.Boards
 {
@@ -8,9 +7,8 @@ namespace App.Boards
 	/// Layout of the deck generator's Suits page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dH : Control
+	public class dH : DeckGenPage
 	{
-		public DisplayProfile uiContext;
 		public Button CAH;
 		public Button CAI;
 		public Button CAJ;
@@ -29,16 +27,6 @@ namespace App.Boards
 
 		public dH(WindowManager host, ScreenHost win) : base(host, win)
 		{
-			if (win != null)
-			{
-				BindContext(win);
-				uiContext = window?.B();
-			}
-		}
-
-		public override bool OnHostReady(WindowManager host)
-		{
-			return host != null;
 		}
 
 		public override void OnLoad()
@@ -60,32 +48,8 @@ namespace App.Boards
 			CAp = null;
 		}
 
-		public override void OnData(object e)
+		protected override bool AddControls(Window win)
 		{
-		}
-
-		public override void OnRedraw()
-		{
-		}
-
-		public override void OnEvent(InputEvent e)
-		{
-		}
-
-		public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot) => false;
-
-		/// <summary>
-		/// Adds the page's controls to the window. A control that cannot be made makes the result
-		/// false; the others are still made.
-		/// </summary>
-		public bool A(Window win)
-		{
-			OnLoad();
-			if (win == null)
-			{
-				Log2.LogStep("No window");
-				return false;
-			}
 			bool ok = true;
 			CAH = win.GetBuilder().AddButton("SuitsCAH", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= CAH != null;

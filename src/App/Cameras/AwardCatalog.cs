@@ -9,7 +9,8 @@ namespace App.Cameras
 	/// <summary>
 	/// The awards: each is a counter (games, wins, streaks...) with four goals; reaching a goal
 	/// raises the award's level up to gold. The counters are set by the game's update handler and
-	/// kept in the player's encrypted awards file.
+	/// kept in the player's encrypted awards file. A medal newly won is shown for a moment over
+	/// the screen (drawn at the end of each frame), sized by the player's setting.
 	/// </summary>
 	public class AwardCatalog
 	{
@@ -134,6 +135,8 @@ namespace App.Cameras
 		}
 
 		private const int DiscSize = 32;
+		private const double NoticeSeconds = 3.0;
+		private const double NoticeFadeSeconds = 0.3;
 
 		private readonly DisplayProfile profile;
 		private readonly EncryptedStore store;
@@ -145,11 +148,16 @@ namespace App.Cameras
 		private SoundEngine sounds;
 		private string path;
 		private bool defining;
+		private float noticeScale;
+		private readonly Queue<Award> notices = new Queue<Award>();
+		private Award notice;
+		private System.DateTime noticeStart;
 
 		public AwardCatalog(DisplayProfile profile, EncryptedStore store, object unused, bool enabled, float? scale, AwardsMode? mode)
 		{
 			this.profile = profile;
 			this.store = store;
+			noticeScale = scale ?? 0.5f;
 		}
 
 		/// <summary>
@@ -176,8 +184,12 @@ namespace App.Cameras
 			defining = false;
 		}
 
+		/// <summary>
+		/// The size setting (0..1) of the medal shown when one is won.
+		/// </summary>
 		public void A(float setting)
 		{
+			noticeScale = setting;
 		}
 
 		public void A(AwardsUpdateHandler handler)
@@ -238,7 +250,8 @@ namespace App.Cameras
 		}
 
 		/// <summary>
-		/// Asks the game for the current values; when they changed, the file is saved.
+		/// Asks the game for the current values; a medal newly won is queued to be shown. When
+		/// anything changed, the file is saved.
 		/// </summary>
 		public bool d()
 		{
@@ -248,6 +261,19 @@ namespace App.Cameras
 			}
 			bool changed;
 			updateHandler(out changed);
+			foreach (Award award in awards)
+			{
+				Level level = award.a();
+				if (level > award.seenLevel)
+				{
+					if (level > Level.Started)
+					{
+						notices.Enqueue(award);
+					}
+					award.seenLevel = level;
+					changed = true;
+				}
+			}
 			if (changed && path != null)
 			{
 				F();
@@ -335,34 +361,46 @@ namespace App.Cameras
 				award.value = 0;
 				award.seenLevel = Level.None;
 			}
+			notices.Clear();
+			notice = null;
 			path = null;
 		}
 
 		/// <summary>
-		/// The number of medals won since they were last shown.
+		/// Closes the medal shown (Back); false when none was shown.
 		/// </summary>
-		public int G()
+		public bool G()
 		{
-			int count = 0;
-			foreach (Award award in awards)
-			{
-				if (award.a() > Level.Started && award.a() > award.seenLevel)
-				{
-					count++;
-				}
-			}
-			return count;
+			bool shown = notice != null;
+			notice = null;
+			return shown;
 		}
 
 		/// <summary>
-		/// Marks the medals won so far as shown.
+		/// Draws the medal newly won at the top centre of the screen, fading in and out, then the
+		/// next one waiting.
 		/// </summary>
 		public void g()
 		{
-			foreach (Award award in awards)
+			if (notice == null)
 			{
-				award.seenLevel = award.a();
+				if (notices.Count == 0)
+				{
+					return;
+				}
+				notice = notices.Dequeue();
+				noticeStart = System.DateTime.UtcNow;
 			}
+			double time = (System.DateTime.UtcNow - noticeStart).TotalSeconds;
+			if (time >= NoticeSeconds || profile == null)
+			{
+				notice = null;
+				return;
+			}
+			float alpha = (float)System.Math.Min(1.0, System.Math.Min(time, NoticeSeconds - time) / NoticeFadeSeconds);
+			float size = DiscSize * (1f + 2f * noticeScale);
+			Dimension screen = profile.GetScreenArea();
+			A(notice.a(), screen.X + screen.W / 2f, screen.Y + size, size, true, 1f, alpha);
 		}
 
 		public static ColourRGB A(Level level)

@@ -932,7 +932,7 @@ namespace App.Core
                 // Sets library-wide member defaults on first use; they apply to every type the
                 // default model builds afterwards.
                 ProtoBuf.Meta.RuntimeTypeModel.Default.AfterApplyDefaultBehaviour += (sender, args) =>
-                 { foreach (ProtoBuf.Meta.ValueMember member in args.MetaType.GetFields ()) { member.IsRequired = true; member.OverwriteList = true; } };
+                 { foreach (ProtoBuf.Meta.ValueMember member in args.MetaType.GetFields ()) { member.IsRequired = true; member.OverwriteList = true; member.SupportNull = true; } };
                 
                 // MonoGame vectors carry no protobuf attributes, so their fields are listed by
                 // name; the order sets the field numbers 1, 2, 3, 4.

@@ -15,6 +15,7 @@ namespace App.Core
     public class FileSystem2
     {
         public const string RecordSuffix = ".usr";
+        public const string LegacyRecordSuffix = ".user";
         private const string SharedSettingsFile = "Shared.set";
 
         public delegate void cej();
@@ -38,6 +39,7 @@ namespace App.Core
         private readonly EncryptedStore secondaryStore;
         private readonly Type extraDataType;
         private readonly cel loadHandler;
+        private readonly cek converter;
         private readonly string appId;
         private C shared;
         private UserChangeHandler onChangeUser;
@@ -54,6 +56,7 @@ namespace App.Core
             this.secondaryStore = secondaryStore;
             this.extraDataType = extraDataType;
             this.loadHandler = loadHandler;
+            this.converter = converter;
             this.appId = appId;
             SharedFolderName = sharedFolderName;
             shared = settings;
@@ -120,6 +123,11 @@ namespace App.Core
                 error = "no users folder";
                 return false;
             }
+            string legacyPath = A(userName, LegacyRecordSuffix, false, false);
+            if (!FileStore.h(path, false) && converter != null && FileStore.h(legacyPath, false))
+            {
+                converted = converter(profile, launcher, this, iP, legacyPath, path);
+            }
             if (FileStore.h(path, false))
             {
                 account = LoadRecord(path);
@@ -161,7 +169,7 @@ namespace App.Core
             return store != null ? store.LoadObject<Account2>(path) : FileStore.K<Account2>(path);
         }
 
-        /// <summary>Saves a player's record. rename moves the player's other files along when the name changed.</summary>
+        /// <summary>Saves a player's record. The second flag is kept as the callers pass it: nothing in the tree renames a player.</summary>
         public bool A(Account2 account, bool rename, bool logErrors)
         {
             if (account == null || StringUtil.A(account.B()))

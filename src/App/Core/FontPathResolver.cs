@@ -421,7 +421,7 @@ namespace App.Core
         public static string B(string fileName, bool warnIfNoDot) => RemoveExtension(fileName, warnIfNoDot);
         public static string A(string path, bool warnIfNotFound) => GetDirectoryName(path, warnIfNotFound);
         public static string GetDirectory(string path, bool warnIfNotFound) => GetDirectoryName(path, warnIfNotFound);
-        public static string c(string path) => GetDirectoryName(path);
+        public static string c(string path) => GetFileNameWithoutExtension(path);
         public static string GetName(string path) => GetBaseName(path);
         public static string Combine(string oldFileOrFolder, string newFileOrFolder, bool tryToCreateIfBase, bool tryToCreateIfNew) => CombinePath(oldFileOrFolder, newFileOrFolder, tryToCreateIfBase, tryToCreateIfNew);
     }

@@ -35,8 +35,6 @@ namespace App.Menus
 		public delegate void dkj(in Dimension area, bool show);
 		public delegate void RegionHandler(in Dimension area, bool show);
 
-		private readonly DisplayProfile profile;
-		private readonly LaunchManager launcher;
 		private readonly ScreenHost screens;
 		private readonly OptionsScreen optionsScreen;
 		private readonly CreditsScreen creditsScreen;
@@ -57,12 +55,10 @@ namespace App.Menus
 			global::Screens.LightsPanel.OptionsProvider lightsOptions, global::Screens.LightsPanel.ChangedHandler lightsChanged, KeyHelpScreen.KeyBindingsProvider keyBindings,
 			Func<App.Cameras.CameraController2.CameraOptions> cameraOptionsGetter, ItemPurchaseScreen.ItemGetter itemGetter, ItemPurchaseScreen.ItemActivator itemActivator)
 		{
-			this.profile = profile;
-			this.launcher = launcher;
 			this.screens = screens;
 			Log2.LogCondition(this.screens != null, "No screens");
 
-			optionsScreen = new OptionsScreen(windows, screens, showMainMenu);
+			optionsScreen = new OptionsScreen(windows, screens, showMainMenu, optionsGetter);
 			creditsScreen = new CreditsScreen(profile, this, Credits, animateCredits);
 			if (showLogs)
 			{
@@ -157,6 +153,10 @@ namespace App.Menus
 			{
 				s = false;
 			}
+			if (!((Game.ScreenBase)creditsScreen).TryLoad())
+			{
+				s = false;
+			}
 			if (logPanel != null && !screens.AddScreen(Logs, logPanel))
 			{
 				s = false;
@@ -209,7 +209,8 @@ namespace App.Menus
 
 		/// <summary>
 		/// The options host: a tab bar with one tab per registered page and a back button; the
-		/// chosen page is bound to the host and its own windows are built below the tabs.
+		/// chosen page is bound to the host and its own windows are built below the tabs. The
+		/// page shown is kept in the player's options and shown again the next time.
 		/// </summary>
 		public class OptionsScreen : Control
 		{
@@ -217,6 +218,7 @@ namespace App.Menus
 			private readonly List<Button> tabs = new List<Button>();
 			private readonly List<WindowWorkspace> pageCollections = new List<WindowWorkspace>();
 			private readonly EngineConstants.ApplyCallback backAction;
+			private readonly Func<LaunchManager.Options> optionsGetter;
 			private EngineConstants.PageDescriptor current;
 			private Button backButton;
 
@@ -227,9 +229,10 @@ namespace App.Menus
 			public Button CER;
 			public Window CEQ;
 
-			public OptionsScreen(WindowManager windows, ScreenHost host, EngineConstants.ApplyCallback back) : base(windows, host)
+			public OptionsScreen(WindowManager windows, ScreenHost host, EngineConstants.ApplyCallback back, Func<LaunchManager.Options> options) : base(windows, host)
 			{
 				backAction = back;
+				optionsGetter = options;
 			}
 
 			public bool A(EngineConstants.PageDescriptor page)
@@ -266,6 +269,11 @@ namespace App.Menus
 					ClosePage();
 				}
 				current = page;
+				LaunchManager.Options options = optionsGetter?.Invoke();
+				if (options != null)
+				{
+					options.OptionsSubScreenId = page.CRg;
+				}
 				page.CRi?.Invoke(screen);
 				page.CRK?.Invoke();
 				OpenPage(page);
@@ -415,7 +423,8 @@ namespace App.Menus
 			}
 
 			/// <summary>
-			/// Opens the page given as data (a ScreenId), else the current page, else the first.
+			/// Opens the page given as data (a ScreenId), else the current page, else the one shown
+			/// last, else the first.
 			/// </summary>
 			public override void OnData(object data)
 			{
@@ -426,7 +435,8 @@ namespace App.Menus
 				}
 				else if (reopen == null && pages.Count > 0)
 				{
-					reopen = pages[0];
+					LaunchManager.Options options = optionsGetter?.Invoke();
+					reopen = (options != null ? Find(options.OptionsSubScreenId) : null) ?? pages[0];
 				}
 				ClosePage();
 				current = null;

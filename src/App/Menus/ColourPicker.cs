@@ -30,6 +30,7 @@ namespace App.Menus
 
         public ColourPicker(WindowManager host, string name, ButtonContainer container, string texture, string text, float x, float y, float width, float height) : base(host, name, container, Button.ButtonKind.Symbol, texture, text, x, y, width, height)
         {
+            this.IsInitialised = true;
         }
 
         public ColourRGB GetColour()

@@ -228,10 +228,9 @@ namespace App.Widgets
             {
                 float width = renderer.MeasureTextWidth(this.GetDisplayText(), true, true);
                 float room = this.Bounds.W - metrics.Bsd * 2f;
-                float factor = room > 0f && width > room ? room / width : 1f;
-                if (factor < 1f || this.maxTextScale > 0f)
+                if ((room > 0f && width > room) || this.maxTextScale > 0f)
                 {
-                    renderer.SetScale(this.FitScale(this.TextScaleX, factor) * this.@as(), this.FitScale(this.TextScaleY, factor) * this.aT());
+                    renderer.SetScale(this.GetFittedScale(this.TextScaleX, width, room) * this.@as(), this.GetFittedScale(this.TextScaleY, width, room) * this.aT());
                 }
             }
             Dimension area = this.Bounds;
@@ -513,12 +512,17 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// The layouts mark some buttons as the default of their window; the mark is kept on the
-        /// button (GetSelectable).
+        /// The layouts mark a button as the default of their window: the one Enter presses while
+        /// no button has the keyboard focus (Window.HandleKey). The mark is kept in Selectable.
         /// </summary>
         public void SetDefault(bool value)
         {
             this.SetSelectable(value);
+        }
+
+        public bool IsDefault()
+        {
+            return this.GetSelectable();
         }
 
         /// <summary>
@@ -559,9 +563,13 @@ namespace App.Widgets
             this.shrinkToFit = true;
         }
 
-        private float FitScale(float scale, float factor)
+        /// <summary>
+        /// A caption scale for a caption width in the room it has: shrunk to fit, within
+        /// min..max.
+        /// </summary>
+        internal float GetFittedScale(float scale, float textWidth, float room)
         {
-            float fitted = scale * factor;
+            float fitted = room > 0f && textWidth > room ? scale * room / textWidth : scale;
             if (this.maxTextScale > 0f)
             {
                 fitted = Math.Min(fitted, this.maxTextScale);
@@ -625,7 +633,14 @@ namespace App.Widgets
         public void B(bool visible) => this.SetVisible(visible);
         public void a(bool inactive) => this.ApplyHoverState(inactive);
         public void j(float width) => this.SetWidth(width);
-        public void b(bool resetHover) => this.Deactivate(resetHover);
+        /// <summary>
+        /// Clears what a previous visit left on the button: a press or open list, and a capture.
+        /// </summary>
+        public void b(bool resetHover)
+        {
+            this.ClearPending();
+            this.Deactivate(resetHover);
+        }
 
         /// <summary>
         /// The caption's text scale across (true) or down (false).
@@ -640,7 +655,7 @@ namespace App.Widgets
         public void q() => this.Reset();
         public void i() => this.SetAutoWidth();
         public void Bd() => this.SetAutoHeight();
-        public bool O() => !this.GetVisible();
+        public bool O() => this.IsHidden();
         public bool Bk() => this.HasAnimation();
 
         public bool IsCloseButton()

@@ -824,11 +824,12 @@ namespace App.Widgets {
 			if (requireHover && !this.IsHovered) {
 				return false;
 			}
+			// A Mark (PushButton) is initialised only once it has a close button, which it
+			// then handles.
 			switch (Kind) {
 				case ButtonKind.Space:
 				case ButtonKind.Close:
 				case ButtonKind.Brace:
-				case ButtonKind.Mark:
 					return false;
 
 			}

@@ -1886,9 +1886,9 @@ namespace App.Widgets
             this.Hide();
             return shown;
         }
-        public void SetSticky() => this.Hide();
-        public void SetTempAlpha() => this.Hide();
-        public void ShrinkToFit() => this.Hide();
+        public void SetSticky() => this.SetShrinkToFit(true);
+        public void SetTempAlpha() => this.SetShrinkToFit(true);
+        public void ShrinkToFit() => this.SetShrinkToFit(true);
         public void N() => this.Show();
         public bool n() => this.GetVisible();
         public bool IsVisible() => this.GetVisible();

@@ -11,6 +11,8 @@ namespace App.Widgets
     /// that opens the page Name, "#" starts a comment, any other line is a text item. A text item
     /// may hold {players} or {away}: it is repeated for every name the ChatTextCallback gives for
     /// ChatTextKind.LobbyPlayers/GamePlayersInLobby ({players}) or GamePlayersAway ({away}).
+    /// A page that is empty when it is opened is asked of the ChatTextLoader by its name.
+    /// The pop-up is a list dialog of the window toolkit: one button per item and a Back button.
     /// </summary>
     public class ChatSession
     {
@@ -42,7 +44,7 @@ namespace App.Widgets
 
         public delegate List<string> ChatTextCallback(ChatTextKind kind);
 
-        public delegate void ChatTextLoader(string name);
+        public delegate string[] ChatTextLoader(string name);
 
         public delegate bool ChatTextFilter(string text);
 
@@ -124,6 +126,14 @@ namespace App.Widgets
         private bool expandNames;
 
         private int selected;
+
+        private WindowManager popupHost;
+
+        private Window popupWindow;
+
+        private int pendingChoice = -1;
+
+        private Button.DrawHandler itemPainter;
 
         public ChatSession()
         {
@@ -209,10 +219,11 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// Items are drawn by the pop-up's own buttons; a custom item painter is not used.
+        /// A painter for the item buttons of the pop-up (null: the buttons draw their text).
         /// </summary>
         public void A(Button.DrawHandler draw)
         {
+            itemPainter = draw;
         }
 
         public void A(bool expand, bool keep)
@@ -274,12 +285,20 @@ namespace App.Widgets
         /// </summary>
         public void A(string[] lines, bool log)
         {
+            Read(A(false), lines);
+            if (log)
+            {
+                Log2.LogStep("Chat texts: " + pages.Count + " pages.");
+            }
+        }
+
+        private void Read(f page, string[] lines)
+        {
             if (lines == null)
             {
                 return;
             }
 
-            f page = A(false);
             foreach (string raw in lines)
             {
                 string line = raw?.Trim();
@@ -311,10 +330,13 @@ namespace App.Widgets
                     page.a(new clj { Bnr = text });
                 }
             }
+        }
 
-            if (log)
+        private void Fill(f page)
+        {
+            if (page.BOI.Count == 0 && loader != null)
             {
-                Log2.LogStep("Chat texts: " + pages.Count + " pages.");
+                Read(page, loader(page.Name));
             }
         }
 
@@ -357,19 +379,26 @@ namespace App.Widgets
         public void A()
         {
             shown.Clear();
+            pendingChoice = -1;
+            Window window = popupWindow;
+            popupWindow = null;
+            if (window != null && popupHost?.GetLastDialog() == window)
+            {
+                popupHost.CloseDialog();
+            }
         }
 
         public bool A(Button from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
-            return Open(toggle);
+            return Open(from?.J(), toggle);
         }
 
         public bool A(WindowManager from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
-            return Open(toggle);
+            return Open(from, toggle);
         }
 
-        private bool Open(bool toggle)
+        private bool Open(WindowManager host, bool toggle)
         {
             if (toggle && a())
             {
@@ -378,15 +407,72 @@ namespace App.Widgets
             }
 
             f main = A(false);
+            Fill(main);
             if (main.BOI.Count == 0)
             {
                 return false;
             }
 
+            A();
+            popupHost = host;
             selected = 0;
-            shown.Clear();
             shown.Push(main);
+            ShowPage();
             return true;
+        }
+
+        /// <summary>
+        /// Shows the page on top as a list dialog: its name as the title (none for the first page),
+        /// one button per item and Back.
+        /// </summary>
+        private void ShowPage()
+        {
+            f page = GetShownPage();
+            if (popupHost == null || page == null)
+            {
+                return;
+            }
+
+            float row = Math.Max(popupHost.M().BSz, 20f);
+            string title = StringUtil.AreEqual(page.Name, MainPage) ? null : page.Name;
+            float height = (title != null ? row + 10f : 10f) + page.BOI.Count * (row + 2f) + row + 20f;
+            popupHost.ShowChooser(title, null, page.BOI.Count, selected, 260f, height, (index, button) => page.BOI[index].ToString(), false, true, null, index => pendingChoice = index, null, OnPopupClosed);
+            popupWindow = popupHost.GetLastDialog();
+            for (int index = 0; itemPainter != null && popupWindow != null && index < page.BOI.Count; index++)
+            {
+                popupWindow.FindButton("DialogItem" + index, false)?.SetDrawHandler(itemPainter, index, page.BOI[index]);
+            }
+        }
+
+        /// <summary>
+        /// The dialog closed: an item chosen is taken; Back or Escape goes back a page. The next page
+        /// shown, if any, opens again.
+        /// </summary>
+        private void OnPopupClosed(WindowManager.DialogResult result)
+        {
+            if (popupWindow == null)
+            {
+                return;
+            }
+
+            popupWindow = null;
+            int choice = pendingChoice;
+            pendingChoice = -1;
+            if (choice >= 0)
+            {
+                selected = choice;
+                Choose(choice);
+            }
+            else if (shown.Count > 0)
+            {
+                shown.Pop();
+                selected = 0;
+            }
+
+            if (a() && popupWindow == null)
+            {
+                ShowPage();
+            }
         }
 
         /// <summary>
@@ -412,15 +498,13 @@ namespace App.Widgets
             clj item = page.BOI[index];
             if (item.Bnq != null)
             {
+                Fill(item.Bnq);
                 shown.Push(item.Bnq);
                 selected = 0;
+                ShowPage();
                 return true;
             }
 
-            if (item.BnS.HasValue)
-            {
-                loader?.Invoke(item.Bnr);
-            }
             if (closeOnChoose)
             {
                 A();
@@ -436,13 +520,14 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// Keys while open: up/down mark an item, enter chooses it, escape goes back a page (and
-        /// closes on the first page). Every key is taken while the pop-up is open.
+        /// Keys while open: the pop-up's dialog takes them through the window toolkit. Without a
+        /// window, up/down mark an item, enter chooses it, escape goes back a page (and closes on
+        /// the first page), and every key is taken.
         /// </summary>
         public bool A(in InputEvents.InputEvent e)
         {
             f page = GetShownPage();
-            if (page == null)
+            if (page == null || popupWindow != null)
             {
                 return false;
             }

@@ -47,6 +47,7 @@ namespace App.Widgets
 
         public DetailsBox(WindowManager host, string name, ButtonContainer container, string texture, float x, float y, float width, float height) : base(host, name, container, Button.ButtonKind.Bracket, texture, "", x, y, width, height)
         {
+            this.IsInitialised = true;
             for (int i = 0; i < StyleCount; i++)
             {
                 this.styles[i] = new Style();
@@ -270,8 +271,6 @@ namespace App.Widgets
             TextRenderer renderer = this.GetTextRenderer();
             if (renderer != null)
             {
-                float room = this.Bounds.W * this.widthFactor;
-                float left = this.Bounds.X + (this.Bounds.W - room) / 2f;
                 float y = this.Bounds.Y - this.scrollOffset;
                 this.SetClip(this.Bounds);
                 foreach (Line line in this.lines)
@@ -279,15 +278,7 @@ namespace App.Widgets
                     float height = line.Height * this.lineSpacing * this.fitScale;
                     if (y + height >= this.Bounds.Y && y <= this.Bounds.Y + this.Bounds.H)
                     {
-                        float x = left;
-                        if (this.Alignment == TextRenderer.HorizontalAlign.Centre)
-                        {
-                            x += (room - line.Width * this.fitScale) / 2f;
-                        }
-                        else if (this.Alignment == TextRenderer.HorizontalAlign.Right)
-                        {
-                            x += room - line.Width * this.fitScale;
-                        }
+                        float x = this.GetLineLeft(line.Width);
                         foreach (Segment part in line.Parts)
                         {
                             this.ApplyStyle(renderer, part.Style, 1f);
@@ -302,6 +293,24 @@ namespace App.Widgets
                 this.PrepareTextRenderer();
             }
             this.DrawForeground(state);
+        }
+
+        /// <summary>
+        /// Where a line of the given width starts in the text column, by the alignment.
+        /// </summary>
+        internal float GetLineLeft(float lineWidth)
+        {
+            float room = this.Bounds.W * this.widthFactor;
+            float x = this.Bounds.X + (this.Bounds.W - room) / 2f;
+            if (this.Alignment == TextRenderer.HorizontalAlign.Centre)
+            {
+                x += (room - lineWidth * this.fitScale) / 2f;
+            }
+            else if (this.Alignment == TextRenderer.HorizontalAlign.Right)
+            {
+                x += room - lineWidth * this.fitScale;
+            }
+            return x;
         }
 
         internal override bool HandleAnalog(float value)
@@ -324,6 +333,10 @@ namespace App.Widgets
         public void SetLineColour(int style, ColourRGB colour, float alpha, float scale) => this.SetStyle(style, colour, alpha, scale);
         public void SetButtonColor(int style, ColourRGB colour, float alpha, float scale) => this.SetStyle(style, colour, alpha, scale);
         public void A(ColourRGB colour, float alpha) => this.SetBaseStyle(colour, alpha);
-        public void K() => this.Hide();
+        /// <summary>
+        /// Empties the box (the rules list without a server state); BuildContent fills it again
+        /// and never shows a hidden box.
+        /// </summary>
+        public void K() => this.ClearText();
     }
 }

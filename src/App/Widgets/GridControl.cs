@@ -67,16 +67,22 @@ namespace App.Widgets
         private int? sizingRows;
         private float? sizingPixels;
         private bool rowsSelectable = true;
+        private bool hoverRows;
+        private bool sortable;
         private bool showGrid;
+        private float gridAlpha = 0.2f;
         private float cellPadding;
+        private Vector2? textPadding;
+        private Vector2? shadowOffset;
+        private bool showBackground = true;
+        private float backgroundAlpha = 1f;
         private Vector2 defaultScale = Vector2.One;
         private ColourRGBA? defaultColour;
-        private ChatSource.RowOptions rowOptions;
-        private ChatSource.cqh columnOptions;
         private readonly ChatSource.RankingTableState sortState = new ChatSource.RankingTableState();
 
         public GridControl(WindowManager host, string name, ButtonContainer container, string texture, float x, float y, float width, float height) : base(host, name, container, Button.ButtonKind.Tab, texture, "", x, y, width, height)
         {
+            this.IsInitialised = true;
         }
 
         //  Columns
@@ -346,24 +352,26 @@ namespace App.Widgets
         /// </summary>
         public void SetCellButton(int row, int column, Button child, Vector2? padding)
         {
-            Row target = this.GetCellRow(row, column);
-            if (target != null)
-            {
-                target.Children = EnsureSize(target.Children, target.Cells.Length);
-                target.Padding = EnsureSize(target.Padding, target.Cells.Length);
-                target.Children[column] = child;
-                target.Padding[column] = padding;
-                this.PlaceChildren();
-            }
+            this.SetCellOverlay(row, column, child, null, padding);
         }
 
         public void SetCellButtons(int row, int column, ButtonContainer group, Vector2? padding)
         {
+            this.SetCellOverlay(row, column, null, group, padding);
+        }
+
+        /// <summary>
+        /// A cell holds one overlay: a button or a group of buttons.
+        /// </summary>
+        private void SetCellOverlay(int row, int column, Button child, ButtonContainer group, Vector2? padding)
+        {
             Row target = this.GetCellRow(row, column);
             if (target != null)
             {
+                target.Children = EnsureSize(target.Children, target.Cells.Length);
                 target.Groups = EnsureSize(target.Groups, target.Cells.Length);
                 target.Padding = EnsureSize(target.Padding, target.Cells.Length);
+                target.Children[column] = child;
                 target.Groups[column] = group;
                 target.Padding[column] = padding;
                 this.PlaceChildren();
@@ -511,36 +519,41 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// Of the behaviour flags the first shows the title row (the tables with column titles
-        /// pass true) and the fourth lets rows be selected; the others are accepted as the
-        /// callers pass them.
+        /// Behaviour; null keeps a setting. titles shows the title row (the tables with column
+        /// titles pass true), hover lights the row under the pointer, selectable lets a press
+        /// select a row, sortable makes a press on a title send the list's command as a linked
+        /// event (the rankings re-sort on it). Every caller passes false/0/null for third, mode
+        /// and seventh, the plain behaviour.
         /// </summary>
-        public void SetOptions(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh)
+        public void SetOptions(bool? titles, bool? hover, bool? third, bool? selectable, sbyte? mode, bool? sortable, float? seventh)
         {
-            if (first.HasValue)
-            {
-                this.showTitles = first.Value;
-            }
-            if (selectable.HasValue)
-            {
-                this.rowsSelectable = selectable.Value;
-            }
+            this.showTitles = titles ?? this.showTitles;
+            this.hoverRows = hover ?? this.hoverRows;
+            this.rowsSelectable = selectable ?? this.rowsSelectable;
+            this.sortable = sortable ?? this.sortable;
         }
 
         /// <summary>
-        /// Of the appearance values the first turns the grid lines on and the second and third
-        /// give the cell padding; the others are accepted as the callers pass them.
+        /// Appearance, in groups of a switch and its values; null keeps a setting. padding with
+        /// paddingX/Y insets the text of each cell; shadow with shadowX/Y (1,1 when null) draws a
+        /// dark copy of the text under it; background with backgroundAlpha draws (or, false,
+        /// leaves out) the button's own skin behind the table; grid with gridAlpha draws a line
+        /// under each row. Every caller passes 0 or null for a4 and a12..a14.
         /// </summary>
-        public void SetStyle(bool? grid, float? paddingX, float? paddingY, float? a4, bool? a5, object a6, object a7, bool? a8, float? a9, bool? a10, float? a11, object a12, object a13, object a14)
+        public void SetStyle(bool? padding, float? paddingX, float? paddingY, float? a4, bool? shadow, float? shadowX, float? shadowY, bool? background, float? backgroundAlpha, bool? grid, float? gridAlpha, object a12, object a13, object a14)
         {
-            if (grid.HasValue)
+            if (padding.HasValue)
             {
-                this.showGrid = grid.Value;
+                this.textPadding = padding.Value ? new Vector2(paddingX ?? this.textPadding?.X ?? 0f, paddingY ?? this.textPadding?.Y ?? 0f) : (Vector2?)null;
             }
-            if (paddingX.HasValue)
+            if (shadow.HasValue)
             {
-                this.cellPadding = paddingX.Value;
+                this.shadowOffset = shadow.Value ? new Vector2(shadowX ?? 1f, shadowY ?? 1f) : (Vector2?)null;
             }
+            this.showBackground = background ?? this.showBackground;
+            this.backgroundAlpha = backgroundAlpha ?? this.backgroundAlpha;
+            this.showGrid = grid ?? this.showGrid;
+            this.gridAlpha = gridAlpha ?? this.gridAlpha;
         }
 
         /// <summary>
@@ -555,14 +568,20 @@ namespace App.Widgets
             }
         }
 
+        /// <summary>
+        /// The first four behaviour switches of SetOptions, in its order.
+        /// </summary>
         public void SetRowOptions(ChatSource.RowOptions options)
         {
-            this.rowOptions = options;
+            this.SetOptions(options.CJJ, options.CJj, options.CJK, options.CJk, null, null, null);
         }
 
+        /// <summary>
+        /// The first two appearance switches of SetStyle (padding, shadow), in its order.
+        /// </summary>
         public void SetColumnOptions(ChatSource.cqh options)
         {
-            this.columnOptions = options;
+            this.SetStyle(options.CJo, null, null, null, options.CJQ, null, null, null, null, null, null, null, null, null);
         }
 
         private float GetRowHeight()
@@ -760,12 +779,22 @@ namespace App.Widgets
         internal override void Draw()
         {
             Renderer.State state = this.GetDrawState();
-            this.DrawBackground(state);
+            if (this.showBackground)
+            {
+                ColourRGBA? colourOverride = this.OverlayColour;
+                if (this.backgroundAlpha < 1f)
+                {
+                    this.OverlayColour = (colourOverride ?? ColourRGBA.a(1f)).MultiplyAlpha(this.backgroundAlpha);
+                }
+                this.DrawBackground(state);
+                this.OverlayColour = colourOverride;
+            }
             TextRenderer renderer = this.GetTextRenderer();
             if (renderer != null && this.columnCount > 0)
             {
                 WindowManager.DialogListItem metrics = this.GetMetrics();
-                float padding = metrics != null ? metrics.Bsd : 0f;
+                float padding = this.textPadding?.X ?? (metrics != null ? metrics.Bsd : 0f);
+                int hovered = this.GetHoveredRow();
                 float height = this.GetRowHeight();
                 if (this.HasTitleRow())
                 {
@@ -785,6 +814,10 @@ namespace App.Widgets
                     {
                         this.Host.Wu.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.High, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
                     }
+                    else if (row == hovered)
+                    {
+                        this.Host.Wu.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
+                    }
                     this.DrawRowCells(renderer, this.rows[row].Cells, this.rows[row], row, y, height, padding, this.rows[row].Colour, this.rows[row].Scale ?? 1f);
                 }
                 this.EndCellDrawing();
@@ -801,6 +834,7 @@ namespace App.Widgets
                 float width;
                 this.GetColumnSpan(column, out x, out width);
                 Dimension cell = new Dimension(x, y, width, height);
+                Dimension textArea = this.textPadding.HasValue ? DimensionExtensions.Deflate(in cell, 0f, this.textPadding.Value.Y) : cell;
                 ColourRGBA? colour = row != null && row.CellColours != null && column < row.CellColours.Length ? row.CellColours[column] : null;
                 colour = colour ?? rowColour ?? this.columnTextColours[column] ?? this.defaultColour ?? this.BaseColour;
                 colour = this.A(colour);
@@ -820,22 +854,31 @@ namespace App.Widgets
                 }
                 Vector2? cellScale = row != null && row.CellScales != null && column < row.CellScales.Length ? row.CellScales[column] : null;
                 Vector2 scale = (cellScale ?? this.columnScales[column] ?? this.defaultScale) * rowScale;
-                renderer.SetColourValue(colour.Value);
                 renderer.SetScale(this.TextScaleX * scale.X * this.@as(), this.TextScaleY * scale.Y * this.aT());
-                this.Host.A(this.Layer, this.columnAligns[column], padding, cell, null, text, this.Controller == null || this.Controller.Yz, true, this.WrapText);
+                if (this.shadowOffset.HasValue)
+                {
+                    Dimension shadowArea = textArea;
+                    shadowArea.X += this.shadowOffset.Value.X;
+                    shadowArea.Y += this.shadowOffset.Value.Y;
+                    renderer.SetColourValue(new ColourRGBA(0f, 0f, 0f, colour.Value.A * 0.5f));
+                    this.Host.A(this.Layer, this.columnAligns[column], padding, shadowArea, null, text, this.Controller == null || this.Controller.Yz, true, this.WrapText);
+                }
+                renderer.SetColourValue(colour.Value);
+                this.Host.A(this.Layer, this.columnAligns[column], padding, textArea, null, text, this.Controller == null || this.Controller.Yz, true, this.WrapText);
             }
             if (this.showGrid && rowIndex >= 0)
             {
-                this.Host.Wu.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y + height - 1f, this.GetContentArea().W, 1f), this.A(this.BaseColour.MultiplyAlpha(0.2f)));
+                this.Host.Wu.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y + height - 1f, this.GetContentArea().W, 1f), this.A(this.BaseColour.MultiplyAlpha(this.gridAlpha)));
             }
         }
 
         //  Input
 
         /// <summary>
-        /// A press on a row selects it; a press on the title row sorts by that column, a second
-        /// press on the same column reverses the order. The button's own action then runs as for
-        /// any button.
+        /// A press on a row selects it, and the button's own action runs on release as for any
+        /// button. On a sortable list a press on the title row sorts by that column (a second
+        /// press on the same column reverses the order) and sends the command at once as a
+        /// linked event.
         /// </summary>
         internal override bool ProcessAction(sbyte button, bool pressed, byte source, bool secondary)
         {
@@ -845,10 +888,14 @@ namespace App.Widgets
                 if (this.HasTitleRow() && pointer.Y < this.GetRowsArea().Y)
                 {
                     int column = this.GetColumnAt(pointer.X);
-                    if (column >= 0)
+                    if (column >= 0 && this.sortable && this.ValidateAction(button, pressed, source))
                     {
                         this.sortState.CJz = (sbyte)(this.sortState.CJZ == column && this.sortState.CJz == 0 ? 1 : 0);
                         this.sortState.CJZ = column;
+                        ButtonSnapshot snapshot = this.CreateRequest();
+                        snapshot.IsLinked = true;
+                        this.Activate(snapshot);
+                        return true;
                     }
                 }
                 else if (this.rowsSelectable)
@@ -871,6 +918,19 @@ namespace App.Widgets
             }
             this.SetScrollOffset(this.scrollTop - value);
             return true;
+        }
+
+        /// <summary>
+        /// The row under the pointer while hover highlighting is on, else -1.
+        /// </summary>
+        private int GetHoveredRow()
+        {
+            Vector2 pointer = this.Host.Mouse;
+            if (!this.hoverRows || !DimensionExtensions.ContainsPoint(this.GetRowsArea(), in pointer))
+            {
+                return -1;
+            }
+            return this.GetRowAt(pointer.Y);
         }
 
         private int GetColumnAt(float x)
@@ -956,7 +1016,7 @@ namespace App.Widgets
         public void A(int row, float scale) => this.SetRowScale(row, scale);
         public void A(int row, ColourRGBA? colour) => this.SetRowColour(row, colour);
         public void A(int row, ColourRGBA? colour, Renderer.StandardTexture texture) => this.SetRowBackground(row, colour, texture);
-        public void a(int row, ColourRGBA colour) => this.SetRowColour(row, colour);
+        public void a(int row, ColourRGBA colour) => this.SetRowBackground(row, colour, Renderer.StandardTexture.White);
         public void A(int row, int column, ChatSource.cqf drawer, object data) => this.SetCellDrawer(row, column, drawer, data);
         public void A(int row, int column, Button child, Vector2? padding) => this.SetCellButton(row, column, child, padding);
         public void SetCell(int row, int column, Button child, Vector2? padding) => this.SetCellButton(row, column, child, padding);
@@ -996,9 +1056,9 @@ namespace App.Widgets
         public void SetBehaviour(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh) => this.SetOptions(first, second, third, selectable, mode, sixth, seventh);
         public void Configure(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh) => this.SetOptions(first, second, third, selectable, mode, sixth, seventh);
         public void SetupBehaviour(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh) => this.SetOptions(first, second, third, selectable, mode, sixth, seventh);
-        public void A(bool? grid, float? paddingX, float? paddingY, float? a4, bool? a5, object a6, object a7, bool? a8, float? a9, bool? a10, float? a11, object a12, object a13, object a14) => this.SetStyle(grid, paddingX, paddingY, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14);
-        public void SetAppearance(bool? grid, float? paddingX, float? paddingY, float? a4, bool? a5, object a6, object a7, bool? a8, float? a9, bool? a10, float? a11, object a12, object a13, object a14) => this.SetStyle(grid, paddingX, paddingY, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14);
-        public void SetupAppearance(bool? grid, float? paddingX, float? paddingY, float? a4, bool? a5, object a6, object a7, bool? a8, float? a9, bool? a10, float? a11, object a12, object a13, object a14) => this.SetStyle(grid, paddingX, paddingY, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14);
+        public void A(bool? padding, float? paddingX, float? paddingY, float? a4, bool? shadow, float? shadowX, float? shadowY, bool? background, float? backgroundAlpha, bool? grid, float? gridAlpha, object a12, object a13, object a14) => this.SetStyle(padding, paddingX, paddingY, a4, shadow, shadowX, shadowY, background, backgroundAlpha, grid, gridAlpha, a12, a13, a14);
+        public void SetAppearance(bool? padding, float? paddingX, float? paddingY, float? a4, bool? shadow, float? shadowX, float? shadowY, bool? background, float? backgroundAlpha, bool? grid, float? gridAlpha, object a12, object a13, object a14) => this.SetStyle(padding, paddingX, paddingY, a4, shadow, shadowX, shadowY, background, backgroundAlpha, grid, gridAlpha, a12, a13, a14);
+        public void SetupAppearance(bool? padding, float? paddingX, float? paddingY, float? a4, bool? shadow, float? shadowX, float? shadowY, bool? background, float? backgroundAlpha, bool? grid, float? gridAlpha, object a12, object a13, object a14) => this.SetStyle(padding, paddingX, paddingY, a4, shadow, shadowX, shadowY, background, backgroundAlpha, grid, gridAlpha, a12, a13, a14);
         public bool A(ChatSource.RowOptions options)
         {
             this.SetRowOptions(options);

@@ -25,8 +25,11 @@ namespace App.Widgets
 
 		private readonly DisplayProfile profile;
 		private Texture texture;
-		private VertexPositionColorTexture[] vertices;
+		private RenderState.LitVertex[] vertices;
 		private int triangles;
+
+		/// <summary>The normal of a triangle that faces the viewer (see RenderState.LitVertex).</summary>
+		public static readonly Vector3 FacingNormal = new Vector3(0f, 0f, -1f);
 
 		public Mesh(DisplayProfile profile, MeshKind kind, int triangleCount, Texture texture)
 		{
@@ -43,10 +46,10 @@ namespace App.Widgets
 		public void Resize(int triangleCount)
 		{
 			int count = Math.Max(0, triangleCount);
-			VertexPositionColorTexture[] resized = new VertexPositionColorTexture[count * 3];
+			RenderState.LitVertex[] resized = new RenderState.LitVertex[count * 3];
 			for (int i = 0; i < resized.Length; i++)
 			{
-				resized[i].Color = Color.White;
+				resized[i] = new RenderState.LitVertex(Vector3.Zero, FacingNormal, Color.White, Vector2.Zero);
 			}
 			if (vertices != null)
 			{
@@ -117,9 +120,16 @@ namespace App.Widgets
 			vertices[index * 3 + 2].TextureCoordinate = t3;
 		}
 
-		/// <summary>The triangle's normals; the unlit engine draws without them.</summary>
+		/// <summary>The triangle's normals, for lit drawing in the world.</summary>
 		public void B(int index, Vector3 n1, Vector3 n2, Vector3 n3)
 		{
+			if (!Valid(index))
+			{
+				return;
+			}
+			vertices[index * 3].SetNormal(n1);
+			vertices[index * 3 + 1].SetNormal(n2);
+			vertices[index * 3 + 2].SetNormal(n3);
 		}
 
 		public void SetColour(int index, ColourRGBA colour)
@@ -150,7 +160,7 @@ namespace App.Widgets
 			{
 				return;
 			}
-			VertexPositionColorTexture[] screen = (VertexPositionColorTexture[])vertices.Clone();
+			RenderState.LitVertex[] screen = (RenderState.LitVertex[])vertices.Clone();
 			for (int i = 0; i < screen.Length; i++)
 			{
 				screen[i].Position = RenderState.ToScreen(screen[i].Position.X, screen[i].Position.Y);
@@ -167,14 +177,14 @@ namespace App.Widgets
 			}
 		}
 
-		private void Render(VertexPositionColorTexture[] data, bool onScreen)
+		private void Render(RenderState.LitVertex[] data, bool onScreen)
 		{
 			RenderState state = profile?.OJ;
 			if (state == null || !state.R())
 			{
 				return;
 			}
-			BasicEffect effect = state.BeginTriangles(texture != null && texture.G() ? texture.GetTexture() : null, onScreen);
+			BasicEffect effect = state.BeginTriangles(texture != null && texture.G() ? texture.GetTexture() : null, onScreen, true);
 			foreach (EffectPass pass in effect.CurrentTechnique.Passes)
 			{
 				pass.Apply();

@@ -105,21 +105,19 @@ namespace App.Widgets
 		private Vector3 areaTopLeft = new Vector3(-0.5f, 0.5f, 0f);
 		private Vector3 areaBottomRight = new Vector3(0.5f, -0.5f, 0f);
 		private float scale = 1f;
+		private Vector3 normal = Mesh.FacingNormal;
 		private bool useBounds;
-		private string path;
+		private readonly string name;
 
 		public Texture(DisplayProfile profile)
 		{
 			this.profile = profile;
 		}
 
-		/// <summary>A texture that loads the file (when one is given) on creation.</summary>
-		public Texture(DisplayProfile profile, string fileName, bool alphaBlend) : this(profile)
+		/// <summary>A texture named for the log; its file is loaded later (A, Create).</summary>
+		public Texture(DisplayProfile profile, string name, bool alphaBlend) : this(profile)
 		{
-			if (!string.IsNullOrEmpty(fileName))
-			{
-				A(fileName, alphaBlend, RenderPass.Default);
-			}
+			this.name = name;
 		}
 
 		private RenderState State
@@ -161,7 +159,7 @@ namespace App.Widgets
 			E();
 			if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
 			{
-				Log2.LogStep("No texture file " + fileName);
+				Log2.LogStep("No texture file " + fileName + " for " + name);
 				return false;
 			}
 			bool read;
@@ -177,7 +175,6 @@ namespace App.Widgets
 			{
 				return false;
 			}
-			path = fileName;
 			return true;
 		}
 
@@ -544,15 +541,10 @@ namespace App.Widgets
 			scale = value;
 		}
 
-		/// <summary>The normal of the world quad; (0, 0, -1) shows its back, mirrored.</summary>
+		/// <summary>The normal of the world quads, for lit drawing (see RenderState.LitVertex).</summary>
 		public void A(in Vector3 normal)
 		{
-			if (normal.Z < 0f && areaTopLeft.X < areaBottomRight.X)
-			{
-				float left = areaTopLeft.X;
-				areaTopLeft.X = areaBottomRight.X;
-				areaBottomRight.X = left;
-			}
+			this.normal = normal;
 		}
 
 		/// <summary>The world quad from its top-left to its bottom-right corner.</summary>
@@ -771,14 +763,14 @@ namespace App.Widgets
 				return;
 			}
 			Color c = new Color(colour.R, colour.G, colour.B, colour.A);
-			VertexPositionColorTexture[] vertices =
+			RenderState.LitVertex[] vertices =
 			{
-				new VertexPositionColorTexture(topLeft, c, new Vector2(tc.TU1, tc.TV1)),
-				new VertexPositionColorTexture(topRight, c, new Vector2(tc.TU2, tc.TV1)),
-				new VertexPositionColorTexture(bottomLeft, c, new Vector2(tc.TU1, tc.TV2)),
-				new VertexPositionColorTexture(bottomRight, c, new Vector2(tc.TU2, tc.TV2))
+				new RenderState.LitVertex(topLeft, normal, c, new Vector2(tc.TU1, tc.TV1)),
+				new RenderState.LitVertex(topRight, normal, c, new Vector2(tc.TU2, tc.TV1)),
+				new RenderState.LitVertex(bottomLeft, normal, c, new Vector2(tc.TU1, tc.TV2)),
+				new RenderState.LitVertex(bottomRight, normal, c, new Vector2(tc.TU2, tc.TV2))
 			};
-			BasicEffect effect = state.BeginTriangles(gpu, screen);
+			BasicEffect effect = state.BeginTriangles(gpu, screen, true);
 			foreach (EffectPass pass in effect.CurrentTechnique.Passes)
 			{
 				pass.Apply();

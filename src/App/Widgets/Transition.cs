@@ -12,7 +12,6 @@ namespace App.Widgets
 		public delegate void ciw (double? delay);
 
 		readonly DisplayProfile display;
-		readonly SoundEngine sound;
 		string textureName;
 		Texture texture;
 		bool loaded;
@@ -25,13 +24,13 @@ namespace App.Widgets
 		bool fadingOut;
 		ciw onFadedOut;
 
+		//	sound: CI.SetupFade (never called in src) passes it; no caller shows a transition playing one.
 		public Transition (
 			DisplayProfile display,
 			SoundEngine sound,
 			string textureName)
 		{
 			this.display = display;
-			this.sound = sound;
 			this.textureName = textureName;
 			// Drawn (and advanced) with the profile's frames.
 			display?.AddHandler (new DisplayProfile.DrawHandler (this.Draw));

@@ -227,7 +227,6 @@ namespace App.Widgets
 			public float f_standardH { get { return BWp; } set { BWp = value; } }
 			public float f_standardW { get { return BWP; } set { BWP = value; } }
 			public float f_width { get { return BWO; } set { BWO = value; } }
-			public string manager { get { return BWs; } set { BWs = value; } }
 			public string s_helpScreenName { get { return BWX; } set { BWX = value; } }
 			public string s_helpText { get { return BWY; } set { BWY = value; } }
 			public string s_helpTitle { get { return BWx; } set { BWx = value; } }
@@ -311,7 +310,11 @@ namespace App.Widgets
 		public Vector2 yl;
 		public Size yP;
 		public bool yr;
-		public bool Zc;
+		//	Border shown: buttons are clipped inside the frame (BWT) edges.
+		public bool Zc
+		{
+			get { return this.showBorder; }
+		}
 		public bool Zd;
 		public bool HasFocusedElement;
 		public bool UsesScale;
@@ -369,32 +372,48 @@ namespace App.Widgets
 
 
 
-		//	Frame: background, title, back (F) and second (H) buttons from the options.
+		//	Frame from the options: background BWs (tint BWu); title bar BWr (texture BWT, text BWS or
+		//	key BWX, alignment BWU); back button F BWq (BWv, BWV or key BWx, width BWZ); second button
+		//	H BWR (BWw, BWW or key BWY, width BWz); BWt is their font. Made once, when first shown.
 		void CreateFrameButtons ()
 		{
-			ButtonContainer container = this.Bm ();
-			float height = this.Owner != null ? this.Owner.M ().BSz : 27f;
-			if (height <= 0f)
+			if (this.backgroundButton == null && StringUtil.HasText (this.yo.BWs) && this.yo.BWs != "MWIN_TEXBUT_NONE")
 			{
-				height = 27f;
+				this.backgroundButton = this.Bm ().A ("WIN_BG", Button.ButtonKind.Space, this.yo.BWs, "", 0f, 0f, this.yP.W, this.yP.H);
+				this.backgroundButton?.SetTint (this.yo.BWu);
 			}
-
-			if (StringUtil.HasText (this.yo.BWs) && this.yo.BWs != "MWIN_TEXBUT_NONE")
+			if (this.titleButton == null && this.yo.BWr)
 			{
-				this.backgroundButton = container.A ("WIN_BG", Button.ButtonKind.Space, this.yo.BWs, "", 0f, 0f, this.yP.W, this.yP.H);
+				this.titleButton = this.AddFrameButton ("WIN_TITLE", Button.ButtonKind.Space, this.yo.BWT, this.yo.BWX, this.yo.BWS, 0f, false, this.yP.W);
+				this.titleButton?.A (this.yo.BWU);
 			}
-			if (this.yo.BWq)
+			if (this.backButton == null && this.yo.BWq)
 			{
-				this.titleButton = container.A ("WIN_TITLE", Button.ButtonKind.Space, this.yo.BWv ?? "MWIN_TEXBUT_DEFAULT", this.Translate (this.yo.BWX, this.yo.BWS), 0f, 0f, this.yP.W, height);
+				this.backButton = this.AddFrameButton ("WIN_BACK", Button.ButtonKind.Word, this.yo.BWv, this.yo.BWx, this.yo.BWV ?? "Back", 10f, true, this.yo.BWZ ?? 120f);
 			}
-			if (this.yo.BWr)
+			if (this.secondButton == null && this.yo.BWR)
 			{
-				this.backButton = container.A ("WIN_BACK", Button.ButtonKind.Word, this.yo.BWT ?? "MWIN_TEXBUT_DEFAULT", this.Translate (this.yo.BWx, this.yo.BWV ?? "Back"), 10f, this.yP.H - height - 10f, 120f, height);
+				float width = this.yo.BWz ?? 120f;
+				this.secondButton = this.AddFrameButton ("WIN_NEXT", Button.ButtonKind.Word, this.yo.BWw, this.yo.BWY, this.yo.BWW ?? "", this.yP.W - width - 10f, true, width);
 			}
-			if (this.yo.BWR)
+		}
+		Button AddFrameButton (
+			string id,
+			Button.ButtonKind kind,
+			string texture,
+			string key,
+			string text,
+			float x,
+			bool atBottom,
+			float width)
+		{
+			float height = this.Owner != null && this.Owner.M ().BSz > 0f ? this.Owner.M ().BSz : 27f;
+			Button button = this.Bm ().A (id, kind, texture ?? "MWIN_TEXBUT_DEFAULT", this.Translate (key, text), x, atBottom ? this.yP.H - height - 10f : 0f, width, height);
+			if (button != null && StringUtil.HasText (this.yo.BWt))
 			{
-				this.secondButton = container.A ("WIN_NEXT", Button.ButtonKind.Word, this.yo.BWT ?? "MWIN_TEXBUT_DEFAULT", this.Translate (this.yo.BWY, this.yo.BWW ?? ""), this.yP.W - 130f, this.yP.H - height - 10f, 120f, height);
+				button.SetFont (this.yo.BWt);
 			}
+			return button;
 		}
 		string Translate (
 			string key,
@@ -427,14 +446,15 @@ namespace App.Widgets
 			float width = this.yo.BWP > 0f ? this.yo.BWP : screen.W - x;
 			float height = this.yo.BWp > 0f ? this.yo.BWp : screen.H - y;
 
+			//	Centre and Top centre the window in the screen area right of / below BWO, BWo.
 			switch (this.yo.BWQ)
 			{
 				case WindowAnchor.Centre:
-					x += (screen.W - width) / 2f;
-					y += (screen.H - height) / 2f;
+					x += (screen.W - x - width) / 2f;
+					y += (screen.H - y - height) / 2f;
 					break;
 				case WindowAnchor.Top:
-					x += (screen.W - width) / 2f;
+					x += (screen.W - x - width) / 2f;
 					break;
 				case WindowAnchor.Previous:
 					if (this.yp.W > 0f)
@@ -447,7 +467,16 @@ namespace App.Widgets
 
 			this.yP = new Size (width, height);
 			this.Bounds = new Dimension (x, y, width, height);
+			this.PlaceFrameButtons ();
 			this.RefreshButtons ();
+		}
+		//	Background and title span the window; back (F) bottom left, second (H) bottom right.
+		void PlaceFrameButtons ()
+		{
+			this.backgroundButton?.SetBounds (0f, 0f, this.yP.W, this.yP.H);
+			this.titleButton?.SetBounds (this.titleButton.Bounds2.X, this.titleButton.Bounds2.Y, this.yP.W, this.titleButton.Bounds2.H);
+			this.backButton?.SetBounds (10f, this.yP.H - this.backButton.Bounds2.H - 10f, this.backButton.Bounds2.W, this.backButton.Bounds2.H);
+			this.secondButton?.SetBounds (this.yP.W - this.secondButton.Bounds2.W - 10f, this.yP.H - this.secondButton.Bounds2.H - 10f, this.secondButton.Bounds2.W, this.secondButton.Bounds2.H);
 		}
 		Size GetScreenSize ()
 		{
@@ -772,19 +801,16 @@ namespace App.Widgets
 			}
 			this.A (new Dimension (this.yo.BWO, this.yo.BWo, right, bottom), false);
 		}
-		//	Bottom button bar (back and second button) on or off.
+		//	Bottom button bar (back BWq and second button BWR) on or off.
 		public void A (
 			bool buttons)
 		{
-			this.yo.BWr = buttons;
-			this.yo.BWR = buttons;
-			this.backButton?.SetVisible (buttons);
-			this.secondButton?.SetVisible (buttons);
-			this.UpdateLayout ();
+			this.C (buttons);
+			this.c (buttons);
 		}
 		public bool aO ()
 		{
-			return this.yo.BWr || this.yo.BWR;
+			return this.yo.BWq || this.yo.BWR;
 		}
 		public void ResetPosition ()
 		{
@@ -893,10 +919,12 @@ namespace App.Widgets
 		{
 			return this.GetFocusedButton (report);
 		}
+		//	Text key of the second button (H).
 		public void c (
 			string key)
 		{
-			this.E (key);
+			this.yo.BWY = key;
+			this.secondButton?.SetText (this.Translate (key, this.yo.BWW ?? key));
 		}
 
 
@@ -1022,15 +1050,34 @@ namespace App.Widgets
 		{
 			get { return this.isEnabled; }
 		}
+		//	Second (c) and back (C) buttons shown or hidden.
 		public void c (
-			bool enabled)
+			bool shown)
 		{
-			this.isEnabled = enabled;
+			this.yo.BWR = shown;
+			this.ShowFrameButton (this.secondButton, shown);
+			if (this.secondButton != null && this.yo.BWz.HasValue)
+			{
+				this.secondButton.SetBounds (0f, 0f, this.yo.BWz.Value, this.secondButton.Bounds2.H);
+				this.PlaceFrameButtons ();
+			}
 		}
 		public void C (
-			bool enabled)
+			bool shown)
 		{
-			this.isEnabled = enabled;
+			this.yo.BWq = shown;
+			this.ShowFrameButton (this.backButton, shown);
+		}
+		void ShowFrameButton (
+			Button button,
+			bool shown)
+		{
+			if (button == null)
+			{
+				this.CreateFrameButtons ();
+			}
+			button?.SetVisible (shown);
+			this.UpdateLayout ();
 		}
 		public bool A ()
 		{
@@ -1396,7 +1443,7 @@ namespace App.Widgets
 			foreach (Button button in this.Bq ())
 			{
 				button.IsOnScreen = button.Extent.H > 0f && button.Extent.W > 0f;
-				if (button != hovered && button.IsPressed == false && button.IsHeld ())
+				if (button != hovered && button.IsPressed == false && button.IsHeld () && button.Kind != Button.ButtonKind.Comma)
 				{
 					button.Release ();
 				}
@@ -1473,7 +1520,7 @@ namespace App.Widgets
 			if (isDown == false)
 			{
 				this.captureButton = null;
-				target.Release ();
+				this.EndPress (target);
 				if (this.focusedButton == target && this.Owner.Input.CompactMode == false)
 				{
 					this.HasFocusedElement = false;
@@ -1541,7 +1588,7 @@ namespace App.Widgets
 			{
 				return true;
 			}
-			if ((key == KeyCode.Enter || key == KeyCode.Space) && this.focusedButton != null)
+			if (key == KeyCode.Enter || key == KeyCode.Space)
 			{
 				return this.PressFocused (false);
 			}
@@ -1587,11 +1634,11 @@ namespace App.Widgets
 		{
 			this.inputDelay = seconds;
 		}
-		//	The focused button pressed (down) or released (up) as by the pointer.
+		//	The focused button (else the window's default button) pressed (down) or released (up) as by the pointer.
 		bool PressFocused (
 			bool isDown)
 		{
-			Button button = this.focusedButton;
+			Button button = this.focusedButton ?? this.Bq ().Find (candidate => candidate.IsDefault () && candidate.IsVisible () && candidate.CanInteract ());
 			if (button == null)
 			{
 				return false;
@@ -1603,9 +1650,18 @@ namespace App.Widgets
 			button.ProcessAction (0, isDown, 0, false);
 			if (isDown == false)
 			{
-				button.Release ();
+				this.EndPress (button);
 			}
 			return true;
+		}
+		//	A clicked text field (Comma) stays held: it takes the keys until the focus moves on.
+		void EndPress (
+			Button button)
+		{
+			if (button.Kind != Button.ButtonKind.Comma)
+			{
+				button.Release ();
+			}
 		}
 		public bool MoveFocus (
 			int step)

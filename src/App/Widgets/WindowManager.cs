@@ -660,7 +660,6 @@ namespace App.Widgets
 		bool graphicsCreated;
 		bool isDrawing;
 		bool inputEnabled = true;
-		bool demoMode;
 		bool redrawRequested;
 		Button captureTarget;
 		FocusHandler focusHandler;
@@ -721,7 +720,8 @@ namespace App.Widgets
 		public bool p () { return this.isSetup && this.isTerminating == false && this.isOpen; }
 		public bool IsGraphicsCreated () { return this.graphicsCreated; }
 		public bool IsDrawing () { return this.isDrawing; }
-		public bool IsDemoMode () { return this.demoMode; }
+		//	Nothing in src turns demo mode on (WindowWorkspace only asks).
+		public bool IsDemoMode () { return false; }
 		public bool IsBusy () { return this.dialogs.Count > 0 && this.dialogs [this.dialogs.Count - 1].Window.IsBusy (); }
 		public bool IsInputEnabled () { return this.inputEnabled; }
 		public void NotifyInput () { this.Input.IsDown = true; }
@@ -1072,8 +1072,8 @@ namespace App.Widgets
 			{
 				return true;
 			}
-			Vector2 scale = this.Metrics != null ? new Vector2 (this.Metrics.ScaleX, this.Metrics.ScaleY) : Vector2.One;
-			Vector2 position = new Vector2 (input.Position.X / scale.X, input.Position.Y / scale.Y);
+			//	Event positions are fractions of the window; the windows work in design units.
+			Vector2 position = this.Wi != null ? this.Wi.A (in input.Position) : input.Position;
 			switch (input.Kind)
 			{
 				case InputEvents.InputKind.BJt:
@@ -1320,12 +1320,8 @@ namespace App.Widgets
 			bool fit,
 			bool wrap)
 		{
-			if (text == null || this.WV == null)
-			{
-				return;
-			}
-			TextRenderer font = this.WV.GetFontGraphics (layer, false) ?? this.WV.GetStandardFontGraphics (false);
-			if (font == null || font.HasFont () == false)
+			TextRenderer font = this.LayerFont (layer);
+			if (text == null || font == null || font.HasFont () == false)
 			{
 				return;
 			}
@@ -1342,6 +1338,11 @@ namespace App.Widgets
 		public void A (int layer, TextRenderer.HorizontalAlign align, float padding, Dimension area, Dimension? clip, LocalizedText text, bool enabled, bool fit, bool wrap) { this.DrawText (layer, align, padding, area.X, area.Y, area.W, area.H, clip, text, enabled, fit, wrap); }
 		public void A (int layer, TextRenderer.HorizontalAlign align, float padding, float x, float y, float width, float height, Dimension? clip, LocalizedText text, bool enabled, bool fit, bool wrap) { this.DrawText (layer, align, padding, x, y, width, height, clip, text, enabled, fit, wrap); }
 		public void a (int layer, TextRenderer.HorizontalAlign align, float padding, float x, float y, float width, float height, Dimension? clip, LocalizedText text, bool enabled, bool fit, bool wrap) { this.DrawText (layer, align, padding, x, y, width, height, clip, text, enabled, fit, wrap); }
+		TextRenderer LayerFont (
+			int layer)
+		{
+			return this.WV != null ? (this.WV.GetFontGraphics (layer, false) ?? this.WV.GetStandardFontGraphics (false)) : null;
+		}
 		//	Text in a named style of the layer's font (its scale and colour).
 		public void DrawLabel (
 			int layer,
@@ -1357,7 +1358,7 @@ namespace App.Widgets
 			bool fit,
 			bool wrap)
 		{
-			TextRenderer font = this.WV != null ? (this.WV.GetFontGraphics (layer, false) ?? this.WV.GetStandardFontGraphics (false)) : null;
+			TextRenderer font = this.LayerFont (layer);
 			FontRegistry.FontStyle? found = font != null && style != null ? this.WV.FindStyle (layer, style) : null;
 			if (found.HasValue == false)
 			{
@@ -1404,7 +1405,7 @@ namespace App.Widgets
 		public int GetTextureId (
 			string name)
 		{
-			return this.Wu != null ? this.Wu.GetButtonIndex (name) : -1;
+			return this.WV != null ? this.WV.FindFontIndex (name) : -2;
 		}
 		public int A (string name) { return this.GetTextureId (name); }
 		public bool TryGetStyle (
@@ -1464,6 +1465,7 @@ namespace App.Widgets
 			}
 		}
 		public void Stop () { Microsoft.Xna.Framework.Media.MediaPlayer.Stop (); }
+		//	Nothing in src picks a dark skin: the one sheet loaded is the bright one (SkinLoader).
 		public bool IsDarkTheme () { return false; }
 		public bool g () { return this.IsDarkTheme (); }
 		public bool IsLightTheme () { return this.IsDarkTheme () == false; }
@@ -1533,9 +1535,8 @@ namespace App.Widgets
 				BWP = width,
 				BWp = height,
 				BWQ = Window.WindowAnchor.BWG,
-				BWq = StringUtil.HasText (title),
+				BWr = StringUtil.HasText (title),
 				BWs = "MWIN_TEXBUT_DEFAULT",
-				BWv = "MWIN_TEXBUT_DEFAULT",
 				BWT = "MWIN_TEXBUT_DEFAULT",
 				BWt = "Main",
 				BWS = title
