@@ -505,8 +505,9 @@ namespace Game
                 return false;
             for (sbyte i = 0; i < numPlayers; i++)
             {
+                // Not local: a computer player, named by SetComputerPlayer (the local seat is the player's own).
                 string name = i == localPlayer ? localName : null;
-                if (!server.SetPlayer(i, true, name, (ushort)(i + 1), 0, 0))
+                if (!server.SetPlayer(i, false, name, (ushort)(i + 1), 0, 0))
                     return false;
             }
             State.State = GamePhase.Dealing;
@@ -517,16 +518,25 @@ namespace Game
             return true;
         }
 
+        /// <summary>
+        /// A computer player: the tournament's player at the seat, else the roster player the
+        /// player setup (AI players page) puts at that seat; its play weights follow the roster.
+        /// </summary>
         private bool SetComputerPlayer(sbyte seat, string filename, GameTypes.GameContext context, out string name, out sbyte level, out sbyte style, ref HeuristicWeights weights)
         {
-            name = TournamentSeatName(seat) ?? ComputerNames[seat % ComputerNames.Length];
+            GameData.PlayerRecord setup = game?.GetGameState(false)?.AudioSettings;
+            if (setup == null)
+            {
+                setup = new GameData.PlayerRecord();
+                PlayerSetup.Randomize(ref setup);
+            }
+            int computer = m_localPlayerNum < 0 ? seat : (seat - m_localPlayerNum - 1 + GameTypes.PlayerCount) % GameTypes.PlayerCount;
+            name = TournamentSeatName(seat) ?? PlayerSetup.PlayerRoster[setup.GetCell(computer)].Name;
             level = 2;
             style = 0;
-            weights = default(HeuristicWeights);
+            PlayerSetup.ConfigureSettings(name, ref weights);
             return true;
         }
-
-        private static readonly string[] ComputerNames = { "Emma", "Jack", "Olivia", "Ben", "Mia" };
 
         private void OnDealt()
         {
@@ -1072,7 +1082,12 @@ namespace Game
             Scores.Clear();
         }
 
-        public bool aA() => true;
+        /// <summary>Loads the table's assets: the sprites of the table effects.</summary>
+        public bool aA()
+        {
+            aHC = new HighlightEffect(this);
+            return aHC.LoadSprites();
+        }
 
         public void ab()
         {
@@ -1674,29 +1689,33 @@ namespace Game
             {
                 players[i] = new App.Cameras.Schedule.PlayerEntry();
                 players[i].Id = i;
-                players[i].Name = i == 0 ? game?.GetUser()?.B() ?? "You" : TournamentNames[(i - 1) % TournamentNames.Length];
+                players[i].Name = i == 0 ? game?.GetUser()?.B() ?? "You" : PlayerSetup.PlayerRoster[(i - 1) % PlayerSetup.PlayerRoster.Length].Name;
             }
             return players;
         }
 
-        private static readonly string[] TournamentNames = { "Emma", "Jack", "Olivia", "Ben", "Mia", "Leo", "Ava", "Noah", "Isla", "Oscar", "Ruby", "Finn", "Zoe", "Max", "Lily" };
-
-        /// <summary>A tournament player's picture: the portrait of their avatar folder, when there is one.</summary>
+        /// <summary>A tournament player's picture: a computer player's roster portrait (the local player has none).</summary>
         public bool A(App.Cameras.Schedule.PlayerEntry player)
         {
-            App.Widgets.Texture texture = A(player.Name, out Engine.TexCoords coords, out float heightPerWidth);
+            App.Widgets.Texture texture = A(player.Name, out Engine.TexCoords coords, out float widthPerHeight);
             player.Texture = texture;
             player.Portrait = coords;
-            player.Rating = texture == null ? 0f : heightPerWidth;
+            player.Rating = texture == null ? 0f : widthPerHeight;
             return true;
         }
 
-        /// <summary>A player's portrait texture; none is stored with this game's data.</summary>
-        public App.Widgets.Texture A(string avatarDir, out Engine.TexCoords texCoords, out float heightPerWidth)
+        /// <summary>A computer player's portrait (its roster picture) and its width per height; null for other names.</summary>
+        public App.Widgets.Texture A(string name, out Engine.TexCoords texCoords, out float widthPerHeight)
         {
-            texCoords = default(Engine.TexCoords);
-            heightPerWidth = 0f;
-            return null;
+            texCoords = new Engine.TexCoords(true);
+            widthPerHeight = 0f;
+            if (game == null || !Array.Exists(PlayerSetup.PlayerRoster, player => player.Name == name))
+                return null;
+            App.Widgets.Texture texture = new App.Widgets.Texture(game.GetProgram(), null, false);
+            if (!PlayerSetup.LoadPlayerImageByName(name, texture) || texture.GetHeight() <= 0)
+                return null;
+            widthPerHeight = texture.GetWidth() / (float)texture.GetHeight();
+            return texture;
         }
 
         /// <summary>The tournament's own data: the rules its games are played with.</summary>

@@ -32,6 +32,7 @@ namespace Utilities
 		private readonly Stack<SavedState> savedStates = new Stack<SavedState>();
 		private readonly Stack<int> drawDepths = new Stack<int>();
 		private bool batchActive;
+		private bool effectBatch;
 		private Matrix world = Matrix.Identity;
 		private bool cameraEnabled;
 		private bool depthTest;
@@ -70,18 +71,21 @@ namespace Utilities
 
 		// Sprite batch
 
-		/// <summary>The sprite batch, opened if it is not open yet.</summary>
+		/// <summary>
+		/// The sprite batch, opened if it is not open yet: in window pixels, or after E() through
+		/// the effect lj, drawing at once so each draw takes the world transform of its moment.
+		/// </summary>
 		public SpriteBatch A()
 		{
 			if (!batchActive)
 			{
-				batch.Begin(SpriteSortMode.Deferred, blend, Sampler, DepthStencilState.None, RasterizerState.CullNone);
+				batch.Begin(effectBatch ? SpriteSortMode.Immediate : SpriteSortMode.Deferred, blend, Sampler, DepthStencilState.None, RasterizerState.CullNone, effectBatch ? lj : null);
 				batchActive = true;
 			}
 			return batch;
 		}
 
-		/// <summary>Draws and closes the sprite batch if it is open.</summary>
+		/// <summary>Draws and closes the sprite batch if it is open; the next one is in window pixels.</summary>
 		public void Flush()
 		{
 			if (batchActive)
@@ -89,6 +93,7 @@ namespace Utilities
 				batch.End();
 				batchActive = false;
 			}
+			effectBatch = false;
 		}
 
 		public bool IsDrawing()
@@ -542,12 +547,23 @@ namespace Utilities
 			return cameraEnabled ? Matrix.CreateLookAt(lookFrom, lookAt, Vector3.UnitZ) : Matrix.Identity;
 		}
 
-		/// <summary>Loads the world, view and projection into the effect.</summary>
+		/// <summary>
+		/// Loads the world, view and projection into the effect, unlit and textured, for sprites
+		/// (text) drawn in the world through it (see A()).
+		/// </summary>
 		public void E()
 		{
+			if (!effectBatch)
+			{
+				Flush();
+				effectBatch = true;
+			}
 			lj.World = world;
 			lj.View = aF();
 			lj.Projection = aE();
+			lj.LightingEnabled = false;
+			lj.TextureEnabled = true;
+			lj.VertexColorEnabled = true;
 		}
 
 		// Lighting

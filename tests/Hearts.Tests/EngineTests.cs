@@ -433,6 +433,24 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void TextInTheWorldIsPlacedByTheWorldTransform()
+        {
+            TextRenderer text = new TextRenderer(profile, new TextRenderer.FontSettings("DejaVuSans") { FontSize = 24 });
+            Assert.True(text.LoadFont());
+            text.SetColour((ColourRGBA?)new ColourRGBA(1f, 1f, 1f, 1f));
+            text.SetScale(0.01f, 0.01f);
+            profile.OJ.ResetWorldMatrix();
+            Color[] drawn = Render(profile, () =>
+            {
+                text.BeginDrawingPure();
+                text.DrawTextAt(Vector2.Zero, new LocalizedText("Hearts"));
+                text.EndDrawing();
+            });
+            Assert.True(Array.Exists(drawn[(64 * 16)..(64 * 32)], c => c.R > 128));
+            Assert.False(Array.Exists(drawn[..(64 * 12)], c => c.R > 128));
+        }
+
+        [Fact]
         public void LightingShadesWorldTrianglesByTheirNormals()
         {
             BlendModes state = profile.OJ;

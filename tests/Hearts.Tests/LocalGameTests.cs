@@ -1,12 +1,24 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using App.Cameras;
+using App.Core;
 using App.Menus;
 using CardsCore;
 using Game;
+using Utilities;
 using Xunit;
 
 namespace Hearts.Tests
 {
-    /// <summary>Online seat takeover, connection rules and the card table's animation settings.</summary>
+    /// <summary>
+    /// The local game as the player at the screen plays it, online seat takeover, connection rules
+    /// and the card table's animation settings.
+    /// </summary>
+    [Collection("Files")]
     public class LocalGameTests
     {
         private static HeartsForm Form() => (HeartsForm)RuntimeHelpers.GetUninitializedObject(typeof(HeartsForm));
@@ -45,6 +57,148 @@ namespace Hearts.Tests
             cards.C();
             Assert.Equal(3f, cards.GetAnimationSpeed());
             Assert.False(cards.h());
+        }
+
+        /// <summary>Moves the key pointer to the card in the hand and presses Enter (keys HeartsGame hands the table).</summary>
+        private static bool PressCard(HeartsGame game, CardBasic card)
+        {
+            CardGroup hand = game.GetHeartsGame().m_table.Hands[0].Hand;
+            int at = Enumerable.Range(0, hand.GetNumCards()).First(i => hand.FM[i].Matches(in card));
+            for (int i = 0; i < GameTypes.TrickCount; i++)
+                Key(game, KeyCode.Left);
+            for (int i = 0; i < at; i++)
+                Key(game, KeyCode.Right);
+            return Key(game, KeyCode.Enter);
+        }
+
+        private static bool Key(HeartsGame game, KeyCode key) => game.GetHeartsGame().A(key);
+
+        private static void Click(HeartsGame game) => game.GetHeartsGame().A((sbyte)0, true);
+
+        /// <summary>
+        /// Local Play: the player at the screen passes and plays with the keys and clicks HeartsGame
+        /// hands the table (GameContext), each hand's scores are clicked away, the game is left and
+        /// continued from its saved file, and when it ends it goes into the statistics and awards.
+        /// </summary>
+        [Fact]
+        public void PlayerAtTheScreenPlaysAGameThatIsSavedAndRecorded()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "HeartsLocal_" + Guid.NewGuid().ToString("N"));
+            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Directory.CreateDirectory(home);
+            // Windows other tests left are finalized before this form's graphics start, and this
+            // form's when they end: a window finalized while another draws crashes the test host.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            HeartsForm form = null;
+            try
+            {
+                form = new HeartsForm(new string[0], true, null, null, "LocalGameTests", true, null, null, false);
+                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                HeartsGame game = new HeartsGame(form, modules, "Game", 0);
+                // The deck art is not found from the tests' folder, so the session stops before its
+                // awards step; that step is run here.
+                game.StartSession(new Account2(form, modules, null, "Ann", null, "Ann", 42, null) { iK = true }, false, false);
+                Assert.True(game.HasUser());
+                Assert.True(game.GetHudManager().PopulateAwards());
+                Assert.False(game.GetHudManager().GetAwardsList().D()[0].d());
+
+                // What MainMenuScreen.EnterScreen does for Local Play.
+                GameContext table = game.GetHeartsGame();
+                Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+                Assert.True(table.StartSession(false, null, false));
+                table.BeginSession();
+                game.SetMode(HeartsGame.GameMode.Menu);
+                // The computer players are the roster players the AI players page sets up.
+                for (int seat = 1; seat < 4; seat++)
+                    Assert.Equal(PlayerSetup.PlayerRoster[game.GetDisplayOptions().GetCell(seat - 1)].Name, table.getVars().Players[seat].GetName());
+
+                List<CardBasic> passing = new List<CardBasic>();
+                CardAtomGroup chosen = null;
+                int passes = 0, plays = 0, clicks = 0;
+                bool continued = false;
+                for (int step = 0; step < 50000 && !table.IsOver(); step++)
+                {
+                    form.oj += 0.05;
+                    form.Op = 0.05f;
+                    table.ai();
+                    ref GameTypes.GameVariables v = ref table.getVars();
+                    GameContext.MainVars seat = table.getState();
+                    if (v.MainState == GameTypes.MainState.Passing && seat.PassingVars.State == PassingController.PassingState.SelectCards)
+                    {
+                        chosen ??= new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
+                        int n = seat.PassingVars.Players[0].NumCardsPassed;
+                        if (n == passing.Count && n < chosen.NumCards && table.m_table.Hands[0].PassPile.GetNumCards() == n && PressCard(game, new CardBasic(chosen.CardAt(n))))
+                        {
+                            passing.Add(new CardBasic(chosen.CardAt(n)));
+                            passes++;
+                        }
+                    }
+                    else if (passing.Count > 0)
+                    {
+                        // The server has the three cards the player picked.
+                        Assert.Equal(3, passing.Count);
+                        Assert.Equal(passing.OrderBy(c => c.Suit).ThenBy(c => c.Rank), v.PassState.Players[0].CardsPassed.Take(3).OrderBy(c => c.Suit).ThenBy(c => c.Rank));
+                        passing.Clear();
+                        chosen = null;
+                    }
+                    if (v.MainState == GameTypes.MainState.Scoring && seat.PlayingVars.RoundState == PlayingController.RoundPhase.AwaitingHumanCard)
+                    {
+                        if (!continued && v.NumHandScoresCounter == 1)
+                        {
+                            // Leaving the table saves the game; Continue Game loads it back.
+                            GameTypes.GameVariables saved = v;
+                            saved.CopyFrom(in v);
+                            table.A(false, null);
+                            table.ResetSession();
+                            Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+                            Assert.True(table.StartSession(false, null, false));
+                            table.BeginSession();
+                            Assert.True(table.getVars().IsSameAs(in saved));
+                            continued = true;
+                            continue;
+                        }
+                        CardBasic card = new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay());
+                        // While the last card still moves the press is refused; the player presses again.
+                        if (PressCard(game, card))
+                        {
+                            Assert.False(table.getVars().PlayersCards[0].Hand.Cards.ContainsCard(card));
+                            plays++;
+                        }
+                    }
+                    if (seat.PlayingVars.State == PlayingController.PlayingPhase.RoundEnding && seat.PlayingVars.EndRoundState == PlayingController.EndRoundPhase.AwaitingNext)
+                    {
+                        Click(game);
+                        Assert.Equal(PlayingController.EndRoundPhase.Confirmed, table.getState().PlayingVars.EndRoundState);
+                        clicks++;
+                    }
+                }
+
+                Assert.True(table.IsOver());
+                Assert.True(continued);
+                Assert.True(passes >= 6);
+                Assert.True(plays >= GameTypes.TrickCount);
+                Assert.True(clicks >= 1);
+                Assert.False(table.DoesGameExist(null, false, false));
+
+                GameStatistics statistics = game.GetPlayMode();
+                statistics.Clear();
+                Assert.True(statistics.LoadGamesOfType(GameStatistics.GameType.Unset));
+                GameStatistics.GameRecord record = Assert.Single(statistics.GetGames());
+                Assert.Equal(GameStatistics.GameType.Comp, record.GameMode);
+                Assert.Equal(table.getVars().Players[0].Score, record.Players[record.UserPlayerIndex].Score);
+                Assert.True(game.GetHudManager().GetAwardsList().D()[0].d());
+            }
+            finally
+            {
+                form?.Dispose();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
+                if (Directory.Exists(home))
+                    Directory.Delete(home, true);
+            }
         }
     }
 }

@@ -75,8 +75,8 @@ namespace App.Menus
 
             LoadLanguages();
 
-            primaryKey = new EncryptedStore("PRIMARY_KEY_PLACEHOLDER", true);
-            secondaryKey = new EncryptedStore("SECONDARY_KEY_PLACEHOLDER", false);
+            primaryKey = new EncryptedStore("PRIMARY_KEY_PLCH", true);
+            secondaryKey = new EncryptedStore("SECOND_KEY_PLCH", false);
 
             // Order matters. InitializeLaunch creates launchManager, which InitializeModule and
             // RegisterMovedFiles both use.

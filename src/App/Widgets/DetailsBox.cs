@@ -35,7 +35,7 @@ namespace App.Widgets
             public float Height;
         }
 
-        private readonly Style[] styles = new Style[StyleCount];
+        private readonly Style[] styles = Array.ConvertAll(new Style[StyleCount], style => new Style());
         private readonly List<Line> lines = new List<Line>();
         private float lineSpacing = 1f;
         private float widthFactor = 1f;
@@ -48,10 +48,6 @@ namespace App.Widgets
         public DetailsBox(WindowManager host, string name, ButtonContainer container, string texture, float x, float y, float width, float height) : base(host, name, container, Button.ButtonKind.Bracket, texture, "", x, y, width, height)
         {
             this.IsInitialised = true;
-            for (int i = 0; i < StyleCount; i++)
-            {
-                this.styles[i] = new Style();
-            }
         }
 
         public void SetStyle(int style, ColourRGB colour, float alpha, float scale)

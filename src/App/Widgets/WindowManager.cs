@@ -1610,6 +1610,7 @@ namespace App.Widgets
 		public void HideMessage () { this.CloseDialog (); }
 		public void Close () { this.CloseDialog (); }
 		public bool aN () { return this.dialogs.Count > 0; }
+		public bool IsDialog (WindowWorkspace workspace) { return this.dialogs.Exists (dialog => dialog.Workspace == workspace); }
 		public bool IsDialogOpen () { return this.aN (); }
 		public bool IsModalOpen () { return this.aN (); }
 		public bool HasDialog () { return this.aN (); }
@@ -1632,9 +1633,10 @@ namespace App.Widgets
 				this.dialogs [this.dialogs.Count - 1].Workspace.Activate ();
 			}
 		}
+		//	The last dialog's text: its edit field, else its text box.
 		public Button aL ()
 		{
-			return this.dialogs.Count > 0 ? this.dialogs [this.dialogs.Count - 1].Edit : null;
+			return this.dialogs.Count > 0 ? this.dialogs [this.dialogs.Count - 1].Edit ?? this.GetDetailsBox () : null;
 		}
 		public Button GetDialogList ()
 		{
