@@ -30,7 +30,7 @@ namespace SpriteFontPlus
 		/// </summary>
 		public static DynamicSpriteFont FromTtf(byte[] ttf, float defaultSize, int textureWidth = 1024, int textureHeight = 1024, int blur = 0, int stroke = 0)
 		{
-			var fontSystem = new FontSystem(new FontSystemSettings { TextureWidth = textureWidth, TextureHeight = textureHeight });
+			var fontSystem = new FontSystem(new FontSystemSettings { TextureWidth = textureWidth, TextureHeight = textureHeight, PremultiplyAlpha = false });
 			fontSystem.AddFont(ttf);
 			if (stroke > 0)
 			{

@@ -424,7 +424,7 @@ namespace CardsCore
         }
 
         /// <summary>
-        /// Works out each card's resting place (FC) from the alignment, and the empty slots' after
+        /// Works out each card's resting place (FC, in the group's frame FN) from the alignment, and the empty slots' after
         /// them; with immediate the cards are put there at once. The spin itself is run by the
         /// deck's deal animation.
         /// </summary>
@@ -476,8 +476,8 @@ namespace CardsCore
                     pos.Y += focusLift;
                 if (Fn.RotateReverse)
                     tilt = -tilt;
-                card.FC = Vector3.Transform(pos, Matrix.CreateRotationZ(Fn.Angle)) + Fn.Pos;
-                card.FA = new Vector3(0f, 0f, Fn.Angle + tilt);
+                card.FC = pos;
+                card.FA = new Vector3(0f, 0f, tilt);
                 if (scaleCards)
                     card.Fb = new Vector3(cardScale, cardScale * cardAspect, 1f);
                 card.FE = (sbyte)i;

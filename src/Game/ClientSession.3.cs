@@ -526,6 +526,7 @@ namespace Game
                 this.showInput = showInput;
                 this.rotate = rotate;
                 this.getArea = getArea;
+                chat?.Attach(null, null, null, null, true);
             }
 
             public ChatPanel GetChat()
@@ -890,9 +891,12 @@ namespace Game
             return fromNow ? Now() + seconds : seconds;
         }
 
-        public double A(double seconds, bool fromNow, double? minimum)
+        /// <summary>
+        /// A length of time (its one caller adds it to a past time); what the flag chooses is not known.
+        /// </summary>
+        public double A(double seconds, bool flag, double? minimum)
         {
-            return A(A(seconds, minimum), fromNow);
+            return A(seconds, minimum);
         }
 
         // Players //
@@ -2294,6 +2298,10 @@ namespace Game
 
         // Chat //
 
+        /// <summary>
+        /// The host sends to player first (-1: all) leaving out second (-1: none), as SendRoutedMessage
+        /// does; a client sends to the host, which passes it on to all.
+        /// </summary>
         public bool SendChatText(bool highlight, int first, int second, string text, ChatSession.ChatTextSetting? setting)
         {
             if (!StringUtil.HasText(text) || LocalPlayerNum < 0)
@@ -2310,7 +2318,7 @@ namespace Game
             };
             if (IsServer)
             {
-                return SendTypedMessage(MessageType.ChatMessage, message, true, NetworkMessages.CompressionMethod.Standard);
+                return SendRoutedMessage((sbyte)first, (sbyte)second, (byte)MessageType.ChatMessage, message, true, NetworkMessages.CompressionMethod.Standard);
             }
             return SendTypedToServer(MessageType.ChatMessage, message);
         }
@@ -2563,7 +2571,7 @@ namespace Game
             if (chat == null)
             {
                 chat = new ChatPanel(GameClock, NetworkTransport, menuWindow, soundsProvider, pNum => GetSpeechBubble((sbyte)pNum, false), debugLevel);
-                chat.SetMessageSink((channel, name, text, setting) => SendChatText(false, channel, -1, text, setting), false);
+                chat.SetMessageSink((channel, name, text, setting) => SendChatText(false, -1, -1, text, setting), false);
                 chat.StartLoad(new[] { Account.NetworkController.CommonChatTextsPath }, Account.NetworkController.ChatTextsEncodingTag, GetChatNames, chatTextLoader, null, null, true, false, true, null);
                 ApplyChatSettings();
             }

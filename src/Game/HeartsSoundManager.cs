@@ -52,15 +52,21 @@ namespace Game
 
 		public static void Shutdown()
 		{
+			Music(MediaPlayer.Stop);
+			engine = null;
+		}
+
+		/// <summary>Runs a music player call; a player that fails is logged, not raised.</summary>
+		private static void Music(Action call)
+		{
 			try
 			{
-				MediaPlayer.Stop();
+				call();
 			}
 			catch (Exception e)
 			{
 				Log2.LogStep("Music: " + e.Message);
 			}
-			engine = null;
 		}
 
 		public HeartsSoundManager(HeartsGame game)
@@ -147,14 +153,7 @@ namespace Game
 		public void ApplyMusicVolumes(bool inMenu)
 		{
 			var sound = game.GetGameState(true).Sound;
-			try
-			{
-				MediaPlayer.Volume = Math.Clamp(inMenu ? sound.MenuMusicVolume : sound.GameMusicVolume, 0f, 1f);
-			}
-			catch (Exception e)
-			{
-				Log2.LogStep("Music: " + e.Message);
-			}
+			Music(() => MediaPlayer.Volume = Math.Clamp(inMenu ? sound.MenuMusicVolume : sound.GameMusicVolume, 0f, 1f));
 		}
 
 		/// <summary>
@@ -179,7 +178,7 @@ namespace Game
 			{
 				LoadSounds();
 			}
-			try
+			Music(() =>
 			{
 				if (music == null)
 				{
@@ -191,11 +190,7 @@ namespace Game
 					MediaPlayer.Play(music);
 				}
 				ApplyMusicVolumes(true);
-			}
-			catch (Exception e)
-			{
-				Log2.LogStep("Music: " + e.Message);
-			}
+			});
 		}
 
 		/// <summary>

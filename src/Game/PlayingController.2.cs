@@ -12,7 +12,9 @@ namespace Game
         private void UpdateRound()
         {
             ref GameTypes.GameVariables v = ref context.e();
-            if (!v.IsSetUp(false))
+            // The server is followed once the moving cards have landed: a card landing after the
+            // table was re-synced would stay on the trick spot of a trick already taken.
+            if (!v.IsSetUp(false) || cards.isAnyAnimGoingOn())
                 return;
 
             if (v.MainState == GameTypes.MainState.RoundOver || v.MainState == GameTypes.MainState.GameOver || v.GameOver)

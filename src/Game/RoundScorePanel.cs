@@ -58,15 +58,9 @@ namespace Game
 			layoutDirty = true;
 		}
 
-		public void a()
-		{
-			layoutDirty = true;
-		}
+		public void a() => Refresh();
 
-		public void UpdateLayout()
-		{
-			layoutDirty = true;
-		}
+		public void UpdateLayout() => Refresh();
 
 		public void Reset()
 		{

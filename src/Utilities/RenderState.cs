@@ -305,14 +305,15 @@ namespace Utilities
 			world = Matrix.Identity;
 		}
 
-		/// <summary>Moves the world origin to the point.</summary>
+		/// <summary>Moves the world origin to the point, seen through the camera (the camera goes on).</summary>
 		public void B(float x, float y, float z)
 		{
-			world = Matrix.CreateTranslation(x, y, z);
+			B(new Vector3(x, y, z));
 		}
 
 		public void B(Vector3 position)
 		{
+			EnableCamera(true);
 			world = Matrix.CreateTranslation(position);
 		}
 
@@ -505,15 +506,15 @@ namespace Utilities
 		}
 
 		/// <summary>
-		/// The point on the plane at height z that shows at the window position pos (pixels in
+		/// The point on the plane at height z the camera shows at the window position pos (pixels in
 		/// the viewport, the device's when none is given); false when the view ray runs parallel
 		/// to that plane.
 		/// </summary>
 		public bool ScreenSpaceToWorldSpace(in Viewport? viewportOrNull, in Vector2 pos, float z, ref Vector3 posOut)
 		{
 			Viewport viewport = viewportOrNull ?? Device.Viewport;
-			Matrix projection = aE();
-			Matrix view = aF();
+			Matrix projection = CameraProjection();
+			Matrix view = CameraView();
 			Vector3 near = viewport.Unproject(new Vector3(pos.X, pos.Y, 0f), projection, view, Matrix.Identity);
 			Vector3 far = viewport.Unproject(new Vector3(pos.X, pos.Y, 1f), projection, view, Matrix.Identity);
 			Vector3 direction = far - near;
@@ -534,17 +535,23 @@ namespace Utilities
 		/// <summary>The projection in use: the camera's, or the identity for screen drawing.</summary>
 		public Matrix aE()
 		{
-			if (!cameraEnabled)
-			{
-				return Matrix.Identity;
-			}
-			return Matrix.CreatePerspectiveFieldOfView(fieldOfView / zoom, aspect, nearPlane, farPlane) * Matrix.CreateTranslation(offset.X, offset.Y, 0f);
+			return cameraEnabled ? CameraProjection() : Matrix.Identity;
 		}
 
 		/// <summary>The view in use: the camera's (z up), or the identity for screen drawing.</summary>
 		public Matrix aF()
 		{
-			return cameraEnabled ? Matrix.CreateLookAt(lookFrom, lookAt, Vector3.UnitZ) : Matrix.Identity;
+			return cameraEnabled ? CameraView() : Matrix.Identity;
+		}
+
+		private Matrix CameraProjection()
+		{
+			return Matrix.CreatePerspectiveFieldOfView(fieldOfView / zoom, aspect, nearPlane, farPlane) * Matrix.CreateTranslation(offset.X, offset.Y, 0f);
+		}
+
+		private Matrix CameraView()
+		{
+			return Matrix.CreateLookAt(lookFrom, lookAt, Vector3.UnitZ);
 		}
 
 		/// <summary>

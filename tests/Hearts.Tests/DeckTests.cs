@@ -43,22 +43,16 @@ namespace Hearts.Tests
             Assert.NotNull(cards.GetCardDeckDesktopByName("Belgian 2"));
         }
 
-        [Fact]
-        public void UnpaidPackDeckStaysLocked()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PackDeckIsUsableOnlyWhenBought(bool bought)
         {
-            Cards cards = NewCards(false);
+            Cards cards = NewCards(bought);
             Assert.True(cards.k());
-            Assert.False(cards.L());
-            Assert.False(cards.GetCardDeckDesktopByName("Belgian 2").IsTemporary());
+            Assert.Equal(bought, cards.L());
+            Assert.Equal(bought, cards.GetCardDeckDesktopByName("Belgian 2").IsTemporary());
             Assert.True(cards.GetCardDeckDesktopByName("Belgian 1").IsTemporary());
-        }
-
-        [Fact]
-        public void BoughtPackDeckIsUsable()
-        {
-            Cards cards = NewCards(true);
-            Assert.True(cards.L());
-            Assert.True(cards.GetCardDeckDesktopByName("Belgian 2").IsTemporary());
         }
 
         [Fact]

@@ -312,29 +312,7 @@ namespace Hearts.Tests
 
     public sealed class GfxFixture : IDisposable
     {
-        public sealed class GfxProfile : DisplayProfile
-        {
-            public GfxProfile() : base(true, null, null, "HeartsEngineTests", false, null, null)
-            {
-            }
-
-            protected override bool a() { return true; }
-            protected override bool B() { return true; }
-            protected override bool C() { return true; }
-            protected override void b() { }
-            protected override void c() { }
-            protected override void D() { }
-            protected override void E() { }
-            protected override void e() { }
-            protected override void F() { }
-            protected override void f() { }
-            protected override bool d() { return true; }
-            protected override void A(bool doUpdateAppTime) { }
-            protected override bool A(in InputEvents.InputEvent ev) { return false; }
-            protected override App.Menus.StartupSettings GetStartupSettings() { return null; }
-        }
-
-        public readonly GfxProfile Profile = new GfxProfile();
+        public readonly WindowProfileFixture.TestProfile Profile = new WindowProfileFixture.TestProfile("HeartsEngineTests");
 
         public GfxFixture()
         {
@@ -349,14 +327,14 @@ namespace Hearts.Tests
 
     public class EngineGraphicsTests : IClassFixture<GfxFixture>
     {
-        private readonly GfxFixture.GfxProfile profile;
+        private readonly WindowProfileFixture.TestProfile profile;
 
         public EngineGraphicsTests(GfxFixture fixture)
         {
             profile = fixture.Profile;
         }
 
-        private static Color[] Render(GfxFixture.GfxProfile profile, Action draw)
+        private static Color[] Render(WindowProfileFixture.TestProfile profile, Action draw)
         {
             GraphicsDevice device = profile.GraphicsDevice;
             using (RenderTarget2D target = new RenderTarget2D(device, 64, 48))

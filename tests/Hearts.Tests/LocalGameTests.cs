@@ -200,5 +200,66 @@ namespace Hearts.Tests
                     Directory.Delete(home, true);
             }
         }
+
+        /// <summary>
+        /// Each card the player at the screen plays moves from the hand to a free trick spot: the
+        /// table follows the server only once the moving cards have landed.
+        /// </summary>
+        [Fact]
+        public void PlayedCardsMoveToAFreeTrickSpot()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "HeartsMove_" + Guid.NewGuid().ToString("N"));
+            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Directory.CreateDirectory(home);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            HeartsForm form = null;
+            try
+            {
+                form = new HeartsForm(new string[0], true, null, null, "LocalGameTests", true, null, null, false);
+                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                HeartsGame game = new HeartsGame(form, modules, "Game", 0);
+                game.StartSession(new Account2(form, modules, null, "Ann", null, "Ann", 42, null) { iK = true }, false, false);
+                GameContext table = game.GetHeartsGame();
+                Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+                Assert.True(table.StartSession(false, null, false));
+                table.BeginSession();
+                game.SetMode(HeartsGame.GameMode.Menu);
+                CardAtomGroup chosen = null;
+                int plays = 0;
+                for (int step = 0; step < 5000 && plays < 6; step++)
+                {
+                    form.oj += 0.05;
+                    form.Op = 0.05f;
+                    table.ai();
+                    GameContext.MainVars seat = table.getState();
+                    if (table.getVars().MainState == GameTypes.MainState.Passing && seat.PassingVars.State == PassingController.PassingState.SelectCards)
+                    {
+                        chosen ??= new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
+                        int n = seat.PassingVars.Players[0].NumCardsPassed;
+                        if (n < chosen.NumCards && table.m_table.Hands[0].PassPile.GetNumCards() == n && !game.GetCards().isAnyAnimGoingOn())
+                            PressCard(game, new CardBasic(chosen.CardAt(n)));
+                    }
+                    if (table.getVars().MainState == GameTypes.MainState.Scoring && seat.PlayingVars.RoundState == PlayingController.RoundPhase.AwaitingHumanCard)
+                    {
+                        Assert.Equal(0, table.m_table.Hands[0].TrickPile.GetNumCards());
+                        Assert.True(PressCard(game, new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay())));
+                        Assert.True(game.GetCards().isAnyAnimGoingOn());
+                        plays++;
+                    }
+                }
+                Assert.Equal(6, plays);
+            }
+            finally
+            {
+                form?.Dispose();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
+                if (Directory.Exists(home))
+                    Directory.Delete(home, true);
+            }
+        }
     }
 }

@@ -44,9 +44,7 @@ namespace Hearts.Tests
 
         private WindowManager Open(ChatSession chat)
         {
-            WindowManager manager = new WindowManager(fixture.Profile);
-            manager.a(true);
-            manager.k();
+            WindowManager manager = fixture.OpenManager();
             chat.A(kind => new List<string> { "Bob" }, ShippedTexts, null, item => { sent.Add(item.Bnr); return true; }, null);
             chat.A(true, false);
             Assert.True(chat.A(manager, ChatSession.cln.Bnt, null, null, false, false));
@@ -61,11 +59,7 @@ namespace Hearts.Tests
         private void Click(WindowManager manager, int index)
         {
             Button button = manager.GetLastDialog().FindButton("DialogItem" + index);
-            float x = (button.Extent.X + 2f) / fixture.Profile.Oi.a().W;
-            float y = (button.Extent.Y + 2f) / fixture.Profile.Oi.a().H;
-            manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJt, BJz = new Microsoft.Xna.Framework.Vector2(x, y) });
-            manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = new Microsoft.Xna.Framework.Vector2(x, y), Bja = true });
-            manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = new Microsoft.Xna.Framework.Vector2(x, y), Bja = false });
+            fixture.Click(manager, button.Extent.X + 2f, button.Extent.Y + 2f);
         }
 
         [Fact]

@@ -138,9 +138,7 @@ namespace Hearts.Tests
         {
             using (Table table = new Table(true))
             {
-                App.Widgets.WindowManager manager = new App.Widgets.WindowManager(fixture.Profile);
-                manager.a(true);
-                manager.k();
+                App.Widgets.WindowManager manager = fixture.OpenManager();
                 App.Widgets.Window window = manager.N().AddCollection("Main").AddWindow("Win", new App.Widgets.Window.WindowOptions { Placement = App.Widgets.Window.WindowAnchor2.Standard, Width = 400f, Height = 300f });
                 App.Menus.ChatSource list = window.GetFactory().AddList("Players", "Back4", 15f, 50f, 355f, 225f);
                 table.Host.A((sbyte)1, (session, id, source) => source.A(6, 15, true), (session, id, source, row, column) => row < 0 ? "Wins" : "3");

@@ -168,6 +168,73 @@ namespace Hearts.Tests
             Assert.True(options.C() == keep.CRg);
         }
 
+        private sealed class PageControl : Control
+        {
+            private readonly string collection;
+
+            public PageControl(WindowManager manager, string collection) : base(manager)
+            {
+                this.collection = collection;
+            }
+
+            public override bool OnHostReady(WindowManager e) { return e.N().AddCollection(collection) != null; }
+            public override void OnLoad() { }
+            public override void OnData(object e) { }
+            public override void OnRedraw() { }
+            public override void OnEvent(InputEvent e) { }
+            public override bool OnCommand(Button e, Button.ButtonSnapshot f) { return false; }
+        }
+
+        private ActionIds.OptionsScreen OpenOptions(WindowManager manager, ScreenHost host, List<string> log)
+        {
+            ActionIds.OptionsScreen options = new ActionIds.OptionsScreen(manager, host, () => true, null);
+            foreach (string id in new[] { "GENo", "SNDo" })
+            {
+                EngineConstants.PageDescriptor page = Page(id, log);
+                page.CRI = new PageControl(manager, id == "GENo" ? "General" : "Sounds").OnCommand;
+                page.CRj = () => log.Add("update " + id);
+                options.A(page);
+            }
+            host.AddScreen(ActionIds.aWe, options);
+            host.GoTo(ActionIds.aWe, null);
+            return options;
+        }
+
+        [Fact]
+        public void EveryFrameRunsTheShownScreensUpdate()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            manager.a(true);
+            List<string> log = new List<string>();
+            OpenOptions(manager, new ScreenHost(fixture.Profile, manager), log);
+            int updates = log.Count(entry => entry == "update GENo");
+
+            manager.ac();
+            manager.ac();
+            Assert.Equal(updates + 2, log.Count(entry => entry == "update GENo"));
+        }
+
+        [Fact]
+        public void LeavingTheOptionsRemovesThePageATabOpenedButKeepsAnOpenDialog()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            manager.a(true);
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            host.AddScreen(ActionIds.Credits, new PageControl(manager, "Credits"));
+            host.GoTo(ActionIds.Credits, null);
+            ActionIds.OptionsScreen options = OpenOptions(manager, host, new List<string>());
+            Assert.True(options.B(new ScreenId("SNDo")));
+            manager.ShowMessage("Note", "Saved.", null);
+
+            Assert.True(host.Back());
+            Assert.DoesNotContain(manager.N().collections, collection => collection.Name == "Sounds" || collection.Name == "Options");
+            Assert.True(manager.IsDialogOpen());
+            manager.CloseDialog();
+
+            host.GoTo(ActionIds.aWe, null);
+            Assert.Single(manager.N().collections, collection => collection.Name == "Sounds");
+        }
+
         [Fact]
         public void AwardLevelsFollowTheGoals()
         {

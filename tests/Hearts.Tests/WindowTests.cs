@@ -15,7 +15,7 @@ namespace Hearts.Tests
     {
         public sealed class TestProfile : DisplayProfile
         {
-            public TestProfile() : base(true, null, null, "HeartsWindowTests", false, null, null)
+            public TestProfile(string name = "HeartsWindowTests") : base(true, null, null, name, false, null, null)
             {
             }
 
@@ -36,6 +36,32 @@ namespace Hearts.Tests
         }
 
         public readonly TestProfile Profile = new TestProfile();
+
+        /// <summary>A window manager opened as the game opens it (graphics created, open).</summary>
+        public WindowManager OpenManager()
+        {
+            WindowManager manager = new WindowManager(Profile);
+            manager.a(true);
+            manager.k();
+            return manager;
+        }
+
+        /// <summary>
+        /// A mouse click at a point in layout units (the events carry fractions of the window).
+        /// </summary>
+        public bool Click(WindowManager manager, float x, float y)
+        {
+            float px = x / Profile.Oi.a().W;
+            float py = y / Profile.Oi.a().H;
+            manager.A(Pointer(InputEvents.InputKind.BJt, px, py));
+            manager.A(Pointer(InputEvents.InputKind.BJU, px, py, true));
+            return manager.A(Pointer(InputEvents.InputKind.BJU, px, py, false));
+        }
+
+        private static InputEvents.InputEvent Pointer(InputEvents.InputKind kind, float x, float y, bool down = false)
+        {
+            return new InputEvents.InputEvent { BJZ = kind, BJz = new Vector2(x, y), Bja = down };
+        }
     }
 
     public class WindowTests : IClassFixture<WindowProfileFixture>
@@ -74,18 +100,7 @@ namespace Hearts.Tests
             this.fixture = fixture;
         }
 
-        private WindowManager OpenManager()
-        {
-            WindowManager manager = new WindowManager(fixture.Profile);
-            manager.a(true);
-            manager.k();
-            return manager;
-        }
-
-        private static InputEvents.InputEvent Pointer(InputEvents.InputKind kind, float x, float y, bool down = false)
-        {
-            return new InputEvents.InputEvent { BJZ = kind, BJz = new Vector2(x, y), Bja = down };
-        }
+        private WindowManager OpenManager() => fixture.OpenManager();
 
         private Window OpenWindow(WindowManager manager, RecordingScreen screen, Window.WindowAnchor anchor = Window.WindowAnchor.TopLeft)
         {
@@ -103,17 +118,7 @@ namespace Hearts.Tests
             return window;
         }
 
-        /// <summary>
-        /// A mouse click at a point in layout units (the events carry fractions of the window).
-        /// </summary>
-        private bool Click(WindowManager manager, float x, float y)
-        {
-            float px = x / fixture.Profile.Oi.a().W;
-            float py = y / fixture.Profile.Oi.a().H;
-            manager.A(Pointer(InputEvents.InputKind.BJt, px, py));
-            manager.A(Pointer(InputEvents.InputKind.BJU, px, py, true));
-            return manager.A(Pointer(InputEvents.InputKind.BJU, px, py, false));
-        }
+        private bool Click(WindowManager manager, float x, float y) => fixture.Click(manager, x, y);
 
         [Fact]
         public void ClickOnAButtonGivesItsCommandToTheWindowOwner()

@@ -46,16 +46,7 @@ namespace App.Core
         private bool OpenStream(string path, FileMode mode, FileAccess access, bool logErrors)
         {
             End();
-            try
-            {
-                stream = new FileStream(path, mode, access);
-                return true;
-            }
-            catch (Exception e)
-            {
-                if (logErrors) Log2.LogStep("Could not open file " + path + ": " + e.Message);
-                return false;
-            }
+            return Try(() => stream = new FileStream(path, mode, access), logErrors, "Could not open file " + path);
         }
 
         public bool PrepareForWrite()
@@ -105,16 +96,7 @@ namespace App.Core
         {
             if (stream == null || length < 0) return null;
             byte[] data = new byte[length];
-            try
-            {
-                stream.ReadExactly(data, 0, length);
-                return data;
-            }
-            catch (Exception e)
-            {
-                Log2.LogStep("Could not read " + length + " bytes: " + e.Message);
-                return null;
-            }
+            return Try(() => { stream.ReadExactly(data, 0, length); return data; }, "Could not read " + length + " bytes");
         }
 
         public async Task<byte[]> ReadAllBytesAsync(int length)
@@ -175,16 +157,7 @@ namespace App.Core
 
         public static bool CreateDirectory(string path, bool logErrors)
         {
-            try
-            {
-                Directory.CreateDirectory(path);
-                return true;
-            }
-            catch (Exception e)
-            {
-                if (logErrors) Log2.LogStep("Could not create directory " + path + ": " + e.Message);
-                return false;
-            }
+            return Try(() => Directory.CreateDirectory(path), logErrors, "Could not create directory " + path);
         }
 
         public static bool e(string path, bool logErrors) => CreateDirectory(path, logErrors);
@@ -192,16 +165,7 @@ namespace App.Core
         /// <summary>Deletes a file. A file that is not there counts as deleted.</summary>
         public static bool Delete(string path, bool logErrors)
         {
-            try
-            {
-                File.Delete(path);
-                return true;
-            }
-            catch (Exception e)
-            {
-                if (logErrors) Log2.LogStep("Could not delete " + path + ": " + e.Message);
-                return false;
-            }
+            return Try(() => File.Delete(path), logErrors, "Could not delete " + path);
         }
 
         public static bool DeleteFile(string path, bool logErrors) => Delete(path, logErrors);
@@ -215,16 +179,7 @@ namespace App.Core
         /// <summary>Deletes a folder and everything in it. A folder that is not there counts as deleted.</summary>
         public static bool DeleteFolder(string path, bool logErrors)
         {
-            try
-            {
-                if (Directory.Exists(path)) Directory.Delete(path, true);
-                return true;
-            }
-            catch (Exception e)
-            {
-                if (logErrors) Log2.LogStep("Could not delete folder " + path + ": " + e.Message);
-                return false;
-            }
+            return Try(() => { if (Directory.Exists(path)) Directory.Delete(path, true); }, logErrors, "Could not delete folder " + path);
         }
 
         public static bool DeleteDirectory(string path) => DeleteFolder(path, true);
@@ -233,32 +188,14 @@ namespace App.Core
 
         public static bool Move(string source, string target)
         {
-            try
-            {
-                File.Move(source, target, true);
-                return true;
-            }
-            catch (Exception e)
-            {
-                Log2.LogStep("Could not move " + source + ": " + e.Message);
-                return false;
-            }
+            return Try(() => File.Move(source, target, true), true, "Could not move " + source);
         }
 
         public static bool a(string source, string target) => Move(source, target);
 
         public static bool CopyFile(string source, string target, bool overwrite = true, bool logErrors = true)
         {
-            try
-            {
-                File.Copy(source, target, overwrite);
-                return true;
-            }
-            catch (Exception e)
-            {
-                if (logErrors) Log2.LogStep("Could not copy " + source + ": " + e.Message);
-                return false;
-            }
+            return Try(() => File.Copy(source, target, overwrite), logErrors, "Could not copy " + source);
         }
 
         public static DateTime? GetLastWriteTime(string path)
@@ -279,16 +216,7 @@ namespace App.Core
 
         public static bool IsWritable(string path, bool logErrors)
         {
-            try
-            {
-                using (new FileStream(path, FileMode.Open, FileAccess.Write)) { }
-                return true;
-            }
-            catch (Exception e)
-            {
-                if (logErrors) Log2.LogStep("File is not writable " + path + ": " + e.Message);
-                return false;
-            }
+            return Try(() => new FileStream(path, FileMode.Open, FileAccess.Write).Dispose(), logErrors, "File is not writable " + path);
         }
 
         #endregion
@@ -297,15 +225,7 @@ namespace App.Core
 
         public static byte[] LoadBytes(string path)
         {
-            try
-            {
-                return File.ReadAllBytes(path);
-            }
-            catch (Exception e)
-            {
-                Log2.LogStep("Could not read " + path + ": " + e.Message);
-                return null;
-            }
+            return Try(() => File.ReadAllBytes(path), "Could not read " + path);
         }
 
         public static byte[] ReadAllBytes(string path) => LoadBytes(path);
@@ -327,16 +247,7 @@ namespace App.Core
 
         public static bool WriteAllBytes(string path, byte[] data, bool logErrors = true)
         {
-            try
-            {
-                File.WriteAllBytes(path, data);
-                return true;
-            }
-            catch (Exception e)
-            {
-                if (logErrors) Log2.LogStep("Could not write " + path + ": " + e.Message);
-                return false;
-            }
+            return Try(() => File.WriteAllBytes(path, data), logErrors, "Could not write " + path);
         }
 
         public static bool A(string path, byte[] data, bool logErrors) => WriteAllBytes(path, data, logErrors);
@@ -357,15 +268,7 @@ namespace App.Core
 
         public static string ReadText(string path)
         {
-            try
-            {
-                return File.ReadAllText(path);
-            }
-            catch (Exception e)
-            {
-                Log2.LogStep("Could not read " + path + ": " + e.Message);
-                return null;
-            }
+            return Try(() => File.ReadAllText(path), "Could not read " + path);
         }
 
         public static string c(string path) => ReadText(path);
@@ -374,16 +277,7 @@ namespace App.Core
 
         public static bool WriteText(string path, string text)
         {
-            try
-            {
-                File.WriteAllText(path, text);
-                return true;
-            }
-            catch (Exception e)
-            {
-                Log2.LogStep("Could not write " + path + ": " + e.Message);
-                return false;
-            }
+            return Try(() => File.WriteAllText(path, text), true, "Could not write " + path);
         }
 
         public static bool A(string path, string text) => WriteText(path, text);
@@ -453,6 +347,24 @@ namespace App.Core
         public static bool b(string folder, string name, bool logErrors) => FileExists(Join(folder, name), logErrors);
 
         public static bool A(string folder, string name, bool logErrors) => Delete(Join(folder, name), logErrors);
+
+        private static bool Try(Action action, bool logErrors, string failure)
+        {
+            return Try(() => { action(); return true; }, failure, logErrors);
+        }
+
+        private static T Try<T>(Func<T> action, string failure, bool logErrors = true)
+        {
+            try
+            {
+                return action();
+            }
+            catch (Exception e)
+            {
+                if (logErrors) Log2.LogStep(failure + ": " + e.Message);
+                return default(T);
+            }
+        }
 
         private static string Join(string folder, string name) => StringUtil.A(folder) ? name : folder + "/" + name;
 

@@ -93,54 +93,28 @@ namespace App.Menus
 			return screens;
 		}
 
-		public OptionsScreen A(bool log)
-		{
-			if (log)
-			{
-				Log2.LogCondition(optionsScreen != null, "");
-			}
-			return optionsScreen;
-		}
+		public OptionsScreen A(bool log) => Checked(optionsScreen, log);
 
 		public OptionsScreen GetButton(bool log) => A(log);
 		public OptionsScreen GetAnimator(bool log) => A(log);
 		public OptionsScreen GetTracker(bool log) => A(log);
 
-		public KeyHelpScreen D(bool log)
+		private static T Checked<T>(T screen, bool log)
 		{
 			if (log)
 			{
-				Log2.LogCondition(keyHelpScreen != null, "");
+				Log2.LogCondition(screen != null, "");
 			}
-			return keyHelpScreen;
+			return screen;
 		}
 
-		public Eo a(bool log)
-		{
-			if (log)
-			{
-				Log2.LogCondition(cameraScreen != null, "");
-			}
-			return cameraScreen;
-		}
+		public KeyHelpScreen D(bool log) => Checked(keyHelpScreen, log);
 
-		public global::Screens.LightsPanel C(bool log)
-		{
-			if (log)
-			{
-				Log2.LogCondition(lightsPanel != null, "");
-			}
-			return lightsPanel;
-		}
+		public Eo a(bool log) => Checked(cameraScreen, log);
 
-		public CreditsScreen GetCreditsScreen(bool log)
-		{
-			if (log)
-			{
-				Log2.LogCondition(creditsScreen != null, "");
-			}
-			return creditsScreen;
-		}
+		public global::Screens.LightsPanel C(bool log) => Checked(lightsPanel, log);
+
+		public CreditsScreen GetCreditsScreen(bool log) => Checked(creditsScreen, log);
 
 		/// <summary>
 		/// Registers the options host and the program screens, and adds the pages this object

@@ -6,7 +6,8 @@ using App.Core;
 namespace App.Widgets
 {
 	//	The screens of a ScreenHost: each is a Control under a ScreenId. Entering a screen
-	//	lets it build its window workspaces (OnHostReady); leaving removes them again.
+	//	lets it build its window workspaces (OnHostReady) and gives it its data (OnData); leaving
+	//	removes every workspace made since it was entered, open dialogs apart.
 	//	----
 	public class ScreenManager
 	{
@@ -132,9 +133,10 @@ namespace App.Widgets
 			}
 			if (this.isOn == false)
 			{
-				this.next = id;
-				this.A ((bool?) null);
-				this.GetScreen (id)?.OnData (data);
+				this.next = ScreenId.KQ;
+				this.isOn = true;
+				this.Enter (id, data);
+				this.openHandler?.Invoke ();
 				return;
 			}
 			this.Enter (id, data);
@@ -160,26 +162,20 @@ namespace App.Widgets
 			}
 			if (this.built.ContainsKey (id) == false && this.manager != null)
 			{
-				var before = new List <WindowWorkspace> (this.manager.N ().collections);
+				this.built [id] = new List <WindowWorkspace> (this.manager.N ().collections);
 				screen.OnHostReady (this.manager);
-				List <WindowWorkspace> made = this.manager.N ().collections.FindAll (workspace => before.Contains (workspace) == false);
-				this.built [id] = made;
 			}
-			if (data != null)
-			{
-				screen.OnData (data);
-			}
-			screen.OnRedraw ();
+			screen.OnData (data);
 			this.Ra = true;
 			this.changeHandler?.Invoke ();
 		}
 		void Leave (
 			ScreenId id)
 		{
-			List <WindowWorkspace> made;
-			if (this.built.TryGetValue (id, out made))
+			List <WindowWorkspace> before;
+			if (this.built.TryGetValue (id, out before))
 			{
-				foreach (WindowWorkspace workspace in made)
+				foreach (WindowWorkspace workspace in this.manager.N ().collections.FindAll (workspace => before.Contains (workspace) == false && this.manager.IsDialog (workspace) == false))
 				{
 					this.manager.N ().RemoveCollection (workspace);
 				}
@@ -225,13 +221,13 @@ namespace App.Widgets
 				return;
 			}
 			this.popup = id;
-			var before = new List <WindowWorkspace> (this.manager.N ().collections);
+			this.built [id] = new List <WindowWorkspace> (this.manager.N ().collections);
 			screen.OnHostReady (this.manager);
-			this.built [id] = this.manager.N ().collections.FindAll (workspace => before.Contains (workspace) == false);
 		}
+		//	Whether the screens run (HeartsGame advances its table only then).
 		public bool e ()
 		{
-			return this.popup.IsValid ();
+			return this.isOn || this.popup.IsValid ();
 		}
 
 		public ScreenId F () { return this.current; }
@@ -290,12 +286,22 @@ namespace App.Widgets
 			this.A (InputEvent.Refresh);
 		}
 
+		//	Events go to the current screen and the popup; the window manager's per-frame tick
+		//	runs their update (OnRedraw) first.
 		public void A (
 			InputEvent e)
 		{
 			if (this.isOn == false)
 			{
 				return;
+			}
+			if (e == InputEvent.Tick)
+			{
+				this.GetScreen (this.current)?.OnRedraw ();
+				if (this.popup.IsValid ())
+				{
+					this.GetScreen (this.popup)?.OnRedraw ();
+				}
 			}
 			this.GetScreen (this.current)?.OnEvent (e);
 			if (this.popup.IsValid ())

@@ -1718,9 +1718,9 @@ namespace App.Widgets
 				return true;
 			}
 			Button back = this.backButton ?? this.Bq ().Find (button => button.IsMarkedBack () && button.IsVisible ());
-			if (back != null && this.owner != null)
+			if (back != null)
 			{
-				return this.owner.A (back, back.CreateRequest ());
+				return this.owner != null ? this.owner.A (back, back.CreateRequest ()) : back.Activate (back.CreateRequest ());
 			}
 			if (this.owner != null)
 			{

@@ -653,6 +653,8 @@ namespace App.Widgets
 		PopupCollectionManager desktop;
 		ScreenHost screenHost;
 		readonly List <DialogControl> dialogs = new List <DialogControl> ();
+		int pressDialogs;
+		ScreenId pressScreen;
 		string [] dialogButtonTexts;
 		bool isSetup;
 		bool isOpen;
@@ -1133,8 +1135,15 @@ namespace App.Widgets
 			}
 			if (isDown == true)
 			{
+				this.pressDialogs = this.dialogs.Count;
+				this.pressScreen = this.J ();
 				this.desktop.AdvanceCollection ();
 				return this.desktop.RouteInputEvent (key);
+			}
+			//	A release belongs to where its press went: a dialog or screen the press opened ignores it.
+			if (this.dialogs.Count > this.pressDialogs || this.J () != this.pressScreen)
+			{
+				return true;
 			}
 			bool handled = this.desktop.RouteTypedEvent (key);
 			if (handled == false && key == KeyCode.Escape && this.screenHost != null)
@@ -1332,7 +1341,16 @@ namespace App.Widgets
 			{
 				font.SetColourScaled (colour, 0.5f);
 			}
+			//	A fitted text wider than its room is drawn scaled down to fit.
+			float room = width - padding * 2f;
+			Vector2 scale = font.GetScale ();
+			float textWidth = fit && room > 0f ? font.MeasureTextWidth (text.GetDisplayText (), true) : 0f;
+			if (textWidth > room && room > 0f)
+			{
+				font.SetScaleVector (scale * (room / textWidth));
+			}
 			font.DrawTextAligned (textX, textY, align, TextRenderer.VerticalAlign.Middle, text);
+			font.SetScaleVector (in scale);
 			font.SetColourValue (in colour);
 		}
 		public void A (int layer, TextRenderer.HorizontalAlign align, float padding, Dimension area, Dimension? clip, LocalizedText text, bool enabled, bool fit, bool wrap) { this.DrawText (layer, align, padding, area.X, area.Y, area.W, area.H, clip, text, enabled, fit, wrap); }
@@ -1590,12 +1608,18 @@ namespace App.Widgets
 				dialog.Callback (result);
 			}
 		}
+		//	Closes the top dialog; with none open, the screen shown closes (the screens shown as
+		//	pages — DLC store, keys, logs, lights — leave themselves so).
 		public void CloseDialog ()
 		{
 			if (this.dialogs.Count > 0)
 			{
 				DialogControl dialog = this.dialogs [this.dialogs.Count - 1];
 				this.CloseDialog (dialog, dialog.EscapeResult);
+			}
+			else
+			{
+				this.screenHost?.Back ();
 			}
 		}
 		void CloseAllDialogs ()
@@ -1605,9 +1629,9 @@ namespace App.Widgets
 				this.CloseDialog ();
 			}
 		}
-		public void aS () { this.CloseDialog (); }
-		public void DismissDialog () { this.CloseDialog (); }
-		public void HideMessage () { this.CloseDialog (); }
+		public void aS () { if (this.aN ()) this.CloseDialog (); }
+		public void DismissDialog () { this.aS (); }
+		public void HideMessage () { this.aS (); }
 		public void Close () { this.CloseDialog (); }
 		public bool aN () { return this.dialogs.Count > 0; }
 		public bool IsDialog (WindowWorkspace workspace) { return this.dialogs.Exists (dialog => dialog.Workspace == workspace); }
