@@ -424,9 +424,9 @@ namespace CardsCore
         }
 
         /// <summary>
-        /// Works out each card's resting place (FC, in the group's frame FN) from the alignment, and the empty slots' after
-        /// them; with immediate the cards are put there at once. The spin itself is run by the
-        /// deck's deal animation.
+        /// Works out each card's resting place (FC, in the group's frame FN) from the alignment,
+        /// and the empty slots' after them; with immediate the cards are put there at once. The
+        /// spin itself is run by the deck's deal animation.
         /// </summary>
         public void PositionCards(int num, bool spin, float up, float between, float down, float maxSecs, bool immediate, int first = 0)
         {
@@ -467,6 +467,10 @@ namespace CardsCore
                         tilt = -(i - centre) * fan / shown * 4f;
                         float drop = Math.Abs(i - centre) * Math.Abs(i - centre) * 0.02f;
                         pos = new Vector3((i - centre) * step, Fn.Align == AlignType.HorzFanTop ? drop : -drop, i * 0.01f);
+                        break;
+                    case AlignType.None:
+                        pos = card.FC;
+                        tilt = card.FA.Z;
                         break;
                     default:
                         pos = new Vector3(0f, 0f, i * 0.01f);

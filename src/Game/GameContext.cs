@@ -520,7 +520,8 @@ namespace Game
 
         /// <summary>
         /// A computer player: the tournament's player at the seat, else the roster player the
-        /// player setup (AI players page) puts at that seat; its play weights follow the roster.
+        /// player setup (AI players page) puts at that seat; its play weights follow the roster, its
+        /// level is the options' AI level (2 when there are no options).
         /// </summary>
         private bool SetComputerPlayer(sbyte seat, string filename, GameTypes.GameContext context, out string name, out sbyte level, out sbyte style, ref HeuristicWeights weights)
         {
@@ -532,7 +533,7 @@ namespace Game
             }
             int computer = m_localPlayerNum < 0 ? seat : (seat - m_localPlayerNum - 1 + GameTypes.PlayerCount) % GameTypes.PlayerCount;
             name = TournamentSeatName(seat) ?? PlayerSetup.PlayerRoster[setup.GetCell(computer)].Name;
-            level = 2;
+            level = game?.GetGameState(false)?.Gameplay.AiLevel ?? 2;
             style = 0;
             PlayerSetup.ConfigureSettings(name, ref weights);
             return true;
@@ -1045,6 +1046,7 @@ namespace Game
         /// <summary>Lays the table's groups out again.</summary>
         public void q()
         {
+            PlaceGroups();
             foreach (PlayerCardSet seat in m_table.Hands)
             {
                 seat.Hand.o();
@@ -1055,6 +1057,61 @@ namespace Game
                 seat.ScoreCards.o();
             }
             m_table.Deck.o();
+        }
+
+        /// <summary>
+        /// Places every seat's hand and piles where the layout values put them (layout units,
+        /// projected onto the table), turned towards the middle; the local player sits at the
+        /// bottom (place 0), the others follow round the table.
+        /// </summary>
+        private void PlaceGroups()
+        {
+            Cards cards = game?.GetCards();
+            HeartsGame.LayoutVars lv = game?.GetLayoutVars();
+            if (cards == null || lv == null || game.GetProgram()?.OJ == null)
+                return;
+            int numPlayers = IsReady(false) ? getVars().NumPlayers : lv.PlayersHandPosFour.Length;
+            bool four = numPlayers != 3;
+            int local = Math.Max(0, (int)m_localPlayerNum);
+            GameTypes.PassDirection pass = IsReady(false) ? getVars().PassState.PassDirection : GameTypes.PassDirection.Left;
+            int all = GameTypes.DeckSize;
+            for (int i = 0; i < m_table.Hands.Length; i++)
+            {
+                PlayerCardSet seat = m_table.Hands[i];
+                bool shown = i < numPlayers;
+                int at = shown ? (i - local + numPlayers) % numPlayers : 0;
+                Vector2[] passPos = four ? (pass == GameTypes.PassDirection.Right ? lv.PassPilePosRightFour : pass == GameTypes.PassDirection.Across ? lv.PassPilePosOppFour : lv.PassPilePosLeftFour)
+                    : (pass == GameTypes.PassDirection.Right ? lv.PassPilePosRightThree : lv.PassPilePosLeftThree);
+                float[] passAng = four ? (pass == GameTypes.PassDirection.Right ? lv.PassPileAngRightFour : pass == GameTypes.PassDirection.Across ? lv.PassPileAngOppFour : lv.PassPileAngLeftFour)
+                    : (pass == GameTypes.PassDirection.Right ? lv.PassPileAngRightThree : lv.PassPileAngLeftThree);
+                float spread = four ? lv.PlayersHandSpreadUpFour[at] : lv.PlayersHandSpreadUpThree[at];
+                Place(cards, seat.Hand, "Hand" + i, GameTypes.TrickCount, shown, at == 0, four ? lv.PlayersHandPosFour[at] : lv.PlayersHandPosThree[at],
+                    four ? lv.PlayersHandAngFour[at] : lv.PlayersHandAngThree[at], at == 0 ? CardGroup.AlignType.HorzSpreadFan1 : CardGroup.AlignType.HorzFromCenter, spread);
+                Place(cards, seat.PassPile, "Pass" + i, GameTypes.PassCardCount, shown, at == 0, passPos[at], passAng[at], CardGroup.AlignType.HorzFromCenter, spread);
+                Place(cards, seat.ReceivedPile, "Received" + i, GameTypes.PassCardCount, shown, at == 0, passPos[at], passAng[at], CardGroup.AlignType.HorzFromCenter, spread);
+                Place(cards, seat.TrickPile, "Trick" + i, GameTypes.PlayerCount, shown, true, four ? lv.PlayPilePosFour[at] : lv.PlayPilePosThree[at],
+                    four ? lv.PlayPileAngFour[at] : lv.PlayPileAngThree[at], CardGroup.AlignType.OnTop, 0f);
+                Place(cards, seat.WonPile, "Won" + i, all, shown, false, four ? lv.WinPilePosFour[at] : lv.WinPilePosThree[at],
+                    four ? lv.WinPileAngFour[at] : lv.WinPileAngThree[at], CardGroup.AlignType.Stacked, 0f);
+                Place(cards, seat.ScoreCards, "Score" + i, all, shown, true, four ? lv.ScorePilePosFour[at] : lv.ScorePilePosThree[at],
+                    four ? lv.ScorePileAngFour[at] : lv.ScorePileAngThree[at], CardGroup.AlignType.HorzFromCenter, lv.ScorePilesSpreads[0]);
+            }
+            Place(cards, m_table.Deck, "Deck", all, true, false, new Vector2(Metrics.LayoutWidth / 2f, Metrics.LayoutHeight / 2f), 0f, CardGroup.AlignType.Stacked, 0f);
+        }
+
+        /// <summary>
+        /// Sets a group at a layout position (layout units, y down) and angle (degrees, clockwise
+        /// on the screen), its cards spaced by spread layout units, all projected onto the table.
+        /// </summary>
+        private void Place(Cards cards, CardGroup group, string name, int maxCards, bool visible, bool faceUp, Vector2 pos, float angle, CardGroup.AlignType align, float spread)
+        {
+            Vector2 scale = game.GetProgram().OJ.MP;
+            Vector2 pixels = pos * scale;
+            Vector2 next = (pos + new Vector2(spread, 0f)) * scale;
+            if (!cards.TryProject(in pixels, 0f, out Vector3 world) || !cards.TryProject(in next, 0f, out Vector3 step))
+                return;
+            group.A(cards, name, maxCards, 0, visible, faceUp, world.X, world.Y, world.Z, faceUp, align, GameTypes.TrickCount,
+                Vector3.Distance(world, step), 0f, 1f, -MathHelper.ToRadians(angle), false, 0, -1);
         }
 
         public void G() => q();
@@ -1256,7 +1313,7 @@ namespace Game
             sbyte hit = -1;
             for (int i = 0; i < group.GetNumCards(); i++)
             {
-                Vector3 at = group.FM[i].Fa;
+                Vector3 at = Vector3.Transform(group.FM[i].Fa, group.FN);
                 if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
                     hit = (sbyte)i;
             }
