@@ -279,7 +279,7 @@ namespace App.Widgets
                         {
                             this.ApplyStyle(renderer, part.Style, 1f);
                             LocalizedText text = new LocalizedText(part.Text);
-                            renderer.DrawTextAligned(x, y + height / 2f, TextRenderer.HorizontalAlign.None, TextRenderer.VerticalAlign.Middle, text, false);
+                            renderer.DrawTextAligned(x, y + height / 2f, TextRenderer.HorizontalAlign.None, TextRenderer.VerticalAlign.Middle, text, true);
                             x += renderer.MeasureTextWidth(part.Text, true, true);
                         }
                     }

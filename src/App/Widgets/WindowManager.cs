@@ -1349,7 +1349,7 @@ namespace App.Widgets
 			{
 				font.SetScaleVector (scale * (room / textWidth));
 			}
-			font.DrawTextAligned (textX, textY, align, TextRenderer.VerticalAlign.Middle, text);
+			font.DrawTextAligned (textX, textY, align, TextRenderer.VerticalAlign.Middle, text, true);
 			font.SetScaleVector (in scale);
 			font.SetColourValue (in colour);
 		}
