@@ -238,8 +238,9 @@ namespace Hearts.Tests
         [Fact]
         public void AwardLevelsFollowTheGoals()
         {
-            AwardCatalog.Award award = new AwardCatalog.Award(new ScreenId("GAMS"), 1, 10, 50, 100, true, "Games", "Play {0} games.");
+            AwardCatalog.Award award = new AwardCatalog.Award(new ScreenId("GAMS"), 1, 10, 50, 100, true, "Games", "Play %1 [game|games].");
             Assert.Equal(AwardCatalog.Level.None, award.a());
+            Assert.Equal("Play 1 game.", award.C());
             award.A(1u);
             Assert.Equal(AwardCatalog.Level.Started, award.a());
             award.A(30u);

@@ -122,7 +122,7 @@ namespace App.Cameras
 			public string b()
 			{
 				Level level = a();
-				return string.Format(description ?? "", goals[level <= Level.Started ? 0 : (int)level - 1]);
+				return FormatTask(goals[level <= Level.Started ? 0 : (int)level - 1]);
 			}
 
 			/// <summary>
@@ -130,7 +130,14 @@ namespace App.Cameras
 			/// </summary>
 			public string C()
 			{
-				return string.Format(description ?? "", goals[(int)a()]);
+				return FormatTask(goals[(int)a()]);
+			}
+
+			//	"Win %1 [game|games]": the goal, and the singular or plural form for it.
+			string FormatTask(long goal)
+			{
+				string text = (description ?? "").Replace("%1", goal.ToString());
+				return System.Text.RegularExpressions.Regex.Replace(text, @"\[([^|\]]*)\|([^\]]*)\]", match => match.Groups[goal == 1 ? 1 : 2].Value);
 			}
 		}
 
