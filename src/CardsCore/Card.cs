@@ -36,7 +36,7 @@ namespace CardsCore
         /// <summary>Position.</summary>
         public Vector3 Fa;
         /// <summary>Rotation.</summary>
-        public Vector3 FA;
+        public Vector3 FC;
         /// <summary>Scale.</summary>
         public Vector3 Fb = Vector3.One;
         /// <summary>Position the card rests at once its move ends.</summary>
@@ -53,8 +53,8 @@ namespace CardsCore
         public bool FI;
         /// <summary>The card's world matrix, made by m() from position, rotation and scale.</summary>
         public Matrix Fj = Matrix.Identity;
-        /// <summary>The rotation is reset when the card arrives.</summary>
-        public bool Angle;
+        /// <summary>Face up: the name a move sets the face the card arrives with by.</summary>
+        public bool Angle { get => eZ; set => eZ = value; }
         public bool IsAnimating;
         public ColourRGBA dwhiteColor;
         public ColourRGBA dclubColor;
@@ -114,9 +114,9 @@ namespace CardsCore
 
         public Vector3 Position => Fa;
 
-        public Vector3 Rotation => FA;
+        public Vector3 Rotation => FC;
 
-        public Vector3 FC { get => EndPosition; set => EndPosition = value; }
+        public Vector3 FA { get => EndPosition; set => EndPosition = value; }
 
         public void set(Cards.Suit suit, Cards.Rank rank) => Set(suit, rank);
 
@@ -162,7 +162,6 @@ namespace CardsCore
             Fe = source.Fe;
             Fh = source.Fh;
             FI = source.FI;
-            Angle = source.Angle;
             flipXY = source.flipXY;
             if (changeMeldInfo)
                 FE = source.FE;
@@ -184,7 +183,7 @@ namespace CardsCore
             if (position.HasValue)
                 Fa = position.Value;
             if (rotation.HasValue)
-                FA = rotation.Value;
+                FC = rotation.Value;
             if (scale.HasValue)
                 Fb = scale.Value;
             m();
@@ -200,8 +199,8 @@ namespace CardsCore
             eZ = faceUp;
             DeckNum = deckNum;
             Fa = new Vector3(x, y, 0f);
-            FA = new Vector3(0f, 0f, angle);
-            FC = Fa;
+            FC = new Vector3(0f, 0f, angle);
+            FA = Fa;
             m();
         }
 
@@ -209,9 +208,9 @@ namespace CardsCore
         {
             Fa = new Vector3(x, y, z);
             if (asEndPosition)
-                FC = Fa;
+                FA = Fa;
             if (!keepRotation)
-                FA = Vector3.Zero;
+                FC = Vector3.Zero;
             m();
         }
 
@@ -242,7 +241,7 @@ namespace CardsCore
         public void m()
         {
             Vector3 scale = flipXY ? new Vector3(-Fb.X, -Fb.Y, Fb.Z) : Fb;
-            Fj = Matrix.CreateScale(scale) * Matrix.CreateFromYawPitchRoll(FA.Y, FA.X, FA.Z) * Matrix.CreateTranslation(Fa);
+            Fj = Matrix.CreateScale(scale) * Matrix.CreateFromYawPitchRoll(FC.Y, FC.X, FC.Z) * Matrix.CreateTranslation(Fa);
         }
 
         /// <summary>
@@ -254,7 +253,7 @@ namespace CardsCore
             {
                 Card = this,
                 Position = Fa,
-                Rotation = FA,
+                Rotation = FC,
                 Scale = Fb,
                 Suit2 = (sbyte)Suit,
                 Rank2 = (sbyte)Rank,

@@ -58,7 +58,6 @@ namespace CardsCore
         private bool scaleCards;
         private int focusCard = -1;
         private float focusLift;
-        private float opacity = 1f;
         private float boundsMinX;
         private float boundsMaxX;
 
@@ -136,8 +135,8 @@ namespace CardsCore
             Card slot = new Card(deck);
             if (at != null)
             {
-                slot.A(at.Fa, at.FA, at.Fb);
-                slot.FC = at.FC;
+                slot.A(at.Fa, at.FC, at.Fb);
+                slot.FA = at.FA;
             }
             return slot;
         }
@@ -372,11 +371,11 @@ namespace CardsCore
             FN = Matrix.CreateRotationZ(Fn.Angle) * Matrix.CreateTranslation(Fn.Pos);
         }
 
-        /// <summary>Moves the group by a step and sets how opaque it is drawn.</summary>
-        public void A(in Vector3 step, float alpha)
+        /// <summary>Puts the group at a position and angle (a moving card's group, part way between two groups).</summary>
+        public void A(in Vector3 pos, float angle)
         {
-            Fn.Pos += step;
-            opacity = alpha;
+            Fn.Pos = pos;
+            Fn.Angle = angle;
             k();
         }
 
@@ -398,7 +397,7 @@ namespace CardsCore
             {
                 if (FM[i] == null)
                     continue;
-                FM[i].Fa = FM[i].FC;
+                FM[i].Fa = FM[i].FA;
                 FM[i].m();
             }
         }
@@ -424,7 +423,7 @@ namespace CardsCore
         }
 
         /// <summary>
-        /// Works out each card's resting place (FC, in the group's frame FN) from the alignment,
+        /// Works out each card's resting place (FA, in the group's frame FN) from the alignment,
         /// and the empty slots' after them; with immediate the cards are put there at once. The
         /// spin itself is run by the deck's deal animation.
         /// </summary>
@@ -469,8 +468,8 @@ namespace CardsCore
                         pos = new Vector3((i - centre) * step, Fn.Align == AlignType.HorzFanTop ? drop : -drop, i * 0.01f);
                         break;
                     case AlignType.None:
-                        pos = card.FC;
-                        tilt = card.FA.Z;
+                        pos = card.FA;
+                        tilt = card.FC.Z;
                         break;
                     default:
                         pos = new Vector3(0f, 0f, i * 0.01f);
@@ -480,14 +479,14 @@ namespace CardsCore
                     pos.Y += focusLift;
                 if (Fn.RotateReverse)
                     tilt = -tilt;
-                card.FC = pos;
-                card.FA = new Vector3(0f, 0f, tilt);
+                card.FA = pos;
+                card.FC = new Vector3(0f, 0f, tilt);
                 if (scaleCards)
                     card.Fb = new Vector3(cardScale, cardScale * cardAspect, 1f);
                 card.FE = (sbyte)i;
                 if (immediate || !card.IsAnimating)
                 {
-                    card.Fa = card.FC;
+                    card.Fa = card.FA;
                     card.m();
                 }
             }

@@ -1368,7 +1368,9 @@ namespace CardsCore
 
 		public void A(sbyte animation) => SetAnimationIndex(animation);
 
-		public DeckInfo A(int deck) => GetDeckByIndex((short)deck);
+		public void A(int animation) => SetAnimationIndex(animation);
+
+		public DeckInfo A(short deck) => GetDeckByIndex(deck);
 
 		public void A(CardFlagAction handler) => SetAnimationStateHandler(handler);
 

@@ -398,11 +398,11 @@ namespace CardsCore {
     public static readonly string DlcFolder = DeviceDetector.AssetsFolder + "/Cards/DLC/DecksPack1/Desktop";
     public static readonly ScreenId DlcPack = new ScreenId("CDP1");
     /// <summary>
-    /// Both Unset and AceLow return a fixed code before the suit is looked at. Otherwise the code
-    /// is rank then suit, so the ten of clubs is "tc" and AceHigh of spades is "as".
+    /// Zero (the back) and Unset (the side) return a fixed code before the suit is looked at.
+    /// Otherwise the code is rank then suit, so the ten of clubs is "tc" and either ace of spades is "as".
     /// </summary>
     public string GetRankSuitCode(Suit thesuit, Rank therank) {
-      if (therank == Rank.AceLow) return "ba";
+      if (therank == Rank.Zero) return "ba";
       if (therank == Rank.Unset) return "ds";
       string suit;
       switch (thesuit) {

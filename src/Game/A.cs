@@ -143,7 +143,10 @@ namespace Game
             this.RequestRefresh();
             game.GetStateMachine().GetGameScreen().ResetView();
 
-            return true;
+            // The table opens as for Local Play: the menu's transition starts the online session.
+            global::App.Menus.MainMenuScreen menu = game.GetStateMachine().GetMenuScreen();
+            menu.QueueTransition(GameContext.SessionType.Online, true, null, null);
+            return menu.f();
         }
 
         internal void RequestRefresh()

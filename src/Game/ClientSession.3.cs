@@ -611,6 +611,9 @@ namespace Game
 
         private const double InactivityLimitSeconds = 30.0;
 
+        /// <summary>How long a request stands and how long before a player may ask again.</summary>
+        private const double RequestSeconds = 30.0;
+
         private const int PlainFlag = 1;
 
         private const int ResendFlag = 2;
@@ -788,6 +791,8 @@ namespace Game
 
         private SessionEndedHandler onReturnToScreens;
 
+        private TryGetNameHandler onLowestScorer;
+
         private ReadyChangedHandler onReadyChanged;
 
         private ConnectionApprovalHandler onCanAccept;
@@ -822,6 +827,7 @@ namespace Game
             DisconnectTracker = new DisconnectTracker2(displayProfile, this, logSink);
             NetClient = new ConnectionBridge(this, "MPG", 0, 0, logSink);
             GameCallback = HandleRelayedMessage;
+            E(-1);
         }
 
         /// <summary>
@@ -1302,6 +1308,7 @@ namespace Game
             onReadyData = readyData;
             onStartGame = startGame;
             onReturnToScreens = returnToScreens;
+            onLowestScorer = lowestScorer;
             onReadyChanged = readyChanged;
             onCanAccept = canAccept;
             onGameEnding = gameEnding;
@@ -1913,9 +1920,10 @@ namespace Game
                         Log.Error($"Server got unknown message {type} from player {fromPlayerNum}.");
                         return false;
                     }
+                    // A player's message for the host's game is direct: the game reads its sender's seat.
                     if (onMessages != null)
                     {
-                        return onMessages(false, ParticipantMode.SpectatorMode, new MessageArgs { Sender = fromPlayerNum, Type = type, Data = buf });
+                        return onMessages(true, ParticipantMode.SpectatorMode, new MessageArgs { Sender = fromPlayerNum, Type = type, Data = buf });
                     }
                     Log.Warn($"Server ignoring game message {type} from player {fromPlayerNum}.");
                     return false;
@@ -2069,25 +2077,7 @@ namespace Game
                 Players[response].ViewIndex = (sbyte)(accepted ? 1 : 2);
             }
 
-            int agreed = 0;
-            int asked = 0;
-            bool rejected = false;
-            for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
-            {
-                if (Players[pNum].IsDisconnected)
-                {
-                    continue;
-                }
-                asked++;
-                if (Players[pNum].ViewIndex == 1)
-                {
-                    agreed++;
-                }
-                if (Players[pNum].ViewIndex == 2)
-                {
-                    rejected = true;
-                }
-            }
+            CountVotes(slot => slot.ViewIndex, NoPlayerNum, out int agreed, out int asked, out bool rejected, out bool allAnswered);
             bool hostAgreed = Players[HostPlayerNum].ViewIndex == 1;
             bool ended = endGameRequested && hostAgreed && agreed * 2 > asked;
             bool over = endGameRequested && (ended || rejected || agreed == asked);
@@ -2096,7 +2086,8 @@ namespace Game
             if (over)
             {
                 ResetRequests();
-                A(false, -1, -1, ended ? "The game was ended by agreement." : "The End Game request was rejected.");
+                string winner = null;
+                A(false, -1, -1, !ended ? "The End Game request was rejected." : onLowestScorer != null && onLowestScorer(this, out winner, out ushort winnerId) ? "The game was ended by agreement. " + winner + " has won the game." : "The game was ended by agreement.");
                 if (ended && IsServer)
                 {
                     EndGame(HostPlayerNum, false);
@@ -2132,29 +2123,8 @@ namespace Game
                 Players[reason].SlotIndex = (sbyte)(notDisconnect ? 1 : 2);
             }
 
-            int agreed = 0;
-            int asked = 0;
-            for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
-            {
-                if (Players[pNum].IsDisconnected || pNum == leaveRequester)
-                {
-                    continue;
-                }
-                asked++;
-                if (Players[pNum].SlotIndex == 1)
-                {
-                    agreed++;
-                }
-            }
+            CountVotes(slot => slot.SlotIndex, leaveRequester, out int agreed, out int asked, out bool rejected, out bool allAnswered);
             sbyte requester = leaveRequester;
-            bool allAnswered = true;
-            for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
-            {
-                if (!Players[pNum].IsDisconnected && Players[pNum].SlotIndex == 0)
-                {
-                    allAnswered = false;
-                }
-            }
             bool agreedLeave = leaveRequested && agreed * 2 > asked;
             bool over = leaveRequested && (agreedLeave || allAnswered);
             Unlock();
@@ -2177,12 +2147,56 @@ namespace Game
         }
 
         /// <summary>
+        /// An End Game or Leave request not settled within the time a player must wait before asking
+        /// again counts as rejected.
+        /// </summary>
+        private void ExpireRequests()
+        {
+            bool endGameExpired = endGameRequested && Now() >= endGameRequestTime + A(RequestSeconds);
+            bool leaveExpired = leaveRequested && Now() >= leaveRequestTime + A(RequestSeconds);
+            if (!endGameExpired && !leaveExpired)
+            {
+                return;
+            }
+            string requester = a(endGameExpired ? endGameRequester : leaveRequester);
+            ResetRequests();
+            A(false, -1, -1, endGameExpired ? "The End Game request was not answered in time." : requester + "'s leave request was not answered in time.");
+        }
+
+        /// <summary>
+        /// The answers to a request (1 agreed, 2 rejected, 0 not yet) of the connected players, the
+        /// requester's own apart (NoPlayerNum: everyone's).
+        /// </summary>
+        private void CountVotes(Func<PlayerSlot, sbyte> vote, sbyte requester, out int agreed, out int asked, out bool rejected, out bool allAnswered)
+        {
+            agreed = 0;
+            asked = 0;
+            rejected = false;
+            allAnswered = true;
+            for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
+            {
+                if (Players[pNum].IsDisconnected)
+                {
+                    continue;
+                }
+                allAnswered &= vote(Players[pNum]) != 0;
+                if (pNum == requester)
+                {
+                    continue;
+                }
+                asked++;
+                agreed += vote(Players[pNum]) == 1 ? 1 : 0;
+                rejected |= vote(Players[pNum]) == 2;
+            }
+        }
+
+        /// <summary>
         /// Asks everyone to end the game (the answer of the local player when someone else asked).
         /// </summary>
         public void a(bool answer, bool accepted)
         {
             ConfigMessage request = new ConfigMessage { MaxPlayers = answer ? endGameRequester : LocalPlayerNum, TickRate = answer ? LocalPlayerNum : NoPlayerNum, AllowSpectators = accepted };
-            lastRequestTime = DateTime.Now.AddSeconds(30);
+            lastRequestTime = DateTime.Now.AddSeconds(RequestSeconds);
             if (!SendTypedToServer(MessageType.GameEaten, request))
             {
                 Log.Error("Could not send the End Game request.");
@@ -2195,7 +2209,7 @@ namespace Game
         public void B(bool answer, bool accepted)
         {
             PlayerLeftMessage request = new PlayerLeftMessage { TurnIndex = answer ? leaveRequester : LocalPlayerNum, NextPlayer = answer ? LocalPlayerNum : NoPlayerNum, IsFinal = accepted };
-            lastRequestTime = DateTime.Now.AddSeconds(30);
+            lastRequestTime = DateTime.Now.AddSeconds(RequestSeconds);
             if (!SendTypedMessageToAll(MessageType.PlayerHasQuit, request))
             {
                 Log.Error("Could not send the Leave request.");
@@ -2243,6 +2257,7 @@ namespace Game
         public void D(sbyte nextServer)
         {
             Lock();
+            sbyte oldServer = HostPlayerNum;
             HostPlayerNum = nextServer;
             IsServer = nextServer == LocalPlayerNum;
             IsHostConnected = IsServer;
@@ -2252,7 +2267,7 @@ namespace Game
                 IsHostConnected = HostPeerId != (PeerHelper.PeerRef)null && HostPeerId.IsConnected();
             }
             Unlock();
-            onTakeOver?.Invoke(this, nextServer, DisconnectReason.ServerClosed, true, IsServer, false);
+            onTakeOver?.Invoke(this, oldServer, DisconnectReason.ServerClosed, true, IsServer, false);
             NotifyPlayersChanged(true);
         }
 
@@ -2313,8 +2328,8 @@ namespace Game
             {
                 Player = GetLocalPlayerSlot()?.Id ?? default(NetworkMessages.PlayerId),
                 Text = text,
-                Status = LocalPlayerNum,
-                Context = setting.HasValue ? ((int)setting.Value).ToString() : null
+                Status = setting.HasValue ? (sbyte?)setting.Value : null,
+                Highlight = highlight
             };
             if (IsServer)
             {
@@ -2326,25 +2341,22 @@ namespace Game
         private bool HandleChatMessage(byte[] buf)
         {
             NetworkMessages.PlayerMessage message = NetworkMessages.DeserializeObject<NetworkMessages.PlayerMessage>(buf);
-            if (message == null || !message.Status.HasValue || !IsPlayerValid(message.Status.Value, true))
+            sbyte? sender = message != null ? FindPlayerNumById(message.Player) : null;
+            if (!sender.HasValue)
             {
                 return false;
             }
 
-            sbyte pNum = message.Status.Value;
+            sbyte pNum = sender.Value;
             string name = a(pNum);
             if (pNum != LocalPlayerNum && (GetPreferences(LocalPlayerNum, false)?.IsBlocked(name) ?? false))
             {
                 return true;
             }
 
-            ChatSession.ChatTextSetting? setting = null;
-            if (int.TryParse(message.Context, out int settingValue))
-            {
-                setting = (ChatSession.ChatTextSetting)settingValue;
-            }
+            ChatSession.ChatTextSetting? setting = message.Status.HasValue ? (ChatSession.ChatTextSetting?)message.Status.Value : null;
             ChatLines.Add(new MessageArgs { Sender = pNum, Data = System.Text.Encoding.UTF8.GetBytes(message.Text ?? "") });
-            chat?.AddChatLine(pNum, name, message.Text, setting, pNum == LocalPlayerNum, false);
+            chat?.AddChatLine(pNum, name, message.Text, setting, message.Highlight || pNum == LocalPlayerNum, false);
             return true;
         }
 
@@ -2359,7 +2371,7 @@ namespace Game
         public void A(bool highlight, int first, int second, string message)
         {
             ChatLines.Add(new MessageArgs { Sender = NoPlayerNum, Data = System.Text.Encoding.UTF8.GetBytes(message ?? "") });
-            chat?.AddChatLine(-1, null, message, null, highlight, false);
+            chat?.AddChatLine(-1, "", message, null, highlight, false);
         }
 
         public void A(string message, string speaker, RoomStatus status)
@@ -2367,20 +2379,12 @@ namespace Game
             A(status == RoomStatus.Primary, -1, -1, message);
         }
 
+        /// <summary>
+        /// The chat button: the canned texts open at the button (open: a second press closes them).
+        /// </summary>
         public void A(Button button, bool open)
         {
-            if (chat == null)
-            {
-                return;
-            }
-            if (chat.IsInputClosed())
-            {
-                chat.OpenChatWindow();
-            }
-            else if (!open)
-            {
-                chat.EndTyping();
-            }
+            chat?.SendToTarget(button, open);
         }
 
         public void ToggleChat(Button button, bool open)
@@ -2412,11 +2416,15 @@ namespace Game
             NetClient?.SetLevels(levels.PlayerIndex, levels.PlayerSlot);
         }
 
+        /// <summary>
+        /// The table screen's events (PreMpGameController.OnEvent): when the screen changes size the
+        /// chat is laid out again in its area; it is drawn and ticked every frame by q and Q.
+        /// </summary>
         public void A(App.Widgets.InputEvent inputEvent)
         {
-            if (inputEvent == App.Widgets.InputEvent.Draw)
+            if (inputEvent == App.Widgets.InputEvent.Resize)
             {
-                chat?.Draw();
+                chatOverlay?.a();
             }
         }
 
@@ -2460,21 +2468,48 @@ namespace Game
                 onStartGame?.Invoke(this);
             }
 
+            // The host's resume steps end in its ready (the saved game then starts like a new one) or its cancel.
+            if (ResumeGameState.Cancel != null)
+            {
+                ResumeGameState = new ResumeGameInfo();
+            }
+            else if (ResumeGameState.IsReady && ResumeGameState.GameData != null)
+            {
+                ResumeGameState.Stage = FrameStage.Stage8;
+            }
+
+            // A player who left (for the reason aad) is handed to the computer once the game allows it.
+            if (PendingPlayerNum >= 0 && onTakeOver != null && onTakeOver(this, PendingPlayerNum, aad, false, IsServer, true))
+            {
+                sbyte left = PendingPlayerNum;
+                PendingPlayerNum = NoPlayerNum;
+                onTakeOver(this, left, aad, false, IsServer, false);
+            }
+
             chatOverlay?.Update();
         }
 
+        /// <summary>
+        /// Draw pass (MultiplayerSession2.Tick): network work, then the table chat over the screen.
+        /// </summary>
         public void q()
         {
             p();
+            chat?.Draw();
         }
 
+        /// <summary>
+        /// Update pass (MultiplayerSession2.ProcessLeave).
+        /// </summary>
         public void Q()
         {
             if (localLeftState == 1 && localLeaveTime == 0)
             {
                 localLeaveTime = Now();
             }
+            ExpireRequests();
             UpdateRequestDialogs();
+            chat?.Tick(true);
         }
 
         public void s()
@@ -2486,6 +2521,7 @@ namespace Game
 
         public void O()
         {
+            chat?.OpenChat(a(LocalPlayerNum), LocalPlayerNum, true);
             onEnterPreGame?.Invoke(this);
             onBindControls?.Invoke(this);
             NotifyPlayersChanged(true);
@@ -2525,15 +2561,31 @@ namespace Game
         }
 
         /// <summary>
-        /// The host starts the game when every player is ready.
+        /// The Start button. A seated player presses start and waits for the host's start; the host
+        /// starts the game when every player is ready and has pressed start.
         /// </summary>
         public void V()
         {
             if (!IsServer)
             {
+                if (!InitialMessageReceived)
+                {
+                    return;
+                }
+                Lock();
+                GameStartState = 1;
+                Unlock();
+                SendTypedToServer(MessageType.StartButtonS, new StartButtonMessage { ChannelIndex = LocalPlayerNum, IsActive = true });
                 return;
             }
-            if (!AllPlayersReady())
+            // The host's own settings are the ones it starts with.
+            RefreshLocalSettings(true);
+            AllStartPressed = true;
+            for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
+            {
+                AllStartPressed &= pNum == LocalPlayerNum || Players[pNum].IsDisconnected || Players[pNum].IsFrozen();
+            }
+            if (!AllPlayersReady() || !AllStartPressed)
             {
                 A(false, -1, -1, "Waiting for all players to be ready.");
                 return;

@@ -231,8 +231,6 @@ namespace Game
             public readonly System.Collections.Generic.List<short[]> Lines = new System.Collections.Generic.List<short[]>();
 
             public void Clear() => Lines.Clear();
-
-            public void Add(short[] scores) => Lines.Add(scores);
         }
 
         /// <summary>View modes of the in-game menu.</summary>
@@ -408,6 +406,7 @@ namespace Game
             m_compAI = new ComputerPlayers(this);
             m_logBase = new LogBase(this);
             m_table = new Table(game?.GetCards());
+            aHc = new MultiplayerController(this);
         }
 
         private static T[] NewArray<T>() where T : new()
@@ -552,6 +551,8 @@ namespace Game
         {
             if (getClient(playerNum) != null)
                 toLocalClient.Enqueue(packet);
+            else if (server.GetVars().Players[playerNum].Kind == GameTypes.SlotKind.Secondary)
+                return aHc.SendMessageToPlayer(playerNum, packet);
             return true;
         }
 
@@ -568,16 +569,50 @@ namespace Game
                 DeleteGameData(null, false);
         }
 
+        private bool IsOnlineGuest() => sessionType == SessionType.Online && !aHc.IsLocalTurn();
+
+        /// <summary>
+        /// The lobby's game: the session's players take its first seats, computer players the rest.
+        /// The host's machine runs the server; a guest's server only holds what the host sends.
+        /// </summary>
+        private bool CreateOnlineGame(MultiplayerGame2 online)
+        {
+            HeartsForm form = game?.GetProgram();
+            sbyte humans = (sbyte)online.GetPlayerCount();
+            sessionType = SessionType.Online;
+            gameOver = false;
+            m_localPlayerNum = online.GetLocalPlayer();
+            server = new ServerGame(form, Version, Options, SetComputerPlayer, OnDealt, SendToPlayer, OnGameOver, MakeComputerPlayer);
+            if (!server.SetupVars((sbyte)SessionType.Online, (sbyte)(humans + online.GetTrickCount()), m_localPlayerNum))
+                return false;
+            if (online.IsLocalTurn())
+            {
+                for (sbyte i = 0; i < server.GetVars().NumPlayers; i++)
+                {
+                    // A departed player's seat is found again by its user id and name (the takeover).
+                    bool human = i < humans;
+                    if (!server.SetPlayer(i, human, human ? online.GetPlayerName(i) : null, human ? online.GetPreGame().GetPlayerId(i).UserId : (ushort)(i + 1), 0, 0))
+                        return false;
+                }
+                if (!server.StartNewGame())
+                    return false;
+            }
+            State.State = GamePhase.Dealing;
+            State.GameAddedToStats = false;
+            CreateLocalPlayer(form, m_localPlayerNum);
+            return true;
+        }
+
         private bool MakeComputerPlayer(sbyte playerNum)
         {
             return playerNum != m_localPlayerNum;
         }
 
-        private bool IsComputer(sbyte seat) => seat != m_localPlayerNum;
+        private bool IsComputer(sbyte seat) => seat != m_localPlayerNum && server.GetVars().Players[seat].Kind != GameTypes.SlotKind.Secondary;
 
         /// <summary>
         /// Moves the local game on: the server's state is updated and every computer player whose
-        /// turn it is acts (finishes dealing, passes, gets ready, plays or picks a shoot type).
+        /// turn it is acts (finishes dealing, passes, gets ready, plays once the table has followed the last play, or picks a shoot type).
         /// </summary>
         public bool Step()
         {
@@ -586,6 +621,15 @@ namespace Game
             if (ViewedReplay() != null)
             {
                 AdvanceReplay(ref server.GetVars());
+                return true;
+            }
+            if (IsOnlineGuest())
+            {
+                // The host's server runs the game: the table shows what it has sent the local client.
+                PlayerClient client = getClient(m_localPlayerNum);
+                if (client != null && client.HasValidVars())
+                    server.UpdateVars(in client.GetVarsRef());
+                StepLocalPlayer(ref server.GetVars());
                 return true;
             }
             server.UpdateGameState();
@@ -623,7 +667,7 @@ namespace Game
                         if (IsComputer(shooter))
                             ChooseComputerShootType(shooter);
                     }
-                    else if (IsComputer(v.RoundState.CurPlayer) && !v.RoundState.Players[v.RoundState.CurPlayer].HasPlayed)
+                    else if (IsComputer(v.RoundState.CurPlayer) && !v.RoundState.Players[v.RoundState.CurPlayer].HasPlayed && (playing == null || playing.IsFollowing()))
                     {
                         PlayComputerCard(v.RoundState.CurPlayer);
                     }
@@ -794,7 +838,7 @@ namespace Game
         {
             if (online)
             {
-                return aHc != null;
+                return aHc.CurrentGame != null && CreateOnlineGame(aHc.CurrentGame);
             }
             if (!newGame && LoadGameFile(fileName))
             {
@@ -1121,6 +1165,7 @@ namespace Game
         /// <summary>Moves the local game on (called every frame): the cards' moves go on, then the game.</summary>
         public void ai()
         {
+            aHc.Update();
             if (server == null || gameOver)
                 return;
             game?.GetCards()?.UpdateAll();
@@ -1186,7 +1231,7 @@ namespace Game
 
         public bool E() => DoesGameExist(null, false, false);
 
-        /// <summary>Draws the cards of the table: shadows first, then every card of every group.</summary>
+        /// <summary>Draws the cards of the table: shadows first, then every card of every group, then the moving cards.</summary>
         public void ad()
         {
             Cards cards = game?.GetCards();
@@ -1200,6 +1245,11 @@ namespace Game
                     continue;
                 for (int i = 0; i < group.GetNumCards(); i++)
                     cards.DrawCard(group, i, in group.FM[i]);
+            }
+            foreach (Cards.CardPile pile in cards.Piles)
+            {
+                for (int i = 0; pile.IsLocked && i < pile.GetCount(); i++)
+                    cards.ApplyCardState(pile, in pile.Cards[i]);
             }
             cards.ApplyStackTransform(m_table.Deck);
         }
@@ -1552,6 +1602,8 @@ namespace Game
         /// <summary>A message for a seat played on this machine, from the lobby's server.</summary>
         public bool HandleUserMessage(sbyte player, ProtocolHelper.MessageType type, byte[] data)
         {
+            if (sessionType == SessionType.Online && server != null && !IsOnlineGuest())
+                return server.HandleIncomingMessage(player, type, data);
             PlayerClient client = getClient(player);
             return client != null && client.ReceiveMessage(type, data);
         }
@@ -1683,6 +1735,8 @@ namespace Game
         {
             if (server == null || packet == null)
                 return false;
+            if (IsOnlineGuest())
+                return aHc.SendMessage(packet);
             NetworkMessages.NetworkPacket parsed = NetworkMessages.ParsePacket(NetworkMessages.ToBytes(packet));
             return parsed != null && server.HandleIncomingMessage(playerNum, (ProtocolHelper.MessageType)parsed.Priority, parsed.Body);
         }
@@ -1700,7 +1754,18 @@ namespace Game
             q();
         }
 
-        private bool OnReadyToPass(sbyte playerNum) => true;
+        /// <summary>
+        /// Passing may start once the client holds its dealt hand; a client that only got the deck
+        /// (a guest's, before the deal) first asks the server for the vars of the passing.
+        /// </summary>
+        private bool OnReadyToPass(sbyte playerNum)
+        {
+            PlayerClient client = getClient(playerNum);
+            if (client == null || client.GetVarsRef().PlayersCards[playerNum].Hand.CountCards() > 0)
+                return true;
+            client.SetPendingState(GameTypes.MainState.Passing, false);
+            return false;
+        }
 
         private bool OnTurn(sbyte playerNum, in ProtocolHelper.TurnPair msg) => playing == null || playing.OnMessage(playerNum, "turn", in msg);
 

@@ -220,7 +220,7 @@ namespace Game
         public ClientSession GetSession() => this.GetPreGame();
         public ClientSession H() => this.GetPreGame();
         public ChatPanel GetPreGameState() => this.preGame?.i();
-        public ChatPanel h() => this.networkController?.GetChatWindow();
+        public ChatPanel h() => this.GetPreGameState();
 
         public bool IsInGameOrWaiting() => this.networkController != null && this.networkController.CanSendChat() || this.GetPreGameState()?.IsTypingOrRecent(true) == true;
         public ClientSession.ConnectionBridge GetPreGameInfo() => this.preGame?.h();

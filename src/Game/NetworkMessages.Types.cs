@@ -721,6 +721,9 @@ namespace Game {
             [ProtoMember(4)]
             public string Context;
 
+            [ProtoMember(5)]
+            public bool Highlight;
+
             public void ToNetworkOrder() {
                 Player = NetworkMessages.ToHostOrder(Player);
             }

@@ -19,6 +19,8 @@ namespace Game
 
             if (v.MainState == GameTypes.MainState.RoundOver || v.MainState == GameTypes.MainState.GameOver || v.GameOver)
             {
+                if (AnimateServerPlays(v.RoundState.Players))
+                    return;
                 context.s();
                 ResetDelays(-1);
                 SetState(PlayingPhase.RoundEnding);
@@ -33,19 +35,22 @@ namespace Game
             {
                 // The server has moved on: a card has been played, or a trick has been won.
                 bool trickWon = rs.NumRounds != playingVars.LocalNumRounds;
+                if ((trickWon && AnimateServerPlays(v.PreviousRound.Players)) || AnimateServerPlays(rs.Players))
+                    return;
                 playingVars.LocalNumRounds = rs.NumRounds;
                 playingVars.LocalCurPlayer = rs.CurPlayer;
                 playingVars.LocalLeader = rs.Leader;
                 playingVars.LocalRoundWinner = rs.RoundWinner;
-                context.s();
-                context.q();
                 if (trickWon)
                 {
+                    // The full trick stays on the table while the winner is shown.
                     postRoundDelay = displayProfile.oj + showWinner1Sec;
                     SetRoundState(RoundPhase.Resolving);
                 }
                 else
                 {
+                    context.s();
+                    context.q();
                     SetRoundState(RoundPhase.AwaitingCard);
                 }
                 return;
@@ -103,10 +108,39 @@ namespace Game
                 case RoundPhase.Resolving:
                 {
                     if (HasTimePassed(postRoundDelay))
+                    {
+                        context.s();
+                        context.q();
                         SetRoundState(RoundPhase.AwaitingCard);
+                    }
                     break;
                 }
             }
+        }
+
+        /// <summary>
+        /// The cards the server has from the seats that still lie in their hands here (the
+        /// computer players' plays) start their moves from the hand to the trick.
+        /// </summary>
+        private bool AnimateServerPlays(GameTypes.PlayedCard[] played)
+        {
+            bool moving = false;
+            for (sbyte i = 0; played != null && i < playingVars.LocalNumPlayers; i++)
+            {
+                if (!played[i].HasPlayed || !context.aHg.bMS[i].bMo.A(in played[i].CardPlayed))
+                    continue;
+                playingVars.Players[i].CardToPlay = played[i].CardPlayed;
+                moving |= AnimatePlayCard(i);
+            }
+            return moving;
+        }
+
+        /// <summary>The table shows the server's trick: no card moves and the last play has been followed.</summary>
+        public bool IsFollowing()
+        {
+            ref GameTypes.RoundState rs = ref context.e().RoundState;
+            return !cards.isAnyAnimGoingOn() && playingVars.State == PlayingPhase.Playing && playingVars.RoundState != RoundPhase.Resolving
+                && rs.NumRounds == playingVars.LocalNumRounds && rs.CurPlayer == playingVars.LocalCurPlayer;
         }
 
         /// <summary>
@@ -137,6 +171,7 @@ namespace Game
                     if (!HasTimePassed(postEndHandDelay))
                         break;
                     context.A(true, false, false);
+                    game.GetAnimator().C();
                     if (context.c().GameOver || v.GameOver)
                     {
                         SetEndRoundState(EndRoundPhase.GameOver);

@@ -32,11 +32,11 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Opens the panel, or closes it when it is open.
+		/// Opens the panel (the in-game menu's Scores button, and each hand's end).
 		/// </summary>
 		public void C()
 		{
-			visible = !visible;
+			visible = true;
 			alpha = 0f;
 			layoutDirty = true;
 		}
@@ -82,12 +82,13 @@ namespace Game
 		{
 			if (visible && alpha < 1f)
 			{
-				alpha = System.Math.Min(1f, alpha + (float)game.GetProgram().FrameTime / 1000f / FadeTime);
+				alpha = System.Math.Min(1f, alpha + game.GetProgram().FrameTime / FadeTime);
 			}
 		}
 
 		/// <summary>
-		/// A press anywhere closes the open panel and is used up.
+		/// A press anywhere closes the open panel and is used up, except at a hand's end, where it
+		/// goes on to the table to start the next hand.
 		/// </summary>
 		public bool HandleInput(in InputEvents.InputEvent e)
 		{
@@ -96,7 +97,8 @@ namespace Game
 				return false;
 			}
 			visible = false;
-			return true;
+			GameContext table = game.GetHeartsGame();
+			return table == null || table.getState().PlayingVars.State != PlayingController.PlayingPhase.RoundEnding;
 		}
 
 		/// <summary>
@@ -132,7 +134,8 @@ namespace Game
 			}
 			text.BeginDrawing(1, true);
 			text.SetColourValue(new ColourRGBA(1f, 1f, 1f, alpha));
-			text.SetUniformScaleInUnits(LineHeight * 0.7f);
+			float height = text.TextHeight();
+			text.SetUniformScaleInUnits(height > 0f ? LineHeight * 0.8f / height : 1f);
 			for (int i = 0; i < lines.Count; i++)
 			{
 				text.DrawTextCentred(area.CenterX, area.Y + LineHeight * (i + 1), new LocalizedText(lines[i]), false);
@@ -141,38 +144,40 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Makes the lines from the game's score sheet and sizes the panel to them.
+		/// Makes the lines from the game's scores (the players, each hand's points, the totals)
+		/// and sizes the panel to them.
 		/// </summary>
 		private void Layout()
 		{
 			lines.Clear();
 			lines.Add("Scores");
-			List<short[]> rounds = game.GetHeartsGame()?.Scores.Lines;
-			int[] totals = null;
-			if (rounds != null)
+			GameContext table = game.GetHeartsGame();
+			if (table != null && table.IsReady(false))
 			{
-				for (int r = 0; r < rounds.Count; r++)
+				ref GameTypes.GameVariables v = ref table.getVars();
+				string[] names = new string[v.NumPlayers];
+				string[] totals = new string[v.NumPlayers];
+				for (int p = 0; p < v.NumPlayers; p++)
 				{
-					short[] round = rounds[r];
-					if (round == null)
-					{
-						continue;
-					}
-					if (totals == null)
-					{
-						totals = new int[round.Length];
-					}
-					for (int p = 0; p < round.Length && p < totals.Length; p++)
-					{
-						totals[p] += round[p];
-					}
-					if (r >= rounds.Count - MaxLines)
-					{
-						lines.Add((r + 1) + ":   " + string.Join("   ", round));
-					}
+					names[p] = v.Players[p].GetName();
+					totals[p] = v.Players[p].Score.ToString();
 				}
+				lines.Add(string.Join("   ", names));
+				for (int h = System.Math.Max(0, v.NumHandScoresRecorded - MaxLines); h < v.NumHandScoresRecorded && h < GameTypes.ScoreHistoryLength; h++)
+				{
+					string[] hand = new string[v.NumPlayers];
+					for (int p = 0; p < v.NumPlayers; p++)
+					{
+						hand[p] = v.Players[p].ScoreHistory[h].ToString();
+					}
+					lines.Add((h + 1) + ":   " + string.Join("   ", hand));
+				}
+				lines.Add("Total:   " + string.Join("   ", totals));
 			}
-			lines.Add(totals != null ? "Total:   " + string.Join("   ", totals) : "No rounds yet");
+			else
+			{
+				lines.Add("No rounds yet");
+			}
 			area = new Dimension(320f - Width / 2f, top ?? DefaultTop, Width, LineHeight * (lines.Count + 1));
 		}
 	}

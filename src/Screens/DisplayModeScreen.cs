@@ -311,6 +311,7 @@ namespace Screens
 			}
 
 			launchManager.Module.OpenChanges();
+			launchManager.Module.KeepDisplay(false);
 
 			if (windowModeList.GetBool())
 			{
@@ -343,6 +344,7 @@ namespace Screens
 
 		public void CloseScreen()
 		{
+			launchManager.Module.KeepDisplay(true);
 			if (Dialogs.IsReady() == false || windowModeList == null)
 			{
 				return;

@@ -75,7 +75,7 @@ public class MainMenu : ButtonScreenBase {
 	internal void f() => Initialize();
 
 	internal new void Initialize() {
-		Context.GetStateMachine().GetReplayPlayer().SelectReplay(ResourcePaths.TutorialReplayPath);
+		Context.GetStateMachine().GetReplayPlayer().Play(ResourcePaths.TutorialReplayPath);
 	}
 
 	/// <summary>
@@ -94,7 +94,7 @@ public class MainMenu : ButtonScreenBase {
 
 	internal new void Unload() {
 		CreditsScreen credits = Context.GetStateMachine().GetScreenFactory().GetCreditsScreen(false);
-		credits.SetTexture(Context.GetStateMachine().GetTextures().GetBackground().GetLogoTexture(), App.Menus.MainMenuScreen.GetButtonSize((DisplayProfile)Handle), App.Menus.MainMenuScreen.GetPanelPadding((DisplayProfile)Handle));
+		credits.SetTexture(Context.GetStateMachine().GetTextures().GetMenuTextures().GetLogo(), App.Menus.MainMenuScreen.GetButtonSize((DisplayProfile)Handle), App.Menus.MainMenuScreen.GetPanelPadding((DisplayProfile)Handle));
 		// Cleared first, so opening the credits again does not stack version entries.
 		credits.ClearCredits();
 		credits.AddVersionCredit(GameInfo.GetTitle(), GameInfo.GetVersionMajor());

@@ -64,6 +64,8 @@ namespace Screens
 
 		public void SetAppInfo (ContactOptions _info) { appInfo = _info; }
 
+		public override bool OnHostReady (WindowManager _host) => base.OnHostReady (_host) && CreateAdsWindow (_host);
+
 		/// <summary>
 		/// Rebuilds the whole screen for the current app. StartGame and ContinueGame call this
 		/// again with a non-null argument after paging, so the frame is shown only on the first

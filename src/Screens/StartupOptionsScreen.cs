@@ -22,6 +22,8 @@ namespace Screens
 		{
 		}
 
+		public override bool OnHostReady(WindowManager host) => base.OnHostReady(host) && CreateStartupWindow(host);
+
 		public StartupOptionsScreen(ScreenHost managerRT, LaunchManager sharedUIData, EngineConstants.ApplyCallback topic)
 			: base(managerRT)
 		{
@@ -109,6 +111,8 @@ namespace Screens
 		public void OnToggle(bool tag, out bool ocAllow)
 		{
 			ocAllow = true;
+			launchManager.Module.Settings.AlwaysLoadLastUser = tag;
+			launchManager.Module.Save(true);
 		}
 
 		public void ApplyAndClose()

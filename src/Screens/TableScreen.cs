@@ -35,14 +35,50 @@ namespace Screens
 			return false;
 		}
 
+		/// <summary>
+		/// Builds the "Table" collection: one window (frame) with its back button, the table of
+		/// rows, the status line with its info button below it, and the contacts button.
+		/// </summary>
 		public override bool OnHostReady(WindowManager host)
 		{
 			if (host == null)
 			{
 				return false;
 			}
+			window = host;
 			game = host.B();
-			return true;
+			WindowWorkspace collection = host.N()?.AddCollection("Table");
+			if (collection == null)
+			{
+				Log2.LogStep("Could not create collection 'Table'");
+				return false;
+			}
+			Window.WindowOptions options = new Window.WindowOptions
+			{
+				BWn = Window.WindowAnchor2.Standard,
+				BWP = 640f,
+				BWp = 480f,
+				BWQ = Window.WindowAnchor.BWG,
+				BWs = "MWIN_TEXBUT_DEFAULT",
+				BWT = "MWIN_TEXBUT_NONE",
+				BWt = "Main",
+				BWq = true,
+				BWV = "Back",
+				BWx = "Common_ButtonGoBack"
+			};
+			frame = collection.AddWindow("MainWin", in options);
+			if (frame == null)
+			{
+				Log2.LogStep("Could not add window");
+				return false;
+			}
+			ButtonContainer add = frame.GetBuilder();
+			table = add.AddList("Table", "MWIN_TEXBUT_NONE", 20f, 20f, 600f, 360f);
+			statusLabel = add.AddButton("Status", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "", 20f, 390f, 560f, 20f);
+			infoButton = add.AddButton("Info", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "?", 590f, 390f, 30f, 20f);
+			contactsButton = add.AddButton("Contacts", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Contacts", 490f, 443f, 140f, 27f);
+			frame.A(this);
+			return table != null && statusLabel != null && infoButton != null && contactsButton != null;
 		}
 
 		public override void OnLoad()

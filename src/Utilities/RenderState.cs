@@ -42,9 +42,12 @@ namespace Utilities
 		private ColourRGB clearColour = new ColourRGB(0f, 0f, 0f);
 		private bool smoothing = true;
 		private readonly Stack<Vector3[]> cameraStack = new Stack<Vector3[]>();
+		private bool pointLighting;
+		private readonly PointLight[] pointLights = new PointLight[2];
 
 		private Vector3 lookFrom = new Vector3(0f, -10f, 10f);
 		private Vector3 lookAt = Vector3.Zero;
+		private Vector3 lookUp = Vector3.UnitZ;
 		private float fieldOfView = MathHelper.PiOver4;
 		private float aspect = 4f / 3f;
 		private float nearPlane = 0.1f;
@@ -143,10 +146,12 @@ namespace Utilities
 			A();
 		}
 
-		/// <summary>Flushes the batch and opens it again, so the current blend applies.</summary>
+		/// <summary>Flushes the batch and opens it again, with the default blend and no depth test unless kept.</summary>
 		public void Restart(bool keepBlend, bool keepDepth)
 		{
 			Flush();
+			blend = keepBlend ? blend : BlendState.NonPremultiplied;
+			depthTest = keepDepth && depthTest;
 			A();
 		}
 
@@ -485,13 +490,14 @@ namespace Utilities
 		}
 
 		/// <summary>
-		/// Saves the camera and moves it: from, up (unused, z is up) and the point looked at; a
-		/// missing value keeps the current one.
+		/// Saves the camera and moves it: from, up and the point looked at; a missing value keeps
+		/// the current one.
 		/// </summary>
 		public void SetScreenInstruction(Vector3? from, Vector3? up, Vector3? target = null)
 		{
-			cameraStack.Push(new[] { lookFrom, lookAt });
+			cameraStack.Push(new[] { lookFrom, lookAt, lookUp });
 			lookFrom = from ?? lookFrom;
+			lookUp = up ?? lookUp;
 			lookAt = target ?? lookAt;
 		}
 
@@ -502,6 +508,7 @@ namespace Utilities
 				Vector3[] camera = cameraStack.Pop();
 				lookFrom = camera[0];
 				lookAt = camera[1];
+				lookUp = camera[2];
 			}
 		}
 
@@ -551,7 +558,7 @@ namespace Utilities
 
 		private Matrix CameraView()
 		{
-			return Matrix.CreateLookAt(lookFrom, lookAt, Vector3.UnitZ);
+			return Matrix.CreateLookAt(lookFrom, lookAt, lookUp);
 		}
 
 		/// <summary>
@@ -571,6 +578,7 @@ namespace Utilities
 			lj.LightingEnabled = false;
 			lj.TextureEnabled = true;
 			lj.VertexColorEnabled = true;
+			lj.DiffuseColor = Vector3.One;
 		}
 
 		// Lighting
@@ -585,17 +593,15 @@ namespace Utilities
 		public void X()
 		{
 			lighting = true;
+			pointLighting = false;
 			lj.DirectionalLight0.Enabled = true;
-			lj.DirectionalLight1.Enabled = false;
-			lj.DirectionalLight2.Enabled = false;
 		}
 
-		/// <summary>Turns point lighting on (approximated by the effect's second light).</summary>
+		/// <summary>Turns point lighting on: the lights set with A(index, ...) light each vertex from their position.</summary>
 		public void x()
 		{
 			lighting = true;
-			lj.DirectionalLight0.Enabled = false;
-			lj.DirectionalLight1.Enabled = true;
+			pointLighting = true;
 		}
 
 		/// <summary>Turns lighting off.</summary>
@@ -622,16 +628,41 @@ namespace Utilities
 		}
 
 		/// <summary>
-		/// A point light; BasicEffect has no point lights, so it lights from its position toward the
-		/// origin with its colours scaled by the intensity.
+		/// Point light index (0 or 1) at the world position: its colour times the intensity, reaching
+		/// as far as range and weakened with distance d by 1 / (constant + linear d + quadratic d²).
 		/// </summary>
 		public void A(int index, ColourRGB diffuse, ColourRGB specular, Vector3 position, float range, float intensity, float constant, float linear, float quadratic)
 		{
-			DirectionalLight light = index == 0 ? lj.DirectionalLight1 : lj.DirectionalLight2;
-			light.DiffuseColor = new Vector3(diffuse.R, diffuse.G, diffuse.B) * intensity;
-			light.SpecularColor = new Vector3(specular.R, specular.G, specular.B) * intensity;
-			light.Direction = position == Vector3.Zero ? -Vector3.UnitZ : Vector3.Normalize(-position);
-			light.Enabled = true;
+			pointLights[index] = new PointLight { Enabled = true, Diffuse = new Vector3(diffuse.R, diffuse.G, diffuse.B) * intensity, Position = position, Range = range, Constant = constant, Linear = linear, Quadratic = quadratic };
+		}
+
+		public struct PointLight
+		{
+			public bool Enabled;
+			public Vector3 Diffuse;
+			public Vector3 Position;
+			public float Range;
+			public float Constant;
+			public float Linear;
+			public float Quadratic;
+		}
+
+		/// <summary>The light a surface at the world position, facing along the normal, gets from the ambient and the point lights.</summary>
+		public static Vector3 PointLightLevel(Vector3 ambient, PointLight[] lights, Vector3 position, Vector3 normal)
+		{
+			Vector3 level = ambient;
+			foreach (PointLight light in lights)
+			{
+				Vector3 toLight = light.Position - position;
+				float distance = toLight.Length();
+				if (!light.Enabled || distance > light.Range || distance == 0f)
+				{
+					continue;
+				}
+				float facing = Math.Max(0f, Vector3.Dot(normal, toLight) / distance);
+				level += light.Diffuse * facing / (light.Constant + light.Linear * distance + light.Quadratic * distance * distance);
+			}
+			return level;
 		}
 
 		// Device states
@@ -747,10 +778,10 @@ namespace Utilities
 			EnableCamera(true);
 		}
 
-		/// <summary>Ends the 3D board: everything drawn, back to screen drawing.</summary>
+		/// <summary>Ends drawing into an area (see B(in Dimension)): everything drawn, the whole window again, back to screen drawing.</summary>
 		public void aS()
 		{
-			Flush();
+			RestoreFullViewport();
 			EnableCamera(false);
 			ResetWorldMatrix();
 		}
@@ -882,8 +913,41 @@ namespace Utilities
 			lj.Texture = useTexture;
 			lj.TextureEnabled = useTexture != null;
 			lj.VertexColorEnabled = true;
+			lj.DiffuseColor = Vector3.One;
 			lj.LightingEnabled = lighting && withNormals && !screen;
 			return lj;
+		}
+
+		/// <summary>
+		/// Draws count triangles (a list or a strip) of the vertices through BeginTriangles. Under
+		/// point lights each vertex colour is lit here in the world, as BasicEffect has directional
+		/// lights only; levels above 1 go to the effect's diffuse colour.
+		/// </summary>
+		public void DrawTriangles(LitVertex[] data, PrimitiveType type, int count, Texture2D withTexture, bool screen)
+		{
+			BasicEffect effect = BeginTriangles(withTexture, screen, true);
+			if (effect.LightingEnabled && pointLighting)
+			{
+				effect.LightingEnabled = false;
+				Vector3[] levels = new Vector3[data.Length];
+				float top = 1f;
+				for (int i = 0; i < data.Length; i++)
+				{
+					levels[i] = PointLightLevel(lj.AmbientLightColor, pointLights, Vector3.Transform(data[i].Position, world), Vector3.Normalize(Vector3.TransformNormal(data[i].Normal, world)));
+					top = Math.Max(top, Math.Max(levels[i].X, Math.Max(levels[i].Y, levels[i].Z)));
+				}
+				data = (LitVertex[])data.Clone();
+				for (int i = 0; i < data.Length; i++)
+				{
+					data[i].Color = new Color(data[i].Color.ToVector3() * levels[i] / top) { A = data[i].Color.A };
+				}
+				effect.DiffuseColor = new Vector3(top);
+			}
+			foreach (EffectPass pass in effect.CurrentTechnique.Passes)
+			{
+				pass.Apply();
+				Device.DrawUserPrimitives(type, data, 0, count);
+			}
 		}
 
 		/// <summary>A point in layout units (0..640, 0..480, y down) in screen drawing space.</summary>

@@ -280,6 +280,8 @@ namespace Hearts.Tests
             Assert.Equal(new ColourBase.Pixel(255, 0, 0, 255), image.Pixels[2]);
             Assert.Equal(new ColourBase.Pixel(255, 0, 0, 255), image.Pixels[3]);
             Assert.False(new ColourBase().ReadTga(new byte[10]));
+            Assert.True(image.ReadTga(tga, false));
+            Assert.Equal(new ColourBase.Pixel(255, 0, 0, 255), image.Pixels[0]);
         }
 
         [Fact]
@@ -449,6 +451,37 @@ namespace Hearts.Tests
             Assert.True(state.W());
             Assert.Equal(255, Render(profile, mesh.D)[0].R);
             state.V();
+        }
+
+        [Fact]
+        public void PointLightFallsOffWithAngleAndEndsAtItsRange()
+        {
+            BlendModes state = profile.OJ;
+            Mesh mesh = new Mesh(profile, Mesh.MeshKind.Triangles, 2, null);
+            mesh.SetRect(0, 1, new Vector3(-1f, -1f, 0f), new Vector3(1f, 1f, 0f));
+            state.A(0f);
+            state.x();
+            state.A(0, Colour.White, Colour.Black, new Vector3(0f, 0f, 0.5f), 10f, 1f, 1f, 0f, 0f);
+            Assert.InRange(Render(profile, mesh.D)[0].R, 75, 95);
+            state.A(0, Colour.White, Colour.Black, new Vector3(0f, 0f, 0.5f), 1f, 1f, 1f, 0f, 0f);
+            Assert.Equal(0, Render(profile, mesh.D)[0].R);
+            state.V();
+        }
+
+        [Fact]
+        public void AreaDrawingEndsOnTheWholeWindowAndRestartDropsTheBlend()
+        {
+            BlendModes state = profile.OJ;
+            state.B(new Dimension(0f, 0f, 320f, 240f));
+            Assert.False(state.IsFullSize());
+            state.aS();
+            Assert.True(state.IsFullSize());
+            state.SetBlendState(BlendState.Additive);
+            state.Restart(true, false);
+            Assert.Same(BlendState.Additive, state.CurrentBlend);
+            state.Restart(false, false);
+            state.Flush();
+            Assert.Same(BlendState.NonPremultiplied, state.CurrentBlend);
         }
     }
 }

@@ -3,11 +3,14 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using Account;
 using App.Cameras;
 using App.Core;
+using CardsCore;
+using Game;
 using Xunit;
 
 namespace Hearts.Tests
@@ -364,6 +367,140 @@ namespace Hearts.Tests
                 Localization.k();
                 Directory.SetCurrentDirectory(previous);
             }
+        }
+
+        private static string RepoRoot()
+        {
+            string root = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "Assets", "Hearts"))) root = Path.GetDirectoryName(root);
+            return root;
+        }
+
+        /// <summary>A form as the program starts it (its keys, launcher, module settings and player files).</summary>
+        private static App.Menus.HeartsForm StartForm(out App.Menus.LaunchManager launcher)
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            App.Menus.HeartsForm form = new App.Menus.HeartsForm(new string[0], true, null, null, "FilesTests", true, null, null, false);
+            launcher = (App.Menus.LaunchManager)typeof(App.Menus.HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            return form;
+        }
+
+        private static void StopForm(App.Menus.HeartsForm form)
+        {
+            form?.Dispose();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        [Fact]
+        public void LastPlayerIsRememberedAtTheNextStart()
+        {
+            App.Menus.HeartsForm form = StartForm(out App.Menus.LaunchManager launcher);
+            try
+            {
+                Assert.Null(launcher.Module.Settings.LastUserLoaded);
+                Assert.True(launcher.Display.TryLoadUser("Ann", "Ann", true, out _, out _, out bool newUser, out _));
+                Assert.True(newUser);
+            }
+            finally
+            {
+                StopForm(form);
+            }
+            form = StartForm(out launcher);
+            try
+            {
+                Assert.Equal("Ann", launcher.Module.Settings.LastUserLoaded);
+            }
+            finally
+            {
+                StopForm(form);
+            }
+        }
+
+        /// <summary>
+        /// The Tutorial (Help &amp; More) opens the shipped replay the way the Replays screen opens one:
+        /// read with the program's key, accepted, set on the table and stepped to its end.
+        /// </summary>
+        [Fact]
+        public void TutorialReplayOpensAndPlaysToItsEnd()
+        {
+            App.Menus.HeartsForm form = StartForm(out App.Menus.LaunchManager launcher);
+            try
+            {
+                ReplayController.ReplaySave save = form.GetPrimaryKey().Deserialize_FromFile<ReplayController.ReplaySave>(Path.Combine(RepoRoot(), ResourcePaths.TutorialReplayPath));
+                Assert.True(save.Game.Validate(false, null, false));
+                Assert.True(save.Game.HasValidHands());
+                Assert.True(save.Game.IsComplete);
+
+                HeartsGame game = new HeartsGame(form, launcher, "Game", 0);
+                game.StartSession(new Account2(form, launcher, null, "Ann", null, "Ann", 42, null) { iK = true }, false, false);
+                GameContext table = game.GetHeartsGame();
+                Assert.True(table.SetupWithReplayData(save, 0));
+                ReplayController replay = table.D().GetClientNotifier();
+                Assert.True(replay.StepCount() > 52);
+                Assert.Equal(0, replay.CurrentStepIndex());
+                table.A(GameContext.dbq.bmN, null);
+                Assert.Equal(replay.StepCount() - 1, replay.CurrentStepIndex());
+                for (int seat = 0; seat < save.Game.NumPlayers; seat++)
+                    Assert.Equal(save.Game.Players[seat].Score, table.getVars().Players[seat].Score);
+            }
+            finally
+            {
+                StopForm(form);
+            }
+        }
+
+        private sealed class NoGraphics : Microsoft.Xna.Framework.Graphics.IGraphicsDeviceService
+        {
+            public Microsoft.Xna.Framework.Graphics.GraphicsDevice GraphicsDevice => null;
+            public event EventHandler<EventArgs> DeviceCreated { add { } remove { } }
+            public event EventHandler<EventArgs> DeviceDisposing { add { } remove { } }
+            public event EventHandler<EventArgs> DeviceReset { add { } remove { } }
+            public event EventHandler<EventArgs> DeviceResetting { add { } remove { } }
+        }
+
+        /// <summary>
+        /// The menu music loads as the sound manager loads it (a Song through the content manager). Where
+        /// the machine has no audio the Song cannot be made, so there the content is read up to that
+        /// point and the music file it names must be an Ogg Vorbis file.
+        /// </summary>
+        [Fact]
+        public void MenuMusicLoadsAsASong()
+        {
+            Microsoft.Xna.Framework.GameServiceContainer services = new Microsoft.Xna.Framework.GameServiceContainer();
+            services.AddService(typeof(Microsoft.Xna.Framework.Graphics.IGraphicsDeviceService), new NoGraphics());
+            Microsoft.Xna.Framework.Content.ContentManager content = new Microsoft.Xna.Framework.Content.ContentManager(services, RepoRoot());
+            try
+            {
+                Microsoft.Xna.Framework.Media.Song song = content.Load<Microsoft.Xna.Framework.Media.Song>(ResourcePaths.MenuMusicPath);
+                Assert.True(song.Duration > TimeSpan.Zero);
+            }
+            catch (Microsoft.Xna.Framework.Audio.NoAudioHardwareException)
+            {
+                byte[] music = File.ReadAllBytes(Path.Combine(RepoRoot(), ResourcePaths.MenuMusicPath + ".ogg"));
+                Assert.Equal("OggS", Encoding.ASCII.GetString(music, 0, 4));
+                Assert.Equal("vorbis", Encoding.ASCII.GetString(music, 29, 6));
+            }
+        }
+
+        /// <summary>The deck generator names every face by rank and suit, the back "ba" and the side "ds".</summary>
+        [Fact]
+        public void GeneratedCardFilesAreNamedByRankAndSuit()
+        {
+            Cards cards = new Cards((App.Menus.HeartsForm)RuntimeHelpers.GetUninitializedObject(typeof(App.Menus.HeartsForm)));
+            System.Collections.Generic.HashSet<string> names = new System.Collections.Generic.HashSet<string>();
+            for (int suit = 0; suit < 4; suit++)
+                for (int rank = 1; rank <= Cards.MaxPartIndex; rank++)
+                    Assert.True(names.Add(cards.GetRankSuitCode((Cards.Suit)suit, (Cards.Rank)rank)));
+            Assert.True(names.Add(cards.GetRankSuitCode(Cards.Suit.Hearts, Cards.Rank.Zero)));
+            Assert.True(names.Add(cards.GetRankSuitCode(Cards.Suit.Hearts, Cards.Rank.Unset)));
+            Assert.DoesNotContain(names, n => n.Contains('?'));
+            Assert.Contains("ba", names);
+            Assert.Contains("ds", names);
+            Assert.Equal("ah", cards.GetRankSuitCode(Cards.Suit.Hearts, Cards.Rank.AceLow));
+            Assert.Equal("ah", cards.GetRankSuitCode(Cards.Suit.Hearts, Cards.Rank.AceHigh));
+            Assert.Equal("tc", cards.GetRankSuitCode(Cards.Suit.Clubs, Cards.Rank.Ten));
         }
     }
 }

@@ -11,6 +11,8 @@ using CardsCore;
 using Game;
 using Utilities;
 using Xunit;
+using Vector2 = Microsoft.Xna.Framework.Vector2;
+using Vector3 = Microsoft.Xna.Framework.Vector3;
 
 namespace Hearts.Tests
 {
@@ -260,6 +262,130 @@ namespace Hearts.Tests
                 if (Directory.Exists(home))
                     Directory.Delete(home, true);
             }
+        }
+    }
+
+    /// <summary>
+    /// A local game with graphics, its table laid out from the layout values as the program does
+    /// when its window changes, the cards dealt (one form for the class: a second form's first
+    /// frame in the same process does not start).
+    /// </summary>
+    public sealed class LaidOutTable : IDisposable
+    {
+        public readonly HeartsGame Game;
+        public readonly GameContext Table;
+        private readonly HeartsForm form;
+        private readonly string home = Path.Combine(Path.GetTempPath(), "HeartsLayout_" + Guid.NewGuid().ToString("N"));
+        private readonly string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly string folder = Directory.GetCurrentDirectory();
+
+        public LaidOutTable()
+        {
+            Directory.CreateDirectory(home);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            string root = folder;
+            while (!File.Exists(Path.Combine(root, "Assets", "Hearts", "Main", "PVars.json"))) root = Path.GetDirectoryName(root);
+            Directory.SetCurrentDirectory(root);
+            form = new HeartsForm(new string[0], true, null, null, "LocalGameTests", true, null, null, false);
+            // One frame starts the graphics the table is projected through.
+            form.RunOneFrame();
+            LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            Game = new HeartsGame(form, modules, "Game", 0);
+            Game.StartSession(new Account2(form, modules, null, "Ann", null, "Ann", 42, null) { iK = true }, false, false);
+            Table = Game.GetHeartsGame();
+            Table.PrepareSession(GameContext.SessionType.Quick);
+            Table.StartSession(false, null, false);
+            Table.BeginSession();
+            for (int step = 0; step < 100 && Table.getVars().MainState != GameTypes.MainState.Passing; step++)
+                Table.ai();
+            Game.UpdateGame();
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(folder);
+            form.Dispose();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
+            if (Directory.Exists(home))
+                Directory.Delete(home, true);
+        }
+    }
+
+    [Collection("Files")]
+    public class TableLayoutTests : IClassFixture<LaidOutTable>
+    {
+        private readonly HeartsGame game;
+        private readonly GameContext table;
+
+        public TableLayoutTests(LaidOutTable fixture)
+        {
+            game = fixture.Game;
+            table = fixture.Table;
+        }
+
+        /// <summary>
+        /// The table's groups stand where the layout values put them: the four hands on their four
+        /// sides (the player at the screen at the bottom), the trick spots between them, and the
+        /// hand's cards spread across it from left to right.
+        /// </summary>
+        [Fact]
+        public void TableGroupsStandWhereTheLayoutPutsThem()
+        {
+            HeartsGame.LayoutVars lv = game.GetLayoutVars();
+            Vector3[] hands = new Vector3[4];
+            Vector3 middle = Vector3.Zero;
+            for (int seat = 0; seat < 4; seat++)
+            {
+                GameContext.PlayerCardSet cards = table.m_table.Hands[seat];
+                hands[seat] = cards.Hand.Fn.Pos;
+                middle += cards.TrickPile.Fn.Pos / 4f;
+                AssertAt(lv.PlayersHandPosFour[seat], hands[seat]);
+                AssertAt(lv.PlayPilePosFour[seat], cards.TrickPile.Fn.Pos);
+            }
+            Assert.True(hands[0].Y < middle.Y && hands[2].Y > middle.Y && hands[1].X < middle.X && hands[3].X > middle.X);
+            for (int seat = 0; seat < 4; seat++)
+                Assert.True(Vector3.Distance(table.m_table.Hands[seat].TrickPile.Fn.Pos, middle) < Vector3.Distance(hands[seat], middle));
+            CardGroup hand = table.m_table.Hands[0].Hand;
+            Assert.Equal(table.getVars().StartNumCardsPerPlayer, hand.GetNumCards());
+            Assert.True(hand.FM[0].Fa.X < 0f && hand.FM[hand.GetNumCards() - 1].Fa.X > 0f);
+        }
+
+        /// <summary>
+        /// A card moving from a hand to its trick spot (the move a played card makes) is drawn on
+        /// the table part way between the two, and lands in the trick face up.
+        /// </summary>
+        [Fact]
+        public void AMovingCardIsDrawnBetweenHandAndTrick()
+        {
+            Cards cards = game.GetCards();
+            GameContext.PlayerCardSet seat = table.m_table.Hands[1];
+            cards.A((sbyte)1);
+            Assert.True(cards.A(seat.Hand, seat.TrickPile, 0, true, 1f, null, true));
+            game.GetProgram().Op = 0.5f;
+            cards.UpdateAll();
+            cards.UpdateAll();
+            table.ad();
+            Cards.CardPile pile = cards.Piles[1];
+            Vector3 at = Vector3.Transform(pile.Cards[0].PrevCard.Fa, pile.Group.FN);
+            Vector3 from = seat.Hand.Fn.Pos, to = seat.TrickPile.Fn.Pos;
+            Assert.True(Vector3.Distance(at, from) < Vector3.Distance(to, from) && Vector3.Distance(at, to) < Vector3.Distance(to, from), $"{at} is not between {from} and {to}");
+            cards.UpdateAll();
+            cards.UpdateAll();
+            Assert.False(cards.isAnyAnimGoingOn());
+            Assert.Equal(1, seat.TrickPile.GetNumCards());
+            Assert.True(seat.TrickPile.FM[0].eZ);
+        }
+
+        /// <summary>A layout position (layout units) projected onto the table is where the group stands.</summary>
+        private void AssertAt(Vector2 layout, Vector3 pos)
+        {
+            Vector2 pixels = layout * game.GetProgram().OJ.MP;
+            Assert.True(game.GetCards().TryProject(in pixels, 0f, out Vector3 at));
+            Assert.True(Vector3.Distance(at, pos) < 0.01f, $"{pos} is not at {at}");
         }
     }
 }

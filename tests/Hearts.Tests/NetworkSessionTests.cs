@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using CardsCore;
@@ -104,6 +105,86 @@ namespace Hearts.Tests
                 Assert.True(table.Run(() => table.GuestGame.Count > 0));
                 Assert.Equal(0, table.GuestGame[0].Sender);
                 Assert.Equal(Cards.Suit.Hearts, NetworkMessages.DeserializeObject<ProtocolHelper.CardPlay>(table.GuestGame[0].Data).Card.Suit);
+            }
+        }
+
+        private static void Key(ClientSession session, InputEvents.InputKind kind, KeyCode key, char c = '\0')
+        {
+            session.A(new InputEvents.InputEvent { BJZ = kind, BjB = key, BjC = c });
+        }
+
+        /// <summary>
+        /// Line i of a table chat: speaker, text and whether it is drawn highlighted.
+        /// </summary>
+        private static (string, string, bool) Line(ChatPanel chat, int i)
+        {
+            object line = ((System.Collections.IList)typeof(ChatPanel).GetField("lines", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chat))[i];
+            return (chat.GetLineName(i), chat.GetLineText(i), (bool)line.GetType().GetField("IsUpdated").GetValue(line));
+        }
+
+        [Fact]
+        public void ALineTypedIntoTheTableChatIsShownAtTheOtherSeatWithItsSpeakerAndHighlight()
+        {
+            using (Table table = new Table(true))
+            {
+                Assert.True(table.Run(() => table.Guest.a((sbyte)0) == "Alice" && table.Host.b((sbyte)1, false)));
+                table.Host.O();
+                table.Guest.O();
+
+                Key(table.Guest, InputEvents.InputKind.BJv, KeyCode.nM);
+                foreach (char c in "Hi all")
+                {
+                    Key(table.Guest, InputEvents.InputKind.BJy, default(KeyCode), c);
+                }
+                Key(table.Guest, InputEvents.InputKind.BJv, KeyCode.mJ);
+                Assert.True(table.Run(() => table.Host.i().GetLineCount() == 1 && table.Guest.i().GetLineCount() == 1));
+                Assert.Equal(("Bob", "Hi all", false), Line(table.Host.i(), 0));
+                Assert.Equal(("Bob", "Hi all", true), Line(table.Guest.i(), 0));
+
+                Assert.True(table.Host.SendChatText(true, -1, -1, "Alice has won the game.", null));
+                Assert.True(table.Run(() => table.Guest.i().GetLineCount() == 2));
+                Assert.Equal(("Alice", "Alice has won the game.", true), Line(table.Guest.i(), 1));
+
+                table.Guest.A(true, -1, -1, "Connected to Alice.");
+                Assert.Equal(((string)null, "Connected to Alice.", true), Line(table.Guest.i(), 2));
+            }
+        }
+
+        [Fact]
+        public void TheTablesChatButtonOpensTheCannedTextsAndTheOneChosenReachesTheOtherSeat()
+        {
+            // The table chats read the shipped canned texts (Assets/) when they are made.
+            string root = AppContext.BaseDirectory;
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(root, "Assets"))) root = System.IO.Path.GetDirectoryName(root);
+            string previous = System.IO.Directory.GetCurrentDirectory();
+            System.IO.Directory.SetCurrentDirectory(root);
+            Table made;
+            try
+            {
+                made = new Table(true);
+            }
+            finally
+            {
+                System.IO.Directory.SetCurrentDirectory(previous);
+            }
+            using (Table table = made)
+            {
+                Assert.True(table.Run(() => table.Guest.a((sbyte)0) == "Alice" && table.Host.b((sbyte)1, false)));
+                table.Host.O();
+                table.Guest.O();
+                System.Threading.Thread.Sleep(1100);
+                table.Guest.Q();
+
+                App.Widgets.WindowManager manager = fixture.OpenManager();
+                App.Widgets.Window window = manager.N().AddCollection("Main").AddWindow("Win", new App.Widgets.Window.WindowOptions { Placement = App.Widgets.Window.WindowAnchor2.Standard, Width = 400f, Height = 300f });
+                App.Widgets.Button chatButton = window.GetFactory().AddButton("Chat", App.Widgets.Button.ButtonKind.Word, "Back4", "Chat", 15f, 250f, 80f, 30f);
+                table.Guest.A(chatButton, false);
+                App.Widgets.Button first = manager.GetLastDialog().FindButton("DialogItem0");
+                Assert.Equal("Hello", first.GetText());
+                fixture.Click(manager, first.Extent.X + 2f, first.Extent.Y + 2f);
+
+                Assert.True(table.Run(() => table.Host.i().GetLineCount() == 1));
+                Assert.Equal(("Bob", "Hello", false), Line(table.Host.i(), 0));
             }
         }
 

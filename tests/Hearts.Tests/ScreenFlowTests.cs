@@ -236,6 +236,43 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void ScreenAndStartupPagesBuildTheirControlsTheToggleIsKeptAndEscapeLeavesTheOptions()
+        {
+            WindowManager manager = new WindowManager(fixture.Profile);
+            manager.a(true);
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            host.AddScreen(ActionIds.Logs, new PageControl(manager, "Logs"));
+            host.GoTo(ActionIds.Logs, null);
+            LaunchManager launcher = Blank<LaunchManager>();
+            launcher.Module = new WindowDefs(fixture.Profile, null, null);
+            bool left = false;
+            ActionIds actions = new ActionIds(fixture.Profile, launcher, host, manager, null, null, false, false, false, true, true, false, false, false, false,
+                false, false, false, false, null, null, () => false, null, () => left = true, null, null, null, null, null, null, null, null, null);
+            actions.C();
+
+            host.GoTo(ActionIds.aWe, ActionIds.DisplayModePage);
+            Assert.NotNull(manager.FindButton("Screen", "MainWin", "Resolution", false));
+            Button windowMode = manager.FindButton("Screen", "MainWin", "WindowMode", false);
+            Assert.True(windowMode.GetBool());
+            Assert.False(manager.FindButton("Screen", "MainWin", "Apply", false).IsEnabled());
+            Assert.Equal("Off", manager.FindButton("Screen", "MainWin", "Antialiasing", false).GetDisplayText());
+
+            Assert.True(actions.A(false).B(ActionIds.StartupPage));
+            Assert.Null(manager.FindButton("Screen", "MainWin", "WindowMode", false));
+            Button always = manager.FindButton("Startup", "MainWin", "AlwaysContinue", false);
+            Assert.False(always.GetBool());
+            Dimension area = always.GetScreenBounds();
+            fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+            Assert.True(always.GetBool());
+            Assert.True(launcher.Module.Settings.AlwaysLoadLastUser);
+
+            manager.HandleKey(KeyCode.Escape, true);
+            manager.HandleKey(KeyCode.Escape, false);
+            Assert.True(left);
+            Assert.Null(manager.FindButton("Startup", "MainWin", "AlwaysContinue", false));
+        }
+
+        [Fact]
         public void AwardLevelsFollowTheGoals()
         {
             AwardCatalog.Award award = new AwardCatalog.Award(new ScreenId("GAMS"), 1, 10, 50, 100, true, "Games", "Play %1 [game|games].");

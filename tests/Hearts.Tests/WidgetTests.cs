@@ -125,6 +125,9 @@ namespace Hearts.Tests
             Assert.Equal("100", parts[1].Text);
             Assert.Equal(2, style);
             Assert.Equal("a<b", DetailsBox.ParseStyles("a<b", ref style)[0].Text);
+            parts = DetailsBox.ParseStyles("<1>created by", ref style);
+            Assert.Equal("created by", parts[0].Text);
+            Assert.Equal(1, style);
         }
 
         [Fact]
@@ -354,6 +357,14 @@ namespace Hearts.Tests
             Assert.Equal(90f, box.GetLineLeft(40f));
             box.SetTextAlign(TextRenderer.HorizontalAlign.Right);
             Assert.Equal(120f, box.GetLineLeft(40f));
+        }
+
+        [Fact]
+        public void WrappedTextBreaksIntoLinesWithinTheWidth()
+        {
+            List<string> lines = WindowManager.WrapLines(text => text.Length * 10f, "Queen of Spades Queen of Spades Jack\nAce", 160f);
+            Assert.Equal(new[] { "Queen of Spades", "Queen of Spades", "Jack", "Ace" }, lines);
+            Assert.Equal(new[] { "Hearts" }, WindowManager.WrapLines(text => text.Length * 10f, "Hearts", 30f));
         }
 
         [Fact]

@@ -166,6 +166,26 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void TheFramesBackButtonLiesOverTheWindowsContent()
+        {
+            WindowManager manager = OpenManager();
+            Window window = manager.N().AddCollection("Listed").AddWindow("Listed", new Window.WindowOptions
+            {
+                Width = 300f,
+                Height = 200f,
+                Anchor = Window.WindowAnchor.TopLeft,
+                BWq = true,
+                BWV = "Back"
+            });
+            Window closed = null;
+            window.A(new Button.ContextHandler(w => closed = w));
+            window.Bm().A("List", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "List", 0f, 0f, 300f, 200f);
+
+            Click(manager, window.F().Extent.X + 2f, window.F().Extent.Y + 2f);
+            Assert.Same(window, closed);
+        }
+
+        [Fact]
         public void CentredWindowIsPlacedInTheMiddleOfTheScreenPastItsOffset()
         {
             WindowManager manager = OpenManager();

@@ -98,6 +98,8 @@ namespace App.Core
 		/// <summary>
 		/// The first picture of the animation, used as the game logo; null when nothing is loaded.
 		/// </summary>
+		public Texture GetLogo() => GetLogoTexture();
+
 		public Texture GetLogoTexture()
 		{
 			Reload();

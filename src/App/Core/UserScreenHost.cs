@@ -50,6 +50,8 @@ namespace App.Core
             Log2.LogCondition(ContentScreen != null, "");
             return ContentScreen;
         }
+        public OverlayManager GetMenuTextures() => GetBackground();
+
         public OverlayManager GetBackground()
         {
             Log2.LogCondition(OverlayManager != null, "");

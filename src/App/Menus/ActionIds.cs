@@ -265,7 +265,8 @@ namespace App.Menus
 			}
 
 			/// <summary>
-			/// Builds the page's windows while the options are on screen.
+			/// Builds the page's windows while the options are on screen. The page's windows carry
+			/// its long title, and Escape in a window without its own back button leaves the options.
 			/// </summary>
 			private void OpenPage(EngineConstants.PageDescriptor page)
 			{
@@ -277,7 +278,19 @@ namespace App.Menus
 				}
 				List<WindowWorkspace> before = new List<WindowWorkspace>(collections.collections);
 				control.OnHostReady(window);
-				pageCollections.AddRange(collections.collections.FindAll(c => !before.Contains(c)));
+				List<WindowWorkspace> made = collections.collections.FindAll(c => !before.Contains(c));
+				pageCollections.AddRange(made);
+				foreach (WindowWorkspace collection in made)
+				{
+					foreach (Window pageWindow in collection.GetWindows() ?? new List<Window>())
+					{
+						pageWindow.SetCaption(page.CRh?.Get() ?? "");
+						if (pageWindow.GetBackButton() == null)
+						{
+							pageWindow.A(w => OnEvent(InputEvent.Escape));
+						}
+					}
+				}
 				control.OnData(null);
 			}
 
@@ -425,8 +438,15 @@ namespace App.Menus
 				current?.CRj?.Invoke();
 			}
 
+			/// <summary>
+			/// Escape leaves the options as the back button does.
+			/// </summary>
 			public override void OnEvent(InputEvent e)
 			{
+				if (e == InputEvent.Escape && backButton != null)
+				{
+					OnCommand(backButton, backButton.CreateRequest());
+				}
 			}
 
 			/// <summary>

@@ -582,6 +582,8 @@ namespace App.Menus
       }
     }
 
+    public bool Play( string p_dirFile ) => SelectReplay( p_dirFile );
+
     public bool SelectReplay( string p_dirFile )
     {
       var data = this.DefBase.GetPrimaryKey().Deserialize_FromFile<ReplayController.ReplaySave>( p_dirFile );

@@ -204,6 +204,36 @@ namespace App.Menus
 		}
 
 		/// <summary>
+		/// Keeps the display shown now: the full screen mode, or the window's place and size (what
+		/// the Screen options restore); with save, the settings are written.
+		/// </summary>
+		public void KeepDisplay(bool save)
+		{
+			Microsoft.Xna.Framework.GraphicsDeviceManager graphics = profile?.Services.GetService(typeof(Microsoft.Xna.Framework.IGraphicsDeviceManager)) as Microsoft.Xna.Framework.GraphicsDeviceManager;
+			if (graphics == null)
+			{
+				return;
+			}
+			if (graphics.IsFullScreen)
+			{
+				aWd.FSW = graphics.PreferredBackBufferWidth;
+				aWd.FSH = graphics.PreferredBackBufferHeight;
+				aWd.FSFormat = graphics.PreferredBackBufferFormat;
+			}
+			else
+			{
+				aWd.WX = profile.Window.Position.X;
+				aWd.WY = profile.Window.Position.Y;
+				aWd.WW = profile.Window.ClientBounds.Width;
+				aWd.WH = profile.Window.ClientBounds.Height;
+			}
+			if (save)
+			{
+				Save(false);
+			}
+		}
+
+		/// <summary>
 		/// Leaves full screen for the window size kept in the settings.
 		/// </summary>
 		public void g()
@@ -213,6 +243,7 @@ namespace App.Menus
 			{
 				return;
 			}
+			KeepDisplay(false);
 			graphics.IsFullScreen = false;
 			if (aWd.WW > 0 && aWd.WH > 0)
 			{

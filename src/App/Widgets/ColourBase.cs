@@ -378,14 +378,14 @@ namespace App.Widgets
 		}
 
 		/// <summary>
-		/// Reads a TGA file (true colour or grey, 8/24/32 bits, raw or run-length encoded). Rows
-		/// are stored top to bottom whatever the file's origin.
+		/// Reads a TGA file (true colour or grey, 8/24/32 bits, raw or run-length encoded). With
+		/// flipRows the rows are stored top to bottom whatever the file's origin, else in the file's order.
 		/// </summary>
 		public bool LoadTga(string path, bool flipRows)
 		{
 			try
 			{
-				return ReadTga(File.ReadAllBytes(path));
+				return ReadTga(File.ReadAllBytes(path), flipRows);
 			}
 			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
 			{
@@ -394,7 +394,7 @@ namespace App.Widgets
 			}
 		}
 
-		public bool ReadTga(byte[] data)
+		public bool ReadTga(byte[] data, bool flipRows = true)
 		{
 			if (data == null || data.Length < 18)
 			{
@@ -455,7 +455,7 @@ namespace App.Widgets
 			rT = new Pixel[rV];
 			for (int y = 0; y < height; y++)
 			{
-				int from = (topDown ? y : height - 1 - y) * width;
+				int from = (topDown || !flipRows ? y : height - 1 - y) * width;
 				Array.Copy(pixels, from, rT, y * width, width);
 			}
 			return true;

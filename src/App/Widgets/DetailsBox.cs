@@ -140,7 +140,8 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// Splits text into segments at the style markers; the style carries on across lines.
+        /// Splits text into segments at the style markers (a digit between two of '<' and '>':
+        /// "<1<", ">2>", "<3>"); the style carries on across lines.
         /// </summary>
         public static List<Segment> ParseStyles(string text, ref int style)
         {
@@ -149,7 +150,7 @@ namespace App.Widgets
             for (int i = 0; i + 2 < text.Length; i++)
             {
                 char open = text[i];
-                if ((open == '<' || open == '>') && char.IsDigit(text[i + 1]) && text[i + 2] == open)
+                if ((open == '<' || open == '>') && char.IsDigit(text[i + 1]) && (text[i + 2] == '<' || text[i + 2] == '>'))
                 {
                     if (i > start)
                     {

@@ -818,10 +818,19 @@ namespace App.Widgets
                     {
                         this.Host.Wu.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
                     }
+                }
+                this.EndCellDrawing();
+                //  The draw handler paints behind the cell texts (progress bars under the names).
+                this.DrawForeground(state);
+                this.BeginCellDrawing(false);
+                for (int row = this.GetFirstVisibleRow(); row <= last; row++)
+                {
+                    float y = this.GetRowsTop() + (row - this.GetFirstVisibleRow()) * height;
                     this.DrawRowCells(renderer, this.rows[row].Cells, this.rows[row], row, y, height, padding, this.rows[row].Colour, this.rows[row].Scale ?? 1f);
                 }
                 this.EndCellDrawing();
                 this.PrepareTextRenderer();
+                return;
             }
             this.DrawForeground(state);
         }

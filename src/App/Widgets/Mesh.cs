@@ -184,12 +184,7 @@ namespace App.Widgets
 			{
 				return;
 			}
-			BasicEffect effect = state.BeginTriangles(texture != null && texture.G() ? texture.GetTexture() : null, onScreen, true);
-			foreach (EffectPass pass in effect.CurrentTechnique.Passes)
-			{
-				pass.Apply();
-				state.Device.DrawUserPrimitives(PrimitiveType.TriangleList, data, 0, triangles);
-			}
+			state.DrawTriangles(data, PrimitiveType.TriangleList, triangles, texture != null && texture.G() ? texture.GetTexture() : null, onScreen);
 		}
 	}
 }

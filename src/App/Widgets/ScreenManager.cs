@@ -167,7 +167,6 @@ namespace App.Widgets
 			}
 			screen.OnData (data);
 			this.Ra = true;
-			this.changeHandler?.Invoke ();
 		}
 		void Leave (
 			ScreenId id)
@@ -258,9 +257,11 @@ namespace App.Widgets
 			{
 				return;
 			}
+			//	A requested relayout rebuilds the screen through its change handler.
 			if (this.RA == true)
 			{
 				this.RA = false;
+				this.changeHandler?.Invoke ();
 				this.A (InputEvent.Resize);
 			}
 			this.Ra = false;
@@ -287,7 +288,7 @@ namespace App.Widgets
 		}
 
 		//	Events go to the current screen and the popup; the window manager's per-frame tick
-		//	runs their update (OnRedraw) first.
+		//	runs their tick (OnTick) and update (OnRedraw) first.
 		public void A (
 			InputEvent e)
 		{
@@ -297,6 +298,7 @@ namespace App.Widgets
 			}
 			if (e == InputEvent.Tick)
 			{
+				this.c ();
 				this.GetScreen (this.current)?.OnRedraw ();
 				if (this.popup.IsValid ())
 				{

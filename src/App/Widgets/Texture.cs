@@ -165,7 +165,7 @@ namespace App.Widgets
 			bool read;
 			if (DetectFormat(fileName, TextureFormat.Unknown) == TextureFormat.Tga)
 			{
-				read = LoadTga(fileName, false);
+				read = LoadTga(fileName, true);
 			}
 			else
 			{
@@ -770,12 +770,7 @@ namespace App.Widgets
 				new RenderState.LitVertex(bottomLeft, normal, c, new Vector2(tc.TU1, tc.TV2)),
 				new RenderState.LitVertex(bottomRight, normal, c, new Vector2(tc.TU2, tc.TV2))
 			};
-			BasicEffect effect = state.BeginTriangles(gpu, screen, true);
-			foreach (EffectPass pass in effect.CurrentTechnique.Passes)
-			{
-				pass.Apply();
-				state.Device.DrawUserPrimitives(PrimitiveType.TriangleStrip, vertices, 0, 2);
-			}
+			state.DrawTriangles(vertices, PrimitiveType.TriangleStrip, 2, gpu, screen);
 		}
 	}
 }

@@ -1384,16 +1384,26 @@ namespace App.Widgets
 			{
 				this.Owner.DrawFrame (this.yp, this.colour, this.isFocused);
 			}
-			foreach (ButtonContainer container in this.Containers)
+			foreach (Button button in this.InDrawOrder ())
 			{
-				foreach (Button button in container.Buttons.ToArray ())
+				if (button.IsVisible ())
 				{
-					if (button.IsVisible ())
-					{
-						button.Draw ();
-					}
+					button.Tick ();
 				}
 			}
+		}
+		//	The window's buttons bottom to top: the frame's back and second buttons lie over the content.
+		List <Button> InDrawOrder ()
+		{
+			List <Button> all = this.Bq ();
+			foreach (Button frame in new Button [] { this.backButton, this.secondButton })
+			{
+				if (frame != null && all.Remove (frame))
+				{
+					all.Add (frame);
+				}
+			}
+			return all;
 		}
 		public void DrawOverlay ()
 		{
@@ -1452,7 +1462,7 @@ namespace App.Widgets
 		public Button GetButtonAt (
 			Vector2 point)
 		{
-			List <Button> all = this.Bq ();
+			List <Button> all = this.InDrawOrder ();
 			for (int index = all.Count - 1; index >= 0; index--)
 			{
 				Button button = all [index];

@@ -318,6 +318,8 @@ namespace App.Widgets
 				{
 					return;
 				}
+				//	What is batched so far draws under the scissor it was drawn with.
+				this.owner.Wi?.Batch?.Flush ();
 				if (this.clip.HasValue == false)
 				{
 					device.ScissorRectangle = device.Viewport.Bounds;
@@ -1341,17 +1343,75 @@ namespace App.Widgets
 			{
 				font.SetColourScaled (colour, 0.5f);
 			}
-			//	A fitted text wider than its room is drawn scaled down to fit.
+			//	A clipped text draws under the clip's scissor; the clip around it comes back after.
+			Dimension? outerClip = this.Canvas.GetClip ();
+			if (clip.HasValue)
+			{
+				this.Canvas.PushClip (clip.Value);
+			}
+			//	A wrapped text breaks into lines within its room, stacked about the centre line, where
+			//	the lines fit the area's height; else a fitted text wider than its room is drawn
+			//	scaled down to fit.
 			float room = width - padding * 2f;
 			Vector2 scale = font.GetScale ();
-			float textWidth = fit && room > 0f ? font.MeasureTextWidth (text.GetDisplayText (), true) : 0f;
-			if (textWidth > room && room > 0f)
+			float lineHeight = font.GetTextHeight (true, false);
+			List <string> lines = wrap && room > 0f && height > 0f ? WrapLines (line => font.MeasureTextWidth (line, true), text.GetDisplayText (), room) : null;
+			if (lines != null && lines.Count > 1 && lines.Count * lineHeight <= height)
 			{
-				font.SetScaleVector (scale * (room / textWidth));
+				float lineY = textY - lineHeight * (lines.Count - 1) / 2f;
+				foreach (string line in lines)
+				{
+					font.DrawTextAligned (textX, lineY, align, TextRenderer.VerticalAlign.Middle, new LocalizedText (line), true);
+					lineY += lineHeight;
+				}
 			}
-			font.DrawTextAligned (textX, textY, align, TextRenderer.VerticalAlign.Middle, text, true);
+			else
+			{
+				float textWidth = fit && room > 0f ? font.MeasureTextWidth (text.GetDisplayText (), true) : 0f;
+				if (textWidth > room && room > 0f)
+				{
+					font.SetScaleVector (scale * (room / textWidth));
+				}
+				font.DrawTextAligned (textX, textY, align, TextRenderer.VerticalAlign.Middle, text, true);
+			}
 			font.SetScaleVector (in scale);
 			font.SetColourValue (in colour);
+			if (clip.HasValue)
+			{
+				this.Canvas.ResetClip ();
+				if (outerClip.HasValue)
+				{
+					this.Canvas.SetClip (outerClip.Value.X, outerClip.Value.Y, outerClip.Value.W, outerClip.Value.H);
+				}
+			}
+		}
+		//	Lines of a text within a width: at its line breaks, and between words where the next
+		//	word would pass the width (a word longer than the width keeps a line of its own).
+		internal static List <string> WrapLines (
+			Func <string, float> measure,
+			string text,
+			float width)
+		{
+			List <string> lines = new List <string> ();
+			foreach (string paragraph in (text ?? "").Replace ("\r", "").Split ('\n'))
+			{
+				string line = null;
+				foreach (string word in paragraph.Split (' '))
+				{
+					string joined = line == null ? word : line + " " + word;
+					if (line != null && measure (joined) > width)
+					{
+						lines.Add (line);
+						line = word;
+					}
+					else
+					{
+						line = joined;
+					}
+				}
+				lines.Add (line ?? "");
+			}
+			return lines;
 		}
 		public void A (int layer, TextRenderer.HorizontalAlign align, float padding, Dimension area, Dimension? clip, LocalizedText text, bool enabled, bool fit, bool wrap) { this.DrawText (layer, align, padding, area.X, area.Y, area.W, area.H, clip, text, enabled, fit, wrap); }
 		public void A (int layer, TextRenderer.HorizontalAlign align, float padding, float x, float y, float width, float height, Dimension? clip, LocalizedText text, bool enabled, bool fit, bool wrap) { this.DrawText (layer, align, padding, x, y, width, height, clip, text, enabled, fit, wrap); }
