@@ -383,8 +383,7 @@ namespace Game
         private sbyte replaySpeed = 1;
         private bool replayShowHands;
         private double replayStepTime;
-        private ReplayPage replayPage;
-        private int replayPageItem;
+        private GameData.PlayerRecord computerRoster;
         public readonly HintPanel Hints = new HintPanel();
         public readonly ScoreBoard Scores = new ScoreBoard();
         public MultiplayerController aHc;
@@ -525,13 +524,24 @@ namespace Game
         private bool SetComputerPlayer(sbyte seat, string filename, GameTypes.GameContext context, out string name, out sbyte level, out sbyte style, ref HeuristicWeights weights)
         {
             GameData.PlayerRecord setup = game?.GetGameState(false)?.AudioSettings;
-            if (setup == null)
+            if (setup == null && computerRoster == null)
             {
-                setup = new GameData.PlayerRecord();
-                PlayerSetup.Randomize(ref setup);
+                computerRoster = new GameData.PlayerRecord();
+                PlayerSetup.Randomize(ref computerRoster);
             }
+            setup ??= computerRoster;
             int computer = m_localPlayerNum < 0 ? seat : (seat - m_localPlayerNum - 1 + GameTypes.PlayerCount) % GameTypes.PlayerCount;
-            name = TournamentSeatName(seat) ?? PlayerSetup.PlayerRoster[setup.GetCell(computer)].Name;
+            // A cell the AI players page does not choose (the fourth computer of an all-computer table) takes the next roster player not already seated.
+            int cell = setup.GetCell(computer);
+            for (int earlier = 0; earlier < computer; earlier++)
+            {
+                if (setup.GetCell(earlier) == cell)
+                {
+                    cell = (cell + 1) % PlayerSetup.PlayerRoster.Length;
+                    earlier = -1;
+                }
+            }
+            name = TournamentSeatName(seat) ?? PlayerSetup.PlayerRoster[cell].Name;
             level = game?.GetGameState(false)?.Gameplay.AiLevel ?? 2;
             style = 0;
             PlayerSetup.ConfigureSettings(name, ref weights);
@@ -567,6 +577,8 @@ namespace Game
                 RecordTournamentResult();
             if (sessionType != SessionType.Online)
                 DeleteGameData(null, false);
+            else
+                aHc.NotifyGameEnded();
         }
 
         private bool IsOnlineGuest() => sessionType == SessionType.Online && !aHc.IsLocalTurn();
@@ -630,6 +642,8 @@ namespace Game
                 if (client != null && client.HasValidVars())
                     server.UpdateVars(in client.GetVarsRef());
                 StepLocalPlayer(ref server.GetVars());
+                if (server.GetVars().MainState == GameTypes.MainState.GameOver && !gameOver)
+                    OnGameOver();
                 return true;
             }
             server.UpdateGameState();
@@ -669,7 +683,11 @@ namespace Game
                     }
                     else if (IsComputer(v.RoundState.CurPlayer) && !v.RoundState.Players[v.RoundState.CurPlayer].HasPlayed && (playing == null || playing.IsFollowing()))
                     {
-                        PlayComputerCard(v.RoundState.CurPlayer);
+                        // A leader who can take every trick left claims them, as the seat's client does when the server asks (Message21).
+                        if (v.RoundState.CurPlayer == v.RoundState.Leader && v.RoundState.Players[v.RoundState.Leader].CanTakeAllTricks == 1)
+                            server.HandleTookAllTricks(v.RoundState.Leader);
+                        else
+                            PlayComputerCard(v.RoundState.CurPlayer);
                     }
                     break;
                 case GameTypes.MainState.RoundOver:
@@ -822,6 +840,8 @@ namespace Game
         public bool PrepareSession(SessionType type)
         {
             sessionType = type;
+            if (type != SessionType.Replay && saveState == GameKind.bMv)
+                saveState = GameKind.bMU;
             gameOver = false;
             State.State = GamePhase.Idle;
             State.GameOver = false;
@@ -1485,6 +1505,7 @@ namespace Game
                 case dbq.bmO: replay.NextRound(ref v); break;
                 case dbq.bmN: replay.GoToEnd(ref v); break;
             }
+            KeepReplayStep(replay);
             replayStepTime = game?.GetProgram()?.CurrentTime ?? 0;
             s();
         }
@@ -1540,7 +1561,18 @@ namespace Game
             if (replay.CurrentStepIndex() >= replay.StepCount() - 1)
                 replayPlaying = false;
             else if (replay.NextStep(ref v))
+            {
+                KeepReplayStep(replay);
                 s();
+            }
+        }
+
+        /// <summary>The step shown of a replay from the Replays screen (not an outside one, the Tutorial) is kept in the player's options, where reopening it resumes.</summary>
+        private void KeepReplayStep(ReplayController replay)
+        {
+            OptionsManager.OptionsData options = game?.GetGameState(false);
+            if (options != null && game.GetStateMachine()?.H()?.i() == false)
+                options.Value.PlayerOptions_ReplayState_i32 = replay.CurrentStepIndex();
         }
 
         public void RequestScreenRender() => q();
@@ -1552,10 +1584,12 @@ namespace Game
             q();
         }
 
+        /// <summary>The viewed replay moves to the given step (the Replays screen resumes a replay where it was left).</summary>
         public void ShowReplayPage(ReplayPage page, int item)
         {
-            replayPage = page;
-            replayPageItem = item;
+            ReplayController replay = ViewedReplay();
+            if (replay != null && replay.GoToStep(ref server.GetVars(), item))
+                s();
         }
 
         public string GetReplaysDirectory()
@@ -1592,9 +1626,11 @@ namespace Game
             if (!steps.GoToStart(ref viewer.GetVars()))
                 return false;
             sessionType = SessionType.Replay;
+            saveState = GameKind.bMv;
             m_localPlayerNum = seat;
             gameOver = false;
-            replayPlaying = false;
+            // An outside replay (the Tutorial) gets no controls on the table (InGameMenu.Attach): it plays by itself.
+            replayPlaying = game.GetStateMachine()?.H()?.i() == true;
             server = viewer;
             return true;
         }
@@ -1676,6 +1712,12 @@ namespace Game
             client.UpdateState();
             if (v.MainState != lastMainState)
             {
+                // A new hand is dealt: the last hand's point cards leave the score piles.
+                if (v.MainState == GameTypes.MainState.Dealing)
+                {
+                    foreach (PlayerCardSet seat in m_table.Hands)
+                        seat.ScoreCards.t();
+                }
                 if (v.MainState == GameTypes.MainState.Passing)
                 {
                     s();
@@ -1794,7 +1836,7 @@ namespace Game
             if (folder == null)
                 return;
             Directory.CreateDirectory(folder);
-            game.GetProgram().GetPrimaryKey().SaveObjectFile(GetReplayFilePath(DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".rep"), save);
+            game.GetProgram().GetPrimaryKey().SaveObjectFile(GetReplayFilePath(game.GetUser().GetReplayPrefix() + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".rep"), save);
         }
 
         #endregion

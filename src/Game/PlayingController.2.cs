@@ -168,7 +168,8 @@ namespace Game
 
                 case EndRoundPhase.Tallying:
                 {
-                    if (!HasTimePassed(postEndHandDelay))
+                    // The scores show once the point cards have reached their score piles.
+                    if (!HasTimePassed(postEndHandDelay) || cards.isAnyAnimGoingOn())
                         break;
                     context.A(true, false, false);
                     game.GetAnimator().C();

@@ -1336,6 +1336,10 @@ namespace Utilities
                 int height = GraphicsDevice.PresentationParameters.BackBufferHeight;
                 Color[] pixels = new Color[width * height];
                 GraphicsDevice.GetBackBufferData(pixels);
+                for (int i = 0; i < pixels.Length; i++)
+                {
+                    pixels[i].A = 255;
+                }
                 using (Texture2D shot = new Texture2D(GraphicsDevice, width, height))
                 using (FileStream file = File.Create(path))
                 {

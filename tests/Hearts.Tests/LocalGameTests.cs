@@ -171,6 +171,9 @@ namespace Hearts.Tests
                     }
                     if (seat.PlayingVars.State == PlayingController.PlayingPhase.RoundEnding && seat.PlayingVars.EndRoundState == PlayingController.EndRoundPhase.AwaitingNext)
                     {
+                        // Each seat's point cards have moved to its score pile.
+                        for (int p = 0; p < 4; p++)
+                            Assert.Equal(v.PlayersCards[p].WinPile.Cards.ToCardArray().Count(c => ServerGame.GetCardPoints(table.Options, in c) != 0), table.m_table.Hands[p].ScoreCards.GetNumCards());
                         Click(game);
                         Assert.Equal(PlayingController.EndRoundPhase.Confirmed, table.getState().PlayingVars.EndRoundState);
                         clicks++;
@@ -204,8 +207,8 @@ namespace Hearts.Tests
         }
 
         /// <summary>
-        /// Each card the player at the screen plays moves from the hand to a free trick spot: the
-        /// table follows the server only once the moving cards have landed.
+        /// Each card played, the player's at the screen and the computer players', moves from the
+        /// hand to a free trick spot: the table follows the server only once the moving cards have landed.
         /// </summary>
         [Fact]
         public void PlayedCardsMoveToAFreeTrickSpot()
@@ -230,12 +233,15 @@ namespace Hearts.Tests
                 game.SetMode(HeartsGame.GameMode.Menu);
                 CardAtomGroup chosen = null;
                 int plays = 0;
+                bool[] moved = new bool[4];
                 for (int step = 0; step < 5000 && plays < 6; step++)
                 {
                     form.oj += 0.05;
                     form.Op = 0.05f;
                     table.ai();
                     GameContext.MainVars seat = table.getState();
+                    for (int p = 1; p < 4 && table.getVars().MainState == GameTypes.MainState.Scoring; p++)
+                        moved[p] |= game.GetCards().isAnimGoingOn(p);
                     if (table.getVars().MainState == GameTypes.MainState.Passing && seat.PassingVars.State == PassingController.PassingState.SelectCards)
                     {
                         chosen ??= new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
@@ -252,6 +258,7 @@ namespace Hearts.Tests
                     }
                 }
                 Assert.Equal(6, plays);
+                Assert.Equal(new[] { false, true, true, true }, moved);
             }
             finally
             {
@@ -355,8 +362,8 @@ namespace Hearts.Tests
         }
 
         /// <summary>
-        /// A card moving from a hand to its trick spot (the move a played card makes) is drawn on
-        /// the table part way between the two, and lands in the trick face up.
+        /// A card moving from a hand to its trick spot (the move a played card makes) is drawn, frame
+        /// after frame, flat on the table part way between the two, and lands in the trick face up.
         /// </summary>
         [Fact]
         public void AMovingCardIsDrawnBetweenHandAndTrick()
@@ -369,7 +376,9 @@ namespace Hearts.Tests
             cards.UpdateAll();
             cards.UpdateAll();
             table.ad();
+            table.ad();
             Cards.CardPile pile = cards.Piles[1];
+            Assert.Equal(0f, pile.Cards[0].PrevCard.Rotation.X, 3);
             Vector3 at = Vector3.Transform(pile.Cards[0].PrevCard.Fa, pile.Group.FN);
             Vector3 from = seat.Hand.Fn.Pos, to = seat.TrickPile.Fn.Pos;
             Assert.True(Vector3.Distance(at, from) < Vector3.Distance(to, from) && Vector3.Distance(at, to) < Vector3.Distance(to, from), $"{at} is not between {from} and {to}");

@@ -273,6 +273,17 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void TheWindowShownIsKeptForTheScreenPageToRestore()
+        {
+            WindowDefs module = new WindowDefs(fixture.Profile, null, null);
+            module.KeepDisplay(false);
+            Assert.Equal(fixture.Profile.Window.ClientBounds.Width, module.Settings.WW);
+            Assert.Equal(fixture.Profile.Window.ClientBounds.Height, module.Settings.WH);
+            Assert.Equal(fixture.Profile.Window.Position.X, module.Settings.WX);
+            Assert.Equal(0, module.Settings.FSW);
+        }
+
+        [Fact]
         public void AwardLevelsFollowTheGoals()
         {
             AwardCatalog.Award award = new AwardCatalog.Award(new ScreenId("GAMS"), 1, 10, 50, 100, true, "Games", "Play %1 [game|games].");
