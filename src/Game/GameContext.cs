@@ -576,7 +576,12 @@ namespace Game
             if (sessionType == SessionType.Tournament)
                 RecordTournamentResult();
             if (sessionType != SessionType.Online)
+            {
                 DeleteGameData(null, false);
+                // A local game's replay is saved as an online game's is (the lobby sends it to the client).
+                if (server.GetClientNotifier()?.IsGameReady(false) == true)
+                    OnReplay(server.GetClientNotifier().CreateSaveState());
+            }
             else
                 aHc.NotifyGameEnded();
         }
@@ -834,14 +839,24 @@ namespace Game
 
         public SessionType GetSessionType() => sessionType;
 
-        public void SetSessionType(SessionType type) => sessionType = type;
+        /// <summary>
+        /// The kind of the next session, set before its table is entered: after a replay the table's menu is built for a
+        /// game again (InGameMenu.Attach) and an outside replay (the Tutorial) is over.
+        /// </summary>
+        public void SetSessionType(SessionType type)
+        {
+            sessionType = type;
+            if (type != SessionType.Replay && saveState == GameKind.bMv)
+            {
+                saveState = GameKind.bMU;
+                game?.GetStateMachine()?.H()?.J();
+            }
+        }
 
         /// <summary>Gets the table ready for a new game of the given kind.</summary>
         public bool PrepareSession(SessionType type)
         {
             sessionType = type;
-            if (type != SessionType.Replay && saveState == GameKind.bMv)
-                saveState = GameKind.bMU;
             gameOver = false;
             State.State = GamePhase.Idle;
             State.GameOver = false;

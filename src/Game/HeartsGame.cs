@@ -2449,6 +2449,8 @@ namespace Game
 			launchManager.HandleInput(windowManager);
 		}
 
+		public void ShowScoreCards(DisplayProfile.cio screenLayout, bool force) => ChangeScreen(screenLayout, force);
+
 		public void ShowScoreCards(in Dimension area, bool highlight)
 		{
 			if (menuCardGroup == null)

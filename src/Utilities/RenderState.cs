@@ -74,6 +74,8 @@ namespace Utilities
 
 		// Sprite batch
 
+		private static readonly RasterizerState Scissored = new RasterizerState { CullMode = CullMode.None, ScissorTestEnable = true };
+
 		/// <summary>
 		/// The sprite batch, opened if it is not open yet: in window pixels, or after E() through
 		/// the effect lj, drawing at once so each draw takes the world transform of its moment.
@@ -82,7 +84,7 @@ namespace Utilities
 		{
 			if (!batchActive)
 			{
-				batch.Begin(effectBatch ? SpriteSortMode.Immediate : SpriteSortMode.Deferred, blend, Sampler, DepthStencilState.None, RasterizerState.CullNone, effectBatch ? lj : null);
+				batch.Begin(effectBatch ? SpriteSortMode.Immediate : SpriteSortMode.Deferred, blend, Sampler, DepthStencilState.None, Scissored, effectBatch ? lj : null);
 				batchActive = true;
 			}
 			return batch;

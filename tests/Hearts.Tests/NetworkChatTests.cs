@@ -53,13 +53,13 @@ namespace Hearts.Tests
 
         private static string Item(WindowManager manager, int index)
         {
-            return manager.GetLastDialog().FindButton("DialogItem" + index).GetText();
+            return manager.GetDialogList().GetEntryText(index);
         }
 
         private void Click(WindowManager manager, int index)
         {
-            Button button = manager.GetLastDialog().FindButton("DialogItem" + index);
-            fixture.Click(manager, button.Extent.X + 2f, button.Extent.Y + 2f);
+            Engine.Dimension row = manager.GetDialogList().GetItemBounds(index).Value;
+            fixture.Click(manager, row.X + 5f, row.Y + row.H / 2f);
         }
 
         [Fact]

@@ -179,9 +179,9 @@ namespace Hearts.Tests
                 App.Widgets.Window window = manager.N().AddCollection("Main").AddWindow("Win", new App.Widgets.Window.WindowOptions { Placement = App.Widgets.Window.WindowAnchor2.Standard, Width = 400f, Height = 300f });
                 App.Widgets.Button chatButton = window.GetFactory().AddButton("Chat", App.Widgets.Button.ButtonKind.Word, "Back4", "Chat", 15f, 250f, 80f, 30f);
                 table.Guest.A(chatButton, false);
-                App.Widgets.Button first = manager.GetLastDialog().FindButton("DialogItem0");
-                Assert.Equal("Hello", first.GetText());
-                fixture.Click(manager, first.Extent.X + 2f, first.Extent.Y + 2f);
+                Assert.Equal("Hello", manager.GetDialogList().GetEntryText(0));
+                Engine.Dimension row = manager.GetDialogList().GetItemBounds(0).Value;
+                fixture.Click(manager, row.X + 5f, row.Y + row.H / 2f);
 
                 Assert.True(table.Run(() => table.Host.i().GetLineCount() == 1));
                 Assert.Equal(("Bob", "Hello", false), Line(table.Host.i(), 0));

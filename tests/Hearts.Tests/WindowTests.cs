@@ -348,6 +348,55 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void ResettingAPanelKeepsItsButtonsForTheNextEntry()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button ok = window.GetPanel().A("Ok", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "OK", 10f, 10f, 80f, 30f);
+            int count = window.GetPanel().Buttons.Count;
+
+            window.GetPanel().Reset();
+            window.GetPanel().Reset();
+
+            Assert.Equal(count, window.GetPanel().Buttons.Count);
+            Assert.Same(ok, window.FindButton("Ok"));
+        }
+
+        [Fact]
+        public void OnlyAWindowWithABackgroundTextureGetsABackground()
+        {
+            WindowManager manager = OpenManager();
+            Window overTable = manager.N().AddCollection("Table").AddWindow("SB_MainWin", new Window.WindowOptions { Width = 640f, Height = 480f, BWs = "MWIN_TEXBUT_DEFAULT", BWT = "MWIN_TEXBUT_NONE" });
+            Window menu = manager.N().AddCollection("Menu").AddWindow("MainWin", new Window.WindowOptions { Width = 640f, Height = 480f, BWs = "MWIN_TEXBUT_DEFAULT", BWT = "MWIN_TEXBUT_DEFAULT" });
+
+            Assert.Null(overTable.FindButton("WIN_BG", false));
+            Assert.NotNull(menu.FindButton("WIN_BG", false));
+        }
+
+        [Fact]
+        public void ALongSelectionStartsOnTheHoldersItemAndAClickedRowAnswersIt()
+        {
+            WindowManager manager = OpenManager();
+            IntHolder chosen = new IntHolder(12);
+            List<int> selected = new List<int>();
+            WindowManager.DialogResult? got = null;
+            manager.ShowChooser("CHOOSE PLAYER", null, 17, 4, 230f, 300f, (index, button) => "Player " + index, true, true, chosen,
+                index => selected.Add(index), null, result => got = result);
+            Button list = manager.GetDialogList();
+
+            Assert.Equal(17, list.bx());
+            Assert.Equal(12, list.GetSelectedIndex());
+            Assert.Null(list.GetItemBounds(0));
+            Dimension row = list.GetItemBounds(11).Value;
+
+            Click(manager, row.X + 5f, row.Y + row.H / 2f);
+
+            Assert.Equal(11, chosen.GetValue());
+            Assert.Equal(new[] { 11 }, selected);
+            Assert.Equal(WindowManager.DialogResult.Accept, got);
+        }
+
+        [Fact]
         public void OpeningWithAnimationOffShowsTheWindowAtOnce()
         {
             WindowManager manager = OpenManager();

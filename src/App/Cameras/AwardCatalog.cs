@@ -142,6 +142,7 @@ namespace App.Cameras
 		}
 
 		private const int DiscSize = 32;
+		private const float BarAlpha = 0.3f;
 		private const double NoticeSeconds = 3.0;
 		private const double NoticeFadeSeconds = 0.3;
 
@@ -415,18 +416,18 @@ namespace App.Cameras
 			switch (level)
 			{
 				case Level.Gold:
-					return new ColourRGB(1f, 0.84f, 0f);
+					return ThemeColours.LM;
 				case Level.Silver:
-					return new ColourRGB(0.75f, 0.75f, 0.75f);
+					return ThemeColours.LL;
 				case Level.Bronze:
-					return new ColourRGB(0.8f, 0.5f, 0.2f);
+					return ThemeColours.Ll;
 				default:
-					return new ColourRGB(0.5f, 0.5f, 0.5f);
+					return ThemeColours.LI;
 			}
 		}
 
 		/// <summary>
-		/// Draws a progress bar.
+		/// Draws a progress bar, translucent behind the award name drawn in the same colour.
 		/// </summary>
 		public void A(in Dimension area, ColourRGBA colour)
 		{
@@ -440,7 +441,7 @@ namespace App.Cameras
 					return;
 				}
 			}
-			plain.A(in colour);
+			plain.A(new ColourRGBA(colour.R, colour.G, colour.B, colour.A * BarAlpha));
 			plain.A(in area, true);
 		}
 

@@ -1,11 +1,28 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
 namespace App.Core
 {
 	/// <summary>
-	/// The program's text clipboard: copy and paste between its text fields.
+	/// The program's text clipboard: the system clipboard through SDL (which MonoGame loads);
+	/// text SDL refuses stays inside the program.
 	/// </summary>
 	public static class Clipboard
 	{
 		private static string text;
+
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern int SDL_SetClipboardText(byte[] utf8);
+
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern IntPtr SDL_GetClipboardText();
+
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern int SDL_HasClipboardText();
+
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern void SDL_free(IntPtr memory);
 
 		/// <summary>
 		/// Whether the clipboard can be written.
@@ -24,7 +41,7 @@ namespace App.Core
 			{
 				return false;
 			}
-			text = value;
+			text = Sdl(() => SDL_SetClipboardText(Encoding.UTF8.GetBytes(value + "\0")), -1) == 0 ? null : value;
 			return true;
 		}
 
@@ -40,7 +57,7 @@ namespace App.Core
 
 		public static bool HasText()
 		{
-			return !string.IsNullOrEmpty(text);
+			return !string.IsNullOrEmpty(text ?? SystemText());
 		}
 
 		/// <summary>
@@ -48,11 +65,36 @@ namespace App.Core
 		/// </summary>
 		public static string GetText(int maxLength)
 		{
-			if (text == null || maxLength < 0 || text.Length <= maxLength)
+			string value = text ?? SystemText();
+			if (value == null || maxLength < 0 || value.Length <= maxLength)
 			{
-				return text;
+				return value;
 			}
-			return text.Substring(0, maxLength);
+			return value.Substring(0, maxLength);
+		}
+
+		private static string SystemText()
+		{
+			if (Sdl(SDL_HasClipboardText, 0) == 0)
+			{
+				return null;
+			}
+			IntPtr utf8 = SDL_GetClipboardText();
+			string value = Marshal.PtrToStringUTF8(utf8);
+			SDL_free(utf8);
+			return value;
+		}
+
+		private static int Sdl(Func<int> call, int missing)
+		{
+			try
+			{
+				return call();
+			}
+			catch (DllNotFoundException)
+			{
+				return missing;
+			}
 		}
 	}
 }

@@ -21,6 +21,25 @@ namespace App.Core
 			this.userScreens = userScreens;
 		}
 
+		/// <summary>
+		/// Fills the country list and selects the player's local country, as the registration form does.
+		/// </summary>
+		public override void OnData(object data)
+		{
+			App.Menus.CountryFlagDisplay overlay = userScreens?.GetSession()?.Overlay;
+			if (CountryInput == null || overlay == null)
+			{
+				return;
+			}
+			CountryInput.SetListByNameProvider(App.Menus.CountryFlagDisplay.GetCountryCount(), (index, button) => App.Menus.CountryFlagDisplay.GetCountryName(index));
+			CountryInput.SelectItem(overlay.FindLocalCountryIndex());
+		}
+
+		/// <summary>
+		/// The code of the country chosen for the new player, or null without the list.
+		/// </summary>
+		public string GetCountryCode() => CountryInput != null ? App.Menus.CountryFlagDisplay.GetCountryCode(CountryInput.GetSelectedIndex2()) : null;
+
 		public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot)
 		{
 			if (button == null)

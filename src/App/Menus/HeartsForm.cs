@@ -495,8 +495,8 @@ namespace App.Menus
             }
 
             UpdateViewArea();
-            // The view area is passed on to the game's score cards.
-            game?.ShowScoreCards(launchManager.State.ViewArea, true);
+            // ap() is passed on to the game's score cards.
+            game?.ShowScoreCards(ap(), true);
         }
 
         /// <summary>

@@ -94,6 +94,7 @@ namespace App.Menus
 			// object reference.
 			if ( userModule != null )
 				DataHelpers.CopyMembers<LaunchManager.LaunchState>( State, userModule );
+			State.CCV = State.PanelStyle == PanelSize.Large;
 
 			Display = new FileSystem2(profile, this, value, code, firstStore, secondStore, firstHandler, type, secondHandler, thirdHandler, firstName, secondName, callbacks, settings);
 		}

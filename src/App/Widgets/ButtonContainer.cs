@@ -63,19 +63,20 @@ namespace App.Widgets
 		//	Removes every button.
 		public void h ()
 		{
-			foreach (Button button in this.Buttons.ToArray ())
-			{
-				button.Release ();
-			}
+			this.Reset ();
 			this.Buttons.Clear ();
 		}
 		public void l ()
 		{
-			this.h ();
+			this.Reset ();
 		}
+		//	Releases every button's pressed, hover and open-list state; the buttons stay.
 		public void Reset ()
 		{
-			this.h ();
+			foreach (Button button in this.Buttons.ToArray ())
+			{
+				button.Release ();
+			}
 		}
 		public Button i ()
 		{

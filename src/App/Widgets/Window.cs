@@ -62,16 +62,16 @@ namespace App.Widgets
 			public string BackKey { get { return BWx; } set { BWx = value; } }
 			public string BackText { get { return BWV; } set { BWV = value; } }
 			public string BackTexture { get { return BWT; } set { BWT = value; } }
-			public string BackgroundColour { get { return BWw; } set { BWw = value; } }
+			public string BackgroundColour { get { return BWv; } set { BWv = value; } }
 			public string BackgroundOverlay { get { return BWT; } set { BWT = value; } }
 			public string BackgroundTexture { get { return BWs; } set { BWs = value; } }
-			public string BackgroundTint { get { return BWT; } set { BWT = value; } }
+			public string BackgroundTint { get { return BWw; } set { BWw = value; } }
 			public string BeginText { get { return BWX; } set { BWX = value; } }
 			public string BodyFont { get { return BWw; } set { BWw = value; } }
 			public string BorderColour { get { return BWX; } set { BWX = value; } }
 			public string BorderCorners { get { return BWY; } set { BWY = value; } }
 			public string BorderOverlay { get { return BWx; } set { BWx = value; } }
-			public string BorderTexture { get { return BWv; } set { BWv = value; } }
+			public string BorderTexture { get { return BWT; } set { BWT = value; } }
 			public string ButtonFont { get { return BWT; } set { BWT = value; } }
 			public string ButtonTexture { get { return BWv; } set { BWv = value; } }
 			public string ByeBtn { get { return BWT; } set { BWT = value; } }
@@ -85,7 +85,7 @@ namespace App.Widgets
 			public string CloseButtonTexture { get { return BWs; } set { BWs = value; } }
 			public string CloseOverlayTexture { get { return BWW; } set { BWW = value; } }
 			public string CloseText { get { return BWV; } set { BWV = value; } }
-			public string CloseTexture { get { return BWT; } set { BWT = value; } }
+			public string CloseTexture { get { return BWv; } set { BWv = value; } }
 			public bool CompactTitle { get { return BWR; } set { BWR = value; } }
 			public string Context { get { return BWt; } set { BWt = value; } }
 			public string CornerButtonTexture { get { return BWT; } set { BWT = value; } }
@@ -372,19 +372,19 @@ namespace App.Widgets
 
 
 
-		//	Frame from the options: background BWs (tint BWu); title bar BWr (texture BWT, text BWS or
-		//	key BWX, alignment BWU); back button F BWq (BWv, BWV or key BWx, width BWZ); second button
+		//	Frame from the options: background and frame outline BWT (tint BWu); title bar BWr (texture BWs,
+		//	text BWS or key BWX, alignment BWU); back button F BWq (BWv, BWV or key BWx, width BWZ); second button
 		//	H BWR (BWw, BWW or key BWY, width BWz); BWt is their font. Made once, when first shown.
 		void CreateFrameButtons ()
 		{
-			if (this.backgroundButton == null && StringUtil.HasText (this.yo.BWs) && this.yo.BWs != "MWIN_TEXBUT_NONE")
+			if (this.backgroundButton == null && this.HasBackground ())
 			{
-				this.backgroundButton = this.Bm ().A ("WIN_BG", Button.ButtonKind.Space, this.yo.BWs, "", 0f, 0f, this.yP.W, this.yP.H);
+				this.backgroundButton = this.Bm ().A ("WIN_BG", Button.ButtonKind.Space, this.yo.BWT, "", 0f, 0f, this.yP.W, this.yP.H);
 				this.backgroundButton?.SetTint (this.yo.BWu);
 			}
 			if (this.titleButton == null && this.yo.BWr)
 			{
-				this.titleButton = this.AddFrameButton ("WIN_TITLE", Button.ButtonKind.Space, this.yo.BWT, this.yo.BWX, this.yo.BWS, 0f, false, this.yP.W);
+				this.titleButton = this.AddFrameButton ("WIN_TITLE", Button.ButtonKind.Space, this.yo.BWs, this.yo.BWX, this.yo.BWS, 0f, false, this.yP.W);
 				this.titleButton?.A (this.yo.BWU);
 			}
 			if (this.backButton == null && this.yo.BWq)
@@ -396,6 +396,10 @@ namespace App.Widgets
 				float width = this.yo.BWz ?? 120f;
 				this.secondButton = this.AddFrameButton ("WIN_NEXT", Button.ButtonKind.Word, this.yo.BWw, this.yo.BWY, this.yo.BWW ?? "", this.yP.W - width - 10f, true, width);
 			}
+		}
+		bool HasBackground ()
+		{
+			return StringUtil.HasText (this.yo.BWT) && this.yo.BWT != "MWIN_TEXBUT_NONE";
 		}
 		Button AddFrameButton (
 			string id,
@@ -1380,7 +1384,7 @@ namespace App.Widgets
 			{
 				return;
 			}
-			if (this.showBorder == true && (this.borderFocus == false || this.isFocused == true || this.isHighlighted == true))
+			if (this.showBorder == true && this.HasBackground () && (this.borderFocus == false || this.isFocused == true || this.isHighlighted == true))
 			{
 				this.Owner.DrawFrame (this.yp, this.colour, this.isFocused);
 			}

@@ -508,6 +508,8 @@ namespace App.Widgets
 			public DialogCancelHandler Validator;
 			public IntHolder Selected;
 			public DialogAuxHandler OnSelect;
+			public DialogAuxHandler2 OnHighlight;
+			public bool CloseOnSelect = true;
 			public List <Button> Items = new List <Button> ();
 			public WindowWorkspace Workspace;
 			public Window Window;
@@ -531,9 +533,9 @@ namespace App.Widgets
 				Button e,
 				Button.ButtonSnapshot f)
 			{
-				int item = this.Items.IndexOf (e);
-				if (item >= 0)
+				if (this.Items.Contains (e))
 				{
+					int item = e.GetSelectedIndex ();
 					if (this.Selected != null)
 					{
 						this.Selected.SetValue (item);
@@ -542,7 +544,10 @@ namespace App.Widgets
 					{
 						this.OnSelect (item);
 					}
-					this.window.CloseDialog (this, DialogResult.BSO);
+					if (this.CloseOnSelect)
+					{
+						this.window.CloseDialog (this, DialogResult.BSO);
+					}
 					return true;
 				}
 				DialogResult result;
@@ -733,7 +738,15 @@ namespace App.Widgets
 		public void ab () { this.redrawRequested = true; }
 		public void S () { this.redrawRequested = true; }
 		public void aF () { this.CloseAllDialogs (); }
-		public void Notify (ChangeNotice notice) { this.redrawRequested = true; }
+		public void Notify (
+			ChangeNotice notice)
+		{
+			this.redrawRequested = true;
+			if (notice == ControlEvent.HighlightMoved && this.dialogs.Count > 0)
+			{
+				this.dialogs [this.dialogs.Count - 1].OnHighlight?.Invoke (this.HighlightIndex);
+			}
+		}
 		public void Terminate () { this.isTerminating = true; }
 
 		//	Graphics: created once the device exists; workspaces load their windows' graphics.
@@ -969,7 +982,7 @@ namespace App.Widgets
 				this.redrawRequested = false;
 			}
 		}
-		//	The focused windows' overlays (open lists), then the screens' post-draw event.
+		//	The focused windows' overlays (open lists), the list row highlight, then the screens' post-draw event.
 		public void aD ()
 		{
 			this.isDrawing = true;
@@ -978,6 +991,11 @@ namespace App.Widgets
 				if (this.p ())
 				{
 					this.desktop.CloseInactive ();
+				}
+				//	The keyboard / gamepad row of the captured list.
+				if (this.captureTarget != null && this.captureTarget.Controller?.IsVisible () == true && this.HighlightIndex >= 0)
+				{
+					this.DrawFrame (this.HighlightRect, new ColourRGBA (1f, 1f, 1f, 1f), true);
 				}
 				this.screenHost?.HandleEvent (InputEvent.PostDraw);
 			}
@@ -1492,32 +1510,26 @@ namespace App.Widgets
 			out Vector2 scale,
 			out ColourRGBA colour)
 		{
-			scale = Vector2.One;
-			colour = new ColourRGBA (0f, 0f, 0f, 1f);
-			if (this.WV == null)
-			{
-				return false;
-			}
-			for (int index = 0; index < this.WV.CountFonts (); index++)
-			{
-				FontRegistry.FontStyle? found = this.WV.FindStyle (index, style);
-				if (found.HasValue)
-				{
-					scale = found.Value.Size;
-					colour = found.Value.Colour;
-					return true;
-				}
-			}
-			return false;
+			return this.TryGetTextStyle (this.GetTextureId (font), style, out scale, out colour);
 		}
 		public bool A (string font, string style, out Vector2 scale, out ColourRGBA colour) { return this.TryGetStyle (font, style, out scale, out colour); }
+		//	The style of that name stored with the font of that layer (index).
 		public bool TryGetTextStyle (
 			int layer,
 			string style,
 			out Vector2 scale,
 			out ColourRGBA colour)
 		{
-			return this.TryGetStyle (null, style, out scale, out colour);
+			scale = Vector2.One;
+			colour = new ColourRGBA (0f, 0f, 0f, 1f);
+			FontRegistry.FontStyle? found = this.WV != null ? this.WV.FindStyle (layer, style) : null;
+			if (found.HasValue == false)
+			{
+				return false;
+			}
+			scale = found.Value.Size;
+			colour = found.Value.Colour;
+			return true;
 		}
 		//	Whether the machine has a network (warn: log when it has none).
 		public bool IsOnline (
@@ -1915,12 +1927,15 @@ namespace App.Widgets
 			}
 		}
 
-		//	List of items to choose from; choosing sets the holder and calls onSelect.
+		//	List of items to choose from (one list control of width x height under the text, rows as
+		//	the list's layout: a row count, or a negated row style; it pages and scrolls itself). It
+		//	starts on the holder's item; choosing sets the holder, calls onSelect and closes the dialog
+		//	when closeOnSelect; a moved keyboard row calls onHighlight.
 		public void ShowSelection (
 			string title,
 			string text,
 			int count,
-			int selected,
+			int layout,
 			float width,
 			float height,
 			DialogSelectHandler names,
@@ -1931,21 +1946,29 @@ namespace App.Widgets
 			DialogAuxHandler2 onHighlight,
 			DialogCallback callback)
 		{
-			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("Back"), new DialogResult [] { DialogResult.BSP }, DialogResult.BSP, callback, Math.Max (width, 200f), Math.Max (height, 120f));
+			float itemHeight = Math.Max (this.M ().BSz, 20f);
+			float top = StringUtil.HasText (title) ? itemHeight + 10f : 10f;
+			float textHeight = StringUtil.HasText (text) ? text.Split ('\n').Length * itemHeight + 10f : 0f;
+			Size design = this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+			float listHeight = Math.Min (Math.Max (height, itemHeight), design.H - top - textHeight - itemHeight - 40f);
+			float dialogWidth = Math.Min (Math.Max (width + 20f, 200f), design.W);
+			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("Back"), new DialogResult [] { DialogResult.BSP }, DialogResult.BSP, callback, dialogWidth, top + textHeight + listHeight + itemHeight + 30f);
 			if (dialog == null)
 			{
 				return;
 			}
+			dialog.Window.FindButton ("DialogText", false)?.SetBounds (10f, top, dialogWidth - 20f, textHeight);
 			dialog.Selected = holder;
 			dialog.OnSelect = onSelect;
-			float itemHeight = Math.Max (this.M ().BSz, 20f);
-			float top = StringUtil.HasText (title) ? itemHeight + 10f : 10f;
-			for (int index = 0; index < count; index++)
+			dialog.OnHighlight = onHighlight;
+			dialog.CloseOnSelect = closeOnSelect;
+			Button list = dialog.Window.Bm ().A ("DialogList", Button.ButtonKind.Scrollbar, "MWIN_TEXBUT_DEFAULT", "", 10f, top + textHeight, dialogWidth - 20f, listHeight);
+			list.SetLineProvider (count, layout, names);
+			if (holder != null)
 			{
-				string name = names != null ? names (index, null) : index.ToString ();
-				Button item = dialog.Window.Bm ().A ("DialogItem" + index, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", name, 10f, top + index * (itemHeight + 2f), Math.Max (width, 200f) - 20f, itemHeight);
-				dialog.Items.Add (item);
+				list.Select (holder.GetValue (), 0, 0);
 			}
+			dialog.Items.Add (list);
 		}
 		public void ShowChoice (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
 		public void ShowChooser (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }

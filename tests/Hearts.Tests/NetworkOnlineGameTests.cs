@@ -1,0 +1,172 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using App.Menus;
+using CardsCore;
+using Game;
+using Utilities;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>
+    /// An online game started from the pre-game table over loopback (127.0.0.1): player 0 hosts and
+    /// runs the game, player 1 joins; and the table's End Game vote.
+    /// </summary>
+    [Collection("Files")]
+    public class NetworkOnlineGameTests
+    {
+        private static ClientSession.PlayerSlot[] Seats()
+        {
+            return new[] { "Alice", "Bob" }.Select((name, i) => new ClientSession.PlayerSlot
+            {
+                Id = new NetworkMessages.PlayerId(1, (ushort)(i + 10)),
+                Statistics = new ClientSession.PlayerRankingEntry { ByY = name }
+            }).ToArray();
+        }
+
+        private static ClientSession Seat(DisplayProfile clock, bool host)
+        {
+            ClientSession session = new ClientSession(clock, null, null, null, null, null, null, null, null, null);
+            session.Setup(NetworkMessages.GameType.Private, false, Seats(), (sbyte)(host ? 0 : 1), 0, host);
+            Assert.True(session.h().Start(0, false));
+            return session;
+        }
+
+        private static void Connect(ClientSession host, ClientSession guest)
+        {
+            guest.h().GetNetManager().Connect("127.0.0.1", host.h().GetNetManager().LocalPort, host.A((sbyte)1, (sbyte)0));
+        }
+
+        /// <summary>
+        /// The pre-game table's start (PreMpGameController.StartMpGame): the match is made as
+        /// MultiplayerController.StartGame makes it, then the table's session is opened as the menu's
+        /// transition opens it (MainMenuScreen.EnterScreen; its screen change needs the window).
+        /// </summary>
+        private static bool Start(HeartsGame game, ClientSession session)
+        {
+            MultiplayerController online = game.GetMultiplayer();
+            online.CurrentGame = new MultiplayerGame2(game, online, session);
+            GameContext table = game.GetHeartsGame();
+            game.SetMode(HeartsGame.GameMode.Menu);
+            bool started = table.PrepareSession(GameContext.SessionType.Online) && table.StartSession(false, null, true);
+            table.BeginSession();
+            return started;
+        }
+
+        /// <summary>
+        /// Both seats press Start at the pre-game table; the game opens on both machines (two
+        /// players and two computer players), the guest passes three cards through its table's
+        /// client, and the host's game has them.
+        /// </summary>
+        [Fact]
+        public void HostAndGuestStartAnOnlineGameAndTheGuestsPassedCardsReachTheHostsGame()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
+            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Directory.CreateDirectory(home);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            HeartsForm form = null;
+            ClientSession host = null, guest = null;
+            try
+            {
+                form = new HeartsForm(new string[0], true, null, null, "NetworkOnlineGameTests", true, null, null, false);
+                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                HeartsGame[] games = { new HeartsGame(form, modules, "Host", 0), new HeartsGame(form, modules, "Guest", 1) };
+                host = Seat(form, true);
+                guest = Seat(form, false);
+                ClientSession[] sessions = { host, guest };
+                for (int i = 0; i < 2; i++)
+                {
+                    HeartsGame game = games[i];
+                    // The table's settings as the host's pre-game screen agrees them: two computer players.
+                    game.GetStateMachine().GetPreMpGameController().GetServerState().GameVars = new GameData.BoardState { Scores = new sbyte[] { 0, 0, 2, 0, 0 } };
+                    sessions[i].A(null, null, null, null, null, null, null, s => Start(game, s), null, null, null, null, null, null, null, null);
+                }
+                Connect(host, guest);
+                Func<Func<bool>, bool> run = done => NetworkTests.PollUntil(done, () =>
+                {
+                    form.oj += 0.05;
+                    host.p();
+                    guest.p();
+                    games[0].GetHeartsGame().ai();
+                    games[1].GetHeartsGame().ai();
+                });
+                Assert.True(run(() => host.b((sbyte)1, false) && guest.a((sbyte)0) == "Alice"));
+
+                // The host cannot start before the guest has pressed Start.
+                host.V();
+                Assert.Contains(host.ChatLines, l => System.Text.Encoding.UTF8.GetString(l.Data) == "Waiting for all players to be ready.");
+                guest.V();
+                Assert.True(run(() => host.C((sbyte)1).IsFrozen()));
+                host.V();
+                Assert.True(run(() => games[0].GetMultiplayer().IsGameActive() && games[1].GetMultiplayer().IsGameActive()));
+
+                GameContext hostTable = games[0].GetHeartsGame();
+                GameContext guestTable = games[1].GetHeartsGame();
+                Assert.Equal(GameContext.SessionType.Online, guestTable.GetSessionType());
+                Assert.Equal(1, guestTable.aHH);
+                // The guest's table shows the deal the host's server made.
+                Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().PlayersCards[1].Hand.Cards.NumCards == 13));
+                Assert.Equal(4, hostTable.getVars().NumPlayers);
+                Assert.Equal("Bob", hostTable.getVars().Players[1].GetName());
+                Assert.True(hostTable.getVars().PlayersCards[1].Hand.Cards.ContainsAll(guestTable.getVars().PlayersCards[1].Hand.Cards));
+
+                ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = 1, Group = new CardBasicGroup(3, null, false) };
+                for (int i = 0; i < 3; i++)
+                    pass.Group.AddCard(guestTable.getVars().PlayersCards[1].Hand.Cards.GetCard(i), false);
+                Assert.True(guestTable.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+                Assert.True(run(() => hostTable.getVars().PassState.Players[1].PassedCount == 3));
+                Assert.True(run(() => guestTable.getVars().PassState.Players[1].PassedCount == 3));
+            }
+            finally
+            {
+                host?.h().Destroy();
+                guest?.h().Destroy();
+                form?.Dispose();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
+                if (Directory.Exists(home))
+                    Directory.Delete(home, true);
+            }
+        }
+
+        /// <summary>
+        /// An End Game request nobody answers lapses after the request time (30 s) on every seat.
+        /// </summary>
+        [Fact]
+        public void AnUnansweredEndGameRequestLapses()
+        {
+            DisplayProfile clock = (DisplayProfile)RuntimeHelpers.GetUninitializedObject(typeof(HeartsForm));
+            GC.SuppressFinalize(clock);
+            ClientSession host = Seat(clock, true);
+            ClientSession guest = Seat(clock, false);
+            try
+            {
+                Connect(host, guest);
+                Func<Func<bool>, bool> run = done => NetworkTests.PollUntil(done, () => { clock.oj += 0.05; host.p(); guest.p(); host.Q(); guest.Q(); });
+                Assert.True(run(() => host.b((sbyte)1, false) && guest.a((sbyte)0) == "Alice"));
+                Assert.True(host.HandleGameStart(0, null));
+                guest.a(false, false);
+                Assert.True(run(() => host.aO() && guest.aO()));
+
+                clock.oj += 29;
+                host.Q();
+                Assert.True(host.aO());
+                clock.oj += 2;
+                Assert.True(run(() => !host.aO() && !guest.aO()));
+                Assert.Contains(host.ChatLines, l => System.Text.Encoding.UTF8.GetString(l.Data) == "The End Game request was not answered in time.");
+            }
+            finally
+            {
+                host.h().Destroy();
+                guest.h().Destroy();
+            }
+        }
+    }
+}
