@@ -74,7 +74,7 @@ namespace Utilities
 
 		// Sprite batch
 
-		private static readonly RasterizerState Scissored = new RasterizerState { CullMode = CullMode.None, ScissorTestEnable = true };
+		private readonly RasterizerState Scissored = new RasterizerState { CullMode = CullMode.None, ScissorTestEnable = true };
 
 		/// <summary>
 		/// The sprite batch, opened if it is not open yet: in window pixels, or after E() through
@@ -897,7 +897,8 @@ namespace Utilities
 		}
 
 		/// <summary>
-		/// Flushes the batch, sets the device states and the effect (world, view, projection,
+		/// Flushes the batch, sets the device states (screen triangles keep the canvas clip's scissor,
+		/// as the sprite batch does) and the effect (world, view, projection,
 		/// texture, and lighting for world triangles with normals) for drawing triangles, and
 		/// returns the effect.
 		/// </summary>
@@ -906,7 +907,7 @@ namespace Utilities
 			Flush();
 			Device.BlendState = blend;
 			Device.DepthStencilState = depthTest && !screen ? DepthStencilState.Default : DepthStencilState.None;
-			Device.RasterizerState = RasterizerState.CullNone;
+			Device.RasterizerState = screen ? Scissored : RasterizerState.CullNone;
 			Device.SamplerStates[0] = Sampler;
 			lj.World = screen ? Matrix.Identity : world;
 			lj.View = screen ? Matrix.Identity : aF();

@@ -86,6 +86,26 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void EscapeLeavesTheCreditsAsTheirBackButtonDoes()
+        {
+            HeartsGame game = Blank<HeartsGame>();
+            AchievementManager achievements = Blank<AchievementManager>();
+            Set(achievements, "awards", new AwardCatalog(null, null, null, true, null, null));
+            Set(game, "achievements", achievements);
+            Set(game, "program", Blank<HeartsForm>());
+            WindowManager manager = new WindowManager(fixture.Profile);
+            manager.a(true);
+            ScreenHost screens = new GameScreen(fixture.Profile, Blank<LaunchManager>(), game, manager);
+            Assert.True(screens.Initialize());
+            screens.GoTo(GameScreen.PauseState, null);
+            screens.GoTo(ActionIds.Credits, null);
+
+            manager.HandleKey(KeyCode.Escape, true);
+            manager.HandleKey(KeyCode.Escape, false);
+            Assert.True(screens.GetCurrentScreen() == GameScreen.PauseState);
+        }
+
+        [Fact]
         public void GameScreenIdsAreValidAndDistinct()
         {
             List<ScreenId> ids = typeof(GameScreen).GetFields(BindingFlags.Public | BindingFlags.Static)
@@ -297,7 +317,7 @@ namespace Hearts.Tests
             Assert.Equal("Play 50 games.", award.C());
             award.A(100u);
             Assert.Equal(AwardCatalog.Level.Gold, award.a());
-            Assert.Equal(-1, award.B());
+            Assert.Equal(100, award.B());
         }
 
         [Fact]

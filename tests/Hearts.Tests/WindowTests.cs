@@ -397,6 +397,22 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void AChosenRowsCallbackFindsTheListStillOpenAndMayDismissIt()
+        {
+            WindowManager manager = OpenManager();
+            IntHolder language = new IntHolder(0);
+            int applied = -1;
+            manager.ShowListDialog("Select a language", null, 5, -1, 200f, 150f, (index, button) => "Language " + index, true, true, language, null, null,
+                result => { if (result == WindowManager.DialogResult.Ok && manager.HasDialog()) { manager.DismissDialog(); applied = language.Get(); } });
+            Dimension row = manager.GetDialogList().GetItemBounds(1).Value;
+
+            Click(manager, row.X + 5f, row.Y + row.H / 2f);
+
+            Assert.Equal(1, applied);
+            Assert.False(manager.HasDialog());
+        }
+
+        [Fact]
         public void OpeningWithAnimationOffShowsTheWindowAtOnce()
         {
             WindowManager manager = OpenManager();

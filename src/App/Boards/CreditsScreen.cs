@@ -219,6 +219,10 @@ namespace App.Boards
 
 		public override void OnEvent(InputEvent inputEvent)
 		{
+			if (inputEvent == InputEvent.Escape)
+			{
+				GoBack();
+			}
 		}
 
 		public override void OnState(ScreenId? state)

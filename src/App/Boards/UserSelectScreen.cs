@@ -434,6 +434,7 @@ namespace App.Boards
                 OnData(null);
                 return;
             }
+            if (k) l.b(userScreens.GetNewUserScreen()?.GetCountryCode());
             userScreens.InvokeUserCallback(l, k, false);
             userScreens.OverlayManager.Close();
         }

@@ -85,14 +85,14 @@ namespace App.Cameras
 			}
 
 			/// <summary>
-			/// Percent of the way to the next goal; -1 at gold.
+			/// Percent of the way to the next goal; 100 at gold (its bar is drawn full).
 			/// </summary>
 			public int B()
 			{
 				Level level = a();
 				if (level == Level.Gold)
 				{
-					return -1;
+					return 100;
 				}
 				long from = level <= Level.Started ? 0 : goals[(int)level - 1];
 				long to = goals[(int)level];
@@ -422,7 +422,7 @@ namespace App.Cameras
 				case Level.Bronze:
 					return ThemeColours.Ll;
 				default:
-					return ThemeColours.LI;
+					return Colour.White1;
 			}
 		}
 

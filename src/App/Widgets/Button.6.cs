@@ -757,9 +757,9 @@ public partial class Button {
 	public void Activate(bool fromInput) {
 		Host.BeginCapture(fromInput);
 		if(!Pager.IsHovered) {
-			if(GetSelection() >= 0) {
+			if(GetSelectedIndex3() >= 0) {
 				ScrollToSelection();
-				Host.HighlightIndex = GetSelection();
+				Host.HighlightIndex = GetSelectedIndex3();
 			} else if(GetDefaultIndex() > 0) {
 				Host.HighlightIndex = GetDefaultIndex();
 			} else {

@@ -12,7 +12,7 @@ namespace App.Widgets
     /// may hold {players} or {away}: it is repeated for every name the ChatTextCallback gives for
     /// ChatTextKind.LobbyPlayers/GamePlayersInLobby ({players}) or GamePlayersAway ({away}).
     /// A page that is empty when it is opened is asked of the ChatTextLoader by its name.
-    /// The pop-up is a list dialog of the window toolkit: one button per item and a Back button.
+    /// The pop-up is a list dialog of the window toolkit: one list row per item and a Back button.
     /// </summary>
     public class ChatSession
     {
@@ -219,7 +219,7 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// A painter for the item buttons of the pop-up (null: the buttons draw their text).
+        /// A painter for the rows of the pop-up's list (null: the rows draw their text).
         /// </summary>
         public void A(Button.DrawHandler draw)
         {
@@ -423,7 +423,7 @@ namespace App.Widgets
 
         /// <summary>
         /// Shows the page on top as a list dialog: its name as the title (none for the first page),
-        /// one button per item and Back.
+        /// one list row per item and Back.
         /// </summary>
         private void ShowPage()
         {
@@ -436,11 +436,11 @@ namespace App.Widgets
             float row = Math.Max(popupHost.M().BSz, 20f);
             string title = StringUtil.AreEqual(page.Name, MainPage) ? null : page.Name;
             float height = (title != null ? row + 10f : 10f) + page.BOI.Count * (row + 2f) + row + 20f;
-            popupHost.ShowChooser(title, null, page.BOI.Count, selected, 260f, height, (index, button) => page.BOI[index].ToString(), false, true, null, index => pendingChoice = index, null, OnPopupClosed);
+            popupHost.ShowChooser(title, null, page.BOI.Count, page.BOI.Count, 260f, height, (index, button) => page.BOI[index].ToString(), false, true, new Engine.IntHolder(selected), index => pendingChoice = index, null, OnPopupClosed);
             popupWindow = popupHost.GetLastDialog();
-            for (int index = 0; itemPainter != null && popupWindow != null && index < page.BOI.Count; index++)
+            if (itemPainter != null)
             {
-                popupWindow.FindButton("DialogItem" + index, false)?.SetDrawHandler(itemPainter, index, page.BOI[index]);
+                popupHost.GetDialogList()?.SetRenderHandler((Button button, in Engine.Dimension area, Renderer.State state, Engine.ColourRGBA? tint, int index, object data) => itemPainter(button, in area, state, tint, index, page.BOI.GetAtOrNull(index)), null);
             }
         }
 

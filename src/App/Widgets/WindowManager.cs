@@ -1662,12 +1662,16 @@ namespace App.Widgets
 			return dialog;
 		}
 
-		//	Closes a dialog and calls its callback with the result.
+		//	Calls a dialog's callback with the result while the dialog still stands (the callback may
+		//	dismiss it itself, without a second call), then closes it.
 		internal void CloseDialog (
 			object dialogObject,
 			DialogResult result)
 		{
 			var dialog = (DialogControl) dialogObject;
+			DialogCallback callback = this.dialogs.Contains (dialog) ? dialog.Callback : null;
+			dialog.Callback = null;
+			callback?.Invoke (result);
 			if (this.dialogs.Remove (dialog) == false)
 			{
 				return;
@@ -1675,10 +1679,6 @@ namespace App.Widgets
 			this.desktop.RemoveCollection (dialog.Workspace);
 			this.Xv = this.dialogs.Count > 0 ? this.dialogs [this.dialogs.Count - 1].Workspace : null;
 			this.desktop.ReleaseActive ();
-			if (dialog.Callback != null)
-			{
-				dialog.Callback (result);
-			}
 		}
 		//	Closes the top dialog; with none open, the screen shown closes (the screens shown as
 		//	pages — DLC store, keys, logs, lights — leave themselves so).
