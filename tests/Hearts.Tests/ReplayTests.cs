@@ -14,6 +14,101 @@ namespace Hearts.Tests
     [Collection("Files")]
     public class ReplayTests
     {
+        private static string RepoRoot()
+        {
+            string root = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "Assets", "Hearts"))) root = Path.GetDirectoryName(root);
+            return root;
+        }
+
+        private static void Run(HeartsForm form, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+                form.RunOneFrame();
+        }
+
+        /// <summary>A form as the program starts it, a player signed in, and the Tutorial saved as that player's replay.</summary>
+        private static HeartsGame Start(out HeartsForm form)
+        {
+            string home = Path.Combine(Path.GetTempPath(), "HeartsReplay_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            // Games other classes left undisposed are finalized first: their finalizer quits SDL, which closes the
+            // display under this form if it runs once this form has taken over the statics that still hold them.
+            Type xna = typeof(Microsoft.Xna.Framework.Game);
+            xna.Assembly.GetType("Microsoft.Xna.Framework.SdlGameWindow").GetField("Instance", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            xna.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(Microsoft.Xna.Framework.Input.Mouse).GetField("PrimaryWindow", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(Microsoft.Xna.Framework.Input.Touch.TouchPanel).GetField("PrimaryWindow", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(Utilities.DisplayProfile).GetField("watchedWindow", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            WindowManager.Active = null;
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            Environment.CurrentDirectory = RepoRoot();
+            form = new HeartsForm(new string[0], true, null, null, "ReplayTests", true, null, null, false);
+            form.IsFixedTimeStep = false;
+            Run(form, 10);
+            HeartsGame game = (HeartsGame)typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            game.StartSession(new Account2(form, modules, null, "Ann", null, "Ann", 42, null) { iK = true }, false, false);
+            Run(form, 10);
+            ReplayController.ReplaySave save = form.GetPrimaryKey().Deserialize_FromFile<ReplayController.ReplaySave>(ResourcePaths.TutorialReplayPath);
+            Directory.CreateDirectory(game.GetHeartsGame().GetReplaysDirectory());
+            Assert.True(form.GetPrimaryKey().SaveObjectFile(game.GetHeartsGame().GetReplayFilePath(game.GetUser().GetReplayPrefix() + "20260101_120000.rep"), save));
+            return game;
+        }
+
+        /// <summary>The Replays screen is entered and its only replay viewed (its View button).</summary>
+        private static ReplayController ViewFromReplaysScreen(HeartsForm form, HeartsGame game)
+        {
+            game.GetStateMachine().GoTo(GameScreen.ReplayState, null);
+            Run(form, 10);
+            typeof(ReplayScreen).GetMethod("_handler_Selection_View_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game.GetStateMachine().GetReplayPlayer(), null);
+            Run(form, 10);
+            return game.GetHeartsGame().D().GetClientNotifier();
+        }
+
+        private static Button StepButton(HeartsGame game, int slot)
+        {
+            Button[] buttons = (Button[])typeof(InGameMenu).GetField("networkButtons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.GetStateMachine().GetGameScreen());
+            return buttons[slot];
+        }
+
+        /// <summary>The step buttons move the replay, and a replay left at a step is reopened there. One form: a second game window in the same test process is not started.</summary>
+        [Fact]
+        public void StepButtonsMoveTheReplayAndItReopensAtTheStepItWasLeftAt()
+        {
+            HeartsGame game = Start(out HeartsForm form);
+            try
+            {
+                ReplayController replay = ViewFromReplaysScreen(form, game);
+                Assert.True(replay.IsViewingReplay());
+                Assert.True(game.IsBiddingState());
+                StepButton(game, 4).Activate(null);
+                StepButton(game, 4).Activate(null);
+                Assert.Equal(2, replay.CurrentStepIndex());
+                StepButton(game, 2).Activate(null);
+                Assert.Equal(1, replay.CurrentStepIndex());
+                StepButton(game, 5).Activate(null);
+                Assert.Equal(ReplayController.StepKind.ScorePiles, replay.GetCurrentStep().Value.Kind);
+                Assert.Equal(0, replay.GetCurrentStep().Value.Round);
+                StepButton(game, 6).Activate(null);
+                Assert.Equal(replay.StepCount() - 1, replay.CurrentStepIndex());
+                StepButton(game, 0).Activate(null);
+                Assert.Equal(0, replay.CurrentStepIndex());
+
+                for (int i = 0; i < 7; i++)
+                    game.GetHeartsGame().A(GameContext.dbq.bmP, null);
+                Assert.Equal(7, replay.CurrentStepIndex());
+                replay = ViewFromReplaysScreen(form, game);
+                Assert.Equal(7, replay.CurrentStepIndex());
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
         /// <summary>A whole local game's replay ends on its GameOver step: hands a leader took whole are recorded to their last trick.</summary>
         [Fact]
         public void WholeGameReplayEndsOnItsGameOverStep()
