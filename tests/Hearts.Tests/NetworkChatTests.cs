@@ -51,6 +51,55 @@ namespace Hearts.Tests
             return manager;
         }
 
+        private Button ChatButton(WindowManager manager, float x)
+        {
+            Engine.Size screen = fixture.Profile.Oi.a();
+            Window window = manager.N().AddCollection("Table" + x).AddWindow("Table", new Window.WindowOptions { Placement = Window.WindowAnchor2.Standard, X = 0f, Y = 0f, Width = screen.W, Height = screen.H });
+            return window.Bm().A("Chat", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Chat", x, screen.H - 40f, 80f, 30f);
+        }
+
+        private static Engine.Dimension Popup(WindowManager manager)
+        {
+            return manager.GetLastDialog().GetDimension();
+        }
+
+        [Fact]
+        public void ThePopUpOpensScaledJustAboveItsButton()
+        {
+            ChatSession chat = new ChatSession();
+            WindowManager manager = fixture.OpenManager();
+            chat.A(kind => null, ShippedTexts, null, item => true, null);
+            Button right = ChatButton(manager, fixture.Profile.Oi.a().W - 100f);
+            Assert.True(chat.A(right, ChatSession.cln.Bnt, new Microsoft.Xna.Framework.Vector2(.7f), null, false, false));
+            Assert.Equal(right.GetScreenBounds().Right, Popup(manager).Right, 2);
+            Assert.Equal(right.GetScreenBounds().Y - 5f, Popup(manager).Bottom, 2);
+            Assert.Equal(.7f, manager.GetDialogList().TextScaleY);
+
+            chat.A();
+            Button left = ChatButton(manager, 20f);
+            Assert.True(chat.A(left, ChatSession.cln.Bnt, null, null, false, false));
+            Assert.Equal(5f, Popup(manager).X, 2);
+            Assert.Equal(1f, manager.GetDialogList().TextScaleY);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void KeepHoldsTheButtonsAreaForTheNextPages(bool keep)
+        {
+            ChatSession chat = new ChatSession();
+            WindowManager manager = fixture.OpenManager();
+            chat.A(kind => null, ShippedTexts, null, item => true, null);
+            Button button = ChatButton(manager, fixture.Profile.Oi.a().W - 100f);
+            float right = button.GetScreenBounds().Right;
+            Assert.True(chat.A(button, ChatSession.cln.Bnt, null, null, false, keep));
+            button.SetBounds(button.x().X - 50f, button.x().Y, 80f, 30f);
+
+            Click(manager, 5);
+            Assert.Equal("Yes", Item(manager, 0));
+            Assert.Equal(keep ? right : right - 50f, Popup(manager).Right, 2);
+        }
+
         private static string Item(WindowManager manager, int index)
         {
             return manager.GetDialogList().GetEntryText(index);

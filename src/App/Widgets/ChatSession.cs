@@ -135,6 +135,12 @@ namespace App.Widgets
 
         private Button.DrawHandler itemPainter;
 
+        private Button anchor;
+
+        private Engine.Dimension? anchorRect;
+
+        private Microsoft.Xna.Framework.Vector2 scale = Microsoft.Xna.Framework.Vector2.One;
+
         public ChatSession()
         {
             pages.Add(new f(MainPage));
@@ -388,17 +394,22 @@ namespace App.Widgets
             }
         }
 
+        /// <summary>
+        /// Opens the pop-up just above the button (Bnt), left-pinned or right-aligned to it as the
+        /// chat settings and blocked players menus are; keep holds the button's area as it is now,
+        /// else every page shown is placed at the button's area then. popupScale scales its list.
+        /// </summary>
         public bool A(Button from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
-            return Open(from?.J(), toggle);
+            return Open(from?.J(), from, popupScale, toggle, keep);
         }
 
         public bool A(WindowManager from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
-            return Open(from, toggle);
+            return Open(from, null, popupScale, toggle, keep);
         }
 
-        private bool Open(WindowManager host, bool toggle)
+        private bool Open(WindowManager host, Button from, Microsoft.Xna.Framework.Vector2? popupScale, bool toggle, bool keep)
         {
             if (toggle && a())
             {
@@ -415,6 +426,9 @@ namespace App.Widgets
 
             A();
             popupHost = host;
+            anchor = from;
+            anchorRect = keep ? from?.GetScreenBounds() : null;
+            scale = popupScale ?? Microsoft.Xna.Framework.Vector2.One;
             selected = 0;
             shown.Push(main);
             ShowPage();
@@ -433,11 +447,18 @@ namespace App.Widgets
                 return;
             }
 
-            float row = Math.Max(popupHost.M().BSz, 20f);
+            float row = Math.Max(popupHost.M().BSz, 20f) * scale.Y;
             string title = StringUtil.AreEqual(page.Name, MainPage) ? null : page.Name;
             float height = (title != null ? row + 10f : 10f) + page.BOI.Count * (row + 2f) + row + 20f;
-            popupHost.ShowChooser(title, null, page.BOI.Count, page.BOI.Count, 260f, height, (index, button) => page.BOI[index].ToString(), false, true, new Engine.IntHolder(selected), index => pendingChoice = index, null, OnPopupClosed);
+            popupHost.ShowChooser(title, null, page.BOI.Count, page.BOI.Count, 260f * scale.X, height, (index, button) => page.BOI[index].ToString(), false, true, new Engine.IntHolder(selected), index => pendingChoice = index, null, OnPopupClosed);
             popupWindow = popupHost.GetLastDialog();
+            popupHost.GetDialogList()?.b(scale.X, scale.Y);
+            Engine.Dimension? at = anchorRect ?? anchor?.GetScreenBounds();
+            if (at.HasValue && popupWindow != null)
+            {
+                Engine.Dimension area = popupWindow.GetDimension();
+                popupWindow.SetPosition(at.Value.X <= area.CenterX ? 5f : at.Value.Right - area.W, Math.Max(at.Value.Y - 5f - area.H, 0f));
+            }
             if (itemPainter != null)
             {
                 popupHost.GetDialogList()?.SetRenderHandler((Button button, in Engine.Dimension area, Renderer.State state, Engine.ColourRGBA? tint, int index, object data) => itemPainter(button, in area, state, tint, index, page.BOI.GetAtOrNull(index)), null);
