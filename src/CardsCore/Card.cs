@@ -26,13 +26,11 @@ namespace CardsCore
             public sbyte DeckNum;
         }
 
-        private Cards owner;
-
         public sbyte DeckNum;
         /// <summary>Face up.</summary>
         public bool eZ;
-        /// <summary>Both sides are drawn (the card is turning).</summary>
-        public bool ez;
+        /// <summary>Both sides are drawn: the card turns in place, or flies (FH).</summary>
+        public bool ez { get => turning || FH != 0; set => turning = value; }
         /// <summary>Position.</summary>
         public Vector3 Fa;
         /// <summary>Rotation.</summary>
@@ -45,7 +43,7 @@ namespace CardsCore
         public sbyte FE;
         /// <summary>How far the back's turn animation has run (0..1).</summary>
         public float Fe;
-        /// <summary>Cards under this one, for the back and shadow.</summary>
+        /// <summary>Set by a move on the card in flight: it is drawn with both sides, its turn showing face or back.</summary>
         public sbyte FH;
         /// <summary>Removed from play; not drawn.</summary>
         public bool Fh;
@@ -65,6 +63,7 @@ namespace CardsCore
         private static readonly string[] SuitNames = { "Hearts", "Spades", "Diamonds", "Clubs" };
         private static readonly string[] RankNames = { "Zero", "Ace", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine", "Ten", "Jack", "Queen", "King", "Ace" };
         private bool flipXY;
+        private bool turning;
         private Cards.CardData cardData;
 
         public Card() : base(Cards.Suit.Unset, Cards.Rank.Unset)
@@ -73,7 +72,6 @@ namespace CardsCore
 
         public Card(Cards cards) : base(Cards.Suit.Unset, Cards.Rank.Unset)
         {
-            owner = cards;
         }
 
         public Card(Cards.Suit suit, Cards.Rank rank, bool faceUp = true) : base(suit, rank)
@@ -93,7 +91,6 @@ namespace CardsCore
                 Log2.LogNoteD(null);
                 return;
             }
-            owner = card.owner;
             CopyMinimalFields(in card, keepDeckNum, true, false);
             dwhiteColor = card.dwhiteColor;
             dclubColor = card.dclubColor;
@@ -140,7 +137,7 @@ namespace CardsCore
 
         /// <summary>
         /// Copies identity, face and placement from another card. keepDeckNum leaves this card's
-        /// deck number; changeMeldInfo copies the layer; keepNumAttributes keeps the undercard count.
+        /// deck number; changeMeldInfo copies the layer; keepNumAttributes keeps this card's FH.
         /// </summary>
         public void CopyMinimalFields(in Card source, bool keepDeckNum, bool changeMeldInfo, bool keepNumAttributes)
         {
@@ -154,7 +151,7 @@ namespace CardsCore
             if (!keepDeckNum)
                 DeckNum = source.DeckNum;
             eZ = source.eZ;
-            ez = source.ez;
+            turning = source.turning;
             Fa = source.Fa;
             FA = source.FA;
             Fb = source.Fb;
@@ -194,7 +191,6 @@ namespace CardsCore
         /// </summary>
         public void A(Cards cards, bool faceUp, Cards.Suit suit, Cards.Rank rank, sbyte deckNum, float x, float y, float angle)
         {
-            owner = cards;
             Set(suit, rank);
             eZ = faceUp;
             DeckNum = deckNum;
@@ -204,12 +200,13 @@ namespace CardsCore
             m();
         }
 
-        public void setPosition(float x, float y, float z, bool asEndPosition, bool keepRotation)
+        /// <summary>Moves the card (a raised card keeps its turn: callers offset it along its rotation).</summary>
+        public void setPosition(float x, float y, float z, bool asEndPosition, bool resetRotation)
         {
             Fa = new Vector3(x, y, z);
             if (asEndPosition)
                 FA = Fa;
-            if (!keepRotation)
+            if (resetRotation)
                 FC = Vector3.Zero;
             m();
         }

@@ -49,7 +49,6 @@ namespace CardsCore
         private string name;
         private sbyte deckNum;
         private bool visible = true;
-        private bool faceUp = true;
         private int maxSpread = 13;
         private float spacingX = 1f;
         private float spacingY;
@@ -58,8 +57,6 @@ namespace CardsCore
         private bool scaleCards;
         private int focusCard = -1;
         private float focusLift;
-        private float boundsMinX;
-        private float boundsMaxX;
 
         public CardGroup(CardsCore.Cards cards, string groupName)
         {
@@ -86,7 +83,6 @@ namespace CardsCore
             allocate(maxCards);
             deckNum = deckNumber;
             visible = isVisible;
-            faceUp = isFaceUp;
             Fn.Pos = new Vector3(x, y, z);
             Fn.Align = align;
             maxSpread = spread;
@@ -249,7 +245,7 @@ namespace CardsCore
             if (!AddCard(card, false, true, false))
                 return false;
             if (position)
-                o();
+                Refresh();
             return true;
         }
 
@@ -265,7 +261,7 @@ namespace CardsCore
                 FM[i] = FM[i + 1];
             FM[--Fn.NumCards] = EmptySlot(last);
             if (position)
-                o();
+                Refresh();
             return true;
         }
 
@@ -291,7 +287,7 @@ namespace CardsCore
                 FM[i] = EmptySlot(FM[i]);
             Fn.NumCards = kept;
             if (position)
-                o();
+                Refresh();
         }
 
         public short? indexOf(in CardBasic card, bool report, int start = 0)
@@ -379,35 +375,33 @@ namespace CardsCore
             k();
         }
 
-        /// <summary>Lays out all the cards again.</summary>
+        /// <summary>Draws the group (between the deck's BeginDraw and EndDraw): the shadows, then the cards.</summary>
         public void o()
+        {
+            if (deck == null || !visible || Fn.Align == AlignType.Stacked)
+                return;
+            deck.DrawGroupCards(this);
+            for (int i = 0; i < Fn.NumCards; i++)
+                deck.DrawCard(this, i, in FM[i]);
+        }
+
+        /// <summary>Lays out all the cards again.</summary>
+        public void Refresh()
         {
             PositionCards(Fn.NumCards, false, 0f, 0f, 0f, 0f, false);
         }
 
-        public void Refresh()
-        {
-            o();
-        }
-
-        /// <summary>Puts every card at its resting place.</summary>
+        /// <summary>Takes off the top card (one added only so its landing place could be read).</summary>
         public void U()
         {
-            for (int i = 0; i < Fn.NumCards; i++)
-            {
-                if (FM[i] == null)
-                    continue;
-                FM[i].Fa = FM[i].FA;
-                FM[i].m();
-            }
+            if (Fn.NumCards > 0)
+                RemoveCard(Fn.NumCards - 1, false);
         }
 
-        /// <summary>Lays the cards out within bounds (width, height, left and right limits).</summary>
-        public void A(int first, float width, float height, float minX, float maxX, bool spin)
+        /// <summary>Lays the cards out again from the first given, with the spin times of the arrange that ended.</summary>
+        public void A(int first, float up, float between, float down, float maxSecs, bool immediate)
         {
-            boundsMinX = minX;
-            boundsMaxX = maxX;
-            PositionCards(Fn.NumCards, spin, 0f, 0f, 0f, 0f, false, first);
+            PositionCards(Fn.NumCards, false, up, between, down, maxSecs, immediate, first);
         }
 
         public void A(int focus, bool lift, float up, float between, float down, float maxSecs, bool immediate)
@@ -424,16 +418,15 @@ namespace CardsCore
 
         /// <summary>
         /// Works out each card's resting place (FA, in the group's frame FN) from the alignment,
-        /// and the empty slots' after them; with immediate the cards are put there at once. The
-        /// spin itself is run by the deck's deal animation.
+        /// and the empty slots' after them, and puts the cards there (a card of a running move is
+        /// left to it). Slides to the new places are run by the deck's moves, which take these
+        /// places as their ends (FanCards); nothing in the tree runs the spin times.
         /// </summary>
         public void PositionCards(int num, bool spin, float up, float between, float down, float maxSecs, bool immediate, int first = 0)
         {
             num = Math.Min(num, Fn.NumCards);
             int shown = Math.Max(1, Math.Min(num, maxSpread));
             float step = spacingX;
-            if (boundsMaxX > boundsMinX && num > 1)
-                step = Math.Min(step, (boundsMaxX - boundsMinX) / (num - 1));
             for (int i = first; i < FM.Length; i++)
             {
                 if (i == num)

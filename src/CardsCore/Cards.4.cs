@@ -500,7 +500,7 @@ namespace CardsCore
 					CardData entry = pile.Cards[i];
 					if (entry.Group != null)
 					{
-						entry.Group.A(entry.Index, true);
+						entry.Group.RemoveCard(entry.Index, true);
 					}
 				}
 

@@ -589,9 +589,9 @@ namespace CardsCore {
 
 
     /// <summary>
-    /// For a card with ez set, the face and back are both drawn, the back rotated π about Y. eZ
-    /// decides which side is drawn last. The callback must run with the display matrix set, so it
-    /// is re-applied when the back was drawn last.
+    /// For a card with ez set, the face and back are both drawn, the back rotated π about Y. The
+    /// side turned up (towards the viewer) is drawn last, as triangles are not culled. The callback
+    /// must run with the display matrix set, so it is re-applied when the back was drawn last.
     /// </summary>
     public void DrawCard(CardGroup cg, int index, in Card card) {
       if (card == null) return;
@@ -599,10 +599,11 @@ namespace CardsCore {
       Matrix mDisplay;
       if (card.ez) {
         GetCardMatrix(cg, card, out mDisplay);
+        bool faceUp = mDisplay.M33 >= 0;
         {
           Matrix mm = Matrix.CreateRotationY((float)Math.PI);
           mm = Matrix.Multiply(mm, mDisplay);
-          if (card.eZ) {
+          if (faceUp) {
             GameProgram.OJ.B(ref mm);
             DrawCardBack(cg, index, in card.Fa, card.FH);
             GameProgram.OJ.B(ref mDisplay);
@@ -612,7 +613,7 @@ namespace CardsCore {
             GameProgram.OJ.B(ref mm);
             DrawCardBack(cg, index, in card.Fa, card.FH);
           }
-          if (card.FI && DrawCallback != null) { if (!card.eZ) GameProgram.OJ.B(ref mDisplay); DrawCallback(card); return; }
+          if (card.FI && DrawCallback != null) { if (!faceUp) GameProgram.OJ.B(ref mDisplay); DrawCallback(card); return; }
         }
       } else {
         GetCardMatrix(cg, card, out mDisplay);

@@ -332,6 +332,8 @@ namespace Game
             game.GetAnimator().Reset();
         }
 
+        public void Clear() => Reset();
+
         internal void Refresh()
         {
             Recolour();

@@ -34,7 +34,7 @@ namespace Game {
 
 		public void UnloadGameMenu() {
 			if (((ScreenHost)game.GetStateMachine()).GetCurrentScreen() == GameScreen.GameState) {
-				this.game.GetStateMachine().GetWindow().Unload();
+				this.game.GetStateMachine().C().Unload();
 			}
 		}
 

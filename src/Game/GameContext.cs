@@ -213,24 +213,37 @@ namespace Game
             public sbyte SplitHandForAnimCardNum = -1;
         }
 
-        /// <summary>Hints shown to the player at the table.</summary>
+        /// <summary>
+        /// Hints shown to the player at the table: a new game starts with how to pass, play
+        /// starting moves on to how to play, and the next play start or the menu closes them.
+        /// </summary>
         public class HintPanel
         {
-            public bool Visible;
+            public static readonly string[][] Texts =
+            {
+                new[] { "Click the cards to pass", "(or Left, Right and Enter)." },
+                new[] { "Click a card to play it;", "follow suit if you can." }
+            };
 
-            public void Show() => Visible = true;
+            public bool Visible;
+            private int step;
+
+            public void Show()
+            {
+                Visible = true;
+                step = 0;
+            }
 
             public void A() => Visible = false;
 
-            public void B() => A();
-        }
+            /// <summary>Play starts: the next hint, or none after the last.</summary>
+            public void B()
+            {
+                step++;
+                Visible = Visible && step < Texts.Length;
+            }
 
-        /// <summary>The score lines shown during a game.</summary>
-        public class ScoreBoard
-        {
-            public readonly System.Collections.Generic.List<short[]> Lines = new System.Collections.Generic.List<short[]>();
-
-            public void Clear() => Lines.Clear();
+            public string[] Lines => Visible ? Texts[step] : null;
         }
 
         /// <summary>View modes of the in-game menu.</summary>
@@ -376,7 +389,6 @@ namespace Game
         public readonly LogBase m_logBase;
         public readonly CardSelection agz = new CardSelection();
         private readonly string logName = "HG";
-        private dbq menuMode;
         private static readonly string[] ReplaySpeedNames = { "Slow", "Medium", "Fast" };
         private static readonly float[] ReplaySpeedDelays = { 2f, 1f, 0.5f };
         private bool replayPlaying;
@@ -384,8 +396,9 @@ namespace Game
         private bool replayShowHands;
         private double replayStepTime;
         private GameData.PlayerRecord computerRoster;
+        private GameTypes.GameVariables noVars;
         public readonly HintPanel Hints = new HintPanel();
-        public readonly ScoreBoard Scores = new ScoreBoard();
+        public readonly HandColourizer Scores;
         public MultiplayerController aHc;
         public Card m_lastClickedCard;
         public bool m_bSortHandsFromEdge;
@@ -405,6 +418,7 @@ namespace Game
             m_compAI = new ComputerPlayers(this);
             m_logBase = new LogBase(this);
             m_table = new Table(game?.GetCards());
+            Scores = new HandColourizer(this);
             aHc = new MultiplayerController(this);
         }
 
@@ -448,11 +462,12 @@ namespace Game
 
         public MainVars GetPlayerVars() => State;
 
-        public ref GameTypes.GameVariables getVars() => ref server.GetVars();
+        /// <summary>The server's game state; with no game, empty vars (not set up) that callers check.</summary>
+        public ref GameTypes.GameVariables getVars() => ref server != null ? ref server.GetVars() : ref noVars;
 
-        public ref GameTypes.GameVariables GetVariables() => ref server.GetVars();
+        public ref GameTypes.GameVariables GetVariables() => ref getVars();
 
-        public ref GameTypes.GameVariables e() => ref server.GetVars();
+        public ref GameTypes.GameVariables e() => ref getVars();
 
         public bool IsReady(bool logError)
         {
@@ -1117,7 +1132,7 @@ namespace Game
             group.allocate(cards.MaxCards);
             for (int i = 0; i < cards.NumCards; i++)
                 group.add(new Card(in cards[i], faceUp), false, false, true);
-            group.o();
+            group.Refresh();
         }
 
         public static void A(CardGroup group, in CardBasicGroup cards, bool faceUp) => CopyGroup(group, in cards, faceUp);
@@ -1128,14 +1143,14 @@ namespace Game
             PlaceGroups();
             foreach (PlayerCardSet seat in m_table.Hands)
             {
-                seat.Hand.o();
-                seat.PassPile.o();
-                seat.ReceivedPile.o();
-                seat.TrickPile.o();
-                seat.WonPile.o();
-                seat.ScoreCards.o();
+                seat.Hand.Refresh();
+                seat.PassPile.Refresh();
+                seat.ReceivedPile.Refresh();
+                seat.TrickPile.Refresh();
+                seat.WonPile.Refresh();
+                seat.ScoreCards.Refresh();
             }
-            m_table.Deck.o();
+            m_table.Deck.Refresh();
         }
 
         /// <summary>
@@ -1205,6 +1220,21 @@ namespace Game
                 return;
             game?.GetCards()?.UpdateAll();
             Step();
+            if (game != null)
+                UpdateScoreLabels();
+        }
+
+        /// <summary>A new game or a changed score: the seats' score labels and the standings (Scores) are set again.</summary>
+        private void UpdateScoreLabels()
+        {
+            if (!IsReady(false))
+                return;
+            ref GameTypes.GameVariables v = ref server.GetVars();
+            bool changed = Scores.GetEntry(0).Name == null;
+            for (int p = 0; p < v.NumPlayers; p++)
+                changed |= ScoreLabels[p].Score != v.Players[p].Score;
+            if (changed)
+                Scores.Refresh();
         }
 
         public void N()
@@ -1293,9 +1323,77 @@ namespace Game
         public void aD()
         {
             Cards cards = game?.GetCards();
-            if (cards == null || server == null || State.PassingVars.HoverCard < 0 || m_localPlayerNum < 0)
+            if (cards == null || server == null)
                 return;
-            cards.DrawGlow(m_table.Hands[m_localPlayerNum].Hand, State.PassingVars.HoverCard, State.PassingVars.HoverCard);
+            // While playing, only a card the player may play glows (the card selection).
+            if (State.PassingVars.HoverCard >= 0 && m_localPlayerNum >= 0 && (agz.Active || !IsReady(false) || getVars().MainState != GameTypes.MainState.Scoring))
+                cards.DrawGlow(m_table.Hands[m_localPlayerNum].Hand, State.PassingVars.HoverCard, State.PassingVars.HoverCard);
+            DrawLabels();
+        }
+
+        /// <summary>
+        /// Draws each seat's name and score (its score label, on a box coloured by the standings)
+        /// at the seat's name place, the status text above the local player's name and the hints
+        /// of the player at the screen in the top left corner (layout units).
+        /// </summary>
+        private void DrawLabels()
+        {
+            HeartsGame.LayoutVars lv = game.GetLayoutVars();
+            TextRenderer text = game.GetWindowInfo();
+            App.Widgets.Texture box = game.scoreBgTexture;
+            if (lv == null || text == null || box == null || !IsReady(false))
+                return;
+            ref GameTypes.GameVariables v = ref getVars();
+            float height = lv.NameStatusBgDim.H;
+            text.SetUniformScaleInUnits(text.TextHeight() > 0f ? height * 0.7f / text.TextHeight() : 1f);
+            System.Collections.Generic.List<(Engine.Dimension Area, string Text)> labels = new System.Collections.Generic.List<(Engine.Dimension, string)>();
+            int local = Math.Max(0, (int)m_localPlayerNum);
+            for (int p = 0; p < v.NumPlayers; p++)
+            {
+                int at = (p - local + v.NumPlayers) % v.NumPlayers;
+                Vector2 pos = v.NumPlayers != 3 ? lv.NamePosFour[at] : lv.NamePosThree[at];
+                string label = v.Players[p].GetName() + "  " + ScoreLabels[p].Score;
+                float width = Math.Max(lv.NameStatusBgDim.W, text.MeasureTextWidth(label, true) + height);
+                labels.Add((new Engine.Dimension(pos.X - width / 2f, pos.Y - height / 2f, width, height), label));
+                box.A(SeatColour((sbyte)p, v.NumPlayers));
+                box.A(labels[labels.Count - 1].Area, true);
+            }
+            Vector2 localPos = v.NumPlayers != 3 ? lv.NamePosFour[0] : lv.NamePosThree[0];
+            if (!string.IsNullOrEmpty(statusText))
+            {
+                float width = text.MeasureTextWidth(statusText, true) + height;
+                labels.Add((new Engine.Dimension(MathHelper.Clamp(localPos.X - width / 2f, 0f, Metrics.LayoutWidth - width), localPos.Y - height * 1.75f, width, height), statusText));
+                box.A(new Engine.ColourRGBA(0f, 0f, 0f, 0.6f));
+                box.A(labels[labels.Count - 1].Area, true);
+            }
+            string[] hints = getClient(m_localPlayerNum) != null ? Hints.Lines : null;
+            if (hints != null)
+            {
+                float width = 0f;
+                foreach (string line in hints)
+                    width = Math.Max(width, text.MeasureTextWidth(line, true) + height);
+                box.A(new Engine.ColourRGBA(0f, 0f, 0f, 0.6f));
+                box.A(new Engine.Dimension(8f, 8f, width, height * hints.Length), true);
+                for (int i = 0; i < hints.Length; i++)
+                    labels.Add((new Engine.Dimension(8f, 8f + height * i, width, height), hints[i]));
+            }
+            text.BeginDrawing(1, true);
+            text.SetColourValue(new Engine.ColourRGBA(1f, 1f, 1f, 1f));
+            foreach ((Engine.Dimension area, string label) in labels)
+                text.DrawTextCentred(area.X + area.W / 2f, area.Y + area.H / 2f, new LocalizedText(label), false);
+            text.EndDrawing();
+        }
+
+        /// <summary>The colour the standings give a seat (HandColourizer's entry for it).</summary>
+        private Engine.ColourRGBA SeatColour(sbyte seat, int numPlayers)
+        {
+            for (int i = 0; i < numPlayers; i++)
+            {
+                HandColourizer.SortEntry entry = Scores.GetEntry(i);
+                if (entry.Name != null && entry.Slot == seat)
+                    return entry.Colour;
+            }
+            return (Engine.ColourRGBA)InGameMenu.DarkGreyColour;
         }
 
         /// <summary>Draws the table effects (flashes and pulses).</summary>
@@ -1325,7 +1423,7 @@ namespace Game
         /// <summary>Shows the status message for a kind of game view.</summary>
         public void a(GameKind kind) => State.GameType = kind;
 
-        /// <summary>Hides the hints.</summary>
+        /// <summary>The hints panel (the in-game menu hides it).</summary>
         public HintPanel aHb => Hints;
 
         /// <summary>Takes the table back after a menu: the cards are laid out again.</summary>
@@ -1486,7 +1584,7 @@ namespace Game
         /// <summary>The game's misc texture, whose logo strip the in-game menu shows.</summary>
         public App.Widgets.Texture aB() => game?.miscTexture;
 
-        /// <summary>The hints panel; play starting hides the passing hints.</summary>
+        /// <summary>The hints panel; play starting moves it on from the passing hint.</summary>
         public HintPanel b() => Hints;
 
         /// <summary>A player's ranking has changed in the lobby: the table says so.</summary>
@@ -1504,7 +1602,6 @@ namespace Game
         /// <summary>A replay control of the in-game menu: first step, previous/next hand, previous/next step, last step.</summary>
         public void A(dbq mode, string detail)
         {
-            menuMode = mode;
             if (detail != null)
                 setStatusText(detail, null);
             ReplayController replay = ViewedReplay();
@@ -1727,14 +1824,14 @@ namespace Game
             client.UpdateState();
             if (v.MainState != lastMainState)
             {
-                // A new hand is dealt: the last hand's point cards leave the score piles.
+                // A new hand is dealt: the last hand's piles are gathered into the deck, whose cards then go to the hands.
                 if (v.MainState == GameTypes.MainState.Dealing)
+                    playing?.DealNextCard(0);
+                if (v.MainState == GameTypes.MainState.Passing)
                 {
                     foreach (PlayerCardSet seat in m_table.Hands)
                         seat.ScoreCards.t();
-                }
-                if (v.MainState == GameTypes.MainState.Passing)
-                {
+                    m_table.Deck.t();
                     s();
                     A(true, false, false);
                     passing?.ResetPassing();
@@ -1754,7 +1851,7 @@ namespace Game
             switch (v.MainState)
             {
                 case GameTypes.MainState.Dealing:
-                    if (v.Players[m_localPlayerNum].Rounds == 0)
+                    if (v.Players[m_localPlayerNum].Rounds == 0 && !(game?.GetCards()?.isAnyAnimGoingOn() ?? false))
                         client.SendDealingDone();
                     break;
                 case GameTypes.MainState.Passing:
@@ -1981,7 +2078,8 @@ namespace Game
         /// <summary>A trophy is being added: it counts in the player's statistics and awards.</summary>
         public bool A(Tournament tournament, UserCabinet.Trophy trophy)
         {
-            game?.GetPlayMode()?.RecordGame();
+            if (gameOver)
+                game?.GetPlayMode()?.RecordGame();
             return true;
         }
 

@@ -727,7 +727,7 @@ namespace Game
 				GetTimers().Options.Current = 1;
 			}
 
-			tournament = new Tournament(program, GetProgram().GetPrimaryKey(), new Schedule.FlagSettings { IsEnabled = true }, program.a("SavedGames", false), account.B(),
+			tournament = new Tournament(program, GetProgram().GetPrimaryKey(), new Schedule.FlagSettings { IsEnabled = true }, program.a("SavedGames", true), account.B(),
 				new Tournament.PlayerFactory(gameContext.d),
 				new Tournament.PlayerPictureLoader(gameContext.A),
 				new Tournament.DataSerializer(gameContext.A),

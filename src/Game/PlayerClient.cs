@@ -369,7 +369,7 @@ namespace Game
             }
 
             // Workaround: sometimes vars are sent again by the server shortly after we already got them.
-            if (tipo == MessageType.Message2 && got_vars_at > 0)
+            if (tipo == MessageType.Message2 && got_vars_at > 0 && GetVarsRef().Setup == 1)
             {
                 // Within secs_to_get_vars_from_server (4 s) of the last accepted vars, a repeat
                 // Message2 with ReplayStep 0 is dropped; replay steps still pass through.

@@ -389,6 +389,64 @@ namespace Hearts.Tests
             Assert.True(seat.TrickPile.FM[0].eZ);
         }
 
+        /// <summary>
+        /// A card moving face down (hand to pass pile) flies turned over, so it is drawn with both
+        /// sides and its back, not its face seen from behind, is the side turned up.
+        /// </summary>
+        [Fact]
+        public void AMovingFaceDownCardShowsItsBack()
+        {
+            Cards cards = game.GetCards();
+            GameContext.PlayerCardSet seat = table.m_table.Hands[3];
+            Assert.False(seat.Hand.FM[0].eZ);
+            cards.A((sbyte)2);
+            Assert.True(cards.A(seat.Hand, seat.PassPile, 0, false, 1f, null, true));
+            game.GetProgram().Op = 0.5f;
+            cards.UpdateAll();
+            table.ad();
+            Cards.CardData flying = cards.Piles[2].Cards[0];
+            cards.GetCardMatrix(cards.Piles[2].Group, flying.PrevCard, out Microsoft.Xna.Framework.Matrix m);
+            Assert.True(flying.PrevCard.ez);
+            Assert.True(m.M33 < 0f);
+            cards.UpdateAll();
+            cards.UpdateAll();
+            Assert.False(cards.isAnyAnimGoingOn());
+            Assert.False(seat.PassPile.FM[seat.PassPile.GetNumCards() - 1].eZ);
+        }
+
+        /// <summary>A card of the fanned hand raised as passing raises it (along its turn) keeps its turn.</summary>
+        [Fact]
+        public void ARaisedHandCardKeepsItsTurn()
+        {
+            Card card = new Card(table.m_table.Hands[0].Hand.FM[0], false);
+            float turn = card.Rotation.Z;
+            Assert.NotEqual(0f, turn);
+            card.setPosition(card.Fa.X - (float)Math.Sin(turn), card.Fa.Y + (float)Math.Cos(turn), card.Fa.Z, true, false);
+            Assert.Equal(turn, card.Rotation.Z);
+            Assert.Equal(card.Fa, card.FA);
+        }
+
+        /// <summary>
+        /// A new hand's deal first gathers the last hand's score piles into the deck, one pile after
+        /// the other: the piles leave their seats and the deck holds their cards once.
+        /// </summary>
+        [Fact]
+        public void TheDealGathersTheScorePilesIntoTheDeck()
+        {
+            PlayingController playing = (PlayingController)typeof(GameContext).GetField("playing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(table);
+            playing.InitializePlaying(false);
+            for (int seat = 1; seat < 3; seat++)
+                for (int i = 0; i < 3; i++)
+                    table.m_table.Hands[seat].ScoreCards.A(true, Cards.Suit.Hearts, (Cards.Rank)(2 + 3 * seat + i), 0, true);
+            playing.DealNextCard(0);
+            game.GetProgram().Op = 0.5f;
+            for (int frame = 0; frame < 100 && game.GetCards().isAnyAnimGoingOn(); frame++)
+                game.GetCards().UpdateAll();
+            Assert.Equal(0, table.m_table.Hands[1].ScoreCards.GetNumCards() + table.m_table.Hands[2].ScoreCards.GetNumCards());
+            Assert.Equal(6, table.m_table.Deck.GetNumCards());
+            table.m_table.Deck.t();
+        }
+
         /// <summary>A layout position (layout units) projected onto the table is where the group stands.</summary>
         private void AssertAt(Vector2 layout, Vector3 pos)
         {

@@ -134,6 +134,7 @@ namespace Hearts.Tests
 
             Assert.True(Click(manager, 130f, 80f));
             Assert.Equal(new[] { ok }, screen.Commands);
+            Assert.False(manager.Input.IsDown);
 
             Click(manager, 5f, 5f);
             Assert.Equal(new[] { ok }, screen.Commands);
@@ -240,6 +241,66 @@ namespace Hearts.Tests
 
             Assert.Equal(WindowManager.DialogResult.Yes, got);
             Assert.False(manager.IsDialogOpen());
+        }
+
+        /// <summary>Main menu links, blocked players, replay delete: the second answers Button2, Cancel and Escape None.</summary>
+        [Fact]
+        public void AThirdButtonTextAddsACancelThatLikeEscapeAnswersNone()
+        {
+            WindowManager manager = OpenManager();
+            List<WindowManager.DialogResult> results = new List<WindowManager.DialogResult>();
+            manager.SetButtonTexts("Home Page", "Forums", "Cancel");
+            manager.ShowChoice("Visit", "Press a button:", result => results.Add(result));
+            Assert.Equal("Cancel", manager.GetLastDialog().FindButton("DialogButton2").GetText());
+            manager.HandleKey(KeyCode.Escape, true);
+            manager.HandleKey(KeyCode.Escape, false);
+
+            manager.SetDialogButtonTexts("Chat", "Invites", "Cancel");
+            manager.ShowQuestion("Block Player", "Block a player?", result => results.Add(result));
+            Button invites = manager.GetLastDialog().FindButton("DialogButton1");
+            Click(manager, invites.Extent.X + 2f, invites.Extent.Y + 2f);
+
+            Assert.Equal(new[] { WindowManager.DialogResult.None, WindowManager.DialogResult.Alternative }, results);
+            Assert.Equal(WindowManager.DialogResult.Button2, results[1]);
+        }
+
+        /// <summary>A pressed drop-down list holds the pad but reads its own row until Confirm starts the pad's browsing.</summary>
+        [Fact]
+        public void APressedListReadsItsRowUntilThePadBrowses()
+        {
+            WindowManager manager = OpenManager();
+            Button list = new Button(manager, "List", null, Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 0f, 0f, 100f, 100f);
+            list.A(3, -1, new string[] { "a", "b", "c" });
+            list.SetFocusable(true, true);
+            list.SetValue<short>(2, button => { });
+            list.Press();
+            Assert.Same(list, manager.GetCaptureTarget());
+            list.SetValue<short>(0, button => { });
+            Assert.Equal(0, list.GetValueIndex());
+
+            list.HandleEvent(new WindowManager.GamepadInput { Button = WindowManager.GamepadButton.Confirm, IsDown = false });
+            Assert.True(manager.IsCapturing());
+            Assert.Equal(manager.HighlightIndex, list.GetValueIndex());
+        }
+
+        /// <summary>Rules, tips, update notice: the texture names the text box; the last button closes (None).</summary>
+        [Fact]
+        public void ATextWindowTakesItsBoxTextureAndButtonsFromItsCounts()
+        {
+            WindowManager manager = OpenManager();
+            manager.OpenDialog("Game Rules", null, "Rules.", "StdButtonBack2", 300f, 210f, 1, 0, false, null);
+            Assert.Equal("OK", manager.GetLastDialog().FindButton("DialogButton0").GetText());
+            Assert.NotNull(manager.GetDetailsBox());
+            manager.CloseDialog();
+
+            WindowManager.DialogResult? got = null;
+            manager.SetDialogButtons("Go Online", "Ok");
+            manager.ShowTextDialog("New Version Available", null, "Notes.", "MWIN_TEXBUT_DEFAULT", 550f, 200f, 1, 1, false, result => got = result);
+            Assert.Null(manager.GetLastDialog().FindButton("DialogButton2", false));
+            Button ok = manager.GetLastDialog().FindButton("DialogButton1");
+            Click(manager, ok.Extent.X + 2f, ok.Extent.Y + 2f);
+
+            Assert.Equal(WindowManager.DialogResult.None, got);
         }
 
         [Fact]
@@ -442,6 +503,64 @@ namespace Hearts.Tests
             window.Y();
             window.aT();
             Assert.True(window.IsVisible());
+        }
+
+        private static Window OpenTitled(WindowManager manager, float y)
+        {
+            return manager.N().AddCollection("Titled").AddWindow("MainWin", new Window.WindowOptions
+            {
+                X = 0f,
+                Y = y,
+                Width = 640f,
+                Height = 480f - y,
+                Anchor = Window.WindowAnchor.TopLeft,
+                ShowTitleBar = true,
+                ShowBackButton = true,
+                Title = "Log Entries",
+                BackText = "Back",
+                BWR = true,
+                BWW = "Next"
+            });
+        }
+
+        [Fact]
+        public void TheTitleBandLiesAboveTheAreaAndTheContentStartsBelowIt()
+        {
+            WindowManager manager = OpenManager();
+            float band = manager.M().BSw;
+            Assert.True(band > 0f);
+            Window window = OpenTitled(manager, band);
+            window.B(0f, 0f);
+            Button row = window.Bm().A("Row", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Row", 10f, 5f, 620f, 20f);
+            Button title = window.FindButton("WIN_TITLE");
+
+            Assert.Equal(0f, title.Extent.Y);
+            Assert.Equal(band, title.Extent.H);
+            Assert.Equal(band + 5f, row.Extent.Y);
+            Assert.True(window.F().Extent.Y + window.F().Extent.H <= band);
+            Assert.True(window.H().Extent.X > window.F().Extent.X + window.F().Extent.W);
+            Assert.Same(row, window.GetButtonAt(new Vector2(15f, band + 10f)));
+
+            Window closed = null;
+            window.A(new Button.ContextHandler(w => closed = w));
+            Click(manager, window.F().Extent.X + 2f, window.F().Extent.Y + 2f);
+            Assert.Same(window, closed);
+        }
+
+        [Fact]
+        public void MaximisingKeepsTheBandOnScreen()
+        {
+            WindowManager manager = OpenManager();
+            float band = manager.M().BSw;
+            Window window = OpenTitled(manager, 100f);
+            Button row = window.Bm().A("Row", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Row", 0f, 0f, 100f, 20f);
+
+            window.Maximise();
+
+            Assert.Equal(band, window.Area.Y);
+            Assert.Equal(0f, window.yp.Y);
+            Assert.Equal(0f, window.FindButton("WIN_TITLE").Extent.Y);
+            Assert.Equal(band, row.Extent.Y);
         }
     }
 }

@@ -1,16 +1,10 @@
-using Microsoft.Xna.Framework.Audio;
-
 namespace App.Widgets
 {
 	/// <summary>
-	/// The audio device the sound banks play through (MonoGame's SoundEffect master volume).
+	/// The audio device the sound banks play through: MonoGame's one SoundEffect device, so the
+	/// callers only hand it on.
 	/// </summary>
 	public class SoundEngine
 	{
-		public float MasterVolume
-		{
-			get { return SoundEffect.MasterVolume; }
-			set { SoundEffect.MasterVolume = value; }
-		}
 	}
 }

@@ -5,7 +5,7 @@ using Utilities;
 namespace App.Widgets
 {
 	/// <summary>
-	/// A full-screen overlay (a texture, or plain black) that fades in and out over the screens.
+	/// A full-screen overlay texture that fades in and out over the screens.
 	/// </summary>
 	public class Transition
 	{
@@ -161,7 +161,8 @@ namespace App.Widgets
 			{
 				return;
 			}
-			this.texture.Draw ();
+			this.texture.SetOpacity (this.current);
+			this.texture.Draw (this.display.ScreenArea);
 		}
 	}
 }

@@ -348,6 +348,8 @@ namespace App.Widgets
 		double fadeDelay;
 		bool closeAfterFade;
 		Vector2 scrollSize;
+		float band;
+		Vector2 titleOffset;
 		List <ControlGroupItem> groups = new List <ControlGroupItem> ();
 		//	End state
 
@@ -373,8 +375,11 @@ namespace App.Widgets
 
 
 		//	Frame from the options: background and frame outline BWT (tint BWu); title bar BWr (texture BWs,
-		//	text BWS or key BWX, alignment BWU); back button F BWq (BWv, BWV or key BWx, width BWZ); second button
-		//	H BWR (BWw, BWW or key BWY, width BWz); BWt is their font. Made once, when first shown.
+		//	text BWS or key BWX, alignment BWU); back button F BWq (BWv, BWV or key BWx, height BWZ); second
+		//	button H BWR (BWw, BWW or key BWY, height BWz); BWt is their font. Made once, when first shown.
+		//	The title bar is a band of the skin's BSw above the window's area (the layouts start titled
+		//	windows one band down); F and H sit at its left and right ends, or without a band at the
+		//	area's bottom corners.
 		void CreateFrameButtons ()
 		{
 			if (this.backgroundButton == null && this.HasBackground ())
@@ -384,18 +389,18 @@ namespace App.Widgets
 			}
 			if (this.titleButton == null && this.yo.BWr)
 			{
-				this.titleButton = this.AddFrameButton ("WIN_TITLE", Button.ButtonKind.Space, this.yo.BWs, this.yo.BWX, this.yo.BWS, 0f, false, this.yP.W);
+				this.titleButton = this.AddFrameButton ("WIN_TITLE", Button.ButtonKind.Space, this.yo.BWs, this.yo.BWX, this.yo.BWS, this.yP.W, null);
 				this.titleButton?.A (this.yo.BWU);
 			}
 			if (this.backButton == null && this.yo.BWq)
 			{
-				this.backButton = this.AddFrameButton ("WIN_BACK", Button.ButtonKind.Word, this.yo.BWv, this.yo.BWx, this.yo.BWV ?? "Back", 10f, true, this.yo.BWZ ?? 120f);
+				this.backButton = this.AddFrameButton ("WIN_BACK", Button.ButtonKind.Word, this.yo.BWv, this.yo.BWx, this.yo.BWV ?? "Back", 120f, this.yo.BWZ);
 			}
 			if (this.secondButton == null && this.yo.BWR)
 			{
-				float width = this.yo.BWz ?? 120f;
-				this.secondButton = this.AddFrameButton ("WIN_NEXT", Button.ButtonKind.Word, this.yo.BWw, this.yo.BWY, this.yo.BWW ?? "", this.yP.W - width - 10f, true, width);
+				this.secondButton = this.AddFrameButton ("WIN_NEXT", Button.ButtonKind.Word, this.yo.BWw, this.yo.BWY, this.yo.BWW ?? "", 120f, this.yo.BWz);
 			}
+			this.PlaceFrameButtons ();
 		}
 		bool HasBackground ()
 		{
@@ -407,12 +412,11 @@ namespace App.Widgets
 			string texture,
 			string key,
 			string text,
-			float x,
-			bool atBottom,
-			float width)
+			float width,
+			float? height)
 		{
-			float height = this.Owner != null && this.Owner.M ().BSz > 0f ? this.Owner.M ().BSz : 27f;
-			Button button = this.Bm ().A (id, kind, texture ?? "MWIN_TEXBUT_DEFAULT", this.Translate (key, text), x, atBottom ? this.yP.H - height - 10f : 0f, width, height);
+			float standard = this.Owner != null && this.Owner.M ().BSz > 0f ? this.Owner.M ().BSz : 27f;
+			Button button = this.Bm ().A (id, kind, texture ?? "MWIN_TEXBUT_DEFAULT", this.Translate (key, text), 0f, 0f, width, height ?? (this.band > 0f ? this.band : standard));
 			if (button != null && StringUtil.HasText (this.yo.BWt))
 			{
 				button.SetFont (this.yo.BWt);
@@ -464,23 +468,44 @@ namespace App.Widgets
 					if (this.yp.W > 0f)
 					{
 						x = this.yp.X;
-						y = this.yp.Y;
+						y = this.yp.Y + this.band;
 					}
 					break;
 			}
 
+			//	The placed rect yp (children are clipped to it, the frame drawn round it) takes in the
+			//	band above the area; yl moves the content down past it, so layouts count from the area.
+			float band = this.BandHeight ();
 			this.yP = new Size (width, height);
-			this.Bounds = new Dimension (x, y, width, height);
-			this.PlaceFrameButtons ();
+			this.Bounds = new Dimension (x, y - band, width, height + band);
+			this.yl.Y += band - this.band;
+			this.band = band;
 			this.RefreshButtons ();
 		}
-		//	Background and title span the window; back (F) bottom left, second (H) bottom right.
+		float BandHeight ()
+		{
+			return this.yo.BWr && this.Owner != null ? this.Owner.M ().BSw : 0f;
+		}
+		//	In area units less the scroll, so the frame stays put: background over the area, title
+		//	across the band (moved by B), back (F) and second (H) at the band's ends, else at the
+		//	area's bottom corners.
 		void PlaceFrameButtons ()
 		{
-			this.backgroundButton?.SetBounds (0f, 0f, this.yP.W, this.yP.H);
-			this.titleButton?.SetBounds (this.titleButton.Bounds2.X, this.titleButton.Bounds2.Y, this.yP.W, this.titleButton.Bounds2.H);
-			this.backButton?.SetBounds (10f, this.yP.H - this.backButton.Bounds2.H - 10f, this.backButton.Bounds2.W, this.backButton.Bounds2.H);
-			this.secondButton?.SetBounds (this.yP.W - this.secondButton.Bounds2.W - 10f, this.yP.H - this.secondButton.Bounds2.H - 10f, this.secondButton.Bounds2.W, this.secondButton.Bounds2.H);
+			float shift = this.band - this.yl.Y;
+			float top = shift - this.band;
+			this.backgroundButton?.SetBounds (0f, shift, this.yP.W, this.yP.H);
+			this.titleButton?.SetBounds (this.titleOffset.X, top + this.titleOffset.Y, this.yP.W, this.band > 0f ? this.band : this.titleButton.Bounds2.H);
+			foreach (Button button in new Button [] { this.backButton, this.secondButton })
+			{
+				if (button == null)
+				{
+					continue;
+				}
+				float margin = this.band > 0f ? 0f : 10f;
+				float x = button == this.backButton ? margin : this.yP.W - button.Bounds2.W - margin;
+				float y = this.band > 0f ? top + (this.band - button.Bounds2.H) / 2f : shift + this.yP.H - button.Bounds2.H - margin;
+				button.SetBounds (x, y, button.Bounds2.W, button.Bounds2.H);
+			}
 		}
 		Size GetScreenSize ()
 		{
@@ -500,6 +525,7 @@ namespace App.Widgets
 			{
 				return;
 			}
+			this.PlaceFrameButtons ();
 			foreach (ButtonContainer container in this.Containers)
 			{
 				foreach (Button button in container.Buttons)
@@ -686,13 +712,11 @@ namespace App.Widgets
 		public void setLineJust (TextRenderer.HorizontalAlign align) { this.A (align); }
 		public void SetAlign (TextRenderer.HorizontalAlign align) { this.A (align); }
 
-		//	Moves the title text by x, y from its place at the top of the window.
+		//	Moves the title by x, y from its place in the band.
 		public void B (float x, float y)
 		{
-			if (this.titleButton != null)
-			{
-				this.titleButton.SetBounds (x, y, this.titleButton.Bounds2.W, this.titleButton.Bounds2.H);
-			}
+			this.titleOffset = new Vector2 (x, y);
+			this.PlaceFrameButtons ();
 		}
 		public void SetTextOffset (float x, float y) { this.B (x, y); }
 		public void SetOffset (float x, float y) { this.B (x, y); }
@@ -700,13 +724,13 @@ namespace App.Widgets
 		public void SetPos (float x, float y) { this.B (x, y); }
 		public void setPos (float x, float y) { this.B (x, y); }
 
-		//	Moves the window to x, y (design units).
+		//	Moves the window's top left corner, the band above the area included, to x, y (design units).
 		public void SetPosition (
 			float x,
 			float y)
 		{
 			this.yo.BWO = x;
-			this.yo.BWo = y;
+			this.yo.BWo = y + this.BandHeight ();
 			this.UpdateLayout ();
 		}
 		public void SetScrollOffset (
@@ -726,17 +750,17 @@ namespace App.Widgets
 		{
 			if (this.scrollSize.Y <= this.yP.H)
 			{
-				this.yl = Vector2.Zero;
+				this.yl = new Vector2 (0f, this.band);
 			}
-			else if (this.yl.Y < this.yP.H - this.scrollSize.Y)
+			else if (this.yl.Y < this.band + this.yP.H - this.scrollSize.Y)
 			{
-				this.yl.Y = this.yP.H - this.scrollSize.Y;
+				this.yl.Y = this.band + this.yP.H - this.scrollSize.Y;
 			}
 			this.RefreshButtons ();
 		}
 		public void ResetScroll ()
 		{
-			this.SetScrollOffset (0f, 0f);
+			this.SetScrollOffset (0f, this.band);
 		}
 
 
@@ -766,7 +790,7 @@ namespace App.Widgets
 		public void a (bool border, bool focusBorder) { this.A (border, focusBorder); }
 		public void B (bool border, bool focusBorder) { this.A (border, focusBorder); }
 
-		//	Resize to an area (design units); fit true keeps it inside the screen.
+		//	Resize to an area (design units); fit true keeps it, with the band above it, inside the screen.
 		public void A (
 			Dimension area,
 			bool fit)
@@ -774,8 +798,10 @@ namespace App.Widgets
 			if (fit == true)
 			{
 				Size screen = this.GetScreenSize ();
+				float band = this.BandHeight ();
 				area.W = Math.Min (area.W, screen.W);
-				area.H = Math.Min (area.H, screen.H);
+				area.H = Math.Min (area.H, screen.H - band);
+				area.Y = Math.Max (area.Y, band);
 			}
 			this.yo.A (area);
 			this.UpdateLayout ();
@@ -786,13 +812,14 @@ namespace App.Widgets
 		{
 			Size screen = this.GetScreenSize ();
 			this.yo.BWO = (screen.W - this.yP.W) / 2f;
-			this.yo.BWo = (screen.H - this.yP.H) / 2f;
+			this.yo.BWo = (screen.H - this.yP.H + this.band) / 2f;
 			this.UpdateLayout ();
 		}
 		public void Maximise ()
 		{
 			Size screen = this.GetScreenSize ();
-			this.A (new Dimension (0f, 0f, screen.W, screen.H), false);
+			float band = this.BandHeight ();
+			this.A (new Dimension (0f, band, screen.W, screen.H - band), false);
 		}
 		public void FitToContent ()
 		{
@@ -805,7 +832,7 @@ namespace App.Widgets
 			}
 			this.A (new Dimension (this.yo.BWO, this.yo.BWo, right, bottom), false);
 		}
-		//	Bottom button bar (back BWq and second button BWR) on or off.
+		//	The frame's back (BWq) and second (BWR) buttons on or off.
 		public void A (
 			bool buttons)
 		{
@@ -952,15 +979,16 @@ namespace App.Widgets
 		}
 		public float GetBottomMargin ()
 		{
-			return this.aO () ? this.aP () + 10f : 0f;
+			return this.aO () && this.band == 0f ? this.aP () + 10f : 0f;
 		}
+		//	The area the options give (the placed rect yp less the band above it).
 		public Dimension GetDimension ()
 		{
-			return this.yp;
+			return new Dimension (this.yp.X, this.yp.Y + this.band, this.yp.W, this.yp.H - this.band);
 		}
 		public Dimension Area
 		{
-			get { return this.yp; }
+			get { return this.GetDimension (); }
 		}
 		public ref Dimension yp
 		{
@@ -968,7 +996,7 @@ namespace App.Widgets
 		}
 		public Dimension GetBounds ()
 		{
-			return this.yp;
+			return this.GetDimension ();
 		}
 		public Vector2 Origin
 		{
@@ -1062,7 +1090,7 @@ namespace App.Widgets
 			this.ShowFrameButton (this.secondButton, shown);
 			if (this.secondButton != null && this.yo.BWz.HasValue)
 			{
-				this.secondButton.SetBounds (0f, 0f, this.yo.BWz.Value, this.secondButton.Bounds2.H);
+				this.secondButton.SetBounds (0f, 0f, this.secondButton.Bounds2.W, this.yo.BWz.Value);
 				this.PlaceFrameButtons ();
 			}
 		}
@@ -1396,11 +1424,11 @@ namespace App.Widgets
 				}
 			}
 		}
-		//	The window's buttons bottom to top: the frame's back and second buttons lie over the content.
+		//	The window's buttons bottom to top: the frame's title, back and second buttons lie over the content.
 		List <Button> InDrawOrder ()
 		{
 			List <Button> all = this.Bq ();
-			foreach (Button frame in new Button [] { this.backButton, this.secondButton })
+			foreach (Button frame in new Button [] { this.titleButton, this.backButton, this.secondButton })
 			{
 				if (frame != null && all.Remove (frame))
 				{
@@ -1563,7 +1591,7 @@ namespace App.Widgets
 			}
 			if (this.scrollSize.Y > this.yP.H)
 			{
-				this.yl.Y = MathHelper.Clamp (this.yl.Y + amount, this.yP.H - this.scrollSize.Y, 0f);
+				this.yl.Y = MathHelper.Clamp (this.yl.Y + amount, this.band + this.yP.H - this.scrollSize.Y, this.band);
 				this.RefreshButtons ();
 				return true;
 			}
@@ -1630,7 +1658,7 @@ namespace App.Widgets
 			{
 				return;
 			}
-			float top = this.focusedButton.Bounds2.Y + this.yl.Y;
+			float top = this.focusedButton.Bounds2.Y + this.yl.Y - this.band;
 			float bottom = top + this.focusedButton.Bounds2.H;
 			if (top < 0f)
 			{

@@ -18,7 +18,6 @@ namespace App.Widgets
 			None = 0,
 			BSO = 1,
 			BSP = 2,
-			Alternative = 3,
 			OK = BSO,
 			OK_ = BSO,
 			Ok = BSO,
@@ -27,6 +26,7 @@ namespace App.Widgets
 			Button1 = BSO,
 			ConfirmAlert_Yes = BSO,
 			No = BSP,
+			Alternative = BSP,
 			Button2 = BSP,
 			ConfirmAlert_Yes2 = BSP
 		}
@@ -733,7 +733,7 @@ namespace App.Widgets
 		public bool IsDemoMode () { return false; }
 		public bool IsBusy () { return this.dialogs.Count > 0 && this.dialogs [this.dialogs.Count - 1].Window.IsBusy (); }
 		public bool IsInputEnabled () { return this.inputEnabled; }
-		public void NotifyInput () { this.Input.IsDown = true; }
+		public void NotifyInput () { this.redrawRequested = true; }
 		public void Invalidate () { this.redrawRequested = true; }
 		public void ab () { this.redrawRequested = true; }
 		public void S () { this.redrawRequested = true; }
@@ -1282,12 +1282,14 @@ namespace App.Widgets
 			this.focusHandler?.Invoke (previous, next, previous != next);
 		}
 
-		//	Pointer capture by a dragged button.
+		//	A list holding the pad (capture target) and whether the pad browses its rows (begun
+		//	by Confirm).
+		bool capturing;
 		public bool CanCapture () { return this.captureTarget == null; }
-		public bool IsCapturing () { return this.captureTarget != null; }
+		public bool IsCapturing () { return this.captureTarget != null && this.capturing; }
 		public Button GetCaptureTarget () { return this.captureTarget; }
 		public void SetCaptureTarget (Button button) { this.captureTarget = button; }
-		public void BeginCapture (bool capture) { this.Input.IsDown = capture; }
+		public void BeginCapture (bool capture) { this.capturing = capture; }
 		public void EndCapture (
 			bool release)
 		{
@@ -1296,6 +1298,7 @@ namespace App.Widgets
 				this.captureTarget.Release ();
 			}
 			this.captureTarget = null;
+			this.capturing = false;
 		}
 		public void ExpandRect (
 			ref Dimension area,
@@ -1313,7 +1316,7 @@ namespace App.Widgets
 			{
 				return false;
 			}
-			Dimension view = window.yp;
+			Dimension view = window.Area;
 			float dy = 0f;
 			if (area.Y < view.Y)
 			{
@@ -1811,12 +1814,18 @@ namespace App.Widgets
 			this.dialogButtonTexts = null;
 		}
 
-		//	Question with Yes / No (the second answer is also Escape's).
+		//	Question with Yes / No (the second answer is also Escape's); a third button text set
+		//	before (Cancel) adds a third button, which like Escape answers None.
 		public void ShowQuestion (
 			string title,
 			string text,
 			DialogCallback callback)
 		{
+			if (this.dialogButtonTexts != null && this.dialogButtonTexts.Length > 2 && this.dialogButtonTexts [2] != null)
+			{
+				this.OpenDialog (title, text, this.TakeButtonTexts ("Yes", "No", "Cancel"), new DialogResult [] { DialogResult.BSO, DialogResult.BSP, DialogResult.None }, DialogResult.None, callback);
+				return;
+			}
 			this.OpenDialog (title, text, this.TakeButtonTexts ("Yes", "No"), new DialogResult [] { DialogResult.BSO, DialogResult.BSP }, DialogResult.BSP, callback);
 		}
 		public void B (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
@@ -1974,37 +1983,39 @@ namespace App.Widgets
 		public void ShowChooser (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
 		public void ShowListDialog (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
 
-		//	Large text window (help, licence...): title, text in a text box, button text, size.
+		//	Large text window (help, licence...): title, text in a text box of that texture, size;
+		//	first + second (+ 1 with third) buttons with the texts set before: the last closes it
+		//	(None, as Escape), the others answer BSO, BSP.
 		public void A (
 			string title,
 			string key,
 			string text,
-			string button,
+			string texture,
 			float width,
 			float height,
 			int first,
 			int second,
-			bool modal,
+			bool third,
 			DialogCallback callback)
 		{
-			if (button != null)
-			{
-				this.SetPopupStrings (button);
-			}
-			DialogControl dialog = this.OpenDialog (title ?? this.a (key), null, this.TakeButtonTexts ("OK"), new DialogResult [] { DialogResult.BSO }, DialogResult.BSO, callback, width, height);
+			string [] buttons = this.TakeButtonTexts ("OK", "OK", "OK");
+			Array.Resize (ref buttons, first + second + (third ? 1 : 0));
+			DialogResult [] results = new DialogResult [] { DialogResult.BSO, DialogResult.BSP, DialogResult.None };
+			results [buttons.Length - 1] = DialogResult.None;
+			DialogControl dialog = this.OpenDialog (title ?? this.a (key), null, buttons, results, DialogResult.None, callback, width, height);
 			if (dialog == null)
 			{
 				return;
 			}
 			float buttonHeight = Math.Max (this.M ().BSz, 20f);
 			float top = StringUtil.HasText (title ?? key) ? buttonHeight + 10f : 10f;
-			DetailsBox box = dialog.Window.Bm ().B ("DialogText", "MWIN_TEXBUT_NONE", 10f, top, width - 20f, height - top - buttonHeight - 20f);
+			DetailsBox box = dialog.Window.Bm ().B ("DialogText", texture, 10f, top, width - 20f, height - top - buttonHeight - 20f);
 			box.SetText (text ?? "");
 		}
 		public void OpenDialog (string title, string key, string text, string button, float width, float height, int first, int second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
 		public void ShowTextDialog (string title, string key, string text, string button, float width, float height, int first, sbyte second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
 		public void ShowMessage (string title, string key, string text, string button, float width, float height, sbyte first, sbyte second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
-		public void ShowMessageBox (string title, string key, string text, string texture, float width, float height, int first, int second, bool modal, DialogCallback callback) { this.A (title, key, text, null, width, height, first, second, modal, callback); }
+		public void ShowMessageBox (string title, string key, string text, string texture, float width, float height, int first, int second, bool modal, DialogCallback callback) { this.A (title, key, text, texture, width, height, first, second, modal, callback); }
 		public DetailsBox GetDetailsBox ()
 		{
 			Window window = this.GetLastDialog ();

@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using App.Cameras;
+using App.Core;
+using App.Menus;
+using Game;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>The local game's client and server keep in step.</summary>
+    [Collection("Files")]
+    public class FlowTests
+    {
+        /// <summary>
+        /// When passing starts the local player's client asks the server for the dealt hands: the
+        /// answer is taken at once (it is not a repeat of the deal's vars), so the client holds its
+        /// hand well within the four seconds after which it would ask again.
+        /// </summary>
+        /// <summary>A form and a game with Ann's session started, in a home folder of its own.</summary>
+        private static void WithGame(Action<HeartsForm, HeartsGame> test)
+        {
+            string home = Path.Combine(Path.GetTempPath(), "HeartsFlow_" + Guid.NewGuid().ToString("N"));
+            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Directory.CreateDirectory(home);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            HeartsForm form = null;
+            try
+            {
+                form = new HeartsForm(new string[0], true, null, null, "FlowTests", true, null, null, false);
+                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                HeartsGame game = new HeartsGame(form, modules, "Game", 0);
+                game.StartSession(new Account2(form, modules, null, "Ann", null, "Ann", 42, null) { iK = true }, false, false);
+                test(form, game);
+            }
+            finally
+            {
+                form?.Dispose();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
+                if (Directory.Exists(home))
+                    Directory.Delete(home, true);
+            }
+        }
+
+        /// <summary>
+        /// When passing starts the local player's client asks the server for the dealt hands: the
+        /// answer is taken at once (it is not a repeat of the deal's vars), so the client holds its
+        /// hand well within the four seconds after which it would ask again.
+        /// </summary>
+        [Fact]
+        public void ClientHoldsItsDealtHandAsSoonAsPassingStarts() => WithGame((form, game) =>
+        {
+            GameContext table = game.GetHeartsGame();
+            Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+            Assert.True(table.StartSession(false, null, false));
+            table.BeginSession();
+            for (int step = 0; step < 100 && table.getVars().MainState != GameTypes.MainState.Passing; step++)
+            {
+                form.oj += 0.05;
+                table.ai();
+            }
+            Assert.Equal(GameTypes.MainState.Passing, table.getVars().MainState);
+            PlayerClient client = table.getClient(0);
+            for (int step = 0; step < 20; step++)
+            {
+                form.oj += 0.05;
+                table.ai();
+            }
+            Assert.True(client.HasValidVars());
+            Assert.Equal(table.getVars().StartNumCardsPerPlayer, client.GetVarsRef().PlayersCards[0].Hand.CountCards());
+        });
+
+        /// <summary>
+        /// A finished tournament's trophy (as the tournament screen builds it for the player's
+        /// place) goes into the player's cabinet, which keeps it on disk, and only once.
+        /// </summary>
+        [Fact]
+        public void TournamentTrophyGoesIntoThePlayersCabinetOnce() => WithGame((form, game) =>
+        {
+            Tournament tournament = game.GetSavedGameStore();
+            tournament.PlayerCount = 4;
+            Assert.True(tournament.BuildGames());
+            Assert.True(tournament.CreatePlayers());
+            UserCabinet.Trophy trophy = new UserCabinet.Trophy { Title = tournament.Players[0].Name, Kind = TrophyRenderer.TrophyKind.Gold, Label = "Sprint", Date = DateTime.Now, Tier = TrophyRenderer.TrophyTier.Tier2 };
+
+            Assert.True(tournament.AddTrophy(trophy));
+            Assert.True(tournament.Added);
+            Assert.False(tournament.AddTrophy(trophy));
+            UserCabinet saved = new UserCabinet(game.GetProgram(), game.GetProgram().GetPrimaryKey(), game.GetProgram().a("Users", false), "Ann");
+            Assert.True(saved.Load());
+            UserCabinet.Trophy kept = Assert.Single(saved.GetData().Trophies);
+            Assert.Equal(TrophyRenderer.TrophyKind.Gold, kept.Kind);
+            Assert.Equal(tournament.Players[0].Name, kept.Title);
+        });
+    }
+}
