@@ -408,7 +408,6 @@ namespace Game
         private double[] promptTimes = new double[GameTypes.PlayerCount];
         private bool inputEnabled;
         private bool cardsMoving;
-        private sbyte dealer = -1;
 
         public GameContext(HeartsGame heartsGame)
         {
@@ -1078,7 +1077,7 @@ namespace Game
             return false;
         }
 
-        public void A(sbyte dealerNum) => dealer = dealerNum;
+        public void A(sbyte dealerNum) => getVars().Dealer = dealerNum;
 
         /// <summary>Whether cards going from a seat's score pile to the deck turn to the deck's angle.</summary>
         public bool? d(sbyte seat) => m_table.Deck.Fn.Angle != m_table.Hands[seat].ScoreCards.Fn.Angle;
@@ -1103,7 +1102,7 @@ namespace Game
         /// <summary>Turns the table's input on or off (cards, menu, buttons).</summary>
         public void A(bool cards, bool menu, bool buttons) => inputEnabled = cards || menu || buttons;
 
-        /// <summary>Sets the table's groups from the server's cards: each seat's hand and piles.</summary>
+        /// <summary>Sets the table's groups from the server's cards: each seat's hand and piles (while dealing, the won piles are left to be gathered into the deck).</summary>
         public void s()
         {
             if (!IsReady(false))
@@ -1114,7 +1113,8 @@ namespace Game
                 CopyGroup(m_table.Hands[i].Hand, in v.PlayersCards[i].Hand.Cards, isHandVisible(i));
                 CopyGroup(m_table.Hands[i].PassPile, in v.PlayersCards[i].PassPile.Cards, isHandVisible(i));
                 CopyGroup(m_table.Hands[i].TrickPile, in v.PlayersCards[i].PlayPile.Cards, true);
-                CopyGroup(m_table.Hands[i].WonPile, in v.PlayersCards[i].WinPile.Cards, false);
+                if (v.MainState != GameTypes.MainState.Dealing)
+                    CopyGroup(m_table.Hands[i].WonPile, in v.PlayersCards[i].WinPile.Cards, false);
             }
         }
 

@@ -14,11 +14,6 @@ namespace Hearts.Tests
     [Collection("Files")]
     public class FlowTests
     {
-        /// <summary>
-        /// When passing starts the local player's client asks the server for the dealt hands: the
-        /// answer is taken at once (it is not a repeat of the deal's vars), so the client holds its
-        /// hand well within the four seconds after which it would ask again.
-        /// </summary>
         /// <summary>A form and a game with Ann's session started, in a home folder of its own.</summary>
         private static void WithGame(Action<HeartsForm, HeartsGame> test)
         {

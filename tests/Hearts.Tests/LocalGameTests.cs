@@ -428,22 +428,29 @@ namespace Hearts.Tests
 
         /// <summary>
         /// A new hand's deal first gathers the last hand's score piles into the deck, one pile after
-        /// the other: the piles leave their seats and the deck holds their cards once.
+        /// the other, then the won-trick piles (the server has already emptied its own): the piles
+        /// leave their seats and the deck holds their cards once.
         /// </summary>
         [Fact]
         public void TheDealGathersTheScorePilesIntoTheDeck()
         {
             PlayingController playing = (PlayingController)typeof(GameContext).GetField("playing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(table);
             playing.InitializePlaying(false);
+            ref GameTypes.GameVariables v = ref table.getVars();
+            GameTypes.MainState state = v.MainState;
+            v.MainState = GameTypes.MainState.Dealing;
             for (int seat = 1; seat < 3; seat++)
                 for (int i = 0; i < 3; i++)
                     table.m_table.Hands[seat].ScoreCards.A(true, Cards.Suit.Hearts, (Cards.Rank)(2 + 3 * seat + i), 0, true);
+            for (int i = 0; i < 4; i++)
+                table.m_table.Hands[3].WonPile.A(false, Cards.Suit.Clubs, (Cards.Rank)(2 + i), 0, true);
             playing.DealNextCard(0);
             game.GetProgram().Op = 0.5f;
             for (int frame = 0; frame < 100 && game.GetCards().isAnyAnimGoingOn(); frame++)
                 game.GetCards().UpdateAll();
-            Assert.Equal(0, table.m_table.Hands[1].ScoreCards.GetNumCards() + table.m_table.Hands[2].ScoreCards.GetNumCards());
-            Assert.Equal(6, table.m_table.Deck.GetNumCards());
+            v.MainState = state;
+            Assert.Equal(0, table.m_table.Hands[1].ScoreCards.GetNumCards() + table.m_table.Hands[2].ScoreCards.GetNumCards() + table.m_table.Hands[3].WonPile.GetNumCards());
+            Assert.Equal(10, table.m_table.Deck.GetNumCards());
             table.m_table.Deck.t();
         }
 
