@@ -562,5 +562,34 @@ namespace Hearts.Tests
             Assert.Equal(0f, window.FindButton("WIN_TITLE").Extent.Y);
             Assert.Equal(band, row.Extent.Y);
         }
+
+        /// <summary>Replay screen, sign-up checks, chat hint: a notice not modal leaves the window beneath its clicks.</summary>
+        [Fact]
+        public void ANoticeNotModalLetsAClickReachTheWindowBeneath()
+        {
+            WindowManager manager = OpenManager();
+            RecordingScreen screen = new RecordingScreen(manager);
+            Window window = OpenWindow(manager, screen);
+            Button ok = window.Bm().A("Ok", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "OK", 10f, 20f, 80f, 30f);
+            manager.TimedAlert("", "Please select a replay first.", 2d, false);
+
+            Click(manager, 130f, 80f);
+
+            Assert.Equal(new[] { ok }, screen.Commands);
+            Assert.False(manager.IsModalOpen());
+            fixture.Profile.Op = 0.5f;
+            for (int frame = 0; frame < 8; frame++) manager.Update();
+            fixture.Profile.Op = 0f;
+            Assert.False(manager.IsDialogOpen());
+        }
+
+        /// <summary>Update notice: the upgrade message (2nd argument) stands above the notes.</summary>
+        [Fact]
+        public void TheUpdateWindowShowsTheUpgradeMessageAboveTheNotes()
+        {
+            WindowManager manager = OpenManager();
+            manager.ShowTextDialog("New Version Available", "Use the Customer Login page.", "Notes.", "MWIN_TEXBUT_DEFAULT", 550f, 200f, 1, 0, false, null);
+            Assert.Equal("Use the Customer Login page.\n\nNotes.", manager.GetDetailsBox().GetText());
+        }
     }
 }

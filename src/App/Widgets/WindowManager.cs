@@ -510,6 +510,7 @@ namespace App.Widgets
 			public DialogAuxHandler OnSelect;
 			public DialogAuxHandler2 OnHighlight;
 			public bool CloseOnSelect = true;
+			public bool Modal = true;
 			public List <Button> Items = new List <Button> ();
 			public WindowWorkspace Workspace;
 			public Window Window;
@@ -952,9 +953,13 @@ namespace App.Widgets
 			this.desktop.Update ();
 			this.PollGamepad ();
 			bool handled = this.desktop.ProcessCollections ();
-			//	A dialog that faded itself out (timed notice) is closed.
+			//	A dialog that faded itself out (timed notice) is closed; an inactive notice fades here.
 			foreach (DialogControl dialog in this.dialogs.ToArray ())
 			{
+				if (dialog.Workspace.IsActive () == false)
+				{
+					dialog.Window.Update ();
+				}
 				if (dialog.Window.IsVisible () == false)
 				{
 					this.CloseDialog (dialog, DialogResult.None);
@@ -1711,7 +1716,7 @@ namespace App.Widgets
 		public bool aN () { return this.dialogs.Count > 0; }
 		public bool IsDialog (WindowWorkspace workspace) { return this.dialogs.Exists (dialog => dialog.Workspace == workspace); }
 		public bool IsDialogOpen () { return this.aN (); }
-		public bool IsModalOpen () { return this.aN (); }
+		public bool IsModalOpen () { return this.dialogs.Exists (dialog => dialog.Modal); }
 		public bool HasDialog () { return this.aN (); }
 		public bool IsShowingMessage () { return this.aN (); }
 		public bool i () { return this.IsActive (); }
@@ -1839,17 +1844,25 @@ namespace App.Widgets
 		public void ConfirmWarningAlert (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
 		public void ConfirmChoicesAlert (string first, string second, string third) { this.SetDialogButtons (first, second, third); }
 
-		//	Notice that closes itself after some seconds (or on a button).
+		//	Notice that closes itself after some seconds (or on a button); not modal, it takes only
+		//	the pointer over it and the workspace beneath keeps the keys.
 		public void A (
 			string title,
 			string text,
 			double seconds,
 			bool modal)
 		{
+			WindowWorkspace active = this.desktop.GetActiveCollection ();
 			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("OK"), new DialogResult [] { DialogResult.BSO }, DialogResult.BSO, null);
 			if (dialog != null && seconds > 0.0)
 			{
 				dialog.Window.FadeOutAndClose (seconds, 4f);
+			}
+			if (dialog != null && modal == false)
+			{
+				dialog.Modal = false;
+				dialog.Workspace.ClipToFirstWindow ();
+				active?.Activate ();
 			}
 		}
 		public void ShowTimedNotice (string title, string text, double seconds, bool modal) { this.A (title, text, seconds, modal); }
@@ -1983,12 +1996,12 @@ namespace App.Widgets
 		public void ShowChooser (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
 		public void ShowListDialog (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
 
-		//	Large text window (help, licence...): title, text in a text box of that texture, size;
-		//	first + second (+ 1 with third) buttons with the texts set before: the last closes it
-		//	(None, as Escape), the others answer BSO, BSP.
+		//	Large text window (help, licence, update notes...): title, a message (how to upgrade) above
+		//	the text in a text box of that texture, size; first + second (+ 1 with third) buttons with
+		//	the texts set before: the last closes it (None, as Escape), the others answer BSO, BSP.
 		public void A (
 			string title,
-			string key,
+			string message,
 			string text,
 			string texture,
 			float width,
@@ -2002,15 +2015,15 @@ namespace App.Widgets
 			Array.Resize (ref buttons, first + second + (third ? 1 : 0));
 			DialogResult [] results = new DialogResult [] { DialogResult.BSO, DialogResult.BSP, DialogResult.None };
 			results [buttons.Length - 1] = DialogResult.None;
-			DialogControl dialog = this.OpenDialog (title ?? this.a (key), null, buttons, results, DialogResult.None, callback, width, height);
+			DialogControl dialog = this.OpenDialog (title, null, buttons, results, DialogResult.None, callback, width, height);
 			if (dialog == null)
 			{
 				return;
 			}
 			float buttonHeight = Math.Max (this.M ().BSz, 20f);
-			float top = StringUtil.HasText (title ?? key) ? buttonHeight + 10f : 10f;
+			float top = StringUtil.HasText (title) ? buttonHeight + 10f : 10f;
 			DetailsBox box = dialog.Window.Bm ().B ("DialogText", texture, 10f, top, width - 20f, height - top - buttonHeight - 20f);
-			box.SetText (text ?? "");
+			box.SetText (StringUtil.HasText (message) ? message + "\n\n" + text : text ?? "");
 		}
 		public void OpenDialog (string title, string key, string text, string button, float width, float height, int first, int second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
 		public void ShowTextDialog (string title, string key, string text, string button, float width, float height, int first, sbyte second, bool modal, DialogCallback callback) { this.A (title, key, text, button, width, height, first, second, modal, callback); }
