@@ -15,11 +15,13 @@ namespace Hearts.Tests
     public class FlowTests
     {
         /// <summary>A form and a game with Ann's session started, in a home folder of its own.</summary>
-        private static void WithGame(Action<HeartsForm, HeartsGame> test)
+        internal static void WithGame(Action<HeartsForm, HeartsGame> test)
         {
             string home = Path.Combine(Path.GetTempPath(), "HeartsFlow_" + Guid.NewGuid().ToString("N"));
             string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             Directory.CreateDirectory(home);
+            // Windows other tests left are finalized before this form's graphics start, and this
+            // form's when they end: a window finalized while another draws crashes the test host.
             GC.Collect();
             GC.WaitForPendingFinalizers();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);

@@ -83,193 +83,145 @@ namespace Hearts.Tests
         /// continued from its saved file, and when it ends it goes into the statistics and awards.
         /// </summary>
         [Fact]
-        public void PlayerAtTheScreenPlaysAGameThatIsSavedAndRecorded()
+        public void PlayerAtTheScreenPlaysAGameThatIsSavedAndRecorded() => FlowTests.WithGame((form, game) =>
         {
-            string home = Path.Combine(Path.GetTempPath(), "HeartsLocal_" + Guid.NewGuid().ToString("N"));
-            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Directory.CreateDirectory(home);
-            // Windows other tests left are finalized before this form's graphics start, and this
-            // form's when they end: a window finalized while another draws crashes the test host.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-            HeartsForm form = null;
-            try
+            // The deck art is not found from the tests' folder, so the session stops before its
+            // awards step; that step is run here.
+            Assert.True(game.HasUser());
+            Assert.True(game.GetHudManager().PopulateAwards());
+            Assert.False(game.GetHudManager().GetAwardsList().D()[0].d());
+
+            // What MainMenuScreen.EnterScreen does for Local Play.
+            GameContext table = game.GetHeartsGame();
+            Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+            Assert.True(table.StartSession(false, null, false));
+            table.BeginSession();
+            game.SetMode(HeartsGame.GameMode.Menu);
+            // The computer players are the roster players the AI players page sets up.
+            for (int seat = 1; seat < 4; seat++)
+                Assert.Equal(PlayerSetup.PlayerRoster[game.GetDisplayOptions().GetCell(seat - 1)].Name, table.getVars().Players[seat].GetName());
+
+            List<CardBasic> passing = new List<CardBasic>();
+            CardAtomGroup chosen = null;
+            int passes = 0, plays = 0, clicks = 0;
+            bool continued = false;
+            for (int step = 0; step < 50000 && !table.IsOver(); step++)
             {
-                form = new HeartsForm(new string[0], true, null, null, "LocalGameTests", true, null, null, false);
-                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                HeartsGame game = new HeartsGame(form, modules, "Game", 0);
-                // The deck art is not found from the tests' folder, so the session stops before its
-                // awards step; that step is run here.
-                game.StartSession(new Account2(form, modules, null, "Ann", null, "Ann", 42, null) { iK = true }, false, false);
-                Assert.True(game.HasUser());
-                Assert.True(game.GetHudManager().PopulateAwards());
-                Assert.False(game.GetHudManager().GetAwardsList().D()[0].d());
-
-                // What MainMenuScreen.EnterScreen does for Local Play.
-                GameContext table = game.GetHeartsGame();
-                Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
-                Assert.True(table.StartSession(false, null, false));
-                table.BeginSession();
-                game.SetMode(HeartsGame.GameMode.Menu);
-                // The computer players are the roster players the AI players page sets up.
-                for (int seat = 1; seat < 4; seat++)
-                    Assert.Equal(PlayerSetup.PlayerRoster[game.GetDisplayOptions().GetCell(seat - 1)].Name, table.getVars().Players[seat].GetName());
-
-                List<CardBasic> passing = new List<CardBasic>();
-                CardAtomGroup chosen = null;
-                int passes = 0, plays = 0, clicks = 0;
-                bool continued = false;
-                for (int step = 0; step < 50000 && !table.IsOver(); step++)
+                form.oj += 0.05;
+                form.Op = 0.05f;
+                table.ai();
+                ref GameTypes.GameVariables v = ref table.getVars();
+                GameContext.MainVars seat = table.getState();
+                if (v.MainState == GameTypes.MainState.Passing && seat.PassingVars.State == PassingController.PassingState.SelectCards)
                 {
-                    form.oj += 0.05;
-                    form.Op = 0.05f;
-                    table.ai();
-                    ref GameTypes.GameVariables v = ref table.getVars();
-                    GameContext.MainVars seat = table.getState();
-                    if (v.MainState == GameTypes.MainState.Passing && seat.PassingVars.State == PassingController.PassingState.SelectCards)
+                    chosen ??= new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
+                    int n = seat.PassingVars.Players[0].NumCardsPassed;
+                    if (n == passing.Count && n < chosen.NumCards && table.m_table.Hands[0].PassPile.GetNumCards() == n && PressCard(game, new CardBasic(chosen.CardAt(n))))
                     {
-                        chosen ??= new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
-                        int n = seat.PassingVars.Players[0].NumCardsPassed;
-                        if (n == passing.Count && n < chosen.NumCards && table.m_table.Hands[0].PassPile.GetNumCards() == n && PressCard(game, new CardBasic(chosen.CardAt(n))))
-                        {
-                            passing.Add(new CardBasic(chosen.CardAt(n)));
-                            passes++;
-                        }
-                    }
-                    else if (passing.Count > 0)
-                    {
-                        // The server has the three cards the player picked.
-                        Assert.Equal(3, passing.Count);
-                        Assert.Equal(passing.OrderBy(c => c.Suit).ThenBy(c => c.Rank), v.PassState.Players[0].CardsPassed.Take(3).OrderBy(c => c.Suit).ThenBy(c => c.Rank));
-                        passing.Clear();
-                        chosen = null;
-                    }
-                    if (v.MainState == GameTypes.MainState.Scoring && seat.PlayingVars.RoundState == PlayingController.RoundPhase.AwaitingHumanCard)
-                    {
-                        if (!continued && v.NumHandScoresCounter == 1)
-                        {
-                            // Leaving the table saves the game; Continue Game loads it back.
-                            GameTypes.GameVariables saved = v;
-                            saved.CopyFrom(in v);
-                            table.A(false, null);
-                            table.ResetSession();
-                            Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
-                            Assert.True(table.StartSession(false, null, false));
-                            table.BeginSession();
-                            Assert.True(table.getVars().IsSameAs(in saved));
-                            continued = true;
-                            continue;
-                        }
-                        CardBasic card = new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay());
-                        // While the last card still moves the press is refused; the player presses again.
-                        if (PressCard(game, card))
-                        {
-                            Assert.False(table.getVars().PlayersCards[0].Hand.Cards.ContainsCard(card));
-                            plays++;
-                        }
-                    }
-                    if (seat.PlayingVars.State == PlayingController.PlayingPhase.RoundEnding && seat.PlayingVars.EndRoundState == PlayingController.EndRoundPhase.AwaitingNext)
-                    {
-                        // Each seat's point cards have moved to its score pile.
-                        for (int p = 0; p < 4; p++)
-                            Assert.Equal(v.PlayersCards[p].WinPile.Cards.ToCardArray().Count(c => ServerGame.GetCardPoints(table.Options, in c) != 0), table.m_table.Hands[p].ScoreCards.GetNumCards());
-                        Click(game);
-                        Assert.Equal(PlayingController.EndRoundPhase.Confirmed, table.getState().PlayingVars.EndRoundState);
-                        clicks++;
+                        passing.Add(new CardBasic(chosen.CardAt(n)));
+                        passes++;
                     }
                 }
-
-                Assert.True(table.IsOver());
-                Assert.True(continued);
-                Assert.True(passes >= 6);
-                Assert.True(plays >= GameTypes.TrickCount);
-                Assert.True(clicks >= 1);
-                Assert.False(table.DoesGameExist(null, false, false));
-
-                GameStatistics statistics = game.GetPlayMode();
-                statistics.Clear();
-                Assert.True(statistics.LoadGamesOfType(GameStatistics.GameType.Unset));
-                GameStatistics.GameRecord record = Assert.Single(statistics.GetGames());
-                Assert.Equal(GameStatistics.GameType.Comp, record.GameMode);
-                Assert.Equal(table.getVars().Players[0].Score, record.Players[record.UserPlayerIndex].Score);
-                Assert.True(game.GetHudManager().GetAwardsList().D()[0].d());
+                else if (passing.Count > 0)
+                {
+                    // The server has the three cards the player picked.
+                    Assert.Equal(3, passing.Count);
+                    Assert.Equal(passing.OrderBy(c => c.Suit).ThenBy(c => c.Rank), v.PassState.Players[0].CardsPassed.Take(3).OrderBy(c => c.Suit).ThenBy(c => c.Rank));
+                    passing.Clear();
+                    chosen = null;
+                }
+                if (v.MainState == GameTypes.MainState.Scoring && seat.PlayingVars.RoundState == PlayingController.RoundPhase.AwaitingHumanCard)
+                {
+                    if (!continued && v.NumHandScoresCounter == 1)
+                    {
+                        // Leaving the table saves the game; Continue Game loads it back.
+                        GameTypes.GameVariables saved = v;
+                        saved.CopyFrom(in v);
+                        table.A(false, null);
+                        table.ResetSession();
+                        Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+                        Assert.True(table.StartSession(false, null, false));
+                        table.BeginSession();
+                        Assert.True(table.getVars().IsSameAs(in saved));
+                        continued = true;
+                        continue;
+                    }
+                    CardBasic card = new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay());
+                    // While the last card still moves the press is refused; the player presses again.
+                    if (PressCard(game, card))
+                    {
+                        Assert.False(table.getVars().PlayersCards[0].Hand.Cards.ContainsCard(card));
+                        plays++;
+                    }
+                }
+                if (seat.PlayingVars.State == PlayingController.PlayingPhase.RoundEnding && seat.PlayingVars.EndRoundState == PlayingController.EndRoundPhase.AwaitingNext)
+                {
+                    // Each seat's point cards have moved to its score pile.
+                    for (int p = 0; p < 4; p++)
+                        Assert.Equal(v.PlayersCards[p].WinPile.Cards.ToCardArray().Count(c => ServerGame.GetCardPoints(table.Options, in c) != 0), table.m_table.Hands[p].ScoreCards.GetNumCards());
+                    Click(game);
+                    Assert.Equal(PlayingController.EndRoundPhase.Confirmed, table.getState().PlayingVars.EndRoundState);
+                    clicks++;
+                }
             }
-            finally
-            {
-                form?.Dispose();
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
-                if (Directory.Exists(home))
-                    Directory.Delete(home, true);
-            }
-        }
+
+            Assert.True(table.IsOver());
+            Assert.True(continued);
+            Assert.True(passes >= 6);
+            Assert.True(plays >= GameTypes.TrickCount);
+            Assert.True(clicks >= 1);
+            Assert.False(table.DoesGameExist(null, false, false));
+
+            GameStatistics statistics = game.GetPlayMode();
+            statistics.Clear();
+            Assert.True(statistics.LoadGamesOfType(GameStatistics.GameType.Unset));
+            GameStatistics.GameRecord record = Assert.Single(statistics.GetGames());
+            Assert.Equal(GameStatistics.GameType.Comp, record.GameMode);
+            Assert.Equal(table.getVars().Players[0].Score, record.Players[record.UserPlayerIndex].Score);
+            Assert.True(game.GetHudManager().GetAwardsList().D()[0].d());
+        });
 
         /// <summary>
         /// Each card played, the player's at the screen and the computer players', moves from the
         /// hand to a free trick spot: the table follows the server only once the moving cards have landed.
         /// </summary>
         [Fact]
-        public void PlayedCardsMoveToAFreeTrickSpot()
+        public void PlayedCardsMoveToAFreeTrickSpot() => FlowTests.WithGame((form, game) =>
         {
-            string home = Path.Combine(Path.GetTempPath(), "HeartsMove_" + Guid.NewGuid().ToString("N"));
-            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Directory.CreateDirectory(home);
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-            HeartsForm form = null;
-            try
+            GameContext table = game.GetHeartsGame();
+            Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+            Assert.True(table.StartSession(false, null, false));
+            table.BeginSession();
+            game.SetMode(HeartsGame.GameMode.Menu);
+            CardAtomGroup chosen = null;
+            int plays = 0;
+            bool[] moved = new bool[4];
+            for (int step = 0; step < 5000 && plays < 6; step++)
             {
-                form = new HeartsForm(new string[0], true, null, null, "LocalGameTests", true, null, null, false);
-                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                HeartsGame game = new HeartsGame(form, modules, "Game", 0);
-                game.StartSession(new Account2(form, modules, null, "Ann", null, "Ann", 42, null) { iK = true }, false, false);
-                GameContext table = game.GetHeartsGame();
-                Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
-                Assert.True(table.StartSession(false, null, false));
-                table.BeginSession();
-                game.SetMode(HeartsGame.GameMode.Menu);
-                CardAtomGroup chosen = null;
-                int plays = 0;
-                bool[] moved = new bool[4];
-                for (int step = 0; step < 5000 && plays < 6; step++)
+                form.oj += 0.05;
+                form.Op = 0.05f;
+                table.ai();
+                GameContext.MainVars seat = table.getState();
+                for (int p = 1; p < 4 && table.getVars().MainState == GameTypes.MainState.Scoring; p++)
+                    moved[p] |= game.GetCards().isAnimGoingOn(p);
+                if (table.getVars().MainState == GameTypes.MainState.Passing && seat.PassingVars.State == PassingController.PassingState.SelectCards)
                 {
-                    form.oj += 0.05;
-                    form.Op = 0.05f;
-                    table.ai();
-                    GameContext.MainVars seat = table.getState();
-                    for (int p = 1; p < 4 && table.getVars().MainState == GameTypes.MainState.Scoring; p++)
-                        moved[p] |= game.GetCards().isAnimGoingOn(p);
-                    if (table.getVars().MainState == GameTypes.MainState.Passing && seat.PassingVars.State == PassingController.PassingState.SelectCards)
-                    {
-                        chosen ??= new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
-                        int n = seat.PassingVars.Players[0].NumCardsPassed;
-                        if (n < chosen.NumCards && table.m_table.Hands[0].PassPile.GetNumCards() == n && !game.GetCards().isAnyAnimGoingOn())
-                            PressCard(game, new CardBasic(chosen.CardAt(n)));
-                    }
-                    if (table.getVars().MainState == GameTypes.MainState.Scoring && seat.PlayingVars.RoundState == PlayingController.RoundPhase.AwaitingHumanCard)
-                    {
-                        Assert.Equal(0, table.m_table.Hands[0].TrickPile.GetNumCards());
-                        Assert.True(PressCard(game, new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay())));
-                        Assert.True(game.GetCards().isAnyAnimGoingOn());
-                        plays++;
-                    }
+                    chosen ??= new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
+                    int n = seat.PassingVars.Players[0].NumCardsPassed;
+                    if (n < chosen.NumCards && table.m_table.Hands[0].PassPile.GetNumCards() == n && !game.GetCards().isAnyAnimGoingOn())
+                        PressCard(game, new CardBasic(chosen.CardAt(n)));
                 }
-                Assert.Equal(6, plays);
-                Assert.Equal(new[] { false, true, true, true }, moved);
+                if (table.getVars().MainState == GameTypes.MainState.Scoring && seat.PlayingVars.RoundState == PlayingController.RoundPhase.AwaitingHumanCard)
+                {
+                    Assert.Equal(0, table.m_table.Hands[0].TrickPile.GetNumCards());
+                    Assert.True(PressCard(game, new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay())));
+                    Assert.True(game.GetCards().isAnyAnimGoingOn());
+                    plays++;
+                }
             }
-            finally
-            {
-                form?.Dispose();
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
-                if (Directory.Exists(home))
-                    Directory.Delete(home, true);
-            }
-        }
+            Assert.Equal(6, plays);
+            Assert.Equal(new[] { false, true, true, true }, moved);
+        });
     }
 
     /// <summary>

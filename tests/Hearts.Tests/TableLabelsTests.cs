@@ -40,46 +40,23 @@ namespace Hearts.Tests
 
         /// <summary>After a hand each seat's score label holds its score and the standings rank the seats; cleared standings are set again.</summary>
         [Fact]
-        public void SeatScoresFollowTheGame()
+        public void SeatScoresFollowTheGame() => FlowTests.WithGame((form, game) =>
         {
-            string home = Path.Combine(Path.GetTempPath(), "HeartsLabels_" + Guid.NewGuid().ToString("N"));
-            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Directory.CreateDirectory(home);
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-            HeartsForm form = null;
-            try
-            {
-                form = new HeartsForm(new string[0], true, null, null, "TableLabelsTests", true, null, null, false);
-                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                HeartsGame game = new HeartsGame(form, modules, "Game", 0);
-                game.StartSession(new Account2(form, modules, null, "Ann", null, "Ann", 42, null) { iK = true }, false, false);
-                GameContext table = game.GetHeartsGame();
-                Assert.True(table.CreateLocalServer(form, GameContext.SessionType.Quick, 4, -1, null));
-                for (int step = 0; step < 20000 && table.getVars().NumHandScoresCounter < 1; step++)
-                    table.ai();
-                Assert.Equal(1, table.getVars().NumHandScoresCounter);
-                short[] scores = table.getVars().Players.Take(4).Select(player => player.Score).ToArray();
-                Assert.Equal(scores, table.ScoreLabels.Take(4).Select(label => label.Score));
-                Assert.True(scores.Sum(s => s) > 0);
-                Assert.Equal(scores.Min(), scores[table.Scores.GetEntry(0).Slot]);
-                Assert.Equal(scores.Max(), scores[table.Scores.GetEntry(3).Slot]);
-
-                table.Scores.Clear();
-                Assert.Null(table.Scores.GetEntry(0).Name);
+            GameContext table = game.GetHeartsGame();
+            Assert.True(table.CreateLocalServer(form, GameContext.SessionType.Quick, 4, -1, null));
+            for (int step = 0; step < 20000 && table.getVars().NumHandScoresCounter < 1; step++)
                 table.ai();
-                Assert.Equal(scores.Min(), table.Scores.GetEntry(0).Score);
-            }
-            finally
-            {
-                form?.Dispose();
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
-                if (Directory.Exists(home))
-                    Directory.Delete(home, true);
-            }
-        }
+            Assert.Equal(1, table.getVars().NumHandScoresCounter);
+            short[] scores = table.getVars().Players.Take(4).Select(player => player.Score).ToArray();
+            Assert.Equal(scores, table.ScoreLabels.Take(4).Select(label => label.Score));
+            Assert.True(scores.Sum(s => s) > 0);
+            Assert.Equal(scores.Min(), scores[table.Scores.GetEntry(0).Slot]);
+            Assert.Equal(scores.Max(), scores[table.Scores.GetEntry(3).Slot]);
+
+            table.Scores.Clear();
+            Assert.Null(table.Scores.GetEntry(0).Name);
+            table.ai();
+            Assert.Equal(scores.Min(), table.Scores.GetEntry(0).Score);
+        });
     }
 }
