@@ -27,7 +27,7 @@ namespace Account {
 		}
 
 		private static String GetServerHost() {
-			return "www.game-server.example";
+			return Utilities.Http.ServerHost("www.game-server.example");
 		}
 		
 		private static bool? CheckAccount(String name, String email, String key, out String error) {

@@ -1214,8 +1214,8 @@ namespace Game
 
             // An empty server address is replaced with the fixed fallback, so GetServerAddress
             // always has something to parse.
-            if (this.UserInfo?.ServerIPHolder != null && StringUtil.A(this.UserInfo.ServerIPHolder.Value)) {
-                this.UserInfo.ServerIPHolder.Value = "203.0.113.10";
+            if (this.UserInfo?.ServerIPHolder != null && (StringUtil.A(this.UserInfo.ServerIPHolder.Value) || Http.ServerOverride() != null)) {
+                this.UserInfo.ServerIPHolder.Value = Http.ServerHost("203.0.113.10");
             }
 
             // Login refuses to start if either client is already running or a server peer exists,
@@ -1448,7 +1448,7 @@ namespace Game
             // fallback, the lookup script is queried. Any other address is replaced by the
             // fallback, so the third attempt tries a different address from the first.
             if (this.connectAttempts == 2) {
-                if (this.UserInfo?.ServerIPHolder != null && StringUtil.A(this.UserInfo.ServerIPHolder.Value, "203.0.113.10")) {
+                if (this.UserInfo?.ServerIPHolder != null && StringUtil.A(this.UserInfo.ServerIPHolder.Value, Http.ServerHost("203.0.113.10"))) {
                     Http.HttpResult result = TaskRunner.A<Http.HttpResult>(() => Http.A(GetServerIpUrl, 30d));
                     if (result == null || !result.BfF || result.Bff == null) {
                         if (result != null && !result.BfF) {
@@ -1501,7 +1501,7 @@ namespace Game
                         restart = false;
                     }
                 } else if (this.UserInfo?.ServerIPHolder != null) {
-                    this.UserInfo.ServerIPHolder.Value = "203.0.113.10";
+                    this.UserInfo.ServerIPHolder.Value = Http.ServerHost("203.0.113.10");
                     if (this.debugLevel > 0) {
                         this.logger.c(string.Format("Using hardcoded server ip instead: {0}", this.UserInfo.ServerIPHolder));
                     }

@@ -924,7 +924,7 @@ namespace Game
                     return false;
                 }
 
-                string ip = "203.0.113.10";
+                string ip = Http.ServerHost("203.0.113.10");
 
                 // Attempt hole-punching using the peer on the P2P server side which is
                 //    registered with key 'key'.

@@ -43,6 +43,38 @@ namespace Utilities
 
         public delegate void DownloadDone(bool success, string message);
 
+        /// <summary>The port the web scripts are served on when HEARTS_SERVER names their host.</summary>
+        public const int ServerWebPort = 8080;
+
+        /// <summary>
+        /// The host named by the environment variable HEARTS_SERVER, or null when it is unset. When set,
+        /// every server the program talks to (account, lobby, NAT introduction, web scripts) is that host,
+        /// each on the port its code names; this is the one place it is read.
+        /// </summary>
+        public static string ServerOverride()
+        {
+            string host = Environment.GetEnvironmentVariable("HEARTS_SERVER");
+            return string.IsNullOrWhiteSpace(host) ? null : host.Trim();
+        }
+
+        /// <summary>The host the code names, or the HEARTS_SERVER host when that is set.</summary>
+        public static string ServerHost(string host)
+        {
+            return ServerOverride() ?? host;
+        }
+
+        /// <summary>An http(s) script address, moved to plain http on the HEARTS_SERVER host and port 8080 when that is set.</summary>
+        public static string ServerUrl(string url)
+        {
+            string host = ServerOverride();
+            Uri uri;
+            if (host == null || !Uri.TryCreate(url, UriKind.Absolute, out uri) || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps))
+            {
+                return url;
+            }
+            return new UriBuilder(uri) { Scheme = Uri.UriSchemeHttp, Host = host, Port = ServerWebPort }.Uri.ToString();
+        }
+
         private static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { PooledConnectionLifetime = TimeSpan.FromMinutes(5) }) { Timeout = Timeout.InfiniteTimeSpan };
 
         public static async Task<HttpResult> GetAsync(string url, double timeoutSeconds)
@@ -51,7 +83,7 @@ namespace Utilities
             try
             {
                 using (CancellationTokenSource cancel = new CancellationTokenSource(TimeSpan.FromSeconds(timeoutSeconds)))
-                using (HttpResponseMessage response = await client.GetAsync(url, cancel.Token).ConfigureAwait(false))
+                using (HttpResponseMessage response = await client.GetAsync(ServerUrl(url), cancel.Token).ConfigureAwait(false))
                 {
                     result.StatusCode = (int)response.StatusCode;
                     result.Bff = await response.Content.ReadAsStringAsync(cancel.Token).ConfigureAwait(false);
@@ -95,7 +127,7 @@ namespace Utilities
                 try
                 {
                     using (CancellationTokenSource cancel = new CancellationTokenSource(TimeSpan.FromSeconds(timeoutSeconds)))
-                    using (HttpResponseMessage response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
+                    using (HttpResponseMessage response = await client.GetAsync(ServerUrl(url), HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                     {
                         if (!response.IsSuccessStatusCode)
                         {

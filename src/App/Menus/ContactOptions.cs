@@ -98,7 +98,7 @@ namespace App.Menus
 				{
 					using (HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) })
 					{
-						string json = await client.GetStringAsync(query);
+						string json = await client.GetStringAsync(Http.ServerUrl(query));
 						List<Ad> read = JsonConvert.DeserializeObject<List<Ad>>(json);
 						if (read != null)
 						{
