@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using App.Core;
 using Utilities;
 
 namespace Game
@@ -37,6 +38,59 @@ namespace Game
             this.lobby.NeedGamesList = true;
             this.lobby.GamesListTime = DateTime.UtcNow.AddSeconds(0.1);
             this.SetGameListChanged(false);
+        }
+
+        /// <summary>
+        /// The server's news of the players of our room: the whole list (77, after which the lobby
+        /// is ready for the games list), one who joined (78) or left (79), a chat line (80; no text:
+        /// the speaker is typing) and a player's details (82, its status).
+        /// </summary>
+        private void HandleLobbyPlayersMessage(NetworkMessages.NetworkPacket packet) {
+            if (packet.Id == NetworkMessages.MessageId.Id77 || packet.Id == NetworkMessages.MessageId.Id78) {
+                NetworkMessages.ByteOrderedBatch list = packet.Id == NetworkMessages.MessageId.Id77 ? NetworkMessages.ReadPayload<NetworkMessages.ByteOrderedBatch>(packet)
+                    : new NetworkMessages.ByteOrderedBatch { Entries = new[] { NetworkMessages.ReadPayload<NetworkMessages.PlayerEntry>(packet) } };
+                list?.ToHostOrder();
+                if (packet.Id == NetworkMessages.MessageId.Id77) {
+                    this.ClearPlayerData();
+                    this.playersReceived = true;
+                    this.lobbyPhase = LobbyPhase.Ready;
+                    this.nextInitialDataRequest = DateTime.MinValue;
+                }
+                foreach (NetworkMessages.PlayerEntry entry in list?.Entries ?? new NetworkMessages.PlayerEntry[0]) {
+                    PlayerEntry player = new PlayerEntry { Id = entry.Player, Name = entry.Name, CountryCode = entry.Title, AvatarText = entry.Description, AvatarText2 = entry.Label, ExtraInfo = entry.Data, Device = (DeviceDetector.DeviceChar)entry.Grade, Verified = entry.IsActive, IsOurs = entry.Player.IsSame(this.loginId) };
+                    this.UpdatePlayerLevel(player);
+                    lock (this.playersLock) {
+                        this.players.RemoveAll(p => p.Id.IsSame(player.Id));
+                        this.players.Add(player);
+                    }
+                    this.SendBlockStatus(player);
+                }
+            } else if (packet.Id == NetworkMessages.MessageId.Id79) {
+                NetworkMessages.PlayerId id = NetworkMessages.ToHostOrder(NetworkMessages.ReadPayload<NetworkMessages.PlayerRequest>(packet)?.Player ?? default(NetworkMessages.PlayerId));
+                lock (this.playersLock) {
+                    this.players.RemoveAll(p => p.Id.IsSame(id));
+                }
+            } else if (packet.Id == NetworkMessages.MessageId.Id80) {
+                NetworkMessages.PlayerMessage chat = NetworkMessages.ReadPayload<NetworkMessages.PlayerMessage>(packet);
+                int index = chat == null ? -1 : this.FindPlayerIndex(NetworkMessages.ToHostOrder(chat.Player), (sbyte)1, true);
+                if (index >= 0) {
+                    this.gameStartedHandler?.Invoke(index, this.players[index].Name, chat.Text, chat.Status, false);
+                    if (StringUtil.a(chat.Text) && !this.players[index].IsOurs) {
+                        this.RaiseClientEvent(ClientEvent.ChatIn);
+                    }
+                }
+            } else {
+                NetworkMessages.PlayerTransfer details = NetworkMessages.ReadPayload<NetworkMessages.PlayerTransfer>(packet);
+                PlayerEntry player = details == null ? null : this.FindPlayer(NetworkMessages.ToHostOrder(details.From), (sbyte)1, true);
+                PlayerStatusInfo status = player == null ? null : DataHelpers.DeserializeProto<PlayerStatusInfo>(details.Payload, true);
+                if (status == null) {
+                    return;
+                }
+                player.Status = status;
+                player.DetailsState = 2;
+                this.OnPlayerStatusChanged(player.Id);
+            }
+            this.SetPlayersDirtyFlag();
         }
 
         /// <summary>

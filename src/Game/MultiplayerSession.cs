@@ -2253,6 +2253,22 @@ namespace Game
                 this.HandleLobbyGameCreated(peer, packet);
                 return SessionEvent.None;
             }
+            switch (packet.Id) {
+                case NetworkMessages.MessageId.Id75:
+                    return this.HandleLogoutMessage(true, packet);
+                case NetworkMessages.MessageId.Id83:
+                    this.HandleKeepAlive(packet);
+                    return SessionEvent.None;
+                case NetworkMessages.MessageId.Id84:
+                    return this.HandleInfoMessage(packet);
+                case NetworkMessages.MessageId.Id77:
+                case NetworkMessages.MessageId.Id78:
+                case NetworkMessages.MessageId.Id79:
+                case NetworkMessages.MessageId.Id80:
+                case NetworkMessages.MessageId.Id82:
+                    this.HandleLobbyPlayersMessage(packet);
+                    return SessionEvent.None;
+            }
             // A games-updated notice must have no payload. The list is fetched 0.1 s later from
             // UpdateLobby, not here.
             if (packet.Id == NetworkMessages.MessageId.Id95) {

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Game;
+using Servers;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>
+    /// Lobby sessions of the game logged in to the lobby stand-in on 127.0.0.1, as the program's
+    /// login worker drives them: login, then one Tick a frame.
+    /// </summary>
+    public class NetworkStandInLobbyTests
+    {
+        private sealed class Client : IDisposable
+        {
+            public readonly MultiplayerSession Session;
+
+            public readonly List<string> Chat = new List<string>();
+
+            private readonly ClientSession table = new ClientSession(null, null, null, null, null, null, null, null, null, null);
+
+            public Client(string name, ushort userId)
+            {
+                Session = new MultiplayerSession(name);
+                Session.SetSocketFactory(() => table.h());
+                Session.SetGameStartedHandler((index, speaker, text, group, flag) => Chat.Add(speaker + ": " + text));
+                Assert.True(Session.A(new MultiplayerSession2.UserInfo
+                {
+                    NetProgramName = "Hearts",
+                    LoginVersion = 3.22f,
+                    Room = new NetworkMessages.Room("Hearts"),
+                    UserName = name,
+                    UserCountryCode = "GB",
+                    UserId = userId,
+                    LocalPortNum = FreePort(),
+                    ServerIPHolder = new Engine.StringHolder("127.0.0.1")
+                }));
+                Assert.True(Session.Login());
+            }
+
+            /// <summary>
+            /// One frame of the login worker; once in, the lobby screen is open.
+            /// </summary>
+            public void Poll()
+            {
+                bool done;
+                if (Session.IsLoginFinished())
+                {
+                    Assert.True(Session.A(out done));
+                }
+                Session.Tick();
+                Session.SetStatusScreenOpen(true);
+            }
+
+            public bool Sees(string name)
+            {
+                return Session.Players.Exists(p => p.Name == name && p.IsInLobby());
+            }
+
+            public void Dispose()
+            {
+                Session.Logout(new NetworkMessages.DisconnectInfo2(NetworkMessages.DisconnectArea.MainExit));
+                table.h().Destroy();
+            }
+        }
+
+        private static ushort FreePort()
+        {
+            using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                return (ushort)((IPEndPoint)socket.LocalEndPoint).Port;
+            }
+        }
+
+        private static bool Run(Func<bool> done, params Client[] clients)
+        {
+            return NetworkTests.PollUntil(done, () => Array.ForEach(clients, c => c.Poll()));
+        }
+
+        /// <summary>
+        /// Two players log in: each gets the other in its players list, with the status the other
+        /// sent; the server's keep-alives hold them in past the client's 35 s limit; one who logs
+        /// out leaves the other's list.
+        /// </summary>
+        [Fact]
+        public void PlayersInTheLobbySeeEachOtherStayInAndLeave()
+        {
+            using (LobbyServer server = new LobbyServer())
+            {
+                Assert.True(server.Start());
+                using (Client alice = new Client("Alice", 5))
+                using (Client bob = new Client("Bob", 6))
+                {
+                    Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice") && alice.Sees("Alice"), alice, bob));
+                    Assert.Equal(MultiplayerSession.PlayerStatus.Available, alice.Session.FindPlayer("Bob", 6, 0, false).Status.Status);
+
+                    // The last word from the server was 25 s ago: a keep-alive comes within its
+                    // 10 s, so the session is still in at 35 s.
+                    FieldInfo heard = typeof(MultiplayerSession).GetField("lastKeepAliveTime", BindingFlags.NonPublic | BindingFlags.Instance);
+                    heard.SetValue(alice.Session, (DateTime?)DateTime.UtcNow.AddSeconds(-25));
+                    DateTime until = DateTime.UtcNow.AddSeconds(11);
+                    while (DateTime.UtcNow < until)
+                    {
+                        alice.Poll();
+                        bob.Poll();
+                        System.Threading.Thread.Sleep(20);
+                    }
+                    Assert.True(alice.Session.IsLoggedIn());
+
+                    bob.Session.Logout(new NetworkMessages.DisconnectInfo2(NetworkMessages.DisconnectArea.MainExit));
+                    Assert.True(Run(() => alice.Session.FindPlayer("Bob", 6, 1, false) == null, alice));
+                }
+            }
+        }
+
+        /// <summary>
+        /// A chat line reaches every player of the room, the speaker too; once a player has
+        /// blocked the speaker's chat (as the blocked players window reports it), the speaker's
+        /// lines no longer reach that player.
+        /// </summary>
+        [Fact]
+        public void ChatReachesTheRoomButNotWhoBlockedTheSpeaker()
+        {
+            using (LobbyServer server = new LobbyServer())
+            {
+                Assert.True(server.Start());
+                using (Client alice = new Client("Alice", 5))
+                using (Client bob = new Client("Bob", 6))
+                {
+                    Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice"), alice, bob));
+                    Assert.True(alice.Session.SendChat("Hello", null, "Alice"));
+                    Assert.True(Run(() => bob.Chat.Contains("Alice: Hello") && alice.Chat.Contains("Alice: Hello"), alice, bob));
+
+                    MultiplayerSession.PlayerEntry speaker = bob.Session.FindPlayer("Alice", 5, 0, false);
+                    Assert.True(bob.Session.Send(NetworkMessages.MessageId.SetPlayerFlags, new NetworkMessages.PlayerFlags { Player = NetworkMessages.ToNetworkOrder(speaker.Id), IsVip = true }));
+                    Assert.True(bob.Session.SendChat("Quiet please", null, "Bob"));
+                    Assert.True(Run(() => alice.Chat.Contains("Bob: Quiet please"), alice, bob));
+                    Assert.True(alice.Session.SendChat("Again", null, "Alice"));
+                    Assert.True(Run(() => alice.Chat.Contains("Alice: Again"), alice, bob));
+                    Assert.True(bob.Session.SendChat("Done", null, "Bob"));
+                    Assert.True(Run(() => bob.Chat.Contains("Bob: Done"), alice, bob));
+                    Assert.DoesNotContain("Alice: Again", bob.Chat);
+                }
+            }
+        }
+    }
+}
