@@ -129,7 +129,7 @@ namespace Game
             }
             NetworkMessages.PlayerId? invitee = null;
             foreach (NetworkMessages.PlayerId id in this.lobby.SelectedPlayers) {
-                if (this.IsOwnPlayer(id) || this.FindGamePlayer(id, false) != null || !this.CanInviteAgain(id)) {
+                if (this.IsOwnPlayer(id) || this.FindGamePlayer(id, false) != null || this.CanInviteAgain(id)) {
                     continue;
                 }
                 invitee = id;
@@ -312,7 +312,7 @@ namespace Game
             }
             if (message.Reason2 == NetworkMessages.JoinFailure.Code0) {
                 JoinRequestKind kind = this.lobby.HasCreatedGame ? JoinRequestKind.Join : JoinRequestKind.Invite;
-                bool free = kind == JoinRequestKind.Join ? this.CanAcceptJoin(sender, true) && this.CanJoinAgain(sender) : this.CanJoinGame(true) && this.CanInviteAgain(sender);
+                bool free = kind == JoinRequestKind.Join ? this.CanAcceptJoin(sender, true) && !this.CanJoinAgain(sender) : this.CanJoinGame(true) && !this.CanInviteAgain(sender);
                 if (!free) {
                     this.SendPlayerAction(peer, sender, NetworkMessages.JoinFailure.Code6);
                     return;

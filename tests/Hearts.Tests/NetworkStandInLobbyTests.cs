@@ -119,6 +119,47 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// One player creates a game, the other finds it in the games list and joins: the two are
+        /// introduced through the NAT introducer stand-in, the host accepts, and both have the
+        /// game with its two players.
+        /// </summary>
+        [Fact]
+        public void APlayerJoinsTheGameAnotherCreatedThroughTheIntroducer()
+        {
+            string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
+            Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
+            List<MultiplayerSession.ClientEvent> hostEvents = new List<MultiplayerSession.ClientEvent>();
+            try
+            {
+                using (LobbyServer server = new LobbyServer())
+                using (NatIntroducer introducer = new NatIntroducer())
+                {
+                    Assert.True(server.Start() && introducer.Start());
+                    using (Client alice = new Client("Alice", 5))
+                    using (Client bob = new Client("Bob", 6))
+                    {
+                        alice.Session.SetClientEventHandler(hostEvents.Add);
+                        Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice"), alice, bob));
+                        alice.Session.GetLobbyStateInfo().WantCreateGame = true;
+                        Assert.True(Run(() => bob.Session.GetLobbyGameCountValue() == 1, alice, bob));
+                        Assert.True(bob.Session.GetLobbyGame(0).Players[0].Id.IsSame(alice.Session.GetLoginId()));
+
+                        bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+                        bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+                        Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+                        Assert.Equal("Bob", alice.Session.GetLobbyState().Name);
+                        alice.Session.AnswerJoinRequest(true, false);
+                        Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 2 && bob.Session.GetLobbyGameData()?.Players.Count == 2, alice, bob));
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
+            }
+        }
+
+        /// <summary>
         /// A chat line reaches every player of the room, the speaker too; once a player has
         /// blocked the speaker's chat (as the blocked players window reports it), the speaker's
         /// lines no longer reach that player.
