@@ -336,6 +336,8 @@ namespace Game
                     };
                 }
                 this.UpdateInvitingPlayer(sender, true);
+                this.userState = UserState.JoinPending;
+                this.SendPlayerDetailsUpdate();
                 this.RaiseClientEvent(ClientEvent.JoinRequestSent);
                 return;
             }

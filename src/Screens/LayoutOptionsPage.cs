@@ -36,9 +36,7 @@ namespace Screens
                                                                        false,
                                                                        new global::Game.ClientSession.ChatOverlay.TableCardCallback(this.GetChatArea),
                                                                        null);
-            // Test() is not null-checked here, unlike the other calls, so this line needs a live
-            // session.
-            this.Test().SetChatOverlay(this.SKY_RULER);
+            this.Test()?.SetChatOverlay(this.SKY_RULER);
 
             this.Test()?.GetChat()?.Enable(false);
             this.Test()?.SetChatButton(this.ChatButton);

@@ -539,7 +539,7 @@ namespace Screens
         }
         public override void OnRedraw()
         {
-            ClientSession session = this.GetSession();
+            ClientSession session = this.GetSession(false);
             if(session == null)
                 return;
             session.p();
@@ -908,7 +908,7 @@ namespace Screens
         }
         public override void OnEvent(InputEvent inputEvent)
         {
-            ClientSession session = this.GetSession();
+            ClientSession session = this.GetSession(false);
             if(session == null)
                 return;
             session.A(inputEvent);

@@ -31,6 +31,8 @@ namespace App.Boards
 
         private string detailSecond;
 
+        private readonly List<NetworkMessages.PlayerId> lobbyPlayerIds = new List<NetworkMessages.PlayerId>();
+
         public MatchSession(ScreenHost host, NetworkOptionsController.SessionProvider sessionProvider, string passwordPrefix) : base(host)
         {
             this.sessionProvider = sessionProvider;
@@ -58,6 +60,57 @@ namespace App.Boards
                 return false;
             }
             return network.AttachMatchSession(this);
+        }
+
+        /// <summary>
+        /// The lobby's buttons ask the lobby session for their action, which runs on its next
+        /// update: create, join the game selected in the list, invite the selected player, start or
+        /// end our game. Back and Menu leave the lobby for the menus (still logged in); the chat
+        /// buttons open the chat.
+        /// </summary>
+        public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot)
+        {
+            NetworkController network = sessionProvider?.Invoke();
+            MultiplayerSession.LobbyState lobby = network?.GetLobbySession()?.GetLobbyStateInfo();
+            if (button == MenuButton || MainWindow != null && MainWindow.A(button))
+            {
+                if (network == null)
+                {
+                    window?.GoHome();
+                }
+                return network == null || network.CanLeaveLobby();
+            }
+            if (lobby == null)
+            {
+                return network?.TryShowChatText(button, snapshot) ?? false;
+            }
+            if (button == CreateGameButton)
+            {
+                lobby.WantCreateGame = true;
+            }
+            else if (button == JoinGameButton && ExistingGamesList?.GetSelectedRow() >= 0)
+            {
+                lobby.JoinGameNumber = ExistingGamesList.GetSelectedRow();
+                lobby.WantJoinGame = true;
+            }
+            else if (button == GameInviteButton && LobbyPlayersList?.GetSelectedRow() >= 0 && LobbyPlayersList.GetSelectedRow() < lobbyPlayerIds.Count)
+            {
+                lobby.SelectedPlayers.Add(lobbyPlayerIds[LobbyPlayersList.GetSelectedRow()]);
+                lobby.WantInvite = true;
+            }
+            else if (button == GameStartButton)
+            {
+                lobby.WantStartGame = true;
+            }
+            else if (button == GameEndButton)
+            {
+                lobby.WantEndGame = true;
+            }
+            else
+            {
+                return network.TryShowChatText(button, snapshot);
+            }
+            return true;
         }
 
         public void SetChatVisible(bool visible, bool input)
@@ -103,13 +156,14 @@ namespace App.Boards
 
             if (ExistingGamesList != null)
             {
+                int selected = ExistingGamesList.GetSelectedRow();
                 ExistingGamesList.ClearRows();
                 for (int i = 0; i < lobby.GetLobbyGameCountValue(); i++)
                 {
                     MultiplayerSession.LobbyGame game = lobby.GetLobbyGame(i);
-                    ExistingGamesList.AddRow(new[] { string.Format("{0} ({1})", game.Name, game.CountPlayers()) }, false);
+                    ExistingGamesList.AddRow(new[] { string.Format("{0} ({1})", PlayerName(lobby, game.GetHost()?.Id ?? default(NetworkMessages.PlayerId)), game.CountPlayers()) }, false);
                 }
-                ExistingGamesList.Refresh(false);
+                Reselect(ExistingGamesList, selected);
             }
 
             if (CurrentGamePlayers != null)
@@ -124,7 +178,9 @@ namespace App.Boards
 
             if (LobbyPlayersList != null)
             {
+                int selected = LobbyPlayersList.GetSelectedRow();
                 LobbyPlayersList.ClearRows();
+                lobbyPlayerIds.Clear();
                 lock (lobby.PlayersLock)
                 {
                     foreach (MultiplayerSession.PlayerEntry player in lobby.Players)
@@ -132,11 +188,24 @@ namespace App.Boards
                         if (player != null && player.IsInLobby())
                         {
                             LobbyPlayersList.AddRow(new[] { player.Name }, false);
+                            lobbyPlayerIds.Add(player.Id);
                         }
                     }
                 }
-                LobbyPlayersList.Refresh(false);
+                Reselect(LobbyPlayersList, selected);
             }
+        }
+
+        /// <summary>
+        /// A list filled again keeps the row that was selected while that row still exists.
+        /// </summary>
+        private static void Reselect(ChatSource list, int row)
+        {
+            if (row >= 0 && row < list.GetRowCount())
+            {
+                list.SelectRow(row, 0, false, 0);
+            }
+            list.Refresh(false);
         }
 
         public void OnLoggedIn()
