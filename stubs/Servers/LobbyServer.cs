@@ -159,7 +159,7 @@ namespace Servers
             {
                 refused = NetworkMessages.UserRole.Primary;
             }
-            else if (players.Values.Any(p => p.Peer != peer && p.Id.UserId == userId))
+            else if (players.Values.Any(p => p.Peer != peer && p.Id.UserId == userId && p.Login.Host == login.Host))
             {
                 refused = NetworkMessages.UserRole.Quaternary;
             }
