@@ -55,6 +55,7 @@ namespace Game
                     this.playersReceived = true;
                     this.lobbyPhase = LobbyPhase.Ready;
                     this.nextInitialDataRequest = DateTime.MinValue;
+                    this.SetStatus("", false);
                 }
                 foreach (NetworkMessages.PlayerEntry entry in list?.Entries ?? new NetworkMessages.PlayerEntry[0]) {
                     PlayerEntry player = new PlayerEntry { Id = entry.Player, Name = entry.Name, CountryCode = entry.Title, AvatarText = entry.Description, AvatarText2 = entry.Label, ExtraInfo = entry.Data, Device = (DeviceDetector.DeviceChar)entry.Grade, Verified = entry.IsActive, IsOurs = entry.Player.IsSame(this.loginId) };

@@ -53,6 +53,10 @@ namespace App.Boards
 
             hidden = false;
             dirty = true;
+            foreach (ChatSource list in new[] { ExistingGamesList, CurrentGamePlayers, LobbyPlayersList })
+            {
+                list?.SetColumnCount(1);
+            }
             NetworkController network = sessionProvider?.Invoke();
             if (network == null)
             {
