@@ -225,11 +225,12 @@ namespace App.Boards
         }
 
         /// <summary>
-        /// Whether there is something new to show.
+        /// The lobby's games or state changed: the lists are shown again from the session.
         /// </summary>
         public void Poll(out bool redraw)
         {
-            redraw = dirty;
+            Redraw();
+            redraw = true;
         }
 
         public void Redraw()
