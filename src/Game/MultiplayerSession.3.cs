@@ -225,6 +225,13 @@ namespace Game
         /// its request follows as a PlayerAction.
         /// </summary>
         private bool HandlePeerAccepted(PeerHelper.PeerRef peer, PeerHelper.PeerAddress address) {
+            // Both ends of a punched link connect; when the connection our join client took is
+            // dropped for the other one, the join goes on over the other.
+            JoinClientState joinClient = this.lobby.JoinClient;
+            if ((joinClient?.Step == JoinClientStep.Connected || joinClient?.Step == JoinClientStep.Done) && !(this.GetGameClient()?.Kick(joinClient.Peer) ?? false)) {
+                joinClient.Step = JoinClientStep.WaitingForConnection;
+                joinClient.DisconnectDeadline = null;
+            }
             if (this.lobby.JoinClient?.Step == JoinClientStep.WaitingForConnection) {
                 return this.HandlePeerConnected(peer, address, null);
             }
