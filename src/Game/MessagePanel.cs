@@ -812,10 +812,6 @@ public class MessagePanel
       }
     Boolean show_mgs = visible && level > 0f && session.IsLoggedIn();
     Boolean saved_ff = display.Batcher.Suspend(true);
-    // The panel is laid out on the whole screen, over the windows: their viewport and clip
-    // are set aside while it draws.
-    state.window.L();
-    state.window.Canvas?.PushClip(display.GetScreenBounds());
     display.Batcher.Begin();
     if (show_mgs)
       {
@@ -998,8 +994,6 @@ public class MessagePanel
       }
 
     display.Batcher.End();
-    state.window.Canvas?.ResetClip();
-    state.window.l();
     if (saved_ff)
       display.Batcher.Resume();
     }
