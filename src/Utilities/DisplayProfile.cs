@@ -1453,9 +1453,14 @@ namespace Utilities
                 return owner.L();
             }
 
+            /// <summary>
+            /// The screen in the units the windows are laid out in (the status box sits at its
+            /// bottom).
+            /// </summary>
             public Rectangle GetBounds()
             {
-                return new Rectangle(0, 0, owner.Window.ClientBounds.Width, owner.Window.ClientBounds.Height);
+                Dimension area = owner.L();
+                return new Rectangle(0, 0, (int)area.W, (int)area.H);
             }
         }
 
