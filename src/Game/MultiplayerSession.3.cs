@@ -29,15 +29,47 @@ namespace Game
         }
 
         /// <summary>
-        /// The server tells that a game was created in the lobby: the games list is fetched again.
+        /// A message from a player of our lobby game (its kind in Priority): the host sends the
+        /// game's details to a joiner who asks for them, the joiner takes them; a joiner told to
+        /// start takes the game over to the table and tells the host it is ready.
         /// </summary>
         private void HandleLobbyGameCreated(PeerHelper.PeerRef peer, NetworkMessages.NetworkPacket packet) {
-            if (this.sessionVerbosity > 0) {
-                this.logger.C("A lobby game was created.");
+            switch ((ExternalMessageKind)packet.Priority) {
+                case ExternalMessageKind.WantGameDetails:
+                    this.ValidateHostedGame();
+                    break;
+                case ExternalMessageKind.GameDetails:
+                    this.HandleGameDetails(packet);
+                    break;
+                case ExternalMessageKind.StartGame:
+                    if (this.lobby.IsJoiningGame && this.lobby.StartingStage == 0 && this.FillPendingGame(this.gameConnectionProvider?.Invoke(GameConnectionKind.Create))) {
+                        this.lobby.StartingStage = 1;
+                        this.lobby.StartingGame = new StartingGameInfo();
+                        this.SendExternalMessageFromGameClient(peer, (ExternalMessageKind)100);
+                        this.MarkGameStarting();
+                    }
+                    break;
             }
-            this.lobby.NeedGamesList = true;
-            this.lobby.GamesListTime = DateTime.UtcNow.AddSeconds(0.1);
-            this.SetGameListChanged(false);
+        }
+
+        /// <summary>
+        /// The pending game the table is set up from: the lobby game's players (host first) with
+        /// their names and peers.
+        /// </summary>
+        private bool FillPendingGame(MultiplayerSession2.PendingGame pending) {
+            LobbyGame game = this.lobby.CurrentGame;
+            if (pending == null || game == null || game.Players.Count < 1) {
+                return false;
+            }
+            pending.gameTitle = game.Name;
+            pending.hostId = game.Players[0].Id;
+            pending.isRated = this.IsSupportedGameType();
+            pending.playerCount = (sbyte)game.Players.Count;
+            pending.players = game.Players.ConvertAll(gamePlayer => {
+                PlayerEntry player = this.FindPlayer(gamePlayer.Id, (sbyte)1, false);
+                return new MultiplayerSession2.GamePlayerEntry { playerId = gamePlayer.Id, playerName = player?.Name, countryCode = player?.CountryCode, avatarText = player?.AvatarText, avatarTextV2 = player?.AvatarText2, playerInfo = player?.Device ?? default(DeviceDetector.DeviceChar), playerRules = gamePlayer.Peer };
+            }).ToArray();
+            return true;
         }
 
         /// <summary>
@@ -171,7 +203,7 @@ namespace Game
                     return false;
                 }
             }
-            if (this.gameConnectionProvider?.Invoke(GameConnectionKind.Create) == null) {
+            if (!this.FillPendingGame(this.gameConnectionProvider?.Invoke(GameConnectionKind.Create))) {
                 this.logger.i("Could not create the game.");
                 return false;
             }
