@@ -1467,6 +1467,7 @@ namespace Game
             }
             NetClient.Create();
             Setup(type, pending.isRated, players, local, hostNum, host);
+            onEnterPreGame?.Invoke(this);
             if (host)
             {
                 for (sbyte pNum = 0; pNum < PlayerCount; pNum++)
@@ -2522,7 +2523,6 @@ namespace Game
         public void O()
         {
             chat?.OpenChat(a(LocalPlayerNum), LocalPlayerNum, true);
-            onEnterPreGame?.Invoke(this);
             onBindControls?.Invoke(this);
             NotifyPlayersChanged(true);
         }
