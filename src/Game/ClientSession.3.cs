@@ -1285,7 +1285,9 @@ namespace Game
                 return;
             }
 
-            byte[] data = onSyncGameState?.Invoke(this, false, null);
+            // Only the host has settings of its own; asked without data, a client's sync would wipe
+            // the host's settings it holds.
+            byte[] data = IsServer ? onSyncGameState?.Invoke(this, true, null) : null;
             if (data != null || force && local.Transport == null)
             {
                 local.Transport = new PlayerSettingsData { IsSet = true, Data = data ?? new byte[0] };
