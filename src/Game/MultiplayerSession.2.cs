@@ -15,7 +15,7 @@ namespace Game
 
         public bool SendChat(string text, sbyte? setting, string userText) => this.SendChatText(text, setting, userText);
 
-        public void SetGameStarted(bool started) => this.SetInGameFlag(started);
+        public void SetGameStarted(bool started) => this.OnLobbyGameStarted(started);
 
         public bool Send<T>(NetworkMessages.MessageId id, T payload) where T : class, new() => this.SendToServer(id, payload);
 
