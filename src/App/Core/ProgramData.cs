@@ -132,7 +132,7 @@ namespace App.Core
             return ProgramRegistry.current;
         }
 
-        internal static bool ValidateProgram(ProgramRegistry.ProgramData data, out string error, out ushort? streamVersion)
+        public static bool ValidateProgram(ProgramRegistry.ProgramData data, out string error, out ushort? streamVersion)
         {
             streamVersion = null;
 
