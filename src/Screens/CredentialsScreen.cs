@@ -353,9 +353,9 @@ namespace Screens
             // already open.
             if (!AccountService.LogIn(window, nameOrEmail, password, true))
             {
+                window.ap();
                 if (!window.aN())
                 {
-                    window.ap();
                     window.A("Sign in failed.", 2.0, false);
                 }
                 return;

@@ -469,6 +469,7 @@ namespace Screens
 			// A null result means the server could not be reached, false means the email is
 			// already registered, and true means it is free.
 			bool? res = AccountService.CheckAccountByEmail(p,out string err);
+			window.ap();
 			if (res == null)
 			{
 				if (StringUtil.a(err))
@@ -581,6 +582,7 @@ namespace Screens
 			
 
 			bool? res = AccountService.CheckAccountByName(userName,out string err);
+			window.ap();
 			if (res == null)
 			{
 				if (StringUtil.a(err))

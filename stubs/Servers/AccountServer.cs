@@ -54,6 +54,7 @@ namespace Servers
 
         public bool Start()
         {
+            ProgramRegistry.MarkInitialised();
             server = new MessageServer(false, ProgramRegistry.EncryptionTag, (ushort)ProgramRegistry.Port, Answer, null);
             if (!server.StartListening())
             {

@@ -188,10 +188,12 @@ namespace App.Core
 
         /// <summary>
         /// Sets up a player signed in to (or registered with) the game network: its account files
-        /// and its record, ready to be loaded.
+        /// and its record, then loads it. The player takes the name it was given at the player
+        /// select, else the account's user name.
         /// </summary>
-        public bool A(string displayName, string userName, NetworkAccount.AccountType accountType, string passwordHash, string extraId, string email, string countryCode, string avatarText, int verified, WindowManager windows)
+        public bool A(string userName, string displayName, NetworkAccount.AccountType accountType, string passwordHash, string extraId, string email, string countryCode, string avatarText, int verified, WindowManager windows)
         {
+            displayName = StringUtil.a(displayName) ? displayName : userName;
             if (!ValidateName(displayName, Validation.MaxUsernameLength, null, out string reason, true))
             {
                 windows?.b(null, "The player name is not ok (" + reason + ").");
@@ -203,7 +205,9 @@ namespace App.Core
             account.iI = countryCode;
             if (!account.iJ.CreateAccount(accountType, userName, passwordHash, extraId, email, countryCode, avatarText, (sbyte)verified)) return false;
             if (!account.iJ.CreateAccountFiles(displayName, displayName, this)) return false;
-            return A(account, false, true);
+            if (!A(account, false, true)) return false;
+            // The new player is loaded at once, as one chosen at the player select is.
+            return TryLoadUser(displayName, null, true, out string error, out bool converted, out bool newUser, out Account2 loaded) && loadHandler?.Invoke(loaded, newUser, false) == true;
         }
 
         /// <summary>The shared settings, read from their file the first time; create makes them when missing.</summary>

@@ -325,7 +325,7 @@ namespace App.Menus
 		
 		/// <summary>
 		/// Lays out the desktop form on a 640 by 480 window. Form rows are 40 apart at 185, 225,
-		/// 265, 300 and 340. Labels are right-aligned and end at 260, inputs run from 265 to 410,
+		/// 265, 305 and 345. Labels are right-aligned and end at 260, inputs run from 265 to 410,
 		/// and the Change buttons start at 420.
 		/// </summary>
 		public bool CreateDesktopControls(Window w)
@@ -466,7 +466,7 @@ namespace App.Menus
 			}
 			
 			
-			PasswordVerifyLabel = w.Bm ().A ("PasswordVerifyText", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "Verify Password:", 145.0f, 300.0f, 115.0f, 30.0f);
+			PasswordVerifyLabel = w.Bm ().A ("PasswordVerifyText", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "Verify Password:", 145.0f, 305.0f, 115.0f, 30.0f);
 			if (PasswordVerifyLabel != null) {
 				PasswordVerifyLabel.a ("Main");
 				PasswordVerifyLabel.B (1.0f, 1.0f, 1.0f, 0.8f);
@@ -478,7 +478,7 @@ namespace App.Menus
 			}
 			
 			
-			PasswordVerifyInput = w.Bm ().A ("PasswordVerify", Button.ButtonKind.Comma, "MWIN_TEXBUT_DEFAULT", "", 265.0f, 300.0f, 145.0f, 30.0f);
+			PasswordVerifyInput = w.Bm ().A ("PasswordVerify", Button.ButtonKind.Comma, "MWIN_TEXBUT_DEFAULT", "", 265.0f, 305.0f, 145.0f, 30.0f);
 			if (PasswordVerifyInput != null) {
 				PasswordVerifyInput.a ("Main");
 				PasswordVerifyInput.B (1.0f, 1.0f, 1.0f, 0.8f);
@@ -488,9 +488,9 @@ namespace App.Menus
 				success = false;
 			}
 			
-			// A single password Change button at 285 sits between the password row (265) and the
-			// verify row (300), so it serves both.
-			PasswordChangeButton = w.Bm ().A ("PasswordChange", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Change", 420.0f, 285.0f, 60.0f, 25.0f);
+			// A single password Change button at 287.5 sits between the password row (265) and the
+			// verify row (305), so it serves both.
+			PasswordChangeButton = w.Bm ().A ("PasswordChange", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Change", 420.0f, 287.5f, 60.0f, 25.0f);
 			if (PasswordChangeButton != null) {
 				PasswordChangeButton.d(true);
 				PasswordChangeButton.a ("Main");
@@ -503,7 +503,7 @@ namespace App.Menus
 			}
 			
 			
-			CountryLabel = w.Bm ().A ("CountryText", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "Country:", 145.0f, 340.0f, 115.0f, 30.0f);
+			CountryLabel = w.Bm ().A ("CountryText", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "Country:", 145.0f, 345.0f, 115.0f, 30.0f);
 			if (CountryLabel != null) {
 				CountryLabel.a ("Main");
 				CountryLabel.B (1.0f, 1.0f, 1.0f, 0.8f);
@@ -516,7 +516,7 @@ namespace App.Menus
 			
 			// The country field is a different kind from the text inputs and starts with the text
 			// "Row 1".
-			CountryInput = w.Bm ().A ("Country", Button.ButtonKind.Dash, "MWIN_TEXBUT_DEFAULT", "Row 1", 265.0f, 340.0f, 145.0f, 30.0f);
+			CountryInput = w.Bm ().A ("Country", Button.ButtonKind.Dash, "MWIN_TEXBUT_DEFAULT", "Row 1", 265.0f, 345.0f, 145.0f, 30.0f);
 			if (CountryInput != null) {
 				CountryInput.a ("Main");
 				CountryInput.B (1.0f, 1.0f, 1.0f, 0.8f);
