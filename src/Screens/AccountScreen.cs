@@ -170,15 +170,19 @@ namespace Screens
 
         private void RefreshFromServer()
         {
-            if (account == null)
+            if (account?.IsUserSetup() != true)
             {
                 return;
             }
 
             window.c(null, "Contacting server ... ");
 
-            account.UpdateRanking(false, false);
-            account.UpdateRanking(true, false);
+            bool updated = account.UpdateRanking(false, false) & account.UpdateRanking(true, false);
+            window.ap();
+            if (!updated)
+            {
+                window.c("Could not get information from server.");
+            }
 
             RefreshControls();
         }

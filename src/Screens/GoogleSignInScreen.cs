@@ -143,7 +143,7 @@ namespace Screens
                 break;
 
             case SignInStep.ConnectionComplete:
-                StatusLabel.B("Connection complete.");
+                StatusLabel.B(userProfile != null ? "Connection complete." : "An error occurred.");
                 break;
 
             case SignInStep.SettingUpAccount:

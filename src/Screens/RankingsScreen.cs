@@ -333,8 +333,6 @@ namespace Screens
 				Log2.LogStep("No account.");
 				return false;
 			}
-			if (!(window.aN()))
-				window.c(null, "Updating...");
 			NetworkMessages.GameType f;
 			// Only the first two game types can be fetched. Any other index returns false, and
 			// OnRedraw then shows the connection error.
@@ -355,6 +353,8 @@ namespace Screens
 				RefreshList();
 				return false;
 			}
+			if (!(window.aN()))
+				window.c(null, "Updating...");
 			string i = null;
 			bool r = true;
 			NetworkMessages.Room j = new NetworkMessages.Room(e.GetProgramName(), f, null);
@@ -381,6 +381,7 @@ namespace Screens
 				if (h.CustomTable == null && StringUtil.a(m))
 					i = m;
 			}
+			window.ap();
 			// A server message is logged and shown only when the fetch returned no table.
 			if (i != null)
 			{

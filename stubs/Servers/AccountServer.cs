@@ -302,6 +302,15 @@ namespace Servers
             return Summary(new Messages.AccountSummary { Restricted = true, UserName = request.UserName });
         }
 
+        /// <summary>
+        /// The old network game type (which the profile asks about) ranks with the competitive
+        /// games that followed it.
+        /// </summary>
+        private static NetworkMessages.GameType Ranked(NetworkMessages.GameType type)
+        {
+            return type == NetworkMessages.GameType.NormalGameOld ? NetworkMessages.GameType.Competitive : type;
+        }
+
         /// <summary>The games of a room's type in a period: this month, last month or all time.</summary>
         private IEnumerable<PlayedGame> GamesIn(NetworkMessages.Room room, bool thisMonth, bool lastMonth)
         {
@@ -310,7 +319,7 @@ namespace Servers
             {
                 month = month.AddMonths(-1);
             }
-            return games.Where(game => game.GameType == room?.GameType
+            return games.Where(game => Ranked(game.GameType) == Ranked(room?.GameType ?? 0)
                 && (!(thisMonth || lastMonth) || (game.Date.Year == month.Year && game.Date.Month == month.Month)));
         }
 

@@ -63,7 +63,8 @@ namespace App.Core
             if (IsValidFrom(1, false)) this = new CalendarDate(new DateTime(Year, Month, 1).AddDays(Day - 1));
         }
 
-        public DateTime ToDateTime(bool utc) => new DateTime(Year, Month, Day, 0, 0, 0, utc ? DateTimeKind.Utc : DateTimeKind.Local);
+        /// <summary>The day at midnight; the unset day (year 0) is the earliest DateTime.</summary>
+        public DateTime ToDateTime(bool utc) => Year == 0 ? DateTime.MinValue : new DateTime(Year, Month, Day, 0, 0, 0, utc ? DateTimeKind.Utc : DateTimeKind.Local);
 
         public DateTime A(bool utc) => ToDateTime(utc);
 

@@ -1375,21 +1375,19 @@ namespace App.Widgets
 		}
 		public void CentreGroup (List <Button> buttons, bool horizontal, bool vertical, int offset) { this.Arrange (buttons, horizontal, vertical, offset); }
 		public void A (List <Button> buttons, bool horizontal, bool vertical, float? offset) { this.Arrange (buttons, horizontal, vertical, offset); }
-		//	Lines buttons up in a row from x = gap, each gap apart, centred vertically at y.
+		//	Moves buttons by dx, dy (the network game screen centres its items above the subscription frame).
 		public void A (
 			List <Button> buttons,
-			int gap,
-			float y)
+			int dx,
+			float dy)
 		{
-			float x = gap;
 			foreach (Button button in buttons)
 			{
 				if (button == null)
 				{
 					continue;
 				}
-				button.SetBounds (x, y - button.Bounds2.H / 2f, button.Bounds2.W, button.Bounds2.H);
-				x += button.Bounds2.W + gap;
+				button.SetBounds (button.Bounds2.X + dx, button.Bounds2.Y + dy, button.Bounds2.W, button.Bounds2.H);
 			}
 		}
 
