@@ -910,6 +910,7 @@ namespace Screens
             window.c(null, "Contacting server...");
 
             var online = AccountService.GetUserInfo(accountData.UserName, accountData.ExtraId, out bool serverError, true);
+            window.ap();
             if (online == null)
             {
                 window.c("Could not get information from server.");
@@ -1008,7 +1009,9 @@ namespace Screens
 
             // A verified value above zero marks the account verified locally. Anything else,
             // including zero, opens the re-send dialog.
-            if (!AccountService.GetUserRank(account.GetAccountData().UserName, out sbyte verified))
+            bool answered = AccountService.GetUserRank(account.GetAccountData().UserName, out sbyte verified);
+            window.ap();
+            if (!answered)
             {
                 window.b(null, "Problem contacting the server");
                 return;
@@ -1043,7 +1046,9 @@ namespace Screens
 
             window.c(null, "Contacting server...");
 
-            if (account != null && account.ConnectAccount(window, true))
+            bool resent = account != null && account.ConnectAccount(window, true);
+            window.ap();
+            if (resent)
             {
                 window.A("The activation email was re-sent.",
                     2d,
