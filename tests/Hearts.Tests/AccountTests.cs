@@ -62,5 +62,95 @@ namespace Hearts.Tests
             Assert.True(AccountService.LogIn(null, "Ann", "secret1", false));
             Assert.True(AccountService.LogIn(null, "ann@example.com", "secret1", false));
         });
+
+        private static void Play(params string[] namesBestFirst)
+        {
+            MultiplayerSession2.SortableScore[] players = new MultiplayerSession2.SortableScore[namesBestFirst.Length];
+            for (int index = 0; index < players.Length; index++)
+            {
+                players[index] = new MultiplayerSession2.SortableScore { playerName = namesBestFirst[index], userId = (ushort)(index + 1), score = (short)(10 * index), result = 1 };
+            }
+            AccountService.RankingsResult result = AccountService.GetRankingsAsync(Competitive, "game", players).Result;
+            Assert.Null(result.Error);
+            Assert.Equal(players.Length, result.Rankings.Length);
+        }
+
+        [Fact]
+        public void ProfileShowsTheAccountAndTheRankingsOfTheGamesItWasSent() => WithServer(server =>
+        {
+            Assert.True(Register("Ann", "secret1", "ann@example.com", out bool emailInUse));
+            Assert.True(Register("Bob", "secret2", "bob@example.com", out emailInUse));
+            Play("Ann", "Bob");
+
+            AccountService.UserInfo2 info = AccountService.GetUserInfo("Ann", null, out bool notFound);
+            Assert.Equal("Ann", info.Nickname);
+            Assert.Equal("ann@example.com", info.CountryCode);
+            Assert.Equal("GB", info.AvatarUrl);
+            NetworkMessages.Room profileRoom = new NetworkMessages.Room("Hearts", NetworkMessages.GameType.Normal);
+            App.Core.Messages.VoteTally allTime = AccountService.GetRatings(profileRoom, false, false, "Ann", out string error);
+            Assert.Equal(1u, allTime.Total);
+            Assert.Equal(1u, allTime.Yes);
+            NetworkAccount.RoomRanking ranking = new NetworkAccount.RoomRanking { Room = profileRoom };
+            Assert.True(AccountService.LoadGames("Ann", ranking, out error));
+            NetworkAccount.RankingEntry[] game = ranking.Records[0].Entries;
+            Assert.Equal(new[] { "Ann", "Bob" }, Array.ConvertAll(game, entry => entry.Name));
+            Assert.True(game[0].IsPlaying && game[0].IsBot);
+            Assert.True(game[1].IsReady);
+        });
+
+        [Fact]
+        public void RankingsListEveryAccountHeldWithTheAskersOwnRank() => WithServer(server =>
+        {
+            Assert.True(Register("Ann", "secret1", "ann@example.com", out bool emailInUse));
+            Assert.True(Register("Bob", "secret2", "bob@example.com", out emailInUse));
+            Assert.True(Register("Cat", "secret3", "cat@example.com", out emailInUse));
+            Play("Bob", "Ann");
+
+            App.Core.Messages.CountSummary allTime = AccountService.JoinSession(Competitive, "Cat", false, out string error);
+            Assert.Equal(new[] { "Bob", "Ann", "Cat" }, Array.ConvertAll(allTime.Tallies, tally => tally.Label));
+            Assert.Equal(2, allTime.Limit);
+            App.Core.Messages.CountSummary lastMonth = AccountService.StartSession(Competitive, false, true, "Cat", false, out error);
+            Assert.Equal(3, lastMonth.Tallies.Length);
+            Assert.All(lastMonth.Tallies, tally => Assert.Equal(0u, tally.Total));
+        });
+
+        [Fact]
+        public void GoogleSignInLinksItsIdToTheAccountOfItsEmail() => WithServer(server =>
+        {
+            Assert.True(Register("Ann", "secret1", "ann@example.com", out bool emailInUse));
+            string extraId = AccountProviders.BuildExtraId(NetworkAccount.AccountType.Facebook, "1234567890");
+            Assert.True(AccountService.CheckAccountByKey(extraId, out string error));
+            Assert.False(AccountService.CheckAccountByEmail("ann@example.com", out error));
+            Assert.True(AccountService.ChangePassword("ann@example.com", extraId));
+
+            Assert.False(AccountService.CheckAccountByKey(extraId, out error));
+            Assert.Equal("Ann", AccountService.GetUserInfo(null, extraId, out bool notFound).Nickname);
+        });
+
+        [Fact]
+        public void NobodyIsSubscribedUnlessTheServerHoldsASubscription() => WithServer(server =>
+        {
+            Assert.True(Register("Ann", "secret1", "ann@example.com", out bool emailInUse));
+            Assert.True(AccountService.GetPlayerStatus("Ann", out bool enabled, out CalendarDate? expiry, out sbyte type, out byte? quota, out string error));
+            Assert.False(enabled);
+            Assert.True(AccountService.UpdatePlayerStatus("Ann", false, null, true, 1, out enabled, out expiry, out type, out error));
+            Assert.False(enabled);
+
+            CalendarDate until = CalendarDate.Today().AddMonths(1);
+            server.Subscribe("Ann", until);
+            Assert.True(AccountService.GetPlayerStatus("Ann", out enabled, out expiry, out type, out quota, out error));
+            Assert.True(enabled);
+            Assert.Equal(until.Year, expiry.Value.Year);
+            Assert.Equal(until.Month, expiry.Value.Month);
+        });
+
+        [Fact]
+        public void RequestsReportTheConnectionErrorWhenTheServerIsStopped() => WithServer(server =>
+        {
+            server.Dispose();
+            Assert.Null(AccountService.CheckAccountByEmail("ann@example.com", out string error));
+            Assert.Contains("refused", error);
+            Assert.False(AccountService.LogIn(null, "Ann", "secret1", false));
+        });
     }
 }
