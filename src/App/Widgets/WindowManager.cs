@@ -1900,7 +1900,7 @@ namespace App.Widgets
 			float height = Math.Max (this.M ().BSz, 20f);
 			dialog.Holder = holder;
 			dialog.Validator = validator;
-			dialog.Edit = dialog.Window.Bm ().A ("DialogEdit", Button.ButtonKind.Quote, "MWIN_TEXBUT_DEFAULT", holder != null ? holder.Value : "", 20f, 220f - 2f * height - 30f, 360f, height);
+			dialog.Edit = dialog.Window.Bm ().A ("DialogEdit", Button.ButtonKind.Comma, "MWIN_TEXBUT_DEFAULT", holder != null ? holder.Value : "", 20f, 220f - 2f * height - 30f, 360f, height);
 			mode = mode ?? this.clickMode;
 			if (mode.HasValue)
 			{
