@@ -583,6 +583,59 @@ namespace Hearts.Tests
             Assert.False(manager.IsDialogOpen());
         }
 
+        /// <summary>Options pages: a click on a segment of a choice selects that segment (the pointer's moves are no stick).</summary>
+        [Fact]
+        public void AClickOnASegmentSelectsThatSegment()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button layout = window.Bm().A("Layout", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", " ", 10f, 20f, 180f, 30f);
+            layout.SetStrings(3, new[] { "Relaxed", "Neat", "Perfect" });
+
+            foreach (int segment in new[] { 0, 2, 1 })
+            {
+                Click(manager, layout.Extent.X + 60f * segment + 30f, layout.Extent.Y + 15f);
+                Assert.Equal(segment, layout.GetSelection());
+            }
+        }
+
+        /// <summary>Statistics, avatar editor: the chosen tab is drawn twice as wide, and a click takes the tab drawn under it.</summary>
+        [Fact]
+        public void AClickOnATabSelectsTheTabDrawnUnderThePointer()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button tabs = window.Bm().A("Tabs", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", " ", 0f, 20f, 200f, 30f);
+            tabs.SetStrings(4, new[] { "Range", "Month", "Year", "Games" });
+            tabs.SetBorder(2f);
+
+            Click(manager, tabs.Extent.X + 110f, tabs.Extent.Y + 15f);
+            Assert.Equal(1, tabs.GetSelection());
+            Click(manager, tabs.Extent.X + 130f, tabs.Extent.Y + 15f);
+            Assert.Equal(2, tabs.GetSelection());
+        }
+
+        /// <summary>Shuffle method, country: the open list's row follows the pointer, also once the keys have scrolled it.</summary>
+        [Fact]
+        public void AClickOnARowOfAnOpenListPicksThatRow()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button list = window.Bm().A("Country", Button.ButtonKind.Dash, "MWIN_TEXBUT_DEFAULT", " ", 10f, 10f, 180f, 20f);
+            list.SetListStrings(new[] { "Afghanistan", "Albania", "Algeria", "American Samoa", "Andorra", "Angola", "Anguilla", "Antarctica" });
+            list.SetValue<sbyte>(0, button => { });
+
+            Click(manager, list.Extent.X + 20f, list.Extent.Y + 10f);
+            Click(manager, list.Extent.X + 20f, list.Extent.Y + 20f * 2 + 10f);
+            Assert.Equal(2, list.GetSelectedIndex2());
+
+            Click(manager, list.Extent.X + 20f, list.Extent.Y + 10f);
+            manager.HandleKey(KeyCode.Down, true);
+            manager.HandleKey(KeyCode.Down, false);
+            Click(manager, list.Extent.X + 20f, list.Extent.Y + 20f * 2 + 10f);
+            Assert.Equal(5, list.GetSelectedIndex2());
+        }
+
         /// <summary>Update notice: the upgrade message (2nd argument) stands above the notes.</summary>
         [Fact]
         public void TheUpdateWindowShowsTheUpgradeMessageAboveTheNotes()

@@ -77,7 +77,7 @@ namespace App.Widgets
         }
 
         // Purpose: Selects the entry under the mouse in the open list.
-        private bool HandleMouseClick()
+        internal bool HandleMouseClick()
         {
             float mouseX = Host.MousePosition.X;
             float mouseY = Host.MousePosition.Y;

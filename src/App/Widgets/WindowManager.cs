@@ -1138,7 +1138,9 @@ namespace App.Widgets
 		{
 			this.PointerPosition = new Vector2 (x, y);
 			this.Input.IsOver = this.desktop.HasVisibleCollection ();
-			return this.desktop.RoutePointer (x, y);
+			//	An open drop-down list follows the pointer with its hover row.
+			Button focused = this.desktop.GetActiveController ();
+			return focused != null && focused.IsListOpen () && focused.HandleMouseClick ();
 		}
 		public bool HandlePointerButton (
 			bool isDown)
