@@ -123,9 +123,9 @@ namespace Screens
 			if(code == null)
 				return "Not setup (NC)";
 
-			firstName.Value = firstName.Value.Trim();
-			lastName.Value = lastName.Value.Trim();
-			code.Value = code.Value.Trim();
+			firstName.Value = (firstName.Value ?? "").Trim();
+			lastName.Value = (lastName.Value ?? "").Trim();
+			code.Value = (code.Value ?? "").Trim();
 
 			if(StringUtil.IsEmpty(firstName.Value))
 				return "Please enter your first name.";
