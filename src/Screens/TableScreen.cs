@@ -99,8 +99,17 @@ namespace Screens
 		{
 		}
 
+		/// <summary>
+		/// The buttons laid over the table's rows run their own handlers; the others are the
+		/// screen's.
+		/// </summary>
 		public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot)
 		{
+			if (button != null && button.HasActionHandler())
+			{
+				button.GridSource(window, snapshot, button.Offsets[0], button.Offsets[1]);
+				return true;
+			}
 			return HandleClick(button, snapshot);
 		}
 	}

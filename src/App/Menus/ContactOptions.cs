@@ -87,7 +87,8 @@ namespace App.Menus
 		}
 
 		/// <summary>
-		/// Reads the feed for this program and player in the background; the pages show once read.
+		/// Reads the feed for this program and player, and waits for it: the Titles screen lays out its
+		/// pages as soon as it opens, and closes when there are none.
 		/// </summary>
 		public void Load(string url, string programId, string userName)
 		{
@@ -111,7 +112,7 @@ namespace App.Menus
 				{
 					Log2.LogStep("No game ads: " + e.Message);
 				}
-			});
+			}).Wait();
 		}
 
 		public void Reset()
@@ -255,11 +256,11 @@ namespace App.Menus
 		}
 
 		/// <summary>
-		/// Opens the recommend screen for the current game.
+		/// Opens the recommend screen for the current game, whose name the mail script gets as the text id.
 		/// </summary>
 		public void TellAFriend(WindowManager windows)
 		{
-			windows?.A(recommendScreen, (object)GetAd()?.Game);
+			windows?.A(recommendScreen, new Screens.RecommendScreen.RecommendData { sender = GetAd()?.Game });
 		}
 
 		/// <summary>

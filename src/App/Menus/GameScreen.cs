@@ -46,6 +46,8 @@ namespace App.Menus {
 		public FileSystem Files;
 		public CabinetSession Cabinet;
 		public ReplayViewer Viewer;
+		public ScreenController2 Contacts;
+		public RecommendLauncher Recommend;
 
 
 		/// <summary>
@@ -407,6 +409,9 @@ namespace App.Menus {
 			this.Cabinet = new CabinetSession(this, launcher, new CabinetSession.SessionFactory(this.RequestLayout().i));
 			this.Viewer = new ReplayViewer(this, launcher);
 			this.Ads = new global::Screens.MainMenuScreen(profile, null, this, launcher);
+			// Tell a Friend in Titles opens the recommend screen, whose Contacts button adds contacts.
+			this.Contacts = new ScreenController2(this, launcher, null, heartsGame.GetProgram()?.GetPrimaryKey());
+			this.Recommend = new RecommendLauncher(this, launcher, this.Contacts, () => this.game?.GetUser()?.iJ?.GetAccountDetails()?.Email, ContactOptions.AppInfo.Hearts, GameInfo.GetVersionMajor(), heartsGame.GetProgram()?.GetPrimaryKey(), null);
 
 
 			// Registers the General, Display and Sounds pages with the options host; each
@@ -506,6 +511,9 @@ namespace App.Menus {
 				s = false;
 			}
 			if (!this.A(AdsState, this.Ads)) {
+				s = false;
+			}
+			if (!this.Contacts.Connect() || !this.Recommend.Show()) {
 				s = false;
 			}
 			if (!this.UserScreens.RegisterScreens(true)) {

@@ -144,7 +144,10 @@ namespace App.Widgets
         public void b(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
         public void SetInstExTrans(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
         public void SetBorderColor(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
-        public void SetHighlight(float red, float green, float blue, float alpha) => this.SetTint(red, green, blue, alpha);
+        /// <summary>
+        /// Blends the button towards the highlight colour by alpha (0: as it is, 1: that colour).
+        /// </summary>
+        public void SetHighlight(float red, float green, float blue, float alpha) => this.SetTint(1f + (red - 1f) * alpha, 1f + (green - 1f) * alpha, 1f + (blue - 1f) * alpha, 1f);
         public void a(ColourRGBA? colour) => this.SetColourOverride(colour);
             internal WindowManager.DialogListItem GetMetrics()
         {

@@ -361,13 +361,18 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// A cell holds one overlay: a button or a group of buttons.
+        /// A cell holds one overlay: a button or a group of buttons. A button made in no group joins
+        /// the list's own group, which draws it above the list and gives it its clicks.
         /// </summary>
         private void SetCellOverlay(int row, int column, Button child, ButtonContainer group, Vector2? padding)
         {
             Row target = this.GetCellRow(row, column);
             if (target != null)
             {
+                if (child != null && child.Group == null)
+                {
+                    this.Group?.a(child);
+                }
                 target.Children = EnsureSize(target.Children, target.Cells.Length);
                 target.Groups = EnsureSize(target.Groups, target.Cells.Length);
                 target.Padding = EnsureSize(target.Padding, target.Cells.Length);
@@ -380,6 +385,13 @@ namespace App.Widgets
 
         public void ClearRows()
         {
+            foreach (Row row in this.rows)
+            {
+                foreach (Button child in row.Children ?? new Button[0])
+                {
+                    this.Group?.Remove(child);
+                }
+            }
             this.rows.Clear();
             this.selectedRow = -1;
             this.scrollTop = 0f;
@@ -1063,7 +1075,14 @@ namespace App.Widgets
         public void SetAnchor(ChatSource.ButtonAnchor mode, int? rowCount = null, float? rowHeight = null) => this.SetSizing(mode, rowCount, rowHeight);
         public void A(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh = null) => this.SetOptions(first, second, third, selectable, mode, sixth, seventh);
         public void SetBehaviour(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh) => this.SetOptions(first, second, third, selectable, mode, sixth, seventh);
-        public void Configure(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh) => this.SetOptions(first, second, third, selectable, mode, sixth, seventh);
+        /// <summary>
+        /// Sets the table up afresh: its rows go, the behaviour is as SetOptions.
+        /// </summary>
+        public void Configure(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh)
+        {
+            this.ClearRows();
+            this.SetOptions(first, second, third, selectable, mode, sixth, seventh);
+        }
         public void SetupBehaviour(bool? first, bool? second, bool? third, bool? selectable, sbyte? mode, bool? sixth, float? seventh) => this.SetOptions(first, second, third, selectable, mode, sixth, seventh);
         public void A(bool? padding, float? paddingX, float? paddingY, float? a4, bool? shadow, float? shadowX, float? shadowY, bool? background, float? backgroundAlpha, bool? grid, float? gridAlpha, object a12, object a13, object a14) => this.SetStyle(padding, paddingX, paddingY, a4, shadow, shadowX, shadowY, background, backgroundAlpha, grid, gridAlpha, a12, a13, a14);
         public void SetAppearance(bool? padding, float? paddingX, float? paddingY, float? a4, bool? shadow, float? shadowX, float? shadowY, bool? background, float? backgroundAlpha, bool? grid, float? gridAlpha, object a12, object a13, object a14) => this.SetStyle(padding, paddingX, paddingY, a4, shadow, shadowX, shadowY, background, backgroundAlpha, grid, gridAlpha, a12, a13, a14);

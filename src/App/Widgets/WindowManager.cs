@@ -1615,6 +1615,8 @@ namespace App.Widgets
 			float width = 400f,
 			float height = 200f)
 		{
+			//	A busy message gives way to the dialog that follows it.
+			this.ap ();
 			var dialog = new DialogControl (this);
 			dialog.Callback = callback;
 			dialog.EscapeResult = escapeResult;
