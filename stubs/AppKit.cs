@@ -1,12 +1,16 @@
 // Stands in for AppKit of the macOS host bindings (Xamarin.Mac / .NET for macOS), as the game
 // calls it (Hearts/Mac/Program.mac.cs, App/Widgets/bp.cs, App/Widgets/DialogWindow.Mac.cs,
-// App/Cameras/UpdateCheck.cs). No one sits at this host's dialogs: an alert writes its title and
-// text to stderr and answers with its first (default) button, an open panel answers "cancelled",
-// views only keep their values, and the workspace hands files and folders on to xdg-open.
+// App/Cameras/UpdateCheck.cs). This host's dialogs are the console: an alert writes its title, text
+// and buttons to stderr and, as on the host, waits until the program ends the modal or a button is
+// pressed (a line on stdin: the button's number, or Enter for the first); with no one at the console
+// (stdin at its end) a plain message is taken as read and an alert with buttons waits for the
+// program. An open panel answers "cancelled", views only keep their values, and the workspace hands
+// files and folders on to xdg-open.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using CoreAnimation;
 using CoreGraphics;
 using Foundation;
@@ -37,10 +41,11 @@ namespace AppKit
 		}
 
 		/// <summary>
-		/// Nothing to end: a modal run here returns as soon as it is answered.
+		/// Ends the alert's modal run that is waiting (NSAlert.RunModal returns).
 		/// </summary>
 		public void AbortModal()
 		{
+			NSAlert.EndModal();
 		}
 	}
 
@@ -141,9 +146,20 @@ namespace AppKit
 	public class NSAlert : NSObject
 	{
 		/// <summary>
-		/// What RunModal returns for the first button (NSAlertFirstButtonReturn).
+		/// What RunModal returns for the first button (NSAlertFirstButtonReturn); the next ones follow.
 		/// </summary>
 		private const int FirstButtonReturn = 1000;
+
+		/// <summary>
+		/// What RunModal returns when the program ends the modal (NSModalResponseAbort).
+		/// </summary>
+		private const int AbortResponse = -1001;
+
+		private static readonly object modal = new object();
+		private static readonly Queue<string> presses = new Queue<string>();
+		private static bool aborted;
+		private static bool consoleEnded;
+		private static Thread console;
 
 		private readonly List<NSButton> buttons = new List<NSButton>();
 
@@ -165,23 +181,98 @@ namespace AppKit
 		}
 
 		/// <summary>
-		/// Writes the alert to stderr and answers with the first button (as if it were clicked:
-		/// its Activated handlers run); an alert without buttons has macOS's "OK".
+		/// Shows the alert on the console and waits until the program ends the modal (AbortModal) or
+		/// a button is pressed; a press runs the button's Activated handlers. An alert without
+		/// buttons has macOS's "OK".
 		/// </summary>
 		public nint RunModal()
 		{
-			string answer = buttons.Count > 0 ? buttons[0].Title : "OK";
 			Console.Error.WriteLine("[NSAlert " + AlertStyle + "] " + MessageText);
 			if (!string.IsNullOrEmpty(InformativeText))
 			{
 				Console.Error.WriteLine(InformativeText);
 			}
-			Console.Error.WriteLine("[NSAlert] answered: " + answer);
+			string[] titles = buttons.Count > 0 ? buttons.ConvertAll(b => b.Title).ToArray() : new[] { "OK" };
+			var choices = new List<string>();
+			for (int i = 0; i < titles.Length; i++)
+			{
+				choices.Add((i + 1) + " " + titles[i]);
+			}
+			Console.Error.WriteLine("[NSAlert] press a button: " + string.Join(", ", choices) + " (its number, or Enter for the first)");
+			int chosen;
+			lock (modal)
+			{
+				if (console == null)
+				{
+					console = new Thread(ReadConsole) { IsBackground = true, Name = "NSAlert console" };
+					console.Start();
+				}
+				while (true)
+				{
+					if (aborted)
+					{
+						aborted = false;
+						Console.Error.WriteLine("[NSAlert] ended by the program");
+						return AbortResponse;
+					}
+					if (presses.Count > 0)
+					{
+						int number;
+						string line = presses.Dequeue().Trim();
+						chosen = line.Length == 0 ? 0 : int.TryParse(line, out number) && number >= 1 && number <= titles.Length ? number - 1 : -1;
+						if (chosen >= 0)
+						{
+							break;
+						}
+						continue;
+					}
+					if (consoleEnded && buttons.Count == 0)
+					{
+						chosen = 0;
+						break;
+					}
+					Monitor.Wait(modal);
+				}
+			}
+			Console.Error.WriteLine("[NSAlert] pressed: " + titles[chosen]);
 			if (buttons.Count > 0)
 			{
-				buttons[0].Click();
+				buttons[chosen].Click();
 			}
-			return FirstButtonReturn;
+			lock (modal)
+			{
+				// The press ended this modal run; the program's own end of it, from the button's
+				// handler, is spent with it.
+				aborted = false;
+			}
+			return FirstButtonReturn + chosen;
+		}
+
+		internal static void EndModal()
+		{
+			lock (modal)
+			{
+				aborted = true;
+				Monitor.PulseAll(modal);
+			}
+		}
+
+		private static void ReadConsole()
+		{
+			string line;
+			while ((line = Console.In.ReadLine()) != null)
+			{
+				lock (modal)
+				{
+					presses.Enqueue(line);
+					Monitor.PulseAll(modal);
+				}
+			}
+			lock (modal)
+			{
+				consoleEnded = true;
+				Monitor.PulseAll(modal);
+			}
 		}
 	}
 

@@ -107,7 +107,8 @@ namespace Utilities
                 Log2.LogNoteJ(null);
                 return null;
             }
-            string folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            // The home folder (the Mac host's Personal folder; on .NET, Personal is Documents).
+            string folder = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
             // Only a home folder with exactly two '/' characters, as counted by StringUtil.C, is
             // accepted, such as "/Users/name". Any other depth is rejected and logged.
             if (folder == null || StringUtil.C(folder, "/") != 2)
