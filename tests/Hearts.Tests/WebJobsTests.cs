@@ -122,7 +122,7 @@ namespace Hearts.Tests
             Assert.True(screens.GetCurrentScreen() == RecommendLauncher.identifier);
 
             recommend.SendRecommendation(game.GetMenu(), null, 0, -1);
-            Assert.Contains("Your recommendation was sent", LastDialogText(game.GetMenu()));
+            Assert.Contains("Your recommendation was sent successfully.", LastDialogText(game.GetMenu()));
         });
 
         [Fact]
