@@ -1138,7 +1138,9 @@ namespace App.Widgets
 		{
 			this.PointerPosition = new Vector2 (x, y);
 			this.Input.IsOver = this.desktop.HasVisibleCollection ();
-			return this.desktop.RoutePointer (x, y);
+			//	An open drop-down list follows the pointer with its hover row.
+			Button focused = this.desktop.GetActiveController ();
+			return focused != null && focused.IsListOpen () && focused.HandleMouseClick ();
 		}
 		public bool HandlePointerButton (
 			bool isDown)
@@ -1902,7 +1904,7 @@ namespace App.Widgets
 			float height = Math.Max (this.M ().BSz, 20f);
 			dialog.Holder = holder;
 			dialog.Validator = validator;
-			dialog.Edit = dialog.Window.Bm ().A ("DialogEdit", Button.ButtonKind.Quote, "MWIN_TEXBUT_DEFAULT", holder != null ? holder.Value : "", 20f, 220f - 2f * height - 30f, 360f, height);
+			dialog.Edit = dialog.Window.Bm ().A ("DialogEdit", Button.ButtonKind.Comma, "MWIN_TEXBUT_DEFAULT", holder != null ? holder.Value : "", 20f, 220f - 2f * height - 30f, 360f, height);
 			mode = mode ?? this.clickMode;
 			if (mode.HasValue)
 			{
