@@ -22,7 +22,7 @@ namespace Screens
         private short[] PagePlayerIcon;
         private sbyte pageGResetS;
 
-        public App.Menus.PushButton bjg => this.FrameBackground;
+        public App.Widgets.Button bjg => this.FrameBackground;
         public App.Widgets.Button bjh => this.PlayerCountText;
         public App.Widgets.Button bji => this.Player2Picture;
         public App.Widgets.Button bjK => this.Player3Picture;
@@ -159,7 +159,7 @@ namespace Screens
 
         internal void ArrangeRow(Engine.Dimension h)
         {
-            if (this.FrameBackground?.IsActive() != true)
+            if (this.FrameBackground?.GetVisible() != true)
             {
                 global::Utilities.Log2.LogNoteR(null);
                 return;
@@ -177,7 +177,7 @@ namespace Screens
                  BU != null;
                  BU = BU.GetNext())
             {
-                if (BU?.IsActive() == true)
+                if (BU?.GetVisible() == true)
                 {
                     r.Add(BU);
                 }

@@ -1939,13 +1939,13 @@ namespace App.Widgets
 		}
 		public void SetClickMode (Button.ClickMode mode, bool wrap, bool password) { this.A (mode, wrap, password); }
 
-		//	The list dialog's extra button: closes it as "second choice".
+		//	A list dialog's item was chosen (its select handler): closes it as accepted.
 		public void HandleExtraButton ()
 		{
 			if (this.dialogs.Count > 0)
 			{
 				DialogControl dialog = this.dialogs [this.dialogs.Count - 1];
-				this.CloseDialog (dialog, DialogResult.BSP);
+				this.CloseDialog (dialog, DialogResult.BSO);
 			}
 		}
 
