@@ -1470,11 +1470,12 @@ namespace Game
             return true;
         }
 
-        /// <summary>The pointer moved: the card of the local player's hand under it becomes the hover card.</summary>
+        /// <summary>The pointer moved (centred on the window, -1 to 1, y up): the card of the local player's hand under it becomes the hover card.</summary>
         public void A(in Vector2 cursor)
         {
             Cards cards = game?.GetCards();
-            if (!inputEnabled || cards == null || m_localPlayerNum < 0 || !cards.TryProject(in cursor, 0f, out Vector3 point))
+            Vector2 pixels = new Vector2((cursor.X + 1f) / 2f * Metrics.LayoutWidth, (1f - cursor.Y) / 2f * Metrics.LayoutHeight) * (game?.GetProgram().OJ?.MP ?? Vector2.One);
+            if (!inputEnabled || cards == null || m_localPlayerNum < 0 || !cards.TryProject(in pixels, 0f, out Vector3 point))
                 return;
             sbyte hover = CardAt(cards, m_table.Hands[m_localPlayerNum].Hand, in point);
             if (passing != null && IsReady(false) && getVars().MainState == GameTypes.MainState.Passing)
