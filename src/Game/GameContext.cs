@@ -1031,7 +1031,8 @@ namespace Game
 
         public void b(bool moving) => cardsMoving = moving;
 
-        public bool ae() => cardsMoving;
+        /// <summary>Whether the table's cards are on the move (a move asked for and still running).</summary>
+        public bool ae() => cardsMoving && (game?.GetCards()?.isAnyAnimGoingOn() ?? false);
 
         public sbyte cardClickedIdx(CardGroup group)
         {
@@ -1429,8 +1430,8 @@ namespace Game
         /// <summary>Takes the table back after a menu: the cards are laid out again.</summary>
         public void ah() => q();
 
-        /// <summary>Back to the table from a menu: input is on again.</summary>
-        public void z() => inputEnabled = true;
+        /// <summary>The table is left for the menus: the game in progress is saved, so Continue Game carries it on.</summary>
+        public void z() => A();
 
         /// <summary>The lobby's game is starting: the local game gives way.</summary>
         public void o() => ResetSession();
@@ -1834,6 +1835,12 @@ namespace Game
                         seat.ScoreCards.t();
                     m_table.Deck.t();
                     s();
+                    // The passing controller counts every seat's passed cards from none and moves
+                    // those the server holds one by one, so a game carried on while passing shows
+                    // them in the hands again.
+                    for (sbyte i = 0; i < v.NumPlayers; i++)
+                        for (CardGroup pile = m_table.Hands[i].PassPile; pile.GetNumCards() > 0; pile.RemoveCard(0, false))
+                            m_table.Hands[i].Hand.add(new Card(pile.FM[0].Suit, pile.FM[0].Rank, isHandVisible(i)), false, false, true);
                     A(true, false, false);
                     passing?.ResetPassing();
                 }
