@@ -101,7 +101,7 @@ namespace App.Menus
 		public bool Reload(bool log)
 		{
 			string path = GetSettingsPath();
-			byte[] data = store != null && path != null ? FileStore.LoadBytes(path) : null;
+			byte[] data = store != null && path != null && FileStore.FileExists(path, false) ? FileStore.LoadBytes(path) : null;
 			if (data == null)
 			{
 				if (log)
