@@ -2037,8 +2037,9 @@ namespace Game
                 }
             }
             tournamentPlaying = tournament;
+            // A new round is a new game: the game left in progress and its saved file go.
             if (!local)
-                DeleteGameData(null, false);
+                A(true, null, false, false);
             MainMenuScreen menu = game?.GetStateMachine().GetMenuScreen();
             if (menu == null)
                 return false;
