@@ -200,6 +200,8 @@ namespace Game {
 
 				var e = Presenter.GetGridBounds();
 				window.A(e, false);
+				// A window fitted to its grid stands in the middle of the screen.
+				window.CentreOnScreen();
 			} else {
 				// Only an owned workspace has its clip reset; a caller's workspace keeps its own
 				// clip.

@@ -46,7 +46,7 @@ namespace App.Widgets
 			return button;
 		}
 
-		//	Adds an existing button.
+		//	Takes a button off (a grid cleared, a window's button dropped).
 		public void a (
 			Button button)
 		{
@@ -55,9 +55,8 @@ namespace App.Widgets
 				Log2.LogNoteD (null);
 				return;
 			}
-			button.Group = this;
-			button.Controller = this.xU;
-			this.Add (button);
+			button.Release ();
+			this.Remove (button);
 		}
 
 		//	Removes every button.
