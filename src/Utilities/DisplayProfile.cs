@@ -14,9 +14,8 @@ namespace Utilities
     /// <summary>
     /// The application base: owns the window and the frame loop and calls the hooks of the
     /// program in this order: a() creates the game, B() loads and C() starts it; every update
-    /// A(in InputEvent) once per input event and d(); every draw E(); c() and D() on a resize or
-    /// device reset; e()/F() on focus gained/lost; b() on unload; f() on dispose. A(bool) is not
-    /// called per frame: the program hands it on as its network-game flag (HeartsGame.ApplyNetworkState).
+    /// A(in InputEvent) once per input event, A(true) and d(); every draw E(); c() and D() on a
+    /// resize or device reset; e()/F() on focus gained/lost; b() on unload; f() on dispose.
     /// The UI works in a virtual 640x480 space stretched over the window; input positions are
     /// fractions (0 to 1) of the window.
     /// </summary>
@@ -296,6 +295,7 @@ namespace Utilities
                 A(in ev);
             }
 
+            A(true);
             if (d())
             {
                 updateHandlers?.Invoke();

@@ -505,7 +505,9 @@ namespace App.Menus
         /// <param name="doUpdateAppTime">Whether to update the apps time, which should only be done once per frame.</param>
         protected override void A(bool doUpdateAppTime)
         {
-            game.ApplyNetworkState(doUpdateAppTime);
+            // The frame's update keeps the network-game flag as the game set it (PreMpGameController sets it
+            // for an online table): it does not make every game a network game.
+            game.ApplyNetworkState(doUpdateAppTime && game.IsNetworkReady());
         }
 
         /// <summary>
