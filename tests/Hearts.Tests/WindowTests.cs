@@ -615,7 +615,7 @@ namespace Hearts.Tests
             Assert.Equal(2, tabs.GetSelection());
         }
 
-        /// <summary>Shuffle method, country: the open list's row follows the pointer, also once the keys have scrolled it.</summary>
+        /// <summary>Shuffle method, country: the open list stays open under the pointer and its row follows it, also once the keys have scrolled it.</summary>
         [Fact]
         public void AClickOnARowOfAnOpenListPicksThatRow()
         {
@@ -626,6 +626,9 @@ namespace Hearts.Tests
             list.SetValue<sbyte>(0, button => { });
 
             Click(manager, list.Extent.X + 20f, list.Extent.Y + 10f);
+            manager.MovePointer(list.Extent.X + 20f, list.Extent.Y + 20f * 2 + 10f);
+            manager.Update();
+            Assert.True(list.IsListOpen());
             Click(manager, list.Extent.X + 20f, list.Extent.Y + 20f * 2 + 10f);
             Assert.Equal(2, list.GetSelectedIndex2());
 

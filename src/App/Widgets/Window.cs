@@ -1485,7 +1485,7 @@ namespace App.Widgets
 			foreach (Button button in this.Bq ())
 			{
 				button.IsOnScreen = button.Extent.H > 0f && button.Extent.W > 0f;
-				if (button != hovered && button.IsPressed == false && button.IsHeld () && button.Kind != Button.ButtonKind.Comma)
+				if (button != hovered && button.IsPressed == false && button.IsHeld () && button.Kind != Button.ButtonKind.Comma && button.IsListOpen () == false)
 				{
 					button.Release ();
 				}

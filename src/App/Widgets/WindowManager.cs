@@ -663,6 +663,7 @@ namespace App.Widgets
 		readonly List <DialogControl> dialogs = new List <DialogControl> ();
 		int pressDialogs;
 		ScreenId pressScreen;
+		bool pressOnList;
 		string [] dialogButtonTexts;
 		bool isSetup;
 		bool isOpen;
@@ -1164,11 +1165,13 @@ namespace App.Widgets
 			{
 				this.pressDialogs = this.dialogs.Count;
 				this.pressScreen = this.J ();
+				this.pressOnList = this.desktop.GetActiveController ()?.IsListOpen () == true;
 				this.desktop.AdvanceCollection ();
 				return this.desktop.RouteInputEvent (key);
 			}
-			//	A release belongs to where its press went: a dialog or screen the press opened ignores it.
-			if (this.dialogs.Count > this.pressDialogs || this.J () != this.pressScreen)
+			//	A release belongs to where its press went: a dialog or screen the press opened ignores it,
+			//	as does the window beneath a list that took the press (Escape closes the list only).
+			if (this.dialogs.Count > this.pressDialogs || this.J () != this.pressScreen || this.pressOnList)
 			{
 				return true;
 			}
