@@ -190,7 +190,9 @@ namespace App.Widgets
 
             return true;
         }
-        public bool A(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
+        //  A null screen is none to add: the callers that pass null (the table's keys, the account's
+        //  avatar link) go to that screen.
+        public bool A(ScreenId screenID, Control iOB) { if (iOB == null) { SwitchTo(screenID, null); return true; } return AddScreen(screenID, iOB); }
         public bool RegisterScreen(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
         public bool EnterScreen(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
         public bool Attach(ScreenId screenID, Control iOB) { return AddScreen(screenID, iOB); }
