@@ -252,6 +252,13 @@ namespace App.Menus
 				page.CRK?.Invoke();
 				OpenPage(page);
 				page.CRj?.Invoke();
+				//	The page takes the clicks below the tab bar: the tabs and Back keep theirs.
+				float top = CEQ != null ? CEQ.Bounds.Y + CEQ.Bounds.H : 0f;
+				foreach (WindowWorkspace collection in pageCollections)
+				{
+					collection.ClipArea = new Dimension(0f, top, window.GetDesignSize().W, window.GetDesignSize().H - top);
+					collection.hasClipDimension = true;
+				}
 				CEq = tabs.Count == pages.Count ? tabs[pages.IndexOf(page)] : null;
 				return true;
 			}

@@ -513,9 +513,12 @@ namespace App.Widgets
             {
                 return false;
             }
+            // As in ActivateTopCollection, a collection that becomes active takes its default
+            // focus, so the click that reaches it lands on its window.
             if (!collection.IsActive())
             {
                 collection.Activate();
+                collection.FocusDefault();
             }
             return collection.HandleInput(action, pressed, player, repeat);
         }
