@@ -28,13 +28,15 @@ namespace Utilities
             MouseDown = BJU,
             Touch = BJW,
             TouchMove = BJw,
-            MouseUp = BJX
+            MouseUp = BJX,
+            MouseWheel = 8
         }
 
         public struct InputEvent
         {
             public InputKind BJZ;
             public Vector2 BJz;
+            /// <summary>The mouse button; for a wheel event the notches turned (away from the user positive).</summary>
             public sbyte BjA;
             public bool Bja;
             public KeyCode BjB;
@@ -84,7 +86,7 @@ namespace Utilities
 
         /// <summary>
         /// Adds this frame's events to events: a pointer move when the pointer moved (always on
-        /// the first call), then the queued events in the order they happened. Key and text
+        /// the first call), a wheel turn, then the queued events in the order they happened. Key and text
         /// events carry the pointer position. Positions are fractions (0 to 1) of the window.
         /// </summary>
         public void Collect(in MouseState mouse, Point windowSize, List<InputEvent> events)
@@ -94,6 +96,11 @@ namespace Utilities
             if (!started || mouse.X != lastMouse.X || mouse.Y != lastMouse.Y)
             {
                 events.Add(new InputEvent { BJZ = InputKind.BJt, BJz = position });
+            }
+
+            if (started && mouse.ScrollWheelValue != lastMouse.ScrollWheelValue)
+            {
+                events.Add(new InputEvent { BJZ = InputKind.MouseWheel, BJz = position, BjA = (sbyte)System.Math.Clamp((mouse.ScrollWheelValue - lastMouse.ScrollWheelValue) / 120, -100, 100) });
             }
 
             if (!ButtonsQueued)

@@ -466,7 +466,8 @@ namespace App.Widgets
         internal void Bm() => this.DrawCaption();
         internal void LayoutLabel() => this.DrawCaption();
         internal void B(Renderer.State state) => this.DrawBackground(state);
-        internal void a(Renderer.State state) => this.DrawForeground(state);
+        //  What the sliders draw over their track: the picture, the caption (the value's text) and the foreground.
+        internal void a(Renderer.State state) { this.DrawPicture(); this.DrawCaption(); this.DrawForeground(state); }
         internal Renderer.State Bj() => this.GetDrawState();
         internal bool Bi() => this.BeginDraw();
         internal void BJ() => this.Present();

@@ -320,6 +320,30 @@ namespace App.Widgets
             return true;
         }
 
+        /// <summary>
+        /// While the pointer holds the text, it follows the pointer up or down.
+        /// </summary>
+        private float? dragFrom;
+        internal override bool ProcessAction(sbyte button, bool pressed, byte source, bool secondary)
+        {
+            this.dragFrom = button == 0 && pressed && this.Host != null ? this.Host.Mouse.Y : (float?)null;
+            return base.ProcessAction(button, pressed, source, secondary);
+        }
+        internal override bool IsActionHeld()
+        {
+            return this.dragFrom.HasValue || base.IsActionHeld();
+        }
+        internal override bool UpdateChoice()
+        {
+            if (!this.dragFrom.HasValue)
+            {
+                return base.UpdateChoice();
+            }
+            this.ScrollBy(this.dragFrom.Value - this.Host.Mouse.Y);
+            this.dragFrom = this.Host.Mouse.Y;
+            return true;
+        }
+
         private float GetStandardLineHeight()
         {
             return this.lines.Count > 0 ? this.lines[0].Height * this.lineSpacing * this.fitScale : 1f;

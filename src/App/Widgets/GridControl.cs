@@ -928,7 +928,27 @@ namespace App.Widgets
                     }
                 }
             }
+            this.dragFrom = button == 0 && pressed && this.Host != null ? this.Host.Mouse.Y : (float?)null;
             return base.ProcessAction(button, pressed, source, secondary);
+        }
+
+        /// <summary>
+        /// While the pointer holds the rows, they follow it up or down.
+        /// </summary>
+        private float? dragFrom;
+        internal override bool IsActionHeld()
+        {
+            return this.dragFrom.HasValue || base.IsActionHeld();
+        }
+        internal override bool UpdateChoice()
+        {
+            if (!this.dragFrom.HasValue || this.GetRowHeight() <= 0f)
+            {
+                return base.UpdateChoice();
+            }
+            this.SetScrollOffset(this.scrollTop + (this.dragFrom.Value - this.Host.Mouse.Y) / this.GetRowHeight());
+            this.dragFrom = this.Host.Mouse.Y;
+            return true;
         }
 
         internal override bool HandleAnalog(float value)

@@ -1580,10 +1580,12 @@ namespace App.Widgets
 			this.HasFocusedElement = button != null;
 			this.Owner?.NotifyFocus (previous, button);
 		}
+		//	A wheel or stick scrolls the control under the pointer, else the focused one, else the window.
 		public bool HandleAxis (
 			float amount)
 		{
-			if (this.focusedButton != null && this.focusedButton.HandleAnalog (amount))
+			Button pointed = this.Owner != null ? this.GetButtonAt (this.Owner.PointerPosition) : null;
+			if ((pointed != null && pointed.HandleAnalog (amount)) || (this.focusedButton != null && this.focusedButton.HandleAnalog (amount)))
 			{
 				return true;
 			}

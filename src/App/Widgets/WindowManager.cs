@@ -953,6 +953,12 @@ namespace App.Widgets
 			this.Clock.Now += delta;
 			this.desktop.Update ();
 			this.PollGamepad ();
+			//	A control the pointer holds (a dragged slider or scroll bar, an open list) follows it.
+			Button held = this.desktop.GetActiveController ();
+			if (held != null && held.IsActionHeld ())
+			{
+				held.UpdateChoice ();
+			}
 			bool handled = this.desktop.ProcessCollections ();
 			//	A dialog that faded itself out (timed notice) is closed; an inactive notice fades here.
 			foreach (DialogControl dialog in this.dialogs.ToArray ())
@@ -1122,6 +1128,10 @@ namespace App.Widgets
 					return this.HandleKey (input.BjB, false);
 				case InputEvents.InputKind.BJy:
 					return this.HandleChar (input.BjC);
+				case InputEvents.InputKind.MouseWheel:
+					this.MovePointer (position.X, position.Y);
+					this.desktop.AdvanceCollection ();
+					return this.desktop.RouteAxis (input.BjA);
 			}
 			return false;
 		}
