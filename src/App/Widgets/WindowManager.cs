@@ -663,6 +663,7 @@ namespace App.Widgets
 		readonly List <DialogControl> dialogs = new List <DialogControl> ();
 		int pressDialogs;
 		ScreenId pressScreen;
+		bool pressOnList;
 		string [] dialogButtonTexts;
 		bool isSetup;
 		bool isOpen;
@@ -952,6 +953,12 @@ namespace App.Widgets
 			this.Clock.Now += delta;
 			this.desktop.Update ();
 			this.PollGamepad ();
+			//	A control the pointer holds (a dragged slider or scroll bar, an open list) follows it.
+			Button held = this.desktop.GetActiveController ();
+			if (held != null && held.IsActionHeld ())
+			{
+				held.UpdateChoice ();
+			}
 			bool handled = this.desktop.ProcessCollections ();
 			//	A dialog that faded itself out (timed notice) is closed; an inactive notice fades here.
 			foreach (DialogControl dialog in this.dialogs.ToArray ())
@@ -1121,6 +1128,10 @@ namespace App.Widgets
 					return this.HandleKey (input.BjB, false);
 				case InputEvents.InputKind.BJy:
 					return this.HandleChar (input.BjC);
+				case InputEvents.InputKind.MouseWheel:
+					this.MovePointer (position.X, position.Y);
+					this.desktop.AdvanceCollection ();
+					return this.desktop.RouteAxis (input.BjA);
 			}
 			return false;
 		}
@@ -1164,11 +1175,13 @@ namespace App.Widgets
 			{
 				this.pressDialogs = this.dialogs.Count;
 				this.pressScreen = this.J ();
+				this.pressOnList = this.desktop.GetActiveController ()?.IsListOpen () == true;
 				this.desktop.AdvanceCollection ();
 				return this.desktop.RouteInputEvent (key);
 			}
-			//	A release belongs to where its press went: a dialog or screen the press opened ignores it.
-			if (this.dialogs.Count > this.pressDialogs || this.J () != this.pressScreen)
+			//	A release belongs to where its press went: a dialog or screen the press opened ignores it,
+			//	as does the window beneath a list that took the press (Escape closes the list only).
+			if (this.dialogs.Count > this.pressDialogs || this.J () != this.pressScreen || this.pressOnList)
 			{
 				return true;
 			}
