@@ -38,6 +38,7 @@ namespace App.Cameras
 			private readonly long[] goals;
 			private readonly string title;
 			private readonly string description;
+			private readonly bool visible;
 			internal long value;
 			internal Level seenLevel;
 
@@ -47,6 +48,7 @@ namespace App.Cameras
 				goals = new long[] { first, second, third, fourth, fourth };
 				this.title = title;
 				this.description = description;
+				this.visible = visible;
 			}
 
 			public ScreenId A()
@@ -60,11 +62,11 @@ namespace App.Cameras
 			}
 
 			/// <summary>
-			/// The goal of each level: the goal to reach from that level; gold repeats the last.
+			/// The goal each level has completed, by level: none has completed none.
 			/// </summary>
 			public long[] D()
 			{
-				return goals;
+				return new long[] { 0, goals[0], goals[1], goals[2], goals[3] };
 			}
 
 			public Level a()
@@ -104,11 +106,12 @@ namespace App.Cameras
 			}
 
 			/// <summary>
-			/// True once the award has any progress.
+			/// True when the award's task is shown before it is started; a hidden one shows a
+			/// pending medal instead.
 			/// </summary>
 			public bool d()
 			{
-				return value > 0;
+				return visible;
 			}
 
 			public string G()

@@ -60,6 +60,7 @@ namespace App.Core
 
         public string ReadLine()
         {
+            if (reader == null && stream != null && stream.CanRead) reader = new StreamReader(stream);
             if (reader == null) return null;
             return reader.ReadLine();
         }

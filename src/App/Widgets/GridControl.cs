@@ -916,6 +916,15 @@ namespace App.Widgets
                     }
                 }
             }
+            else if (button == 0 && !pressed && this.IsPressed && this.rowsSelectable && this.selectedRow >= 0 && this.ValidateAction(button, pressed, source))
+            {
+                // The release's command carries the row pressed as its anchor.
+                this.IsPressed = false;
+                ButtonSnapshot snapshot = this.CreateRequest();
+                snapshot.Anchor = this.selectedRow;
+                this.Activate(snapshot);
+                return true;
+            }
             return base.ProcessAction(button, pressed, source, secondary);
         }
 
