@@ -1034,7 +1034,7 @@ namespace Account
         {
             // When no avatar id is stored, the current bubble settings are written back as both
             // ids, so the ids are filled after this call.
-            if (Utilities.StringUtil.a(accountData.Details.GetPreferredAvatarId())) { avatarBubble.settings.ParseAvatarText(accountData.Details.GetPreferredAvatarId()); avatarBubble.SetAnchorSide(null); }
+            if (Utilities.StringUtil.a(accountData.Details.GetPreferredAvatarId())) { avatarBubble.settings.ParseAvatarText(accountData.Details.GetPreferredAvatarId()); avatarBubble.ApplySettings(null); }
             else
             {
                 Utilities.Log2.LogHint("Avatar text was not set.");

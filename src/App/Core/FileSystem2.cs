@@ -182,6 +182,8 @@ namespace App.Core
             if (path == null) return false;
             EncryptedStore store = io;
             bool saved = store != null ? store.SaveObjectFile(path, account) : FileStore.a(path, account);
+            // The player's network account (avatar, country, rankings) is kept in its own files.
+            if (saved && account.iJ != null) saved = account.iJ.CreateAccountFiles(account.GetName(true), account.B(), this);
             if (!saved && logErrors) Log2.LogStep("Could not save player " + account.B());
             return saved;
         }
