@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Account;
 using App.Widgets;
 using Utilities;
@@ -131,9 +132,14 @@ namespace App.Core
 			{
 				return;
 			}
-			foreach (string file in Directory.GetFiles(folder, "*" + NetworkAccount.AccountFileSuffix))
+			// A player moved from an older app has only its legacy account file until it is loaded.
+			foreach (string file in Directory.GetFiles(folder, "*" + NetworkAccount.AccountFileSuffix).Concat(Directory.GetFiles(folder, "*" + NetworkAccount.LegacyAccountFileSuffix)))
 			{
-				users.Add(Path.GetFileNameWithoutExtension(file));
+				string name = Path.GetFileNameWithoutExtension(file);
+				if (!users.Contains(name))
+				{
+					users.Add(name);
+				}
 			}
 			users.Sort(System.StringComparer.OrdinalIgnoreCase);
 		}
