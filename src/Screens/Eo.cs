@@ -15,12 +15,28 @@ namespace Screens
 		private readonly Func<CameraController2> cameraGetter;
 		private readonly Action cameraReset;
 		private readonly Func<CameraController2.CameraOptions> optionsGetter;
+		private readonly App.Menus.ActionIds.RegionHandler regionHandler;
 
-		public Eo(ScreenHost host, Func<CameraController2> cameraGetter, Action cameraReset, Func<CameraController2.CameraOptions> optionsGetter) : base(host)
+		public Eo(ScreenHost host, Func<CameraController2> cameraGetter, Action cameraReset, Func<CameraController2.CameraOptions> optionsGetter, App.Menus.ActionIds.RegionHandler regionHandler) : base(host)
 		{
 			this.cameraGetter = cameraGetter;
 			this.cameraReset = cameraReset;
 			this.optionsGetter = optionsGetter;
+			this.regionHandler = regionHandler;
+		}
+
+		/// <summary>
+		/// The preview: the table through the current camera, drawn in the render panel inset by 10.
+		/// </summary>
+		public override void OnEvent(InputEvent notice)
+		{
+			if (notice != InputEvent.Yc || RenderPanel == null || RenderPanel.IsHidden() || regionHandler == null)
+			{
+				return;
+			}
+			Engine.Dimension bounds = RenderPanel.GetScreenBounds();
+			Engine.Dimension inner = DimensionExtensions.Deflate(in bounds, 10f);
+			regionHandler(in inner, true);
 		}
 
 		/// <summary>

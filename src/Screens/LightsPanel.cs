@@ -171,7 +171,7 @@ namespace Screens
 
 		public override void OnEvent (InputEvent inputEvent)
 		{
-			if (inputEvent != InputEvent.Resize) {
+			if (inputEvent != InputEvent.Yc) {
 				return;
 			}
 			if (this.RenderBackground == null || this.RenderBackground.IsHidden ()) {

@@ -85,7 +85,7 @@ namespace App.Menus
 			{
 				displayModeScreen = new DisplayModeScreen(screens, launcher);
 			}
-			cameraScreen = new Eo(screens, cameraGetter, cameraReset, cameraOptionsGetter);
+			cameraScreen = new Eo(screens, cameraGetter, cameraReset, cameraOptionsGetter, regionHandler);
 		}
 
 		public ScreenHost GetScreenHost()
@@ -439,13 +439,18 @@ namespace App.Menus
 			}
 
 			/// <summary>
-			/// Escape leaves the options as the back button does.
+			/// Escape leaves the options as the back button does; other events go to the page shown
+			/// (its preview is drawn on them).
 			/// </summary>
 			public override void OnEvent(InputEvent e)
 			{
 				if (e == InputEvent.Escape && backButton != null)
 				{
 					OnCommand(backButton, backButton.CreateRequest());
+				}
+				else if (e != InputEvent.Escape && current != null)
+				{
+					GetPage(current)?.OnEvent(e);
 				}
 			}
 
