@@ -30,6 +30,12 @@ namespace Screens
 		/// </summary>
 		public override void OnEvent(InputEvent notice)
 		{
+			// The page has no back button of its own: Escape goes back to where it was opened.
+			if (notice == InputEvent.Escape)
+			{
+				screen?.Back();
+				return;
+			}
 			if (notice != InputEvent.Yc || RenderPanel == null || RenderPanel.IsHidden() || regionHandler == null)
 			{
 				return;
