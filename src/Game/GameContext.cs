@@ -1217,7 +1217,8 @@ namespace Game
         public void ai()
         {
             aHc.Update();
-            if (server == null || gameOver)
+            // After the game is over the table goes on: the last hand is tallied and the final scores shown.
+            if (server == null)
                 return;
             game?.GetCards()?.UpdateAll();
             Step();
@@ -1264,7 +1265,7 @@ namespace Game
 
         public void A(bool quitting, string fileName)
         {
-            if (server != null && !gameOver && sessionType != SessionType.Online)
+            if (server != null && !gameOver && sessionType != SessionType.Online && sessionType != SessionType.Replay)
                 SaveGameFile(fileName);
             if (quitting)
                 ResetSession();
@@ -1272,7 +1273,7 @@ namespace Game
 
         public void A()
         {
-            if (server != null && !gameOver && sessionType != SessionType.Online)
+            if (server != null && !gameOver && sessionType != SessionType.Online && sessionType != SessionType.Replay)
                 SaveGameFile(null);
         }
 
