@@ -89,7 +89,7 @@ namespace Hearts.Tests
             // awards step; that step is run here.
             Assert.True(game.HasUser());
             Assert.True(game.GetHudManager().PopulateAwards());
-            Assert.False(game.GetHudManager().GetAwardsList().D()[0].d());
+            Assert.Equal(App.Cameras.AwardCatalog.Level.None, game.GetHudManager().GetAwardsList().D()[0].a());
 
             // What MainMenuScreen.EnterScreen does for Local Play.
             GameContext table = game.GetHeartsGame();
@@ -178,7 +178,7 @@ namespace Hearts.Tests
             GameStatistics.GameRecord record = Assert.Single(statistics.GetGames());
             Assert.Equal(GameStatistics.GameType.Comp, record.GameMode);
             Assert.Equal(table.getVars().Players[0].Score, record.Players[record.UserPlayerIndex].Score);
-            Assert.True(game.GetHudManager().GetAwardsList().D()[0].d());
+            Assert.NotEqual(App.Cameras.AwardCatalog.Level.None, game.GetHudManager().GetAwardsList().D()[0].a());
         });
 
         /// <summary>
