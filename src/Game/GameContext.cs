@@ -1296,7 +1296,8 @@ namespace Game
             q();
         }
 
-        public bool E() => DoesGameExist(null, false, false);
+        /// <summary>Whether the game is over (HeartsGame.HasSavedState: no End Game, no takeover, back to the pre-game table).</summary>
+        public bool E() => gameOver;
 
         /// <summary>Draws the cards of the table: shadows first, then every card of every group, then the moving cards.</summary>
         public void ad()
