@@ -74,6 +74,20 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// Statistics, Transfer: closing the notice leads on to the Export / Import choice, as a
+        /// dialog's callback finds it closed (the language list's callback still finds its own).
+        /// </summary>
+        [Fact]
+        public void TransferOffersExportAndImportOnceItsNoticeIsClosed() => WithGame((form, game) =>
+        {
+            App.Widgets.WindowManager menu = game.GetMenu();
+            menu.a(true);
+            game.GetHudManager().StartTransfer();
+            menu.CloseDialog();
+            Assert.Equal("Export", menu.GetLastDialog().FindButton("DialogButton0").GetText());
+        });
+
+        /// <summary>
         /// A finished tournament's trophy (as the tournament screen builds it for the player's
         /// place) goes into the player's cabinet, which keeps it on disk, and only once.
         /// </summary>

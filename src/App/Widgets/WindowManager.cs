@@ -1687,16 +1687,15 @@ namespace App.Widgets
 			return dialog;
 		}
 
-		//	Calls a dialog's callback with the result while the dialog still stands (the callback may
-		//	dismiss it itself, without a second call), then closes it.
+		//	Closes a dialog, then calls its callback with the result: the callback finds no dialog
+		//	open (it may open the next one), while HasDialog still counts the one whose callback runs
+		//	(the language list's callback asks for it and dismisses it).
+		DialogControl closingDialog;
 		internal void CloseDialog (
 			object dialogObject,
 			DialogResult result)
 		{
 			var dialog = (DialogControl) dialogObject;
-			DialogCallback callback = this.dialogs.Contains (dialog) ? dialog.Callback : null;
-			dialog.Callback = null;
-			callback?.Invoke (result);
 			if (this.dialogs.Remove (dialog) == false)
 			{
 				return;
@@ -1704,6 +1703,12 @@ namespace App.Widgets
 			this.desktop.RemoveCollection (dialog.Workspace);
 			this.Xv = this.dialogs.Count > 0 ? this.dialogs [this.dialogs.Count - 1].Workspace : null;
 			this.desktop.ReleaseActive ();
+			DialogCallback callback = dialog.Callback;
+			dialog.Callback = null;
+			DialogControl outer = this.closingDialog;
+			this.closingDialog = dialog;
+			callback?.Invoke (result);
+			this.closingDialog = outer;
 		}
 		//	Closes the top dialog; with none open, the screen shown closes (the screens shown as
 		//	pages — DLC store, keys, logs, lights — leave themselves so).
@@ -1734,7 +1739,7 @@ namespace App.Widgets
 		public bool IsDialog (WindowWorkspace workspace) { return this.dialogs.Exists (dialog => dialog.Workspace == workspace); }
 		public bool IsDialogOpen () { return this.aN (); }
 		public bool IsModalOpen () { return this.dialogs.Exists (dialog => dialog.Modal); }
-		public bool HasDialog () { return this.aN (); }
+		public bool HasDialog () { return this.aN () || this.closingDialog != null; }
 		public bool IsShowingMessage () { return this.aN (); }
 		public bool i () { return this.IsActive (); }
 		public bool W () { return this.aN (); }
