@@ -123,7 +123,7 @@ namespace Hearts.Tests
             Assert.False((bool)import.Invoke(null, new object[] { oldPath, null, Path.Combine(folder, "Bob.acn"), null }));
         }
 
-        private static byte[] LegacyRecord(int version)
+        internal static byte[] LegacyRecord(int version)
         {
             MemoryStream record = new MemoryStream();
             void Text(string s, int width) => record.Write(Encoding.UTF8.GetBytes(s.PadRight(width, '\0')));

@@ -320,6 +320,39 @@ namespace Hearts.Tests
             Assert.Equal(100, award.B());
         }
 
+        /// <summary>
+        /// On the Awards screen an award not yet started shows the task that starts it, and a click
+        /// on its row opens its details with that task and nothing completed.
+        /// </summary>
+        [Fact]
+        public void AwardRowsShowTheirNextTaskAndAClickedRowOpensItsDetails()
+        {
+            AwardCatalog catalog = new AwardCatalog(fixture.Profile, null, null, true, null, null);
+            catalog.e();
+            catalog.A(new ScreenId("CPLG"), 1, 10, 50, 250, true, 0, -1, null, null, "A.I. Experience", null, "Complete %1 [game|games] against the A.I.");
+            catalog.A(new ScreenId("CWNG"), 1, 3, 15, 50, true, 0, -1, null, null, "A.I. Master", null, "Win %1 [game|games] against the A.I.");
+            catalog.b();
+            HeartsGame game = Blank<HeartsGame>();
+            AchievementManager achievements = Blank<AchievementManager>();
+            Set(achievements, "awards", catalog);
+            Set(game, "achievements", achievements);
+            Set(game, "program", Blank<HeartsForm>());
+            WindowManager manager = fixture.OpenManager();
+            GameScreen screens = new GameScreen(fixture.Profile, Blank<LaunchManager>(), game, manager);
+            Assert.True(((ScreenHost)screens).Initialize());
+
+            screens.GoTo(GameScreen.AwardState, null);
+            ChatSource tasks = screens.Awards.TasksList;
+            Assert.Equal("Complete 1 game against the A.I.", tasks.GetCellText(0, 1));
+            Assert.True(tasks.GetCellBounds(1, 1, out Dimension cell));
+            fixture.Click(manager, cell.X + cell.W / 2f, cell.Y + cell.H / 2f);
+
+            Assert.True(manager.IsDialogOpen());
+            string details = manager.GetLastDialog().FindButton("DialogText").GetText();
+            Assert.Contains("Win 1 game against the A.I.", details);
+            Assert.DoesNotContain("Completed", details);
+        }
+
         [Fact]
         public void SwipeReportsItsShareOfTheRangeOnRelease()
         {
