@@ -61,11 +61,25 @@ namespace CardsCore
         }
 
         /// <summary>
-        /// Writes the settings being edited back to the deck they were loaded from.
+        /// Writes the settings being edited back to the deck they were loaded from, then reads the
+        /// deck list again, so a user deck made or removed since is known by its name.
         /// </summary>
-        public bool SaveSettings() => StringUtil.HasText(settingsDeck) && SaveDeck(settingsDeck);
+        public bool SaveSettings()
+        {
+            bool saved = StringUtil.HasText(settingsDeck) && SaveDeck(settingsDeck);
+            LoadDecks();
+            return saved;
+        }
 
-        public bool LoadDeck(string name, sbyte texQuality) => GenerateDeck(name, texQuality, false) >= 0;
+        /// <summary>
+        /// Sets the named deck's elements and output folder from the settings as they are now
+        /// (edited or loaded), so its faces can be drawn; the settings file is not read again.
+        /// </summary>
+        public bool LoadDeck(string name, sbyte texQuality)
+        {
+            short? deck = FindDeckIndex(name);
+            return deck.HasValue && GenerateDeckImages(name, texQuality) && SelectDeck(deck.Value);
+        }
 
         public bool IsInitialized() => LoadDecks();
 

@@ -676,6 +676,7 @@ namespace Screens {
 				} else {
 					pendingStep = 0;
 					redrawDone = null;
+					window.ap();
 					if (waitPopupShown) {
 						window.aS();
 						waitPopupShown = false;
@@ -1392,6 +1393,7 @@ namespace Screens {
 			loader.GenerateDeck(false, 0, true);
 			loader.LoadCardFaces2(-1);
 			LoadDeckView();
+			window.ap();
 		}
 		public void OnLockFourColsClicked() {
 			if (StringUtil.A(fourColsLockMessage)) {
