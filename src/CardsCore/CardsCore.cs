@@ -832,12 +832,9 @@ namespace CardsCore {
         }
         //---------------------------------------------------------------------
         private bool ReadBoolSetting( string text, string str, ref sbyte v ) {
-            bool value = v != 0;
-            if( !ReadBoolSetting( text, str, ref value ) ) {
-                return false;
-            }
-            v = (sbyte)( value ? 1 : 0 );
-            return true;
+            // A char flag keeps the value written, as the settings with more than two states
+            // (side pips, ranks, court mirroring and pips) are written with theirs.
+            return ReadSByteSetting( text, str, ref v );
         }
         //---------------------------------------------------------------------
         private bool ReadBoolSetting( string text, string str, ref bool v ) {
@@ -876,6 +873,10 @@ namespace CardsCore {
             // defaults rather than the values of a previously loaded deck.
             RenderSettings = new CardFaceStyle( true );
             DeckSettingsData = default(CardLayout);
+            // Another deck's settings end the editing of the deck SaveSettings writes to.
+            if( s != settingsDeck ) {
+                settingsDeck = null;
+            }
             if( !PathsSetUp ) {
                 Log2.LogStep( "Decks paths not setup" );
                 return false;

@@ -93,7 +93,9 @@ namespace App.Boards
 				BWP = 640f,
 				BWp = 480f,
 				BWQ = Window.WindowAnchor.BWG,
+				BWq = true,
 				BWs = "MWIN_TEXBUT_NONE",
+				BWv = "MWIN_TEXBUT_DEFAULT",
 				BWT = "MWIN_TEXBUT_NONE",
 				BWt = "MWIN_FONT_DEFAULT"
 			};

@@ -45,9 +45,10 @@ namespace App.Boards
 		protected override bool AddControls(Window win)
 		{
 			bool ok = true;
-			ok &= de.AddPageLabel(win, "MainPipsbzPText", "Edges", 80.0f);
+			// The page's controls run from bzP, so its label comes after it and is hidden with it.
 			bzP = win.GetBuilder().AddButton("MainPipsbzP", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= bzP != null;
+			ok &= de.AddPageLabel(win, "MainPipsbzPText", "Edges", 80.0f);
 			ok &= de.AddPageLabel(win, "MainPipsbzQText", "Inner W", 105.0f);
 			bzQ = win.GetBuilder().AddSlider("MainPipsbzQ", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 105.0f, 300f, 19f);
 			ok &= bzQ != null;
