@@ -791,6 +791,9 @@ namespace CardsCore
             {
                 CardElement elem = Elements[i];
                 elem.PrimaryFileName = path + "/" + names[i];
+                // The deck's own files are found by the extensions CheckElement tries, not by the
+                // one a standard element left in the slot.
+                elem.AltFileName = null;
                 if (!CheckElement(i, report))
                 {
                     result = 0;

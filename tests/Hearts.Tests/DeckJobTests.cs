@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Reflection;
+using App.Cameras;
+using App.Core;
+using App.Menus;
+using App.Widgets;
+using CardsCore;
+using Engine;
+using Game;
+using Screens;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>
+    /// Card deck jobs on a started game: a user deck is created, changed in the deck generator and
+    /// deleted.
+    /// </summary>
+    [Collection("Files")]
+    public class DeckJobTests
+    {
+        /// <summary>A game (FlowTests.WithGame) that reads the deck settings and elements from Assets.</summary>
+        private static void WithDecks(Action<HeartsGame> test)
+        {
+            string folder = Directory.GetCurrentDirectory();
+            string root = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "Assets", "Cards"))) root = Path.GetDirectoryName(root);
+            try
+            {
+                Directory.SetCurrentDirectory(root);
+                FlowTests.WithGame((form, game) =>
+                {
+                    // As the program does once it has made its game; one frame starts the graphics
+                    // the deck's elements are read with.
+                    form.RunOneFrame();
+                    game.ResetCards();
+                    Assert.True(((ScreenHost)game.GetStateMachine()).Initialize());
+                    test(game);
+                });
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(folder);
+            }
+        }
+
+        private static void InstallDeck(DeckManager decks, string name)
+        {
+            Assert.Equal(1, decks.InstallDeck(name, null));
+            decks.SaveSettings();
+        }
+
+        /// <summary>
+        /// Create with a typed name makes the deck's folder, chooses the new user deck and opens it
+        /// in the deck generator.
+        /// </summary>
+        [Fact]
+        public void CreateMakesTheNamedDeckAndOpensItInTheGenerator() => WithDecks(game =>
+        {
+            GameScreen screens = game.GetStateMachine();
+            DeckScreen page = screens.Decks.A();
+            // What the name dialog holds when OK is pressed on "Mine".
+            typeof(DeckScreen).GetField("newDeckName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, new StringHolder("Mine"));
+            page.OnNewDeckNameEntered(WindowManager.DialogResult.BSO, null);
+
+            DeckManager decks = game.GetGameRules();
+            Assert.Equal("Mine", decks.Options.CurDeckNameDesktop);
+            Assert.True(game.GetCards().A(decks.GetCurrentDeckIndex()).IsUserDeck());
+            Assert.Equal(DeckIds.aUu, ((ScreenHost)screens).GetCurrentScreen());
+        });
+
+        /// <summary>
+        /// A change in the generator (a coloured base, two side pips) is drawn in the deck's faces
+        /// and, once saved as the generator's close saves it, read back with the deck.
+        /// </summary>
+        [Fact]
+        public void AGeneratorChangeIsDrawnInTheFacesAndKeptWithTheDeck() => WithDecks(game =>
+        {
+            DeckManager decks = game.GetGameRules();
+            Cards cards = game.GetCards();
+            InstallDeck(decks, "Mine");
+            decks.Options.CurDeckNameDesktop = "Mine";
+            game.GetStateMachine().GoTo(DeckIds.aUu, null);
+
+            cards.RenderSettings.ShowBorder = true;
+            cards.RenderSettings.BaseColour = new ColourRGB(0f, 0f, 1f);
+            cards.RenderSettings.Layer = 2;
+            game.GetStateMachine().Decks.a().ApplyCardSelection();
+
+            ColourBase face = new ColourBase();
+            Assert.True(face.LoadTga(cards.m() + "/Mine/2s.tga", false));
+            ColourBase.Pixel middle = face.Pixels[face.Pixels.Length / 2 + face.Width / 2];
+            Assert.True(middle.B > 200 && middle.R < 50, middle.R + " " + middle.G + " " + middle.B);
+
+            Assert.True(decks.IsCurrentDeckValid());
+            Assert.True(cards.LoadDeckSettings("Mine"));
+            Assert.True(cards.RenderSettings.ShowBorder);
+            Assert.Equal(2, cards.RenderSettings.Layer);
+        });
+
+        /// <summary>
+        /// Deleting the chosen user deck removes its folder and the deck from the list, and the
+        /// default deck is chosen again.
+        /// </summary>
+        [Fact]
+        public void DeletingTheChosenUserDeckFallsBackToTheDefaultDeck() => WithDecks(game =>
+        {
+            DeckManager decks = game.GetGameRules();
+            InstallDeck(decks, "Mine");
+            decks.Options.CurDeckNameDesktop = "Mine";
+
+            Assert.True(decks.ValidateUserDeck(out string path));
+            Assert.False(Directory.Exists(path));
+            Assert.Null(decks.FindDeckIndex("Mine"));
+            Assert.Equal(DeckManager.DefaultDeckName, decks.Options.CurDeckNameDesktop);
+        });
+    }
+}
