@@ -21,7 +21,7 @@ namespace Hearts.Tests
     public class DeckJobTests
     {
         /// <summary>A game (FlowTests.WithGame) that reads the deck settings and elements from Assets.</summary>
-        private static void WithDecks(Action<HeartsGame> test)
+        private static void WithDecks(Action<HeartsForm, HeartsGame> test)
         {
             string folder = Directory.GetCurrentDirectory();
             string root = AppContext.BaseDirectory;
@@ -36,7 +36,7 @@ namespace Hearts.Tests
                     form.RunOneFrame();
                     game.ResetCards();
                     Assert.True(((ScreenHost)game.GetStateMachine()).Initialize());
-                    test(game);
+                    test(form, game);
                 });
             }
             finally
@@ -56,7 +56,7 @@ namespace Hearts.Tests
         /// in the deck generator.
         /// </summary>
         [Fact]
-        public void CreateMakesTheNamedDeckAndOpensItInTheGenerator() => WithDecks(game =>
+        public void CreateMakesTheNamedDeckAndOpensItInTheGenerator() => WithDecks((form, game) =>
         {
             GameScreen screens = game.GetStateMachine();
             DeckScreen page = screens.Decks.A();
@@ -75,7 +75,7 @@ namespace Hearts.Tests
         /// and, once saved as the generator's close saves it, read back with the deck.
         /// </summary>
         [Fact]
-        public void AGeneratorChangeIsDrawnInTheFacesAndKeptWithTheDeck() => WithDecks(game =>
+        public void AGeneratorChangeIsDrawnInTheFacesAndKeptWithTheDeck() => WithDecks((form, game) =>
         {
             DeckManager decks = game.GetGameRules();
             Cards cards = game.GetCards();
@@ -104,7 +104,7 @@ namespace Hearts.Tests
         /// default deck is chosen again.
         /// </summary>
         [Fact]
-        public void DeletingTheChosenUserDeckFallsBackToTheDefaultDeck() => WithDecks(game =>
+        public void DeletingTheChosenUserDeckFallsBackToTheDefaultDeck() => WithDecks((form, game) =>
         {
             DeckManager decks = game.GetGameRules();
             InstallDeck(decks, "Mine");
@@ -114,6 +114,34 @@ namespace Hearts.Tests
             Assert.False(Directory.Exists(path));
             Assert.Null(decks.FindDeckIndex("Mine"));
             Assert.Equal(DeckManager.DefaultDeckName, decks.Options.CurDeckNameDesktop);
+        });
+
+        /// <summary>
+        /// The chosen user deck, card back and four-colour lock are saved with the player's options
+        /// and chosen again when the options load, as after a restart.
+        /// </summary>
+        [Fact]
+        public void TheChosenDeckIsKeptWithThePlayersOptions() => WithDecks((form, game) =>
+        {
+            // A player with its files, as Load starts one.
+            Account.LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
+            LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            Assert.True(modules.Display.TryLoadUser("Bea", null, true, out string error, out bool converted, out bool newUser, out Account2 bea), error);
+            game.StartSession(bea, false, false);
+            DeckManager decks = game.GetGameRules();
+            InstallDeck(decks, "Mine");
+            decks.Options.CurDeckNameDesktop = "Mine";
+            decks.Options.CurBackDesktop = 4;
+            decks.Options.LockFourCols = true;
+            Assert.True(game.GetGame().CaptureOptions());
+
+            decks.Options.CurDeckNameDesktop = DeckManager.DefaultDeckName;
+            decks.Options.CurBackDesktop = 0;
+            decks.Options.LockFourCols = false;
+            Assert.True(game.GetGame().LoadOptions(false, false));
+            Assert.Equal("Mine", decks.Options.CurDeckNameDesktop);
+            Assert.Equal(4, decks.Options.CurBackDesktop);
+            Assert.True(decks.Options.LockFourCols);
         });
     }
 }
