@@ -63,18 +63,17 @@ namespace App.Boards
 			bool ok = true;
 			bzd = win.GetBuilder().AddButton("Courtbzd", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= bzd != null;
-			ok &= de.AddPageLabel(win, "CourtbzhText", "Jacks", 80.0f);
+			// One court set shows at a time (kings, queens or jacks), so the three share one row.
+			ok &= de.AddPageLabel(win, "CourtbzhText", "Court Set", 80.0f);
 			bzh = win.GetBuilder().AddButton("Courtbzh", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= bzh != null;
 			bze = win.GetBuilder().AddButton("Courtbze", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 156.0f, 109f, 71f);
 			ok &= bze != null;
-			ok &= de.AddPageLabel(win, "CourtbzgText", "Kings", 105.0f);
-			bzg = win.GetBuilder().AddButton("Courtbzg", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 105.0f, 300f, 19f);
+			bzg = win.GetBuilder().AddButton("Courtbzg", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= bzg != null;
 			bzE = win.GetBuilder().AddButton("CourtbzE", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 232.0f, 109f, 71f);
 			ok &= bzE != null;
-			ok &= de.AddPageLabel(win, "CourtbzHText", "Queens", 130.0f);
-			bzH = win.GetBuilder().AddButton("CourtbzH", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 130.0f, 300f, 19f);
+			bzH = win.GetBuilder().AddButton("CourtbzH", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= bzH != null;
 			bzf = win.GetBuilder().AddButton("Courtbzf", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Kings", 15f, 155.0f, 100f, 19f);
 			ok &= bzf != null;
