@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using App.Cameras;
@@ -108,6 +109,31 @@ namespace Hearts.Tests
             UserCabinet.Trophy kept = Assert.Single(saved.GetData().Trophies);
             Assert.Equal(TrophyRenderer.TrophyKind.Gold, kept.Kind);
             Assert.Equal(tournament.Players[0].Name, kept.Title);
+        });
+
+        /// <summary>
+        /// Statistics: a game played today is charted, its Games Played bar standing on the
+        /// range's last (today's) point and every earlier point empty.
+        /// </summary>
+        [Fact]
+        public void StatisticsChartsTodaysGameOnTheRangesLastPoint() => WithGame((form, game) =>
+        {
+            GameStatistics statistics = game.GetPlayMode();
+            GameStatistics.PlayerRecord[] players = new GameStatistics.PlayerRecord[4];
+            for (sbyte seat = 0; seat < 4; seat++)
+                players[seat] = new GameStatistics.PlayerRecord { Seat = seat, Name = seat == 0 ? "Ann" : "AI" + seat, PlayerId = (ushort)seat, Score = (short)(seat * 10) };
+            statistics.GetGames().Add(new GameStatistics.GameRecord { Date = CalendarDate.Today(), GameMode = GameStatistics.GameType.Comp, UserPlayerIndex = 0, Players = players });
+            Assert.True(statistics.TrySaveGames());
+            statistics.Clear();
+
+            // The screens are registered as the program does once its window is up.
+            ((App.Widgets.ScreenHost)game.GetStateMachine()).Initialize();
+            game.GetStateMachine().GoTo(GameScreen.StatState, null);
+            ChartView chart = (ChartView)typeof(StatisticsScreen).GetField("BarStatsChart", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.GetStateMachine().Statistics);
+            ChartView.ChartSeries bars = Assert.Single(chart.Series);
+            Assert.Equal(chart.GetHorzMarkCount(), bars.Points.Count);
+            Assert.Equal(1m, bars.Points[bars.Points.Count - 1].Value);
+            Assert.All(bars.Points.Take(bars.Points.Count - 1), point => Assert.Equal(0m, point.Value));
         });
     }
 }

@@ -915,7 +915,7 @@ namespace App.Menus
 				AccentColour = (ColourRGBA)BarGraphColor,
 				MainColour = (ColourRGBA)BarGraphColorLight
 			} );
-			theChart.UpdateLayout( ChartView.ChartKind.Range, null, ChartView.LabelPlacement.Hidden, null, null, null, 2f, 0f, 0.5f, null, null );
+			theChart.UpdateLayout( ChartView.ChartKind.Bar, null, ChartView.LabelPlacement.Hidden, null, null, null, 2f, 0f, 0.5f, null, null );
 			theChart.Show();
 			theChart.SetHorzRange( decimal.Zero, (decimal)(numDatapoints - 1), numDatapoints, (decimal)unscaledMin, (decimal)unscaledMax, true );
 			var maxString = ((long)unscaledMax).ToString();
