@@ -1393,6 +1393,9 @@ namespace App.Widgets
                 case Button.ButtonKind.Close:
                     this.RebuildMeshes();
                     break;
+                case Button.ButtonKind.Brace:
+                    this.RebuildGeometry();
+                    break;
             }
             this.UpdatePictureBounds();
             this.Host.ab();

@@ -807,7 +807,7 @@ namespace App.Widgets
 		public DialogListItem GetListItemStyle () { return this.M (); }
 		public DialogListItem GetListItemMetrics () { return this.M (); }
 		public DialogListItem GetMessagePanelSize () { return this.M (); }
-		public float GetUnitWidth () { return this.M ().BSZ; }
+		public float GetUnitWidth () { return this.Wi != null ? this.Wi.k ().X : 1f; }
 		public float GetOffset () { return this.M ().BsA; }
 		public Size GetDesignSize ()
 		{
