@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using App.Cameras;
 using App.Core;
 using App.Menus;
+using Engine;
 using Game;
 using Xunit;
 
@@ -113,7 +114,7 @@ namespace Hearts.Tests
 
         /// <summary>
         /// Statistics: a game played today is charted, its Games Played bar standing on the
-        /// range's last (today's) point and every earlier point empty.
+        /// range's last (today's) point and every earlier point empty, plotted inside its panel.
         /// </summary>
         [Fact]
         public void StatisticsChartsTodaysGameOnTheRangesLastPoint() => WithGame((form, game) =>
@@ -134,6 +135,12 @@ namespace Hearts.Tests
             Assert.Equal(chart.GetHorzMarkCount(), bars.Points.Count);
             Assert.Equal(1m, bars.Points[bars.Points.Count - 1].Value);
             Assert.All(bars.Points.Take(bars.Points.Count - 1), point => Assert.Equal(0m, point.Value));
+
+            // Shown, the chart takes its place in the screen's chart panel and plots inside it.
+            game.GetStateMachine().Statistics.OnShow();
+            Dimension box = chart.Bounds;
+            Dimension plot = (Dimension)typeof(ChartView).GetField("plotArea", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+            Assert.True(plot.W > 0f && plot.H > 0f && plot.X >= box.X && plot.Y >= box.Y && plot.X + plot.W <= box.X + box.W && plot.Y + plot.H <= box.Y + box.H, $"plot {plot.X},{plot.Y} {plot.W}x{plot.H} outside {box.X},{box.Y} {box.W}x{box.H}");
         });
     }
 }
