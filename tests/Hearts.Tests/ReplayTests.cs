@@ -124,5 +124,36 @@ namespace Hearts.Tests
             Assert.True(replay.GoToEnd(ref v));
             Assert.Equal(ReplayController.StepKind.GameOver, replay.GetCurrentStep().Value.Kind);
         }
+
+        /// <summary>
+        /// Replays: a finished local game's replay is listed, and Delete with "Selected" removes
+        /// the selected replay's file and empties the list.
+        /// </summary>
+        [Fact]
+        public void DeleteRemovesTheSelectedReplay() => FlowTests.WithGame((form, game) =>
+        {
+            GameContext played = new GameContext(null);
+            Assert.True(played.CreateLocalServer(form, GameContext.SessionType.Quick, 4, -1, null));
+            for (int i = 0; i < 200000 && !played.IsOver(); i++)
+                Assert.True(played.Step());
+            string folder = game.GetHeartsGame().GetReplaysDirectory();
+            Directory.CreateDirectory(folder);
+            Assert.True(form.GetPrimaryKey().SaveObjectFile(game.GetHeartsGame().GetReplayFilePath(game.GetUser().GetReplayPrefix() + "20260101_120000.rep"), played.D().GetClientNotifier().CreateSaveState()));
+
+            ((ScreenHost)game.GetStateMachine()).Initialize();
+            game.GetStateMachine().GoTo(GameScreen.ReplayState, null);
+            ReplayScreen screen = game.GetStateMachine().GetReplayPlayer();
+            GridControl list = (GridControl)typeof(ReplayScreen).GetField("ShownReplays_Table", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+            Assert.Equal(1, list.GetRowCount());
+            list.SelectRow(0, 0, false, 0);
+            typeof(ReplayScreen).GetMethod("_handler_ShowReplays_Table_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
+            typeof(ReplayScreen).GetMethod("_handler_Selection_Delete_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
+            Button selected = game.GetMenu().GetLastDialog().FindButton("DialogButton0");
+            Assert.Equal("Selected", selected.GetText());
+            // The dialog takes the press of its button as its window hands it on.
+            Assert.True(selected.Controller.e(false).A(selected, null));
+            Assert.Empty(Directory.GetFiles(folder));
+            Assert.Null(game.GetMenu().GetLastDialog());
+        });
     }
 }
