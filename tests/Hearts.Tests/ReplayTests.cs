@@ -127,7 +127,7 @@ namespace Hearts.Tests
 
         /// <summary>
         /// Replays: a finished local game's replay is listed, and Delete with "Selected" removes
-        /// the selected replay's file and empties the list.
+        /// the selected replay's file.
         /// </summary>
         [Fact]
         public void DeleteRemovesTheSelectedReplay() => FlowTests.WithGame((form, game) =>
