@@ -142,5 +142,28 @@ namespace Hearts.Tests
             Dimension plot = (Dimension)typeof(ChartView).GetField("plotArea", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
             Assert.True(plot.W > 0f && plot.H > 0f && plot.X >= box.X && plot.Y >= box.Y && plot.X + plot.W <= box.X + box.W && plot.Y + plot.H <= box.Y + box.H, $"plot {plot.X},{plot.Y} {plot.W}x{plot.H} outside {box.X},{box.Y} {box.W}x{box.H}");
         });
+
+        /// <summary>
+        /// Local Play, Trophies: the cabinet screen opens on the player's cabinet and holds the
+        /// trophy a finished tournament put there.
+        /// </summary>
+        [Fact]
+        public void TrophiesShowsTheTrophyInThePlayersCabinet() => WithGame((form, game) =>
+        {
+            Tournament tournament = game.GetSavedGameStore();
+            tournament.PlayerCount = 4;
+            Assert.True(tournament.BuildGames());
+            Assert.True(tournament.CreatePlayers());
+            Assert.True(tournament.AddTrophy(new UserCabinet.Trophy { Title = tournament.Players[0].Name, Kind = TrophyRenderer.TrophyKind.Silver, Label = "Sprint", Date = DateTime.Now, Tier = TrophyRenderer.TrophyTier.Tier1 }));
+
+            ((App.Widgets.ScreenHost)game.GetStateMachine()).Initialize();
+            game.GetStateMachine().GoTo(GameScreen.LocalState, null);
+            game.GetStateMachine().OptionsMenu.ShowTrophies();
+            Assert.Equal(ReplayViewer.Key, game.GetStateMachine().GetCurrentScreen());
+            UserCabinet.Trophy[] shown = (UserCabinet.Trophy[])typeof(CabinetScreen).GetField("mSortedSheet", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.GetStateMachine().GetReplayViewer().GetReplay());
+            UserCabinet.Trophy trophy = Assert.Single(shown);
+            Assert.Equal(TrophyRenderer.TrophyKind.Silver, trophy.Kind);
+            Assert.Equal(tournament.Players[0].Name, trophy.Title);
+        });
     }
 }
