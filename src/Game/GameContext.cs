@@ -1931,7 +1931,43 @@ namespace Game
             return false;
         }
 
-        private bool OnTurn(sbyte playerNum, in ProtocolHelper.TurnPair msg) => playing == null || playing.OnMessage(playerNum, "turn", in msg);
+        /// <summary>
+        /// The server's turn state reached the local client. A guest's client gets only the round
+        /// state, so the cards played since move here as the host's server moved them: from the hand
+        /// to the play pile, and a taken trick from the play piles to its winner's won pile.
+        /// </summary>
+        private bool OnTurn(sbyte playerNum, in ProtocolHelper.TurnPair msg)
+        {
+            PlayerClient client = getClient(playerNum);
+            if (IsOnlineGuest() && client != null && client.HasValidVars())
+            {
+                ref GameTypes.GameVariables v = ref client.GetVarsRef();
+                if (msg.Leader.NumRounds != v.RoundState.NumRounds && msg.Target.RoundWinner >= 0)
+                    FollowPlays(ref v, in msg.Target, msg.Target.RoundWinner);
+                FollowPlays(ref v, in msg.Leader, -1);
+            }
+            return playing == null || playing.OnMessage(playerNum, "turn", in msg);
+        }
+
+        /// <summary>The round's played cards leave the hands for the play piles, or (a trick taken) for the winner's won pile.</summary>
+        private static void FollowPlays(ref GameTypes.GameVariables v, in GameTypes.RoundState round, sbyte winner)
+        {
+            for (int p = 0; p < v.NumPlayers && round.Players != null; p++)
+            {
+                if (!round.Players[p].HasPlayed)
+                    continue;
+                CardBasic card = round.Players[p].CardPlayed;
+                ref GameTypes.PlayerPiles piles = ref v.PlayersCards[p];
+                bool inHand = piles.Hand.Cards.Remove(card, true);
+                if (winner < 0)
+                {
+                    if (inHand)
+                        piles.PlayPile.bHL.AddCard(in card, false);
+                }
+                else if (piles.PlayPile.bHL.Remove(card, true) || inHand)
+                    v.PlayersCards[winner].WinPile.bHl.AddCard(in card, false);
+            }
+        }
 
         private bool OnDealingDonePlease(sbyte playerNum) => !ae();
 
@@ -1947,9 +1983,18 @@ namespace Game
                 SendLocalShootType(getClient(playerNum));
         }
 
+        /// <summary>
+        /// A seat of the vars the client got: the server marks its own seat as the one played at the
+        /// screen and the others' as remote, so on a guest's table its own seat is the one played here
+        /// and the host's is a remote one.
+        /// </summary>
         private void OnPlayerState(sbyte playerNum, ref GameTypes.PlayerState player)
         {
             State.PlayingVars.Players[playerNum].NameNew = player.GetName();
+            if (playerNum == m_localPlayerNum)
+                player.Kind = GameTypes.SlotKind.Human;
+            else if (player.Kind == GameTypes.SlotKind.Human)
+                player.Kind = GameTypes.SlotKind.Secondary;
         }
 
         private void OnReplay(ReplayController.ReplaySave save)
