@@ -1262,7 +1262,9 @@ namespace Game
             onUpdateControls?.Invoke(this);
             if (force)
             {
-                onChatPlacement?.Invoke(this, true);
+                // The chat takes its in-game placement once a card can be played (UpdateChatPlacement):
+                // at the pre-game table it keeps showing its lines.
+                onChatPlacement?.Invoke(this, false);
             }
         }
 

@@ -1958,13 +1958,13 @@ namespace Game
                     continue;
                 CardBasic card = round.Players[p].CardPlayed;
                 ref GameTypes.PlayerPiles piles = ref v.PlayersCards[p];
-                bool inHand = piles.Hand.Cards.Remove(card, true);
+                bool inHand = piles.Hand.Cards.ContainsCard(card) && piles.Hand.Cards.Remove(card, true);
                 if (winner < 0)
                 {
                     if (inHand)
                         piles.PlayPile.bHL.AddCard(in card, false);
                 }
-                else if (piles.PlayPile.bHL.Remove(card, true) || inHand)
+                else if (inHand || (piles.PlayPile.bHL.ContainsCard(card) && piles.PlayPile.bHL.Remove(card, true)))
                     v.PlayersCards[winner].WinPile.bHl.AddCard(in card, false);
             }
         }

@@ -59,10 +59,11 @@ namespace Hearts.Tests
         /// <summary>
         /// Both seats press Start at the pre-game table; the game opens on both machines (two
         /// players and two computer players), the guest passes three cards through its table's
-        /// client, and the host's game has them.
+        /// client, and the host's game has them; the cards the host's game reports played move
+        /// on the guest's table, into the trick and then to the trick's winner.
         /// </summary>
         [Fact]
-        public void HostAndGuestStartAnOnlineGameAndTheGuestsPassedCardsReachTheHostsGame()
+        public void HostAndGuestStartAnOnlineGameTheGuestsPassReachesTheHostAndTheGuestFollowsTheTrick()
         {
             string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
             string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -122,6 +123,36 @@ namespace Hearts.Tests
                 Assert.True(guestTable.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
                 Assert.True(run(() => hostTable.getVars().PassState.Players[1].PassedCount == 3));
                 Assert.True(run(() => guestTable.getVars().PassState.Players[1].PassedCount == 3));
+
+                // The host's game sends the turn state after each card played (Message12) and the
+                // guest's table, whose copy gets only that state, follows the trick: the host's card
+                // leaves its hand for its play pile, and the trick taken goes to the winner's won pile.
+                ref GameTypes.GameVariables guestVars = ref guestTable.getVars();
+                CardBasic hostCard = guestVars.PlayersCards[0].Hand.Cards.GetCard(0);
+                CardBasic guestCard = guestVars.PlayersCards[1].Hand.Cards.GetCard(guestVars.PlayersCards[1].Hand.Cards.NumCards - 1);
+                ProtocolHelper.TurnPair turn = new ProtocolHelper.TurnPair { Leader = guestVars.RoundState, Target = guestVars.PreviousRound };
+                turn.Leader.CopyFrom(in guestVars.RoundState);
+                turn.Target.CopyFrom(in guestVars.PreviousRound);
+                turn.Leader.Leader = 0;
+                turn.Leader.CurPlayer = 1;
+                turn.Leader.Players[0].HasPlayed = true;
+                turn.Leader.Players[0].CardPlayed = hostCard;
+                Assert.True(games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(turn, (byte)ProtocolHelper.MessageType.Message12, NetworkMessages.CompressionMethod.Default)));
+                Assert.True(run(() => guestTable.getVars().PlayersCards[0].PlayPile.bHL.ContainsCard(hostCard)));
+                Assert.False(guestTable.getVars().PlayersCards[0].Hand.Cards.ContainsCard(hostCard));
+
+                turn.Target.CopyFrom(in turn.Leader);
+                turn.Target.Players[1].HasPlayed = true;
+                turn.Target.Players[1].CardPlayed = guestCard;
+                turn.Target.RoundWinner = 1;
+                turn.Leader.NumRounds = 1;
+                turn.Leader.Leader = turn.Leader.CurPlayer = 1;
+                turn.Leader.Players[0].HasPlayed = false;
+                Assert.True(games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(turn, (byte)ProtocolHelper.MessageType.Message12, NetworkMessages.CompressionMethod.Default)));
+                Assert.True(run(() => guestTable.getVars().RoundState.NumRounds == 1));
+                Assert.True(guestTable.getVars().PlayersCards[1].WinPile.bHl.ContainsCard(hostCard) && guestTable.getVars().PlayersCards[1].WinPile.bHl.ContainsCard(guestCard));
+                Assert.Equal(0, guestTable.getVars().PlayersCards[0].PlayPile.bHL.NumCards);
+                Assert.False(guestTable.getVars().PlayersCards[1].Hand.Cards.ContainsCard(guestCard));
             }
             finally
             {
