@@ -600,7 +600,7 @@ namespace Game
                 aHc.NotifyGameEnded();
         }
 
-        private bool IsOnlineGuest() => sessionType == SessionType.Online && !aHc.IsLocalTurn();
+        internal bool IsOnlineGuest() => sessionType == SessionType.Online && !aHc.IsLocalTurn();
 
         /// <summary>
         /// The lobby's game: the session's players take its first seats, computer players the rest.

@@ -100,8 +100,11 @@ namespace Game
 
                 case RoundPhase.CardPlayed:
                 {
-                    // The server takes the card at once; still the same turn means it was refused.
-                    SetRoundState(RoundPhase.AwaitingCard);
+                    // A server on this machine takes the card at once; still the same turn means it
+                    // was refused. A guest's card goes to the host: the host's next turn state, or its
+                    // request to play (HandlePlayCardRequest), moves the round on.
+                    if (!context.IsOnlineGuest())
+                        SetRoundState(RoundPhase.AwaitingCard);
                     break;
                 }
 
