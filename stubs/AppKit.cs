@@ -4,8 +4,8 @@
 // and buttons to stderr and, as on the host, waits until the program ends the modal or a button is
 // pressed (a line on stdin: the button's number, or Enter for the first); with no one at the console
 // (stdin at its end) a plain message is taken as read and an alert with buttons waits for the
-// program. An open panel answers "cancelled", views only keep their values, and the workspace hands
-// files and folders on to xdg-open.
+// program. An open panel takes a path typed at the console (an empty line, or no console, cancels),
+// views only keep their values, and the workspace hands files and folders on to xdg-open.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -257,6 +257,26 @@ namespace AppKit
 			}
 		}
 
+		/// <summary>
+		/// Waits for the next line typed at the console; null once the console has ended.
+		/// </summary>
+		internal static string NextLine()
+		{
+			lock (modal)
+			{
+				if (console == null)
+				{
+					console = new Thread(ReadConsole) { IsBackground = true, Name = "NSAlert console" };
+					console.Start();
+				}
+				while (presses.Count == 0 && !consoleEnded)
+				{
+					Monitor.Wait(modal);
+				}
+				return presses.Count > 0 ? presses.Dequeue() : null;
+			}
+		}
+
 		private static void ReadConsole()
 		{
 			string line;
@@ -306,21 +326,53 @@ namespace AppKit
 
 		public bool AllowsMultipleSelection;
 
+		private NSUrl[] urls = Array.Empty<NSUrl>();
+
 		/// <summary>
-		/// The chosen items: none, as the panel is always cancelled.
+		/// What OK returns (NSModalResponseOK).
+		/// </summary>
+		private const int Ok = 1;
+
+		/// <summary>
+		/// The chosen item, once one was chosen.
 		/// </summary>
 		public NSUrl[] Urls
 		{
-			get { return Array.Empty<NSUrl>(); }
+			get { return urls; }
 		}
 
 		/// <summary>
-		/// No one can choose here: writes the request to stderr and answers "cancelled".
+		/// The console is the panel: writes the request to stderr and waits for a line on stdin, the
+		/// path of an existing file or folder (as the panel lets choose), or an empty line to cancel;
+		/// with stdin at its end the panel is cancelled.
 		/// </summary>
 		public nint RunModal()
 		{
-			Console.Error.WriteLine("[NSOpenPanel] " + Prompt + (string.IsNullOrEmpty(Message) ? "" : ": " + Message) + " -> cancelled");
-			return Cancel;
+			Console.Error.WriteLine("[NSOpenPanel] " + Prompt + (string.IsNullOrEmpty(Message) ? "" : ": " + Message)
+				+ (AllowedFileTypes == null ? "" : " (" + string.Join(" ", AllowedFileTypes) + ")") + ": type a path, or Enter to cancel");
+			while (true)
+			{
+				string line = NSAlert.NextLine();
+				string path = line == null ? "" : line.Trim();
+				if (path.Length == 0)
+				{
+					Console.Error.WriteLine("[NSOpenPanel] cancelled");
+					return Cancel;
+				}
+				path = Path.GetFullPath(path);
+				bool allowed = CanChooseDirectories ? System.IO.Directory.Exists(path) : File.Exists(path);
+				if (allowed && !CanChooseDirectories && AllowedFileTypes != null)
+				{
+					allowed = Array.Exists(AllowedFileTypes, t => path.EndsWith(t.StartsWith(".") ? t : "." + t, StringComparison.OrdinalIgnoreCase));
+				}
+				if (allowed)
+				{
+					urls = new[] { NSUrl.FromFilename(path) };
+					Console.Error.WriteLine("[NSOpenPanel] chosen: " + path);
+					return Ok;
+				}
+				Console.Error.WriteLine("[NSOpenPanel] not a file that can be chosen: " + path);
+			}
 		}
 	}
 

@@ -111,6 +111,8 @@ namespace Utilities
         private bool screenshotCreateFolder;
         private TextBanner banner;
 
+        private double bannerUntil;
+
         /// <summary>
         /// The game clock in seconds, advanced once per update.
         /// </summary>
@@ -283,6 +285,11 @@ namespace Utilities
             Op = (float)elapsed;
             oj += elapsed;
             OO.Update(Op);
+            if (banner != null && oj >= bannerUntil)
+            {
+                banner.Dispose();
+                banner = null;
+            }
 
             events.Clear();
             input.Collect(Mouse.GetState(), Window.ClientBounds.Size, events);
@@ -1230,7 +1237,9 @@ namespace Utilities
             banner = new TextBanner(this, Oh, text, null, anchor, scale);
             banner.Show();
             Y();
-            banner.DisposeAfter(seconds);
+            // Dropped on the frame's own thread (Update): the banner's timer disposes it from a pool
+            // thread, which could take its sprite batch away in the middle of its Draw.
+            bannerUntil = oj + seconds;
         }
 
         public void BeginDim(double seconds, ColourRGBA? colour)

@@ -240,8 +240,10 @@ namespace App.Menus
 						return false;
 					}
 					current.CRk?.Invoke(false);
-					ClosePage();
 				}
+				//	The page is built anew, also when it is shown again (its tab, or the boards page
+				//	back from its editor).
+				ClosePage();
 				current = page;
 				LaunchManager.Options options = optionsGetter?.Invoke();
 				if (options != null)
