@@ -161,7 +161,7 @@ namespace Screens
 			}
 			else
 			{
-				return Localization.Get("");
+				return Localization.Get("Startup_FullScreen");
 			}
 		}
 

@@ -191,6 +191,7 @@ namespace Screens
 				if (apply)
 				{
 					manager.ApplyChanges();
+					Log2.LogInfo("Antialiasing: " + samples + " samples");
 				}
 			}
 
@@ -222,6 +223,7 @@ namespace Screens
 				}
 				SetMultiSampleCount(samples, false);
 				manager.ApplyChanges();
+				Log2.LogInfo("Windowed, " + samples + " samples");
 				if (w > 0 && h > 0)
 				{
 					game.Window.Position = new Point(x, y);
@@ -240,6 +242,7 @@ namespace Screens
 				manager.IsFullScreen = true;
 				SetMultiSampleCount(samples, false);
 				manager.ApplyChanges();
+				Log2.LogInfo("Full screen " + w + " x " + h + ", " + samples + " samples");
 			}
 		}
 	}

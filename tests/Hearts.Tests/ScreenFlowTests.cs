@@ -292,6 +292,56 @@ namespace Hearts.Tests
             Assert.Null(manager.FindButton("Startup", "MainWin", "AlwaysContinue", false));
         }
 
+        /// <summary>
+        /// A saved board is edited from the boards page as the user does it: Edit opens the editor
+        /// in the page, a click on the table's type changes the board drawn, Save writes the file
+        /// and brings the boards list back.
+        /// </summary>
+        [Fact]
+        public void BoardEditedOnTheBoardsPageIsSavedToItsFile()
+        {
+            WindowManager manager = fixture.OpenManager();
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            LaunchManager launcher = Blank<LaunchManager>();
+            ActionIds actions = new ActionIds(fixture.Profile, launcher, host, manager, null, null, false, false, false, false, false, false, false, false, false,
+                false, false, false, false, null, null, () => false, null, () => true, null, null, null, null, null, null, null, null, null);
+            actions.C();
+            Board board = new Board(fixture.Profile, null);
+            board.RefreshBoards();
+            string name = "Edited" + System.Guid.NewGuid().ToString("N");
+            Assert.Equal(1, board.ClassifyBoard(name));
+            string file = board.BuildBoardPath(name, false, 1);
+            try
+            {
+                board.RefreshBoards();
+                board.Setup2.CurSetDesktop = board.FindBoardIndex(name);
+                FileSystem files = new FileSystem(launcher, host, actions, null, true, true, true, () => true, null, null, null, () => board, null);
+                files.A();
+                files.A(actions.A(false));
+                host.GoTo(ActionIds.aWe, FileSystem.iB);
+                Button edit = manager.FindButton("Sets", "MainWin", "Edit", false);
+                Assert.True(edit.IsEnabled());
+                Dimension area = edit.GetScreenBounds();
+                fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+
+                Button type = manager.FindButton("Sets", "MainWin", "SeType", false);
+                Assert.Equal(1, type.GetSelection());
+                area = type.GetScreenBounds();
+                fixture.Click(manager, area.X + area.W / 6f, area.Y + area.H / 2f);
+                Assert.Equal(0, board.GetCurrentAppearance().TableType);
+
+                area = manager.FindButton("Sets", "MainWin", "Save", false).GetScreenBounds();
+                fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+                Assert.Contains("TABLE_TYPE: 0", System.IO.File.ReadAllLines(file));
+                Assert.NotNull(manager.FindButton("Sets", "MainWin", "Set", false));
+                Assert.Null(manager.FindButton("Sets", "MainWin", "SeType", false));
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
+
         [Fact]
         public void TheWindowShownIsKeptForTheScreenPageToRestore()
         {
