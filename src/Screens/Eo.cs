@@ -81,6 +81,15 @@ namespace Screens
 		public override void OnData(object obj)
 		{
 			base.OnData(obj);
+			// The sliders span the presets' values, so each preset can be shown and moved.
+			FromXField?.SetFloatRange(-20f, 20f);
+			FromYField?.SetFloatRange(-20f, 20f);
+			FromZField?.SetFloatRange(-100f, 100f);
+			DistanceField?.SetFloatRange(0f, 100f);
+			HeightField?.SetFloatRange(0f, 250f);
+			SideField?.SetFloatRange(-50f, 50f);
+			FovField?.SetFloatRange(10f, 90f);
+			AspectField?.SetFloatRange(0f, 2f);
 			A(false);
 		}
 

@@ -215,8 +215,8 @@ namespace App.Boards
 		}
 
 		/// <summary>
-		/// Leaves the editor: back to the boards list inside the options, or off the screen of its
-		/// own.
+		/// Leaves the editor: back to the boards list inside the options, or from the screen of its
+		/// own back to where it was opened (the table).
 		/// </summary>
 		private void Close()
 		{
@@ -226,7 +226,7 @@ namespace App.Boards
 			}
 			else
 			{
-				window?.A();
+				screen?.Back();
 			}
 		}
 

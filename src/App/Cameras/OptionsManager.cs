@@ -833,6 +833,9 @@ namespace App.Cameras
             if (game.GetUiPanels() != null)
             {
                 game.GetUiPanels().Setup2 = options.SetOptions;
+                // The saved boards are listed and the chosen one read, so the table shows it and
+                // Ctrl+number reaches the saved boards.
+                game.GetUiPanels().RefreshBoards();
             }
             else
             {
