@@ -342,6 +342,32 @@ namespace Hearts.Tests
             }
         }
 
+        /// <summary>
+        /// The camera page's field-of-view slider moves the current camera: a click on the slider's
+        /// track to the right widens the view, and Default brings it back.
+        /// </summary>
+        [Fact]
+        public void CameraPageSliderChangesTheCurrentCamera()
+        {
+            WindowManager manager = fixture.OpenManager();
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            CameraController2 camera = new CameraController2(fixture.Profile, null);
+            CameraController2.CameraOptions options = new CameraController2.CameraOptions();
+            ActionIds actions = new ActionIds(fixture.Profile, Blank<LaunchManager>(), host, manager, null, null, false, false, false, false, false, false, false, false, false,
+                false, false, false, false, null, null, () => false, null, () => true, null, () => camera, null, null, null, null, () => options, null, null);
+            actions.C();
+            host.GoTo(ActionIds.aWF, null);
+            Assert.Equal(CameraController2.DefaultFov, camera.GetCurrentCamera().FOV);
+
+            Dimension area = manager.FindButton("Cameras", "MainWin", "Fov", false).GetScreenBounds();
+            fixture.Click(manager, area.X + area.W * 0.95f, area.Y + area.H / 2f);
+            Assert.True(camera.GetCurrentCamera().FOV > CameraController2.DefaultFov);
+
+            area = manager.FindButton("Cameras", "MainWin", "FovDefault", false).GetScreenBounds();
+            fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+            Assert.Equal(CameraController2.DefaultFov, camera.GetCurrentCamera().FOV);
+        }
+
         [Fact]
         public void TheWindowShownIsKeptForTheScreenPageToRestore()
         {
