@@ -2,6 +2,7 @@ using App.Core;
 using App.Menus;
 using App.Widgets;
 using Engine;
+using Screens;
 using Utilities;
 
 namespace App.Boards
@@ -27,13 +28,15 @@ namespace App.Boards
 		private readonly BoardScreen.BoardSetProvider setProvider;
 		private readonly ActionIds.dkj boundsHandler;
 		private readonly System.Action closed;
+		private readonly EngineConstants.dld closeCheck;
 		private int part = 1;
 
-		public dX(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.dkj boundsHandler, System.Action closed) : base(host)
+		public dX(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.dkj boundsHandler, System.Action closed, EngineConstants.dld closeCheck) : base(host)
 		{
 			setProvider = setups;
 			this.boundsHandler = boundsHandler;
 			this.closed = closed;
+			this.closeCheck = closeCheck;
 		}
 
 		/// <summary>
@@ -224,9 +227,11 @@ namespace App.Boards
 			{
 				closed?.Invoke();
 			}
-			else
+			else if (closeCheck == null || !closeCheck.Invoke())
 			{
-				screen?.Back();
+				// As the boards screen closes: the close check, when it takes the close, goes back
+				// to the table.
+				window?.A();
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace App.Core
 			}
 			if (showEditor)
 			{
-				editScreen = new dX(screens, setups, boundsHandler, () => { bool self; boardScreen?.ResolveVisibility(false, out self); });
+				editScreen = new dX(screens, setups, boundsHandler, () => { bool self; boardScreen?.ResolveVisibility(false, out self); }, closeCheck);
 			}
 		}
 
