@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using App.Cameras;
 using App.Core;
 using App.Menus;
+using Engine;
 using Game;
 using Xunit;
 
@@ -108,6 +110,60 @@ namespace Hearts.Tests
             UserCabinet.Trophy kept = Assert.Single(saved.GetData().Trophies);
             Assert.Equal(TrophyRenderer.TrophyKind.Gold, kept.Kind);
             Assert.Equal(tournament.Players[0].Name, kept.Title);
+        });
+
+        /// <summary>
+        /// Statistics: a game played today is charted, its Games Played bar standing on the
+        /// range's last (today's) point and every earlier point empty, plotted inside its panel.
+        /// </summary>
+        [Fact]
+        public void StatisticsChartsTodaysGameOnTheRangesLastPoint() => WithGame((form, game) =>
+        {
+            GameStatistics statistics = game.GetPlayMode();
+            GameStatistics.PlayerRecord[] players = new GameStatistics.PlayerRecord[4];
+            for (sbyte seat = 0; seat < 4; seat++)
+                players[seat] = new GameStatistics.PlayerRecord { Seat = seat, Name = seat == 0 ? "Ann" : "AI" + seat, PlayerId = (ushort)seat, Score = (short)(seat * 10) };
+            statistics.GetGames().Add(new GameStatistics.GameRecord { Date = CalendarDate.Today(), GameMode = GameStatistics.GameType.Comp, UserPlayerIndex = 0, Players = players });
+            Assert.True(statistics.TrySaveGames());
+            statistics.Clear();
+
+            // The screens are registered as the program does once its window is up.
+            ((App.Widgets.ScreenHost)game.GetStateMachine()).Initialize();
+            game.GetStateMachine().GoTo(GameScreen.StatState, null);
+            ChartView chart = (ChartView)typeof(StatisticsScreen).GetField("BarStatsChart", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.GetStateMachine().Statistics);
+            ChartView.ChartSeries bars = Assert.Single(chart.Series);
+            Assert.Equal(chart.GetHorzMarkCount(), bars.Points.Count);
+            Assert.Equal(1m, bars.Points[bars.Points.Count - 1].Value);
+            Assert.All(bars.Points.Take(bars.Points.Count - 1), point => Assert.Equal(0m, point.Value));
+
+            // Shown, the chart takes its place in the screen's chart panel and plots inside it.
+            game.GetStateMachine().Statistics.OnShow();
+            Dimension box = chart.Bounds;
+            Dimension plot = (Dimension)typeof(ChartView).GetField("plotArea", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+            Assert.True(plot.W > 0f && plot.H > 0f && plot.X >= box.X && plot.Y >= box.Y && plot.X + plot.W <= box.X + box.W && plot.Y + plot.H <= box.Y + box.H, $"plot {plot.X},{plot.Y} {plot.W}x{plot.H} outside {box.X},{box.Y} {box.W}x{box.H}");
+        });
+
+        /// <summary>
+        /// Local Play, Trophies: the cabinet screen opens on the player's cabinet and holds the
+        /// trophy a finished tournament put there.
+        /// </summary>
+        [Fact]
+        public void TrophiesShowsTheTrophyInThePlayersCabinet() => WithGame((form, game) =>
+        {
+            Tournament tournament = game.GetSavedGameStore();
+            tournament.PlayerCount = 4;
+            Assert.True(tournament.BuildGames());
+            Assert.True(tournament.CreatePlayers());
+            Assert.True(tournament.AddTrophy(new UserCabinet.Trophy { Title = tournament.Players[0].Name, Kind = TrophyRenderer.TrophyKind.Silver, Label = "Sprint", Date = DateTime.Now, Tier = TrophyRenderer.TrophyTier.Tier1 }));
+
+            ((App.Widgets.ScreenHost)game.GetStateMachine()).Initialize();
+            game.GetStateMachine().GoTo(GameScreen.LocalState, null);
+            game.GetStateMachine().OptionsMenu.ShowTrophies();
+            Assert.Equal(ReplayViewer.Key, game.GetStateMachine().GetCurrentScreen());
+            UserCabinet.Trophy[] shown = (UserCabinet.Trophy[])typeof(CabinetScreen).GetField("mSortedSheet", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.GetStateMachine().GetReplayViewer().GetReplay());
+            UserCabinet.Trophy trophy = Assert.Single(shown);
+            Assert.Equal(TrophyRenderer.TrophyKind.Silver, trophy.Kind);
+            Assert.Equal(tournament.Players[0].Name, trophy.Title);
         });
     }
 }
