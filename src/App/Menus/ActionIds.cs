@@ -483,9 +483,15 @@ namespace App.Menus
 				{
 					return true;
 				}
+				ScreenId shown = screen != null ? screen.GetCurrentScreen() : ScreenId.KQ;
 				current?.CRk?.Invoke(true);
 				ClosePage();
 				current = null;
+				// A page whose close leaves the options itself (General, Sounds) has gone back already.
+				if (screen != null && screen.GetCurrentScreen() != shown)
+				{
+					return true;
+				}
 				return backAction == null || backAction();
 			}
 		}
