@@ -173,6 +173,11 @@ namespace App.Menus
         private ChatSession contextMenu;
 
         /// <summary>
+        /// The key whose press the table took
+        /// </summary>
+        private KeyCode? tableKey;
+
+        /// <summary>
         /// Get the menu fade-in alpha
         /// </summary>
         public float GetOpacity()
@@ -1115,6 +1120,27 @@ namespace App.Menus
         /// </summary>
         public override void OnEvent(InputEvent datum)
         {
+        }
+
+        /// <summary>
+        /// The table's keys (Left, Right and Enter, as its hint says) go to the hand before the
+        /// menu bar's buttons, while no dialog or context menu is open; their release goes with them
+        /// </summary>
+        public override bool HandleInput(in InputEvents.InputEvent input)
+        {
+            if (input.BJZ == InputEvents.InputKind.BJV && this.tableKey == input.BjB)
+            {
+                this.tableKey = null;
+                return true;
+            }
+            if (input.BJZ != InputEvents.InputKind.BJv || this.heartsGame.GetMode() != HeartsGame.GameMode.Menu ||
+                base.GetHost().aN() == true || this.contextMenu?.a() == true || this.heartsGame.IsNetworkReady() == true ||
+                this.heartsGame.GetHeartsGame().A(input.BjB) == false)
+            {
+                return false;
+            }
+            this.tableKey = input.BjB;
+            return true;
         }
 
         /// <summary>
