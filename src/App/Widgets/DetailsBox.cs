@@ -191,9 +191,11 @@ namespace App.Widgets
                 float height = this.GetContentHeight();
                 if (height > this.Bounds.H && height > 0f)
                 {
-                    this.fitScale = this.Bounds.H / height;
+                    // The lines are measured unscaled again (the fit scale is applied when drawn).
+                    float fit = this.Bounds.H / height;
                     this.lines.Clear();
-                    this.BreakLines(renderer, text, width / this.fitScale);
+                    this.BreakLines(renderer, text, width / fit);
+                    this.fitScale = fit;
                 }
             }
             this.scrollOffset = 0f;

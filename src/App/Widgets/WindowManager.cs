@@ -1802,7 +1802,6 @@ namespace App.Widgets
 		public void ShowNotice (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
 		public void ShowNotice (string title, string text) { this.ShowMessage (title, text, null); }
 		public void ShowWarning (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
-		public void b (string title, string text, DialogCallback callback) { this.ShowMessage (title, text, callback); }
 		public void a (string first, string second, string third) { this.SetDialogButtons (first, second, third); }
 
 		//	Busy message without buttons, closed by ap ().
@@ -1856,6 +1855,7 @@ namespace App.Widgets
 			this.OpenDialog (title, text, this.TakeButtonTexts ("Yes", "No"), new DialogResult [] { DialogResult.BSO, DialogResult.BSP }, DialogResult.BSP, callback);
 		}
 		public void B (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
+		public void b (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
 		public void C (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
 		public void ShowConfirm (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
 		public void ShowConfirmation (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
