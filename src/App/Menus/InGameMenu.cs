@@ -1123,8 +1123,8 @@ namespace App.Menus
         }
 
         /// <summary>
-        /// The table's keys (Left, Right and Enter, as its hint says) go to the hand before the
-        /// menu bar's buttons, while no dialog or context menu is open; their release goes with them
+        /// The table's keys (Left, Right and Enter, as its hint says, and Space) go to the hand, not to
+        /// the menu bar's buttons, while no dialog or context menu is open; their release goes with them
         /// </summary>
         public override bool HandleInput(in InputEvents.InputEvent input)
         {
@@ -1133,13 +1133,16 @@ namespace App.Menus
                 this.tableKey = null;
                 return true;
             }
-            if (input.BJZ != InputEvents.InputKind.BJv || this.heartsGame.GetMode() != HeartsGame.GameMode.Menu ||
-                base.GetHost().aN() == true || this.contextMenu?.a() == true || this.heartsGame.IsNetworkReady() == true ||
-                this.heartsGame.GetHeartsGame().A(input.BjB) == false)
+            KeyCode key = input.BjB;
+            if (input.BJZ != InputEvents.InputKind.BJv || (key != KeyCode.Left && key != KeyCode.Right && key != KeyCode.Enter && key != KeyCode.Space) ||
+                this.heartsGame.GetMode() != HeartsGame.GameMode.Menu || base.GetHost().aN() == true || this.contextMenu?.a() == true ||
+                this.heartsGame.IsNetworkReady() == true)
             {
                 return false;
             }
-            this.tableKey = input.BjB;
+            // A key the hand refuses (not the player's turn, a card still moving) is still the table's.
+            this.heartsGame.GetHeartsGame().A(key);
+            this.tableKey = key;
             return true;
         }
 
