@@ -598,10 +598,11 @@ namespace App.Widgets
 		}
 		public Button F () { return this.backButton; }
 		public Button GetBackButton () { return this.backButton; }
-		public Button GetReturnButton () { return this.backButton; }
 		public Button HelpButton () { return this.backButton; }
 		public Button H () { return this.secondButton; }
 		public Button GetSecondaryButton () { return this.secondButton; }
+		//	The rules screen's return button is its second (Change), shown only while the rules are read-only.
+		public Button GetReturnButton () { return this.secondButton; }
 		public Button GetActionButton () { return this.secondButton; }
 		public Button GetNavigator () { return this.secondButton; }
 		public Button GetScrollBar () { return null; }
