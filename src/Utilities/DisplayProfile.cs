@@ -91,6 +91,7 @@ namespace Utilities
         private readonly string programFont;
         private readonly InputEvents input = new InputEvents();
         private readonly List<InputEvents.InputEvent> events = new List<InputEvents.InputEvent>();
+        private bool fullScreenKey;
         private readonly ScreenView screenView;
         private readonly ScaleView scaleView;
         private CreateHandler createHandlers;
@@ -291,6 +292,18 @@ namespace Utilities
                 if (ev.BJZ != InputEvents.InputKind.BJt)
                 {
                     Invalidate();
+                }
+                // Alt + Enter switches between full screen and a window (the keys help lists it
+                // where there is a screen); its press and release go no further.
+                if (ev.BJZ == InputEvents.InputKind.BJv && ev.BjB == KeyCode.Enter && IsAltHeld() && !DeviceDetector.IsHeadless())
+                {
+                    fullScreenKey = aN();
+                    continue;
+                }
+                if (ev.BJZ == InputEvents.InputKind.BJV && ev.BjB == KeyCode.Enter && fullScreenKey)
+                {
+                    fullScreenKey = false;
+                    continue;
                 }
                 A(in ev);
             }
