@@ -93,8 +93,8 @@ namespace App.Widgets
 			}
 		}
 
-		/// <summary>The image file suffixes, in the order they are tried.</summary>
-		public static readonly string[] rn = { ".png", ".tga", ".jpg", ".jpeg", ".bmp", ".gif" };
+		/// <summary>The image file suffixes (without the dot), in the order they are tried.</summary>
+		public static readonly string[] rn = { "png", "tga", "jpg", "jpeg", "bmp", "gif" };
 
 		private readonly DisplayProfile profile;
 		private Texture2D gpu;
