@@ -889,6 +889,10 @@ namespace Screens {
 				button.B(decks.Options.DeckControlMenuCurrentSet == 0);
 				button = button.GetNext();
 			}
+			// The Unlock button stands in that chain: it stays shown only for a locked deck.
+			if (decks.Options.DeckControlMenuCurrentSet == 0) {
+				UpdateUnlockButton();
+			}
 			button = BackButtonBackground;
 			while (button != Card32EditButton.GetNext()) {
 				button.B(decks.Options.DeckControlMenuCurrentSet == 1);
