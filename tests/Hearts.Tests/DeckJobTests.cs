@@ -117,6 +117,57 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// Deleting the chosen user deck on the decks page leaves Belgian 1 chosen with no Unlock
+        /// button: Unlock belongs to the locked pack decks only.
+        /// </summary>
+        [Fact]
+        public void DeletingADeckOnThePageOffersNoUnlockForTheDefaultDeck() => WithDecks((form, game) =>
+        {
+            DeckManager decks = game.GetGameRules();
+            InstallDeck(decks, "Mine");
+            decks.Options.CurDeckNameDesktop = "Mine";
+            GameScreen screens = game.GetStateMachine();
+            // Options, then its Decks tab.
+            screens.GoTo(ActionIds.aWe, null);
+            Assert.True(screens.Actions.A(false).B(DeckIds.aUW));
+            DeckScreen page = screens.Decks.A();
+
+            // Yes on the page's "Delete Deck" question.
+            typeof(DeckScreen).GetMethod("OnDeleteConfirmed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { WindowManager.DialogResult.BSO });
+            Assert.Equal(DeckManager.DefaultDeckName, decks.Options.CurDeckNameDesktop);
+            Assert.True(page.UnlockButton.IsHidden());
+        });
+
+        /// <summary>
+        /// A picture chosen for the first user card-back slot becomes the card back in use.
+        /// </summary>
+        [Fact]
+        public void AChosenPictureBecomesTheCardBack() => WithDecks((form, game) =>
+        {
+            DeckManager decks = game.GetGameRules();
+            GameScreen screens = game.GetStateMachine();
+            screens.GoTo(DeckIds.aUU, null);
+            DeckScreen page = screens.Decks.A();
+            string picture = Path.Combine(Path.GetTempPath(), "hearts-back-" + Guid.NewGuid().ToString("N") + ".tga");
+            ColourBase image = new ColourBase();
+            Assert.True(image.Create(8, 8, 32));
+            Assert.True(image.A(picture));
+            try
+            {
+                // The "+" slot clicked (slot 22, the first user slot), then the open panel's file.
+                typeof(DeckScreen).GetField("cardEditNum", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, 22);
+                page.SetCardBackImage(picture);
+                Assert.Equal(22, decks.Options.CurBackDesktop);
+                Assert.NotNull(decks.Options.UserCardBacksDesktop[0]);
+                Assert.True(page.LoadCardBack(22));
+            }
+            finally
+            {
+                File.Delete(picture);
+            }
+        });
+
+        /// <summary>
         /// The chosen user deck, card back and four-colour lock are saved with the player's options
         /// and chosen again when the options load, as after a restart.
         /// </summary>
