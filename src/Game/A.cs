@@ -327,6 +327,7 @@ namespace Game
         public void NotifyGameEnded()
         {
             game.GetStateMachine().GetPreMpGameController().ReportGameResult();
+            ShowLobby();
         }
 
         public bool SendMessage(NetworkMessages.NetworkPacket packet)
