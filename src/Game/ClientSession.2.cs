@@ -384,6 +384,13 @@ namespace Game
                             log.C($"Sending ping to player {i}.");
                         }
 
+                        // A player that has not sent its settings may have missed the initial message (its
+                        // table took the connection after this table had started): it goes with the ping.
+                        if (!session.b(i, false))
+                        {
+                            session.SendInitialMessages(i);
+                        }
+
                         session.SendTypedToPlayer(i, MessageType.PingC, new PingMessage { TargetPlayer = i }, (NetworkMessages.CompressionMethod)3);
                     }
                     else

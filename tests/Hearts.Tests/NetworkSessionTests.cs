@@ -188,6 +188,25 @@ namespace Hearts.Tests
             }
         }
 
+        /// <summary>
+        /// The host's table starts and greets the guest while the guest's connection is still the
+        /// lobby's (which drops the table's messages); once the guest's table takes the connection
+        /// the host's next ping brings the initial message again, so the guest is seated.
+        /// </summary>
+        [Fact]
+        public void AGuestWhoseTableStartsAfterTheHostsGreetingIsStillSeated()
+        {
+            using (Table table = new Table(true))
+            {
+                List<NetworkMessages.NetworkPacket> lobby = new List<NetworkMessages.NetworkPacket>();
+                table.Guest.h().SetHandlers(null, null, (peer, address) => table.Guest.A(peer, address), null, (peer, packet) => lobby.Add(packet));
+                Assert.True(table.Run(() => lobby.Count > 0));
+                table.Guest.h().Create();
+                Assert.True(table.Run(() => table.Guest.a((sbyte)0) == "Alice" && table.Host.b((sbyte)1, false)));
+                Assert.False(table.Host.HasLeft(1));
+            }
+        }
+
         [Fact]
         public void HostRefusesAGuestWithTheKeyOfAnotherGame()
         {
