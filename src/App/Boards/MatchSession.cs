@@ -69,8 +69,9 @@ namespace App.Boards
         /// <summary>
         /// The lobby's buttons ask the lobby session for their action, which runs on its next
         /// update: create, join the game selected in the list, invite the selected player, start or
-        /// end our game. Back and Menu leave the lobby for the menus (still logged in); the chat
-        /// buttons open the chat.
+        /// end our game. Back and Menu leave the lobby for the menus (still logged in); Chat starts
+        /// typing a line (on the desktop: the Spacebar), the face shows the emoticons to send one (while
+        /// a line is typed it sends the line).
         /// </summary>
         public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot)
         {
@@ -109,6 +110,14 @@ namespace App.Boards
             else if (button == GameEndButton)
             {
                 lobby.WantEndGame = true;
+            }
+            else if (button == ChatSendButton)
+            {
+                return network.TryStartChat();
+            }
+            else if (button == ChatFaceButton && !network.CanSendChat())
+            {
+                network.SetChatSurface(button);
             }
             else
             {

@@ -658,9 +658,11 @@ namespace App.Widgets
 			A(in area, onScreen);
 		}
 
-		public void DrawAt(Dimension area, bool inWorld)
+		/// <summary>Draws at the screen area; its one caller (an emoticon in a chat line or panel) asks for the
+		/// screen transform or none, both on the screen.</summary>
+		public void DrawAt(Dimension area, bool transformed)
 		{
-			A(in area, !inWorld);
+			Draw(in area);
 		}
 
 		/// <summary>Draws the quad between the four corners (layout units), mirrored on request.</summary>
