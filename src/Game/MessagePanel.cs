@@ -539,7 +539,7 @@ public class MessagePanel
     if (lrv.state.textPainter != null)
       {
       lrv.state.textPainter.SetScale(rvl.viewScale.X, rvl.viewScale.Y);
-      desired_width_left = lrv.state.textPainter.MeasureTextWidth("", true, true);
+      desired_width_left = lrv.state.textPainter.MeasureTextWidth("wants to join your game.", true, true);
       }
     rvl.popupBounds.W = x1 + desired_width_left + 20f + x2;
     _ValidateWindow(ref rvl.popupBounds, true, ref lrv);
