@@ -599,7 +599,7 @@ namespace App.Widgets
 		public Button F () { return this.backButton; }
 		public Button GetBackButton () { return this.backButton; }
 		public Button GetReturnButton () { return this.backButton; }
-		public Button HelpButton () { return this.backButton; }
+		public Button HelpButton () { return this.secondButton; }
 		public Button H () { return this.secondButton; }
 		public Button GetSecondaryButton () { return this.secondButton; }
 		public Button GetActionButton () { return this.secondButton; }
@@ -895,7 +895,8 @@ namespace App.Widgets
 		public void SetResponder (Control control) { this.A (control); }
 		public void SetControl (Control control) { this.A (control); }
 		public void MWin_SetParentWindow (Control control) { this.A (control); }
-		public void registerDelegate (Control control) { this.A (control); }
+		//	A panel whose own menu sets the buttons' commands (ChatSettingsPanel) registers itself for the layout only.
+		public void registerDelegate (Control control) { this.UpdateLayout (); }
 
 		public Control e (
 			bool report)
@@ -914,7 +915,6 @@ namespace App.Widgets
 			this.closeHandler = handler;
 			this.backButton?.SetListSource (new Button.ListSource2 (() => this.closeHandler?.Invoke (this)));
 		}
-		public void HelpAction (Button.ContextHandler handler) { this.A (handler); }
 		public void SetContextHandler (Button.ContextHandler handler) { this.A (handler); }
 		//	Handler of the second (H) button.
 		public void a (Button.ContextHandler handler)
@@ -922,7 +922,8 @@ namespace App.Widgets
 			this.exitHandler = handler;
 			this.secondButton?.SetListSource (new Button.ListSource2 (() => this.exitHandler?.Invoke (this)));
 		}
-		public void ExitCancelAction (Button.ContextHandler handler) { this.a (handler); }
+		public void ExitCancelAction (Button.ContextHandler handler) { this.A (handler); }
+		public void HelpAction (Button.ContextHandler handler) { this.a (handler); }
 
 
 
