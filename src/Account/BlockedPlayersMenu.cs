@@ -130,6 +130,9 @@ namespace Account
 
 			_menuScreen = new BlockedPlayersScreen (_windowManager.GetScreenHost ());
 			_menuScreen.OnHostReady (_windowManager);
+			// The panel only builds the window: this menu gives its buttons their commands, which the
+			// window refuses while the panel (whose OnCommand takes none) stands as its owner.
+			_menuScreen.Window.SetOwner (null);
 			_windowManager.GetWorkspaces ().SetTransition (null);
 			_menuScreen.Window.ResetPosition ();
 			_menuScreen.Window.ResetSize ();

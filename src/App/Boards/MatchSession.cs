@@ -17,6 +17,10 @@ namespace App.Boards
 
         private bool chatVisible;
 
+        private ChatSession menu;
+
+        private int pendingMenuItem = -1;
+
         private bool chatInput;
 
         private bool loggedIn;
@@ -69,7 +73,8 @@ namespace App.Boards
         /// <summary>
         /// The lobby's buttons ask the lobby session for their action, which runs on its next
         /// update: create, join the game selected in the list, invite the selected player, start or
-        /// end our game. Back and Menu leave the lobby for the menus (still logged in); Chat starts
+        /// end our game. Back leaves the lobby for the menus (still logged in), Menu offers the chat
+        /// settings, the blocked players and the menus; Chat starts
         /// typing a line (on the desktop: the Spacebar), the face shows the emoticons to send one (while
         /// a line is typed it sends the line).
         /// </summary>
@@ -77,6 +82,11 @@ namespace App.Boards
         {
             NetworkController network = sessionProvider?.Invoke();
             MultiplayerSession.LobbyState lobby = network?.GetLobbySession()?.GetLobbyStateInfo();
+            if (button == MenuButton && lobby != null)
+            {
+                ShowMenu();
+                return true;
+            }
             if (button == MenuButton || MainWindow != null && MainWindow.A(button))
             {
                 if (network == null)
@@ -124,6 +134,46 @@ namespace App.Boards
                 return network.TryShowChatText(button, snapshot);
             }
             return true;
+        }
+
+        /// <summary>
+        /// The lobby's Menu: its chat settings and blocked players (the network controller's lobby
+        /// windows, placed at the button), or the menus. A choice runs on the next redraw, once the
+        /// pop-up's callback has returned.
+        /// </summary>
+        private void ShowMenu()
+        {
+            menu?.A();
+            menu = new ChatSession();
+            menu.A("Chat Settings", item => { pendingMenuItem = 0; return true; }, false);
+            menu.A("Blocked Players", item => { pendingMenuItem = 1; return true; }, false);
+            menu.A("Menus", item => { pendingMenuItem = 2; return true; }, false);
+            menu.A(MenuButton, ChatSession.cln.Bnt, null, null, false, true);
+        }
+
+        public override void OnRedraw()
+        {
+            int item = pendingMenuItem;
+            pendingMenuItem = -1;
+            NetworkController network = sessionProvider?.Invoke();
+            if (item < 0 || network == null)
+            {
+                return;
+            }
+            menu?.A();
+            menu = null;
+            if (item == 0)
+            {
+                network.OpenBlockList(MenuButton);
+            }
+            else if (item == 1)
+            {
+                network.OpenBlockedPlayers(MenuButton);
+            }
+            else if (network.CanLeaveLobby())
+            {
+                window?.GoHome();
+            }
         }
 
         public void SetChatVisible(bool visible, bool input)

@@ -895,8 +895,7 @@ namespace App.Widgets
 		public void SetResponder (Control control) { this.A (control); }
 		public void SetControl (Control control) { this.A (control); }
 		public void MWin_SetParentWindow (Control control) { this.A (control); }
-		//	A panel whose own menu sets the buttons' commands (ChatSettingsPanel) registers itself for the layout only.
-		public void registerDelegate (Control control) { this.UpdateLayout (); }
+		public void registerDelegate (Control control) { this.A (control); }
 
 		public Control e (
 			bool report)
