@@ -146,5 +146,35 @@ namespace Hearts.Tests
             Assert.False(manager.IsDialogOpen());
             Assert.Empty(sent);
         }
+
+        private void Tap(WindowManager manager, Button button)
+        {
+            Engine.Dimension area = button.GetScreenBounds();
+            fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+        }
+
+        /// <summary>
+        /// The in-game Chat Settings window: a placement chosen goes into the player's options at
+        /// once, Info. shows the help, and Back closes the window and hands the settings on.
+        /// </summary>
+        [Fact]
+        public void ChatSettingsChangeThePlayersOptionsAndBackClosesThem()
+        {
+            WindowManager manager = fixture.OpenManager();
+            Game.MultiplayerSession2.Options options = new Game.MultiplayerSession2.Options();
+            options.SetDefault();
+            int closed = 0;
+            Account.ChatSettingsMenu menu = new Account.ChatSettingsMenu(manager, null, options, false, changed => { }, () => closed++);
+            App.Boards.ChatSettingsPanel panel = (App.Boards.ChatSettingsPanel)typeof(Account.ChatSettingsMenu).GetField("_menuScreen", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(menu);
+
+            Tap(manager, panel.PlaceLabel);
+            Assert.Equal(Game.MultiplayerSession2.Options.ChatPlaceSetting.ListsOnly, options.ChatPlacePlay);
+
+            Tap(manager, panel.ChatSettingsWindow.HelpButton());
+            Assert.True(manager.IsDialogOpen());
+            manager.CloseDialog();
+            Tap(manager, panel.ChatSettingsWindow.GetBackButton());
+            Assert.Equal(1, closed);
+        }
     }
 }

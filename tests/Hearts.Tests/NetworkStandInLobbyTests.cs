@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Linq;
 using System.Reflection;
+using Account;
+using App.Core;
+using App.Widgets;
 using Game;
 using Servers;
 using Xunit;
@@ -13,8 +17,15 @@ namespace Hearts.Tests
     /// Lobby sessions of the game logged in to the lobby stand-in on 127.0.0.1, as the program's
     /// login worker drives them: login, then one Tick a frame.
     /// </summary>
-    public class NetworkStandInLobbyTests
+    public class NetworkStandInLobbyTests : IClassFixture<WindowProfileFixture>
     {
+        private readonly WindowProfileFixture fixture;
+
+        public NetworkStandInLobbyTests(WindowProfileFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         private sealed class Client : IDisposable
         {
             public readonly MultiplayerSession Session;
@@ -23,9 +34,9 @@ namespace Hearts.Tests
 
             private readonly ClientSession table = new ClientSession(null, null, null, null, null, null, null, null, null, null);
 
-            public Client(string name, ushort userId)
+            public Client(string name, ushort userId, MultiplayerSession2.Options options = null)
             {
-                Session = new MultiplayerSession(name);
+                Session = new MultiplayerSession(name, 0, 0, 0, options == null ? null : () => options);
                 Session.SetSocketFactory(() => table.h());
                 Session.SetGameStartedHandler((index, speaker, text, group, flag) => Chat.Add(speaker + ": " + text));
                 Assert.True(Session.A(new MultiplayerSession2.UserInfo
@@ -186,6 +197,74 @@ namespace Hearts.Tests
                     Assert.True(bob.Session.SendChat("Done", null, "Bob"));
                     Assert.True(Run(() => bob.Chat.Contains("Bob: Done"), alice, bob));
                     Assert.DoesNotContain("Alice: Again", bob.Chat);
+                }
+            }
+        }
+
+        private void Tap(WindowManager manager, Button button)
+        {
+            Engine.Dimension area = button.GetScreenBounds();
+            fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+        }
+
+        private void Press(WindowManager manager, string text)
+        {
+            Tap(manager, manager.GetLastDialog().Bq().Find(button => button.GetText() == text));
+        }
+
+        private void ChooseRow(WindowManager manager, int index)
+        {
+            Engine.Dimension row = manager.GetDialogList().GetItemBounds(index).Value;
+            fixture.Click(manager, row.X + 5f, row.Y + row.H / 2f);
+        }
+
+        /// <summary>
+        /// In the lobby's Blocked Players window a player is blocked from chat for 1 hour (Add,
+        /// Chat, the player, the period) and Back closes the window; the block is kept in the
+        /// player's options, so the next login reports it and the lobby no longer relays the
+        /// blocked player's chat, while one's own lines still go out.
+        /// </summary>
+        [Fact]
+        public void APlayerBlockedForAnHourInTheBlockedPlayersWindowIsNoLongerHeard()
+        {
+            MultiplayerSession2.Options options = new MultiplayerSession2.Options();
+            using (LobbyServer server = new LobbyServer())
+            {
+                Assert.True(server.Start());
+                using (Client bob = new Client("Bob", 6))
+                {
+                    using (Client alice = new Client("Alice", 5, options))
+                    {
+                        Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice"), alice, bob));
+                        WindowManager manager = fixture.OpenManager();
+                        List<BlockedPlayersMenu.BlockedPlayerEntry> players = alice.Session.Players.Where(p => p.IsInLobby() && !p.IsLocal).Select(p => new BlockedPlayersMenu.BlockedPlayerEntry(p.Name, p.Player.UserId)).ToList();
+                        bool closed = false;
+                        BlockedPlayersMenu menu = new BlockedPlayersMenu(manager, null, options, true, null, players, () => closed = true);
+                        App.Menus.BlockedPlayersScreen screen = (App.Menus.BlockedPlayersScreen)typeof(BlockedPlayersMenu).GetField("_menuScreen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+
+                        Tap(manager, screen.AddButton);
+                        Press(manager, "Chat");
+                        Assert.Equal("Bob", manager.GetDialogList().GetEntryText(0));
+                        ChooseRow(manager, 0);
+                        Assert.Equal("Block for 1 hour", manager.GetDialogList().GetEntryText(0));
+                        ChooseRow(manager, 0);
+                        MultiplayerSession2.Options.BlockedPlayer blocked = Assert.Single(options.BlockedPlayers);
+                        Assert.True(blocked.Is("Bob", 6) && blocked.BlockChat && !blocked.BlockInvites);
+                        Assert.True(blocked.ChatBlockedUntilNew.Value.CompareTo(new BlockExpiry(DateTime.UtcNow.AddMinutes(59))) > 0);
+                        Assert.True(blocked.ChatBlockedUntilNew.Value.CompareTo(new BlockExpiry(DateTime.UtcNow.AddMinutes(61))) < 0);
+
+                        Tap(manager, screen.Window.GetBackButton());
+                        Assert.True(closed);
+                    }
+                    using (Client alice = new Client("Alice", 5, options))
+                    {
+                        Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice"), alice, bob));
+                        Assert.True(bob.Session.SendChat("Hi Alice", null, "Bob"));
+                        Assert.True(Run(() => bob.Chat.Contains("Bob: Hi Alice"), alice, bob));
+                        Assert.True(alice.Session.SendChat("Hi Bob", null, "Alice"));
+                        Assert.True(Run(() => alice.Chat.Contains("Alice: Hi Bob") && bob.Chat.Contains("Alice: Hi Bob"), alice, bob));
+                        Assert.DoesNotContain("Bob: Hi Alice", alice.Chat);
+                    }
                 }
             }
         }
