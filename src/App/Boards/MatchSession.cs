@@ -74,7 +74,7 @@ namespace App.Boards
         /// The lobby's buttons ask the lobby session for their action, which runs on its next
         /// update: create, join the game selected in the list, invite the selected player, start or
         /// end our game. Back leaves the lobby for the menus (still logged in), Menu offers the chat
-        /// settings, the blocked players and the menus; Chat starts
+        /// settings and the blocked players; Chat starts
         /// typing a line (on the desktop: the Spacebar), the face shows the emoticons to send one (while
         /// a line is typed it sends the line).
         /// </summary>
@@ -138,8 +138,8 @@ namespace App.Boards
 
         /// <summary>
         /// The lobby's Menu: its chat settings and blocked players (the network controller's lobby
-        /// windows, placed at the button), or the menus. A choice runs on the next redraw, once the
-        /// pop-up's callback has returned.
+        /// windows, placed at the button). A choice runs on the next redraw, once the pop-up's
+        /// callback has returned.
         /// </summary>
         private void ShowMenu()
         {
@@ -147,7 +147,6 @@ namespace App.Boards
             menu = new ChatSession();
             menu.A("Chat Settings", item => { pendingMenuItem = 0; return true; }, false);
             menu.A("Blocked Players", item => { pendingMenuItem = 1; return true; }, false);
-            menu.A("Menus", item => { pendingMenuItem = 2; return true; }, false);
             menu.A(MenuButton, ChatSession.cln.Bnt, null, null, false, true);
         }
 
@@ -166,13 +165,9 @@ namespace App.Boards
             {
                 network.OpenBlockList(MenuButton);
             }
-            else if (item == 1)
+            else
             {
                 network.OpenBlockedPlayers(MenuButton);
-            }
-            else if (network.CanLeaveLobby())
-            {
-                window?.GoHome();
             }
         }
 
