@@ -268,5 +268,37 @@ namespace Hearts.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// The host's join request in the status box (MPSI), laid out as the lobby lays it out: the
+        /// popup holds its line, and Accept and Reject stand side by side inside it, each wider
+        /// than its label, so a click on either label lands on its own button.
+        /// </summary>
+        [Fact]
+        public void TheJoinRequestHoldsItsLineAndItsAcceptAndRejectButtons()
+        {
+            using (GfxFixture gfx = new GfxFixture())
+            {
+                WindowManager manager = new WindowManager(gfx.Profile);
+                manager.a(true);
+                manager.k();
+                MessagePanel panel = new MessagePanel(gfx.Profile, null, new MultiplayerSession("Alice"), (NetworkController)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(NetworkController)), null, 0);
+                MessagePanel.PanelState state = panel.GetState();
+                Utilities.TextRenderer text = new Utilities.TextRenderer(gfx.Profile, new Utilities.TextRenderer.FontSettings("DejaVuSans") { FontSize = 24 });
+                Assert.True(text.LoadFont());
+                state.textPainter = text;
+                state.window = manager;
+                state.scaleFactor = 1f;
+                state.spacing = gfx.Profile.Oi.a().H - 5f;
+                panel.UpdateLayout();
+
+                MessagePanel.PanelLayout layout = (MessagePanel.PanelLayout)typeof(MessagePanel).GetField("layout", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+                text.SetScale(layout.viewScale.X, layout.viewScale.Y);
+                Assert.True(layout.popupBounds.W >= text.MeasureTextWidth("wants to join your game.", true, true));
+                Assert.True(layout.acceptButton.W > text.MeasureTextWidth("Accept", true, true));
+                Assert.True(layout.rejectButton.W > text.MeasureTextWidth("Reject", true, true));
+                Assert.True(layout.popupBounds.X <= layout.acceptButton.X && layout.acceptButton.Right <= layout.rejectButton.X && layout.rejectButton.Right <= layout.popupBounds.Right);
+            }
+        }
     }
 }
