@@ -91,6 +91,7 @@ namespace Utilities
         private readonly string programFont;
         private readonly InputEvents input = new InputEvents();
         private readonly List<InputEvents.InputEvent> events = new List<InputEvents.InputEvent>();
+        private bool fullScreenKey;
         private readonly ScreenView screenView;
         private readonly ScaleView scaleView;
         private CreateHandler createHandlers;
@@ -110,6 +111,8 @@ namespace Utilities
         private string screenshotPath;
         private bool screenshotCreateFolder;
         private TextBanner banner;
+
+        private double bannerUntil;
 
         /// <summary>
         /// The game clock in seconds, advanced once per update.
@@ -283,6 +286,11 @@ namespace Utilities
             Op = (float)elapsed;
             oj += elapsed;
             OO.Update(Op);
+            if (banner != null && oj >= bannerUntil)
+            {
+                banner.Dispose();
+                banner = null;
+            }
 
             events.Clear();
             input.Collect(Mouse.GetState(), Window.ClientBounds.Size, events);
@@ -291,6 +299,18 @@ namespace Utilities
                 if (ev.BJZ != InputEvents.InputKind.BJt)
                 {
                     Invalidate();
+                }
+                // Alt + Enter switches between full screen and a window (the keys help lists it
+                // where there is a screen); its press and release go no further.
+                if (ev.BJZ == InputEvents.InputKind.BJv && ev.BjB == KeyCode.Enter && IsAltHeld() && !DeviceDetector.IsHeadless())
+                {
+                    fullScreenKey = aN();
+                    continue;
+                }
+                if (ev.BJZ == InputEvents.InputKind.BJV && ev.BjB == KeyCode.Enter && fullScreenKey)
+                {
+                    fullScreenKey = false;
+                    continue;
                 }
                 A(in ev);
             }
@@ -1230,7 +1250,9 @@ namespace Utilities
             banner = new TextBanner(this, Oh, text, null, anchor, scale);
             banner.Show();
             Y();
-            banner.DisposeAfter(seconds);
+            // Dropped on the frame's own thread (Update): the banner's timer disposes it from a pool
+            // thread, which could take its sprite batch away in the middle of its Draw.
+            bannerUntil = oj + seconds;
         }
 
         public void BeginDim(double seconds, ColourRGBA? colour)

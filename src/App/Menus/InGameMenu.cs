@@ -173,6 +173,11 @@ namespace App.Menus
         private ChatSession contextMenu;
 
         /// <summary>
+        /// The key whose press the table took
+        /// </summary>
+        private KeyCode? tableKey;
+
+        /// <summary>
         /// Get the menu fade-in alpha
         /// </summary>
         public float GetOpacity()
@@ -1115,6 +1120,30 @@ namespace App.Menus
         /// </summary>
         public override void OnEvent(InputEvent datum)
         {
+        }
+
+        /// <summary>
+        /// The table's keys (Left, Right and Enter, as its hint says, and Space) go to the hand, not to
+        /// the menu bar's buttons, while no dialog or context menu is open; their release goes with them
+        /// </summary>
+        public override bool HandleInput(in InputEvents.InputEvent input)
+        {
+            if (input.BJZ == InputEvents.InputKind.BJV && this.tableKey == input.BjB)
+            {
+                this.tableKey = null;
+                return true;
+            }
+            KeyCode key = input.BjB;
+            if (input.BJZ != InputEvents.InputKind.BJv || (key != KeyCode.Left && key != KeyCode.Right && key != KeyCode.Enter && key != KeyCode.Space) ||
+                this.heartsGame.GetMode() != HeartsGame.GameMode.Menu || base.GetHost().aN() == true || this.contextMenu?.a() == true ||
+                this.heartsGame.IsNetworkReady() == true)
+            {
+                return false;
+            }
+            // A key the hand refuses (not the player's turn, a card still moving) is still the table's.
+            this.heartsGame.GetHeartsGame().A(key);
+            this.tableKey = key;
+            return true;
         }
 
         /// <summary>
