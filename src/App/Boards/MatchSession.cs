@@ -17,6 +17,10 @@ namespace App.Boards
 
         private bool chatVisible;
 
+        private ChatSession menu;
+
+        private int pendingMenuItem = -1;
+
         private bool chatInput;
 
         private bool loggedIn;
@@ -69,13 +73,19 @@ namespace App.Boards
         /// <summary>
         /// The lobby's buttons ask the lobby session for their action, which runs on its next
         /// update: create, join the game selected in the list, invite the selected player, start or
-        /// end our game. Back and Menu leave the lobby for the menus (still logged in); the chat
-        /// buttons open the chat.
+        /// end our game. Back leaves the lobby for the menus (still logged in), Menu offers the chat
+        /// settings and the blocked players; the face shows the emoticons to send one (while a line
+        /// is typed, the Spacebar starts one, it sends the line).
         /// </summary>
         public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot)
         {
             NetworkController network = sessionProvider?.Invoke();
             MultiplayerSession.LobbyState lobby = network?.GetLobbySession()?.GetLobbyStateInfo();
+            if (button == MenuButton && lobby != null)
+            {
+                ShowMenu();
+                return true;
+            }
             if (button == MenuButton || MainWindow != null && MainWindow.A(button))
             {
                 if (network == null)
@@ -110,11 +120,50 @@ namespace App.Boards
             {
                 lobby.WantEndGame = true;
             }
+            else if (button == ChatFaceButton && !network.CanSendChat())
+            {
+                network.SetChatSurface(button);
+            }
             else
             {
                 return network.TryShowChatText(button, snapshot);
             }
             return true;
+        }
+
+        /// <summary>
+        /// The lobby's Menu: its chat settings and blocked players (the network controller's lobby
+        /// windows, placed at the button). A choice runs on the next redraw, once the pop-up's
+        /// callback has returned.
+        /// </summary>
+        private void ShowMenu()
+        {
+            menu?.A();
+            menu = new ChatSession();
+            menu.A("Chat Settings", item => { pendingMenuItem = 0; return true; }, false);
+            menu.A("Blocked Players", item => { pendingMenuItem = 1; return true; }, false);
+            menu.A(MenuButton, ChatSession.cln.Bnt, null, null, false, true);
+        }
+
+        public override void OnRedraw()
+        {
+            int item = pendingMenuItem;
+            pendingMenuItem = -1;
+            NetworkController network = sessionProvider?.Invoke();
+            if (item < 0 || network == null)
+            {
+                return;
+            }
+            menu?.A();
+            menu = null;
+            if (item == 0)
+            {
+                network.OpenBlockList(MenuButton);
+            }
+            else
+            {
+                network.OpenBlockedPlayers(MenuButton);
+            }
         }
 
         public void SetChatVisible(bool visible, bool input)
