@@ -1597,8 +1597,9 @@ namespace App.Widgets
 		}
 		public void SetDialogButtons (string first, string second, string third) { this.dialogButtonTexts = new string [] { first, second, third }; }
 		public void SetButtonLabels (string first, string second) { this.SetDialogButtons (first, second); }
-		public void SetPopupStrings (string first, string second) { this.SetDialogButtons (first, second); }
-		public void SetPopupStrings (string first) { this.dialogButtonTexts = new string [] { first }; }
+		//	The account service's texts: a title and a busy text ("Contacting server..."), or an error.
+		public void SetPopupStrings (string title, string text) { this.ShowProgress (title, text); }
+		public void SetPopupStrings (string text) { this.ShowMessage (text); }
 		public void SetButtonTexts (string first, string second, string third) { this.SetDialogButtons (first, second, third); }
 		public void SetDialogButtonTexts (string first, string second, string third) { this.SetDialogButtons (first, second, third); }
 
