@@ -336,6 +336,26 @@ namespace Hearts.Tests
             Assert.Equal("An", name.GetText());
         }
 
+        /// <summary>Sign-up: the field the screen opens after checking the one left (a box shown between took the focus) takes the typed keys.</summary>
+        [Fact]
+        public void AFieldTheScreenOpensTakesTheTypedKeys()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button mail = window.Bm().A("Mail", Button.ButtonKind.Comma, "MWIN_TEXBUT_DEFAULT", "", 10f, 10f, 120f, 30f);
+            Button name = window.Bm().A("Name", Button.ButtonKind.Comma, "MWIN_TEXBUT_DEFAULT", "", 10f, 50f, 120f, 30f);
+
+            Click(manager, mail.Extent.X + 2f, mail.Extent.Y + 2f);
+            manager.HandleChar('a');
+            manager.ShowProgress(null, "Checking email...");
+            manager.ap();
+            name.CentreAndActivate();
+            manager.HandleChar('b');
+
+            Assert.Equal("a", mail.GetText());
+            Assert.Equal("b", name.GetText());
+        }
+
         [Fact]
         public void PadDownMovesTheFocusAndConfirmPressesIt()
         {

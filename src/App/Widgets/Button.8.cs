@@ -808,7 +808,8 @@ internal void CentreAndActivate() {
 	Host.A((Microsoft.Xna.Framework.Vector2?)new Microsoft.Xna.Framework.Vector2(x,y));
 	Host.WJ.A(x,y);
 	Host.A((Microsoft.Xna.Framework.Vector2?)null);
-	Activate();
+	// The input box's Activate: a bare Activate() binds to the button's focus one and leaves the box closed.
+	Activate((sbyte)1);
 	return;}//CentreAndActivate
 
 

@@ -1298,7 +1298,16 @@ namespace App.Widgets
 		public void EndLoad () { this.UpdateLayout (); }
 		public void FinishLayout () { this.UpdateLayout (); }
 		public void ResetView () { this.ResetScroll (); }
-		public void Bd () { this.RefreshButtons (); }
+		//	A text field opened (by the screen's walk as by a click) takes the keys: it becomes the focused button.
+		public void Bd ()
+		{
+			Button opened = this.Bq ().Find (button => button != this.focusedButton && button.Kind == Button.ButtonKind.Comma && button.IsActive ());
+			if (opened != null)
+			{
+				this.SetFocusedButton (opened);
+			}
+			this.RefreshButtons ();
+		}
 		public bool ReadyToRun () { return this.IsFinished (); }
 		public bool ReadyToPage () { return this.IsFinished () && this.IsVisible (); }
 
