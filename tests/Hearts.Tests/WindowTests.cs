@@ -557,6 +557,8 @@ namespace Hearts.Tests
             Assert.Equal(0f, title.Extent.Y);
             Assert.Equal(band, title.Extent.H);
             Assert.Equal(band + 5f, row.Extent.Y);
+            window.SetScrollOffset(0f, 0f);
+            Assert.Equal(band + 5f, row.Extent.Y);
             Assert.True(window.F().Extent.Y + window.F().Extent.H <= band);
             Assert.True(window.H().Extent.X > window.F().Extent.X + window.F().Extent.W);
             Assert.Same(row, window.GetButtonAt(new Vector2(15f, band + 10f)));

@@ -733,7 +733,14 @@ namespace App.Widgets
 			this.yo.BWo = y + this.BandHeight ();
 			this.UpdateLayout ();
 		}
+		//	The screens' scroll offset counts from the area, below the band (0, 0: the content's top).
 		public void SetScrollOffset (
+			float x,
+			float y)
+		{
+			this.ScrollTo (x, y + this.band);
+		}
+		internal void ScrollTo (
 			float x,
 			float y)
 		{
@@ -760,7 +767,7 @@ namespace App.Widgets
 		}
 		public void ResetScroll ()
 		{
-			this.SetScrollOffset (0f, this.band);
+			this.SetScrollOffset (0f, 0f);
 		}
 
 
@@ -1671,11 +1678,11 @@ namespace App.Widgets
 			float bottom = top + this.focusedButton.Bounds2.H;
 			if (top < 0f)
 			{
-				this.SetScrollOffset (this.yl.X, this.yl.Y - top);
+				this.ScrollTo (this.yl.X, this.yl.Y - top);
 			}
 			else if (bottom > this.yP.H)
 			{
-				this.SetScrollOffset (this.yl.X, this.yl.Y - (bottom - this.yP.H));
+				this.ScrollTo (this.yl.X, this.yl.Y - (bottom - this.yP.H));
 			}
 		}
 		//	Input is ignored for some seconds (a dialog just opened).

@@ -1350,7 +1350,7 @@ namespace App.Widgets
 			{
 				return false;
 			}
-			window.SetScrollOffset (window.yl.X, window.yl.Y + dy);
+			window.ScrollTo (window.yl.X, window.yl.Y + dy);
 			return true;
 		}
 
