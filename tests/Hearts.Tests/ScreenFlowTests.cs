@@ -292,6 +292,82 @@ namespace Hearts.Tests
             Assert.Null(manager.FindButton("Startup", "MainWin", "AlwaysContinue", false));
         }
 
+        /// <summary>
+        /// A saved board is edited from the boards page as the user does it: Edit opens the editor
+        /// in the page, a click on the table's type changes the board drawn, Save writes the file
+        /// and brings the boards list back.
+        /// </summary>
+        [Fact]
+        public void BoardEditedOnTheBoardsPageIsSavedToItsFile()
+        {
+            WindowManager manager = fixture.OpenManager();
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            LaunchManager launcher = Blank<LaunchManager>();
+            ActionIds actions = new ActionIds(fixture.Profile, launcher, host, manager, null, null, false, false, false, false, false, false, false, false, false,
+                false, false, false, false, null, null, () => false, null, () => true, null, null, null, null, null, null, null, null, null);
+            actions.C();
+            Board board = new Board(fixture.Profile, null);
+            board.RefreshBoards();
+            string name = "Edited" + System.Guid.NewGuid().ToString("N");
+            Assert.Equal(1, board.ClassifyBoard(name));
+            string file = board.BuildBoardPath(name, false, 1);
+            try
+            {
+                board.RefreshBoards();
+                board.Setup2.CurSetDesktop = board.FindBoardIndex(name);
+                FileSystem files = new FileSystem(launcher, host, actions, null, true, true, true, () => true, null, null, null, () => board, null);
+                files.A();
+                files.A(actions.A(false));
+                host.GoTo(ActionIds.aWe, FileSystem.iB);
+                Button edit = manager.FindButton("Sets", "MainWin", "Edit", false);
+                Assert.True(edit.IsEnabled());
+                Dimension area = edit.GetScreenBounds();
+                fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+
+                Button type = manager.FindButton("Sets", "MainWin", "SeType", false);
+                Assert.Equal(1, type.GetSelection());
+                area = type.GetScreenBounds();
+                fixture.Click(manager, area.X + area.W / 6f, area.Y + area.H / 2f);
+                Assert.Equal(0, board.GetCurrentAppearance().TableType);
+
+                area = manager.FindButton("Sets", "MainWin", "Save", false).GetScreenBounds();
+                fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+                Assert.Contains("TABLE_TYPE: 0", System.IO.File.ReadAllLines(file));
+                Assert.NotNull(manager.FindButton("Sets", "MainWin", "Set", false));
+                Assert.Null(manager.FindButton("Sets", "MainWin", "SeType", false));
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
+
+        /// <summary>
+        /// The camera page's field-of-view slider moves the current camera: a click on the slider's
+        /// track to the right widens the view, and Default brings it back.
+        /// </summary>
+        [Fact]
+        public void CameraPageSliderChangesTheCurrentCamera()
+        {
+            WindowManager manager = fixture.OpenManager();
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            CameraController2 camera = new CameraController2(fixture.Profile, null);
+            CameraController2.CameraOptions options = new CameraController2.CameraOptions();
+            ActionIds actions = new ActionIds(fixture.Profile, Blank<LaunchManager>(), host, manager, null, null, false, false, false, false, false, false, false, false, false,
+                false, false, false, false, null, null, () => false, null, () => true, null, () => camera, null, null, null, null, () => options, null, null);
+            actions.C();
+            host.GoTo(ActionIds.aWF, null);
+            Assert.Equal(CameraController2.DefaultFov, camera.GetCurrentCamera().FOV);
+
+            Dimension area = manager.FindButton("Cameras", "MainWin", "Fov", false).GetScreenBounds();
+            fixture.Click(manager, area.X + area.W * 0.95f, area.Y + area.H / 2f);
+            Assert.True(camera.GetCurrentCamera().FOV > CameraController2.DefaultFov);
+
+            area = manager.FindButton("Cameras", "MainWin", "FovDefault", false).GetScreenBounds();
+            fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+            Assert.Equal(CameraController2.DefaultFov, camera.GetCurrentCamera().FOV);
+        }
+
         [Fact]
         public void TheWindowShownIsKeptForTheScreenPageToRestore()
         {
@@ -318,6 +394,39 @@ namespace Hearts.Tests
             award.A(100u);
             Assert.Equal(AwardCatalog.Level.Gold, award.a());
             Assert.Equal(100, award.B());
+        }
+
+        /// <summary>
+        /// On the Awards screen an award not yet started shows the task that starts it, and a click
+        /// on its row opens its details with that task and nothing completed.
+        /// </summary>
+        [Fact]
+        public void AwardRowsShowTheirNextTaskAndAClickedRowOpensItsDetails()
+        {
+            AwardCatalog catalog = new AwardCatalog(fixture.Profile, null, null, true, null, null);
+            catalog.e();
+            catalog.A(new ScreenId("CPLG"), 1, 10, 50, 250, true, 0, -1, null, null, "A.I. Experience", null, "Complete %1 [game|games] against the A.I.");
+            catalog.A(new ScreenId("CWNG"), 1, 3, 15, 50, true, 0, -1, null, null, "A.I. Master", null, "Win %1 [game|games] against the A.I.");
+            catalog.b();
+            HeartsGame game = Blank<HeartsGame>();
+            AchievementManager achievements = Blank<AchievementManager>();
+            Set(achievements, "awards", catalog);
+            Set(game, "achievements", achievements);
+            Set(game, "program", Blank<HeartsForm>());
+            WindowManager manager = fixture.OpenManager();
+            GameScreen screens = new GameScreen(fixture.Profile, Blank<LaunchManager>(), game, manager);
+            Assert.True(((ScreenHost)screens).Initialize());
+
+            screens.GoTo(GameScreen.AwardState, null);
+            ChatSource tasks = screens.Awards.TasksList;
+            Assert.Equal("Complete 1 game against the A.I.", tasks.GetCellText(0, 1));
+            Assert.True(tasks.GetCellBounds(1, 1, out Dimension cell));
+            fixture.Click(manager, cell.X + cell.W / 2f, cell.Y + cell.H / 2f);
+
+            Assert.True(manager.IsDialogOpen());
+            string details = manager.GetLastDialog().FindButton("DialogText").GetText();
+            Assert.Contains("Win 1 game against the A.I.", details);
+            Assert.DoesNotContain("Completed", details);
         }
 
         [Fact]

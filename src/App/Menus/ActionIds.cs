@@ -240,8 +240,10 @@ namespace App.Menus
 						return false;
 					}
 					current.CRk?.Invoke(false);
-					ClosePage();
 				}
+				//	The page is built anew, also when it is shown again (its tab, or the boards page
+				//	back from its editor).
+				ClosePage();
 				current = page;
 				LaunchManager.Options options = optionsGetter?.Invoke();
 				if (options != null)
@@ -483,9 +485,15 @@ namespace App.Menus
 				{
 					return true;
 				}
+				ScreenId shown = screen != null ? screen.GetCurrentScreen() : ScreenId.KQ;
 				current?.CRk?.Invoke(true);
 				ClosePage();
 				current = null;
+				// A page whose close leaves the options itself (General, Sounds) has gone back already.
+				if (screen != null && screen.GetCurrentScreen() != shown)
+				{
+					return true;
+				}
 				return backAction == null || backAction();
 			}
 		}

@@ -598,10 +598,11 @@ namespace App.Widgets
 		}
 		public Button F () { return this.backButton; }
 		public Button GetBackButton () { return this.backButton; }
-		public Button GetReturnButton () { return this.backButton; }
-		public Button HelpButton () { return this.backButton; }
+		public Button HelpButton () { return this.secondButton; }
 		public Button H () { return this.secondButton; }
 		public Button GetSecondaryButton () { return this.secondButton; }
+		//	The rules screen's return button is its second (Change), shown only while the rules are read-only.
+		public Button GetReturnButton () { return this.secondButton; }
 		public Button GetActionButton () { return this.secondButton; }
 		public Button GetNavigator () { return this.secondButton; }
 		public Button GetScrollBar () { return null; }
@@ -921,7 +922,6 @@ namespace App.Widgets
 			this.closeHandler = handler;
 			this.backButton?.SetListSource (new Button.ListSource2 (() => this.closeHandler?.Invoke (this)));
 		}
-		public void HelpAction (Button.ContextHandler handler) { this.A (handler); }
 		public void SetContextHandler (Button.ContextHandler handler) { this.A (handler); }
 		//	Handler of the second (H) button.
 		public void a (Button.ContextHandler handler)
@@ -929,7 +929,8 @@ namespace App.Widgets
 			this.exitHandler = handler;
 			this.secondButton?.SetListSource (new Button.ListSource2 (() => this.exitHandler?.Invoke (this)));
 		}
-		public void ExitCancelAction (Button.ContextHandler handler) { this.a (handler); }
+		public void ExitCancelAction (Button.ContextHandler handler) { this.A (handler); }
+		public void HelpAction (Button.ContextHandler handler) { this.a (handler); }
 
 
 
