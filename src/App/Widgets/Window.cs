@@ -734,7 +734,14 @@ namespace App.Widgets
 			this.yo.BWo = y + this.BandHeight ();
 			this.UpdateLayout ();
 		}
+		//	The screens' scroll offset counts from the area, below the band (0, 0: the content's top).
 		public void SetScrollOffset (
+			float x,
+			float y)
+		{
+			this.ScrollTo (x, y + this.band);
+		}
+		internal void ScrollTo (
 			float x,
 			float y)
 		{
@@ -761,7 +768,7 @@ namespace App.Widgets
 		}
 		public void ResetScroll ()
 		{
-			this.SetScrollOffset (0f, this.band);
+			this.SetScrollOffset (0f, 0f);
 		}
 
 
@@ -1299,7 +1306,16 @@ namespace App.Widgets
 		public void EndLoad () { this.UpdateLayout (); }
 		public void FinishLayout () { this.UpdateLayout (); }
 		public void ResetView () { this.ResetScroll (); }
-		public void Bd () { this.RefreshButtons (); }
+		//	A text field opened (by the screen's walk as by a click) takes the keys: it becomes the focused button.
+		public void Bd ()
+		{
+			Button opened = this.Bq ().Find (button => button != this.focusedButton && button.Kind == Button.ButtonKind.Comma && button.IsActive ());
+			if (opened != null)
+			{
+				this.SetFocusedButton (opened);
+			}
+			this.RefreshButtons ();
+		}
 		public bool ReadyToRun () { return this.IsFinished (); }
 		public bool ReadyToPage () { return this.IsFinished () && this.IsVisible (); }
 
@@ -1663,11 +1679,11 @@ namespace App.Widgets
 			float bottom = top + this.focusedButton.Bounds2.H;
 			if (top < 0f)
 			{
-				this.SetScrollOffset (this.yl.X, this.yl.Y - top);
+				this.ScrollTo (this.yl.X, this.yl.Y - top);
 			}
 			else if (bottom > this.yP.H)
 			{
-				this.SetScrollOffset (this.yl.X, this.yl.Y - (bottom - this.yP.H));
+				this.ScrollTo (this.yl.X, this.yl.Y - (bottom - this.yP.H));
 			}
 		}
 		//	Input is ignored for some seconds (a dialog just opened).
