@@ -1462,7 +1462,8 @@ namespace App.Widgets
 		{
 			return this.WV != null ? (this.WV.GetFontGraphics (layer, false) ?? this.WV.GetStandardFontGraphics (false)) : null;
 		}
-		//	Text in a named style of the layer's font (its scale and colour).
+		//	Text in the font its caller names (a window's text font: "MWIN_FONT_DEFAULT" is the standard one), else in the
+		//	layer's font.
 		public void DrawLabel (
 			int layer,
 			TextRenderer.HorizontalAlign align,
@@ -1473,24 +1474,12 @@ namespace App.Widgets
 			float height,
 			Dimension? clip,
 			LocalizedText text,
-			string style,
+			string font,
 			bool fit,
 			bool wrap)
 		{
-			TextRenderer font = this.LayerFont (layer);
-			FontRegistry.FontStyle? found = font != null && style != null ? this.WV.FindStyle (layer, style) : null;
-			if (found.HasValue == false)
-			{
-				this.DrawText (layer, align, padding, x, y, width, height, clip, text, true, fit, wrap);
-				return;
-			}
-			Vector2 scale = font.GetScale ();
-			ColourRGBA colour = font.GetColour ();
-			font.SetScaleVector (found.Value.Size);
-			font.SetColourValue (found.Value.Colour);
-			this.DrawText (layer, align, padding, x, y, width, height, clip, text, true, fit, wrap);
-			font.SetScaleVector (scale);
-			font.SetColourValue (in colour);
+			int named = font != null && this.WV != null ? this.WV.FindFontIndex (font, false) : -2;
+			this.DrawText (named >= -1 ? named : layer, align, padding, x, y, width, height, clip, text, true, fit, wrap);
 		}
 
 		//	Text: translation of keys through the localisation tables.
