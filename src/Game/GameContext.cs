@@ -214,8 +214,8 @@ namespace Game
         }
 
         /// <summary>
-        /// Hints shown to the player at the table: a new game starts with how to pass, play
-        /// starting moves on to how to play, and the next play start or the menu closes them.
+        /// Hints shown to the player at the table: a new game shows them, each for the hand's phase
+        /// (how to pass, how to play), and the second play start or the menu closes them.
         /// </summary>
         public class HintPanel
         {
@@ -243,7 +243,8 @@ namespace Game
                 Visible = Visible && step < Texts.Length;
             }
 
-            public string[] Lines => Visible ? Texts[step] : null;
+            /// <summary>The hint for the hand's phase: passing or playing.</summary>
+            public string[] Lines(bool passing) => Visible ? Texts[passing ? 0 : 1] : null;
         }
 
         /// <summary>View modes of the in-game menu.</summary>
@@ -1369,7 +1370,7 @@ namespace Game
                 box.A(new Engine.ColourRGBA(0f, 0f, 0f, 0.6f));
                 box.A(labels[labels.Count - 1].Area, true);
             }
-            string[] hints = getClient(m_localPlayerNum) != null ? Hints.Lines : null;
+            string[] hints = getClient(m_localPlayerNum) != null && sessionType != SessionType.Replay ? Hints.Lines(v.MainState == GameTypes.MainState.Passing) : null;
             if (hints != null)
             {
                 float width = 0f;
