@@ -13,22 +13,24 @@ namespace Hearts.Tests
     [Collection("Files")]
     public class TableLabelsTests
     {
+        /// <summary>The hint follows the hand's phase (hand 2's pass shows how to pass) until the second play start.</summary>
         [Fact]
-        public void HintsGoFromPassingToPlayingAndClose()
+        public void HintsFollowThePhaseAndClose()
         {
             GameContext.HintPanel hints = new GameContext(null).Hints;
-            Assert.Null(hints.Lines);
+            Assert.Null(hints.Lines(true));
             hints.Show();
-            Assert.Same(GameContext.HintPanel.Texts[0], hints.Lines);
+            Assert.Same(GameContext.HintPanel.Texts[0], hints.Lines(true));
             hints.B();
-            Assert.Same(GameContext.HintPanel.Texts[1], hints.Lines);
+            Assert.Same(GameContext.HintPanel.Texts[1], hints.Lines(false));
+            Assert.Same(GameContext.HintPanel.Texts[0], hints.Lines(true));
             hints.B();
-            Assert.Null(hints.Lines);
+            Assert.Null(hints.Lines(true));
             hints.Show();
             hints.A();
-            Assert.Null(hints.Lines);
+            Assert.Null(hints.Lines(true));
             hints.B();
-            Assert.Null(hints.Lines);
+            Assert.Null(hints.Lines(false));
         }
 
         /// <summary>With no game the table's vars are there but not set up (the statistics check them before recording).</summary>
