@@ -669,5 +669,34 @@ namespace Hearts.Tests
             manager.ShowTextDialog("New Version Available", "Use the Customer Login page.", "Notes.", "MWIN_TEXBUT_DEFAULT", 550f, 200f, 1, 0, false, null);
             Assert.Equal("Use the Customer Login page.\n\nNotes.", manager.GetDetailsBox().GetText());
         }
+
+        /// <summary>Boards: the scroll-bar list under the pointer scrolls by the wheel, not pressed.</summary>
+        [Fact]
+        public void TheWheelScrollsTheListUnderThePointer()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button list = window.Bm().A("Set", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 10f, 10f, 150f, 80f);
+            list.A(20, -1, new WindowManager.DialogSelectHandler((index, button) => "Board " + index));
+            list.CE();
+            manager.Update();
+            float px = (list.Extent.X + 20f) / fixture.Profile.Oi.a().W, py = (list.Extent.Y + 20f) / fixture.Profile.Oi.a().H;
+            manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJt, BJz = new Vector2(px, py) });
+            manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.MouseWheel, BJz = new Vector2(px, py), BjA = -2 });
+            Assert.Equal(2f, list.GetScrollOffset());
+        }
+
+        /// <summary>Table bar (replay): without an offset the row is spread between its first and last button, which stay.</summary>
+        [Fact]
+        public void ARowWithoutOffsetSpreadsBetweenItsEnds()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button clock = window.Bm().A("Clock", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "1", 10f, 10f, 20f, 20f);
+            Button chat = window.Bm().A("Chat", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "2", 10f, 10f, 40f, 20f);
+            Button menu = window.Bm().A("Menu", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "3", 150f, 10f, 40f, 20f);
+            window.A(new List<Button> { clock, chat, menu }, true, false, null);
+            Assert.Equal(new[] { 10f, 70f, 150f }, new[] { clock.Bounds2.X, chat.Bounds2.X, menu.Bounds2.X });
+        }
     }
 }

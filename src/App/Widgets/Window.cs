@@ -1362,7 +1362,8 @@ namespace App.Widgets
 		public void CentreGroup (Button [] buttons, bool horizontal, bool vertical) { this.A (buttons, horizontal, vertical); }
 		public void AlignButtons (Button [] buttons, bool horizontal, bool vertical) { this.A (buttons, horizontal, vertical); }
 		//	Centres a set of buttons as one block in the window (horizontally and/or vertically),
-		//	then moves it by offset along the centred axes.
+		//	then moves it by offset along the centred axes. Without an offset a row is spread
+		//	instead: the first and last stay, the others share the room between them evenly.
 		public void Arrange (
 			List <Button> buttons,
 			bool horizontal,
@@ -1372,6 +1373,19 @@ namespace App.Widgets
 			buttons = buttons.FindAll (button => button != null);
 			if (buttons.Count == 0)
 			{
+				return;
+			}
+			if (offset == null && horizontal)
+			{
+				float x = buttons [0].Bounds2.X, end = buttons [buttons.Count - 1].Bounds2.X + buttons [buttons.Count - 1].Bounds2.W;
+				float gap = end - x;
+				buttons.ForEach (button => gap -= button.Bounds2.W);
+				gap /= Math.Max (1, buttons.Count - 1);
+				foreach (Button button in buttons)
+				{
+					button.SetBounds (x, button.Bounds2.Y, button.Bounds2.W, button.Bounds2.H);
+					x += button.Bounds2.W + gap;
+				}
 				return;
 			}
 			float left = float.MaxValue, top = float.MaxValue, right = float.MinValue, bottom = float.MinValue;
@@ -1602,6 +1616,12 @@ namespace App.Widgets
 			float amount)
 		{
 			Button pointed = this.Owner != null ? this.GetButtonAt (this.Owner.PointerPosition) : null;
+			//	A scroll-bar list takes the analog step only while held (pressed): the wheel over it moves its rows.
+			if (pointed != null && pointed.Kind == Button.ButtonKind.Slash && pointed.IsHeld () == false)
+			{
+				pointed.ScrollTo (pointed.GetScrollOffset () - amount);
+				return true;
+			}
 			if ((pointed != null && pointed.HandleAnalog (amount)) || (this.focusedButton != null && this.focusedButton.HandleAnalog (amount)))
 			{
 				return true;
