@@ -698,5 +698,26 @@ namespace Hearts.Tests
             window.A(new List<Button> { clock, chat, menu }, true, false, null);
             Assert.Equal(new[] { 10f, 70f, 150f }, new[] { clock.Bounds2.X, chat.Bounds2.X, menu.Bounds2.X });
         }
+
+        /// <summary>A question dialog takes Enter on its first button, a chooser on its list's row.</summary>
+        [Fact]
+        public void EnterAnswersAnOpenDialog()
+        {
+            WindowManager manager = OpenManager();
+            WindowManager.DialogResult? got = null;
+            manager.ShowQuestion(null, "This will end the current game. Continue?", result => got = result);
+            manager.HandleKey(KeyCode.Enter, true);
+            manager.HandleKey(KeyCode.Enter, false);
+            Assert.Equal(WindowManager.DialogResult.BSO, got);
+
+            List<int> selected = new List<int>();
+            manager.ShowChooser("Menu", null, 5, -1, 200f, 150f, (index, button) => "Item " + index, true, true, new IntHolder(2), index => selected.Add(index), null, result => got = result);
+            manager.HandleKey(KeyCode.Down, true);
+            manager.HandleKey(KeyCode.Down, false);
+            manager.HandleKey(KeyCode.Enter, true);
+            manager.HandleKey(KeyCode.Enter, false);
+            Assert.Equal(new[] { 3 }, selected);
+            Assert.False(manager.IsDialogOpen());
+        }
     }
 }

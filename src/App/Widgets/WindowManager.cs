@@ -1666,6 +1666,8 @@ namespace App.Widgets
 				dialog.Results [button] = results [index];
 				x += buttonWidth + 10f;
 			}
+			//	The keys start on the first button: Enter answers with it (a chooser's list takes the focus).
+			window.Focus (window.FindButton ("DialogButton0", false), null);
 			window.A (dialog);
 			window.A (new Button.ContextHandler (closed => this.CloseDialog (dialog, dialog.EscapeResult)));
 			dialog.Workspace = workspace;
@@ -2003,6 +2005,8 @@ namespace App.Widgets
 				list.Select (holder.GetValue (), 0, 0);
 			}
 			dialog.Items.Add (list);
+			dialog.Window.Focus (list, null);
+			list.Focus ();
 		}
 		public void ShowChoice (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
 		public void ShowChooser (string title, string text, int count, int selected, float width, float height, DialogSelectHandler names, bool sorted, bool closeOnSelect, IntHolder holder, DialogAuxHandler onSelect, DialogAuxHandler2 onHighlight, DialogCallback callback) { this.ShowSelection (title, text, count, selected, width, height, names, sorted, closeOnSelect, holder, onSelect, onHighlight, callback); }
