@@ -699,7 +699,7 @@ namespace Hearts.Tests
             Assert.Equal(new[] { 10f, 70f, 150f }, new[] { clock.Bounds2.X, chat.Bounds2.X, menu.Bounds2.X });
         }
 
-        /// <summary>A question dialog takes Enter on its first button, a chooser on its list's row.</summary>
+        /// <summary>A question dialog takes Enter on its first button; a chooser, after the release of the click that opened it, on its list's row.</summary>
         [Fact]
         public void EnterAnswersAnOpenDialog()
         {
@@ -712,6 +712,7 @@ namespace Hearts.Tests
 
             List<int> selected = new List<int>();
             manager.ShowChooser("Menu", null, 5, -1, 200f, 150f, (index, button) => "Item " + index, true, true, new IntHolder(2), index => selected.Add(index), null, result => got = result);
+            manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = new Vector2(0.99f, 0.99f), Bja = false });
             manager.HandleKey(KeyCode.Down, true);
             manager.HandleKey(KeyCode.Down, false);
             manager.HandleKey(KeyCode.Enter, true);

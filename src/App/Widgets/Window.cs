@@ -1639,6 +1639,11 @@ namespace App.Widgets
 		public bool HandleKey (
 			KeyCode key)
 		{
+			//	A focused scroll-bar list takes keys only while held: the keys hold it (a chooser's list, released by the click that opened it).
+			if (this.focusedButton != null && this.focusedButton.Kind == Button.ButtonKind.Slash && this.focusedButton.IsHeld () == false)
+			{
+				this.focusedButton.Focus ();
+			}
 			if (this.focusedButton != null && this.focusedButton.HandleKey (key))
 			{
 				return true;
