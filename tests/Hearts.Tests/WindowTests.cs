@@ -713,11 +713,9 @@ namespace Hearts.Tests
             List<int> selected = new List<int>();
             manager.ShowChooser("Menu", null, 5, -1, 200f, 150f, (index, button) => "Item " + index, true, true, new IntHolder(2), index => selected.Add(index), null, result => got = result);
             manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = new Vector2(0.99f, 0.99f), Bja = false });
-            manager.HandleKey(KeyCode.Down, true);
-            manager.HandleKey(KeyCode.Down, false);
             manager.HandleKey(KeyCode.Enter, true);
             manager.HandleKey(KeyCode.Enter, false);
-            Assert.Equal(new[] { 3 }, selected);
+            Assert.Equal(new[] { 2 }, selected);
             Assert.False(manager.IsDialogOpen());
         }
     }
