@@ -1429,6 +1429,21 @@ namespace Game
         }
 
         /// <summary>
+        /// Whether a seat of the lobby's game is our own. In ranked and casual rooms every player
+        /// logs in with the account user id (NetworkMessages.AdminUserId, printed "_A") in place of
+        /// the local player's id, so there the seat is told by its player's name (as a replay
+        /// finds its local player); elsewhere by the local player's id.
+        /// </summary>
+        internal static bool IsLocalSeat(NetworkMessages.PlayerId seat, string seatName, ushort localUserId, string localName)
+        {
+            if (seat.UserId == NetworkMessages.AdminUserId)
+            {
+                return !string.IsNullOrEmpty(localName) && string.Equals(seatName, localName, StringComparison.OrdinalIgnoreCase);
+            }
+            return seat.UserId == localUserId;
+        }
+
+        /// <summary>
         /// Sets the table up from the lobby's game: the players, who hosts, and our own seat. The
         /// host starts its listener; the others connect to the host.
         /// </summary>
@@ -1443,11 +1458,12 @@ namespace Game
 
             sbyte local = -1;
             NetworkMessages.PlayerId localId = account != null ? new NetworkMessages.PlayerId(0, account.GetId()) : default(NetworkMessages.PlayerId);
+            string localName = game?.GetUserName();
             PlayerSlot[] players = new PlayerSlot[pending.playerCount];
             for (sbyte pNum = 0; pNum < pending.playerCount; pNum++)
             {
                 players[pNum] = new PlayerSlot(pending.players[pNum]);
-                if (players[pNum].Id.UserId == localId.UserId)
+                if (IsLocalSeat(players[pNum].Id, pending.players[pNum].playerName, localId.UserId, localName))
                 {
                     local = pNum;
                 }
@@ -1460,11 +1476,13 @@ namespace Game
                 return false;
             }
 
-            bool host = pending.hostId.UserId == localId.UserId;
+            // The whole id (table and user) tells the host's seat: in ranked and casual rooms every
+            // player's user id is the same.
+            bool host = players[local].Id.IsSame(pending.hostId);
             sbyte hostNum = 0;
             for (sbyte pNum = 0; pNum < players.Length; pNum++)
             {
-                if (players[pNum].Id.UserId == pending.hostId.UserId)
+                if (players[pNum].Id.IsSame(pending.hostId))
                 {
                     hostNum = pNum;
                 }

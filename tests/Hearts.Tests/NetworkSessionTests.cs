@@ -82,6 +82,21 @@ namespace Hearts.Tests
             }
         }
 
+        /// <summary>
+        /// In a ranked room every player has the account user id ("_A"), so a table finds its own
+        /// seat by the player's name; elsewhere by the local player's id.
+        /// </summary>
+        [Fact]
+        public void ATableFindsItsOwnSeatByNameInARankedRoomAndByIdElsewhere()
+        {
+            NetworkMessages.PlayerId bob = new NetworkMessages.PlayerId(3, NetworkMessages.AdminUserId);
+            Assert.True(ClientSession.IsLocalSeat(bob, "Bob", 1234, "Bob"));
+            Assert.False(ClientSession.IsLocalSeat(bob, "Alice", 1234, "Bob"));
+            Assert.False(ClientSession.IsLocalSeat(bob, null, 1234, "Bob"));
+            Assert.True(ClientSession.IsLocalSeat(new NetworkMessages.PlayerId(1, 1234), "Bob", 1234, "Bob"));
+            Assert.False(ClientSession.IsLocalSeat(new NetworkMessages.PlayerId(1, 99), "Bob", 1234, "Bob"));
+        }
+
         [Fact]
         public void TableSessionsSeatThePlayerAndCarryChatAndCardsBothWays()
         {
