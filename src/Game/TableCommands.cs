@@ -188,8 +188,9 @@ namespace Game
 			else { game.SetSaveState(GameContext.GameKind.bMU); }
 
 			game.A(HeartsGame.GameMode.Playing);
-			windowManager.A(App.Menus.GameScreen.MainState, null);
+			// Saved before the menus are entered: the Local Play menu lays out Continue Game from the saved file.
 			game.GetHeartsGame().z();
+			windowManager.A(App.Menus.GameScreen.MainState, null);
 
 			// The bidding window is only reopened if the view was not already showing, and the
 			// ending branch runs independently of the bidding branches.

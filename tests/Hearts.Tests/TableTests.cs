@@ -87,6 +87,26 @@ namespace Hearts.Tests
             Assert.Equal(GameScreen.GameState, screens.GetCurrentScreen());
         });
 
+        /// <summary>
+        /// Escape at a local game goes back to Local Play (entered from the main menu), which offers
+        /// Continue Game for the game it saved. (The game is left from the new-game screen: the
+        /// table's own screen needs the graphics this form has not started.)
+        /// </summary>
+        [Fact]
+        public void EscapeAtTheTableSavesAndLocalPlayOffersContinueGame() => WithScreens((form, game, screens) =>
+        {
+            screens.MainMenu.PendingRequest = GameScreen.LocalState;
+            GameContext table = game.GetHeartsGame();
+            Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+            Assert.True(table.StartSession(false, null, false));
+            table.BeginSession();
+            game.SetMode(HeartsGame.GameMode.Menu);
+            screens.GoTo(GameScreen.NewGameState, null);
+            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.Escape });
+            Assert.Equal(GameScreen.LocalState, screens.GetCurrentScreen());
+            Assert.Contains(((ScreenBase)screens.OptionsMenu).FindWindow().GetButtons().Buttons, b => b.GetText() == "Continue Game");
+        });
+
         /// <summary>Options opened from the Local Play menu go back to it (the General page's close already goes back).</summary>
         [Fact]
         public void OptionsFromLocalPlayGoBackToLocalPlay() => WithScreens((form, game, screens) =>
