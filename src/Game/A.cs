@@ -143,7 +143,9 @@ namespace Game
             this.RequestRefresh();
             game.GetStateMachine().GetGameScreen().ResetView();
 
-            // The table opens as for Local Play: the menu's transition starts the online session.
+            // The table opens as for Local Play: the menu's transition starts the online session. The
+            // game is in loading mode (bMu) while it runs: leaving its table opens the paused game menu.
+            game.SetSaveState(GameContext.GameKind.bMu);
             global::App.Menus.MainMenuScreen menu = game.GetStateMachine().GetMenuScreen();
             menu.QueueTransition(GameContext.SessionType.Online, true, null, null);
             return menu.f();
