@@ -168,6 +168,51 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// An online game started from the pre-game table (MultiplayerController.StartGame) runs in
+        /// loading mode, so leaving its table for the menus (Escape, the table menu's Menus) takes
+        /// the way to the paused network game menu (PSMP).
+        /// </summary>
+        [Fact]
+        public void LeavingAnOnlineGamesTableOpensThePausedNetworkGameMenu()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
+            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            HeartsForm form = null;
+            ClientSession host = null;
+            try
+            {
+                form = new HeartsForm(new string[0], true, null, null, "NetworkOnlineGameTests", true, null, null, false);
+                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                HeartsGame game = new HeartsGame(form, modules, "Host", 0);
+                host = Seat(form, true);
+                // The table opens; only its cursor, at the end of the menu's transition, needs the window.
+                Record.Exception(() => game.GetMultiplayer().StartGame(host));
+                Assert.Equal(GameContext.SessionType.Online, game.GetHeartsGame().GetSessionType());
+                Assert.True(game.IsLoadingMode());
+
+                // Leaving the table takes the loading-mode branch (PreMpGameController.OpenMainMenu; its
+                // screen change needs the window): the game stays in loading mode, where a local
+                // game's leave would set bMU.
+                game.SetMode(HeartsGame.GameMode.Menu);
+                game.SetMenuVisible(true, false);
+                Assert.Equal(HeartsGame.GameMode.Playing, game.GetMode());
+                Assert.True(game.IsLoadingMode());
+            }
+            finally
+            {
+                host?.h().Destroy();
+                form?.Dispose();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
+                if (Directory.Exists(home))
+                    Directory.Delete(home, true);
+            }
+        }
+
+        /// <summary>
         /// An End Game request nobody answers lapses after the request time (30 s) on every seat.
         /// </summary>
         [Fact]
