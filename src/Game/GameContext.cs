@@ -660,7 +660,11 @@ namespace Game
                 // The host's server runs the game: the table shows what it has sent the local client.
                 PlayerClient client = getClient(m_localPlayerNum);
                 if (client != null && client.HasValidVars())
+                {
+                    if (client.GetVarsRef().MainState == GameTypes.MainState.Scoring && (lastMainState == GameTypes.MainState.Passing || lastMainState == GameTypes.MainState.Playing))
+                        FollowPasses(ref client.GetVarsRef());
                     server.UpdateVars(in client.GetVarsRef());
+                }
                 StepLocalPlayer(ref server.GetVars());
                 if (server.GetVars().MainState == GameTypes.MainState.GameOver && !gameOver)
                     OnGameOver();
@@ -1968,6 +1972,24 @@ namespace Game
                 else if (inHand || (piles.PlayPile.bHL.ContainsCard(card) && piles.PlayPile.bHL.Remove(card, true)))
                     v.PlayersCards[winner].WinPile.bHl.AddCard(in card, false);
             }
+        }
+
+        /// <summary>The passing is over: each seat's passed cards leave its hand for the hand they were passed to, as the host's server moved them.</summary>
+        private static void FollowPasses(ref GameTypes.GameVariables v)
+        {
+            // The hands are full until every seat's passed cards have left them.
+            System.Collections.Generic.List<(sbyte Target, CardBasic Card)> passed = new System.Collections.Generic.List<(sbyte, CardBasic)>();
+            for (int p = 0; p < v.NumPlayers; p++)
+            {
+                GameTypes.CardPassInfo pass = v.PassState.Players[p];
+                for (int i = 0; i < pass.PassedCount && pass.TargetPlayer >= 0; i++)
+                {
+                    if (v.PlayersCards[p].Hand.Cards.ContainsCard(pass.CardsPassed[i]) && v.PlayersCards[p].Hand.Cards.Remove(pass.CardsPassed[i], true))
+                        passed.Add((pass.TargetPlayer, pass.CardsPassed[i]));
+                }
+            }
+            foreach ((sbyte target, CardBasic card) in passed)
+                v.PlayersCards[target].Hand.Cards.AddCard(in card, false);
         }
 
         private bool OnDealingDonePlease(sbyte playerNum) => !ae();
