@@ -1829,6 +1829,9 @@ namespace Game
                     Unlock();
                     SendByteTypeToPlayer(fromPlayerNum, (byte)MessageType.PlayerSettingsC, ps, true);
                     onReadyChanged?.Invoke(this, AllPlayersReady());
+                    // Every seat has its settings: the host's table settings (the rules) go to every player.
+                    if (AllPlayersReady())
+                        U();
                     NotifyPlayersChanged(false);
                     return true;
                 }

@@ -510,6 +510,7 @@ namespace App.Widgets
 
             screens.B(screenID);
         }
+        /// <summary>The screen the current one goes back to (the rules screen asks it to tell the pre-game table).</summary>
         public ScreenId GetNextScreen()
         {
             if (screens == null)
@@ -518,7 +519,7 @@ namespace App.Widgets
                 return ScreenId.KQ;
             }
 
-            return screens.f();
+            return screens.G();
         }
         public void SetScreen(ScreenId screenID)
         {
