@@ -148,7 +148,7 @@ namespace Game
 
         /// <summary>
         /// Ends the hand: the point cards go to their takers' score piles, the scores are shown,
-        /// and a click (UpdateStateMachine) starts the next hand unless the game is over.
+        /// and a click (UpdateStateMachine; in a network game a short wait) starts the next hand unless the game is over.
         /// </summary>
         private void UpdateRoundEnd()
         {
@@ -182,8 +182,18 @@ namespace Game
                     }
                     else
                     {
+                        postEndHandDelay = displayProfile.oj + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
                         SetEndRoundState(EndRoundPhase.AwaitingNext);
                     }
+                    break;
+                }
+
+                case EndRoundPhase.AwaitingNext:
+                {
+                    // A network game's table takes no click for the next hand (UpdateStateMachine): it
+                    // moves on once the scores have shown a while.
+                    if (game.IsLoadingMode() && HasTimePassed(postEndHandDelay))
+                        SetEndRoundState(EndRoundPhase.Confirmed);
                     break;
                 }
 
