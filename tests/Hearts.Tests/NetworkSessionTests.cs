@@ -4,6 +4,8 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using Account;
+using App.Core;
 using CardsCore;
 using Game;
 using Utilities;
@@ -297,6 +299,56 @@ namespace Hearts.Tests
                 ClientSession.PlayerEntry result = Assert.Single(table.Host.aE());
                 Assert.Equal((sbyte)ClientSession.DisconnectReason.Quit, result.IDs);
                 Assert.Equal("1_11", result.IDPlayer);
+            }
+        }
+
+        /// <summary>
+        /// A ranked game is over at the host (PreMpGameController.SubmitGameResultsAsync): the host's
+        /// lobby session sends the table's three scores to the account server, the stand-in keeps the
+        /// game with its players best first, and every seat of the table gets its ranking back.
+        /// </summary>
+        [Fact]
+        public void TheHostOfARankedGameSendsItsResultToTheAccountServer()
+        {
+            string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
+            Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
+            Account.LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
+            ProgramRegistry.Register(ProgramRegistry.ProgramId.Hearts, 3.22f);
+            NetworkMessages.Room room = new NetworkMessages.Room("Hearts", NetworkMessages.GameType.Competitive);
+            Servers.AccountServer server = new Servers.AccountServer();
+            ClientSession table = null;
+            try
+            {
+                Assert.True(server.Start());
+                App.Widgets.WindowManager windows = fixture.OpenManager();
+                App.Menus.LaunchManager modules = new App.Menus.LaunchManager(fixture.Profile, "Hearts", 3.22f, null);
+                NetworkAccount alice = new NetworkAccount(fixture.Profile, modules);
+                Assert.True(alice.CreateAccount(NetworkAccount.AccountType.Guest, "Alice", "secret1", null, "alice@example.com", "GB", null, 1));
+                MultiplayerSession2 lobby = new MultiplayerSession2(fixture.Profile, modules, null, new Account2(fixture.Profile, modules, null, "Alice", alice, "Alice", 42, null),
+                    null, 0, null, 0, 3.22f, room, 0, "Alice", "GB", null, null, null, true, 
+                    // The lobby's controller only holds the text renderer until it draws.
+                    (TextRenderer)RuntimeHelpers.GetUninitializedObject(typeof(TextRenderer)),
+                    windows, null, null, null, null, null, null, null, null, null, 0, 0, null, null, null, null, null);
+                table = lobby.GetPreGame();
+                // In a ranked room every player has the account user id.
+                table.Setup(NetworkMessages.GameType.Competitive, true, new[] { "Alice", "Bob", "Carol" }.Select((name, i) => new ClientSession.PlayerSlot
+                {
+                    Id = new NetworkMessages.PlayerId((ushort)(i + 1), NetworkMessages.AdminUserId),
+                    Statistics = new ClientSession.PlayerRankingEntry { ByY = name }
+                }).ToArray(), 0, 0, true);
+
+                Assert.True(lobby.SubmitScoresAsync("10000000000", new short[] { 30, 5, 17, 0 }, null, null, true).Result);
+                NetworkAccount.RoomRanking ranking = new NetworkAccount.RoomRanking { Room = room };
+                Assert.True(AccountService.LoadGames("Bob", ranking, out string error), error);
+                NetworkAccount.RankingEntry[] game = Assert.Single(ranking.Records).Entries;
+                Assert.Equal(new[] { "Bob", "Carol", "Alice" }, Array.ConvertAll(game, entry => entry.Name));
+                Assert.All(new sbyte[] { 0, 1, 2 }, seat => Assert.NotNull(table.a(seat, true).Ranking));
+            }
+            finally
+            {
+                table?.h().Destroy();
+                server.Dispose();
+                Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
             }
         }
     }
