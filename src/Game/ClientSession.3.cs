@@ -2615,11 +2615,9 @@ namespace Game
                 A(false, -1, -1, "Waiting for all players to be ready.");
                 return;
             }
-            byte[] ready = onReadyData?.Invoke(this);
-            if (ready != null)
-            {
-                SendTypedMessage(MessageType.ServerVersion, new SettingsVersionMessage { DataLength = NetworkMessages.ToNetworkOrder((uint)ready.Length), Data = ready }, true, NetworkMessages.CompressionMethod.Standard);
-            }
+            // The table settings the game starts with go to every player (the host's ready request is
+            // no settings: sent as them, it wiped the agreed settings on every seat, the host's too).
+            U();
             Lock();
             GameStartState = 1;
             Unlock();
