@@ -175,7 +175,11 @@ namespace Game
             CurrentGame = null;
         }
 
-        public void Leave() => EndGame();
+        /// <summary>
+        /// The paused game menu's Back and Resume Game: the game leaves its menus for its table, in the
+        /// table's mode (the menus run it in Playing, drawing no table).
+        /// </summary>
+        public void Leave() => game.SetMode(HeartsGame.GameMode.Menu);
 
         public bool IsGameActive()
         {

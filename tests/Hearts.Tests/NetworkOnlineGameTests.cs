@@ -170,10 +170,10 @@ namespace Hearts.Tests
         /// <summary>
         /// An online game started from the pre-game table (MultiplayerController.StartGame) runs in
         /// loading mode, so leaving its table for the menus (Escape, the table menu's Menus) takes
-        /// the way to the paused network game menu (PSMP).
+        /// the way to the paused network game menu (PSMP), whose Resume Game returns to the game's table.
         /// </summary>
         [Fact]
-        public void LeavingAnOnlineGamesTableOpensThePausedNetworkGameMenu()
+        public void LeavingAnOnlineGamesTableOpensThePausedNetworkGameMenuAndResumeReturns()
         {
             string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
             string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -199,6 +199,11 @@ namespace Hearts.Tests
                 game.SetMenuVisible(true, false);
                 Assert.Equal(HeartsGame.GameMode.Playing, game.GetMode());
                 Assert.True(game.IsLoadingMode());
+
+                // Its Resume Game (LayoutOptionsPage's Back) leaves the menus for the same game's table.
+                game.GetMultiplayer().Leave();
+                Assert.Equal(HeartsGame.GameMode.Menu, game.GetMode());
+                Assert.True(game.GetMultiplayer().IsGameActive());
             }
             finally
             {
