@@ -200,8 +200,12 @@ namespace Hearts.Tests
                 Assert.Equal(HeartsGame.GameMode.Playing, game.GetMode());
                 Assert.True(game.IsLoadingMode());
 
-                // Its Resume Game (LayoutOptionsPage's Back) leaves the menus for the same game's table.
+                // Its Resume Game (LayoutOptionsPage's Back) leaves the menus for the same game's table,
+                // whose reset leaves the pre-game table's state to the game (its end vote reads it).
+                Screens.PreMpGameController.ServerState rules = game.GetStateMachine().GetPreMpGameController().GetServerState();
                 game.GetMultiplayer().Leave();
+                game.GetStateMachine().GetTable().Reset();
+                Assert.Same(rules, game.GetStateMachine().GetPreMpGameController().GetServerState());
                 Assert.Equal(HeartsGame.GameMode.Menu, game.GetMode());
                 Assert.True(game.GetMultiplayer().IsGameActive());
             }

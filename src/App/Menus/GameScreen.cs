@@ -259,7 +259,7 @@ namespace App.Menus {
 		public HeartsRulesMenu f() => this.Back();
 		public HeartsRulesMenu GetRulesPanel() => this.Back();
 		public new PreMpGameController j() => this.IsOpen();
-		public PreMpGameController GetTable() => this.IsOpen();
+		public InGameMenu GetTable() => this.C();
 		public PreMpGameController GetOptionsMenu() => this.IsOpen();
 		public InGameMenu GetGameScreen() => this.C();
 		public InGameMenu GetCornerButtons() => this.C();

@@ -866,6 +866,8 @@ namespace App.Menus
 
         public void ResetView() => Relayout();
 
+        public void Reset() => Relayout();
+
         /// <summary>
         /// Apply the full screen menu area
         /// </summary>
