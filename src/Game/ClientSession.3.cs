@@ -2115,6 +2115,12 @@ namespace Game
                 {
                     EndGame(HostPlayerNum, false);
                 }
+                if (ended)
+                {
+                    // The table's game is over (PreMpGameController.OnReadyChanged): leaving its table
+                    // takes every player back to the pre-game table, as at a game's end.
+                    onReadyChanged?.Invoke(this, false);
+                }
             }
             else
             {

@@ -222,6 +222,43 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// An End Game request the host agrees to ends the game on every seat, and each seat's table is
+        /// told its game is over (the pre-game table's ready handler with false), so leaving the table
+        /// goes back to the pre-game table.
+        /// </summary>
+        [Fact]
+        public void AnAgreedEndGameRequestEndsEverySeatsTable()
+        {
+            DisplayProfile clock = (DisplayProfile)RuntimeHelpers.GetUninitializedObject(typeof(HeartsForm));
+            GC.SuppressFinalize(clock);
+            ClientSession host = Seat(clock, true);
+            ClientSession guest = Seat(clock, false);
+            int over = 0;
+            foreach (ClientSession seat in new[] { host, guest })
+                seat.A(null, null, null, null, null, null, null, null, null, null, (s, ready) => over += ready ? 0 : 1, null, null, null, null, null);
+            try
+            {
+                Connect(host, guest);
+                Func<Func<bool>, bool> run = done => NetworkTests.PollUntil(done, () => { clock.oj += 0.05; host.p(); guest.p(); host.Q(); guest.Q(); });
+                Assert.True(run(() => host.b((sbyte)1, false) && guest.a((sbyte)0) == "Alice"));
+                Assert.True(host.HandleGameStart(0, null));
+                Assert.True(guest.HandleGameStart(0, null));
+                over = 0;
+                guest.a(false, false);
+                Assert.True(run(() => host.aO() && guest.aO()));
+
+                host.a(true, true);
+                Assert.True(run(() => host.IsOver() && guest.IsOver() && over == 2));
+                Assert.Contains(guest.ChatLines, l => System.Text.Encoding.UTF8.GetString(l.Data) == "The game was ended by agreement.");
+            }
+            finally
+            {
+                host.h().Destroy();
+                guest.h().Destroy();
+            }
+        }
+
+        /// <summary>
         /// An End Game request nobody answers lapses after the request time (30 s) on every seat.
         /// </summary>
         [Fact]
