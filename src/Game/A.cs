@@ -173,6 +173,9 @@ namespace Game
         public void EndGame()
         {
             CurrentGame = null;
+            // The loading mode the online game ran in (StartGame) ends with it: a local game's table
+            // leaves for the menus again, not for the paused network game menu.
+            game.SetSaveState(GameContext.GameKind.bMU);
         }
 
         /// <summary>

@@ -208,6 +208,11 @@ namespace Hearts.Tests
                 Assert.Same(rules, game.GetStateMachine().GetPreMpGameController().GetServerState());
                 Assert.Equal(HeartsGame.GameMode.Menu, game.GetMode());
                 Assert.True(game.GetMultiplayer().IsGameActive());
+
+                // Leaving the online game (back to the pre-game table) ends its loading mode, so a local
+                // game started next leaves its table for the menus.
+                game.GetMultiplayer().EndGame();
+                Assert.False(game.IsLoadingMode());
             }
             finally
             {
