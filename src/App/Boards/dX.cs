@@ -17,7 +17,7 @@ namespace App.Boards
 		private static readonly string[] Parts = { "Background", "Table" };
 		private static readonly string[] Types = { "None", "Texture", "File" };
 		private static readonly string[] Gradients = { "None", "Tint", "Vert", "Horz", "D1", "D2", "D3", "D4" };
-		private static readonly string[] Tilings = { "Stretch", "2 Mirrored", "2", "4 Mirrored", "4" };
+		private static readonly string[] Tilings = { "Stretch", "2", "2 Mirrored", "4", "4 Mirrored" };
 		private static readonly string[] Lighting = { "Off", "On" };
 
 		/// <summary>
