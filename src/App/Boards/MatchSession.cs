@@ -147,6 +147,10 @@ namespace App.Boards
 
         public override void OnRedraw()
         {
+            if (dirty)
+            {
+                Redraw();
+            }
             int item = pendingMenuItem;
             pendingMenuItem = -1;
             NetworkController network = sessionProvider?.Invoke();
