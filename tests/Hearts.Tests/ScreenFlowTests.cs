@@ -329,6 +329,12 @@ namespace Hearts.Tests
                 area = type.GetScreenBounds();
                 fixture.Click(manager, area.X + area.W / 6f, area.Y + area.H / 2f);
                 Assert.Equal(0, board.GetCurrentAppearance().TableType);
+                // The third tiling choice is the picture mirrored (value 2), and it is named so.
+                Button tiling = manager.FindButton("Sets", "MainWin", "XTiling", false);
+                area = tiling.GetScreenBounds();
+                fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+                Assert.Equal(2, board.GetCurrentAppearance().TableTilingX);
+                Assert.Equal("2 Mirrored", tiling.Choice.Segments[2].Value);
 
                 area = manager.FindButton("Sets", "MainWin", "Save", false).GetScreenBounds();
                 fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
@@ -340,6 +346,23 @@ namespace Hearts.Tests
             {
                 System.IO.File.Delete(file);
             }
+        }
+
+        /// <summary>
+        /// The lobby screen shows the status the lobby sets (here with no network controller, as
+        /// before the login answers).
+        /// </summary>
+        [Fact]
+        public void TheLobbyScreenShowsTheStatusTheLobbySets()
+        {
+            WindowManager manager = fixture.OpenManager();
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            App.Boards.MatchSession lobby = new App.Boards.MatchSession(host, () => null, null);
+            host.AddScreen(Account.NetworkOptionsController.StatusScreen, lobby);
+            host.GoTo(Account.NetworkOptionsController.StatusScreen, null);
+            lobby.SetStatus(false, "More players are needed to start.");
+            manager.ac();
+            Assert.Equal("More players are needed to start.", lobby.StatusLabel.GetText());
         }
 
         /// <summary>
