@@ -352,7 +352,7 @@ namespace Game
             }
             if (message.Reason2 == NetworkMessages.JoinFailure.Code0) {
                 JoinRequestKind kind = this.lobby.HasCreatedGame ? JoinRequestKind.Join : JoinRequestKind.Invite;
-                bool free = kind == JoinRequestKind.Join ? this.CanAcceptJoin(sender, true) && !this.CanJoinAgain(sender) : this.CanJoinGame(true) && !this.CanInviteAgain(sender);
+                bool free = kind == JoinRequestKind.Join ? this.CanAcceptJoin(sender, true) : this.CanJoinGame(true);
                 if (!free) {
                     this.SendPlayerAction(peer, sender, NetworkMessages.JoinFailure.Code6);
                     return;
@@ -411,6 +411,11 @@ namespace Game
                 this.AddJoinRefusal(sender);
             }
             this.CompleteJoin(accept, busy, peer);
+            if (!accept) {
+                // A refused join ends: our waiting slot would start a new join client at once.
+                this.SetStatus(busy ? "The host is busy with another request." : "The host refused to let you join.", false);
+                this.EndGame();
+            }
         }
 
         /// <summary>

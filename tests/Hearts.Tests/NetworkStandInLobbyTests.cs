@@ -171,6 +171,55 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// A refused join ends on the joiner's side (it is not asked again), and the host who
+        /// refused it is not answered busy by that player later: Bob's join is refused by Alice,
+        /// then Bob creates a game and Alice's join reaches him.
+        /// </summary>
+        [Fact]
+        public void APlayerWhoseJoinWasRefusedStillHearsTheJoinOfWhoRefusedIt()
+        {
+            string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
+            Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
+            List<MultiplayerSession.ClientEvent> hostEvents = new List<MultiplayerSession.ClientEvent>();
+            List<MultiplayerSession.ClientEvent> bobEvents = new List<MultiplayerSession.ClientEvent>();
+            try
+            {
+                using (LobbyServer server = new LobbyServer())
+                using (NatIntroducer introducer = new NatIntroducer())
+                {
+                    Assert.True(server.Start() && introducer.Start());
+                    using (Client alice = new Client("Alice", 5))
+                    using (Client bob = new Client("Bob", 6))
+                    {
+                        alice.Session.SetClientEventHandler(hostEvents.Add);
+                        bob.Session.SetClientEventHandler(bobEvents.Add);
+                        Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice"), alice, bob));
+                        alice.Session.GetLobbyStateInfo().WantCreateGame = true;
+                        Assert.True(Run(() => bob.Session.GetLobbyGameCountValue() == 1, alice, bob));
+                        bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+                        bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+                        Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+                        alice.Session.AnswerJoinRequest(false, false);
+                        Assert.True(Run(() => bob.Session.GetLobbyStateInfo().JoinClient == null && bob.Session.GetLobbyGameCount() == 0, alice, bob));
+
+                        alice.Session.GetLobbyStateInfo().WantEndGame = true;
+                        Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGameCountValue() == 0, alice, bob));
+                        bob.Session.GetLobbyStateInfo().WantCreateGame = true;
+                        Assert.True(Run(() => alice.Session.GetLobbyGameCountValue() == 1, alice, bob));
+                        alice.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+                        alice.Session.GetLobbyStateInfo().WantJoinGame = true;
+                        Assert.True(Run(() => bobEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+                        Assert.Equal("Alice", bob.Session.GetLobbyState().Name);
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
+            }
+        }
+
+        /// <summary>
         /// A chat line reaches every player of the room, the speaker too; once a player has
         /// blocked the speaker's chat (as the blocked players window reports it), the speaker's
         /// lines no longer reach that player.
