@@ -82,12 +82,6 @@ namespace App.Boards
 			OnLoad();
 		}
 
-		private Board.BoardAppearance GetAppearance()
-		{
-			Board board = setProvider?.Invoke();
-			return board?.GetCurrentAppearance();
-		}
-
 		/// <summary>
 		/// Shows the chosen part of the selected board's appearance in the fields.
 		/// </summary>
