@@ -74,7 +74,7 @@ namespace Account
         public App.Cameras.AvatarTextures i() => GetAvatarManager();
         public App.Cameras.SpeechBubble J() => GetAvatarView();
         public void Apply() => ApplyAvatarSettings();
-        public bool Refresh() => RefreshAvatar();
+        public void Refresh() => ReloadAvatar();
 
         public NetworkAccount(Utilities.DisplayProfile displayProfile, App.Menus.LaunchManager launchManager)
         {
