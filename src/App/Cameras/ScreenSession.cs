@@ -77,6 +77,11 @@ namespace App.Cameras
 				Close(true);
 				return true;
 			}
+			if (e != null && e.IsCloseButton())
+			{
+				Close(false);
+				return true;
+			}
 			return base.OnCommand(e, f);
 		}
 
