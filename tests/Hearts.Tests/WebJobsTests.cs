@@ -126,6 +126,24 @@ namespace Hearts.Tests
         });
 
         [Fact]
+        public void BackLeavesCreateNewContactWithoutAddingOne() => WithWeb(false, (form, game) =>
+        {
+            GameScreen screens = game.GetStateMachine();
+            screens.GoTo(RecommendLauncher.identifier, new RecommendScreen.RecommendData { sender = "Cribbage" });
+            RecommendScreen recommend = (RecommendScreen)typeof(RecommendLauncher).GetField("screen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screens.Recommend);
+            ContactList contacts = (ContactList)typeof(RecommendScreen).GetField("contacts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(recommend);
+            int count = contacts.Count();
+            recommend.HandleClick(recommend.contactsButton, null);
+            ScreenSession contact = (ScreenSession)typeof(ScreenController2).GetField("_session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screens.Contacts);
+            contact.FirstNameField.SetText("Bob", false);
+            contact.EmailField.SetText("bob@example.org", false);
+            // Escape presses the window's Back, as a click on it does.
+            Assert.True(contact.MainWindow.HandleBack(true));
+            Assert.True(screens.GetCurrentScreen() == RecommendLauncher.identifier);
+            Assert.Equal(count, contacts.Count());
+        });
+
+        [Fact]
         public void TheUpdateCheckFindsANewerVersionWhoseDownloadLandsInDownloads() => WithWeb(true, (form, game) =>
         {
             string home = "/tmp/HeartsUpdate_" + Guid.NewGuid().ToString("N");
