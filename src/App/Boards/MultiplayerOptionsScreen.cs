@@ -337,8 +337,8 @@ namespace App.Boards
             }
 
             this.PortInput.SetIntegerText(m.PortNum);
-            // Two consecutive ports are used. For port 5000 the text reads "5000 and 5001.".
-            this.PortsNumbersText.B(string.Format("{0} and {1}.", m.PortNum, m.PortNum + 1));
+            // The game port and the lobby's, 1000 above it. For port 5000 the text reads "5000 and 6000.".
+            this.PortsNumbersText.B(string.Format("{0} and {1}.", m.PortNum, m.PortNum + MultiplayerSession.DefaultServerPortOffset));
         }
 
         private void ShowPortsOpenInfo(WindowManager k)
