@@ -413,7 +413,7 @@ namespace Game
             this.CompleteJoin(accept, busy, peer);
             if (!accept) {
                 // A refused join ends: our waiting slot would start a new join client at once.
-                this.SetStatus(busy ? "The host is busy with another request." : "The host refused to let you join.", false);
+                this.SetStatus(busy ? "The host is busy with another request." : message.Reason2 == NetworkMessages.JoinFailure.Code3 ? "No more players can join this game." : "The host refused to let you join.", false);
                 this.EndGame();
             }
         }
