@@ -483,7 +483,9 @@ namespace Hearts.Tests
             WindowManager manager = OpenManager();
             IntHolder language = new IntHolder(0);
             int applied = -1;
-            manager.ShowListDialog("Select a language", null, 5, -1, 200f, 150f, (index, button) => "Language " + index, true, true, language, null, null,
+            // As the player screen's language list: its row handler closes the list at once only with a game pad in use.
+            manager.ShowListDialog("Select a language", null, 5, -1, 200f, 150f, (index, button) => "Language " + index, true, true, language,
+                index => { language.Set(index); if (manager.IsControllerActive()) manager.CloseDialog(); }, null,
                 result => { if (result == WindowManager.DialogResult.Ok && manager.HasDialog()) { manager.DismissDialog(); applied = language.Get(); } });
             Dimension row = manager.GetDialogList().GetItemBounds(1).Value;
 

@@ -1207,6 +1207,7 @@ namespace App.Widgets
 		//	The first pad's buttons, sticks and triggers as pressed (true) or not, each frame;
 		//	every change is handed to the windows.
 		readonly Dictionary <GamepadButton, bool> padState = new Dictionary <GamepadButton, bool> ();
+		bool padConnected;
 		void PollGamepad ()
 		{
 			GamePadState pad;
@@ -1218,6 +1219,7 @@ namespace App.Widgets
 			{
 				return;
 			}
+			this.padConnected = pad.IsConnected;
 			if (pad.IsConnected == false)
 			{
 				return;
@@ -1286,9 +1288,10 @@ namespace App.Widgets
 		{
 			return this.HighlightIndex >= 0 ? this.HighlightIndex : (int?) null;
 		}
+		//	Whether a game controller (pad) is in use: its callers then let a choice close the list at once.
 		public bool IsControllerActive ()
 		{
-			return this.desktop.IsInteractive ();
+			return this.padConnected;
 		}
 		public void SetFocusHandler (
 			FocusHandler handler)
