@@ -1004,8 +1004,8 @@ namespace App.Widgets
 				{
 					this.desktop.CloseInactive ();
 				}
-				//	The keyboard / gamepad row of the captured list.
-				if (this.captureTarget != null && this.captureTarget.Controller?.IsVisible () == true && this.HighlightIndex >= 0)
+				//	The pad's browsing row of the captured list (a list held by a press alone shows none).
+				if (this.IsCapturing () && this.captureTarget.Controller?.IsVisible () == true && this.HighlightIndex >= 0)
 				{
 					this.DrawFrame (this.HighlightRect, new ColourRGBA (1f, 1f, 1f, 1f), true);
 				}
