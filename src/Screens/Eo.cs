@@ -76,6 +76,7 @@ namespace Screens
 			SideField?.SetFloatValue(setting.Side, false);
 			FovField?.SetFloatValue(setting.FOV, false);
 			AspectField?.SetFloatValue(setting.Aspect, false);
+			CurrentText?.SetValueWithFlag<short>(camera.Options.Current, null);
 		}
 
 		public override void OnData(object obj)
@@ -90,6 +91,13 @@ namespace Screens
 			SideField?.SetFloatRange(-50f, 50f);
 			FovField?.SetFloatRange(10f, 90f);
 			AspectField?.SetFloatRange(0f, 2f);
+			// The cameras the number keys choose (keys 1 to 9, then 0 for the tenth); the chosen one is edited.
+			string[] cameras = new string[10];
+			for (int i = 0; i < cameras.Length; i++)
+			{
+				cameras[i] = (i + 1).ToString();
+			}
+			CurrentText?.SetStrings(cameras.Length, cameras);
 			A(false);
 		}
 
@@ -100,6 +108,12 @@ namespace Screens
 			if (ctrl == null || setting == null)
 			{
 				return base.OnCommand(ctrl, e);
+			}
+			if (ctrl == CurrentText)
+			{
+				camera.Options.Current = (short)CurrentText.GetSelection();
+				A(true);
+				return true;
 			}
 			if (ctrl == RestoreButton)
 			{
