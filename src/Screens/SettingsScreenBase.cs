@@ -62,9 +62,9 @@ namespace Screens
 			Window.WindowOptions options = new Window.WindowOptions
 			{
 				BWn = Window.WindowAnchor2.Standard,
-				BWo = 30f,
+				BWo = 60f,
 				BWP = 640f,
-				BWp = 450f,
+				BWp = 420f,
 				BWQ = Window.WindowAnchor.Top,
 				BWr = true,
 				BWs = "MWIN_TEXBUT_NONE",

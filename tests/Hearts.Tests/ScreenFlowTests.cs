@@ -366,6 +366,13 @@ namespace Hearts.Tests
             area = manager.FindButton("Cameras", "MainWin", "FovDefault", false).GetScreenBounds();
             fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
             Assert.Equal(CameraController2.DefaultFov, camera.GetCurrentCamera().FOV);
+
+            // The Current chooser shows the camera in use and makes the one clicked current.
+            Button current = manager.FindButton("Cameras", "MainWin", "Current", false);
+            Assert.Equal(1, current.GetSelection());
+            area = current.GetScreenBounds();
+            fixture.Click(manager, area.X + area.W * 0.35f, area.Y + area.H / 2f);
+            Assert.Equal(3, options.Current);
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace App.Boards
 		/// </summary>
 		protected bool CreateStartupWindow(WindowManager host)
 		{
-			Window main = AddWindow(host, "Startup", new Window.WindowOptions { BWn = Window.WindowAnchor2.Standard, BWo = 30f, BWP = 640f, BWp = 450f, BWQ = Window.WindowAnchor.Top, BWr = true, BWs = "MWIN_TEXBUT_NONE", BWT = "MWIN_TEXBUT_NONE", BWt = "Main" });
+			Window main = AddWindow(host, "Startup", new Window.WindowOptions { BWn = Window.WindowAnchor2.Standard, BWo = 60f, BWP = 640f, BWp = 420f, BWQ = Window.WindowAnchor.Top, BWr = true, BWs = "MWIN_TEXBUT_NONE", BWT = "MWIN_TEXBUT_NONE", BWt = "Main" });
 			if (main == null)
 			{
 				return false;
