@@ -372,7 +372,7 @@ namespace Hearts.Tests
             Assert.Equal(1, current.GetSelection());
             area = current.GetScreenBounds();
             fixture.Click(manager, area.X + area.W * 0.35f, area.Y + area.H / 2f);
-            Assert.Equal(3, options.Current);
+            Assert.Equal(3, camera.Options.Current);
         }
 
         [Fact]
