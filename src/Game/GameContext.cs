@@ -1053,7 +1053,7 @@ namespace Game
                 return;
             ref GameTypes.GameVariables v = ref getVars();
             for (int i = 0; i < v.NumPlayers; i++)
-                Log2.LogStep($"P{i}: hand {v.PlayersCards[i].Hand} pass {v.PlayersCards[i].PassPile} won {v.PlayersCards[i].WinPile}");
+                Log2.LogInfo($"P{i}: hand {v.PlayersCards[i].Hand} pass {v.PlayersCards[i].PassPile} won {v.PlayersCards[i].WinPile}");
         }
 
         /// <summary>The client of a seat played from this machine.</summary>
