@@ -1152,11 +1152,11 @@ namespace Game
 
         /// <summary>
         /// Opens the chat settings from the in-game menu (not the lobby's): the table chat follows
-        /// them as they change.
+        /// them as they change, and takes the chosen placement when they close (as the lobby's does).
         /// </summary>
         public void a(Button button)
         {
-            new Account.ChatSettingsMenu(menuWindow, button, GetOptions(), false, options => ApplyChatSettings(), ApplyChatSettings);
+            new Account.ChatSettingsMenu(menuWindow, button, GetOptions(), false, options => ApplyChatSettings(), () => { ApplyChatSettings(); onChatPlacement?.Invoke(this, true); });
         }
 
         /// <summary>
