@@ -176,5 +176,30 @@ namespace Hearts.Tests
             Tap(manager, panel.ChatSettingsWindow.GetBackButton());
             Assert.Equal(1, closed);
         }
+
+        /// <summary>
+        /// The table's Chat Settings (the in-game menu's, ClientSession.a): closing them places the
+        /// table chat again for play, as the lobby's place its chat, so a placement chosen shows at once.
+        /// </summary>
+        [Fact]
+        public void TheTablesChatSettingsPlaceItsChatWhenTheyClose()
+        {
+            WindowManager manager = fixture.OpenManager();
+            Game.MultiplayerSession2.Options options = new Game.MultiplayerSession2.Options();
+            options.SetDefault();
+            // Where the window's Back stands (the same window the table opens).
+            Account.ChatSettingsMenu probe = new Account.ChatSettingsMenu(manager, null, options, false, changed => { }, () => { });
+            Button back = ((App.Boards.ChatSettingsPanel)typeof(Account.ChatSettingsMenu).GetField("_menuScreen", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(probe)).ChatSettingsWindow.GetBackButton();
+            Engine.Dimension area = back.GetScreenBounds();
+            Tap(manager, back);
+
+            bool? placed = null;
+            Game.ClientSession session = new Game.ClientSession(fixture.Profile, null, null, manager, null, null, () => options, null, null, null);
+            session.A(null, null, null, null, (s, forced) => placed = forced, null, null, null, null, null, null, null, null, null, null, null);
+            session.a((Button)null);
+            Assert.Null(placed);
+            fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+            Assert.True(placed);
+        }
     }
 }
