@@ -701,6 +701,19 @@ namespace Hearts.Tests
             Assert.Equal(new[] { 10f, 70f, 150f }, new[] { clock.Bounds2.X, chat.Bounds2.X, menu.Bounds2.X });
         }
 
+        /// <summary>Table bar (replay): the hand buttons, handed on as an array, are centred as one block on their centred panel.</summary>
+        [Fact]
+        public void AnArrayOfButtonsIsCentredAsOneBlock()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button first = window.Bm().A("First", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "<<<", 30f, 10f, 40f, 20f);
+            Button last = window.Bm().A("Last", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", ">>>", 90f, 10f, 40f, 20f);
+            window.A(new[] { first, last }, true, false);
+            float left = (window.yP.W - 100f) / 2f;
+            Assert.Equal(new[] { left, left + 60f }, new[] { first.Bounds2.X, last.Bounds2.X });
+        }
+
         /// <summary>A question dialog takes Enter on its first button; a chooser, after the release of the click that opened it, on its list's row.</summary>
         [Fact]
         public void EnterAnswersAnOpenDialog()

@@ -1352,12 +1352,13 @@ namespace App.Widgets
 				y += rowHeight + 5f;
 			}
 		}
+		//	An array of buttons is centred as one block (the table bar's hand buttons on their centred panel).
 		public void A (
 			Button [] buttons,
 			bool horizontal,
 			bool vertical)
 		{
-			this.Arrange (new List <Button> (buttons), horizontal, vertical, null);
+			this.Arrange (new List <Button> (buttons), horizontal, vertical, 0f);
 		}
 		public void CentreGroup (Button [] buttons, bool horizontal, bool vertical) { this.A (buttons, horizontal, vertical); }
 		public void AlignButtons (Button [] buttons, bool horizontal, bool vertical) { this.A (buttons, horizontal, vertical); }
