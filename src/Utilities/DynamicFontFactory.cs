@@ -14,7 +14,8 @@ namespace Utilities
 	/// </summary>
 	public static class DynamicFontFactory
 	{
-		public const int DefaultSize = 18;
+		/// <summary>Height of a line at scale 1 in layout units: the desktop metrics' 20-unit button rows hold it with their 4 units, and a replay's bar fits beside Menu.</summary>
+		public const int DefaultSize = 14;
 
 		/// <summary>The program font when the program names none.</summary>
 		public const string DefaultFont = "DejaVuSans";
