@@ -672,7 +672,7 @@ namespace Hearts.Tests
             Assert.Equal("Use the Customer Login page.\n\nNotes.", manager.GetDetailsBox().GetText());
         }
 
-        /// <summary>Boards: the scroll-bar list under the pointer scrolls by the wheel, not pressed.</summary>
+        /// <summary>Boards: the scroll-bar list under the pointer scrolls by the wheel, not pressed, and the first click then picks the row drawn under the pointer.</summary>
         [Fact]
         public void TheWheelScrollsTheListUnderThePointer()
         {
@@ -680,12 +680,15 @@ namespace Hearts.Tests
             Window window = OpenWindow(manager, new RecordingScreen(manager));
             Button list = window.Bm().A("Set", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 10f, 10f, 150f, 80f);
             list.A(20, -1, new WindowManager.DialogSelectHandler((index, button) => "Board " + index));
+            list.SetFocusable(true, true);
             list.CE();
             manager.Update();
             float px = (list.Extent.X + 20f) / fixture.Profile.Oi.a().W, py = (list.Extent.Y + 20f) / fixture.Profile.Oi.a().H;
             manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJt, BJz = new Vector2(px, py) });
             manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.MouseWheel, BJz = new Vector2(px, py), BjA = -2 });
             Assert.Equal(2f, list.GetScrollOffset());
+            Click(manager, list.Extent.X + 20f, list.Extent.Y + 2f);
+            Assert.Equal(2, list.GetValueIndex());
         }
 
         /// <summary>Table bar (replay): without an offset the row is spread between its first and last button, which stay.</summary>

@@ -1573,11 +1573,14 @@ namespace App.Widgets
 					return false;
 				}
 				this.SetFocusedButton (target);
+				float scroll = target.Kind == Button.ButtonKind.Slash ? target.GetScrollOffset () : 0f;
+				target.Press ();
 				if (target.Kind == Button.ButtonKind.Slash)
 				{
+					//	A pressed list stays where the pointer sees it (its first hold centres it on its selection).
 					this.captureButton = target;
+					target.ScrollTo (scroll);
 				}
-				target.Press ();
 			}
 			else
 			{
