@@ -448,8 +448,9 @@ namespace App.Boards
                 return;
             }
 
-            // The window is closed only when it reports i() and is on the options root.
-            if (this.window != null && this.window.i() && this.window.J() == NetworkOptionsController.RootScreen)
+            // The window is closed only when it reports i() and is on the options root, or in the
+            // options host (its page, as SaveIfConfirmed counts it): back to where it was opened from.
+            if (this.window != null && this.window.i() && (this.window.J() == NetworkOptionsController.RootScreen || this.window.J() == ActionIds.aWe))
             {
                 this.window.A();
             }

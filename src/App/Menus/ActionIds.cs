@@ -294,6 +294,13 @@ namespace App.Menus
 					foreach (Window pageWindow in collection.GetWindows() ?? new List<Window>())
 					{
 						pageWindow.SetCaption(page.CRh?.Get() ?? "");
+						//	A title band (Network, Decks: the page's own Back) above the page's area
+						//	lay over the tabs, where their clicks go: the window moves down below them.
+						float over = CEQ.Bounds.Y + CEQ.Bounds.H - pageWindow.Bounds.Y;
+						if (over > 0f && pageWindow.Area.Y > pageWindow.Bounds.Y)
+						{
+							pageWindow.A(new Dimension(pageWindow.Area.X, pageWindow.Area.Y + over, pageWindow.Area.W, pageWindow.Area.H - over), false);
+						}
 						if (pageWindow.GetBackButton() == null)
 						{
 							pageWindow.A(w => OnEvent(InputEvent.Escape));
