@@ -293,6 +293,36 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// The Network page's own Back (its title band, moved below the tabs) and Escape in the page
+        /// leave the options for the screen they were opened from (the options' own Back goes nowhere here).
+        /// </summary>
+        [Fact]
+        public void NetworkPageBackAndEscapeLeaveTheOptions()
+        {
+            WindowManager manager = fixture.OpenManager();
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            host.AddScreen(ActionIds.Logs, new PageControl(manager, "Logs"));
+            host.GoTo(ActionIds.Logs, null);
+            LaunchManager launcher = Blank<LaunchManager>();
+            ActionIds actions = new ActionIds(fixture.Profile, launcher, host, manager, null, null, false, false, false, false, false, false, false, false, false,
+                false, false, false, false, null, null, () => false, null, () => false, null, null, null, null, null, null, null, null, null);
+            actions.C();
+            MultiplayerSession2.Options options = new MultiplayerSession2.Options();
+            Assert.True(new Account.NetworkOptionsController(host, launcher, manager, actions, null, () => null, () => options, null).ShowNetworkOptions(actions));
+
+            host.GoTo(ActionIds.aWe, Account.NetworkOptionsController.OptionsScreen);
+            Dimension back = manager.FindButton("MpOptions", "MainWin", "WIN_BACK", false).GetScreenBounds();
+            fixture.Click(manager, back.X + back.W / 2f, back.Y + back.H / 2f);
+            Assert.True(host.GetCurrentScreen() == ActionIds.Logs);
+
+            host.GoTo(ActionIds.aWe, Account.NetworkOptionsController.OptionsScreen);
+            fixture.Click(manager, back.X + 5f, back.Y + 200f);
+            manager.HandleKey(KeyCode.Escape, true);
+            manager.HandleKey(KeyCode.Escape, false);
+            Assert.True(host.GetCurrentScreen() == ActionIds.Logs);
+        }
+
+        /// <summary>
         /// A saved board is edited from the boards page as the user does it: Edit opens the editor
         /// in the page, a click on the table's type changes the board drawn, Save writes the file
         /// and brings the boards list back.
