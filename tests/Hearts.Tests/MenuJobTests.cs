@@ -29,8 +29,10 @@ namespace Hearts.Tests
         {
             Log2.LogStep("Log viewer marker line.");
             LogPanel logs = (LogPanel)typeof(ActionIds).GetField("logPanel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.GetStateMachine().Actions);
+            // The program's other threads may log while the viewer reads, so the count lies between the file's before and after.
+            int before = File.ReadAllLines(Log2.GetLogFilePath()).Length;
             logs.RebuildEntries();
-            Assert.Equal(File.ReadAllLines(Log2.GetLogFilePath()).Length, logs.GetCount());
+            Assert.InRange(logs.GetCount(), before, File.ReadAllLines(Log2.GetLogFilePath()).Length);
             Assert.Contains("Log viewer marker line.", logs.GetEntryText(logs.GetCount() - 1));
 
             logs.SaveIfConfirmed(false);
