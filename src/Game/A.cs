@@ -173,9 +173,16 @@ namespace Game
         public void EndGame()
         {
             CurrentGame = null;
+            // The loading mode the online game ran in (StartGame) ends with it: a local game's table
+            // leaves for the menus again, not for the paused network game menu.
+            game.SetSaveState(GameContext.GameKind.bMU);
         }
 
-        public void Leave() => EndGame();
+        /// <summary>
+        /// The paused game menu's Back and Resume Game: the game leaves its menus for its table, in the
+        /// table's mode (the menus run it in Playing, drawing no table).
+        /// </summary>
+        public void Leave() => game.SetMode(HeartsGame.GameMode.Menu);
 
         public bool IsGameActive()
         {

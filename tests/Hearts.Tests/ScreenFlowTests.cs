@@ -293,6 +293,36 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// The Network page's own Back (its title band, moved below the tabs) and Escape in the page
+        /// leave the options for the screen they were opened from (the options' own Back goes nowhere here).
+        /// </summary>
+        [Fact]
+        public void NetworkPageBackAndEscapeLeaveTheOptions()
+        {
+            WindowManager manager = fixture.OpenManager();
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            host.AddScreen(ActionIds.Logs, new PageControl(manager, "Logs"));
+            host.GoTo(ActionIds.Logs, null);
+            LaunchManager launcher = Blank<LaunchManager>();
+            ActionIds actions = new ActionIds(fixture.Profile, launcher, host, manager, null, null, false, false, false, false, false, false, false, false, false,
+                false, false, false, false, null, null, () => false, null, () => false, null, null, null, null, null, null, null, null, null);
+            actions.C();
+            MultiplayerSession2.Options options = new MultiplayerSession2.Options();
+            Assert.True(new Account.NetworkOptionsController(host, launcher, manager, actions, null, () => null, () => options, null).ShowNetworkOptions(actions));
+
+            host.GoTo(ActionIds.aWe, Account.NetworkOptionsController.OptionsScreen);
+            Dimension back = manager.FindButton("MpOptions", "MainWin", "WIN_BACK", false).GetScreenBounds();
+            fixture.Click(manager, back.X + back.W / 2f, back.Y + back.H / 2f);
+            Assert.True(host.GetCurrentScreen() == ActionIds.Logs);
+
+            host.GoTo(ActionIds.aWe, Account.NetworkOptionsController.OptionsScreen);
+            fixture.Click(manager, back.X + 5f, back.Y + 200f);
+            manager.HandleKey(KeyCode.Escape, true);
+            manager.HandleKey(KeyCode.Escape, false);
+            Assert.True(host.GetCurrentScreen() == ActionIds.Logs);
+        }
+
+        /// <summary>
         /// A saved board is edited from the boards page as the user does it: Edit opens the editor
         /// in the page, a click on the table's type changes the board drawn, Save writes the file
         /// and brings the boards list back.
@@ -329,6 +359,12 @@ namespace Hearts.Tests
                 area = type.GetScreenBounds();
                 fixture.Click(manager, area.X + area.W / 6f, area.Y + area.H / 2f);
                 Assert.Equal(0, board.GetCurrentAppearance().TableType);
+                // The third tiling choice is the picture mirrored (value 2), and it is named so.
+                Button tiling = manager.FindButton("Sets", "MainWin", "XTiling", false);
+                area = tiling.GetScreenBounds();
+                fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
+                Assert.Equal(2, board.GetCurrentAppearance().TableTilingX);
+                Assert.Equal("2 Mirrored", tiling.Choice.Segments[2].Value);
 
                 area = manager.FindButton("Sets", "MainWin", "Save", false).GetScreenBounds();
                 fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
@@ -340,6 +376,23 @@ namespace Hearts.Tests
             {
                 System.IO.File.Delete(file);
             }
+        }
+
+        /// <summary>
+        /// The lobby screen shows the status the lobby sets (here with no network controller, as
+        /// before the login answers).
+        /// </summary>
+        [Fact]
+        public void TheLobbyScreenShowsTheStatusTheLobbySets()
+        {
+            WindowManager manager = fixture.OpenManager();
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            App.Boards.MatchSession lobby = new App.Boards.MatchSession(host, () => null, null);
+            host.AddScreen(Account.NetworkOptionsController.StatusScreen, lobby);
+            host.GoTo(Account.NetworkOptionsController.StatusScreen, null);
+            lobby.SetStatus(false, "More players are needed to start.");
+            manager.ac();
+            Assert.Equal("More players are needed to start.", lobby.StatusLabel.GetText());
         }
 
         /// <summary>
@@ -366,6 +419,13 @@ namespace Hearts.Tests
             area = manager.FindButton("Cameras", "MainWin", "FovDefault", false).GetScreenBounds();
             fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
             Assert.Equal(CameraController2.DefaultFov, camera.GetCurrentCamera().FOV);
+
+            // The Current chooser shows the camera in use and makes the one clicked current.
+            Button current = manager.FindButton("Cameras", "MainWin", "Current", false);
+            Assert.Equal(1, current.GetSelection());
+            area = current.GetScreenBounds();
+            fixture.Click(manager, area.X + area.W * 0.35f, area.Y + area.H / 2f);
+            Assert.Equal(3, camera.Options.Current);
         }
 
         [Fact]

@@ -483,7 +483,9 @@ namespace Hearts.Tests
             WindowManager manager = OpenManager();
             IntHolder language = new IntHolder(0);
             int applied = -1;
-            manager.ShowListDialog("Select a language", null, 5, -1, 200f, 150f, (index, button) => "Language " + index, true, true, language, null, null,
+            // As the player screen's language list: its row handler closes the list at once only with a game pad in use.
+            manager.ShowListDialog("Select a language", null, 5, -1, 200f, 150f, (index, button) => "Language " + index, true, true, language,
+                index => { language.Set(index); if (manager.IsControllerActive()) manager.CloseDialog(); }, null,
                 result => { if (result == WindowManager.DialogResult.Ok && manager.HasDialog()) { manager.DismissDialog(); applied = language.Get(); } });
             Dimension row = manager.GetDialogList().GetItemBounds(1).Value;
 
@@ -670,7 +672,7 @@ namespace Hearts.Tests
             Assert.Equal("Use the Customer Login page.\n\nNotes.", manager.GetDetailsBox().GetText());
         }
 
-        /// <summary>Boards: the scroll-bar list under the pointer scrolls by the wheel, not pressed.</summary>
+        /// <summary>Boards: the scroll-bar list under the pointer scrolls by the wheel, not pressed, and the first click then picks the row drawn under the pointer.</summary>
         [Fact]
         public void TheWheelScrollsTheListUnderThePointer()
         {
@@ -678,12 +680,15 @@ namespace Hearts.Tests
             Window window = OpenWindow(manager, new RecordingScreen(manager));
             Button list = window.Bm().A("Set", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 10f, 10f, 150f, 80f);
             list.A(20, -1, new WindowManager.DialogSelectHandler((index, button) => "Board " + index));
+            list.SetFocusable(true, true);
             list.CE();
             manager.Update();
             float px = (list.Extent.X + 20f) / fixture.Profile.Oi.a().W, py = (list.Extent.Y + 20f) / fixture.Profile.Oi.a().H;
             manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJt, BJz = new Vector2(px, py) });
             manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.MouseWheel, BJz = new Vector2(px, py), BjA = -2 });
             Assert.Equal(2f, list.GetScrollOffset());
+            Click(manager, list.Extent.X + 20f, list.Extent.Y + 2f);
+            Assert.Equal(2, list.GetValueIndex());
         }
 
         /// <summary>Table bar (replay): without an offset the row is spread between its first and last button, which stay.</summary>
@@ -697,6 +702,19 @@ namespace Hearts.Tests
             Button menu = window.Bm().A("Menu", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "3", 150f, 10f, 40f, 20f);
             window.A(new List<Button> { clock, chat, menu }, true, false, null);
             Assert.Equal(new[] { 10f, 70f, 150f }, new[] { clock.Bounds2.X, chat.Bounds2.X, menu.Bounds2.X });
+        }
+
+        /// <summary>Table bar (replay): the hand buttons, handed on as an array, are centred as one block on their centred panel.</summary>
+        [Fact]
+        public void AnArrayOfButtonsIsCentredAsOneBlock()
+        {
+            WindowManager manager = OpenManager();
+            Window window = OpenWindow(manager, new RecordingScreen(manager));
+            Button first = window.Bm().A("First", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "<<<", 30f, 10f, 40f, 20f);
+            Button last = window.Bm().A("Last", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", ">>>", 90f, 10f, 40f, 20f);
+            window.A(new[] { first, last }, true, false);
+            float left = (window.yP.W - 100f) / 2f;
+            Assert.Equal(new[] { left, left + 60f }, new[] { first.Bounds2.X, last.Bounds2.X });
         }
 
         /// <summary>A question dialog takes Enter on its first button; a chooser, after the release of the click that opened it, on its list's row.</summary>

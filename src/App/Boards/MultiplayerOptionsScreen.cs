@@ -337,8 +337,8 @@ namespace App.Boards
             }
 
             this.PortInput.SetIntegerText(m.PortNum);
-            // Two consecutive ports are used. For port 5000 the text reads "5000 and 5001.".
-            this.PortsNumbersText.B(string.Format("{0} and {1}.", m.PortNum, m.PortNum + 1));
+            // The game port and the lobby's, 1000 above it. For port 5000 the text reads "5000 and 6000.".
+            this.PortsNumbersText.B(string.Format("{0} and {1}.", m.PortNum, m.PortNum + MultiplayerSession.DefaultServerPortOffset));
         }
 
         private void ShowPortsOpenInfo(WindowManager k)
@@ -448,8 +448,9 @@ namespace App.Boards
                 return;
             }
 
-            // The window is closed only when it reports i() and is on the options root.
-            if (this.window != null && this.window.i() && this.window.J() == NetworkOptionsController.RootScreen)
+            // The window is closed only when it reports i() and is on the options root, or in the
+            // options host (its page, as SaveIfConfirmed counts it): back to where it was opened from.
+            if (this.window != null && this.window.i() && (this.window.J() == NetworkOptionsController.RootScreen || this.window.J() == ActionIds.aWe))
             {
                 this.window.A();
             }
