@@ -518,9 +518,11 @@ namespace Game
                 return false;
             for (sbyte i = 0; i < numPlayers; i++)
             {
-                // Not local: a computer player, named by SetComputerPlayer (the local seat is the player's own).
+                // Not local: a computer player, named by SetComputerPlayer (the local seat is the player's own,
+                // with the player's id, by which Replays finds the player's seat).
                 string name = i == localPlayer ? localName : null;
-                if (!server.SetPlayer(i, false, name, (ushort)(i + 1), 0, 0))
+                ushort id = i == localPlayer && game?.GetUser() != null ? game.GetUser().GetId() : (ushort)(i + 1);
+                if (!server.SetPlayer(i, false, name, id, 0, 0))
                     return false;
             }
             State.State = GamePhase.Dealing;

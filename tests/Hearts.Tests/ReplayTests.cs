@@ -126,6 +126,24 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// Viewing one's own game: Replays finds the player's seat by the name and the id the replay
+        /// gives it, so a game the table started carries the player's own id at the player's seat.
+        /// </summary>
+        [Fact]
+        public void OwnGamesReplayNamesThePlayersSeatByNameAndId() => FlowTests.WithGame((form, game) =>
+        {
+            GameContext table = game.GetHeartsGame();
+            Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+            Assert.True(table.StartSession(false, null, false));
+            table.BeginSession();
+            for (int step = 0; step < 100 && table.getVars().MainState != GameTypes.MainState.Passing; step++)
+                table.ai();
+            var seat = table.D().GetClientNotifier().GetGame().Players[table.aHH];
+            Assert.Equal(game.GetUser().GetName(true), seat.Name);
+            Assert.Equal(game.GetUser().GetId(), seat.Flags);
+        });
+
+        /// <summary>
         /// Replays: a finished local game's replay is listed, and Delete with "Selected" removes
         /// the selected replay's file.
         /// </summary>
