@@ -1555,7 +1555,8 @@ namespace Game
                 return false;
             int count = m_table.Hands[m_localPlayerNum].Hand.GetNumCards();
             if (count == 0)
-                return false;
+                // No card left (a hand's scores shown): Enter and Space go on as a click does.
+                return (key == KeyCode.Enter || key == KeyCode.Space) && PassInput(0, true);
             switch (key)
             {
                 case KeyCode.Left:

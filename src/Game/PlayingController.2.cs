@@ -112,6 +112,10 @@ namespace Game
                 {
                     if (HasTimePassed(postRoundDelay))
                     {
+                        // The trick is taken: no seat's card is waiting to be played (a request to play
+                        // took a card kept from the last trick for one the server has not seen).
+                        foreach (GameContext.PlayingPlayerVars seat in playingVars.Players)
+                            seat.CardToPlay.A();
                         context.s();
                         context.q();
                         SetRoundState(RoundPhase.AwaitingCard);
