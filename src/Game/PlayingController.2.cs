@@ -63,6 +63,14 @@ namespace Game
                 {
                     if (playingVars.LocalCurPlayer == context.aHH && !rs.Players[context.aHH].HasPlayed)
                     {
+                        // A leader who can take every trick left claims them before a card is led, as the
+                        // server waits for (Message13; it asks again with Message21 when frozen).
+                        if (rs.Leader == context.aHH && rs.Players[context.aHH].CanTakeAllTricks == 1)
+                        {
+                            context.C(context.aHH)?.A(ProtocolHelper.MessageType.Message13);
+                            SetRoundState(RoundPhase.CardPlayed);
+                            break;
+                        }
                         context.c(context.aHH);
                         context.A(true, false, false);
                         context.C("Your turn: play a card.");

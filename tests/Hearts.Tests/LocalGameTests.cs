@@ -222,6 +222,108 @@ namespace Hearts.Tests
             Assert.Equal(6, plays);
             Assert.Equal(new[] { false, true, true, true }, moved);
         });
+        /// <summary>Starts a local game as Local Play does; the passing is done by keys with the cards a computer player would pass.</summary>
+        private static GameContext StartByKeys(HeartsGame game)
+        {
+            GameContext table = game.GetHeartsGame();
+            Assert.True(table.PrepareSession(GameContext.SessionType.Quick));
+            Assert.True(table.StartSession(false, null, false));
+            table.BeginSession();
+            game.SetMode(HeartsGame.GameMode.Menu);
+            return table;
+        }
+
+        private static void Step(HeartsForm form, GameContext table, HeartsGame game, ref CardAtomGroup chosen)
+        {
+            form.oj += 0.05;
+            form.Op = 0.05f;
+            table.ai();
+            GameContext.MainVars seat = table.getState();
+            if (table.getVars().MainState != GameTypes.MainState.Passing || seat.PassingVars.State != PassingController.PassingState.SelectCards)
+            {
+                chosen = null;
+                return;
+            }
+            chosen ??= new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
+            int n = seat.PassingVars.Players[0].NumCardsPassed;
+            if (n < chosen.NumCards && table.m_table.Hands[0].PassPile.GetNumCards() == n && !game.GetCards().isAnyAnimGoingOn())
+                PressCard(game, new CardBasic(chosen.CardAt(n)));
+        }
+
+        private static CardBasic ComputersCard(GameContext table) => new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay());
+
+        /// <summary>
+        /// By keys alone: a player who thinks past the server's wait (after which it asks for the card
+        /// again) is still asked for a card, no card of a taken trick waiting as one the server has
+        /// not seen, and Enter at the hand's scores goes on as a click does.
+        /// </summary>
+        [Fact]
+        public void KeysAloneGoOnPastALongThinkAndTheHandsScores() => FlowTests.WithGame((form, game) =>
+        {
+            GameContext table = StartByKeys(game);
+            CardAtomGroup chosen = null;
+            bool thought = false, scores = false;
+            for (int step = 0; step < 20000 && !scores; step++)
+            {
+                Step(form, table, game, ref chosen);
+                GameContext.MainVars seat = table.getState();
+                if (table.getVars().MainState == GameTypes.MainState.Scoring && seat.PlayingVars.RoundState == PlayingController.RoundPhase.AwaitingHumanCard)
+                {
+                    if (!thought && table.getVars().RoundState.NumRounds > 0)
+                    {
+                        // The server asks for the card again (HandlePlayCardRequest), which takes a
+                        // waiting card of a taken trick for a play it has missed and reverts the hand.
+                        Assert.False(table.A(in seat.PlayingVars.Players[0].CardToPlay));
+                        for (int i = 0; i < 400; i++)
+                            Step(form, table, game, ref chosen);
+                        Assert.Equal(PlayingController.RoundPhase.AwaitingHumanCard, seat.PlayingVars.RoundState);
+                        thought = true;
+                    }
+                    PressCard(game, ComputersCard(table));
+                }
+                if (seat.PlayingVars.State == PlayingController.PlayingPhase.RoundEnding && seat.PlayingVars.EndRoundState == PlayingController.EndRoundPhase.AwaitingNext)
+                {
+                    Assert.True(Key(game, KeyCode.Enter));
+                    Assert.Equal(PlayingController.EndRoundPhase.Confirmed, seat.PlayingVars.EndRoundState);
+                    scores = true;
+                }
+            }
+            Assert.True(thought);
+            Assert.True(scores);
+        });
+
+        /// <summary>
+        /// A leader at the screen who can take every trick left (the server's flag, as CheckShootTheMoon
+        /// sets it) claims them before a card is led, as the server waits for: the hand ends there, and
+        /// its replay holds every trick of the hand.
+        /// </summary>
+        [Fact]
+        public void LeaderWhoCanTakeEveryTrickLeftClaimsThemAndTheReplayHoldsTheHand() => FlowTests.WithGame((form, game) =>
+        {
+            GameContext table = StartByKeys(game);
+            CardAtomGroup chosen = null;
+            bool flagged = false;
+            for (int step = 0; step < 50000 && !(flagged && table.getVars().MainState == GameTypes.MainState.RoundOver); step++)
+            {
+                Step(form, table, game, ref chosen);
+                ref GameTypes.GameVariables v = ref table.getVars();
+                GameContext.MainVars seat = table.getState();
+                if (!flagged && v.MainState == GameTypes.MainState.Scoring && v.RoundState.NumRounds > 0 && v.RoundState.Leader == 0 && v.RoundState.CurPlayer == 0
+                    && seat.PlayingVars.RoundState == PlayingController.RoundPhase.Resolving)
+                {
+                    v.RoundState.Players[0].CanTakeAllTricks = 1;
+                    flagged = true;
+                }
+                if (v.MainState == GameTypes.MainState.Scoring && seat.PlayingVars.RoundState == PlayingController.RoundPhase.AwaitingHumanCard)
+                    PressCard(game, ComputersCard(table));
+                if (seat.PlayingVars.State == PlayingController.PlayingPhase.RoundEnding && seat.PlayingVars.EndRoundState == PlayingController.EndRoundPhase.AwaitingNext)
+                    Click(game);
+            }
+            Assert.True(flagged);
+            Assert.Equal(GameTypes.MainState.RoundOver, table.getVars().MainState);
+            var replay = table.D().GetClientNotifier().GetGame();
+            Assert.Equal(table.getVars().StartNumCardsPerPlayer, replay.Hands[replay.Hands.Count - 1].Tricks.Count);
+        });
     }
 
     /// <summary>
