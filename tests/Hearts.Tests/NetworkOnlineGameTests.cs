@@ -170,10 +170,10 @@ namespace Hearts.Tests
         /// <summary>
         /// An online game started from the pre-game table (MultiplayerController.StartGame) runs in
         /// loading mode, so leaving its table for the menus (Escape, the table menu's Menus) takes
-        /// the way to the paused network game menu (PSMP).
+        /// the way to the paused network game menu (PSMP), whose Resume Game returns to the game's table.
         /// </summary>
         [Fact]
-        public void LeavingAnOnlineGamesTableOpensThePausedNetworkGameMenu()
+        public void LeavingAnOnlineGamesTableOpensThePausedNetworkGameMenuAndResumeReturns()
         {
             string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
             string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -199,6 +199,20 @@ namespace Hearts.Tests
                 game.SetMenuVisible(true, false);
                 Assert.Equal(HeartsGame.GameMode.Playing, game.GetMode());
                 Assert.True(game.IsLoadingMode());
+
+                // Its Resume Game (LayoutOptionsPage's Back) leaves the menus for the same game's table,
+                // whose reset leaves the pre-game table's state to the game (its end vote reads it).
+                Screens.PreMpGameController.ServerState rules = game.GetStateMachine().GetPreMpGameController().GetServerState();
+                game.GetMultiplayer().Leave();
+                game.GetStateMachine().GetTable().Reset();
+                Assert.Same(rules, game.GetStateMachine().GetPreMpGameController().GetServerState());
+                Assert.Equal(HeartsGame.GameMode.Menu, game.GetMode());
+                Assert.True(game.GetMultiplayer().IsGameActive());
+
+                // Leaving the online game (back to the pre-game table) ends its loading mode, so a local
+                // game started next leaves its table for the menus.
+                game.GetMultiplayer().EndGame();
+                Assert.False(game.IsLoadingMode());
             }
             finally
             {
@@ -209,6 +223,43 @@ namespace Hearts.Tests
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
                 if (Directory.Exists(home))
                     Directory.Delete(home, true);
+            }
+        }
+
+        /// <summary>
+        /// An End Game request the host agrees to ends the game on every seat, and each seat's table is
+        /// told its game is over (the pre-game table's ready handler with false), so leaving the table
+        /// goes back to the pre-game table.
+        /// </summary>
+        [Fact]
+        public void AnAgreedEndGameRequestEndsEverySeatsTable()
+        {
+            DisplayProfile clock = (DisplayProfile)RuntimeHelpers.GetUninitializedObject(typeof(HeartsForm));
+            GC.SuppressFinalize(clock);
+            ClientSession host = Seat(clock, true);
+            ClientSession guest = Seat(clock, false);
+            int over = 0;
+            foreach (ClientSession seat in new[] { host, guest })
+                seat.A(null, null, null, null, null, null, null, null, null, null, (s, ready) => over += ready ? 0 : 1, null, null, null, null, null);
+            try
+            {
+                Connect(host, guest);
+                Func<Func<bool>, bool> run = done => NetworkTests.PollUntil(done, () => { clock.oj += 0.05; host.p(); guest.p(); host.Q(); guest.Q(); });
+                Assert.True(run(() => host.b((sbyte)1, false) && guest.a((sbyte)0) == "Alice"));
+                Assert.True(host.HandleGameStart(0, null));
+                Assert.True(guest.HandleGameStart(0, null));
+                over = 0;
+                guest.a(false, false);
+                Assert.True(run(() => host.aO() && guest.aO()));
+
+                host.a(true, true);
+                Assert.True(run(() => host.IsOver() && guest.IsOver() && over == 2));
+                Assert.Contains(guest.ChatLines, l => System.Text.Encoding.UTF8.GetString(l.Data) == "The game was ended by agreement.");
+            }
+            finally
+            {
+                host.h().Destroy();
+                guest.h().Destroy();
             }
         }
 
