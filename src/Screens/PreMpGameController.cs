@@ -700,6 +700,10 @@ namespace Screens
             if(result != WindowManager.DialogResult.BSO)
                 return;
             session.LeaveLocal(ClientSession.DisconnectReason.Banned, true, this.game.GetMultiplayer().HandlePreGame);
+            // The leave is sent (or was, by a quit from the game): the pre-game session closes and
+            // the menus open, as when the session is lost.
+            this.CloseSession();
+            this.game.GetMainMenu().A(false, false);
         }
         private void ReturnToPreGame(ClientSession session)
         {
