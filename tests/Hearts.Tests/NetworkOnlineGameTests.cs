@@ -227,6 +227,53 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// The pre-game table's Leave -> Yes after the player quit the game (its leave already sent):
+        /// the pre-game session is closed, so the lobby host is gone and Online Play logs in anew.
+        /// </summary>
+        [Fact]
+        public void LeavingThePreGameTableAfterAQuitClosesItsSession()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
+            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            HeartsForm form = null;
+            ClientSession host = null;
+            try
+            {
+                form = new HeartsForm(new string[0], true, null, null, "NetworkOnlineGameTests", true, null, null, false);
+                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                HeartsGame game = new HeartsGame(form, modules, "Host", 0);
+                game.InitializeGame();
+                host = Seat(form, true);
+                // The lobby host holding the pre-game session, as Online Play made it.
+                MultiplayerSession2 lobby = (MultiplayerSession2)RuntimeHelpers.GetUninitializedObject(typeof(MultiplayerSession2));
+                typeof(MultiplayerSession2).GetField("preGame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, host);
+                typeof(HeartsGame).GetField("multiplayerSession", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, lobby);
+                typeof(MultiplayerGame).GetField("_mp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game.GetNetwork(), lobby);
+                game.SetNetworkFlag(true);
+                Screens.PreMpGameController table = game.GetStateMachine().GetPreMpGameController();
+                table.A(host);
+                host.LeaveLocal(ClientSession.DisconnectReason.Quit);
+
+                // Its screen change (the menus) needs the window.
+                Record.Exception(() => typeof(Screens.PreMpGameController).GetMethod("OnLeaveConfirmed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(table, new object[] { App.Widgets.WindowManager.DialogResult.BSO }));
+                Assert.Null(game.GetLobbyHost());
+                Assert.Null(game.GetNetwork().GetSession());
+            }
+            finally
+            {
+                host?.h().Destroy();
+                form?.Dispose();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
+                if (Directory.Exists(home))
+                    Directory.Delete(home, true);
+            }
+        }
+
+        /// <summary>
         /// An End Game request the host agrees to ends the game on every seat, and each seat's table is
         /// told its game is over (the pre-game table's ready handler with false), so leaving the table
         /// goes back to the pre-game table.
