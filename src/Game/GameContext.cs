@@ -1457,7 +1457,7 @@ namespace Game
         public bool B(bool reconnecting) => reconnecting ? !gameOver : State.State == GamePhase.Idle;
 
         /// <summary>Whether a departed player's seat can be taken over now: not the local seat, and no cards on the move.</summary>
-        public bool a(sbyte player) => player >= 0 && player < GameTypes.PlayerCount && player != m_localPlayerNum && !cardsMoving;
+        public bool a(sbyte player) => player >= 0 && player < GameTypes.PlayerCount && player != m_localPlayerNum && !ae();
 
         /// <summary>The departed player ran the game: a server on this machine carries it on from the local player's copy.</summary>
         public bool A(int player)
