@@ -48,6 +48,9 @@ namespace Hearts.Tests
             Assert.False(context.a((sbyte)-1));
             Assert.False(context.a((sbyte)GameTypes.PlayerCount));
             Assert.False(context.A(1));
+            // A card move asked for and over (no animation runs) holds no takeover back.
+            context.requestAllCardsInMotion(false, false);
+            Assert.True(context.a((sbyte)2));
         }
 
         [Fact]
