@@ -63,6 +63,14 @@ namespace Game
                 {
                     if (playingVars.LocalCurPlayer == context.aHH && !rs.Players[context.aHH].HasPlayed)
                     {
+                        // A leader who can take every trick left claims them before a card is led, as the
+                        // server waits for (Message13; it asks again with Message21 when frozen).
+                        if (rs.Leader == context.aHH && rs.Players[context.aHH].CanTakeAllTricks == 1)
+                        {
+                            context.C(context.aHH)?.A(ProtocolHelper.MessageType.Message13);
+                            SetRoundState(RoundPhase.CardPlayed);
+                            break;
+                        }
                         context.c(context.aHH);
                         context.A(true, false, false);
                         context.C("Your turn: play a card.");
@@ -112,6 +120,10 @@ namespace Game
                 {
                     if (HasTimePassed(postRoundDelay))
                     {
+                        // The trick is taken: no seat's card is waiting to be played (a request to play
+                        // took a card kept from the last trick for one the server has not seen).
+                        foreach (GameContext.PlayingPlayerVars seat in playingVars.Players)
+                            seat.CardToPlay.A();
                         context.s();
                         context.q();
                         SetRoundState(RoundPhase.AwaitingCard);
