@@ -324,10 +324,12 @@ namespace Hearts.Tests
                 App.Menus.LaunchManager modules = new App.Menus.LaunchManager(fixture.Profile, "Hearts", 3.22f, null);
                 NetworkAccount alice = new NetworkAccount(fixture.Profile, modules);
                 Assert.True(alice.CreateAccount(NetworkAccount.AccountType.Guest, "Alice", "secret1", null, "alice@example.com", "GB", null, 1));
+                // The lobby's controller only holds the text renderer until it draws (an empty one, never finalised).
+                TextRenderer renderer = (TextRenderer)RuntimeHelpers.GetUninitializedObject(typeof(TextRenderer));
+                GC.SuppressFinalize(renderer);
                 MultiplayerSession2 lobby = new MultiplayerSession2(fixture.Profile, modules, null, new Account2(fixture.Profile, modules, null, "Alice", alice, "Alice", 42, null),
                     null, 0, null, 0, 3.22f, room, 0, "Alice", "GB", null, null, null, true, 
-                    // The lobby's controller only holds the text renderer until it draws.
-                    (TextRenderer)RuntimeHelpers.GetUninitializedObject(typeof(TextRenderer)),
+                    renderer,
                     windows, null, null, null, null, null, null, null, null, null, 0, 0, null, null, null, null, null);
                 table = lobby.GetPreGame();
                 // In a ranked room every player has the account user id.
