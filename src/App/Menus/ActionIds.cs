@@ -262,6 +262,7 @@ namespace App.Menus
 					collection.hasClipDimension = true;
 				}
 				CEq = tabs.Count == pages.Count ? tabs[pages.IndexOf(page)] : null;
+				tabs.ForEach(tab => tab.SetHighlighted(tab == CEq));
 				return true;
 			}
 

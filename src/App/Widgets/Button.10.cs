@@ -344,7 +344,7 @@ namespace App.Widgets
             {
                 return Renderer.State.Pressed;
             }
-            if (this.IsHovered)
+            if (this.IsHovered || (this.IsChecked && this.Kind == ButtonKind.Word))
             {
                 return Renderer.State.High;
             }

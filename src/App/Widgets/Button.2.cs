@@ -1657,7 +1657,17 @@ namespace App.Widgets
                 Choice.LineCount = 0;
         }
 
-        public void SetHighlighted(bool on) => SetSelected(on);
+        /// <summary>
+        /// A push button (Word) keeps the highlighted look while on, as the chosen part of a
+        /// segment drawn with the push-button texture; a choice button shows its selection.
+        /// </summary>
+        public void SetHighlighted(bool on)
+        {
+            if (Kind == ButtonKind.Word)
+                IsChecked = on;
+            else
+                SetSelected(on);
+        }
         public void BeginLoadComboBox() => RefreshSegments();
     }
 }
