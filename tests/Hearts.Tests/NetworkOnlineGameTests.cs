@@ -168,12 +168,9 @@ namespace Hearts.Tests
         }
 
         /// <summary>
-        /// An online game started from the pre-game table (MultiplayerController.StartGame) runs in
-        /// loading mode, so leaving its table for the menus (Escape, the table menu's Menus) takes
-        /// the way to the paused network game menu (PSMP), whose Resume Game returns to the game's table.
+        /// A game with the host's seat of an online table, in a data folder of its own.
         /// </summary>
-        [Fact]
-        public void LeavingAnOnlineGamesTableOpensThePausedNetworkGameMenuAndResumeReturns()
+        private static void WithHostSeat(Action<HeartsGame, ClientSession> test)
         {
             string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
             string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -187,32 +184,7 @@ namespace Hearts.Tests
                 LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 HeartsGame game = new HeartsGame(form, modules, "Host", 0);
                 host = Seat(form, true);
-                // The table opens; only its cursor, at the end of the menu's transition, needs the window.
-                Record.Exception(() => game.GetMultiplayer().StartGame(host));
-                Assert.Equal(GameContext.SessionType.Online, game.GetHeartsGame().GetSessionType());
-                Assert.True(game.IsLoadingMode());
-
-                // Leaving the table takes the loading-mode branch (PreMpGameController.OpenMainMenu; its
-                // screen change needs the window): the game stays in loading mode, where a local
-                // game's leave would set bMU.
-                game.SetMode(HeartsGame.GameMode.Menu);
-                game.SetMenuVisible(true, false);
-                Assert.Equal(HeartsGame.GameMode.Playing, game.GetMode());
-                Assert.True(game.IsLoadingMode());
-
-                // Its Resume Game (LayoutOptionsPage's Back) leaves the menus for the same game's table,
-                // whose reset leaves the pre-game table's state to the game (its end vote reads it).
-                Screens.PreMpGameController.ServerState rules = game.GetStateMachine().GetPreMpGameController().GetServerState();
-                game.GetMultiplayer().Leave();
-                game.GetStateMachine().GetTable().Reset();
-                Assert.Same(rules, game.GetStateMachine().GetPreMpGameController().GetServerState());
-                Assert.Equal(HeartsGame.GameMode.Menu, game.GetMode());
-                Assert.True(game.GetMultiplayer().IsGameActive());
-
-                // Leaving the online game (back to the pre-game table) ends its loading mode, so a local
-                // game started next leaves its table for the menus.
-                game.GetMultiplayer().EndGame();
-                Assert.False(game.IsLoadingMode());
+                test(game, host);
             }
             finally
             {
@@ -227,51 +199,64 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// An online game started from the pre-game table (MultiplayerController.StartGame) runs in
+        /// loading mode, so leaving its table for the menus (Escape, the table menu's Menus) takes
+        /// the way to the paused network game menu (PSMP), whose Resume Game returns to the game's table.
+        /// </summary>
+        [Fact]
+        public void LeavingAnOnlineGamesTableOpensThePausedNetworkGameMenuAndResumeReturns() => WithHostSeat((game, host) =>
+        {
+            // The table opens; only its cursor, at the end of the menu's transition, needs the window.
+            Record.Exception(() => game.GetMultiplayer().StartGame(host));
+            Assert.Equal(GameContext.SessionType.Online, game.GetHeartsGame().GetSessionType());
+            Assert.True(game.IsLoadingMode());
+
+            // Leaving the table takes the loading-mode branch (PreMpGameController.OpenMainMenu; its
+            // screen change needs the window): the game stays in loading mode, where a local
+            // game's leave would set bMU.
+            game.SetMode(HeartsGame.GameMode.Menu);
+            game.SetMenuVisible(true, false);
+            Assert.Equal(HeartsGame.GameMode.Playing, game.GetMode());
+            Assert.True(game.IsLoadingMode());
+
+            // Its Resume Game (LayoutOptionsPage's Back) leaves the menus for the same game's table,
+            // whose reset leaves the pre-game table's state to the game (its end vote reads it).
+            Screens.PreMpGameController.ServerState rules = game.GetStateMachine().GetPreMpGameController().GetServerState();
+            game.GetMultiplayer().Leave();
+            game.GetStateMachine().GetTable().Reset();
+            Assert.Same(rules, game.GetStateMachine().GetPreMpGameController().GetServerState());
+            Assert.Equal(HeartsGame.GameMode.Menu, game.GetMode());
+            Assert.True(game.GetMultiplayer().IsGameActive());
+
+            // Leaving the online game (back to the pre-game table) ends its loading mode, so a local
+            // game started next leaves its table for the menus.
+            game.GetMultiplayer().EndGame();
+            Assert.False(game.IsLoadingMode());
+        });
+
+        /// <summary>
         /// The pre-game table's Leave -> Yes after the player quit the game (its leave already sent):
         /// the pre-game session is closed, so the lobby host is gone and Online Play logs in anew.
         /// </summary>
         [Fact]
-        public void LeavingThePreGameTableAfterAQuitClosesItsSession()
+        public void LeavingThePreGameTableAfterAQuitClosesItsSession() => WithHostSeat((game, host) =>
         {
-            string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
-            string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-            HeartsForm form = null;
-            ClientSession host = null;
-            try
-            {
-                form = new HeartsForm(new string[0], true, null, null, "NetworkOnlineGameTests", true, null, null, false);
-                LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                HeartsGame game = new HeartsGame(form, modules, "Host", 0);
-                game.InitializeGame();
-                host = Seat(form, true);
-                // The lobby host holding the pre-game session, as Online Play made it.
-                MultiplayerSession2 lobby = (MultiplayerSession2)RuntimeHelpers.GetUninitializedObject(typeof(MultiplayerSession2));
-                typeof(MultiplayerSession2).GetField("preGame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, host);
-                typeof(HeartsGame).GetField("multiplayerSession", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, lobby);
-                typeof(MultiplayerGame).GetField("_mp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game.GetNetwork(), lobby);
-                game.SetNetworkFlag(true);
-                Screens.PreMpGameController table = game.GetStateMachine().GetPreMpGameController();
-                table.A(host);
-                host.LeaveLocal(ClientSession.DisconnectReason.Quit);
+            game.InitializeGame();
+            // The lobby host holding the pre-game session, as Online Play made it.
+            MultiplayerSession2 lobby = (MultiplayerSession2)RuntimeHelpers.GetUninitializedObject(typeof(MultiplayerSession2));
+            typeof(MultiplayerSession2).GetField("preGame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, host);
+            typeof(HeartsGame).GetField("multiplayerSession", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, lobby);
+            typeof(MultiplayerGame).GetField("_mp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game.GetNetwork(), lobby);
+            game.SetNetworkFlag(true);
+            Screens.PreMpGameController table = game.GetStateMachine().GetPreMpGameController();
+            table.A(host);
+            host.LeaveLocal(ClientSession.DisconnectReason.Quit);
 
-                // Its screen change (the menus) needs the window.
-                Record.Exception(() => typeof(Screens.PreMpGameController).GetMethod("OnLeaveConfirmed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(table, new object[] { App.Widgets.WindowManager.DialogResult.BSO }));
-                Assert.Null(game.GetLobbyHost());
-                Assert.Null(game.GetNetwork().GetSession());
-            }
-            finally
-            {
-                host?.h().Destroy();
-                form?.Dispose();
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
-                if (Directory.Exists(home))
-                    Directory.Delete(home, true);
-            }
-        }
+            // Its screen change (the menus) needs the window.
+            Record.Exception(() => typeof(Screens.PreMpGameController).GetMethod("OnLeaveConfirmed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(table, new object[] { App.Widgets.WindowManager.DialogResult.BSO }));
+            Assert.Null(game.GetLobbyHost());
+            Assert.Null(game.GetNetwork().GetSession());
+        });
 
         /// <summary>
         /// An End Game request the host agrees to ends the game on every seat, and each seat's table is
