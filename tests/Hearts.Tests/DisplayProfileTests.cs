@@ -246,6 +246,24 @@ namespace Hearts.Tests
 
         private static IntPtr FindWindow(IntPtr display, string title)
         {
+            // A window may go between the tree query and its name (SDL replaces its first window):
+            // Xlib's default handler would end the test host on that BadWindow, so errors are ignored here.
+            IntPtr previous = XSetErrorHandler(IgnoreXErrors);
+            try
+            {
+                return FindWindowUnchecked(display, title);
+            }
+            finally
+            {
+                XRestoreErrorHandler(previous);
+            }
+        }
+
+        private delegate int XErrorHandler(IntPtr display, IntPtr error);
+        private static readonly XErrorHandler IgnoreXErrors = (display, error) => 0;
+
+        private static IntPtr FindWindowUnchecked(IntPtr display, string title)
+        {
             XQueryTree(display, XDefaultRootWindow(display), out _, out _, out IntPtr children, out uint count);
             IntPtr found = IntPtr.Zero;
             for (int i = 0; i < count && found == IntPtr.Zero; i++)
@@ -286,6 +304,8 @@ namespace Hearts.Tests
         [DllImport("libX11.so.6")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
         [DllImport("libX11.so.6")] private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, ref XClientMessageEvent ev);
         [DllImport("libX11.so.6")] private static extern int XFlush(IntPtr display);
+        [DllImport("libX11.so.6")] private static extern IntPtr XSetErrorHandler(XErrorHandler handler);
+        [DllImport("libX11.so.6", EntryPoint = "XSetErrorHandler")] private static extern IntPtr XRestoreErrorHandler(IntPtr handler);
     }
 
     /// <summary>
