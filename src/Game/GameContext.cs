@@ -1980,15 +1980,18 @@ namespace Game
         /// <summary>The passing is over: each seat's passed cards leave its hand for the hand they were passed to, as the host's server moved them.</summary>
         private static void FollowPasses(ref GameTypes.GameVariables v)
         {
-            // The hands are full until every seat's passed cards have left them.
+            // The hands are full until every seat's passed cards have left them (or their pass piles,
+            // where the host's server holds the cards a seat passed before it sent its vars).
             System.Collections.Generic.List<(sbyte Target, CardBasic Card)> passed = new System.Collections.Generic.List<(sbyte, CardBasic)>();
             for (int p = 0; p < v.NumPlayers; p++)
             {
                 GameTypes.CardPassInfo pass = v.PassState.Players[p];
                 for (int i = 0; i < pass.PassedCount && pass.TargetPlayer >= 0; i++)
                 {
-                    if (v.PlayersCards[p].Hand.Cards.ContainsCard(pass.CardsPassed[i]) && v.PlayersCards[p].Hand.Cards.Remove(pass.CardsPassed[i], true))
-                        passed.Add((pass.TargetPlayer, pass.CardsPassed[i]));
+                    CardBasic card = pass.CardsPassed[i];
+                    if ((v.PlayersCards[p].Hand.Cards.ContainsCard(card) && v.PlayersCards[p].Hand.Cards.Remove(card, true))
+                        || (v.PlayersCards[p].PassPile.Cards.ContainsCard(card) && v.PlayersCards[p].PassPile.Cards.Remove(card, true)))
+                        passed.Add((pass.TargetPlayer, card));
                 }
             }
             foreach ((sbyte target, CardBasic card) in passed)
