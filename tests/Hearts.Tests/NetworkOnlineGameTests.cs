@@ -57,13 +57,11 @@ namespace Hearts.Tests
         }
 
         /// <summary>
-        /// Both seats press Start at the pre-game table; the game opens on both machines (two
-        /// players and two computer players), the guest passes three cards through its table's
-        /// client, and the host's game has them; the cards the host's game reports played move
-        /// on the guest's table, into the trick and then to the trick's winner.
+        /// Both seats press Start at the pre-game table (the host cannot start before the guest has)
+        /// and the game opens on both machines (two players and two computer players): the test gets
+        /// the host's and the guest's tables and a poll that runs both.
         /// </summary>
-        [Fact]
-        public void HostAndGuestStartAnOnlineGameTheGuestsPassReachesTheHostAndTheGuestFollowsTheTrick()
+        private static void WithHostAndGuest(Action<GameContext, GameContext, HeartsGame[], Func<Func<bool>, bool>> test)
         {
             string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
             string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -99,60 +97,13 @@ namespace Hearts.Tests
                 });
                 Assert.True(run(() => host.b((sbyte)1, false) && guest.a((sbyte)0) == "Alice"));
 
-                // The host cannot start before the guest has pressed Start.
                 host.V();
                 Assert.Contains(host.ChatLines, l => System.Text.Encoding.UTF8.GetString(l.Data) == "Waiting for all players to be ready.");
                 guest.V();
                 Assert.True(run(() => host.C((sbyte)1).IsFrozen()));
                 host.V();
                 Assert.True(run(() => games[0].GetMultiplayer().IsGameActive() && games[1].GetMultiplayer().IsGameActive()));
-
-                GameContext hostTable = games[0].GetHeartsGame();
-                GameContext guestTable = games[1].GetHeartsGame();
-                Assert.Equal(GameContext.SessionType.Online, guestTable.GetSessionType());
-                Assert.Equal(1, guestTable.aHH);
-                // The guest's table shows the deal the host's server made.
-                Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().PlayersCards[1].Hand.Cards.NumCards == 13));
-                Assert.Equal(4, hostTable.getVars().NumPlayers);
-                Assert.Equal("Bob", hostTable.getVars().Players[1].GetName());
-                Assert.True(hostTable.getVars().PlayersCards[1].Hand.Cards.ContainsAll(guestTable.getVars().PlayersCards[1].Hand.Cards));
-
-                ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = 1, Group = new CardBasicGroup(3, null, false) };
-                for (int i = 0; i < 3; i++)
-                    pass.Group.AddCard(guestTable.getVars().PlayersCards[1].Hand.Cards.GetCard(i), false);
-                Assert.True(guestTable.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
-                Assert.True(run(() => hostTable.getVars().PassState.Players[1].PassedCount == 3));
-                Assert.True(run(() => guestTable.getVars().PassState.Players[1].PassedCount == 3));
-
-                // The host's game sends the turn state after each card played (Message12) and the
-                // guest's table, whose copy gets only that state, follows the trick: the host's card
-                // leaves its hand for its play pile, and the trick taken goes to the winner's won pile.
-                ref GameTypes.GameVariables guestVars = ref guestTable.getVars();
-                CardBasic hostCard = guestVars.PlayersCards[0].Hand.Cards.GetCard(0);
-                CardBasic guestCard = guestVars.PlayersCards[1].Hand.Cards.GetCard(guestVars.PlayersCards[1].Hand.Cards.NumCards - 1);
-                ProtocolHelper.TurnPair turn = new ProtocolHelper.TurnPair { Leader = guestVars.RoundState, Target = guestVars.PreviousRound };
-                turn.Leader.CopyFrom(in guestVars.RoundState);
-                turn.Target.CopyFrom(in guestVars.PreviousRound);
-                turn.Leader.Leader = 0;
-                turn.Leader.CurPlayer = 1;
-                turn.Leader.Players[0].HasPlayed = true;
-                turn.Leader.Players[0].CardPlayed = hostCard;
-                Assert.True(games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(turn, (byte)ProtocolHelper.MessageType.Message12, NetworkMessages.CompressionMethod.Default)));
-                Assert.True(run(() => guestTable.getVars().PlayersCards[0].PlayPile.bHL.ContainsCard(hostCard)));
-                Assert.False(guestTable.getVars().PlayersCards[0].Hand.Cards.ContainsCard(hostCard));
-
-                turn.Target.CopyFrom(in turn.Leader);
-                turn.Target.Players[1].HasPlayed = true;
-                turn.Target.Players[1].CardPlayed = guestCard;
-                turn.Target.RoundWinner = 1;
-                turn.Leader.NumRounds = 1;
-                turn.Leader.Leader = turn.Leader.CurPlayer = 1;
-                turn.Leader.Players[0].HasPlayed = false;
-                Assert.True(games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(turn, (byte)ProtocolHelper.MessageType.Message12, NetworkMessages.CompressionMethod.Default)));
-                Assert.True(run(() => guestTable.getVars().RoundState.NumRounds == 1));
-                Assert.True(guestTable.getVars().PlayersCards[1].WinPile.bHl.ContainsCard(hostCard) && guestTable.getVars().PlayersCards[1].WinPile.bHl.ContainsCard(guestCard));
-                Assert.Equal(0, guestTable.getVars().PlayersCards[0].PlayPile.bHL.NumCards);
-                Assert.False(guestTable.getVars().PlayersCards[1].Hand.Cards.ContainsCard(guestCard));
+                test(games[0].GetHeartsGame(), games[1].GetHeartsGame(), games, run);
             }
             finally
             {
@@ -166,6 +117,89 @@ namespace Hearts.Tests
                     Directory.Delete(home, true);
             }
         }
+
+        /// <summary>
+        /// The guest passes three cards through its table's client, and the host's game has them;
+        /// the cards the host's game reports played move on the guest's table, into the trick and
+        /// then to the trick's winner.
+        /// </summary>
+        [Fact]
+        public void HostAndGuestStartAnOnlineGameTheGuestsPassReachesTheHostAndTheGuestFollowsTheTrick() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.Equal(GameContext.SessionType.Online, guestTable.GetSessionType());
+            Assert.Equal(1, guestTable.aHH);
+            // The guest's table shows the deal the host's server made.
+            Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().PlayersCards[1].Hand.Cards.NumCards == 13));
+            Assert.Equal(4, hostTable.getVars().NumPlayers);
+            Assert.Equal("Bob", hostTable.getVars().Players[1].GetName());
+            Assert.True(hostTable.getVars().PlayersCards[1].Hand.Cards.ContainsAll(guestTable.getVars().PlayersCards[1].Hand.Cards));
+
+            ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = 1, Group = new CardBasicGroup(3, null, false) };
+            for (int i = 0; i < 3; i++)
+                pass.Group.AddCard(guestTable.getVars().PlayersCards[1].Hand.Cards.GetCard(i), false);
+            Assert.True(guestTable.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+            Assert.True(run(() => hostTable.getVars().PassState.Players[1].PassedCount == 3));
+            Assert.True(run(() => guestTable.getVars().PassState.Players[1].PassedCount == 3));
+
+            // The host's game sends the turn state after each card played (Message12) and the
+            // guest's table, whose copy gets only that state, follows the trick: the host's card
+            // leaves its hand for its play pile, and the trick taken goes to the winner's won pile.
+            ref GameTypes.GameVariables guestVars = ref guestTable.getVars();
+            CardBasic hostCard = guestVars.PlayersCards[0].Hand.Cards.GetCard(0);
+            CardBasic guestCard = guestVars.PlayersCards[1].Hand.Cards.GetCard(guestVars.PlayersCards[1].Hand.Cards.NumCards - 1);
+            ProtocolHelper.TurnPair turn = new ProtocolHelper.TurnPair { Leader = guestVars.RoundState, Target = guestVars.PreviousRound };
+            turn.Leader.CopyFrom(in guestVars.RoundState);
+            turn.Target.CopyFrom(in guestVars.PreviousRound);
+            turn.Leader.Leader = 0;
+            turn.Leader.CurPlayer = 1;
+            turn.Leader.Players[0].HasPlayed = true;
+            turn.Leader.Players[0].CardPlayed = hostCard;
+            Assert.True(games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(turn, (byte)ProtocolHelper.MessageType.Message12, NetworkMessages.CompressionMethod.Default)));
+            Assert.True(run(() => guestTable.getVars().PlayersCards[0].PlayPile.bHL.ContainsCard(hostCard)));
+            Assert.False(guestTable.getVars().PlayersCards[0].Hand.Cards.ContainsCard(hostCard));
+
+            turn.Target.CopyFrom(in turn.Leader);
+            turn.Target.Players[1].HasPlayed = true;
+            turn.Target.Players[1].CardPlayed = guestCard;
+            turn.Target.RoundWinner = 1;
+            turn.Leader.NumRounds = 1;
+            turn.Leader.Leader = turn.Leader.CurPlayer = 1;
+            turn.Leader.Players[0].HasPlayed = false;
+            Assert.True(games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(turn, (byte)ProtocolHelper.MessageType.Message12, NetworkMessages.CompressionMethod.Default)));
+            Assert.True(run(() => guestTable.getVars().RoundState.NumRounds == 1));
+            Assert.True(guestTable.getVars().PlayersCards[1].WinPile.bHl.ContainsCard(hostCard) && guestTable.getVars().PlayersCards[1].WinPile.bHl.ContainsCard(guestCard));
+            Assert.Equal(0, guestTable.getVars().PlayersCards[0].PlayPile.bHL.NumCards);
+            Assert.False(guestTable.getVars().PlayersCards[1].Hand.Cards.ContainsCard(guestCard));
+        });
+
+        /// <summary>
+        /// Both players pass and the play starts: on the guest's table every seat's passed cards have
+        /// reached the seat they were passed to, the computer players' too, which the host's server
+        /// sent the guest in their pass piles (they had passed before it sent its vars).
+        /// </summary>
+        [Fact]
+        public void BothPlayersPassAndTheGuestsTableGetsEverySeatsPassedCards() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
+            foreach (GameContext table in new[] { hostTable, guestTable })
+            {
+                ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.aHH, Group = new CardBasicGroup(3, null, false) };
+                for (int i = 0; i < 3; i++)
+                    pass.Group.AddCard(table.getVars().PlayersCards[table.aHH].Hand.Cards.GetCard(i), false);
+                Assert.True(table.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+                Assert.True(table.aHP.sendReady());
+            }
+            Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Scoring));
+            ref GameTypes.GameVariables v = ref guestTable.getVars();
+            for (int p = 0; p < 4; p++)
+            {
+                Assert.Equal(0, v.PlayersCards[p].PassPile.CountCards());
+                GameTypes.CardPassInfo passed = hostTable.getVars().PassState.Players[p];
+                ref GameTypes.PlayerPiles to = ref v.PlayersCards[passed.TargetPlayer];
+                for (int i = 0; i < 3; i++)
+                    Assert.True(to.Hand.Cards.ContainsCard(passed.CardsPassed[i]) || to.PlayPile.bHL.ContainsCard(passed.CardsPassed[i]));
+            }
+        });
 
         /// <summary>
         /// A game with the host's seat of an online table, in a data folder of its own.
