@@ -1857,6 +1857,9 @@ namespace Game
                 else if (v.MainState == GameTypes.MainState.Scoring && lastMainState != GameTypes.MainState.WaitingForShoot)
                 {
                     s();
+                    // The passing is over: its prompt goes, as the passing's last step clears it (a
+                    // table whose server moves on at the last pass leaves the passing before that step).
+                    setStatusText("", null);
                     playing?.InitializePlaying(false);
                 }
                 else if (v.MainState == GameTypes.MainState.RoundOver && State.PlayingVars.State == PlayingController.PlayingPhase.Unset)
