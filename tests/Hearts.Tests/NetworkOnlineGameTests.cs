@@ -190,6 +190,8 @@ namespace Hearts.Tests
                 Assert.True(table.aHP.sendReady());
             }
             Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Scoring));
+            // Neither table asks for a pass any more (the host's server starts the play at the last pass).
+            Assert.DoesNotContain("Pass 3 cards", hostTable.getStatusText() + guestTable.getStatusText());
             ref GameTypes.GameVariables v = ref guestTable.getVars();
             for (int p = 0; p < 4; p++)
             {
