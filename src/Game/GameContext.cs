@@ -362,6 +362,7 @@ namespace Game
             [ProtoMember(3)] public sbyte LocalPlayerNum;
             [ProtoMember(4)] public GameData.CellGrid Rules;
             [ProtoMember(5)] public long SavedAtTicks;
+            [ProtoMember(6)] public ReplayController.ReplaySave Replay;
         }
 
         #endregion
@@ -2214,6 +2215,7 @@ namespace Game
             saved.LocalPlayerNum = m_localPlayerNum;
             saved.Rules = Options.GetCurrentRules(sessionType == SessionType.Tournament);
             saved.SavedAtTicks = DateTime.UtcNow.Ticks;
+            saved.Replay = server.GetClientNotifier()?.CreateSaveState();
             return saved;
         }
 
@@ -2233,6 +2235,7 @@ namespace Game
                 return false;
             if (!server.ReplaceVars(in saved.Vars))
                 return false;
+            server.GetClientNotifier()?.LoadSaveState(saved.Replay);
             CreateLocalPlayer(form, saved.LocalPlayerNum);
             return true;
         }
