@@ -178,7 +178,7 @@ namespace Game
 		public void e() => ApplySettings();
 		
 		/// <summary>
-		/// Loads the user's awards file in the background.
+		/// Saves the user's awards file (a new player's too) in the background.
 		/// </summary>
 		/// <returns></returns>
 		public bool ImportAwardsAsync()

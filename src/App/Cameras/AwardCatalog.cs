@@ -305,11 +305,6 @@ namespace App.Cameras
 		public bool a(float version, string file, bool log)
 		{
 			path = file;
-			return A(version, file, log);
-		}
-
-		public bool A(float version, string file, bool log)
-		{
 			byte[] data = store != null ? FileStore.LoadBytes(file) : null;
 			if (data == null)
 			{
@@ -342,6 +337,15 @@ namespace App.Cameras
 				}
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Saves the awards to the player's file and keeps its path (a new player has none yet).
+		/// </summary>
+		public bool A(float version, string file, bool log)
+		{
+			path = file;
+			return F();
 		}
 
 		/// <summary>
