@@ -209,8 +209,10 @@ namespace CardsCore {
 
                 ColourRGB cAB = Colour.Black;
 
-                // The indices map to suits as 0 hearts, 1 diamonds, 2 clubs and 3 spades. Without
-                // four suit colours, 2 reuses the hearts colour and 3 the diamonds colour.
+                // The indices follow the suit order: 0 hearts, 1 spades, 2 diamonds and 3 clubs, coloured
+                // by HeartsColour, DiamondsColour, ClubsColour and SpadesColour (the settings file's
+                // MCG_HEARTS_COL, MCG_SPADES_COL, MCG_DIAMONDS_COL, MCG_CLUBS_COL). Without four suit
+                // colours, 2 reuses the hearts colour and 3 the spades colour.
                 if(i==0 || (i==2 && !this.UseFourSuitColours())) {
                     cAB = this.Options.HeartsColour;
                 }

@@ -65,13 +65,13 @@ namespace App.Boards
 			ok &= de.AddPageLabel(win, "SuitsCALText", "Hearts", 155.0f);
 			CAL = win.GetBuilder().AddColourPicker("SuitsCAL", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 155.0f, 300f, 19f);
 			ok &= CAL != null;
-			ok &= de.AddPageLabel(win, "SuitsCANText", "Diamonds", 180.0f);
+			ok &= de.AddPageLabel(win, "SuitsCANText", "Spades", 180.0f);
 			CAN = win.GetBuilder().AddColourPicker("SuitsCAN", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 180.0f, 300f, 19f);
 			ok &= CAN != null;
-			ok &= de.AddPageLabel(win, "SuitsCAMText", "Clubs", 205.0f);
+			ok &= de.AddPageLabel(win, "SuitsCAMText", "Diamonds", 205.0f);
 			CAM = win.GetBuilder().AddColourPicker("SuitsCAM", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 205.0f, 300f, 19f);
 			ok &= CAM != null;
-			ok &= de.AddPageLabel(win, "SuitsCAOText", "Spades", 230.0f);
+			ok &= de.AddPageLabel(win, "SuitsCAOText", "Clubs", 230.0f);
 			CAO = win.GetBuilder().AddColourPicker("SuitsCAO", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 230.0f, 300f, 19f);
 			ok &= CAO != null;
 			CAo = win.GetBuilder().AddButton("SuitsCAo", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Red", 15f, 255.0f, 100f, 19f);
