@@ -44,7 +44,9 @@ namespace App.Menus
         public void SetColour(in ColourRGB value, bool notify = false)
         {
             this.colour = value;
-            this.index = Array.IndexOf(this.palette, value);
+            // A colour read back from a file (five decimals) matches its palette entry only nearly.
+            ColourRGB read = value;
+            this.index = Array.FindIndex(this.palette, c => Math.Abs(c.R - read.R) + Math.Abs(c.G - read.G) + Math.Abs(c.B - read.B) < 0.001f);
             if (notify)
             {
                 this.Notify();
@@ -120,7 +122,8 @@ namespace App.Menus
 
         internal override bool ProcessAction(sbyte button, bool pressed, byte source, bool secondary)
         {
-            if (!pressed && this.IsPressed && this.GetEnabled() && (button == 0 || button == 1))
+            // The right button is no press of the base button: its hold (Press) stands for it.
+            if (!pressed && (button == 0 ? this.IsPressed : button == 1 && this.IsHeld()) && this.GetEnabled())
             {
                 this.Step(button == 0 ? 1 : -1);
             }

@@ -1115,7 +1115,7 @@ namespace App.Widgets
 					return this.MovePointer (position.X, position.Y);
 				case InputEvents.InputKind.BJU:
 					this.MovePointer (position.X, position.Y);
-					return input.ButtonId == 0 && this.HandlePointerButton (input.IsDown);
+					return input.ButtonId == 0 ? this.HandlePointerButton (input.IsDown) : input.ButtonId == 1 && this.desktop.RouteKeyInput (1, input.IsDown, 0, false);
 				case InputEvents.InputKind.BJW:
 					this.MovePointer (position.X, position.Y);
 					return this.HandlePointerButton (true);
