@@ -126,13 +126,13 @@ namespace App.Boards
 			bZQ = add.AddButton("EditFile", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "", 325f, 56f, 190f, 19f);
 			bZq = add.AddButton("EditExternal", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Edit...", 524f, 35f, 109f, 19f);
 			bZR = add.AddButton("Preview", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524f, 300f, 109f, 150f);
-			bza = add.AddButton("Back1", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 15f, 380f, 60f, 84f);
-			bzB = add.AddButton("Back2", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 80f, 380f, 60f, 84f);
+			bza = add.AddButton("Back1", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 140f, 380f, 60f, 84f);
+			bzB = add.AddButton("Back2", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 205f, 380f, 60f, 84f);
 			bzb = add.AddButton("Working", Button.ButtonKind.Space, "MWIN_TEXBUT_NONE", "", 150f, 440f, 360f, 19f);
 			bool ok = bZM != null && bZP != null && bZN != null && bZO != null && bZQ != null && bZq != null && bZR != null && bza != null && bzB != null && bzb != null;
 			for (int i = 0; i < FirstRowSlots; i++)
 			{
-				Button slot = add.AddButton("Image" + i, Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 15f + (i % 7) * 44f, 380f + (i / 7) * 44f, 40f, 40f);
+				Button slot = add.AddButton("Image" + i, Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 140f + (i % 7) * 44f, 380f + (i / 7) * 44f, 40f, 40f);
 				ok &= slot != null;
 				switch (i)
 				{
