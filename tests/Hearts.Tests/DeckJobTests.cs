@@ -21,7 +21,7 @@ namespace Hearts.Tests
     public class DeckJobTests
     {
         /// <summary>A game (FlowTests.WithGame) that reads the deck settings and elements from Assets.</summary>
-        private static void WithDecks(Action<HeartsForm, HeartsGame> test)
+        internal static void WithDecks(Action<HeartsForm, HeartsGame> test)
         {
             string folder = Directory.GetCurrentDirectory();
             string root = AppContext.BaseDirectory;
@@ -45,7 +45,7 @@ namespace Hearts.Tests
             }
         }
 
-        private static void InstallDeck(DeckManager decks, string name)
+        internal static void InstallDeck(DeckManager decks, string name)
         {
             Assert.Equal(1, decks.InstallDeck(name, null));
             decks.SaveSettings();
