@@ -122,10 +122,15 @@ namespace App.Menus
 
         internal override bool ProcessAction(sbyte button, bool pressed, byte source, bool secondary)
         {
-            // The right button is no press of the base button: its hold (Press) stands for it.
+            // The base button presses and activates on the left button alone: for the right one
+            // the hold (Press) stands for the press, and the activation that tells the screen is here.
             if (!pressed && (button == 0 ? this.IsPressed : button == 1 && this.IsHeld()) && this.GetEnabled())
             {
                 this.Step(button == 0 ? 1 : -1);
+                if (button == 1)
+                {
+                    return this.Activate(null);
+                }
             }
             return base.ProcessAction(button, pressed, source, secondary);
         }
