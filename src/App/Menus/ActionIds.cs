@@ -151,6 +151,7 @@ namespace App.Menus
 			AddPage(LightsPage, lightsPanel, "Lights", "Options_LightsTitleShort", "Lighting", "Options_LightsTitle");
 			AddPage(StartupPage, startupScreen, "Startup", "Options_StartupTitleShort", "Startup Options", "Options_StartupTitle");
 			AddPage(DisplayModePage, displayModeScreen, "Screen", "Options_ScreenTitleShort", "Screen Mode", "Options_ScreenTitle");
+			AddPage(aWF, cameraScreen, "Cameras", "Options_CamerasTitleShort", "Cameras", "Options_CamerasTitle");
 			return s;
 		}
 
