@@ -227,6 +227,8 @@ namespace Game
 				game.GetTimers().aVz.Current = slot;
 				game.GetTimers()?.A(-1, null);
 				game.ResetTimers(false);
+				// The table's cards are placed through the camera: the new one lays them out again.
+				game.GetHeartsGame().q();
 			}
 		}
 		

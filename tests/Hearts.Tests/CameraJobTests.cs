@@ -1,9 +1,12 @@
 using System.Linq;
 using App.Menus;
 using App.Widgets;
+using CardsCore;
 using Game;
 using Utilities;
 using Xunit;
+using Vector2 = Microsoft.Xna.Framework.Vector2;
+using Vector3 = Microsoft.Xna.Framework.Vector3;
 
 namespace Hearts.Tests
 {
@@ -35,5 +38,40 @@ namespace Hearts.Tests
             game.GetMenu().HandleKey(KeyCode.Escape, false);
             Assert.Equal(GameScreen.MainState, screens.GetCurrentScreen());
         });
+    }
+
+    /// <summary>The number keys' cameras at a laid-out table.</summary>
+    [Collection("Files")]
+    public class CameraKeyTests : IClassFixture<LaidOutTable>
+    {
+        private readonly LaidOutTable fixture;
+
+        public CameraKeyTests(LaidOutTable fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        /// <summary>
+        /// A number key at the table lays the hands out again through the camera it chooses, so
+        /// they stand where the layout puts them on the screen.
+        /// </summary>
+        [Fact]
+        public void ANumberKeyLaysTheHandsOutThroughItsCamera()
+        {
+            HeartsGame game = fixture.Game;
+            game.SetMode(HeartsGame.GameMode.Menu);
+            Assert.NotEqual(0, game.GetTimers().Options.Current);
+            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.mb });
+            Assert.Equal(0, game.GetTimers().Options.Current);
+
+            HeartsGame.LayoutVars lv = game.GetLayoutVars();
+            for (int seat = 0; seat < 4; seat++)
+            {
+                Vector2 pixels = lv.PlayersHandPosFour[seat] * game.GetProgram().OJ.MP;
+                Assert.True(game.GetCards().TryProject(in pixels, 0f, out Vector3 at));
+                Vector3 pos = fixture.Table.m_table.Hands[seat].Hand.Fn.Pos;
+                Assert.True(Vector3.Distance(at, pos) < 0.01f, $"{pos} is not at {at}");
+            }
+        }
     }
 }
