@@ -1,0 +1,77 @@
+using System.Linq;
+using App.Menus;
+using App.Widgets;
+using CardsCore;
+using Game;
+using Utilities;
+using Xunit;
+using Vector2 = Microsoft.Xna.Framework.Vector2;
+using Vector3 = Microsoft.Xna.Framework.Vector3;
+
+namespace Hearts.Tests
+{
+    /// <summary>The camera page as the options offer it.</summary>
+    [Collection("Files")]
+    public class CameraJobTests
+    {
+        /// <summary>
+        /// The options offer the camera page on a tab of their own, and Escape on it leaves the
+        /// options for the screen they were opened from.
+        /// </summary>
+        [Fact]
+        public void TheOptionsOfferTheCameraPageOnATabAndEscapeLeavesIt() => FlowTests.WithGame((form, game) =>
+        {
+            game.GetMenu().a(true);
+            game.InitializeGame();
+            GameScreen screens = game.GetStateMachine();
+            Assert.True(((ScreenHost)screens).Initialize());
+            game.SetMode(HeartsGame.GameMode.Playing);
+            screens.GoTo(GameScreen.MainState, null);
+            screens.GoTo(ActionIds.aWe, null);
+            ActionIds.OptionsScreen options = screens.Actions.A(false);
+
+            options.CEQ.GetButtons().Buttons.Single(b => b.GetText() == "Cameras").Activate(null);
+            Assert.Equal(ActionIds.aWF, options.C());
+            Assert.NotNull(game.GetMenu().FindButton("Cameras", "MainWin", "Fov", false));
+
+            game.GetMenu().HandleKey(KeyCode.Escape, true);
+            game.GetMenu().HandleKey(KeyCode.Escape, false);
+            Assert.Equal(GameScreen.MainState, screens.GetCurrentScreen());
+        });
+    }
+
+    /// <summary>The number keys' cameras at a laid-out table.</summary>
+    [Collection("Files")]
+    public class CameraKeyTests : IClassFixture<LaidOutTable>
+    {
+        private readonly LaidOutTable fixture;
+
+        public CameraKeyTests(LaidOutTable fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        /// <summary>
+        /// A number key at the table lays the hands out again through the camera it chooses, so
+        /// they stand where the layout puts them on the screen.
+        /// </summary>
+        [Fact]
+        public void ANumberKeyLaysTheHandsOutThroughItsCamera()
+        {
+            HeartsGame game = fixture.Game;
+            game.SetMode(HeartsGame.GameMode.Menu);
+            Assert.NotEqual(0, game.GetTimers().Options.Current);
+            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.mb });
+            Assert.Equal(0, game.GetTimers().Options.Current);
+
+            HeartsGame.LayoutVars lv = game.GetLayoutVars();
+            for (int seat = 0; seat < 4; seat++)
+            {
+                Vector2 pixels = lv.PlayersHandPosFour[seat] * game.GetProgram().OJ.MP;
+                Assert.True(game.GetCards().TryProject(in pixels, 0f, out Vector3 at));
+                Vector3 pos = fixture.Table.m_table.Hands[seat].Hand.Fn.Pos;
+                Assert.True(Vector3.Distance(at, pos) < 0.01f, $"{pos} is not at {at}");
+            }
+        }
+    }
+}
