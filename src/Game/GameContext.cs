@@ -540,14 +540,15 @@ namespace Game
         /// </summary>
         private bool SetComputerPlayer(sbyte seat, string filename, GameTypes.GameContext context, out string name, out sbyte level, out sbyte style, ref HeuristicWeights weights)
         {
-            GameData.PlayerRecord setup = game?.GetGameState(false)?.AudioSettings;
+            // An online table seats the computer players its host chose in the pre-game (its rules settings).
+            GameData.PlayerRecord setup = sessionType == SessionType.Online ? aHc.GetRules() : game?.GetGameState(false)?.AudioSettings;
             if (setup == null && computerRoster == null)
             {
                 computerRoster = new GameData.PlayerRecord();
                 PlayerSetup.Randomize(ref computerRoster);
             }
             setup ??= computerRoster;
-            int computer = m_localPlayerNum < 0 ? seat : (seat - m_localPlayerNum - 1 + GameTypes.PlayerCount) % GameTypes.PlayerCount;
+            int computer = sessionType == SessionType.Online ? context.Variables.Players[seat].Wins : m_localPlayerNum < 0 ? seat : (seat - m_localPlayerNum - 1 + GameTypes.PlayerCount) % GameTypes.PlayerCount;
             // A cell the AI players page does not choose (the fourth computer of an all-computer table) takes the next roster player not already seated.
             int cell = setup.GetCell(computer);
             for (int earlier = 0; earlier < computer; earlier++)
