@@ -1047,13 +1047,14 @@ namespace Screens
             // Completion runs after any submit attempt, even a failed one.
             if(submitting)
                 this.CompleteSubmission();
-            if(this.context?.aHP?.b()?.IsGameReady(true) == true)
+            // The game's server recorded the replay (the table's own client records none).
+            if(server.GetClientNotifier()?.IsGameReady(true) == true)
             {
-                ReplayController.ReplaySave save = this.context.aHP.b().CreateSaveState();
+                ReplayController.ReplaySave save = server.GetClientNotifier().CreateSaveState();
                 if(save != null)
                 {
                     save.ConvertForwardAll();
-                    this.context.aHP.A<ReplayController.ReplaySave>(ProtocolHelper.MessageType.SaveReplay, save);
+                    server.BroadcastMessage<ReplayController.ReplaySave>(ProtocolHelper.MessageType.SaveReplay, save);
                 }
             }
         }
