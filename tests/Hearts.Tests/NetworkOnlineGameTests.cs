@@ -61,7 +61,7 @@ namespace Hearts.Tests
         /// and the game opens on both machines (two players and two computer players): the test gets
         /// the host's and the guest's tables and a poll that runs both.
         /// </summary>
-        private static void WithHostAndGuest(Action<GameContext, GameContext, HeartsGame[], Func<Func<bool>, bool>> test)
+        internal static void WithHostAndGuest(Action<GameContext, GameContext, HeartsGame[], Func<Func<bool>, bool>> test, Action<HeartsGame[]> preGame = null)
         {
             string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
             string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -84,8 +84,10 @@ namespace Hearts.Tests
                     HeartsGame game = games[i];
                     // The table's settings as the host's pre-game screen agrees them: two computer players.
                     game.GetStateMachine().GetPreMpGameController().GetServerState().GameVars = new GameData.BoardState { Scores = new sbyte[] { 0, 0, 2, 0, 0 } };
-                    sessions[i].A(null, null, null, null, null, null, null, s => Start(game, s), null, null, null, null, null, null, null, null);
+                    sessions[i].A(null, null, null, null, null, game.GetStateMachine().GetPreMpGameController().SyncGameState, null, s => Start(game, s), null, null, null, null, null, null, null, null);
                 }
+                // What the host does at its pre-game table before Start (whose settings then go to every seat).
+                preGame?.Invoke(games);
                 Connect(host, guest);
                 Func<Func<bool>, bool> run = done => NetworkTests.PollUntil(done, () =>
                 {
