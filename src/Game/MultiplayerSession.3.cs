@@ -441,7 +441,7 @@ namespace Game
                 flags = 10;
                 return true;
             }
-            if (player == own && DateTime.UtcNow >= this.lobby.GameStartTime.AddSeconds(JoinConnectTimeoutSeconds + JoinResponseTimeoutSeconds)) {
+            if (player == own && DateTime.UtcNow >= this.lobby.GameStartTime.AddSeconds(JoinConnectTimeoutSeconds + InviteExpirySeconds)) {
                 this.SetStatus("The host did not answer.", false);
                 this.EndGame();
                 flags = 1;

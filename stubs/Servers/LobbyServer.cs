@@ -1,8 +1,9 @@
 // Stand-in for the lobby server (UDP 2996), on the game's own NetServer and message contracts: it logs
 // players in, lists the players of a room and their details, relays chat (not to players who blocked
-// the speaker), keeps the players' games, forwards a join to its host and pings every player (keep-alive),
-// logging out one that stops answering. Ids the client does not name, as the client reads them: 77 players
-// list, 78 joined, 79 left, 80 chat, 82 details, 83 keep-alive, 75 logout.
+// the speaker), keeps the players' games, forwards a join to its host (the joiner waits listed in that
+// game) and pings every player (keep-alive), logging out one that stops answering. Ids the client does
+// not name, as the client reads them: 77 players list, 78 joined, 79 left, 80 chat, 82 details,
+// 83 keep-alive, 75 logout.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -245,6 +246,16 @@ namespace Servers
                     break;
                 case NetworkMessages.MessageId.Id82:
                     player.Details = Read<NetworkMessages.PlayerTransfer>(packet)?.Payload;
+                    // A joiner no longer joining (refused, or given up) leaves the game it waited in.
+                    if (player.Details != null && App.Core.DataHelpers.DeserializeProto<MultiplayerSession.PlayerStatusInfo>(player.Details, true)?.Status != MultiplayerSession.PlayerStatus.Joining)
+                    {
+                        foreach (Player other in Room(player.Login.RoomInfo).Where(p => p.Game?.Slots != null && p.Game.Slots.Any(s => s.Slot == NetworkMessages.SlotState.State2 && NetworkMessages.ToHostOrder(s.Player).IsSame(player.Id))))
+                        {
+                            other.Game.Slots = other.Game.Slots.Where(s => !NetworkMessages.ToHostOrder(s.Player).IsSame(player.Id)).ToArray();
+                            other.Game.Count = NetworkMessages.ToNetworkOrder((ushort)other.Game.Slots.Length);
+                            GamesChanged(other);
+                        }
+                    }
                     foreach (Player other in Room(player.Login.RoomInfo).Where(p => p != player && player.Details != null))
                     {
                         SendDetails(player, other);
@@ -291,6 +302,13 @@ namespace Servers
                     if (host != null && !(host.Blocks.TryGetValue(player.Id, out NetworkMessages.PlayerFlags blocked) && blocked.IsBlocked))
                     {
                         Send(host.Peer, NetworkMessages.MessageId.Id99, join);
+                        // The joiner is listed in the host's game, waiting (State2), until the host's update answers.
+                        if (host.Game?.Slots != null && !host.Game.Slots.Any(s => NetworkMessages.ToHostOrder(s.Player).IsSame(player.Id)))
+                        {
+                            host.Game.Slots = host.Game.Slots.Append(new NetworkMessages.PlayerSlot { Player = NetworkMessages.ToNetworkOrder(player.Id), Slot = NetworkMessages.SlotState.State2 }).ToArray();
+                            host.Game.Count = NetworkMessages.ToNetworkOrder((ushort)host.Game.Slots.Length);
+                            GamesChanged(host);
+                        }
                     }
                     break;
                 case NetworkMessages.MessageId.Id100:

@@ -26,7 +26,7 @@ namespace Hearts.Tests
             this.fixture = fixture;
         }
 
-        private sealed class Client : IDisposable
+        internal sealed class Client : IDisposable
         {
             public readonly MultiplayerSession Session;
 
@@ -88,7 +88,7 @@ namespace Hearts.Tests
             }
         }
 
-        private static bool Run(Func<bool> done, params Client[] clients)
+        internal static bool Run(Func<bool> done, params Client[] clients)
         {
             return NetworkTests.PollUntil(done, () => Array.ForEach(clients, c => c.Poll()));
         }
@@ -200,7 +200,7 @@ namespace Hearts.Tests
                         bob.Session.GetLobbyStateInfo().WantJoinGame = true;
                         Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
                         alice.Session.AnswerJoinRequest(false, false);
-                        Assert.True(Run(() => bob.Session.GetLobbyStateInfo().JoinClient == null && bob.Session.GetLobbyGameCount() == 0, alice, bob));
+                        Assert.True(Run(() => bob.Session.GetLobbyStateInfo().JoinClient == null && bob.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGame(0)?.CountPlayers() == 1, alice, bob));
 
                         alice.Session.GetLobbyStateInfo().WantEndGame = true;
                         Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGameCountValue() == 0, alice, bob));
