@@ -64,6 +64,10 @@ namespace Utilities
         /// </summary>
         public bool ButtonsQueued;
 
+        /// <summary>The pointer's last place in the window's move events, if any; else the mouse state's.</summary>
+        public Point? Moved;
+        private Point lastAt;
+
         public void AddKey(Keys key, bool down)
         {
             queued.Enqueue(new InputEvent { BJZ = down ? InputKind.BJv : InputKind.BJV, Bja = down, BjB = (KeyCode)(int)key });
@@ -91,9 +95,10 @@ namespace Utilities
         /// </summary>
         public void Collect(in MouseState mouse, Point windowSize, List<InputEvent> events)
         {
-            Vector2 position = new Vector2(mouse.X / (float)System.Math.Max(1, windowSize.X), mouse.Y / (float)System.Math.Max(1, windowSize.Y));
+            Point at = Moved ?? mouse.Position;
+            Vector2 position = new Vector2(at.X / (float)System.Math.Max(1, windowSize.X), at.Y / (float)System.Math.Max(1, windowSize.Y));
 
-            if (!started || mouse.X != lastMouse.X || mouse.Y != lastMouse.Y)
+            if (!started || at != lastAt)
             {
                 events.Add(new InputEvent { BJZ = InputKind.BJt, BJz = position });
             }
@@ -121,6 +126,7 @@ namespace Utilities
             }
 
             lastMouse = mouse;
+            lastAt = at;
             started = true;
         }
 

@@ -955,8 +955,11 @@ namespace App.Widgets
             {
                 return base.UpdateChoice();
             }
+            float before = this.scrollTop;
             this.SetScrollOffset(this.scrollTop + (this.dragFrom.Value - this.Host.Mouse.Y) / this.GetRowHeight());
             this.dragFrom = this.Host.Mouse.Y;
+            // Rows that followed the pointer make no click: the release opens no row.
+            this.IsPressed = this.IsPressed && this.scrollTop == before;
             return true;
         }
 

@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using App.Core;
+using App.Menus;
+using App.Widgets;
+using Engine;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Utilities;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>The window layer's drags, the exit-or-windowed question and typed spaces (issue 28).</summary>
+    public class WidgetDragTests : IClassFixture<WindowProfileFixture>
+    {
+        private sealed class Owner : Control
+        {
+            public int Commands;
+            public Owner(WindowManager manager) : base(manager) { }
+            public override bool OnHostReady(WindowManager e) { return true; }
+            public override void OnLoad() { }
+            public override void OnData(object e) { }
+            public override void OnRedraw() { }
+            public override void OnEvent(InputEvent e) { }
+            public override bool OnCommand(Button e, Button.ButtonSnapshot f) { Commands++; return true; }
+        }
+
+        private readonly WindowProfileFixture fixture;
+
+        public WidgetDragTests(WindowProfileFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private InputEvents.InputEvent Pointer(InputEvents.InputKind kind, float x, float y, bool down = false)
+        {
+            return new InputEvents.InputEvent { BJZ = kind, BJz = new Vector2(x / fixture.Profile.Oi.a().W, y / fixture.Profile.Oi.a().H), Bja = down };
+        }
+
+        private Window OpenWindow(WindowManager manager, Owner owner = null)
+        {
+            Window window = manager.N().AddCollection("Main").AddWindow("MainWin", new Window.WindowOptions
+            {
+                Placement = Window.WindowAnchor2.Standard, X = 100f, Y = 50f, Width = 300f, Height = 200f, Anchor = Window.WindowAnchor.TopLeft
+            });
+            window.SetOwner(owner ?? new Owner(manager));
+            return window;
+        }
+
+        /// <summary>Sounds, display, generator sliders: the mouse state keeps the press point while the button is held, the window's moves do not.</summary>
+        [Fact]
+        public void ADraggedKnobFollowsThePointersMovesWhileHeld()
+        {
+            WindowManager manager = fixture.OpenManager();
+            SliderControl slider = OpenWindow(manager).Bm().A("Volume", "MWIN_TEXBUT_DEFAULT", "", 10f, 10f, 200f, 20f);
+            slider.SetArrowVisibility(false);
+            slider.SetFloatRange(0f, 10f);
+            manager.Update();
+            WindowManager.DialogListItem style = slider.Bo();
+            Size design = fixture.Profile.Oi.a();
+            int x = (int)(slider.Extent.X + style.BsK + style.Bsh / 2f), y = (int)slider.Extent.Y + 10;
+            int to = x + (int)((200f - style.Bsh - style.BsK * 2f) / 2f);
+            InputEvents input = new InputEvents();
+            foreach (bool down in new[] { false, true, true })
+            {
+                List<InputEvents.InputEvent> events = new List<InputEvents.InputEvent>();
+                input.Collect(new MouseState(x, y, 0, down ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), new Point((int)design.W, (int)design.H), events);
+                events.ForEach(e => manager.A(in e));
+                manager.Update();
+                input.Moved = down ? new Point(to, y) : (Point?)null;
+            }
+            Assert.Equal(5f, slider.GetFloat(), 0);
+        }
+
+        /// <summary>Awards: rows dragged by the pointer scroll, and the release opens no row.</summary>
+        [Fact]
+        public void DraggedRowsScrollWithoutOpeningTheRowPressed()
+        {
+            WindowManager manager = fixture.OpenManager();
+            Owner owner = new Owner(manager);
+            Window window = OpenWindow(manager, owner);
+            ChatSource list = window.Bm().A("Tasks", "MWIN_TEXBUT_NONE", 10f, 10f, 200f, 100f);
+            list.SetColumnCount(1);
+            list.SetSizing(GridControl.ColumnSizeMode.FixedRows, 4, null);
+            list.A(true, true);
+            for (int i = 0; i < 10; i++)
+            {
+                list.AddRow(new string[] { "Award " + i }, true);
+            }
+            manager.Update();
+            float x = list.Extent.X + 50f, y = list.Extent.Y + 90f;
+            manager.A(Pointer(InputEvents.InputKind.BJt, x, y));
+            manager.A(Pointer(InputEvents.InputKind.BJU, x, y, true));
+            manager.A(Pointer(InputEvents.InputKind.BJt, x, y - 50f));
+            manager.Update();
+            manager.A(Pointer(InputEvents.InputKind.BJU, x, y - 50f, false));
+            Assert.Equal(2f, list.GetScrollOffset(), 1);
+            Assert.Equal(0, owner.Commands);
+        }
+    }
+}
