@@ -97,5 +97,21 @@ namespace Hearts.Tests
             Assert.Equal(2f, list.GetScrollOffset(), 1);
             Assert.Equal(0, owner.Commands);
         }
+
+        /// <summary>Main menu in full screen: Escape on "exit or windowed?" (asked with a null third text) answers None, which stays.</summary>
+        [Fact]
+        public void EscapeOnTheExitOrWindowedQuestionAnswersNone()
+        {
+            WindowManager manager = fixture.OpenManager();
+            List<WindowManager.DialogResult> results = new List<WindowManager.DialogResult>();
+            manager.aO();
+            manager.a("Exit", "Windowed", (string)null);
+            manager.C((string)null, "Do you want to exit the game or switch to windowed mode?", result => results.Add(result));
+            manager.ao();
+            Assert.Null(manager.GetLastDialog().FindButton("DialogButton2"));
+            manager.HandleKey(KeyCode.Escape, true);
+            manager.HandleKey(KeyCode.Escape, false);
+            Assert.Equal(new[] { WindowManager.DialogResult.None }, results);
+        }
     }
 }

@@ -1836,18 +1836,20 @@ namespace App.Widgets
 		}
 
 		//	Question with Yes / No (the second answer is also Escape's); a third button text set
-		//	before (Cancel) adds a third button, which like Escape answers None.
+		//	before (Cancel) adds a third button, which like Escape answers None. Three texts set
+		//	with no third (exit or windowed) keep two buttons, and Escape answers None.
 		public void ShowQuestion (
 			string title,
 			string text,
 			DialogCallback callback)
 		{
-			if (this.dialogButtonTexts != null && this.dialogButtonTexts.Length > 2 && this.dialogButtonTexts [2] != null)
+			bool cancels = this.dialogButtonTexts != null && this.dialogButtonTexts.Length > 2;
+			if (cancels && this.dialogButtonTexts [2] != null)
 			{
 				this.OpenDialog (title, text, this.TakeButtonTexts ("Yes", "No", "Cancel"), new DialogResult [] { DialogResult.BSO, DialogResult.BSP, DialogResult.None }, DialogResult.None, callback);
 				return;
 			}
-			this.OpenDialog (title, text, this.TakeButtonTexts ("Yes", "No"), new DialogResult [] { DialogResult.BSO, DialogResult.BSP }, DialogResult.BSP, callback);
+			this.OpenDialog (title, text, this.TakeButtonTexts ("Yes", "No"), new DialogResult [] { DialogResult.BSO, DialogResult.BSP }, cancels ? DialogResult.None : DialogResult.BSP, callback);
 		}
 		public void B (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
 		public void b (string title, string text, DialogCallback callback) { this.ShowQuestion (title, text, callback); }
