@@ -113,5 +113,22 @@ namespace Hearts.Tests
             manager.HandleKey(KeyCode.Escape, false);
             Assert.Equal(new[] { WindowManager.DialogResult.None }, results);
         }
+
+        /// <summary>New deck's name: the Space key does not press the clicked field (a press sets its caret at the pointer, or closes it with the pointer away).</summary>
+        [Fact]
+        public void ATypedSpaceStaysBetweenTheWords()
+        {
+            WindowManager manager = fixture.OpenManager();
+            Button name = OpenWindow(manager).Bm().A("Name", Button.ButtonKind.Comma, "MWIN_TEXBUT_DEFAULT", "", 10f, 10f, 200f, 30f);
+            fixture.Click(manager, name.Extent.X + 2f, name.Extent.Y + 10f);
+            manager.MovePointer(name.Extent.X, name.Extent.Y + 100f);
+            foreach (char c in "Deck Two")
+            {
+                manager.HandleKey((KeyCode)char.ToUpper(c), true);
+                manager.HandleChar(c);
+                manager.HandleKey((KeyCode)char.ToUpper(c), false);
+            }
+            Assert.Equal("Deck Two", name.GetText());
+        }
     }
 }

@@ -1663,7 +1663,8 @@ namespace App.Widgets
 					return this.MoveFocus (-1);
 				case KeyCode.Enter:
 				case KeyCode.Space:
-					return this.PressFocused (true);
+					//	A text field takes Space as a typed character, not as a press (which sets its caret at the pointer).
+					return (key == KeyCode.Space && this.focusedButton?.Kind == Button.ButtonKind.Comma) || this.PressFocused (true);
 				case KeyCode.Escape:
 					return this.HandleBack (false);
 			}
@@ -1678,7 +1679,7 @@ namespace App.Widgets
 			}
 			if (key == KeyCode.Enter || key == KeyCode.Space)
 			{
-				return this.PressFocused (false);
+				return (key == KeyCode.Space && this.focusedButton?.Kind == Button.ButtonKind.Comma) || this.PressFocused (false);
 			}
 			if (key == KeyCode.Escape)
 			{
