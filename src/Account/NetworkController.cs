@@ -1274,6 +1274,9 @@ namespace Account
                     this.log.LogDebug("Already logged in.");
                 }
 
+                // A lobby opened after an earlier login (automatic, or a lobby left) is set up as at the login.
+                this.match?.OnLoggedIn();
+                this.MarkStateDirty();
                 return true;
             }
 
