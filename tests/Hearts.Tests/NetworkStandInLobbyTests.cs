@@ -171,9 +171,10 @@ namespace Hearts.Tests
         }
 
         /// <summary>
-        /// A refused join ends on the joiner's side (it is not asked again), and the host who
-        /// refused it is not answered busy by that player later: Bob's join is refused by Alice,
-        /// then Bob creates a game and Alice's join reaches him.
+        /// A refused join ends on the joiner's side (it is not asked again) and the joiner, listed
+        /// waiting in the host's game, leaves it; the host who refused it is not answered busy by
+        /// that player later: Bob's join is refused by Alice, then Bob creates a game and Alice's
+        /// join reaches him.
         /// </summary>
         [Fact]
         public void APlayerWhoseJoinWasRefusedStillHearsTheJoinOfWhoRefusedIt()
@@ -198,7 +199,7 @@ namespace Hearts.Tests
                         Assert.True(Run(() => bob.Session.GetLobbyGameCountValue() == 1, alice, bob));
                         bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
                         bob.Session.GetLobbyStateInfo().WantJoinGame = true;
-                        Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+                        Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent) && bob.Session.GetLobbyGame(0)?.CountPlayers() == 2, alice, bob));
                         alice.Session.AnswerJoinRequest(false, false);
                         Assert.True(Run(() => bob.Session.GetLobbyStateInfo().JoinClient == null && bob.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGame(0)?.CountPlayers() == 1, alice, bob));
 
