@@ -51,7 +51,7 @@ namespace App.Core
 				screen?.Back();
 				return true;
 			}
-			if (button == ContinueButton || button == NameInput)
+			if (button == ContinueButton || button == NameInput && snapshot?.Index > 0)
 			{
 				string name = NameInput?.GetText()?.Trim();
 				bool tooLong, tooShort;

@@ -1,0 +1,41 @@
+using App.Core;
+using App.Menus;
+using App.Widgets;
+using Game;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>
+    /// The new offline player's form and the table's auto-hidden corner buttons.
+    /// </summary>
+    [Collection("Files")]
+    public class NewPlayerAndCornerTests
+    {
+        /// <summary>
+        /// The name field's command on leaving it (Index 0: a click on Country, Escape) keeps the
+        /// form open with its chosen country; its command on Enter (Index 1) creates the player.
+        /// </summary>
+        [Fact]
+        public void LeavingTheNameFieldKeepsTheFormAndEnterCreatesThePlayer() => FlowTests.WithGame((form, game) =>
+        {
+            GameScreen screens = game.GetStateMachine();
+            Assert.True(((ScreenHost)screens).Initialize());
+            screens.GoTo(UserScreenHost.NewUserState, null);
+            NewUserView view = screens.UserScreens.GetNewUserScreen();
+            view.CountryInput.SelectItem(3);
+            view.NameInput.SetText("Cleo");
+
+            Button.ButtonSnapshot left = view.NameInput.CreateRequest();
+            left.Index = 0;
+            view.OnCommand(view.NameInput, left);
+            Assert.True(((ScreenHost)screens).GetCurrentScreen() == UserScreenHost.NewUserState);
+
+            Button.ButtonSnapshot enter = view.NameInput.CreateRequest();
+            enter.Index = 1;
+            view.OnCommand(view.NameInput, enter);
+            Assert.True(((ScreenHost)screens).GetCurrentScreen() == UserScreenHost.UserSelectState);
+            Assert.Equal(CountryFlagDisplay.GetCountryCode(3), view.GetCountryCode());
+        });
+    }
+}
