@@ -425,6 +425,7 @@ namespace Utilities
 
         private delegate int SdlEventFilter(IntPtr userdata, IntPtr sdlEvent);
 
+        private const uint SdlMouseMotion = 0x400;
         private const uint SdlMouseButtonDown = 0x401;
         private const uint SdlMouseButtonUp = 0x402;
 
@@ -462,6 +463,10 @@ namespace Utilities
         private static int OnSdlEvent(IntPtr userdata, IntPtr sdlEvent)
         {
             uint type = (uint)Marshal.ReadInt32(sdlEvent);
+            if (type == SdlMouseMotion && watchedInput != null)
+            {
+                watchedInput.Pointer = new Point(Marshal.ReadInt32(sdlEvent, 20), Marshal.ReadInt32(sdlEvent, 24));
+            }
             if ((type == SdlMouseButtonDown || type == SdlMouseButtonUp) && watchedInput != null)
             {
                 byte button = Marshal.ReadByte(sdlEvent, 16);

@@ -56,6 +56,7 @@ namespace Utilities
 
         private readonly Queue<InputEvent> queued = new Queue<InputEvent>();
         private MouseState lastMouse;
+        private Point lastPointer;
         private bool started;
 
         /// <summary>
@@ -63,6 +64,13 @@ namespace Utilities
         /// mouse state of each frame.
         /// </summary>
         public bool ButtonsQueued;
+
+        /// <summary>
+        /// The pointer's position in the window from its move events, once the window reports them;
+        /// until then it is read from the mouse state of each frame (on X11 that state follows only
+        /// relative moves, so a pointer placed by absolute moves kept its old place).
+        /// </summary>
+        public Point? Pointer;
 
         public void AddKey(Keys key, bool down)
         {
@@ -91,9 +99,10 @@ namespace Utilities
         /// </summary>
         public void Collect(in MouseState mouse, Point windowSize, List<InputEvent> events)
         {
-            Vector2 position = new Vector2(mouse.X / (float)System.Math.Max(1, windowSize.X), mouse.Y / (float)System.Math.Max(1, windowSize.Y));
+            Point pointer = Pointer ?? new Point(mouse.X, mouse.Y);
+            Vector2 position = new Vector2(pointer.X / (float)System.Math.Max(1, windowSize.X), pointer.Y / (float)System.Math.Max(1, windowSize.Y));
 
-            if (!started || mouse.X != lastMouse.X || mouse.Y != lastMouse.Y)
+            if (!started || pointer != lastPointer)
             {
                 events.Add(new InputEvent { BJZ = InputKind.BJt, BJz = position });
             }
@@ -121,6 +130,7 @@ namespace Utilities
             }
 
             lastMouse = mouse;
+            lastPointer = pointer;
             started = true;
         }
 

@@ -1,7 +1,11 @@
+using System.Collections.Generic;
 using App.Core;
 using App.Menus;
 using App.Widgets;
 using Game;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Utilities;
 using Xunit;
 
 namespace Hearts.Tests
@@ -37,5 +41,24 @@ namespace Hearts.Tests
             Assert.True(((ScreenHost)screens).GetCurrentScreen() == UserScreenHost.UserSelectState);
             Assert.Equal(CountryFlagDisplay.GetCountryCode(3), view.GetCountryCode());
         });
+
+        /// <summary>
+        /// A pointer the window reports moved (to a corner of the table, where the auto-hidden corner
+        /// buttons come back) is a move at that place, though the frame's mouse state still holds the
+        /// last click's place, as X11 keeps it for a pointer moved by absolute moves.
+        /// </summary>
+        [Fact]
+        public void PointerMovedByTheWindowsMoveEventsIsAMoveThoughTheMouseStateStays()
+        {
+            InputEvents input = new InputEvents();
+            MouseState lastClick = new MouseState(400, 300, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            input.Collect(lastClick, new Point(800, 600), new List<InputEvents.InputEvent>());
+
+            input.Pointer = new Point(780, 590);
+            List<InputEvents.InputEvent> events = new List<InputEvents.InputEvent>();
+            input.Collect(lastClick, new Point(800, 600), events);
+            Assert.Equal(InputEvents.InputKind.MouseMove, Assert.Single(events).Kind);
+            Assert.Equal(new Vector2(0.975f, 590f / 600f), events[0].Position);
+        }
     }
 }
