@@ -54,7 +54,7 @@ namespace Hearts.Tests
             MouseState lastClick = new MouseState(400, 300, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
             input.Collect(lastClick, new Point(800, 600), new List<InputEvents.InputEvent>());
 
-            input.Pointer = new Point(780, 590);
+            input.Moved = new Point(780, 590);
             List<InputEvents.InputEvent> events = new List<InputEvents.InputEvent>();
             input.Collect(lastClick, new Point(800, 600), events);
             Assert.Equal(InputEvents.InputKind.MouseMove, Assert.Single(events).Kind);
