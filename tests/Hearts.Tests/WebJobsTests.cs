@@ -21,7 +21,7 @@ namespace Hearts.Tests
     public class WebJobsTests
     {
         /// <summary>A game with its session (FlowTests.WithGame) and, when web is set, the web scripts' stand-in.</summary>
-        private static void WithWeb(bool web, Action<HeartsForm, HeartsGame> test)
+        internal static void WithWeb(bool web, Action<HeartsForm, HeartsGame> test)
         {
             string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
             string folder = Directory.GetCurrentDirectory();
@@ -50,7 +50,7 @@ namespace Hearts.Tests
             }
         }
 
-        private static string LastDialogText(WindowManager windows)
+        internal static string LastDialogText(WindowManager windows)
         {
             return windows.IsDialogOpen() ? string.Join("\n", windows.GetLastDialog().Bq().FindAll(b => b.Kind != Button.ButtonKind.Word && StringUtil.HasText(b.GetText())).ConvertAll(b => b.GetText())) : null;
         }

@@ -81,7 +81,7 @@ namespace App.Cameras
 			}
 			catch (Exception e)
 			{
-				Log2.LogException(e, null);
+				Log2.LogException(e, full);
 				return false;
 			}
 		}

@@ -445,14 +445,15 @@ namespace App.Widgets
 
 
 
-		//	Placement in screen units from the options, the anchor and the display's design size.
+		//	Placement in screen units from the options, the anchor and the display's design size; the
+		//	area ends at the screen's bottom at the latest (the profile's Back sits above it).
 		public void UpdateLayout ()
 		{
 			Size screen = this.GetScreenSize ();
 			float x = this.yo.BWO;
 			float y = this.yo.BWo;
 			float width = this.yo.BWP > 0f ? this.yo.BWP : screen.W - x;
-			float height = this.yo.BWp > 0f ? this.yo.BWp : screen.H - y;
+			float height = this.yo.BWp > 0f ? Math.Min (this.yo.BWp, screen.H - y) : screen.H - y;
 
 			//	Centre and Top centre the window in the screen area right of / below BWO, BWo.
 			switch (this.yo.BWQ)
@@ -1406,7 +1407,25 @@ namespace App.Widgets
 			}
 		}
 		public void CentreGroup (List <Button> buttons, bool horizontal, bool vertical, int offset) { this.Arrange (buttons, horizontal, vertical, offset); }
-		public void A (List <Button> buttons, bool horizontal, bool vertical, float? offset) { this.Arrange (buttons, horizontal, vertical, offset); }
+		//	A row (horizontal alone) with a spacing closes up from its first button, that spacing apart
+		//	(the profile's action row less its hidden buttons); else as Arrange.
+		public void A (
+			List <Button> buttons,
+			bool horizontal,
+			bool vertical,
+			float? spacing)
+		{
+			if (horizontal == false || vertical || spacing == null)
+			{
+				this.Arrange (buttons, horizontal, vertical, spacing);
+				return;
+			}
+			buttons = buttons.FindAll (button => button != null);
+			for (int i = 1; i < buttons.Count; i++)
+			{
+				buttons [i].SetBounds (buttons [i - 1].Bounds2.X + buttons [i - 1].Bounds2.W + spacing.Value, buttons [i].Bounds2.Y, buttons [i].Bounds2.W, buttons [i].Bounds2.H);
+			}
+		}
 		//	Moves buttons by dx, dy (the network game screen centres its items above the subscription frame).
 		public void A (
 			List <Button> buttons,

@@ -1,0 +1,52 @@
+using System.Reflection;
+using Account;
+using App.Boards;
+using App.Cameras;
+using App.Core;
+using App.Menus;
+using App.Widgets;
+using Game;
+using Microsoft.Xna.Framework;
+using Screens;
+using Utilities;
+using Xunit;
+
+namespace Hearts.Tests
+{
+    /// <summary>
+    /// Rows and tables the window layer lays out for the screens: the profile's action row, the
+    /// network game types above the subscription, the buttons of the recommend screen's rows.
+    /// </summary>
+    [Collection("Files")]
+    public class WidgetLayoutTests
+    {
+        /// <summary>The player holds a set-up network account (as after signing in) and has Online Play open.</summary>
+        private static NetworkAccount SignIn(HeartsForm form, HeartsGame game)
+        {
+            Account.LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
+            ProgramRegistry.Register(ProgramRegistry.ProgramId.Hearts, 3.22f);
+            LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            NetworkAccount account = new NetworkAccount(form, modules);
+            Assert.True(account.CreateAccount(NetworkAccount.AccountType.Guest, "Ann", "secret1", null, "ann@example.com", "GB", null, 0));
+            game.GetUser().iJ = account;
+            game.GetStateMachine().GoTo(GameScreen.OnlineState, null);
+            return account;
+        }
+
+        /// <summary>Online Play, View Profile: the shown action buttons close up 10 apart inside Your Details, and Back lies in the window.</summary>
+        [Fact]
+        public void TheProfilesActionsCloseUpInItsPanelAndBackStaysInTheWindow() => WebJobsTests.WithWeb(false, (form, game) =>
+        {
+            SignIn(form, game);
+            game.GetStateMachine().GoTo(AccountScreens.ProfileScreenId, null);
+            AccountScreen profile = game.GetStateMachine().GetAccountScreens().ProfileScreen;
+            Button[] row = { profile.UpdateDetailsButton, profile.EditDetailsButton, profile.VerifyButton, profile.DisconnectButton, profile.DeleteButton };
+            for (int index = 1; index < row.Length; index++)
+            {
+                Assert.Equal(row[index - 1].Bounds2.X + row[index - 1].Bounds2.W + 10f, row[index].Bounds2.X);
+            }
+            Assert.True(row[4].Bounds2.X + row[4].Bounds2.W <= profile.ProfileBackground.Bounds2.X + profile.ProfileBackground.Bounds2.W);
+            Assert.True(profile.BackButton.Bounds2.Y + profile.BackButton.Bounds2.H <= profile.MainWindow.aE());
+        });
+    }
+}
