@@ -48,5 +48,20 @@ namespace Hearts.Tests
             Assert.True(row[4].Bounds2.X + row[4].Bounds2.W <= profile.ProfileBackground.Bounds2.X + profile.ProfileBackground.Bounds2.W);
             Assert.True(profile.BackButton.Bounds2.Y + profile.BackButton.Bounds2.H <= profile.MainWindow.aE());
         });
+
+        /// <summary>Online Play, Network Game: the game buttons sit below the title and above the subscription frame, and a refresh leaves them there.</summary>
+        [Fact]
+        public void TheNetworkGameTypesSitAboveTheSubscriptionAndStayThroughARefresh() => WebJobsTests.WithWeb(false, (form, game) =>
+        {
+            SignIn(form, game);
+            game.GetStateMachine().GoTo(NetworkOptionsController.SettingsScreen, null);
+            NetworkGameSelectScreen select = game.GetStateMachine().GetNetworkOptions().GetOptionsPage();
+            Assert.True(select.SubscriptionFrame.IsVisible());
+            float[] places = { select.CompetitiveButton.Bounds2.Y, select.BackButton.Bounds2.Y, select.SubscriptionFrame.Bounds2.Y };
+            Assert.True(places[0] >= 0f && places[1] + select.BackButton.Bounds2.H <= places[2]);
+
+            select.OnCommand(select.SubscriptionRefreshButton, null);
+            Assert.Equal(places, new[] { select.CompetitiveButton.Bounds2.Y, select.BackButton.Bounds2.Y, select.SubscriptionFrame.Bounds2.Y });
+        });
     }
 }

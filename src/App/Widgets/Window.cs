@@ -568,7 +568,12 @@ namespace App.Widgets
 		public ButtonContainer GetItems () { return this.Bm (); }
 		public ButtonContainer GetPanel () { return this.Bm (); }
 
+		//	The buttons a screen lays out: those shown, less the frame's title, back, second and background.
 		public List <Button> Bq ()
+		{
+			return this.AllButtons ().FindAll (button => button.IsVisible () && Array.IndexOf (new Button [] { this.titleButton, this.backButton, this.secondButton, this.backgroundButton }, button) < 0);
+		}
+		List <Button> AllButtons ()
 		{
 			var list = new List <Button> ();
 			foreach (ButtonContainer container in this.Containers)
@@ -607,11 +612,11 @@ namespace App.Widgets
 		public Button GetActionButton () { return this.secondButton; }
 		public Button GetNavigator () { return this.secondButton; }
 		public Button GetScrollBar () { return null; }
-		public Button BF () { return this.Bq ().Count > 0 ? this.Bq () [0] : null; }
-		public Button Bf () { return this.Bq ().Count > 1 ? this.Bq () [1] : null; }
+		public Button BF () { return this.AllButtons ().Count > 0 ? this.AllButtons () [0] : null; }
+		public Button Bf () { return this.AllButtons ().Count > 1 ? this.AllButtons () [1] : null; }
 		public Button BG ()
 		{
-			List <Button> all = this.Bq ();
+			List <Button> all = this.AllButtons ();
 			return all.Count > 0 ? all [all.Count - 1] : null;
 		}
 		public bool IsBackButton (
@@ -834,7 +839,7 @@ namespace App.Widgets
 		{
 			float right = 0f;
 			float bottom = 0f;
-			foreach (Button button in this.Bq ())
+			foreach (Button button in this.AllButtons ())
 			{
 				right = Math.Max (right, button.Bounds2.X + button.Bounds2.W);
 				bottom = Math.Max (bottom, button.Bounds2.Y + button.Bounds2.H);
@@ -1142,7 +1147,7 @@ namespace App.Widgets
 			{
 				return false;
 			}
-			foreach (Button button in this.Bq ())
+			foreach (Button button in this.AllButtons ())
 			{
 				if (button.CanFocus () || button.CanInteract ())
 				{
@@ -1186,7 +1191,7 @@ namespace App.Widgets
 		{
 			if (release == true)
 			{
-				foreach (Button button in this.Bq ())
+				foreach (Button button in this.AllButtons ())
 				{
 					if (button.IsHeld ())
 					{
@@ -1310,7 +1315,7 @@ namespace App.Widgets
 		//	A text field opened (by the screen's walk as by a click) takes the keys: it becomes the focused button.
 		public void Bd ()
 		{
-			Button opened = this.Bq ().Find (button => button != this.focusedButton && button.Kind == Button.ButtonKind.Comma && button.IsActive ());
+			Button opened = this.AllButtons ().Find (button => button != this.focusedButton && button.Kind == Button.ButtonKind.Comma && button.IsActive ());
 			if (opened != null)
 			{
 				this.SetFocusedButton (opened);
@@ -1476,7 +1481,7 @@ namespace App.Widgets
 		//	The window's buttons bottom to top: the frame's title, back and second buttons lie over the content.
 		List <Button> InDrawOrder ()
 		{
-			List <Button> all = this.Bq ();
+			List <Button> all = this.AllButtons ();
 			foreach (Button frame in new Button [] { this.titleButton, this.backButton, this.secondButton })
 			{
 				if (frame != null && all.Remove (frame))
@@ -1531,7 +1536,7 @@ namespace App.Widgets
 				return;
 			}
 			Button hovered = this.GetButtonAt (this.Owner.PointerPosition);
-			foreach (Button button in this.Bq ())
+			foreach (Button button in this.AllButtons ())
 			{
 				button.IsOnScreen = button.Extent.H > 0f && button.Extent.W > 0f;
 				if (button != hovered && button.IsPressed == false && button.IsHeld () && button.Kind != Button.ButtonKind.Comma && button.IsListOpen () == false)
@@ -1745,7 +1750,7 @@ namespace App.Widgets
 		bool PressFocused (
 			bool isDown)
 		{
-			Button button = this.focusedButton ?? this.Bq ().Find (candidate => candidate.IsDefault () && candidate.IsVisible () && candidate.CanInteract ());
+			Button button = this.focusedButton ?? this.AllButtons ().Find (candidate => candidate.IsDefault () && candidate.IsVisible () && candidate.CanInteract ());
 			if (button == null)
 			{
 				return false;
@@ -1773,7 +1778,7 @@ namespace App.Widgets
 		public bool MoveFocus (
 			int step)
 		{
-			List <Button> candidates = this.Bq ().FindAll (button => button.IsVisible () && (button.CanFocus () || button.CanInteract ()));
+			List <Button> candidates = this.AllButtons ().FindAll (button => button.IsVisible () && (button.CanFocus () || button.CanInteract ()));
 			if (candidates.Count == 0)
 			{
 				return false;
@@ -1824,7 +1829,7 @@ namespace App.Widgets
 				this.closeHandler (this);
 				return true;
 			}
-			Button back = this.backButton ?? this.Bq ().Find (button => button.IsMarkedBack () && button.IsVisible ());
+			Button back = this.backButton ?? this.AllButtons ().Find (button => button.IsMarkedBack () && button.IsVisible ());
 			if (back != null)
 			{
 				return this.owner != null ? this.owner.A (back, back.CreateRequest ()) : back.Activate (back.CreateRequest ());
