@@ -63,5 +63,31 @@ namespace Hearts.Tests
             select.OnCommand(select.SubscriptionRefreshButton, null);
             Assert.Equal(places, new[] { select.CompetitiveButton.Bounds2.Y, select.BackButton.Bounds2.Y, select.SubscriptionFrame.Bounds2.Y });
         });
+
+        /// <summary>Tell a Friend: the rows of contacts added on the screen carry their buttons, and a click on the second row's Recommend sends it.</summary>
+        [Fact]
+        public void ContactsAddedOnTheRecommendScreenHaveButtonsAndAClickedRecommendIsSent() => WebJobsTests.WithWeb(true, (form, game) =>
+        {
+            GameScreen screens = game.GetStateMachine();
+            screens.GoTo(RecommendLauncher.identifier, new RecommendScreen.RecommendData { sender = "Cribbage" });
+            RecommendScreen recommend = (RecommendScreen)typeof(RecommendLauncher).GetField("screen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screens.Recommend);
+            foreach (string name in new[] { "Bob", "Cat" })
+            {
+                recommend.HandleClick(recommend.contactsButton, null);
+                ScreenSession contact = (ScreenSession)typeof(ScreenController2).GetField("_session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screens.Contacts);
+                contact.FirstNameField.SetText(name, false);
+                contact.EmailField.SetText(name + "@example.org", false);
+                contact.OnCommand(contact.OkButton, null);
+            }
+            Button[] buttons = (Button[])typeof(RecommendScreen).GetField("recommendButtons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(recommend);
+            Assert.All(new[] { buttons[0], buttons[1] }, button => Assert.True(button.IsVisible() && button.Group?.Buttons.Contains(button) == true));
+
+            Engine.Dimension area = buttons[1].GetScreenBounds();
+            Vector2 at = new Vector2((area.X + area.W / 2f) / form.Oi.a().W, (area.Y + area.H / 2f) / form.Oi.a().H);
+            game.GetMenu().A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJt, BJz = at });
+            game.GetMenu().A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = at, Bja = true });
+            game.GetMenu().A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = at, Bja = false });
+            Assert.Contains("Your recommendation was sent successfully.", WebJobsTests.LastDialogText(game.GetMenu()));
+        });
     }
 }

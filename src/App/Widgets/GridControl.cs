@@ -369,9 +369,11 @@ namespace App.Widgets
             Row target = this.GetCellRow(row, column);
             if (target != null)
             {
-                if (child != null && child.Group == null)
+                if (child != null && child.Group == null && this.Group != null)
                 {
-                    this.Group?.a(child);
+                    child.Group = this.Group;
+                    child.Controller = this.Group.xU;
+                    this.Group.Buttons.Add(child);
                 }
                 target.Children = EnsureSize(target.Children, target.Cells.Length);
                 target.Groups = EnsureSize(target.Groups, target.Cells.Length);
