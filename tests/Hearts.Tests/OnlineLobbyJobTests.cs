@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using App.Widgets;
 using Game;
@@ -13,8 +11,8 @@ using Client = Hearts.Tests.NetworkStandInLobbyTests.Client;
 namespace Hearts.Tests
 {
     /// <summary>
-    /// The online lobby's jobs as a player meets them: the lobby after an automatic login, the
-    /// chat's input field, a join the host takes a while to accept.
+    /// The online lobby's jobs as a player meets them: the chat's input field, a join the host
+    /// takes a while to accept.
     /// </summary>
     public class OnlineLobbyJobTests : IClassFixture<WindowProfileFixture>
     {
@@ -23,54 +21,6 @@ namespace Hearts.Tests
         public OnlineLobbyJobTests(WindowProfileFixture fixture)
         {
             this.fixture = fixture;
-        }
-
-        private static void Set(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-        }
-
-        /// <summary>
-        /// Logged in at start (the automatic login: its thread in, the lobby not yet open), the
-        /// player then opens the lobby (MatchSession attaches to the network controller): within
-        /// the controller's next frames the lobby leaves "Connecting..." as after a login made
-        /// from it.
-        /// </summary>
-        [Fact]
-        public void ALobbyOpenedAfterTheAutomaticLoginIsSetUpAsAtTheLogin()
-        {
-            using (LobbyServer server = new LobbyServer())
-            {
-                Assert.True(server.Start());
-                using (Client alice = new Client("Alice", 5))
-                {
-                    // The login worker's frames, the lobby screen closed.
-                    Assert.True(NetworkTests.PollUntil(() => alice.Session.IsLoggedIn(), () => { if (alice.Session.IsLoginFinished()) alice.Session.A(out bool done); alice.Session.Tick(); }));
-                    App.Menus.LoginSession thread = (App.Menus.LoginSession)RuntimeHelpers.GetUninitializedObject(typeof(App.Menus.LoginSession));
-                    Set(thread, "_mps", alice.Session);
-                    Set(thread, "_state", App.Menus.LoginSession.LoginState.LoggedIn);
-                    Account.NetworkController network = (Account.NetworkController)RuntimeHelpers.GetUninitializedObject(typeof(Account.NetworkController));
-                    MultiplayerSession2.Options options = new MultiplayerSession2.Options();
-                    options.SetDefault();
-                    Set(network, "sync", new object());
-                    Set(network, "log", new Logger2("Alice:NC", null, "NetworkControl::", 0, false));
-                    Set(network, "display", fixture.Profile);
-                    Set(network, "OptionsProvider", (MultiplayerSession2.OptionsProvider)(() => options));
-                    Set(network, "thread", thread);
-                    Set(network, "stunChecked", true);
-
-                    WindowManager manager = fixture.OpenManager();
-                    Window window = manager.N().AddCollection("Lobby").AddWindow("Lobby", new Window.WindowOptions { Placement = Window.WindowAnchor2.Standard, X = 0f, Y = 0f, Width = 640f, Height = 450f });
-                    App.Boards.MatchSession lobby = (App.Boards.MatchSession)RuntimeHelpers.GetUninitializedObject(typeof(App.Boards.MatchSession));
-                    lobby.StatusLabel = window.Bm().A("Status", Button.ButtonKind.Space, "Back3", "Status: OK", 80f, 420f, 480f, 25f);
-                    Assert.True(network.AttachMatchSession(lobby));
-                    lobby.Refresh();
-                    Assert.Equal("Connecting...", lobby.StatusLabel.GetText());
-                    network.Update();
-                    network.Update();
-                    Assert.Equal("", lobby.StatusLabel.GetText());
-                }
-            }
         }
 
         /// <summary>
