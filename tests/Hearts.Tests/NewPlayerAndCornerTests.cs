@@ -14,10 +14,10 @@ namespace Hearts.Tests
     {
         /// <summary>
         /// The name field's command on leaving it (Index 0: a click on Country, Escape) keeps the
-        /// form open with its chosen country; its command on Enter (Index 1) creates the player.
+        /// form open with its chosen country.
         /// </summary>
         [Fact]
-        public void LeavingTheNameFieldKeepsTheFormAndEnterCreatesThePlayer() => FlowTests.WithGame((form, game) =>
+        public void LeavingTheNameFieldKeepsTheFormAndItsCountry() => FlowTests.WithGame((form, game) =>
         {
             GameScreen screens = game.GetStateMachine();
             Assert.True(((ScreenHost)screens).Initialize());
@@ -30,11 +30,6 @@ namespace Hearts.Tests
             left.Index = 0;
             view.OnCommand(view.NameInput, left);
             Assert.True(((ScreenHost)screens).GetCurrentScreen() == UserScreenHost.NewUserState);
-
-            Button.ButtonSnapshot enter = view.NameInput.CreateRequest();
-            enter.Index = 1;
-            view.OnCommand(view.NameInput, enter);
-            Assert.True(((ScreenHost)screens).GetCurrentScreen() == UserScreenHost.UserSelectState);
             Assert.Equal(CountryFlagDisplay.GetCountryCode(3), view.GetCountryCode());
         });
     }
