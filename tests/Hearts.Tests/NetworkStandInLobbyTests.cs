@@ -34,7 +34,7 @@ namespace Hearts.Tests
 
             private readonly ClientSession table = new ClientSession(null, null, null, null, null, null, null, null, null, null);
 
-            public Client(string name, ushort userId, MultiplayerSession2.Options options = null)
+            public Client(string name, ushort userId, MultiplayerSession2.Options options = null, NetworkMessages.Room room = null)
             {
                 Session = new MultiplayerSession(name, 0, 0, 0, options == null ? null : () => options);
                 Session.SetSocketFactory(() => table.h());
@@ -43,7 +43,7 @@ namespace Hearts.Tests
                 {
                     NetProgramName = "Hearts",
                     LoginVersion = 3.22f,
-                    Room = new NetworkMessages.Room("Hearts"),
+                    Room = room ?? new NetworkMessages.Room("Hearts"),
                     UserName = name,
                     UserCountryCode = "GB",
                     UserId = userId,

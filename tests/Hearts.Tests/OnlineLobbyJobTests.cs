@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
+using Account;
+using App.Boards;
+using App.Core;
+using App.Menus;
 using App.Widgets;
 using Game;
 using Servers;
@@ -11,9 +16,10 @@ using Client = Hearts.Tests.NetworkStandInLobbyTests.Client;
 namespace Hearts.Tests
 {
     /// <summary>
-    /// The online lobby's jobs as a player meets them: the chat's input field, a join the host
-    /// takes a while to accept.
+    /// The online lobby's jobs as a player meets them: the lobby after a login at start, the chat's
+    /// input field, a join the host takes a while to accept.
     /// </summary>
+    [Collection("Files")]
     public class OnlineLobbyJobTests : IClassFixture<WindowProfileFixture>
     {
         private readonly WindowProfileFixture fixture;
@@ -42,6 +48,63 @@ namespace Hearts.Tests
             public override void OnEvent(InputEvent e) { }
             public override bool OnCommand(Button e, Button.ButtonSnapshot f) { return Chat.RouteBubbleEvent(e, f); }
         }
+
+        /// <summary>
+        /// With "Log in automatically" on, a subscribed player's start logs in by itself; Network
+        /// Game then opens a lobby set up as at a login made from it (it leaves "Connecting..."),
+        /// and another player in the lobby sees the player.
+        /// </summary>
+        [Fact]
+        public void TheLobbyOpenedAfterALoginAtStartIsSetUpAndTheOthersSeeThePlayer() => DeckJobTests.WithDecks((form, game) =>
+        {
+            string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
+            Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
+            try
+            {
+                using (StandInServers servers = new StandInServers())
+                {
+                    Assert.True(servers.Start());
+                    servers.Account.Subscribe("Ann", CalendarDate.Today().AddMonths(1));
+                    Account.LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
+                    ProgramRegistry.Register(ProgramRegistry.ProgramId.Hearts, 3.22f);
+                    // The form starts its game's sessions (its player loads hand the player to it).
+                    typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
+                    LaunchManager modules = game.GetModules();
+                    game.GetMenu().a(true);
+                    Assert.True(modules.Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
+                    // Options -> Network: "Log in automatically"; the session's close saves it.
+                    game.GetGameState(true).MultiplayerOptions.AutoLogin = true;
+                    game.CloseSession();
+                    // The next start: the program's game, its screens set up, and the player loaded again.
+                    game = new HeartsGame(form, modules, "Game", 0);
+                    typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
+                    game.ResetCards();
+                    game.GetMenu().a(true);
+                    Assert.True(game.StartGame());
+                    Assert.True(modules.Display.TryLoadUser("Ann", null, false, out string error, out bool converted, out bool newUser, out Account2 ann), error);
+                    Assert.True(ann.Handlers.LoadHandler(ann, newUser, false));
+                    // The start's update notice is closed, as the player does.
+                    game.GetMenu().CloseDialog();
+                    Action frame = () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
+                    Assert.True(NetworkTests.PollUntil(() => game.GetGroup()?.IsThreadLoggedIn() == true, frame));
+                    // The player stays a while in the menus before opening the lobby.
+                    for (DateTime until = DateTime.UtcNow.AddSeconds(1); DateTime.UtcNow < until; Thread.Sleep(20))
+                    {
+                        frame();
+                    }
+                    using (Client bob = new Client("Bob", 6, null, game.GetGroup().GetLobbySession().GetUserInfo().Room))
+                    {
+                        game.GetStateMachine().GoTo(NetworkOptionsController.StatusScreen, null);
+                        MatchSession lobby = game.GetGroup().GetMatchSession();
+                        Assert.True(NetworkTests.PollUntil(() => lobby.StatusLabel.GetText() == "" && bob.Sees("Ann"), () => { frame(); bob.Poll(); }));
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
+            }
+        });
 
         /// <summary>
         /// A click on the lobby chat's input field starts typing there: "Hello Bob" typed after
