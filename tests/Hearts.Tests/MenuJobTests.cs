@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Account;
 using App.Cameras;
@@ -29,11 +30,12 @@ namespace Hearts.Tests
         {
             Log2.LogStep("Log viewer marker line.");
             LogPanel logs = (LogPanel)typeof(ActionIds).GetField("logPanel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.GetStateMachine().Actions);
-            // The program's other threads may log while the viewer reads, so the count lies between the file's before and after.
+            // The program's other threads may log while the viewer reads (the form's update check), so the count lies between
+            // the file's before and after, and the marker need not be the last line.
             int before = File.ReadAllLines(Log2.GetLogFilePath()).Length;
             logs.RebuildEntries();
             Assert.InRange(logs.GetCount(), before, File.ReadAllLines(Log2.GetLogFilePath()).Length);
-            Assert.Contains("Log viewer marker line.", logs.GetEntryText(logs.GetCount() - 1));
+            Assert.Contains(Enumerable.Range(0, logs.GetCount()), index => logs.GetEntryText(index).Contains("Log viewer marker line."));
 
             logs.SaveIfConfirmed(false);
             Assert.Contains("Log viewer marker line.", Clipboard.GetText(-1));
