@@ -68,7 +68,8 @@ namespace Hearts.Tests
                     Account.LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
                     ProgramRegistry.Register(ProgramRegistry.ProgramId.Hearts, 3.22f);
                     // The form starts its game's sessions (its player loads hand the player to it).
-                    typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
+                    FieldInfo formGame = typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance);
+                    formGame.SetValue(form, game);
                     LaunchManager modules = game.GetModules();
                     game.GetMenu().a(true);
                     Assert.True(modules.Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
@@ -77,7 +78,7 @@ namespace Hearts.Tests
                     game.CloseSession();
                     // The next start: the program's game, its screens set up, and the player loaded again.
                     game = new HeartsGame(form, modules, "Game", 0);
-                    typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
+                    formGame.SetValue(form, game);
                     game.ResetCards();
                     game.GetMenu().a(true);
                     Assert.True(game.StartGame());
