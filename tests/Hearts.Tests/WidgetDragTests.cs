@@ -76,10 +76,25 @@ namespace Hearts.Tests
         [Fact]
         public void DraggedRowsScrollWithoutOpeningTheRowPressed()
         {
+            Owner owner = PressMoveAndRelease(50f, out ChatSource list);
+            Assert.Equal(2f, list.GetScrollOffset(), 1);
+            Assert.Equal(0, owner.Commands);
+        }
+
+        /// <summary>Awards: a click whose pointer wobbles a little before the release opens its row, as a still click does.</summary>
+        [Fact]
+        public void ARowClickWhosePointerWobblesOpensTheRow()
+        {
+            Assert.Equal(1, PressMoveAndRelease(2f, out _).Commands);
+        }
+
+        /// <summary>A press on a row of a ten-row list that shows four, the pointer moved up by the units given, and a frame later the release.</summary>
+        private Owner PressMoveAndRelease(float by, out ChatSource list)
+        {
             WindowManager manager = fixture.OpenManager();
             Owner owner = new Owner(manager);
             Window window = OpenWindow(manager, owner);
-            ChatSource list = window.Bm().A("Tasks", "MWIN_TEXBUT_NONE", 10f, 10f, 200f, 100f);
+            list = window.Bm().A("Tasks", "MWIN_TEXBUT_NONE", 10f, 10f, 200f, 100f);
             list.SetColumnCount(1);
             list.SetSizing(GridControl.ColumnSizeMode.FixedRows, 4, null);
             list.A(true, true);
@@ -91,11 +106,11 @@ namespace Hearts.Tests
             float x = list.Extent.X + 50f, y = list.Extent.Y + 90f;
             manager.A(Pointer(InputEvents.InputKind.BJt, x, y));
             manager.A(Pointer(InputEvents.InputKind.BJU, x, y, true));
-            manager.A(Pointer(InputEvents.InputKind.BJt, x, y - 50f));
+            manager.A(Pointer(InputEvents.InputKind.BJt, x, y - by));
+            fixture.Profile.oj += 0.05;
             manager.Update();
-            manager.A(Pointer(InputEvents.InputKind.BJU, x, y - 50f, false));
-            Assert.Equal(2f, list.GetScrollOffset(), 1);
-            Assert.Equal(0, owner.Commands);
+            manager.A(Pointer(InputEvents.InputKind.BJU, x, y - by, false));
+            return owner;
         }
 
         /// <summary>Main menu in full screen: Escape on "exit or windowed?" (asked with a null third text) answers None, which stays.</summary>

@@ -908,6 +908,7 @@ namespace App.Widgets
             if (button == 0 && pressed && this.Host != null)
             {
                 Vector2 pointer = this.Host.Mouse;
+                (this.tap ??= new TouchTracker(this.Host.Wi)).BeginTouch(0, pointer, false);
                 if (this.HasTitleRow() && pointer.Y < this.GetRowsArea().Y)
                 {
                     int column = this.GetColumnAt(pointer.X);
@@ -947,6 +948,7 @@ namespace App.Widgets
         /// While the pointer holds the rows, they follow it up or down.
         /// </summary>
         private float? dragFrom;
+        private TouchTracker tap;
         internal override bool IsActionHeld()
         {
             return this.dragFrom.HasValue || base.IsActionHeld();
@@ -957,11 +959,11 @@ namespace App.Widgets
             {
                 return base.UpdateChoice();
             }
-            float before = this.scrollTop;
             this.SetScrollOffset(this.scrollTop + (this.dragFrom.Value - this.Host.Mouse.Y) / this.GetRowHeight());
             this.dragFrom = this.Host.Mouse.Y;
-            // Rows that followed the pointer make no click: the release opens no row.
-            this.IsPressed = this.IsPressed && this.scrollTop == before;
+            // A press the pointer moved past a tap's reach is a drag: the release opens no row.
+            this.tap.MoveTouch(this.Host.Mouse);
+            this.IsPressed = this.IsPressed && !this.tap.GetActiveSlot().IsCancelled;
             return true;
         }
 
