@@ -1,4 +1,5 @@
 using System.Linq;
+using App.Cameras;
 using App.Menus;
 using App.Widgets;
 using CardsCore;
@@ -21,6 +22,33 @@ namespace Hearts.Tests
         [Fact]
         public void TheOptionsOfferTheCameraPageOnATabAndEscapeLeavesIt() => FlowTests.WithGame((form, game) =>
         {
+            ActionIds.OptionsScreen options = OpenCameraPage(game);
+            Assert.Equal(ActionIds.aWF, options.C());
+            Assert.NotNull(game.GetMenu().FindButton("Cameras", "MainWin", "Fov", false));
+
+            game.GetMenu().HandleKey(KeyCode.Escape, true);
+            game.GetMenu().HandleKey(KeyCode.Escape, false);
+            Assert.Equal(GameScreen.MainState, game.GetStateMachine().GetCurrentScreen());
+        });
+
+        /// <summary>
+        /// A click on the Center beside the Side slider sets the camera's side back to the middle,
+        /// and the camera page stays shown (the page lay under the options' tabs, which took the click).
+        /// </summary>
+        [Fact]
+        public void CenterBesideTheSideSliderCentresTheCamera() => FlowTests.WithGame((form, game) =>
+        {
+            ActionIds.OptionsScreen options = OpenCameraPage(game);
+            CameraController2.CameraSetting setting = game.GetTimers().GetCurrentCamera();
+            setting.Side = 10f;
+            DeckGenPageTests.Click(form, game.GetMenu(), game.GetStateMachine().Actions.a(false).CenterSideButton, 0);
+            Assert.Equal(0f, setting.Side);
+            Assert.Equal(ActionIds.aWF, options.C());
+        });
+
+        /// <summary>The main menu's Options, then the Cameras tab.</summary>
+        private static ActionIds.OptionsScreen OpenCameraPage(HeartsGame game)
+        {
             game.GetMenu().a(true);
             game.InitializeGame();
             GameScreen screens = game.GetStateMachine();
@@ -29,15 +57,9 @@ namespace Hearts.Tests
             screens.GoTo(GameScreen.MainState, null);
             screens.GoTo(ActionIds.aWe, null);
             ActionIds.OptionsScreen options = screens.Actions.A(false);
-
             options.CEQ.GetButtons().Buttons.Single(b => b.GetText() == "Cameras").Activate(null);
-            Assert.Equal(ActionIds.aWF, options.C());
-            Assert.NotNull(game.GetMenu().FindButton("Cameras", "MainWin", "Fov", false));
-
-            game.GetMenu().HandleKey(KeyCode.Escape, true);
-            game.GetMenu().HandleKey(KeyCode.Escape, false);
-            Assert.Equal(GameScreen.MainState, screens.GetCurrentScreen());
-        });
+            return options;
+        }
     }
 
     /// <summary>The number keys' cameras at a laid-out table.</summary>

@@ -97,7 +97,7 @@ namespace Hearts.Tests
             Assert.Equal(Colour.DarkSlateBlue, cards.RenderSettings.BaseColour);
         });
 
-        private static void Click(HeartsForm form, WindowManager menu, Button button, sbyte which)
+        internal static void Click(HeartsForm form, WindowManager menu, Button button, sbyte which)
         {
             Size screen = form.Oi.a();
             Vector2 at = new Vector2((button.Extent.X + button.Extent.W / 2f) / screen.W, (button.Extent.Y + button.Extent.H / 2f) / screen.H);

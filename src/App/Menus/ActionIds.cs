@@ -296,10 +296,11 @@ namespace App.Menus
 					foreach (Window pageWindow in collection.GetWindows() ?? new List<Window>())
 					{
 						pageWindow.SetCaption(page.CRh?.Get() ?? "");
-						//	A title band (Network, Decks: the page's own Back) above the page's area
-						//	lay over the tabs, where their clicks go: the window moves down below them.
+						//	A title band (Network, Decks: the page's own Back) above the page's area, or
+						//	controls at its top (Cameras: Side and its Center), lay over the tabs, where
+						//	their clicks go: the window moves down below them.
 						float over = CEQ.Bounds.Y + CEQ.Bounds.H - pageWindow.Bounds.Y;
-						if (over > 0f && pageWindow.Area.Y > pageWindow.Bounds.Y)
+						if (over > 0f && (pageWindow.Area.Y > pageWindow.Bounds.Y || pageWindow.Bq().Exists(b => b.Bounds.Y < pageWindow.Bounds.Y + over)))
 						{
 							pageWindow.A(new Dimension(pageWindow.Area.X, pageWindow.Area.Y + over, pageWindow.Area.W, pageWindow.Area.H - over), false);
 						}
