@@ -206,7 +206,7 @@ namespace Hearts.Tests
                         alice.Session.GetLobbyStateInfo().WantEndGame = true;
                         Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGameCountValue() == 0, alice, bob));
                         bob.Session.GetLobbyStateInfo().WantCreateGame = true;
-                        Assert.True(Run(() => alice.Session.GetLobbyGameCountValue() == 1, alice, bob));
+                        Assert.True(Run(() => alice.Session.GetLobbyGameCountValue() == 1 && alice.Session.GetLobbyGame(0).Players[0].Id.IsSame(bob.Session.GetLoginId()), alice, bob));
                         alice.Session.GetLobbyStateInfo().JoinGameNumber = 0;
                         alice.Session.GetLobbyStateInfo().WantJoinGame = true;
                         Assert.True(Run(() => bobEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
