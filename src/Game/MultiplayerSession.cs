@@ -4118,6 +4118,7 @@ namespace Game
                 if (this.stateChangedHandler != null) {
                     this.stateChangedHandler();
                 }
+                this.SetStatus("", false);
                 this.SetGameChangedFlag();
                 this.SetTimeoutMode(true);
                 this.SendPlayerDetailsUpdate();

@@ -221,6 +221,48 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// A join the host refused, then a join the host accepts: the refusal leaves the joiner's
+        /// lobby bar (the status the lobby screen shows over the game's details).
+        /// </summary>
+        [Fact]
+        public void AnAcceptedJoinAfterARefusedOneLeavesNoRefusalOnTheBar()
+        {
+            string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
+            Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
+            List<MultiplayerSession.ClientEvent> hostEvents = new List<MultiplayerSession.ClientEvent>();
+            try
+            {
+                using (LobbyServer server = new LobbyServer())
+                using (NatIntroducer introducer = new NatIntroducer())
+                {
+                    Assert.True(server.Start() && introducer.Start());
+                    using (Client alice = new Client("Alice", 5))
+                    using (Client bob = new Client("Bob", 6))
+                    {
+                        alice.Session.SetClientEventHandler(hostEvents.Add);
+                        Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice"), alice, bob));
+                        alice.Session.GetLobbyStateInfo().WantCreateGame = true;
+                        Assert.True(Run(() => bob.Session.GetLobbyGameCountValue() == 1, alice, bob));
+                        foreach (bool accept in new[] { false, true })
+                        {
+                            hostEvents.Clear();
+                            bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+                            bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+                            Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+                            alice.Session.AnswerJoinRequest(accept, false);
+                            Assert.True(Run(() => accept ? bob.Session.GetLobbyGameData()?.Players.Count == 2 && bob.Session.GetLobbyStateInfo().JoinClient == null : bob.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGame(0)?.CountPlayers() == 1, alice, bob));
+                            Assert.Equal(accept ? "" : "The host refused to let you join.", bob.Session.GetJoinClientState().StatusText);
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
+            }
+        }
+
+        /// <summary>
         /// A chat line reaches every player of the room, the speaker too; once a player has
         /// blocked the speaker's chat (as the blocked players window reports it), the speaker's
         /// lines no longer reach that player.
