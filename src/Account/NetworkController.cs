@@ -1187,7 +1187,7 @@ namespace Account
                         this.chat.SetMessageSink(new ChatPanel.MessageSink(this.SendChatMessage), false);
                         if (statusOpen && this.match != null)
                         {
-                            this.chat.Attach(this.match.ChatSource, this.match.ChatActivityLabel, this.match.ChatInputButton, this.match.ChatOutputButton, false);
+                            this.chat.Attach(this.match.ChatSource, this.match.ChatInputButton, null, this.match.ChatOutputButton, false);
                             this.ShowChatTexts(this.GetLobbySession().HasInvitedPlayers());
                         }
                         else

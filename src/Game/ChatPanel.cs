@@ -406,7 +406,7 @@ namespace Game
         /// <summary>
         /// Index 2 sends the owner's text directly. A positive index submits the typed text and
         /// reopens input if it closed. A negative index copies the button's text into the input
-        /// line. A click (index 0) while not typing starts typing there.
+        /// line.
         /// </summary>
         private void HandleInputButton(App.Widgets.Button.ButtonSnapshot p)
         {
@@ -429,10 +429,6 @@ namespace Game
             else if (p.Index < 0)
             {
                 this.SetInputText(p.Owner.GetText());
-            }
-            else if (!this.IsTypingOrRecent(false))
-            {
-                this.BeginTyping();
             }
         }
 

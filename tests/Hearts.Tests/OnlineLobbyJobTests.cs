@@ -16,8 +16,8 @@ using Client = Hearts.Tests.NetworkStandInLobbyTests.Client;
 namespace Hearts.Tests
 {
     /// <summary>
-    /// The online lobby's jobs as a player meets them: the lobby after a login at start, the chat's
-    /// input field, a join the host takes a while to accept.
+    /// The online lobby's jobs as a player meets them: the lobby after a login at start, its chat,
+    /// a join the host takes a while to accept.
     /// </summary>
     [Collection("Files")]
     public class OnlineLobbyJobTests : IClassFixture<WindowProfileFixture>
@@ -27,26 +27,6 @@ namespace Hearts.Tests
         public OnlineLobbyJobTests(WindowProfileFixture fixture)
         {
             this.fixture = fixture;
-        }
-
-        /// <summary>
-        /// The lobby's window: its buttons' clicks go to the chat, as the lobby hands them on
-        /// (MatchSession.OnCommand, NetworkController.TryShowChatText).
-        /// </summary>
-        private sealed class LobbyWindow : Control
-        {
-            public ChatPanel Chat;
-
-            public LobbyWindow(WindowManager manager) : base(manager)
-            {
-            }
-
-            public override bool OnHostReady(WindowManager e) { return true; }
-            public override void OnLoad() { }
-            public override void OnData(object e) { }
-            public override void OnRedraw() { }
-            public override void OnEvent(InputEvent e) { }
-            public override bool OnCommand(Button e, Button.ButtonSnapshot f) { return Chat.RouteBubbleEvent(e, f); }
         }
 
         /// <summary>
@@ -108,35 +88,38 @@ namespace Hearts.Tests
         });
 
         /// <summary>
-        /// A click on the lobby chat's input field starts typing there: "Hello Bob" typed after
-        /// it and Enter send the whole line (the keys before a Space were dropped).
+        /// The lobby's chat, attached to the lobby screen as the network controller attaches it:
+        /// the Chat button keeps naming the chat, the Spacebar starts a line and "Hello Bob" typed
+        /// after it is sent whole with Enter.
         /// </summary>
         [Fact]
-        public void ALineTypedAfterAClickOnTheChatsInputFieldIsSentWhole()
+        public void TheLobbyChatKeepsItsChatButtonAndTheSpacebarStartsALineSentWhole()
         {
             WindowManager manager = fixture.OpenManager();
-            LobbyWindow lobby = new LobbyWindow(manager);
-            Window window = manager.N().AddCollection("Lobby").AddWindow("Lobby", new Window.WindowOptions { Placement = Window.WindowAnchor2.Standard, X = 0f, Y = 0f, Width = 640f, Height = 450f });
-            window.SetOwner(lobby);
-            Button input = window.Bm().A("ChatSend", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Chat", 5f, 420f, 35f, 25f);
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            MatchSession lobby = new MatchSession(host, () => null, null);
+            host.AddScreen(NetworkOptionsController.StatusScreen, lobby);
+            host.GoTo(NetworkOptionsController.StatusScreen, null);
             List<string> sent = new List<string>();
-            lobby.Chat = new ChatPanel(fixture.Profile, null, manager, null, null, 0);
-            lobby.Chat.OpenChat("Alice", 0, false, false);
-            // The lobby's sink (NetworkController.SendChatMessage) gets the speaker, then the line;
-            // channel -1 is the typing notice.
-            lobby.Chat.SetMessageSink((channel, speaker, line, setting) => { if (channel >= 0) sent.Add(line); }, false);
-            lobby.Chat.Attach(null, null, input, null, false);
+            ChatPanel chat = new ChatPanel(fixture.Profile, null, manager, null, null, 0);
+            chat.OpenChat("Alice", 0, false, false);
+            // The lobby's sink (NetworkController.SendChatMessage); channel -1 is the typing notice.
+            chat.SetMessageSink((channel, speaker, line, setting) => { if (channel >= 0) sent.Add(line); }, false);
+            chat.Attach(lobby.ChatSource, lobby.ChatInputButton, null, lobby.ChatOutputButton, false);
+            lobby.SetChatVisible(false, true);
+            chat.Tick(false);
 
-            Engine.Dimension field = input.GetScreenBounds();
-            Assert.True(fixture.Click(manager, field.X + field.W / 2f, field.Y + field.H / 2f));
-            Assert.True(lobby.Chat.IsTypingOrRecent());
-            foreach (char c in "Hello Bob")
+            chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.Space });
+            foreach (char c in " Hello Bob")
             {
-                lobby.Chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJy, BjC = c });
+                chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJy, BjC = c });
             }
-            lobby.Chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.Enter });
+            chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.Enter });
             Assert.Equal(new[] { "Hello Bob" }, sent);
+            Assert.Equal("Chat", lobby.ChatSendButton.GetText());
+            Assert.True(lobby.ChatSendButton.IsVisible());
         }
+
         /// <summary>
         /// Bob asks to join Alice's game and Alice accepts only 20 s later, as a host who reads
         /// the request first: Bob is still waiting in her listed game, and both then have the

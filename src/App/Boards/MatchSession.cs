@@ -44,7 +44,7 @@ namespace App.Boards
 
         public ChatSource ChatSource => ChatTextsList;
 
-        public Button ChatInputButton => ChatSendButton;
+        public Button ChatInputButton => ChatActivityLabel;
 
         public Button ChatOutputButton => ChatFaceButton;
 
@@ -74,8 +74,9 @@ namespace App.Boards
         /// The lobby's buttons ask the lobby session for their action, which runs on its next
         /// update: create, join the game selected in the list, invite the selected player, start or
         /// end our game. Back leaves the lobby for the menus (still logged in), Menu offers the chat
-        /// settings and the blocked players; the face shows the emoticons to send one (while a line
-        /// is typed, the Spacebar starts one, it sends the line).
+        /// settings and the blocked players; Chat tells how a line is started (on the desktop: the
+        /// Spacebar), the face shows the emoticons to send one (while a line is typed it sends the
+        /// line).
         /// </summary>
         public override bool OnCommand(Button button, Button.ButtonSnapshot snapshot)
         {
@@ -119,6 +120,10 @@ namespace App.Boards
             else if (button == GameEndButton)
             {
                 lobby.WantEndGame = true;
+            }
+            else if (button == ChatSendButton)
+            {
+                return network.TryStartChat();
             }
             else if (button == ChatFaceButton && !network.CanSendChat())
             {
