@@ -670,7 +670,7 @@ namespace Game
                     server.UpdateVars(in client.GetVarsRef());
                 }
                 StepLocalPlayer(ref server.GetVars());
-                if (server.GetVars().MainState == GameTypes.MainState.GameOver && !gameOver)
+                if (server.GetVars().GameOver && !gameOver)
                     OnGameOver();
                 return true;
             }
@@ -1706,6 +1706,10 @@ namespace Game
         public void ClearScreensAndLoadProperBoardSetup()
         {
             N();
+            // The last game's score piles and scores line go: a replay lays out only its own cards.
+            foreach (PlayerCardSet seat in m_table.Hands)
+                seat.ScoreCards.t();
+            setStatusText("", null);
             s();
             q();
         }
@@ -1887,6 +1891,7 @@ namespace Game
                     break;
                 case GameTypes.MainState.Scoring:
                 case GameTypes.MainState.RoundOver:
+                case GameTypes.MainState.WaitingForShoot:
                     State.State = GamePhase.Playing;
                     if (v.RoundState.WaitingForShootType == m_localPlayerNum + 1)
                         SendLocalShootType(client);

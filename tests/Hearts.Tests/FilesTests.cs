@@ -369,7 +369,7 @@ namespace Hearts.Tests
             }
         }
 
-        private static string RepoRoot()
+        internal static string RepoRoot()
         {
             string root = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "Assets", "Hearts"))) root = Path.GetDirectoryName(root);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using App.Cameras;
 using App.Menus;
 using CardsCore;
 using Game;
@@ -203,6 +204,55 @@ namespace Hearts.Tests
                 for (int i = 0; i < 3; i++)
                     Assert.True(to.Hand.Cards.ContainsCard(passed.CardsPassed[i]) || to.PlayPile.bHL.ContainsCard(passed.CardsPassed[i]));
             }
+        });
+
+        /// <summary>
+        /// The play of an online game has begun when the host's game ends and sends its whole vars
+        /// (at game over, WaitingForShoot with GameOver): the guest's table is at game over (its menu
+        /// offers no End Game, leaving it goes back to the pre-game table) and tallies the last hand
+        /// with its scores line, no card left in a hand or on the table; a replay opened next at that
+        /// table, as the Replays screen opens one, shows no score pile of the game nor its scores line.
+        /// </summary>
+        [Fact]
+        public void TheHostsGameOverEndsTheGuestsTableWithNoCardLeft() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
+            foreach (GameContext table in new[] { hostTable, guestTable })
+            {
+                ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.aHH, Group = new CardBasicGroup(3, null, false) };
+                for (int i = 0; i < 3; i++)
+                    pass.Group.AddCard(table.getVars().PlayersCards[table.aHH].Hand.Cards.GetCard(i), false);
+                Assert.True(table.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+                Assert.True(table.aHP.sendReady());
+            }
+            Assert.True(run(() => guestTable.getState().PlayingVars.State == PlayingController.PlayingPhase.Playing));
+
+            // The game's end as the host's server sends it (ServerGame.ScoreHand): every card taken.
+            ProtocolHelper.ResultWrapper end = new ProtocolHelper.ResultWrapper { Result = hostTable.getVars() };
+            end.Result.CopyFrom(in hostTable.getVars());
+            for (int p = 0; p < 4; p++)
+            {
+                foreach (CardBasic card in end.Result.PlayersCards[p].Hand.Cards.ToCardArray().Concat(end.Result.PlayersCards[p].PlayPile.bHL.ToCardArray()))
+                    end.Result.PlayersCards[p].WinPile.bHl.AddCard(in card, false);
+                end.Result.PlayersCards[p].Hand.Cards.Clear(true);
+                end.Result.PlayersCards[p].PlayPile.bHL.Clear(true);
+            }
+            ServerGame.ResetRoundState(ref end.Result);
+            end.Result.GameOver = true;
+            end.Result.MainState = GameTypes.MainState.WaitingForShoot;
+            ServerGame.ConvertVarsForNetwork(ref end.Result, true);
+            Assert.True(games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(end, (byte)ProtocolHelper.MessageType.Message14, NetworkMessages.CompressionMethod.Default)));
+            Assert.True(run(() => games[1].HasSavedState() && guestTable.getState().PlayingVars.EndRoundState == PlayingController.EndRoundPhase.GameOver));
+            Assert.All(guestTable.m_table.Hands, seat => Assert.Equal(0, seat.Hand.GetNumCards() + seat.TrickPile.GetNumCards()));
+            Assert.StartsWith("Scores:", guestTable.getStatusText());
+            // A point card in a score pile, as the tally moves them (these tables' cards have no speed).
+            guestTable.m_table.Hands[0].ScoreCards.A(true, Cards.Suit.Hearts, Cards.Rank.Unset + 5, 0, true);
+
+            ReplayController.ReplaySave save = games[1].GetProgram().GetPrimaryKey().Deserialize_FromFile<ReplayController.ReplaySave>(Path.Combine(FilesTests.RepoRoot(), ResourcePaths.TutorialReplayPath));
+            Assert.True(guestTable.SetupWithReplayData(save, 0));
+            guestTable.ClearScreensAndLoadProperBoardSetup();
+            Assert.All(guestTable.m_table.Hands, seat => Assert.Equal(0, seat.ScoreCards.GetNumCards()));
+            Assert.Equal("", guestTable.getStatusText());
         });
 
         /// <summary>
