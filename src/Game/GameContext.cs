@@ -1933,6 +1933,19 @@ namespace Game
         private void OnGotVars(sbyte playerNum, ProtocolHelper.MessageType type)
         {
             s();
+            // Vars got while passing lay out the server's pass piles: each seat whose passes the passing
+            // controller moves as the server has them takes its pile back into the hand and is followed
+            // from none again, as when the passing began (StepLocalPlayer).
+            ref GameTypes.GameVariables v = ref getVars();
+            for (sbyte i = 0; passing != null && v.MainState == GameTypes.MainState.Passing && i < v.NumPlayers; i++)
+            {
+                if (i == m_localPlayerNum)
+                    continue;
+                for (CardGroup pile = m_table.Hands[i].PassPile; pile.GetNumCards() > 0; pile.RemoveCard(0, false))
+                    m_table.Hands[i].Hand.add(new Card(pile.FM[0].Suit, pile.FM[0].Rank, isHandVisible(i)), false, false, true);
+                State.PassingVars.Players[i].NumCardsPassed = 0;
+                State.PassingVars.Players[i].MpOppState = 0;
+            }
             q();
         }
 

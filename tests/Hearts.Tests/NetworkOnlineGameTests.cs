@@ -207,6 +207,25 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// Passing, the computer players' passes are in the host's game when its table asks the
+        /// server for the whole game again (as an internal error does): each seat's pass pile on the
+        /// table holds the passes its passing controller counts (the server's 3 cards laid against a
+        /// count of 0 logged 'NCP:0 != PP:3', an internal error and so another ask, every frame).
+        /// </summary>
+        [Fact]
+        public void AResyncWhilePassingKeepsEachSeatsPassPileAsItsPassingCounts() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && hostTable.getVars().PassState.Players[3].PassedCount == 3));
+            // The client drops vars that come within 4 s of the last.
+            games[0].GetProgram().oj += 5;
+            hostTable.J();
+            int frames = 0;
+            run(() => ++frames > 5);
+            for (int seat = 2; seat < 4; seat++)
+                Assert.Equal(hostTable.getState().PassingVars.Players[seat].NumCardsPassed, hostTable.m_table.Hands[seat].PassPile.GetNumCards());
+        });
+
+        /// <summary>
         /// The play of an online game has begun when the host's game ends and sends its whole vars
         /// (at game over, WaitingForShoot with GameOver): the guest's table is at game over (its menu
         /// offers no End Game, leaving it goes back to the pre-game table) and tallies the last hand
