@@ -659,6 +659,10 @@ namespace Game
                 AdvanceReplay(ref server.GetVars());
                 return true;
             }
+            // The lobby's game ended before the server's own end (an End agreed, aC): the table stays
+            // as it was and sends nothing more, so no seat is taken back into the game.
+            if (gameOver && !server.GetVars().GameOver)
+                return true;
             if (IsOnlineGuest())
             {
                 // The host's server runs the game: the table shows what it has sent the local client.

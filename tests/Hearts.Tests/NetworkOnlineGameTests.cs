@@ -85,7 +85,10 @@ namespace Hearts.Tests
                     HeartsGame game = games[i];
                     // The table's settings as the host's pre-game screen agrees them: two computer players.
                     game.GetStateMachine().GetPreMpGameController().GetServerState().GameVars = new GameData.BoardState { Scores = new sbyte[] { 0, 0, 2, 0, 0 } };
-                    sessions[i].A(null, null, null, null, null, game.GetStateMachine().GetPreMpGameController().SyncGameState, null, s => Start(game, s), null, null, null, null, null, null, null, null);
+                    // The pre-game table hears when every seat is ready and when the game has ended (OnReadyChanged).
+                    Screens.PreMpGameController table = game.GetStateMachine().GetPreMpGameController();
+                    ClientSession.ReadyChangedHandler readyChanged = (ClientSession.ReadyChangedHandler)Delegate.CreateDelegate(typeof(ClientSession.ReadyChangedHandler), table, "OnReadyChanged");
+                    sessions[i].A(null, null, null, null, null, table.SyncGameState, null, s => Start(game, s), null, null, readyChanged, null, null, null, null, null);
                 }
                 // What the host does at its pre-game table before Start (whose settings then go to every seat).
                 preGame?.Invoke(games);
@@ -272,6 +275,38 @@ namespace Hearts.Tests
             guestTable.ClearScreensAndLoadProperBoardSetup();
             Assert.All(guestTable.m_table.Hands, seat => Assert.Equal(0, seat.ScoreCards.GetNumCards()));
             Assert.Equal("", guestTable.getStatusText());
+        });
+
+        /// <summary>
+        /// An End Game the host asks for while passing, which the guest accepts, ends both tables
+        /// (leaving them goes back to the pre-game table), and the host's game stops: the guest, gone
+        /// back to its pre-game table, is not taken back into the game by the host's next message
+        /// once its wait for the passes (15 s) has run out.
+        /// </summary>
+        [Fact]
+        public void AnEndAgreedWhilePassingEndsBothTablesAndTheGuestStaysAtThePreGame() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
+            // The host has passed, so its game waits for the guest's pass.
+            ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = 0, Group = new CardBasicGroup(3, null, false) };
+            for (int i = 0; i < 3; i++)
+                pass.Group.AddCard(hostTable.getVars().PlayersCards[0].Hand.Cards.GetCard(i), false);
+            Assert.True(hostTable.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+            ClientSession host = games[0].GetMultiplayer().GetPreGame(), guest = games[1].GetMultiplayer().GetPreGame();
+            host.a(false, false);
+            Assert.True(run(() => guest.aO()));
+            guest.a(true, true);
+            Assert.True(run(() => games[0].HasSavedState() && games[1].HasSavedState()));
+
+            // The guest's leaving for the pre-game table (PreMpGameController.ReturnToPreGame; its screen change needs the window).
+            guest.A((ClientSession.ParticipantFilter)null, (ClientSession.GameNameProvider2)null);
+            guest.m();
+            games[1].GetMultiplayer().EndGame();
+            games[0].GetProgram().oj += 16;
+            int frames = 0;
+            run(() => ++frames > 40);
+            Assert.False(games[1].GetMultiplayer().IsGameActive());
+            Assert.True(games[0].HasSavedState());
         });
 
         /// <summary>
