@@ -1121,7 +1121,7 @@ namespace Game
 
         public bool g()
         {
-            return GameStartState == 2 || LastGameTime > 0;
+            return IsRanked();
         }
 
         public bool t()

@@ -28,10 +28,10 @@ namespace Hearts.Tests
             }).ToArray();
         }
 
-        private static ClientSession Seat(DisplayProfile clock, bool host)
+        private static ClientSession Seat(DisplayProfile clock, bool host, bool ranked = false)
         {
             ClientSession session = new ClientSession(clock, null, null, null, null, null, null, null, null, null);
-            session.Setup(NetworkMessages.GameType.Private, false, Seats(), (sbyte)(host ? 0 : 1), 0, host);
+            session.Setup(ranked ? NetworkMessages.GameType.Competitive : NetworkMessages.GameType.Private, ranked, Seats(), (sbyte)(host ? 0 : 1), 0, host);
             Assert.True(session.h().Start(0, false));
             return session;
         }
@@ -59,10 +59,10 @@ namespace Hearts.Tests
 
         /// <summary>
         /// Both seats press Start at the pre-game table (the host cannot start before the guest has)
-        /// and the game opens on both machines (two players and two computer players): the test gets
-        /// the host's and the guest's tables and a poll that runs both.
+        /// and the game opens on both machines (two players and two computer players, in a private room
+        /// or a ranked one): the test gets the host's and the guest's tables and a poll that runs both.
         /// </summary>
-        internal static void WithHostAndGuest(Action<GameContext, GameContext, HeartsGame[], Func<Func<bool>, bool>> test, Action<HeartsGame[]> preGame = null)
+        internal static void WithHostAndGuest(Action<GameContext, GameContext, HeartsGame[], Func<Func<bool>, bool>> test, Action<HeartsGame[]> preGame = null, bool ranked = false)
         {
             string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
             string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -77,8 +77,8 @@ namespace Hearts.Tests
                 form = new HeartsForm(new string[0], true, null, null, "NetworkOnlineGameTests", true, null, null, false);
                 LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 HeartsGame[] games = { new HeartsGame(form, modules, "Host", 0), new HeartsGame(form, modules, "Guest", 1) };
-                host = Seat(form, true);
-                guest = Seat(form, false);
+                host = Seat(form, true, ranked);
+                guest = Seat(form, false, ranked);
                 ClientSession[] sessions = { host, guest };
                 for (int i = 0; i < 2; i++)
                 {
@@ -210,6 +210,43 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// The two players play as the computer players do until over holds (a game to 50 ends within
+        /// the polls); the host's lobby holds the pre-game session and each seat its player's account,
+        /// as Online Play made them, and the host's table does not wait for its cards to be drawn moving.
+        /// </summary>
+        internal static bool PlayUntil(GameContext hostTable, HeartsGame[] games, Func<Func<bool>, bool> run, Func<bool> over)
+        {
+            LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(games[0].GetProgram());
+            string[] names = { "Alice", "Bob" };
+            for (int i = 0; i < 2; i++)
+                typeof(HeartsGame).GetField("account", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(games[i], new App.Core.Account2(games[i].GetProgram(), modules, null, names[i], null, names[i], (uint)(42 + i), null));
+            MultiplayerSession2 lobby = (MultiplayerSession2)RuntimeHelpers.GetUninitializedObject(typeof(MultiplayerSession2));
+            typeof(MultiplayerSession2).GetField("preGame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, games[0].GetMultiplayer().CurrentGame.GetPreGame());
+            typeof(MultiplayerSession2).GetField("log", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, new Logger2("Lobby", null));
+            typeof(HeartsGame).GetField("multiplayerSession", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(games[0], lobby);
+            typeof(GameContext).GetField("playing", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hostTable, null);
+            ServerGame server = hostTable.D();
+            Action<string, sbyte> move = (name, seat) => typeof(GameContext).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hostTable, new object[] { seat });
+            Func<bool> play = () =>
+            {
+                ref GameTypes.GameVariables v = ref server.GetVars();
+                for (sbyte p = 0; p < 2; p++)
+                {
+                    if (v.MainState == GameTypes.MainState.Passing && v.PassState.Players[p].PassedCount < v.StartNumCardsToPass)
+                        move("PassComputerCards", p);
+                    else if (v.MainState == GameTypes.MainState.Playing && !v.Players[p].HasPassed)
+                        server.HandleReadyToStart(p);
+                    else if (v.MainState == GameTypes.MainState.Scoring && v.RoundState.WaitingForShootType == p + 1)
+                        move("ChooseComputerShootType", p);
+                    else if (v.MainState == GameTypes.MainState.Scoring && v.RoundState.WaitingForShootType == 0 && v.RoundState.CurPlayer == p && !v.RoundState.Players[p].HasPlayed)
+                        move("PlayComputerCard", p);
+                }
+                return over();
+            };
+            return Enumerable.Range(0, 12).Any(_ => run(play));
+        }
+
+        /// <summary>
         /// Passing, the computer players' passes are in the host's game when its table asks the
         /// server for the whole game again (as an internal error does): each seat's pass pile on the
         /// table holds the passes its passing controller counts (the server's 3 cards laid against a
@@ -275,6 +312,19 @@ namespace Hearts.Tests
             guestTable.ClearScreensAndLoadProperBoardSetup();
             Assert.All(guestTable.m_table.Hands, seat => Assert.Equal(0, seat.ScoreCards.GetNumCards()));
             Assert.Equal("", guestTable.getStatusText());
+        });
+
+        /// <summary>
+        /// An online game in a private room played to its end: both tables are at game over, and as
+        /// a private game is not ranked no replay is sent to the seats (the ranked check comes first).
+        /// </summary>
+        [Fact]
+        public void APrivateRoomsGamePlayedToItsEndIsNotRanked() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(PlayUntil(hostTable, games, run, () => games[0].HasSavedState() && games[1].HasSavedState()));
+            int frames = 0;
+            run(() => ++frames > 20);
+            Assert.All(new[] { hostTable, guestTable }, t => Assert.False(Directory.Exists(t.GetReplaysDirectory())));
         });
 
         /// <summary>

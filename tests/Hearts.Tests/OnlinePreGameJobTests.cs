@@ -1,11 +1,6 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using App.Cameras;
-using App.Core;
-using App.Menus;
 using Game;
 using Xunit;
 
@@ -54,44 +49,13 @@ namespace Hearts.Tests
         });
 
         /// <summary>
-        /// An online game (not ranked) played to its end: the host's and the guest's players each
+        /// An online game in a ranked room played to its end: the host's and the guest's players each
         /// have its replay among their replays (Replays -> Online Games lists a network game's).
         /// </summary>
         [Fact]
         public void AnOnlineGamesReplayIsKeptByTheHostAndTheGuest() => NetworkOnlineGameTests.WithHostAndGuest((hostTable, guestTable, games, run) =>
         {
-            LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(games[0].GetProgram());
-            string[] names = { "Alice", "Bob" };
-            for (int i = 0; i < 2; i++)
-                typeof(HeartsGame).GetField("account", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(games[i], new Account2(games[i].GetProgram(), modules, null, names[i], null, names[i], (uint)(42 + i), null));
-            // The host's lobby holds the pre-game session, as Online Play made it.
-            MultiplayerSession2 lobby = (MultiplayerSession2)RuntimeHelpers.GetUninitializedObject(typeof(MultiplayerSession2));
-            typeof(MultiplayerSession2).GetField("preGame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, games[0].GetMultiplayer().CurrentGame.GetPreGame());
-            typeof(MultiplayerSession2).GetField("log", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, new Utilities.Logger2("Lobby", null));
-            typeof(HeartsGame).GetField("multiplayerSession", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(games[0], lobby);
-
-            // The two players play as the computer players do, until the game (to 50) is over; the
-            // host's table does not wait for its cards to be drawn moving.
-            typeof(GameContext).GetField("playing", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hostTable, null);
-            ServerGame server = hostTable.D();
-            Action<string, sbyte> move = (name, seat) => typeof(GameContext).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hostTable, new object[] { seat });
-            Func<bool> play = () =>
-            {
-                ref GameTypes.GameVariables v = ref server.GetVars();
-                for (sbyte p = 0; p < 2; p++)
-                {
-                    if (v.MainState == GameTypes.MainState.Passing && v.PassState.Players[p].PassedCount < v.StartNumCardsToPass)
-                        move("PassComputerCards", p);
-                    else if (v.MainState == GameTypes.MainState.Playing && !v.Players[p].HasPassed)
-                        server.HandleReadyToStart(p);
-                    else if (v.MainState == GameTypes.MainState.Scoring && v.RoundState.WaitingForShootType == p + 1)
-                        move("ChooseComputerShootType", p);
-                    else if (v.MainState == GameTypes.MainState.Scoring && v.RoundState.WaitingForShootType == 0 && v.RoundState.CurPlayer == p && !v.RoundState.Players[p].HasPlayed)
-                        move("PlayComputerCard", p);
-                }
-                return Array.TrueForAll(new[] { hostTable, guestTable }, t => Directory.Exists(t.GetReplaysDirectory()) && Directory.GetFiles(t.GetReplaysDirectory()).Length > 0);
-            };
-            Assert.True(Enumerable.Range(0, 12).Any(_ => run(play)));
+            Assert.True(NetworkOnlineGameTests.PlayUntil(hostTable, games, run, () => Array.TrueForAll(new[] { hostTable, guestTable }, t => Directory.Exists(t.GetReplaysDirectory()) && Directory.GetFiles(t.GetReplaysDirectory()).Length > 0)));
             foreach (GameContext table in new[] { hostTable, guestTable })
             {
                 string[] saved = Directory.GetFiles(table.GetReplaysDirectory(), "*.rep");
@@ -100,6 +64,6 @@ namespace Hearts.Tests
                 Assert.Equal(GameContext.PlayMode.Network, (GameContext.PlayMode)replay.Game.Rules.Mode);
                 Assert.True(replay.Game.Validate(true, null, false));
             }
-        });
+        }, null, true);
     }
 }
