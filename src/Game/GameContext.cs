@@ -659,6 +659,10 @@ namespace Game
                 AdvanceReplay(ref server.GetVars());
                 return true;
             }
+            // The lobby's game ended before the server's own end (an End agreed, aC): the table stays
+            // as it was and sends nothing more, so no seat is taken back into the game.
+            if (gameOver && !server.GetVars().GameOver)
+                return true;
             if (IsOnlineGuest())
             {
                 // The host's server runs the game: the table shows what it has sent the local client.
@@ -670,7 +674,7 @@ namespace Game
                     server.UpdateVars(in client.GetVarsRef());
                 }
                 StepLocalPlayer(ref server.GetVars());
-                if (server.GetVars().MainState == GameTypes.MainState.GameOver && !gameOver)
+                if (server.GetVars().GameOver && !gameOver)
                     OnGameOver();
                 return true;
             }
@@ -1706,6 +1710,10 @@ namespace Game
         public void ClearScreensAndLoadProperBoardSetup()
         {
             N();
+            // The last game's score piles and scores line go: a replay lays out only its own cards.
+            foreach (PlayerCardSet seat in m_table.Hands)
+                seat.ScoreCards.t();
+            setStatusText("", null);
             s();
             q();
         }
@@ -1887,6 +1895,7 @@ namespace Game
                     break;
                 case GameTypes.MainState.Scoring:
                 case GameTypes.MainState.RoundOver:
+                case GameTypes.MainState.WaitingForShoot:
                     State.State = GamePhase.Playing;
                     if (v.RoundState.WaitingForShootType == m_localPlayerNum + 1)
                         SendLocalShootType(client);
@@ -1928,6 +1937,19 @@ namespace Game
         private void OnGotVars(sbyte playerNum, ProtocolHelper.MessageType type)
         {
             s();
+            // Vars got while passing lay out the server's pass piles: each seat whose passes the passing
+            // controller moves as the server has them takes its pile back into the hand and is followed
+            // from none again, as when the passing began (StepLocalPlayer).
+            ref GameTypes.GameVariables v = ref getVars();
+            for (sbyte i = 0; passing != null && v.MainState == GameTypes.MainState.Passing && i < v.NumPlayers; i++)
+            {
+                if (i == m_localPlayerNum)
+                    continue;
+                for (CardGroup pile = m_table.Hands[i].PassPile; pile.GetNumCards() > 0; pile.RemoveCard(0, false))
+                    m_table.Hands[i].Hand.add(new Card(pile.FM[0].Suit, pile.FM[0].Rank, isHandVisible(i)), false, false, true);
+                State.PassingVars.Players[i].NumCardsPassed = 0;
+                State.PassingVars.Players[i].MpOppState = 0;
+            }
             q();
         }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using App.Cameras;
 using App.Menus;
 using CardsCore;
 using Game;
@@ -27,10 +28,10 @@ namespace Hearts.Tests
             }).ToArray();
         }
 
-        private static ClientSession Seat(DisplayProfile clock, bool host)
+        private static ClientSession Seat(DisplayProfile clock, bool host, bool ranked = false)
         {
             ClientSession session = new ClientSession(clock, null, null, null, null, null, null, null, null, null);
-            session.Setup(NetworkMessages.GameType.Private, false, Seats(), (sbyte)(host ? 0 : 1), 0, host);
+            session.Setup(ranked ? NetworkMessages.GameType.Competitive : NetworkMessages.GameType.Private, ranked, Seats(), (sbyte)(host ? 0 : 1), 0, host);
             Assert.True(session.h().Start(0, false));
             return session;
         }
@@ -58,10 +59,10 @@ namespace Hearts.Tests
 
         /// <summary>
         /// Both seats press Start at the pre-game table (the host cannot start before the guest has)
-        /// and the game opens on both machines (two players and two computer players): the test gets
-        /// the host's and the guest's tables and a poll that runs both.
+        /// and the game opens on both machines (two players and two computer players, in a private room
+        /// or a ranked one): the test gets the host's and the guest's tables and a poll that runs both.
         /// </summary>
-        internal static void WithHostAndGuest(Action<GameContext, GameContext, HeartsGame[], Func<Func<bool>, bool>> test, Action<HeartsGame[]> preGame = null)
+        internal static void WithHostAndGuest(Action<GameContext, GameContext, HeartsGame[], Func<Func<bool>, bool>> test, Action<HeartsGame[]> preGame = null, bool ranked = false)
         {
             string home = Path.Combine(Path.GetTempPath(), "HeartsOnline_" + Guid.NewGuid().ToString("N"));
             string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -76,15 +77,18 @@ namespace Hearts.Tests
                 form = new HeartsForm(new string[0], true, null, null, "NetworkOnlineGameTests", true, null, null, false);
                 LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 HeartsGame[] games = { new HeartsGame(form, modules, "Host", 0), new HeartsGame(form, modules, "Guest", 1) };
-                host = Seat(form, true);
-                guest = Seat(form, false);
+                host = Seat(form, true, ranked);
+                guest = Seat(form, false, ranked);
                 ClientSession[] sessions = { host, guest };
                 for (int i = 0; i < 2; i++)
                 {
                     HeartsGame game = games[i];
                     // The table's settings as the host's pre-game screen agrees them: two computer players.
                     game.GetStateMachine().GetPreMpGameController().GetServerState().GameVars = new GameData.BoardState { Scores = new sbyte[] { 0, 0, 2, 0, 0 } };
-                    sessions[i].A(null, null, null, null, null, game.GetStateMachine().GetPreMpGameController().SyncGameState, null, s => Start(game, s), null, null, null, null, null, null, null, null);
+                    // The pre-game table hears when every seat is ready and when the game has ended (OnReadyChanged).
+                    Screens.PreMpGameController table = game.GetStateMachine().GetPreMpGameController();
+                    ClientSession.ReadyChangedHandler readyChanged = (ClientSession.ReadyChangedHandler)Delegate.CreateDelegate(typeof(ClientSession.ReadyChangedHandler), table, "OnReadyChanged");
+                    sessions[i].A(null, null, null, null, null, table.SyncGameState, null, s => Start(game, s), null, null, readyChanged, null, null, null, null, null);
                 }
                 // What the host does at its pre-game table before Start (whose settings then go to every seat).
                 preGame?.Invoke(games);
@@ -203,6 +207,156 @@ namespace Hearts.Tests
                 for (int i = 0; i < 3; i++)
                     Assert.True(to.Hand.Cards.ContainsCard(passed.CardsPassed[i]) || to.PlayPile.bHL.ContainsCard(passed.CardsPassed[i]));
             }
+        });
+
+        /// <summary>
+        /// The two players play as the computer players do until over holds (a game to 50 ends within
+        /// the polls); the host's lobby holds the pre-game session and each seat its player's account,
+        /// as Online Play made them, and the host's table does not wait for its cards to be drawn moving.
+        /// </summary>
+        internal static bool PlayUntil(GameContext hostTable, HeartsGame[] games, Func<Func<bool>, bool> run, Func<bool> over)
+        {
+            LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(games[0].GetProgram());
+            string[] names = { "Alice", "Bob" };
+            for (int i = 0; i < 2; i++)
+                typeof(HeartsGame).GetField("account", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(games[i], new App.Core.Account2(games[i].GetProgram(), modules, null, names[i], null, names[i], (uint)(42 + i), null));
+            MultiplayerSession2 lobby = (MultiplayerSession2)RuntimeHelpers.GetUninitializedObject(typeof(MultiplayerSession2));
+            typeof(MultiplayerSession2).GetField("preGame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, games[0].GetMultiplayer().CurrentGame.GetPreGame());
+            typeof(MultiplayerSession2).GetField("log", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, new Logger2("Lobby", null));
+            typeof(HeartsGame).GetField("multiplayerSession", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(games[0], lobby);
+            typeof(GameContext).GetField("playing", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hostTable, null);
+            ServerGame server = hostTable.D();
+            Action<string, sbyte> move = (name, seat) => typeof(GameContext).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hostTable, new object[] { seat });
+            Func<bool> play = () =>
+            {
+                ref GameTypes.GameVariables v = ref server.GetVars();
+                for (sbyte p = 0; p < 2; p++)
+                {
+                    if (v.MainState == GameTypes.MainState.Passing && v.PassState.Players[p].PassedCount < v.StartNumCardsToPass)
+                        move("PassComputerCards", p);
+                    else if (v.MainState == GameTypes.MainState.Playing && !v.Players[p].HasPassed)
+                        server.HandleReadyToStart(p);
+                    else if (v.MainState == GameTypes.MainState.Scoring && v.RoundState.WaitingForShootType == p + 1)
+                        move("ChooseComputerShootType", p);
+                    else if (v.MainState == GameTypes.MainState.Scoring && v.RoundState.WaitingForShootType == 0 && v.RoundState.CurPlayer == p && !v.RoundState.Players[p].HasPlayed)
+                        move("PlayComputerCard", p);
+                }
+                return over();
+            };
+            return Enumerable.Range(0, 12).Any(_ => run(play));
+        }
+
+        /// <summary>
+        /// Passing, the computer players' passes are in the host's game when its table asks the
+        /// server for the whole game again (as an internal error does): each seat's pass pile on the
+        /// table holds the passes its passing controller counts (the server's 3 cards laid against a
+        /// count of 0 logged 'NCP:0 != PP:3', an internal error and so another ask, every frame).
+        /// </summary>
+        [Fact]
+        public void AResyncWhilePassingKeepsEachSeatsPassPileAsItsPassingCounts() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && hostTable.getVars().PassState.Players[3].PassedCount == 3));
+            // The client drops vars that come within 4 s of the last.
+            games[0].GetProgram().oj += 5;
+            hostTable.J();
+            int frames = 0;
+            run(() => ++frames > 5);
+            for (int seat = 2; seat < 4; seat++)
+                Assert.Equal(hostTable.getState().PassingVars.Players[seat].NumCardsPassed, hostTable.m_table.Hands[seat].PassPile.GetNumCards());
+        });
+
+        /// <summary>
+        /// The play of an online game has begun when the host's game ends and sends its whole vars
+        /// (at game over, WaitingForShoot with GameOver): the guest's table is at game over (its menu
+        /// offers no End Game, leaving it goes back to the pre-game table) and tallies the last hand
+        /// with its scores line, no card left in a hand or on the table; a replay opened next at that
+        /// table, as the Replays screen opens one, shows no score pile of the game nor its scores line.
+        /// </summary>
+        [Fact]
+        public void TheHostsGameOverEndsTheGuestsTableWithNoCardLeft() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
+            foreach (GameContext table in new[] { hostTable, guestTable })
+            {
+                ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.aHH, Group = new CardBasicGroup(3, null, false) };
+                for (int i = 0; i < 3; i++)
+                    pass.Group.AddCard(table.getVars().PlayersCards[table.aHH].Hand.Cards.GetCard(i), false);
+                Assert.True(table.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+                Assert.True(table.aHP.sendReady());
+            }
+            Assert.True(run(() => guestTable.getState().PlayingVars.State == PlayingController.PlayingPhase.Playing));
+
+            // The game's end as the host's server sends it (ServerGame.ScoreHand): every card taken.
+            ProtocolHelper.ResultWrapper end = new ProtocolHelper.ResultWrapper { Result = hostTable.getVars() };
+            end.Result.CopyFrom(in hostTable.getVars());
+            for (int p = 0; p < 4; p++)
+            {
+                foreach (CardBasic card in end.Result.PlayersCards[p].Hand.Cards.ToCardArray().Concat(end.Result.PlayersCards[p].PlayPile.bHL.ToCardArray()))
+                    end.Result.PlayersCards[p].WinPile.bHl.AddCard(in card, false);
+                end.Result.PlayersCards[p].Hand.Cards.Clear(true);
+                end.Result.PlayersCards[p].PlayPile.bHL.Clear(true);
+            }
+            ServerGame.ResetRoundState(ref end.Result);
+            end.Result.GameOver = true;
+            end.Result.MainState = GameTypes.MainState.WaitingForShoot;
+            ServerGame.ConvertVarsForNetwork(ref end.Result, true);
+            Assert.True(games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(end, (byte)ProtocolHelper.MessageType.Message14, NetworkMessages.CompressionMethod.Default)));
+            Assert.True(run(() => games[1].HasSavedState() && guestTable.getState().PlayingVars.EndRoundState == PlayingController.EndRoundPhase.GameOver));
+            Assert.All(guestTable.m_table.Hands, seat => Assert.Equal(0, seat.Hand.GetNumCards() + seat.TrickPile.GetNumCards()));
+            Assert.StartsWith("Scores:", guestTable.getStatusText());
+            // A point card in a score pile, as the tally moves them (these tables' cards have no speed).
+            guestTable.m_table.Hands[0].ScoreCards.A(true, Cards.Suit.Hearts, Cards.Rank.Unset + 5, 0, true);
+
+            ReplayController.ReplaySave save = games[1].GetProgram().GetPrimaryKey().Deserialize_FromFile<ReplayController.ReplaySave>(Path.Combine(FilesTests.RepoRoot(), ResourcePaths.TutorialReplayPath));
+            Assert.True(guestTable.SetupWithReplayData(save, 0));
+            guestTable.ClearScreensAndLoadProperBoardSetup();
+            Assert.All(guestTable.m_table.Hands, seat => Assert.Equal(0, seat.ScoreCards.GetNumCards()));
+            Assert.Equal("", guestTable.getStatusText());
+        });
+
+        /// <summary>
+        /// An online game in a private room played to its end: both tables are at game over, and as
+        /// a private game is not ranked no replay is sent to the seats (the ranked check comes first).
+        /// </summary>
+        [Fact]
+        public void APrivateRoomsGamePlayedToItsEndIsNotRanked() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(PlayUntil(hostTable, games, run, () => games[0].HasSavedState() && games[1].HasSavedState()));
+            int frames = 0;
+            run(() => ++frames > 20);
+            Assert.All(new[] { hostTable, guestTable }, t => Assert.False(Directory.Exists(t.GetReplaysDirectory())));
+        });
+
+        /// <summary>
+        /// An End Game the host asks for while passing, which the guest accepts, ends both tables
+        /// (leaving them goes back to the pre-game table), and the host's game stops: the guest, gone
+        /// back to its pre-game table, is not taken back into the game by the host's next message
+        /// once its wait for the passes (15 s) has run out.
+        /// </summary>
+        [Fact]
+        public void AnEndAgreedWhilePassingEndsBothTablesAndTheGuestStaysAtThePreGame() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
+            // The host has passed, so its game waits for the guest's pass.
+            ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = 0, Group = new CardBasicGroup(3, null, false) };
+            for (int i = 0; i < 3; i++)
+                pass.Group.AddCard(hostTable.getVars().PlayersCards[0].Hand.Cards.GetCard(i), false);
+            Assert.True(hostTable.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+            ClientSession host = games[0].GetMultiplayer().GetPreGame(), guest = games[1].GetMultiplayer().GetPreGame();
+            host.a(false, false);
+            Assert.True(run(() => guest.aO()));
+            guest.a(true, true);
+            Assert.True(run(() => games[0].HasSavedState() && games[1].HasSavedState()));
+
+            // The guest's leaving for the pre-game table (PreMpGameController.ReturnToPreGame; its screen change needs the window).
+            guest.A((ClientSession.ParticipantFilter)null, (ClientSession.GameNameProvider2)null);
+            guest.m();
+            games[1].GetMultiplayer().EndGame();
+            games[0].GetProgram().oj += 16;
+            int frames = 0;
+            run(() => ++frames > 40);
+            Assert.False(games[1].GetMultiplayer().IsGameActive());
+            Assert.True(games[0].HasSavedState());
         });
 
         /// <summary>
