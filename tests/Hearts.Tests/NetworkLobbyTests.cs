@@ -46,15 +46,6 @@ namespace Hearts.Tests
             Assert.False(session.OnConnectionRequest(from, Text("Hearts", new NetworkMessages.PlayerId(1, 21), session)));
         }
 
-        private static ushort FreePort()
-        {
-            using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
-            {
-                socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
-                return (ushort)((IPEndPoint)socket.LocalEndPoint).Port;
-            }
-        }
-
         /// <summary>
         /// The online server (a stand-in on 127.0.0.1 at the game's server port) answers the login
         /// of this version with "version too old" (LOGIN_REJECTED, Secondary): the session says so.
@@ -88,7 +79,7 @@ namespace Hearts.Tests
                 UserName = "Alice",
                 UserCountryCode = "GB",
                 UserId = userId,
-                LocalPortNum = FreePort(),
+                LocalPortNum = NetworkStandInLobbyTests.FreePort(),
                 ServerIPHolder = new Engine.StringHolder("127.0.0.1")
             };
             try

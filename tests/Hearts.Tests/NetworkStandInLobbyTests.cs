@@ -79,12 +79,27 @@ namespace Hearts.Tests
             }
         }
 
-        private static ushort FreePort()
+        /// <summary>
+        /// A port for the session's game socket whose lobby socket, 1000 above it (ToLobbyPort), is free too.
+        /// </summary>
+        internal static ushort FreePort()
         {
-            using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            while (true)
             {
-                socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
-                return (ushort)((IPEndPoint)socket.LocalEndPoint).Port;
+                using (Socket game = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+                using (Socket lobby = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+                {
+                    game.Bind(new IPEndPoint(IPAddress.Any, 0));
+                    int port = ((IPEndPoint)game.LocalEndPoint).Port;
+                    try
+                    {
+                        lobby.Bind(new IPEndPoint(IPAddress.Any, port + 1000));
+                        return (ushort)port;
+                    }
+                    catch (SocketException)
+                    {
+                    }
+                }
             }
         }
 
