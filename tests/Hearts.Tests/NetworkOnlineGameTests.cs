@@ -179,6 +179,17 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// The table's own player passes the first three cards of its hand.
+        /// </summary>
+        private static void PassFirstThree(GameContext table)
+        {
+            ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.aHH, Group = new CardBasicGroup(3, null, false) };
+            for (int i = 0; i < 3; i++)
+                pass.Group.AddCard(table.getVars().PlayersCards[table.aHH].Hand.Cards.GetCard(i), false);
+            Assert.True(table.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+        }
+
+        /// <summary>
         /// Both players pass and the play starts: on the guest's table every seat's passed cards have
         /// reached the seat they were passed to, the computer players' too, which the host's server
         /// sent the guest in their pass piles (they had passed before it sent its vars).
@@ -189,10 +200,7 @@ namespace Hearts.Tests
             Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
             foreach (GameContext table in new[] { hostTable, guestTable })
             {
-                ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.aHH, Group = new CardBasicGroup(3, null, false) };
-                for (int i = 0; i < 3; i++)
-                    pass.Group.AddCard(table.getVars().PlayersCards[table.aHH].Hand.Cards.GetCard(i), false);
-                Assert.True(table.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+                PassFirstThree(table);
                 Assert.True(table.aHP.sendReady());
             }
             Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Scoring));
@@ -278,10 +286,7 @@ namespace Hearts.Tests
             Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
             foreach (GameContext table in new[] { hostTable, guestTable })
             {
-                ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.aHH, Group = new CardBasicGroup(3, null, false) };
-                for (int i = 0; i < 3; i++)
-                    pass.Group.AddCard(table.getVars().PlayersCards[table.aHH].Hand.Cards.GetCard(i), false);
-                Assert.True(table.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+                PassFirstThree(table);
                 Assert.True(table.aHP.sendReady());
             }
             Assert.True(run(() => guestTable.getState().PlayingVars.State == PlayingController.PlayingPhase.Playing));
@@ -338,10 +343,7 @@ namespace Hearts.Tests
         {
             Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
             // The host has passed, so its game waits for the guest's pass.
-            ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = 0, Group = new CardBasicGroup(3, null, false) };
-            for (int i = 0; i < 3; i++)
-                pass.Group.AddCard(hostTable.getVars().PlayersCards[0].Hand.Cards.GetCard(i), false);
-            Assert.True(hostTable.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
+            PassFirstThree(hostTable);
             ClientSession host = games[0].GetMultiplayer().GetPreGame(), guest = games[1].GetMultiplayer().GetPreGame();
             host.a(false, false);
             Assert.True(run(() => guest.aO()));

@@ -145,12 +145,11 @@ namespace Hearts.Tests
         }
 
         /// <summary>
-        /// One player creates a game, the other finds it in the games list and joins: the two are
-        /// introduced through the NAT introducer stand-in, the host accepts, and both have the
-        /// game with its two players.
+        /// With the lobby and the NAT introducer stand-ins running (HEARTS_SERVER at this machine), Alice
+        /// and Bob log in and see each other, and Alice creates a game that Bob has in his games list;
+        /// the test gets them and the client events of Alice, the host.
         /// </summary>
-        [Fact]
-        public void APlayerJoinsTheGameAnotherCreatedThroughTheIntroducer()
+        internal static void WithAliceHosting(Action<Client, Client, List<MultiplayerSession.ClientEvent>> test)
         {
             string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
             Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
@@ -168,14 +167,7 @@ namespace Hearts.Tests
                         Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice"), alice, bob));
                         alice.Session.GetLobbyStateInfo().WantCreateGame = true;
                         Assert.True(Run(() => bob.Session.GetLobbyGameCountValue() == 1, alice, bob));
-                        Assert.True(bob.Session.GetLobbyGame(0).Players[0].Id.IsSame(alice.Session.GetLoginId()));
-
-                        bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
-                        bob.Session.GetLobbyStateInfo().WantJoinGame = true;
-                        Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
-                        Assert.Equal("Bob", alice.Session.GetLobbyState().Name);
-                        alice.Session.AnswerJoinRequest(true, false);
-                        Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 2 && bob.Session.GetLobbyGameData()?.Players.Count == 2, alice, bob));
+                        test(alice, bob, hostEvents);
                     }
                 }
             }
@@ -184,6 +176,24 @@ namespace Hearts.Tests
                 Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
             }
         }
+
+        /// <summary>
+        /// One player creates a game, the other finds it in the games list and joins: the two are
+        /// introduced through the NAT introducer stand-in, the host accepts, and both have the
+        /// game with its two players.
+        /// </summary>
+        [Fact]
+        public void APlayerJoinsTheGameAnotherCreatedThroughTheIntroducer() => WithAliceHosting((alice, bob, hostEvents) =>
+        {
+            Assert.True(bob.Session.GetLobbyGame(0).Players[0].Id.IsSame(alice.Session.GetLoginId()));
+
+            bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+            bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+            Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+            Assert.Equal("Bob", alice.Session.GetLobbyState().Name);
+            alice.Session.AnswerJoinRequest(true, false);
+            Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 2 && bob.Session.GetLobbyGameData()?.Players.Count == 2, alice, bob));
+        });
 
         /// <summary>
         /// A refused join ends on the joiner's side (it is not asked again) and the joiner, listed
@@ -192,90 +202,44 @@ namespace Hearts.Tests
         /// join reaches him.
         /// </summary>
         [Fact]
-        public void APlayerWhoseJoinWasRefusedStillHearsTheJoinOfWhoRefusedIt()
+        public void APlayerWhoseJoinWasRefusedStillHearsTheJoinOfWhoRefusedIt() => WithAliceHosting((alice, bob, hostEvents) =>
         {
-            string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
-            Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
-            List<MultiplayerSession.ClientEvent> hostEvents = new List<MultiplayerSession.ClientEvent>();
             List<MultiplayerSession.ClientEvent> bobEvents = new List<MultiplayerSession.ClientEvent>();
-            try
-            {
-                using (LobbyServer server = new LobbyServer())
-                using (NatIntroducer introducer = new NatIntroducer())
-                {
-                    Assert.True(server.Start() && introducer.Start());
-                    using (Client alice = new Client("Alice", 5))
-                    using (Client bob = new Client("Bob", 6))
-                    {
-                        alice.Session.SetClientEventHandler(hostEvents.Add);
-                        bob.Session.SetClientEventHandler(bobEvents.Add);
-                        Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice"), alice, bob));
-                        alice.Session.GetLobbyStateInfo().WantCreateGame = true;
-                        Assert.True(Run(() => bob.Session.GetLobbyGameCountValue() == 1, alice, bob));
-                        bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
-                        bob.Session.GetLobbyStateInfo().WantJoinGame = true;
-                        Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent) && bob.Session.GetLobbyGame(0)?.CountPlayers() == 2, alice, bob));
-                        alice.Session.AnswerJoinRequest(false, false);
-                        Assert.True(Run(() => bob.Session.GetLobbyStateInfo().JoinClient == null && bob.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGame(0)?.CountPlayers() == 1, alice, bob));
+            bob.Session.SetClientEventHandler(bobEvents.Add);
+            bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+            bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+            Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent) && bob.Session.GetLobbyGame(0)?.CountPlayers() == 2, alice, bob));
+            alice.Session.AnswerJoinRequest(false, false);
+            Assert.True(Run(() => bob.Session.GetLobbyStateInfo().JoinClient == null && bob.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGame(0)?.CountPlayers() == 1, alice, bob));
 
-                        alice.Session.GetLobbyStateInfo().WantEndGame = true;
-                        Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGameCountValue() == 0, alice, bob));
-                        bob.Session.GetLobbyStateInfo().WantCreateGame = true;
-                        Assert.True(Run(() => alice.Session.GetLobbyGameCountValue() == 1 && alice.Session.GetLobbyGame(0).Players[0].Id.IsSame(bob.Session.GetLoginId()), alice, bob));
-                        alice.Session.GetLobbyStateInfo().JoinGameNumber = 0;
-                        alice.Session.GetLobbyStateInfo().WantJoinGame = true;
-                        Assert.True(Run(() => bobEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
-                        Assert.Equal("Alice", bob.Session.GetLobbyState().Name);
-                    }
-                }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
-            }
-        }
+            alice.Session.GetLobbyStateInfo().WantEndGame = true;
+            Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGameCountValue() == 0, alice, bob));
+            bob.Session.GetLobbyStateInfo().WantCreateGame = true;
+            Assert.True(Run(() => alice.Session.GetLobbyGameCountValue() == 1 && alice.Session.GetLobbyGame(0).Players[0].Id.IsSame(bob.Session.GetLoginId()), alice, bob));
+            alice.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+            alice.Session.GetLobbyStateInfo().WantJoinGame = true;
+            Assert.True(Run(() => bobEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+            Assert.Equal("Alice", bob.Session.GetLobbyState().Name);
+        });
 
         /// <summary>
         /// A join the host refused, then a join the host accepts: the refusal leaves the joiner's
         /// lobby bar (the status the lobby screen shows over the game's details).
         /// </summary>
         [Fact]
-        public void AnAcceptedJoinAfterARefusedOneLeavesNoRefusalOnTheBar()
+        public void AnAcceptedJoinAfterARefusedOneLeavesNoRefusalOnTheBar() => WithAliceHosting((alice, bob, hostEvents) =>
         {
-            string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
-            Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
-            List<MultiplayerSession.ClientEvent> hostEvents = new List<MultiplayerSession.ClientEvent>();
-            try
+            foreach (bool accept in new[] { false, true })
             {
-                using (LobbyServer server = new LobbyServer())
-                using (NatIntroducer introducer = new NatIntroducer())
-                {
-                    Assert.True(server.Start() && introducer.Start());
-                    using (Client alice = new Client("Alice", 5))
-                    using (Client bob = new Client("Bob", 6))
-                    {
-                        alice.Session.SetClientEventHandler(hostEvents.Add);
-                        Assert.True(Run(() => alice.Sees("Bob") && bob.Sees("Alice"), alice, bob));
-                        alice.Session.GetLobbyStateInfo().WantCreateGame = true;
-                        Assert.True(Run(() => bob.Session.GetLobbyGameCountValue() == 1, alice, bob));
-                        foreach (bool accept in new[] { false, true })
-                        {
-                            hostEvents.Clear();
-                            bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
-                            bob.Session.GetLobbyStateInfo().WantJoinGame = true;
-                            Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
-                            alice.Session.AnswerJoinRequest(accept, false);
-                            Assert.True(Run(() => accept ? bob.Session.GetLobbyGameData()?.Players.Count == 2 && bob.Session.GetLobbyStateInfo().JoinClient == null : bob.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGame(0)?.CountPlayers() == 1, alice, bob));
-                            Assert.Equal(accept ? "" : "The host refused to let you join.", bob.Session.GetJoinClientState().StatusText);
-                        }
-                    }
-                }
+                hostEvents.Clear();
+                bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+                bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+                Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+                alice.Session.AnswerJoinRequest(accept, false);
+                Assert.True(Run(() => accept ? bob.Session.GetLobbyGameData()?.Players.Count == 2 && bob.Session.GetLobbyStateInfo().JoinClient == null : bob.Session.GetLobbyGameCount() == 0 && bob.Session.GetLobbyGame(0)?.CountPlayers() == 1, alice, bob));
+                Assert.Equal(accept ? "" : "The host refused to let you join.", bob.Session.GetJoinClientState().StatusText);
             }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
-            }
-        }
+        });
 
         /// <summary>
         /// A chat line reaches every player of the room, the speaker too; once a player has
