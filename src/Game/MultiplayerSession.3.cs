@@ -420,7 +420,8 @@ namespace Game
 
         /// <summary>
         /// A joiner still waiting (own slot State2) whose host has no peer yet starts its join
-        /// client; a join left unanswered past its time ends.
+        /// client; a join left unanswered past its time ends, one whose search found no host (own
+        /// slot State7) too.
         /// </summary>
         private bool? CheckGamePlayer(int playerNumber, out sbyte flags) {
             flags = 0;
@@ -430,10 +431,10 @@ namespace Game
                 return null;
             }
             GamePlayer own = this.SetLobbyDebug(false);
-            if (own == null || own.State != NetworkMessages.SlotState.State2) {
+            if (own == null || own.State != NetworkMessages.SlotState.State2 && own.State != NetworkMessages.SlotState.State7) {
                 return null;
             }
-            if (playerNumber == 0 && !PeerHelper.HasPeer(player.Peer) && this.lobby.JoinClient == null) {
+            if (playerNumber == 0 && own.State == NetworkMessages.SlotState.State2 && !PeerHelper.HasPeer(player.Peer) && this.lobby.JoinClient == null) {
                 this.lobby.JoinClient = new JoinClientState {
                     HostId = player.Id,
                     Step = JoinClientStep.Start

@@ -4216,6 +4216,9 @@ namespace Game
             }
 
             this.lobby.JoinClient = null;
+            // The join's punch requests end with it: a later one would link the two again, with
+            // no join client to own the link.
+            this.natPunchRequest = null;
             this.sendLock.Unlock();
         }
 

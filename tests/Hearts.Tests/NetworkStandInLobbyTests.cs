@@ -242,6 +242,27 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// A join the host refused at once, asked again a second later, reaches the host (the
+        /// refused join's punch requests went on and linked the two again with no join client to
+        /// own the link, so the new join's punch never connected).
+        /// </summary>
+        [Fact]
+        public void AJoinASecondAfterAQuickRefusalReachesTheHost() => WithAliceHosting((alice, bob, hostEvents) =>
+        {
+            bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+            bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+            Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+            alice.Session.AnswerJoinRequest(false, false);
+            Assert.True(Run(() => !bob.Session.GetLobbyStateInfo().IsJoiningGame, alice, bob));
+            DateTime later = DateTime.UtcNow.AddSeconds(1);
+            Assert.True(Run(() => DateTime.UtcNow >= later && bob.Session.GetLobbyGame(0)?.CountPlayers() == 1, alice, bob));
+            hostEvents.Clear();
+            bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+            bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+            Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+        });
+
+        /// <summary>
         /// A chat line reaches every player of the room, the speaker too; once a player has
         /// blocked the speaker's chat (as the blocked players window reports it), the speaker's
         /// lines no longer reach that player.
