@@ -419,14 +419,19 @@ namespace Game
         }
 
         /// <summary>
-        /// A joiner still waiting (own slot State2) whose host has no peer yet starts its join
-        /// client; a join left unanswered past its time ends, one whose search found no host (own
-        /// slot State7) too.
+        /// The host drops a player who left (past the grace) or lost its peer. A joiner still
+        /// waiting (own slot State2) whose host has no peer yet starts its join client; a join left
+        /// unanswered past its time ends, one whose search found no host (own slot State7) too.
         /// </summary>
         private bool? CheckGamePlayer(int playerNumber, out sbyte flags) {
             flags = 0;
             LobbyGame game = this.lobby.CurrentGame;
             GamePlayer player = game?.GetPlayer(playerNumber);
+            if (player != null && game.IsHost && this.CheckGamePlayerConnection(playerNumber) < 0) {
+                this.ValidateHostedGame();
+                flags = 1;
+                return true;
+            }
             if (player == null || game.IsHost || !this.lobby.IsJoiningGame) {
                 return null;
             }

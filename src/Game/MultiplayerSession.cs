@@ -2519,8 +2519,8 @@ namespace Game
         }
 
         /// <summary>
-        /// Players whose connection check is negative are dropped, and the players list is
-        /// refreshed. A game left with no players is ended.
+        /// Players whose connection check is negative are dropped, the players list is refreshed
+        /// and the lobby's game updated. A game left with no players is ended.
         /// </summary>
         public bool ValidateHostedGame() {
             if (this.lobby.CurrentGame == null) {
@@ -2545,6 +2545,8 @@ namespace Game
 
             if (removed) {
                 this.SendPlayersListRequest();
+                this.SendLobbyGameUpdate();
+                this.SetGameChangedFlag();
             }
 
             if (!ListUtil.a<GamePlayer>(this.lobby.CurrentGame?.Players)) {

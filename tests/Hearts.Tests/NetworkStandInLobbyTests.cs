@@ -263,6 +263,33 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// A guest who left the game by End, a leave the host hears as from another machine (on
+        /// 127.0.0.1 every peer disconnect is ignored), leaves the host's game and the listed game
+        /// once its grace is over, and then joins the same game again and is accepted.
+        /// </summary>
+        [Fact]
+        public void AGuestWhoLeftByEndJoinsTheSameGameAgain() => WithAliceHosting((alice, bob, hostEvents) =>
+        {
+            for (int join = 0; join < 2; join++)
+            {
+                hostEvents.Clear();
+                bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+                bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+                Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+                alice.Session.AnswerJoinRequest(true, false);
+                Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 2 && bob.Session.GetLobbyGameData()?.Players.Count == 2, alice, bob));
+                if (join == 0)
+                {
+                    PeerHelper.PeerRef guest = alice.Session.GetLobbyGameData().Players[1].Peer;
+                    bob.Session.GetLobbyStateInfo().WantEndGame = true;
+                    Assert.True(Run(() => !bob.Session.GetLobbyStateInfo().IsJoiningGame, alice, bob));
+                    alice.Session.OnPeerDisconnected(guest, new PeerHelper.PeerAddress("192.0.2.7", 50000), null);
+                    Assert.True(Run(() => alice.Session.GetLobbyGameCount() == 1 && bob.Session.GetLobbyGame(0)?.CountPlayers() == 1, alice, bob));
+                }
+            }
+        });
+
+        /// <summary>
         /// A chat line reaches every player of the room, the speaker too; once a player has
         /// blocked the speaker's chat (as the blocked players window reports it), the speaker's
         /// lines no longer reach that player.
