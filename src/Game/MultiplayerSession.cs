@@ -3185,6 +3185,8 @@ namespace Game
                 State = NetworkMessages.SlotState.State2
             });
 
+            // The bar keeps no answer to an earlier request while this one waits for its own.
+            this.SetStatus("", false);
             this.SendPlayerDetailsUpdate();
             this.SetGameListChanged(false);
             this.SetGameChangedFlag();

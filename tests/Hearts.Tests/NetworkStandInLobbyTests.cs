@@ -290,6 +290,20 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// An answer to an earlier request on the bar leaves it when a new join begins: while the
+        /// new request waits for the host, the bar shows none.
+        /// </summary>
+        [Fact]
+        public void ANewJoinLeavesNoEarlierAnswerOnTheBar() => WithAliceHosting((alice, bob, hostEvents) =>
+        {
+            bob.Session.SetStatus("The host is busy with another request.", false);
+            bob.Session.GetLobbyStateInfo().JoinGameNumber = 0;
+            bob.Session.GetLobbyStateInfo().WantJoinGame = true;
+            Assert.True(Run(() => hostEvents.Contains(MultiplayerSession.ClientEvent.JoinRequestSent), alice, bob));
+            Assert.Equal("", bob.Session.GetJoinClientState().StatusText);
+        });
+
+        /// <summary>
         /// A chat line reaches every player of the room, the speaker too; once a player has
         /// blocked the speaker's chat (as the blocked players window reports it), the speaker's
         /// lines no longer reach that player.
