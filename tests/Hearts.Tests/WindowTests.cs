@@ -607,6 +607,21 @@ namespace Hearts.Tests
             Assert.False(manager.IsDialogOpen());
         }
 
+        /// <summary>Lobby chat hint, sign-up checks: a notice that fades out while a click on it made its workspace the active one closes.</summary>
+        [Fact]
+        public void ANoticeFadingOutWhileItsWorkspaceIsActiveCloses()
+        {
+            WindowManager manager = OpenManager();
+            OpenWindow(manager, new RecordingScreen(manager));
+            manager.TimedAlert("", "Press the Spacebar to start typing a chat message.", 1d, false);
+            Click(manager, 320f, 200f);
+
+            fixture.Profile.Op = 0.5f;
+            for (int frame = 0; frame < 8; frame++) manager.Update();
+            fixture.Profile.Op = 0f;
+            Assert.False(manager.IsDialogOpen());
+        }
+
         /// <summary>Options pages: a click on a segment of a choice selects that segment (the pointer's moves are no stick).</summary>
         [Fact]
         public void AClickOnASegmentSelectsThatSegment()

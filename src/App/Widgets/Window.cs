@@ -1265,7 +1265,8 @@ namespace App.Widgets
 			this.alpha = 0f;
 			this.fadeSpeed = speed;
 		}
-		//	Fades out after some seconds, then closes (timed notices).
+		//	Fades out after some seconds, then closes (timed notices). It stays in its workspace's list,
+		//	which may be in its update, until its dialog is closed after the workspaces' update.
 		public void FadeOutAndClose (
 			double delay,
 			float speed)
@@ -1292,9 +1293,8 @@ namespace App.Widgets
 			if (this.alpha <= 0f)
 			{
 				this.isVisible = false;
-				if (this.closeAfterFade == true && this.Workspace != null)
+				if (this.closeAfterFade == true)
 				{
-					this.Workspace.RemoveWindow (this);
 					this.Close ();
 				}
 			}

@@ -1737,7 +1737,7 @@ namespace App.Widgets
 		public bool HasDialog () { return this.aN () || this.closingDialog != null; }
 		public bool IsShowingMessage () { return this.aN (); }
 		public bool i () { return this.IsActive (); }
-		public bool W () { return this.aN (); }
+		public bool W () { return this.IsModalOpen (); }
 		public bool CanShowDialog () { return this.aN () == false && this.isTerminating == false; }
 		public bool CanShow (bool force) { return force || this.CanShowDialog (); }
 		public bool CanShowToast (bool force) { return this.CanShow (force); }
