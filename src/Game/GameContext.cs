@@ -1451,10 +1451,11 @@ namespace Game
         /// <summary>The lobby's game is starting: the local game gives way.</summary>
         public void o() => ResetSession();
 
-        /// <summary>The lobby's game has ended.</summary>
+        /// <summary>The lobby's game has ended: the table takes no card and asks for none.</summary>
         public void aC()
         {
-            gameOver = true;
+            E(false);
+            C(null);
             State.State = GamePhase.Finished;
         }
 

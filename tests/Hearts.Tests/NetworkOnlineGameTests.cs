@@ -362,6 +362,47 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// An End agreed in the middle of a hand while the host is to play: the host's table asks
+        /// for no card any more, and its keys play no card of its hand.
+        /// </summary>
+        [Fact]
+        public void AnEndAgreedOnTheHostsTurnLeavesATableThatAsksForNoCardAndTakesNone() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
+            foreach (GameContext table in new[] { hostTable, guestTable })
+            {
+                PassFirstThree(table);
+                Assert.True(table.aHP.sendReady());
+            }
+            // The cards played before the host's turn are laid where the server has them, as their moves
+            // would lay them (these tables' cards have no speed), and the guest's seat plays as a computer
+            // player does when its turn comes first.
+            MethodInfo play = typeof(GameContext).GetMethod("PlayComputerCard", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(run(() =>
+            {
+                hostTable.s();
+                GameTypes.RoundState round = hostTable.getVars().RoundState;
+                if (hostTable.getVars().MainState == GameTypes.MainState.Scoring && round.CurPlayer == 1 && !round.Players[1].HasPlayed)
+                    play.Invoke(hostTable, new object[] { (sbyte)1 });
+                return hostTable.getStatusText() == "Your turn: play a card.";
+            }));
+            ClientSession host = games[0].GetMultiplayer().GetPreGame(), guest = games[1].GetMultiplayer().GetPreGame();
+            host.a(false, false);
+            Assert.True(run(() => guest.aO()));
+            guest.a(true, true);
+            Assert.True(run(() => games[0].HasSavedState()));
+
+            Assert.Null(hostTable.getStatusText());
+            int held = hostTable.getVars().PlayersCards[0].Hand.Cards.NumCards;
+            for (int i = 0; i < held; i++)
+            {
+                hostTable.A(KeyCode.Right);
+                hostTable.A(KeyCode.Enter);
+            }
+            Assert.Equal(held, hostTable.getVars().PlayersCards[0].Hand.Cards.NumCards);
+        });
+
+        /// <summary>
         /// A game with the host's seat of an online table, in a data folder of its own.
         /// </summary>
         private static void WithHostSeat(Action<HeartsGame, ClientSession> test)
