@@ -1867,6 +1867,9 @@ namespace Game
                 }
                 else if (v.MainState == GameTypes.MainState.Scoring && lastMainState != GameTypes.MainState.WaitingForShoot)
                 {
+                    // The deal's deck is empty once the play starts, also after a hand without passing whose
+                    // short passing state came and went between two of the vars a guest's table got.
+                    m_table.Deck.t();
                     s();
                     // The passing is over: its prompt goes, as the passing's last step clears it (a
                     // table whose server moves on at the last pass leaves the passing before that step).

@@ -320,6 +320,34 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// A hand dealt without passing, whose short passing state the guest's table never got (the host's
+        /// server moved on between two of the vars it sent): once the play starts no card of the deal's
+        /// deck is left in the middle of the guest's table (where it stayed to the game's end, and in the
+        /// replays opened after it).
+        /// </summary>
+        [Fact]
+        public void AHandWhosePassingTheGuestMissedLeavesNoDeckCardMidTable() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Passing));
+            // The host's server sends its whole vars at a state (the client drops vars that come within 4 s of the last).
+            Func<GameTypes.MainState, bool> send = state =>
+            {
+                GameTypes.GameVariables vars = hostTable.getVars();
+                vars.CopyFrom(in hostTable.getVars());
+                vars.MainState = state;
+                ServerGame.ConvertVarsForNetwork(ref vars, true);
+                games[0].GetProgram().oj += 5;
+                return games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(vars, (byte)ProtocolHelper.MessageType.Message2, NetworkMessages.CompressionMethod.Default))
+                    && run(() => guestTable.getVars().MainState == state);
+            };
+            Assert.True(send(GameTypes.MainState.Dealing));
+            // The deal gathers the last hand's cards into the deck (these tables' cards have no speed).
+            guestTable.m_table.Deck.A(true, Cards.Suit.Hearts, Cards.Rank.Unset + 5, 0, true);
+            Assert.True(send(GameTypes.MainState.Scoring));
+            Assert.Equal(0, guestTable.m_table.Deck.GetNumCards());
+        });
+
+        /// <summary>
         /// An online game in a private room played to its end: both tables are at game over, and as
         /// a private game is not ranked no replay is sent to the seats (the ranked check comes first).
         /// </summary>
