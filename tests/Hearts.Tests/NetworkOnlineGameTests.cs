@@ -320,6 +320,34 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// A hand dealt without passing, whose short passing state the guest's table never got (the host's
+        /// server moved on between two of the vars it sent): once the play starts no card of the deal's
+        /// deck is left in the middle of the guest's table (where it stayed to the game's end, and in the
+        /// replays opened after it).
+        /// </summary>
+        [Fact]
+        public void AHandWhosePassingTheGuestMissedLeavesNoDeckCardMidTable() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Passing));
+            // The host's server sends its whole vars at a state (the client drops vars that come within 4 s of the last).
+            Func<GameTypes.MainState, bool> send = state =>
+            {
+                GameTypes.GameVariables vars = hostTable.getVars();
+                vars.CopyFrom(in hostTable.getVars());
+                vars.MainState = state;
+                ServerGame.ConvertVarsForNetwork(ref vars, true);
+                games[0].GetProgram().oj += 5;
+                return games[0].GetMultiplayer().SendMessageToPlayer(1, NetworkMessages.BuildPacket(vars, (byte)ProtocolHelper.MessageType.Message2, NetworkMessages.CompressionMethod.Default))
+                    && run(() => guestTable.getVars().MainState == state);
+            };
+            Assert.True(send(GameTypes.MainState.Dealing));
+            // The deal gathers the last hand's cards into the deck (these tables' cards have no speed).
+            guestTable.m_table.Deck.A(true, Cards.Suit.Hearts, Cards.Rank.Unset + 5, 0, true);
+            Assert.True(send(GameTypes.MainState.Scoring));
+            Assert.Equal(0, guestTable.m_table.Deck.GetNumCards());
+        });
+
+        /// <summary>
         /// An online game in a private room played to its end: both tables are at game over, and as
         /// a private game is not ranked no replay is sent to the seats (the ranked check comes first).
         /// </summary>
@@ -359,6 +387,47 @@ namespace Hearts.Tests
             run(() => ++frames > 40);
             Assert.False(games[1].GetMultiplayer().IsGameActive());
             Assert.True(games[0].HasSavedState());
+        });
+
+        /// <summary>
+        /// An End agreed in the middle of a hand while the host is to play: the host's table asks
+        /// for no card any more, and its keys play no card of its hand.
+        /// </summary>
+        [Fact]
+        public void AnEndAgreedOnTheHostsTurnLeavesATableThatAsksForNoCardAndTakesNone() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
+            foreach (GameContext table in new[] { hostTable, guestTable })
+            {
+                PassFirstThree(table);
+                Assert.True(table.aHP.sendReady());
+            }
+            // The cards played before the host's turn are laid where the server has them, as their moves
+            // would lay them (these tables' cards have no speed), and the guest's seat plays as a computer
+            // player does when its turn comes first.
+            MethodInfo play = typeof(GameContext).GetMethod("PlayComputerCard", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(run(() =>
+            {
+                hostTable.s();
+                GameTypes.RoundState round = hostTable.getVars().RoundState;
+                if (hostTable.getVars().MainState == GameTypes.MainState.Scoring && round.CurPlayer == 1 && !round.Players[1].HasPlayed)
+                    play.Invoke(hostTable, new object[] { (sbyte)1 });
+                return hostTable.getStatusText() == "Your turn: play a card.";
+            }));
+            ClientSession host = games[0].GetMultiplayer().GetPreGame(), guest = games[1].GetMultiplayer().GetPreGame();
+            host.a(false, false);
+            Assert.True(run(() => guest.aO()));
+            guest.a(true, true);
+            Assert.True(run(() => games[0].HasSavedState()));
+
+            Assert.Null(hostTable.getStatusText());
+            int held = hostTable.getVars().PlayersCards[0].Hand.Cards.NumCards;
+            for (int i = 0; i < held; i++)
+            {
+                hostTable.A(KeyCode.Right);
+                hostTable.A(KeyCode.Enter);
+            }
+            Assert.Equal(held, hostTable.getVars().PlayersCards[0].Hand.Cards.NumCards);
         });
 
         /// <summary>
