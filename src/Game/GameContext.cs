@@ -1860,8 +1860,7 @@ namespace Game
                     // those the server holds one by one, so a game carried on while passing shows
                     // them in the hands again.
                     for (sbyte i = 0; i < v.NumPlayers; i++)
-                        for (CardGroup pile = m_table.Hands[i].PassPile; pile.GetNumCards() > 0; pile.RemoveCard(0, false))
-                            m_table.Hands[i].Hand.add(new Card(pile.FM[0].Suit, pile.FM[0].Rank, isHandVisible(i)), false, false, true);
+                        TakeBackPassPile(i);
                     A(true, false, false);
                     passing?.ResetPassing();
                 }
@@ -1938,6 +1937,13 @@ namespace Game
 
         private void OnSeatNumber(sbyte playerNum) => m_localPlayerNum = playerNum;
 
+        /// <summary>The seat's pass pile goes back into its hand.</summary>
+        private void TakeBackPassPile(sbyte seat)
+        {
+            for (CardGroup pile = m_table.Hands[seat].PassPile; pile.GetNumCards() > 0; pile.RemoveCard(0, false))
+                m_table.Hands[seat].Hand.add(new Card(pile.FM[0].Suit, pile.FM[0].Rank, isHandVisible(seat)), false, false, true);
+        }
+
         private void OnGotVars(sbyte playerNum, ProtocolHelper.MessageType type)
         {
             s();
@@ -1949,8 +1955,7 @@ namespace Game
             {
                 if (i == m_localPlayerNum)
                     continue;
-                for (CardGroup pile = m_table.Hands[i].PassPile; pile.GetNumCards() > 0; pile.RemoveCard(0, false))
-                    m_table.Hands[i].Hand.add(new Card(pile.FM[0].Suit, pile.FM[0].Rank, isHandVisible(i)), false, false, true);
+                TakeBackPassPile(i);
                 State.PassingVars.Players[i].NumCardsPassed = 0;
                 State.PassingVars.Players[i].MpOppState = 0;
             }

@@ -190,6 +190,18 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// Each table's own player passes the first three cards of its hand and tells its server it is ready.
+        /// </summary>
+        private static void EachPassesFirstThree(params GameContext[] tables)
+        {
+            foreach (GameContext table in tables)
+            {
+                PassFirstThree(table);
+                Assert.True(table.aHP.sendReady());
+            }
+        }
+
+        /// <summary>
         /// Both players pass and the play starts: on the guest's table every seat's passed cards have
         /// reached the seat they were passed to, the computer players' too, which the host's server
         /// sent the guest in their pass piles (they had passed before it sent its vars).
@@ -198,11 +210,7 @@ namespace Hearts.Tests
         public void BothPlayersPassAndTheGuestsTableGetsEverySeatsPassedCards() => WithHostAndGuest((hostTable, guestTable, games, run) =>
         {
             Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
-            foreach (GameContext table in new[] { hostTable, guestTable })
-            {
-                PassFirstThree(table);
-                Assert.True(table.aHP.sendReady());
-            }
+            EachPassesFirstThree(hostTable, guestTable);
             Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Scoring));
             // Neither table asks for a pass any more (the host's server starts the play at the last pass).
             Assert.DoesNotContain("Pass 3 cards", hostTable.getStatusText() + guestTable.getStatusText());
@@ -284,11 +292,7 @@ namespace Hearts.Tests
         public void TheHostsGameOverEndsTheGuestsTableWithNoCardLeft() => WithHostAndGuest((hostTable, guestTable, games, run) =>
         {
             Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
-            foreach (GameContext table in new[] { hostTable, guestTable })
-            {
-                PassFirstThree(table);
-                Assert.True(table.aHP.sendReady());
-            }
+            EachPassesFirstThree(hostTable, guestTable);
             Assert.True(run(() => guestTable.getState().PlayingVars.State == PlayingController.PlayingPhase.Playing));
 
             // The game's end as the host's server sends it (ServerGame.ScoreHand): every card taken.
@@ -397,11 +401,7 @@ namespace Hearts.Tests
         public void AnEndAgreedOnTheHostsTurnLeavesATableThatAsksForNoCardAndTakesNone() => WithHostAndGuest((hostTable, guestTable, games, run) =>
         {
             Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
-            foreach (GameContext table in new[] { hostTable, guestTable })
-            {
-                PassFirstThree(table);
-                Assert.True(table.aHP.sendReady());
-            }
+            EachPassesFirstThree(hostTable, guestTable);
             // The cards played before the host's turn are laid where the server has them, as their moves
             // would lay them (these tables' cards have no speed), and the guest's seat plays as a computer
             // player does when its turn comes first.
