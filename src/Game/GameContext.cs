@@ -215,7 +215,7 @@ namespace Game
 
         /// <summary>
         /// Hints shown to the player at the table: a new game shows them, each for the hand's phase
-        /// (how to pass, how to play), and the second play start or the menu closes them.
+        /// (how to pass, how to play), and the second play start, the menu or the lobby game's end closes them.
         /// </summary>
         public class HintPanel
         {
@@ -1451,11 +1451,12 @@ namespace Game
         /// <summary>The lobby's game is starting: the local game gives way.</summary>
         public void o() => ResetSession();
 
-        /// <summary>The lobby's game has ended: the table takes no card and asks for none.</summary>
+        /// <summary>The lobby's game has ended: the table takes no card, asks for none and shows no hint to play one.</summary>
         public void aC()
         {
             E(false);
             C(null);
+            Hints.A();
             State.State = GamePhase.Finished;
         }
 

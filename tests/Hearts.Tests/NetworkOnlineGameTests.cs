@@ -395,11 +395,14 @@ namespace Hearts.Tests
 
         /// <summary>
         /// An End agreed in the middle of a hand while the host is to play: the host's table asks
-        /// for no card any more, and its keys play no card of its hand.
+        /// for no card any more, and its keys play no card of its hand; neither table shows the hint to play one.
         /// </summary>
         [Fact]
         public void AnEndAgreedOnTheHostsTurnLeavesATableThatAsksForNoCardAndTakesNone() => WithHostAndGuest((hostTable, guestTable, games, run) =>
         {
+            // The table hints show, as once the main menu has been passed through (MainMenuScreen.Unload).
+            hostTable.Hints.Show();
+            guestTable.Hints.Show();
             Assert.True(run(() => hostTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().MainState == GameTypes.MainState.Passing));
             EachPassesFirstThree(hostTable, guestTable);
             // The cards played before the host's turn are laid where the server has them, as their moves
@@ -418,9 +421,11 @@ namespace Hearts.Tests
             host.a(false, false);
             Assert.True(run(() => guest.aO()));
             guest.a(true, true);
-            Assert.True(run(() => games[0].HasSavedState()));
+            Assert.True(run(() => games[0].HasSavedState() && games[1].HasSavedState()));
 
             Assert.Null(hostTable.getStatusText());
+            Assert.Null(hostTable.Hints.Lines(false));
+            Assert.Null(guestTable.Hints.Lines(false));
             int held = hostTable.getVars().PlayersCards[0].Hand.Cards.NumCards;
             for (int i = 0; i < held; i++)
             {
