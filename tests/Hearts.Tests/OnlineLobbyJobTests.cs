@@ -88,6 +88,54 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// A player who created a game that then started opens the lobby again after it, with a
+        /// new login (Network Game): the bar shows no details of that game, and a game created
+        /// then shows its own.
+        /// </summary>
+        [Fact]
+        public void TheLobbyOpenedAgainAfterAGameShowsNoDetailsOfThatGame() => DeckJobTests.WithDecks((form, game) =>
+        {
+            string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
+            Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
+            try
+            {
+                using (StandInServers servers = new StandInServers())
+                {
+                    Assert.True(servers.Start());
+                    servers.Account.Subscribe("Ann", CalendarDate.Today().AddMonths(1));
+                    // The program's start: its game is the form's, and the new player is loaded into it.
+                    typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
+                    game.GetMenu().a(true);
+                    Assert.True(game.StartGame());
+                    Assert.True(game.GetModules().Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
+                    // Options -> Network: a port of this machine's that is free.
+                    game.GetGameState(true).MultiplayerOptions.PortNum = NetworkStandInLobbyTests.FreePort();
+                    Action frame = () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
+                    Func<bool> inLobby = () => game.GetGroup()?.IsThreadLoggedIn() == true && game.GetGroup().GetMatchSession()?.StatusLabel.GetText() == "";
+                    for (int login = 0; login < 2; login++)
+                    {
+                        // Network Game in a private room: a new login, and the lobby opens.
+                        game.GetNetwork().H();
+                        Assert.True(game.GetNetwork().A(NetworkMessages.GameType.Private, "room1", true));
+                        Assert.True(NetworkTests.PollUntil(inLobby, frame));
+                        MatchSession lobby = game.GetGroup().GetMatchSession();
+                        Assert.Equal("", lobby.InfoLabel.GetText());
+                        game.GetGroup().GetLobbySession().GetLobbyStateInfo().WantCreateGame = true;
+                        Assert.True(NetworkTests.PollUntil(() => lobby.InfoLabel.GetText().EndsWith("\nAnn"), frame));
+                        // The game starts (once its connection is made the controller lets the lobby screen
+                        // go) and is left for the menus.
+                        game.GetGroup().ClearMatch();
+                        game.GetStateMachine().GoTo(GameScreen.MainState, null);
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
+            }
+        });
+
+        /// <summary>
         /// The lobby's chat, attached to the lobby screen as the network controller attaches it:
         /// the Chat button keeps naming the chat, the Spacebar starts a line and "Hello Bob" typed
         /// after it is sent whole with Enter.

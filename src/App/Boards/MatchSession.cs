@@ -67,6 +67,8 @@ namespace App.Boards
                 Log2.LogStep("No network controller.");
                 return false;
             }
+            // The bar shows the game we are in: none after a game that ended away from the lobby, or a new login.
+            SetDetails(network.GetLobbySession()?.GetLobbyStateInfo()?.CurrentGame);
             return network.AttachMatchSession(this);
         }
 
