@@ -29,13 +29,8 @@ namespace Hearts.Tests
             this.fixture = fixture;
         }
 
-        /// <summary>
-        /// With "Log in automatically" on, a subscribed player's start logs in by itself; Network
-        /// Game then opens a lobby set up as at a login made from it (it leaves "Connecting..."),
-        /// and another player in the lobby sees the player.
-        /// </summary>
-        [Fact]
-        public void TheLobbyOpenedAfterALoginAtStartIsSetUpAndTheOthersSeeThePlayer() => DeckJobTests.WithDecks((form, game) =>
+        /// <summary>The stand-in servers on this machine (HEARTS_SERVER=127.0.0.1), Ann subscribed for a month.</summary>
+        private static void WithAnnSubscribed(Action body)
         {
             string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
             Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
@@ -45,47 +40,58 @@ namespace Hearts.Tests
                 {
                     Assert.True(servers.Start());
                     servers.Account.Subscribe("Ann", CalendarDate.Today().AddMonths(1));
-                    Account.LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
-                    ProgramRegistry.Register(ProgramRegistry.ProgramId.Hearts, 3.22f);
-                    // The form starts its game's sessions (its player loads hand the player to it).
-                    FieldInfo formGame = typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance);
-                    formGame.SetValue(form, game);
-                    LaunchManager modules = game.GetModules();
-                    game.GetMenu().a(true);
-                    Assert.True(modules.Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
-                    // Options -> Network: "Log in automatically"; the session's close saves it.
-                    game.GetGameState(true).MultiplayerOptions.AutoLogin = true;
-                    game.CloseSession();
-                    // The next start: the program's game, its screens set up, and the player loaded again.
-                    game = new HeartsGame(form, modules, "Game", 0);
-                    formGame.SetValue(form, game);
-                    game.ResetCards();
-                    game.GetMenu().a(true);
-                    Assert.True(game.StartGame());
-                    Assert.True(modules.Display.TryLoadUser("Ann", null, false, out string error, out bool converted, out bool newUser, out Account2 ann), error);
-                    Assert.True(ann.Handlers.LoadHandler(ann, newUser, false));
-                    // The start's update notice is closed, as the player does.
-                    game.GetMenu().CloseDialog();
-                    Action frame = () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
-                    Assert.True(NetworkTests.PollUntil(() => game.GetGroup()?.IsThreadLoggedIn() == true, frame));
-                    // The player stays a while in the menus before opening the lobby.
-                    for (DateTime until = DateTime.UtcNow.AddSeconds(1); DateTime.UtcNow < until; Thread.Sleep(20))
-                    {
-                        frame();
-                    }
-                    using (Client bob = new Client("Bob", 6, null, game.GetGroup().GetLobbySession().GetUserInfo().Room))
-                    {
-                        game.GetStateMachine().GoTo(NetworkOptionsController.StatusScreen, null);
-                        MatchSession lobby = game.GetGroup().GetMatchSession();
-                        Assert.True(NetworkTests.PollUntil(() => lobby.StatusLabel.GetText() == "" && bob.Sees("Ann"), () => { frame(); bob.Poll(); }));
-                    }
+                    body();
                 }
             }
             finally
             {
                 Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
             }
-        });
+        }
+
+        /// <summary>
+        /// With "Log in automatically" on, a subscribed player's start logs in by itself; Network
+        /// Game then opens a lobby set up as at a login made from it (it leaves "Connecting..."),
+        /// and another player in the lobby sees the player.
+        /// </summary>
+        [Fact]
+        public void TheLobbyOpenedAfterALoginAtStartIsSetUpAndTheOthersSeeThePlayer() => DeckJobTests.WithDecks((form, game) => WithAnnSubscribed(() =>
+        {
+            Account.LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
+            ProgramRegistry.Register(ProgramRegistry.ProgramId.Hearts, 3.22f);
+            // The form starts its game's sessions (its player loads hand the player to it).
+            FieldInfo formGame = typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance);
+            formGame.SetValue(form, game);
+            LaunchManager modules = game.GetModules();
+            game.GetMenu().a(true);
+            Assert.True(modules.Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
+            // Options -> Network: "Log in automatically"; the session's close saves it.
+            game.GetGameState(true).MultiplayerOptions.AutoLogin = true;
+            game.CloseSession();
+            // The next start: the program's game, its screens set up, and the player loaded again.
+            game = new HeartsGame(form, modules, "Game", 0);
+            formGame.SetValue(form, game);
+            game.ResetCards();
+            game.GetMenu().a(true);
+            Assert.True(game.StartGame());
+            Assert.True(modules.Display.TryLoadUser("Ann", null, false, out string error, out bool converted, out bool newUser, out Account2 ann), error);
+            Assert.True(ann.Handlers.LoadHandler(ann, newUser, false));
+            // The start's update notice is closed, as the player does.
+            game.GetMenu().CloseDialog();
+            Action frame = () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
+            Assert.True(NetworkTests.PollUntil(() => game.GetGroup()?.IsThreadLoggedIn() == true, frame));
+            // The player stays a while in the menus before opening the lobby.
+            for (DateTime until = DateTime.UtcNow.AddSeconds(1); DateTime.UtcNow < until; Thread.Sleep(20))
+            {
+                frame();
+            }
+            using (Client bob = new Client("Bob", 6, null, game.GetGroup().GetLobbySession().GetUserInfo().Room))
+            {
+                game.GetStateMachine().GoTo(NetworkOptionsController.StatusScreen, null);
+                MatchSession lobby = game.GetGroup().GetMatchSession();
+                Assert.True(NetworkTests.PollUntil(() => lobby.StatusLabel.GetText() == "" && bob.Sees("Ann"), () => { frame(); bob.Poll(); }));
+            }
+        }));
 
         /// <summary>
         /// A player who created a game that then started opens the lobby again after it, with a
@@ -93,47 +99,33 @@ namespace Hearts.Tests
         /// then shows its own.
         /// </summary>
         [Fact]
-        public void TheLobbyOpenedAgainAfterAGameShowsNoDetailsOfThatGame() => DeckJobTests.WithDecks((form, game) =>
+        public void TheLobbyOpenedAgainAfterAGameShowsNoDetailsOfThatGame() => DeckJobTests.WithDecks((form, game) => WithAnnSubscribed(() =>
         {
-            string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
-            Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
-            try
+            // The program's start: its game is the form's, and the new player is loaded into it.
+            typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
+            game.GetMenu().a(true);
+            Assert.True(game.StartGame());
+            Assert.True(game.GetModules().Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
+            // Options -> Network: a port of this machine's that is free.
+            game.GetGameState(true).MultiplayerOptions.PortNum = NetworkStandInLobbyTests.FreePort();
+            Action frame = () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
+            Func<bool> inLobby = () => game.GetGroup()?.IsThreadLoggedIn() == true && game.GetGroup().GetMatchSession()?.StatusLabel.GetText() == "";
+            for (int login = 0; login < 2; login++)
             {
-                using (StandInServers servers = new StandInServers())
-                {
-                    Assert.True(servers.Start());
-                    servers.Account.Subscribe("Ann", CalendarDate.Today().AddMonths(1));
-                    // The program's start: its game is the form's, and the new player is loaded into it.
-                    typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
-                    game.GetMenu().a(true);
-                    Assert.True(game.StartGame());
-                    Assert.True(game.GetModules().Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
-                    // Options -> Network: a port of this machine's that is free.
-                    game.GetGameState(true).MultiplayerOptions.PortNum = NetworkStandInLobbyTests.FreePort();
-                    Action frame = () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
-                    Func<bool> inLobby = () => game.GetGroup()?.IsThreadLoggedIn() == true && game.GetGroup().GetMatchSession()?.StatusLabel.GetText() == "";
-                    for (int login = 0; login < 2; login++)
-                    {
-                        // Network Game in a private room: a new login, and the lobby opens.
-                        game.GetNetwork().H();
-                        Assert.True(game.GetNetwork().A(NetworkMessages.GameType.Private, "room1", true));
-                        Assert.True(NetworkTests.PollUntil(inLobby, frame));
-                        MatchSession lobby = game.GetGroup().GetMatchSession();
-                        Assert.Equal("", lobby.InfoLabel.GetText());
-                        game.GetGroup().GetLobbySession().GetLobbyStateInfo().WantCreateGame = true;
-                        Assert.True(NetworkTests.PollUntil(() => lobby.InfoLabel.GetText().EndsWith("\nAnn"), frame));
-                        // The game starts (once its connection is made the controller lets the lobby screen
-                        // go) and is left for the menus.
-                        game.GetGroup().ClearMatch();
-                        game.GetStateMachine().GoTo(GameScreen.MainState, null);
-                    }
-                }
+                // Network Game in a private room: a new login, and the lobby opens.
+                game.GetNetwork().H();
+                Assert.True(game.GetNetwork().A(NetworkMessages.GameType.Private, "room1", true));
+                Assert.True(NetworkTests.PollUntil(inLobby, frame));
+                MatchSession lobby = game.GetGroup().GetMatchSession();
+                Assert.Equal("", lobby.InfoLabel.GetText());
+                game.GetGroup().GetLobbySession().GetLobbyStateInfo().WantCreateGame = true;
+                Assert.True(NetworkTests.PollUntil(() => lobby.InfoLabel.GetText().EndsWith("\nAnn"), frame));
+                // The game starts (once its connection is made the controller lets the lobby screen
+                // go) and is left for the menus.
+                game.GetGroup().ClearMatch();
+                game.GetStateMachine().GoTo(GameScreen.MainState, null);
             }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HEARTS_SERVER", before);
-            }
-        });
+        }));
 
         /// <summary>
         /// The lobby's chat, attached to the lobby screen as the network controller attaches it:
