@@ -1856,13 +1856,15 @@ namespace Game
                         seat.ScoreCards.t();
                     m_table.Deck.t();
                     s();
-                    // The passing controller counts every seat's passed cards from none and moves
+                    // The passing controller counts the other seats' passed cards from none and moves
                     // those the server holds one by one, so a game carried on while passing shows
-                    // them in the hands again.
+                    // them in the hands again; the player's own stay passed.
                     for (sbyte i = 0; i < v.NumPlayers; i++)
-                        TakeBackPassPile(i);
+                        if (i != m_localPlayerNum)
+                            TakeBackPassPile(i);
                     A(true, false, false);
                     passing?.ResetPassing();
+                    KeepOwnPasses(ref v, ref client.GetVarsRef());
                 }
                 else if (v.MainState == GameTypes.MainState.Scoring && lastMainState != GameTypes.MainState.WaitingForShoot)
                 {
@@ -1942,6 +1944,28 @@ namespace Game
         {
             for (CardGroup pile = m_table.Hands[seat].PassPile; pile.GetNumCards() > 0; pile.RemoveCard(0, false))
                 m_table.Hands[seat].Hand.add(new Card(pile.FM[0].Suit, pile.FM[0].Rank, isHandVisible(seat)), false, false, true);
+        }
+
+        /// <summary>
+        /// A game carried on while passing: the cards the player passed before the server sent its
+        /// vars, which it then moved to its pass pile, as in the vars it sent the player's client,
+        /// count as passed in the table's pass pile and go back into the hand of both, where their
+        /// next pass looks for them.
+        /// </summary>
+        private void KeepOwnPasses(ref GameTypes.GameVariables v, ref GameTypes.GameVariables sent)
+        {
+            PassingPlayerVars pp = State.PassingVars.Players[m_localPlayerNum];
+            ref GameTypes.PlayerPiles own = ref v.PlayersCards[m_localPlayerNum];
+            for (pp.NumCardsPassed = 0; pp.NumCardsPassed < own.PassPile.CountCards(); pp.NumCardsPassed++)
+                pp.CardsToPass[pp.NumCardsPassed] = own.PassPile.Cards[pp.NumCardsPassed];
+            ReturnPassPile(ref own);
+            ReturnPassPile(ref sent.PlayersCards[m_localPlayerNum]);
+        }
+
+        private static void ReturnPassPile(ref GameTypes.PlayerPiles piles)
+        {
+            if (piles.PassPile.CountCards() > 0 && piles.Hand.Cards.TryAddAll(piles.PassPile.Cards))
+                piles.PassPile.Cards.Clear(true);
         }
 
         private void OnGotVars(sbyte playerNum, ProtocolHelper.MessageType type)

@@ -253,6 +253,62 @@ namespace Hearts.Tests
                 PressCard(game, new CardBasic(chosen.CardAt(n)));
         }
 
+        /// <summary>
+        /// Continue Game for a game left with one of the player's cards passed: the card stays in
+        /// the pass pile and counts as passed, the other two are passed by keys and none is refused
+        /// (a refused pass undoes all the player's passing on the server, whose vars then take the
+        /// computer players' pass piles back), and the three cards reach the seat passed to.
+        /// </summary>
+        [Fact]
+        public void PassingLeftHalfDoneGoesOnFromThePassedCardWhenContinued() => FlowTests.WithGame((form, game) =>
+        {
+            GameContext table = StartByKeys(game);
+            for (int step = 0; step < 2000 && table.getState().PassingVars.State != PassingController.PassingState.SelectCards; step++)
+            {
+                form.oj += 0.05;
+                form.Op = 0.05f;
+                table.ai();
+            }
+            CardAtomGroup chosen = new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
+            CardAtomGroup kept = chosen;
+            Assert.True(PressCard(game, new CardBasic(chosen.CardAt(0))));
+            for (int step = 0; step < 2000 && (table.getVars().PassState.Players[0].PassedCount == 0 || game.GetCards().isAnyAnimGoingOn()); step++)
+            {
+                form.oj += 0.05;
+                form.Op = 0.05f;
+                table.ai();
+            }
+            // Leaving the table saves the game; Continue Game loads it back.
+            table.z();
+            table.ResetSession();
+            table = StartByKeys(game);
+            table.ai();
+            Assert.True(table.m_table.Hands[0].PassPile.FM[0].Matches(kept.CardAt(0)));
+            Assert.Equal(1, table.getState().PassingVars.Players[0].NumCardsPassed);
+            sbyte passed = 1;
+            bool[] full = new bool[4];
+            for (int step = 0; step < 2000 && table.getVars().MainState != GameTypes.MainState.Scoring; step++)
+            {
+                Step(form, table, game, ref chosen);
+                ref GameTypes.GameVariables v = ref table.getVars();
+                if (v.MainState != GameTypes.MainState.Passing)
+                    continue;
+                Assert.True(v.PassState.Players[0].PassedCount >= passed);
+                passed = v.PassState.Players[0].PassedCount;
+                for (int p = 1; p < 4 && table.getState().PassingVars.State == PassingController.PassingState.SelectCards; p++)
+                {
+                    Assert.False(full[p] && table.m_table.Hands[p].PassPile.GetNumCards() < 3);
+                    full[p] |= table.m_table.Hands[p].PassPile.GetNumCards() == 3;
+                }
+            }
+            ref GameTypes.GameVariables end = ref table.getVars();
+            Assert.Equal(GameTypes.MainState.Scoring, end.MainState);
+            // The seat passed to holds the three cards (or has led the 2 of clubs among them).
+            ref GameTypes.PlayerPiles target = ref end.PlayersCards[end.PassState.Players[0].TargetPlayer];
+            for (int i = 0; i < 3; i++)
+                Assert.True(target.Hand.Cards.ContainsCard(new CardBasic(kept.CardAt(i))) || target.PlayPile.Cards.ContainsCard(new CardBasic(kept.CardAt(i))));
+        });
+
         private static CardBasic ComputersCard(GameContext table) => new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay());
 
         /// <summary>
