@@ -1491,6 +1491,7 @@ namespace Game
         /// <summary>The pointer moved (centred on the window, -1 to 1, y up): the card of the local player's hand under it becomes the hover card.</summary>
         public void A(in Vector2 cursor)
         {
+            pointer = cursor;
             Cards cards = game?.GetCards();
             Vector2 pixels = new Vector2((cursor.X + 1f) / 2f * Metrics.LayoutWidth, (1f - cursor.Y) / 2f * Metrics.LayoutHeight) * (game?.GetProgram().OJ?.MP ?? Vector2.One);
             if (!inputEnabled || cards == null || m_localPlayerNum < 0 || !cards.TryProject(in pixels, 0f, out Vector3 point))
@@ -1538,13 +1539,20 @@ namespace Game
 
         private sbyte pointerCard = -1;
 
-        /// <summary>A pointer button: pressing the main button clicks the hover card.</summary>
+        private Vector2 pointer;
+
+        /// <summary>
+        /// A pointer button: pressing the main button clicks the hover card. While passing, the
+        /// card under the pointer is found again: a card passed has moved the hand under a still pointer.
+        /// </summary>
         public void A(sbyte button, bool pressed)
         {
             if (!inputEnabled || button != 0 || !pressed)
                 return;
             if (passing == null || !IsReady(false) || getVars().MainState != GameTypes.MainState.Passing)
                 ClickHoverCard();
+            else
+                A(in pointer);
             PassInput(button, pressed);
         }
 

@@ -309,6 +309,36 @@ namespace Hearts.Tests
                 Assert.True(target.Hand.Cards.ContainsCard(new CardBasic(kept.CardAt(i))) || target.PlayPile.Cards.ContainsCard(new CardBasic(kept.CardAt(i))));
         });
 
+        /// <summary>
+        /// Passing by the pointer: a click passes the card under it, a second click with the pointer
+        /// left where it was passes the card the hand has since brought under it rather than taking
+        /// the first one back, and a click on the pass spot takes the last card passed back.
+        /// </summary>
+        [Fact]
+        public void ASecondClickOnTheHandPassesTheCardNowUnderThePointer()
+        {
+            using LaidOutTable laid = new LaidOutTable();
+            GameContext table = laid.Table;
+            HeartsForm form = laid.Game.GetProgram();
+            HeartsGame.LayoutVars lv = laid.Game.GetLayoutVars();
+            Vector2[] at = { lv.PlayersHandPosFour[0], lv.PlayersHandPosFour[0], lv.PassPilePosLeftFour[0] };
+            for (int click = 0; click < 4; click++)
+            {
+                for (int step = 0; step < 2000 && (step < 60 || table.getState().PassingVars.State != PassingController.PassingState.SelectCards || laid.Game.GetCards().isAnyAnimGoingOn()); step++)
+                {
+                    form.oj += 0.05;
+                    form.Op = 0.05f;
+                    table.ai();
+                }
+                Assert.Equal(click < 3 ? click : 1, table.m_table.Hands[0].PassPile.GetNumCards());
+                if (click == 3)
+                    break;
+                if (click != 1)
+                    table.A(new Vector2(at[click].X / Metrics.LayoutWidth * 2f - 1f, 1f - at[click].Y / Metrics.LayoutHeight * 2f));
+                table.A((sbyte)0, true);
+            }
+        }
+
         private static CardBasic ComputersCard(GameContext table) => new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay());
 
         /// <summary>
