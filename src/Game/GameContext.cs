@@ -1948,10 +1948,10 @@ namespace Game
         }
 
         /// <summary>
-        /// A game carried on while passing: the cards the player passed before the server sent its
-        /// vars, which it then moved to its pass pile, as in the vars it sent the player's client,
-        /// count as passed in the table's pass pile and go back into the hand of both, where their
-        /// next pass looks for them.
+        /// A game carried on, or vars sent again, while passing: the cards the player passed before
+        /// the server sent its vars, which it then moved to its pass pile, as in the vars it sent the
+        /// player's client, count as passed in the table's pass pile and go back into the hand of
+        /// both, where their next pass looks for them.
         /// </summary>
         private void KeepOwnPasses(ref GameTypes.GameVariables v, ref GameTypes.GameVariables sent)
         {
@@ -1974,7 +1974,7 @@ namespace Game
             s();
             // Vars got while passing lay out the server's pass piles: each seat whose passes the passing
             // controller moves as the server has them takes its pile back into the hand and is followed
-            // from none again, as when the passing began (StepLocalPlayer).
+            // from none again, as when the passing began (StepLocalPlayer); the player's own stay passed.
             ref GameTypes.GameVariables v = ref getVars();
             for (sbyte i = 0; passing != null && v.MainState == GameTypes.MainState.Passing && i < v.NumPlayers; i++)
             {
@@ -1984,6 +1984,8 @@ namespace Game
                 State.PassingVars.Players[i].NumCardsPassed = 0;
                 State.PassingVars.Players[i].MpOppState = 0;
             }
+            if (lastMainState == GameTypes.MainState.Passing && v.MainState == GameTypes.MainState.Passing)
+                KeepOwnPasses(ref v, ref getClient(playerNum).GetVarsRef());
             q();
         }
 

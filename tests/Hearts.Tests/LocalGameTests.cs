@@ -253,16 +253,10 @@ namespace Hearts.Tests
                 PressCard(game, new CardBasic(chosen.CardAt(n)));
         }
 
-        /// <summary>
-        /// Continue Game for a game left with one of the player's cards passed: the card stays in
-        /// the pass pile and counts as passed, the other two are passed by keys and none is refused
-        /// (a refused pass undoes all the player's passing on the server, whose vars then take the
-        /// computer players' pass piles back), and the three cards reach the seat passed to.
-        /// </summary>
-        [Fact]
-        public void PassingLeftHalfDoneGoesOnFromThePassedCardWhenContinued() => FlowTests.WithGame((form, game) =>
+        /// <summary>Starts a game by keys and passes the first of the cards a computer player would pass, until the server counts it.</summary>
+        private static CardAtomGroup PassOne(HeartsForm form, HeartsGame game, out GameContext table)
         {
-            GameContext table = StartByKeys(game);
+            table = StartByKeys(game);
             for (int step = 0; step < 2000 && table.getState().PassingVars.State != PassingController.PassingState.SelectCards; step++)
             {
                 form.oj += 0.05;
@@ -270,7 +264,6 @@ namespace Hearts.Tests
                 table.ai();
             }
             CardAtomGroup chosen = new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
-            CardAtomGroup kept = chosen;
             Assert.True(PressCard(game, new CardBasic(chosen.CardAt(0))));
             for (int step = 0; step < 2000 && (table.getVars().PassState.Players[0].PassedCount == 0 || game.GetCards().isAnyAnimGoingOn()); step++)
             {
@@ -278,11 +271,18 @@ namespace Hearts.Tests
                 form.Op = 0.05f;
                 table.ai();
             }
-            // Leaving the table saves the game; Continue Game loads it back.
-            table.z();
-            table.ResetSession();
-            table = StartByKeys(game);
-            table.ai();
+            return chosen;
+        }
+
+        /// <summary>
+        /// The card passed stays in the pass pile and counts as passed, the other two are passed by
+        /// keys and none is refused (a refused pass undoes all the player's passing on the server,
+        /// whose vars then take the computer players' pass piles back), and the three cards reach
+        /// the seat passed to.
+        /// </summary>
+        private static void PassTheRest(HeartsForm form, GameContext table, HeartsGame game, CardAtomGroup chosen)
+        {
+            CardAtomGroup kept = chosen;
             Assert.True(table.m_table.Hands[0].PassPile.FM[0].Matches(kept.CardAt(0)));
             Assert.Equal(1, table.getState().PassingVars.Players[0].NumCardsPassed);
             sbyte passed = 1;
@@ -307,6 +307,34 @@ namespace Hearts.Tests
             ref GameTypes.PlayerPiles target = ref end.PlayersCards[end.PassState.Players[0].TargetPlayer];
             for (int i = 0; i < 3; i++)
                 Assert.True(target.Hand.Cards.ContainsCard(new CardBasic(kept.CardAt(i))) || target.PlayPile.Cards.ContainsCard(new CardBasic(kept.CardAt(i))));
+        }
+
+        /// <summary>Continue Game for a game left with one of the player's cards passed goes on from there.</summary>
+        [Fact]
+        public void PassingLeftHalfDoneGoesOnFromThePassedCardWhenContinued() => FlowTests.WithGame((form, game) =>
+        {
+            CardAtomGroup chosen = PassOne(form, game, out GameContext table);
+            // Leaving the table saves the game; Continue Game loads it back.
+            table.z();
+            table.ResetSession();
+            table = StartByKeys(game);
+            table.ai();
+            PassTheRest(form, table, game, chosen);
+        });
+
+        /// <summary>
+        /// Vars the server sends again while the player passes (as an internal error asks it to),
+        /// which hold the cards passed so far in the pass pile, leave the passing going on from there.
+        /// </summary>
+        [Fact]
+        public void PassingGoesOnWhenTheServerSendsItsVarsAgain() => FlowTests.WithGame((form, game) =>
+        {
+            CardAtomGroup chosen = PassOne(form, game, out GameContext table);
+            // The client takes vars again once those it last got are a few seconds old.
+            form.oj += 5;
+            table.internalError();
+            table.ai();
+            PassTheRest(form, table, game, chosen);
         });
 
         private static CardBasic ComputersCard(GameContext table) => new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay());
