@@ -226,6 +226,42 @@ namespace Hearts.Tests
         });
 
         /// <summary>
+        /// At the host's online table (the pre-game table set its network flag) Right and Enter pass
+        /// cards, as in Local Play: the table screen hands them to the hand, not to the menu bar's
+        /// buttons, and the three passed cards reach the host's server, which the guest's table hears.
+        /// </summary>
+        [Fact]
+        public void TheHostsKeysAtTheOnlineTablePassThreeCards() => WithHostAndGuest((hostTable, guestTable, games, run) =>
+        {
+            games[0].SetNetworkFlag(true);
+            // Each poll a frame's time, by which the cards move.
+            games[0].GetProgram().Op = 0.05f;
+            games[0].GetStateMachine().GoTo(GameScreen.GameState, null);
+            Assert.True(run(() => hostTable.getState().PassingVars.State == PassingController.PassingState.SelectCards));
+            // A key pressed and released, as the game's input hands it to the screen shown.
+            Func<KeyCode, bool> key = k =>
+            {
+                bool taken = ((App.Widgets.ScreenHost)games[0].GetStateMachine()).HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = k });
+                games[0].HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJV, BjB = k });
+                return taken;
+            };
+            for (int i = 1; i <= 3; i++)
+            {
+                Assert.True(key(KeyCode.Right) && key(KeyCode.Enter));
+                Assert.True(run(() => hostTable.getState().PassingVars.Players[0].NumCardsPassed == i));
+            }
+            Assert.True(run(() => hostTable.D().GetVars().PassState.Players[0].PassedCount == 3 && guestTable.getVars().PassState.Players[0].PassedCount == 3));
+        }, games =>
+        {
+            // Alice at the host's program, and its screens as the game sets them up when it starts.
+            LaunchManager modules = (LaunchManager)typeof(HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(games[0].GetProgram());
+            games[0].StartSession(new App.Core.Account2(games[0].GetProgram(), modules, null, "Alice", null, "Alice", 42, null) { iK = true }, false, false);
+            games[0].GetMenu().a(true);
+            games[0].InitializeGame();
+            Assert.True(((App.Widgets.ScreenHost)games[0].GetStateMachine()).Initialize());
+        });
+
+        /// <summary>
         /// The two players play as the computer players do until over holds (a game to 50 ends within
         /// the polls); the host's lobby holds the pre-game session and each seat its player's account,
         /// as Online Play made them, and the host's table does not wait for its cards to be drawn moving.

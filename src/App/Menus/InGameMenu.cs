@@ -1126,7 +1126,8 @@ namespace App.Menus
 
         /// <summary>
         /// The table's keys (Left, Right and Enter, as its hint says, and Space) go to the hand, not to
-        /// the menu bar's buttons, while no dialog or context menu is open; their release goes with them
+        /// the menu bar's buttons, while no dialog, context menu or chat line is open, in an online game
+        /// too (as HeartsGame.HandleKeyDown); their release goes with them
         /// </summary>
         public override bool HandleInput(in InputEvents.InputEvent input)
         {
@@ -1138,7 +1139,7 @@ namespace App.Menus
             KeyCode key = input.BjB;
             if (input.BJZ != InputEvents.InputKind.BJv || (key != KeyCode.Left && key != KeyCode.Right && key != KeyCode.Enter && key != KeyCode.Space) ||
                 this.heartsGame.GetMode() != HeartsGame.GameMode.Menu || base.GetHost().aN() == true || this.contextMenu?.a() == true ||
-                this.heartsGame.IsNetworkReady() == true)
+                this.heartsGame.GetLobbyHost()?.IsInGameOrWaiting() == true)
             {
                 return false;
             }
