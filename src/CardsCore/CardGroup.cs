@@ -245,7 +245,7 @@ namespace CardsCore
             if (!AddCard(card, false, true, false))
                 return false;
             if (position)
-                Refresh();
+                Layout();
             return true;
         }
 
@@ -261,7 +261,7 @@ namespace CardsCore
                 FM[i] = FM[i + 1];
             FM[--Fn.NumCards] = EmptySlot(last);
             if (position)
-                Refresh();
+                Layout();
             return true;
         }
 
@@ -287,7 +287,7 @@ namespace CardsCore
                 FM[i] = EmptySlot(FM[i]);
             Fn.NumCards = kept;
             if (position)
-                Refresh();
+                Layout();
         }
 
         public short? indexOf(in CardBasic card, bool report, int start = 0)
@@ -386,10 +386,13 @@ namespace CardsCore
         }
 
         /// <summary>Lays out all the cards again.</summary>
-        public void Refresh()
+        public void Layout()
         {
             PositionCards(Fn.NumCards, false, 0f, 0f, 0f, 0f, false);
         }
+
+        /// <summary>Takes off the top card as U() does: a card moved between groups is added only so its landing place can be read, and lands in the gather.</summary>
+        public void Refresh() => U();
 
         /// <summary>Takes off the top card (one added only so its landing place could be read).</summary>
         public void U()

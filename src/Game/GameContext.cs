@@ -1146,7 +1146,7 @@ namespace Game
             group.allocate(cards.MaxCards);
             for (int i = 0; i < cards.NumCards; i++)
                 group.add(new Card(in cards[i], faceUp), false, false, true);
-            group.Refresh();
+            group.Layout();
         }
 
         public static void A(CardGroup group, in CardBasicGroup cards, bool faceUp) => CopyGroup(group, in cards, faceUp);
@@ -1157,14 +1157,14 @@ namespace Game
             PlaceGroups();
             foreach (PlayerCardSet seat in m_table.Hands)
             {
-                seat.Hand.Refresh();
-                seat.PassPile.Refresh();
-                seat.ReceivedPile.Refresh();
-                seat.TrickPile.Refresh();
-                seat.WonPile.Refresh();
-                seat.ScoreCards.Refresh();
+                seat.Hand.Layout();
+                seat.PassPile.Layout();
+                seat.ReceivedPile.Layout();
+                seat.TrickPile.Layout();
+                seat.WonPile.Layout();
+                seat.ScoreCards.Layout();
             }
-            m_table.Deck.Refresh();
+            m_table.Deck.Layout();
         }
 
         /// <summary>

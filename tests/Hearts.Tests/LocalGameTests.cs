@@ -309,6 +309,47 @@ namespace Hearts.Tests
                 Assert.True(target.Hand.Cards.ContainsCard(new CardBasic(kept.CardAt(i))) || target.PlayPile.Cards.ContainsCard(new CardBasic(kept.CardAt(i))));
         });
 
+        /// <summary>
+        /// A passed card clicked in the pass spot comes back to the hand once (the hand holds its
+        /// thirteen cards, none twice, as the server does), and the three cards then passed reach
+        /// the seat passed to.
+        /// </summary>
+        [Fact]
+        public void APassedCardTakenBackComesBackOnce() => FlowTests.WithGame((form, game) =>
+        {
+            GameContext table = StartByKeys(game);
+            CardGroup hand = table.m_table.Hands[0].Hand, pile = table.m_table.Hands[0].PassPile;
+            void Run(Func<bool> until)
+            {
+                for (int step = 0; step < 2000 && !until(); step++)
+                {
+                    form.oj += 0.05;
+                    form.Op = 0.05f;
+                    table.ai();
+                }
+            }
+            // A second into the passing, once the client holds the dealt hand it asked for.
+            int frames = 0;
+            Run(() => table.getState().PassingVars.State == PassingController.PassingState.SelectCards && frames++ == 20);
+            CardAtomGroup chosen = new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards(), kept = chosen;
+            Assert.True(PressCard(game, new CardBasic(chosen.CardAt(0))));
+            Run(() => pile.GetNumCards() == 1 && !game.GetCards().isAnyAnimGoingOn());
+            Assert.Equal(12, hand.GetNumCards());
+            // The pointer over the passed card, then a click.
+            for (int i = 0; i < 1600 && table.cardClickedIdx(pile) < 0; i++)
+                table.A(new Vector2(i % 40 / 20f - 0.975f, i / 40 / 20f - 0.975f));
+            Click(game);
+            Run(() => pile.GetNumCards() == 0 && !game.GetCards().isAnyAnimGoingOn());
+            Assert.Equal(13, hand.GetNumCards());
+            Assert.Equal(13, hand.FM.Take(13).Select(c => (c.Suit, c.Rank)).Distinct().Count());
+            for (int step = 0; step < 4000 && table.getVars().MainState == GameTypes.MainState.Passing; step++)
+                Step(form, table, game, ref chosen);
+            Assert.Equal(Enumerable.Range(0, 3).Select(i => new CardBasic(kept.CardAt(i))).OrderBy(c => c.Suit).ThenBy(c => c.Rank), table.getVars().PassState.Players[0].CardsPassed.Take(3).OrderBy(c => c.Suit).ThenBy(c => c.Rank));
+            // The hand plays with thirteen cards.
+            Run(() => table.getState().PlayingVars.RoundState == PlayingController.RoundPhase.AwaitingHumanCard);
+            Assert.Equal(13, hand.GetNumCards());
+        });
+
         private static CardBasic ComputersCard(GameContext table) => new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay());
 
         /// <summary>
