@@ -256,21 +256,11 @@ namespace Hearts.Tests
         /// <summary>Starts a game by keys and passes the first of the cards a computer player would pass, until the server counts it.</summary>
         private static CardAtomGroup PassOne(HeartsForm form, HeartsGame game, out GameContext table)
         {
-            table = StartByKeys(game);
-            for (int step = 0; step < 2000 && table.getState().PassingVars.State != PassingController.PassingState.SelectCards; step++)
-            {
-                form.oj += 0.05;
-                form.Op = 0.05f;
-                table.ai();
-            }
+            GameContext started = table = StartByKeys(game);
+            TableTests.Run(form, started, 2000, () => started.getState().PassingVars.State == PassingController.PassingState.SelectCards);
             CardAtomGroup chosen = new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PassCards, 0).GetPassCards();
             Assert.True(PressCard(game, new CardBasic(chosen.CardAt(0))));
-            for (int step = 0; step < 2000 && (table.getVars().PassState.Players[0].PassedCount == 0 || game.GetCards().isAnyAnimGoingOn()); step++)
-            {
-                form.oj += 0.05;
-                form.Op = 0.05f;
-                table.ai();
-            }
+            TableTests.Run(form, started, 2000, () => started.getVars().PassState.Players[0].PassedCount != 0 && !game.GetCards().isAnyAnimGoingOn());
             return chosen;
         }
 
@@ -352,12 +342,8 @@ namespace Hearts.Tests
             Vector2[] at = { lv.PlayersHandPosFour[0], lv.PlayersHandPosFour[0], lv.PassPilePosLeftFour[0] };
             for (int click = 0; click < 4; click++)
             {
-                for (int step = 0; step < 2000 && (step < 60 || table.getState().PassingVars.State != PassingController.PassingState.SelectCards || laid.Game.GetCards().isAnyAnimGoingOn()); step++)
-                {
-                    form.oj += 0.05;
-                    form.Op = 0.05f;
-                    table.ai();
-                }
+                int step = 0;
+                TableTests.Run(form, table, 2000, () => step++ >= 60 && table.getState().PassingVars.State == PassingController.PassingState.SelectCards && !laid.Game.GetCards().isAnyAnimGoingOn());
                 Assert.Equal(click < 3 ? click : 1, table.m_table.Hands[0].PassPile.GetNumCards());
                 if (click == 3)
                     break;
@@ -377,15 +363,7 @@ namespace Hearts.Tests
         {
             GameContext table = StartByKeys(game);
             CardGroup hand = table.m_table.Hands[0].Hand, pile = table.m_table.Hands[0].PassPile;
-            void Run(Func<bool> until)
-            {
-                for (int step = 0; step < 2000 && !until(); step++)
-                {
-                    form.oj += 0.05;
-                    form.Op = 0.05f;
-                    table.ai();
-                }
-            }
+            void Run(Func<bool> until) => TableTests.Run(form, table, 2000, until);
             // A second into the passing, once the client holds the dealt hand it asked for.
             int frames = 0;
             Run(() => table.getState().PassingVars.State == PassingController.PassingState.SelectCards && frames++ == 20);

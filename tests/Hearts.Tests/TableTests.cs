@@ -37,7 +37,7 @@ namespace Hearts.Tests
             return table;
         }
 
-        private static void Run(HeartsForm form, GameContext table, int steps, Func<bool> until)
+        internal static void Run(HeartsForm form, GameContext table, int steps, Func<bool> until)
         {
             for (int step = 0; step < steps && !until(); step++)
             {
