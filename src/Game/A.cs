@@ -86,6 +86,7 @@ namespace Game
                         {
                             if(numPlayers > num)
                             {
+                                preGame.GetSpeechBubble(num, true)?.SetSkin(game.GetPlayerSettings()?.GetAvatarManager());
                                 if (num == preGame.GetLocalPlayerNum())
                                     preGame.GetSpeechBubble(num, true)?.SetScaleOverride(1.2f);
                                 else

@@ -1523,6 +1523,9 @@ namespace Game
             ranked = isRanked;
             Players = players;
             PlayerCount = (sbyte)players.Length;
+            // Each seat's speech bubble, as the client's initial message makes them.
+            foreach (PlayerSlot seat in players)
+                seat.Connection ??= new SpeechBubble(GameClock, NetworkTransport, null);
             LocalPlayerNum = localPlayerNum;
             HostPlayerNum = hostPlayerNum;
             IsServer = isServer;
@@ -2542,6 +2545,8 @@ namespace Game
             ExpireRequests();
             UpdateRequestDialogs();
             chat?.Tick(true);
+            for (sbyte pn = 0; pn < PlayerCount; pn++)
+                GetSpeechBubble(pn, false)?.Update();
         }
 
         public void s()

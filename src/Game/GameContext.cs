@@ -1373,6 +1373,8 @@ namespace Game
                 labels.Add((new Engine.Dimension(pos.X - width / 2f, pos.Y - height / 2f, width, height), label));
                 box.A(SeatColour((sbyte)p, v.NumPlayers));
                 box.A(labels[labels.Count - 1].Area, true);
+                // An online seat's speech bubble stands on its picture place over the name.
+                aHc.CurrentGame?.GetPreGame()?.GetSpeechBubble((sbyte)p, false)?.LayoutBubble((at == 0 ? game.GetLayoutData().bottomBounds : game.GetLayoutData().topBounds).Translate(in pos));
             }
             Vector2 localPos = v.NumPlayers != 3 ? lv.NamePosFour[0] : lv.NamePosThree[0];
             if (!string.IsNullOrEmpty(statusText))
@@ -1398,6 +1400,8 @@ namespace Game
             foreach ((Engine.Dimension area, string label) in labels)
                 text.DrawTextCentred(area.X + area.W / 2f, area.Y + area.H / 2f, new LocalizedText(label), false);
             text.EndDrawing();
+            for (sbyte p = 0; p < v.NumPlayers; p++)
+                aHc.CurrentGame?.GetPreGame()?.GetSpeechBubble(p, false)?.DrawBubble(true);
         }
 
         /// <summary>The colour the standings give a seat (HandColourizer's entry for it).</summary>

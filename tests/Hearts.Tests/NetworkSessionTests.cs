@@ -41,13 +41,13 @@ namespace Hearts.Tests
             /// The guest dials the host with the key the two seats share (the host's, or its own
             /// before it has heard of the host's game).
             /// </summary>
-            public Table(bool keyOfThisGame)
+            public Table(bool keyOfThisGame, TextRenderer text = null)
             {
                 // Only the clock of the display is used; the window itself is never made.
                 clock = (DisplayProfile)RuntimeHelpers.GetUninitializedObject(typeof(App.Menus.HeartsForm));
                 GC.SuppressFinalize(clock);
-                Host = new ClientSession(clock, null, null, null, null, null, null, null, null, null);
-                Guest = new ClientSession(clock, null, null, null, null, null, null, null, null, null);
+                Host = new ClientSession(clock, null, text, null, null, null, null, null, null, null);
+                Guest = new ClientSession(clock, null, text, null, null, null, null, null, null, null);
                 Host.Setup(NetworkMessages.GameType.Private, false, Seats(true), 0, 0, true);
                 Guest.Setup(NetworkMessages.GameType.Private, false, Seats(false), 1, 0, false);
                 Host.SetMessageHandlers((direct, mode, args) => { HostGame.Add(args); return true; }, null);
@@ -69,7 +69,7 @@ namespace Hearts.Tests
 
             public bool Run(Func<bool> done)
             {
-                return NetworkTests.PollUntil(done, () => { clock.oj += 0.05; Host.p(); Guest.p(); });
+                return NetworkTests.PollUntil(done, () => { clock.oj += 0.05; clock.Op = 0.05f; Host.p(); Guest.p(); });
             }
 
             public static string Text(ClientSession.MessageArgs line)
@@ -164,6 +164,28 @@ namespace Hearts.Tests
 
                 table.Guest.A(true, -1, -1, "Connected to Alice.");
                 Assert.Equal(((string)null, "Connected to Alice.", true), Line(table.Guest.i(), 2));
+            }
+        }
+
+        /// <summary>
+        /// With the chat placed at the avatars (the default), a line from the other seat stands in that
+        /// seat's speech bubble until its time is up (the session's update pass ticks the bubbles).
+        /// </summary>
+        [Fact]
+        public void ALineFromTheOtherSeatStandsInItsSpeechBubbleUntilItsTimeIsUp()
+        {
+            using (GfxFixture gfx = new GfxFixture())
+            {
+                TextRenderer text = new TextRenderer(gfx.Profile, new TextRenderer.FontSettings("DejaVuSans") { FontSize = 24 });
+                Assert.True(text.LoadFont());
+                using Table table = new Table(true, text);
+                Assert.True(table.Run(() => table.Guest.a((sbyte)0) == "Alice" && table.Host.b((sbyte)1, false)));
+                table.Host.O();
+                table.Host.i().a(false, table.Host.D());
+                App.Cameras.SpeechBubble bob = table.Host.GetSpeechBubble(1, false);
+                Assert.True(table.Guest.SendChatText(false, -1, -1, "Hi all", null));
+                Assert.True(table.Run(() => bob.HasSegments()));
+                Assert.True(table.Run(() => { table.Host.Q(); return !bob.HasSegments(); }));
             }
         }
 
