@@ -1373,8 +1373,8 @@ namespace Game
                 labels.Add((new Engine.Dimension(pos.X - width / 2f, pos.Y - height / 2f, width, height), label));
                 box.A(SeatColour((sbyte)p, v.NumPlayers));
                 box.A(labels[labels.Count - 1].Area, true);
-                // An online seat's speech bubble stands on its picture place over the name.
-                aHc.CurrentGame?.GetPreGame()?.GetSpeechBubble((sbyte)p, false)?.LayoutBubble((at == 0 ? game.GetLayoutData().bottomBounds : game.GetLayoutData().topBounds).Translate(in pos));
+                // An online seat's speech bubble stands on its picture place over the name (the local seat's over its status line).
+                aHc.CurrentGame?.GetPreGame()?.GetSpeechBubble((sbyte)p, false)?.LayoutBubble(at == 0 ? game.GetLayoutData().bottomBounds.Translate(pos.X, pos.Y - height * 1.75f) : game.GetLayoutData().topBounds.Translate(in pos));
             }
             Vector2 localPos = v.NumPlayers != 3 ? lv.NamePosFour[0] : lv.NamePosThree[0];
             if (!string.IsNullOrEmpty(statusText))
