@@ -1364,6 +1364,7 @@ namespace Game
             text.SetUniformScaleInUnits(text.TextHeight() > 0f ? height * 0.7f / text.TextHeight() : 1f);
             System.Collections.Generic.List<(Engine.Dimension Area, string Text)> labels = new System.Collections.Generic.List<(Engine.Dimension, string)>();
             int local = Math.Max(0, (int)m_localPlayerNum);
+            ClientSession seats = aHc.CurrentGame?.GetPreGame();
             for (int p = 0; p < v.NumPlayers; p++)
             {
                 int at = (p - local + v.NumPlayers) % v.NumPlayers;
@@ -1374,7 +1375,7 @@ namespace Game
                 box.A(SeatColour((sbyte)p, v.NumPlayers));
                 box.A(labels[labels.Count - 1].Area, true);
                 // An online seat's speech bubble stands on its picture place over the name (the local seat's over its status line).
-                aHc.CurrentGame?.GetPreGame()?.GetSpeechBubble((sbyte)p, false)?.LayoutBubble(at == 0 ? game.GetLayoutData().bottomBounds.Translate(pos.X, pos.Y - height * 1.75f) : game.GetLayoutData().topBounds.Translate(in pos));
+                seats?.GetSpeechBubble((sbyte)p, false)?.LayoutBubble(at == 0 ? game.GetLayoutData().bottomBounds.Translate(pos.X, pos.Y - height * 1.75f) : game.GetLayoutData().topBounds.Translate(in pos));
             }
             Vector2 localPos = v.NumPlayers != 3 ? lv.NamePosFour[0] : lv.NamePosThree[0];
             if (!string.IsNullOrEmpty(statusText))
@@ -1401,7 +1402,7 @@ namespace Game
                 text.DrawTextCentred(area.X + area.W / 2f, area.Y + area.H / 2f, new LocalizedText(label), false);
             text.EndDrawing();
             for (sbyte p = 0; p < v.NumPlayers; p++)
-                aHc.CurrentGame?.GetPreGame()?.GetSpeechBubble(p, false)?.DrawBubble(true);
+                seats?.GetSpeechBubble(p, false)?.DrawBubble(true);
         }
 
         /// <summary>The colour the standings give a seat (HandColourizer's entry for it).</summary>
