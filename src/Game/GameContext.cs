@@ -1501,8 +1501,10 @@ namespace Game
             Vector2 pixels = new Vector2((cursor.X + 1f) / 2f * Metrics.LayoutWidth, (1f - cursor.Y) / 2f * Metrics.LayoutHeight) * (game?.GetProgram().OJ?.MP ?? Vector2.One);
             if (!inputEnabled || cards == null || m_localPlayerNum < 0 || !cards.TryProject(in pixels, 0f, out Vector3 point))
                 return;
-            sbyte hover = CardAt(cards, m_table.Hands[m_localPlayerNum].Hand, in point);
-            if (passing != null && IsReady(false) && getVars().MainState == GameTypes.MainState.Passing)
+            bool passingNow = passing != null && IsReady(false) && getVars().MainState == GameTypes.MainState.Passing;
+            // The card the passing controller raised also counts at its resting place.
+            sbyte hover = CardAt(cards, m_table.Hands[m_localPlayerNum].Hand, in point, passingNow ? State.PassingVars.HoverCard : (sbyte)-1, in State.PassingVars.SaveHoverCardPos);
+            if (passingNow)
             {
                 // The passing controller raises the card under the pointer, and a passed card
                 // under it can be taken back.
@@ -1514,16 +1516,19 @@ namespace Game
             SetPointerCard(hover);
         }
 
-        private static sbyte CardAt(Cards cards, CardGroup group, in Vector3 point)
+        private static sbyte CardAt(Cards cards, CardGroup group, in Vector3 point, sbyte raised = -1, in Vector3 rest = default)
         {
             float halfWidth = cards.GetCardWidth() / 2f;
             float halfHeight = cards.GetCardHeight() / 2f;
             sbyte hit = -1;
             for (int i = 0; i < group.GetNumCards(); i++)
             {
-                Vector3 at = Vector3.Transform(group.FM[i].Fa, group.FN);
-                if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
-                    hit = (sbyte)i;
+                foreach (Vector3 place in i == raised ? new[] { group.FM[i].Fa, rest } : new[] { group.FM[i].Fa })
+                {
+                    Vector3 at = Vector3.Transform(place, group.FN);
+                    if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
+                        hit = (sbyte)i;
+                }
             }
             return hit;
         }

@@ -354,6 +354,44 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// Passing by the pointer low on a card: the card raised under it stays raised while the
+        /// pointer moves a pixel to and fro (the raise leaves that part of its place uncovered), and a
+        /// click there passes it.
+        /// </summary>
+        [Fact]
+        public void APointerLowOnARaisedCardKeepsItRaisedAndAClickPassesIt()
+        {
+            using LaidOutTable laid = new LaidOutTable();
+            GameContext table = laid.Table;
+            HeartsForm form = laid.Game.GetProgram();
+            Vector2 hand = laid.Game.GetLayoutVars().PlayersHandPosFour[0];
+            void Point(float x, float y)
+            {
+                table.A(new Vector2(x / Metrics.LayoutWidth * 2f - 1f, 1f - y / Metrics.LayoutHeight * 2f));
+                int frames = 0;
+                TableTests.Run(form, table, 2000, () => frames++ >= 5 && !laid.Game.GetCards().isAnyAnimGoingOn());
+            }
+            int wait = 0;
+            TableTests.Run(form, table, 2000, () => wait++ >= 60 && table.getState().PassingVars.State == PassingController.PassingState.SelectCards);
+            // The hand's lower edge under its middle, found from below.
+            float low = hand.Y + Metrics.LayoutHeight / 2f;
+            while (low > hand.Y && table.getState().PassingVars.HoverCard < 0)
+                Point(hand.X, --low);
+            Point(hand.X, low -= 2f);
+            sbyte raised = table.getState().PassingVars.HoverCard;
+            Card chosen = table.m_table.Hands[0].Hand.FM[raised];
+            var card = (chosen.Suit, chosen.Rank);
+            for (int move = 1; move <= 6; move++)
+            {
+                Point(hand.X + move % 2, low);
+                Assert.Equal(raised, table.getState().PassingVars.HoverCard);
+            }
+            table.A((sbyte)0, true);
+            TableTests.Run(form, table, 2000, () => table.m_table.Hands[0].PassPile.GetNumCards() == 1 && !laid.Game.GetCards().isAnyAnimGoingOn());
+            Assert.Equal(card, (table.m_table.Hands[0].PassPile.FM[0].Suit, table.m_table.Hands[0].PassPile.FM[0].Rank));
+        }
+
+        /// <summary>
         /// A passed card clicked in the pass spot comes back to the hand once (the hand holds its
         /// thirteen cards, none twice, as the server does), and the three cards then passed reach
         /// the seat passed to.
