@@ -181,9 +181,13 @@ namespace Game
 
         /// <summary>
         /// The paused game menu's Back and Resume Game: the game leaves its menus for its table, in the
-        /// table's mode (the menus run it in Playing, drawing no table).
+        /// table's mode (the menus run it in Playing, drawing no table), and the table gets its own chat back.
         /// </summary>
-        public void Leave() => game.SetMode(HeartsGame.GameMode.Menu);
+        public void Leave()
+        {
+            game.SetMode(HeartsGame.GameMode.Menu);
+            FindPreGame()?.RestoreChatOverlay();
+        }
 
         public bool IsGameActive()
         {

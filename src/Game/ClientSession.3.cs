@@ -667,6 +667,9 @@ namespace Game
 
         private ChatOverlay chatOverlay;
 
+        /// <summary>The table's own chat overlay (A), which a page's overlay (SetChatOverlay) stands in front of.</summary>
+        private ChatOverlay tableOverlay;
+
         public sbyte LocalPlayerNum = -1;
 
         public sbyte PlayerCount;
@@ -1405,6 +1408,18 @@ namespace Game
         public void A(ChatOverlay overlay)
         {
             chatOverlay = overlay;
+            tableOverlay = overlay;
+        }
+
+        /// <summary>
+        /// The paused game menu is left for the table: the table's own overlay comes back in front of the
+        /// page's, with its input on, laid out in its area (as the pre-game table's entry does).
+        /// </summary>
+        public void RestoreChatOverlay()
+        {
+            chatOverlay = tableOverlay;
+            chatOverlay?.A(true);
+            chatOverlay?.a();
         }
 
         public void SetChatOverlay(ChatOverlay overlay)
@@ -2690,6 +2705,7 @@ namespace Game
             chat?.ReleaseResources();
             chat = null;
             chatOverlay = null;
+            tableOverlay = null;
         }
 
         public void A(NetworkMessages.DisconnectInfo2 info)

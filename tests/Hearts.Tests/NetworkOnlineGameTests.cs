@@ -538,6 +538,86 @@ namespace Hearts.Tests
             Assert.False(game.IsLoadingMode());
         });
 
+        /// <summary>The lobby host holding the pre-game session, as Online Play made it.</summary>
+        private static void Lobby(HeartsGame game, ClientSession session)
+        {
+            MultiplayerSession2 lobby = (MultiplayerSession2)RuntimeHelpers.GetUninitializedObject(typeof(MultiplayerSession2));
+            typeof(MultiplayerSession2).GetField("preGame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, session);
+            typeof(HeartsGame).GetField("multiplayerSession", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, lobby);
+            typeof(MultiplayerGame).GetField("_mp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game.GetNetwork(), lobby);
+        }
+
+        /// <summary>
+        /// The seat's table chat as the pre-game table gives it (PreMpGameController: its overlay on its chat
+        /// frame, input on; atTheTable runs there), then Escape's paused network game menu in front of it
+        /// (LayoutOptionsPage.OnData: the page's overlay on its own frame, input off).
+        /// </summary>
+        private static void PauseTheTablesChat(HeartsGame game, ClientSession seat, Action atTheTable = null)
+        {
+            game.InitializeGame();
+            Lobby(game, seat);
+            seat.O();
+            ClientSession.ChatOverlay table = new ClientSession.ChatOverlay(seat.i(), null, true, 1f, 1f, false, (ref Engine.Dimension area) => area = new Engine.Dimension(20f, 10f, 300f, 100f), null);
+            seat.A(table);
+            table.A(true);
+            table.a();
+            atTheTable?.Invoke();
+            ClientSession.ChatOverlay page = new ClientSession.ChatOverlay(seat.GetChat(), null, true, 1f, 1f, false, (ref Engine.Dimension area) => area = new Engine.Dimension(300f, 250f, 200f, 100f), null);
+            seat.SetChatOverlay(page);
+            seat.GetChat()?.Enable(false);
+            page.SetActive(true);
+            page.DoPostChecks();
+        }
+
+        /// <summary>
+        /// After the paused game menu's Resume Game the table takes typed lines again: Space opens the prompt
+        /// and the line typed reaches the other seat.
+        /// </summary>
+        [Fact]
+        public void AfterResumeGameTheTablesChatTakesATypedLineToTheOtherSeat() => WithHostSeat((game, host) =>
+        {
+            ClientSession guest = Seat(game.GetProgram(), false);
+            try
+            {
+                Connect(host, guest);
+                Assert.True(NetworkTests.PollUntil(() => host.b((sbyte)1, false) && guest.a((sbyte)0) == "Alice", () => { game.GetProgram().oj += 0.05; host.p(); guest.p(); }));
+                guest.O();
+                PauseTheTablesChat(game, host);
+                game.GetMultiplayer().Leave();
+
+                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.nM });
+                foreach (char c in "Hi all")
+                    host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJy, BjC = c });
+                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.mJ });
+                Assert.True(NetworkTests.PollUntil(() => guest.i().GetLineCount() == 1, () => { game.GetProgram().oj += 0.05; host.p(); guest.p(); }));
+                Assert.Equal(("Alice", "Hi all"), (guest.i().GetLineName(0), guest.i().GetLineText(0)));
+            }
+            finally
+            {
+                guest.h().Destroy();
+            }
+        });
+
+        /// <summary>
+        /// With the chat on the screen (Chat Settings: Screen), the table's lines stand after Resume Game
+        /// where they stood before the pause, not in the paused game menu's place.
+        /// </summary>
+        [Fact]
+        public void AfterResumeGameTheTablesScreenLinesStandWhereTheyStoodBeforeThePause() => WithHostSeat((game, host) =>
+        {
+            FieldInfo x = typeof(ChatPanel).GetField("originX", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo y = typeof(ChatPanel).GetField("topOffset", BindingFlags.NonPublic | BindingFlags.Instance);
+            (object, object) stood = default;
+            PauseTheTablesChat(game, host, () =>
+            {
+                host.i().A(false);
+                stood = (x.GetValue(host.i()), y.GetValue(host.i()));
+            });
+            Assert.NotEqual(stood, (x.GetValue(host.i()), y.GetValue(host.i())));
+            game.GetMultiplayer().Leave();
+            Assert.Equal(stood, (x.GetValue(host.i()), y.GetValue(host.i())));
+        });
+
         /// <summary>
         /// The pre-game table's Leave -> Yes after the player quit the game (its leave already sent):
         /// the pre-game session is closed, so the lobby host is gone and Online Play logs in anew.
@@ -546,11 +626,7 @@ namespace Hearts.Tests
         public void LeavingThePreGameTableAfterAQuitClosesItsSession() => WithHostSeat((game, host) =>
         {
             game.InitializeGame();
-            // The lobby host holding the pre-game session, as Online Play made it.
-            MultiplayerSession2 lobby = (MultiplayerSession2)RuntimeHelpers.GetUninitializedObject(typeof(MultiplayerSession2));
-            typeof(MultiplayerSession2).GetField("preGame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobby, host);
-            typeof(HeartsGame).GetField("multiplayerSession", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, lobby);
-            typeof(MultiplayerGame).GetField("_mp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game.GetNetwork(), lobby);
+            Lobby(game, host);
             game.SetNetworkFlag(true);
             Screens.PreMpGameController table = game.GetStateMachine().GetPreMpGameController();
             table.A(host);
