@@ -2465,7 +2465,7 @@ namespace Game
 
         public bool A(InputEvents.InputEvent input)
         {
-            return chat != null && chat.HandleInput(in input);
+            return chat != null && (chat.HandleEmoticonInput(in input) || chat.HandleInput(in input));
         }
 
         // Per-frame work //

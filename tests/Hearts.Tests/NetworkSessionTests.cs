@@ -39,12 +39,13 @@ namespace Hearts.Tests
 
             /// <summary>
             /// The guest dials the host with the key the two seats share (the host's, or its own
-            /// before it has heard of the host's game).
+            /// before it has heard of the host's game). A display given is the tables' own (its screen
+            /// area too); without one only a clock is made.
             /// </summary>
-            public Table(bool keyOfThisGame, TextRenderer text = null)
+            public Table(bool keyOfThisGame, TextRenderer text = null, DisplayProfile display = null)
             {
                 // Only the clock of the display is used; the window itself is never made.
-                clock = (DisplayProfile)RuntimeHelpers.GetUninitializedObject(typeof(App.Menus.HeartsForm));
+                clock = display ?? (DisplayProfile)RuntimeHelpers.GetUninitializedObject(typeof(App.Menus.HeartsForm));
                 GC.SuppressFinalize(clock);
                 Host = new ClientSession(clock, null, text, null, null, null, null, null, null, null);
                 Guest = new ClientSession(clock, null, text, null, null, null, null, null, null, null);
@@ -224,6 +225,37 @@ namespace Hearts.Tests
 
                 Assert.True(table.Run(() => table.Host.i().GetLineCount() == 1));
                 Assert.Equal(("Bob", "Hello", false), Line(table.Host.i(), 0));
+            }
+        }
+
+        /// <summary>
+        /// The face button opens the table chat's face panel; a face clicked on it (pressed and
+        /// released, as the table hands on its input) closes the panel and is sent to both seats.
+        /// </summary>
+        [Fact]
+        public void AFacePickedOnTheTablesFacePanelClosesItAndReachesTheOtherSeat()
+        {
+            using (Table table = new Table(true, null, fixture.Profile))
+            {
+                Assert.True(table.Run(() => table.Guest.a((sbyte)0) == "Alice" && table.Host.b((sbyte)1, false)));
+                table.Host.O();
+                table.Guest.O();
+
+                App.Widgets.WindowManager manager = fixture.OpenManager();
+                App.Widgets.Window window = manager.N().AddCollection("Main").AddWindow("Win", new App.Widgets.Window.WindowOptions { Placement = App.Widgets.Window.WindowAnchor2.Standard, Width = 400f, Height = 300f });
+                App.Widgets.Button faces = window.GetFactory().AddButton("Faces", App.Widgets.Button.ButtonKind.Word, "Back4", "", 185f, 250f, 30f, 30f);
+                table.Guest.b(faces);
+                // The panel stands above the button: just over the button's centre is the middle
+                // face of its bottom row.
+                Engine.Dimension area = fixture.Profile.ScreenArea;
+                foreach (bool down in new[] { true, false })
+                {
+                    table.Guest.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = new Microsoft.Xna.Framework.Vector2(faces.ah() / area.W, (faces.aI() - 20f) / area.H), Bja = down });
+                }
+
+                Assert.False(table.Guest.i().GetEmoticons().IsOpen());
+                Assert.True(table.Run(() => table.Host.i().GetLineCount() == 1 && table.Guest.i().GetLineCount() == 1));
+                Assert.Equal(("Bob", App.Cameras.EmoticonPanel.EmoticonToText((App.Cameras.EmoticonPanel.Emoticon)12), false), Line(table.Host.i(), 0));
             }
         }
 
