@@ -87,6 +87,7 @@ namespace Game
                             if(numPlayers > num)
                             {
                                 preGame.GetSpeechBubble(num, true)?.SetSkin(game.GetPlayerSettings()?.GetAvatarManager());
+                                preGame.GetSpeechBubble(num, true)?.SetSourceProvider(() => preGame.i()?.GetEmoticons());
                                 if (num == preGame.GetLocalPlayerNum())
                                     preGame.GetSpeechBubble(num, true)?.SetScaleOverride(1.2f);
                                 else
