@@ -339,6 +339,8 @@ namespace Game
             this.bottomLimit = p - this.lineHeight - LineGap;
         }
 
+        public float GetTopOffset() => this.topOffset;
+
         public void SetTopOffset(System.Nullable<float> p)
         {
             if (p.HasValue)

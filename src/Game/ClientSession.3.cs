@@ -670,6 +670,9 @@ namespace Game
         /// <summary>The table's own chat overlay (A), which a page's overlay (SetChatOverlay) stands in front of.</summary>
         private ChatOverlay tableOverlay;
 
+        /// <summary>The table's chat top offset (its menu sets it below the clocks) when a page's overlay came in front.</summary>
+        private float? tableTopOffset;
+
         public sbyte LocalPlayerNum = -1;
 
         public sbyte PlayerCount;
@@ -1413,17 +1416,25 @@ namespace Game
 
         /// <summary>
         /// The paused game menu is left for the table: the table's own overlay comes back in front of the
-        /// page's, with its input on, laid out in its area (as the pre-game table's entry does).
+        /// page's, with its input on, laid out in its area (as the pre-game table's entry does) with the top
+        /// offset it had.
         /// </summary>
         public void RestoreChatOverlay()
         {
             chatOverlay = tableOverlay;
             chatOverlay?.A(true);
             chatOverlay?.a();
+            if (tableTopOffset.HasValue)
+            {
+                chat?.SetTopOffset(tableTopOffset);
+                chat?.Relayout();
+            }
         }
 
         public void SetChatOverlay(ChatOverlay overlay)
         {
+            if (chatOverlay == tableOverlay)
+                tableTopOffset = chat?.GetTopOffset();
             chatOverlay = overlay;
         }
 

@@ -600,22 +600,28 @@ namespace Hearts.Tests
 
         /// <summary>
         /// With the chat on the screen (Chat Settings: Screen), the table's lines stand after Resume Game
-        /// where they stood before the pause, not in the paused game menu's place.
+        /// where they stood before the pause (the table's menu sets their top below its clocks), not in the
+        /// paused game menu's place.
         /// </summary>
         [Fact]
         public void AfterResumeGameTheTablesScreenLinesStandWhereTheyStoodBeforeThePause() => WithHostSeat((game, host) =>
         {
             FieldInfo x = typeof(ChatPanel).GetField("originX", BindingFlags.NonPublic | BindingFlags.Instance);
-            FieldInfo y = typeof(ChatPanel).GetField("topOffset", BindingFlags.NonPublic | BindingFlags.Instance);
-            (object, object) stood = default;
+            FieldInfo lines = typeof(ChatPanel).GetField("visibleLines", BindingFlags.NonPublic | BindingFlags.Instance);
+            object First() => ((System.Collections.IList)lines.GetValue(host.i()))[0];
+            (object, float) Stand() => (x.GetValue(host.i()), ((ChatPanel.LineLayout)First().GetType().GetField("Layout").GetValue(First())).Y);
+            (object, float) stood = default;
             PauseTheTablesChat(game, host, () =>
             {
+                // The table's menu sets the lines' top below its clocks (InGameMenu), then a line comes.
                 host.i().A(false);
-                stood = (x.GetValue(host.i()), y.GetValue(host.i()));
+                host.i().SetTopOffset(null);
+                host.i().AddChatLine(0, "Bob", "Hello", null, false, true);
+                stood = Stand();
             });
-            Assert.NotEqual(stood, (x.GetValue(host.i()), y.GetValue(host.i())));
+            Assert.NotEqual(stood, Stand());
             game.GetMultiplayer().Leave();
-            Assert.Equal(stood, (x.GetValue(host.i()), y.GetValue(host.i())));
+            Assert.Equal(stood, Stand());
         });
 
         /// <summary>
