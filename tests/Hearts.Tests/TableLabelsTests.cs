@@ -51,7 +51,8 @@ namespace Hearts.Tests
             Assert.Equal(1, table.getVars().NumHandScoresCounter);
             short[] scores = table.getVars().Players.Take(4).Select(player => player.Score).ToArray();
             Assert.Equal(scores, table.ScoreLabels.Take(4).Select(label => label.Score));
-            Assert.True(scores.Sum(s => s) > 0);
+            // A player who shoots the moon may take the points off his own score (the others then score none).
+            Assert.Contains(scores, s => s != 0);
             Assert.Equal(scores.Min(), scores[table.Scores.GetEntry(0).Slot]);
             Assert.Equal(scores.Max(), scores[table.Scores.GetEntry(3).Slot]);
 
