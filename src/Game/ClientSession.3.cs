@@ -2717,6 +2717,7 @@ namespace Game
             chat = null;
             chatOverlay = null;
             tableOverlay = null;
+            tableTopOffset = null;
         }
 
         public void A(NetworkMessages.DisconnectInfo2 info)

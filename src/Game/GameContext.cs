@@ -1523,13 +1523,14 @@ namespace Game
             sbyte hit = -1;
             for (int i = 0; i < group.GetNumCards(); i++)
             {
-                foreach (Vector3 place in i == raised ? new[] { group.FM[i].Fa, rest } : new[] { group.FM[i].Fa })
-                {
-                    Vector3 at = Vector3.Transform(place, group.FN);
-                    if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
-                        hit = (sbyte)i;
-                }
+                Vector3 at = Vector3.Transform(group.FM[i].Fa, group.FN);
+                if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
+                    hit = (sbyte)i;
             }
+            // The raised card also counts at its resting place (the topmost card hit wins, as above).
+            Vector3 home = Vector3.Transform(rest, group.FN);
+            if (raised > hit && raised < group.GetNumCards() && Math.Abs(point.X - home.X) <= halfWidth && Math.Abs(point.Y - home.Y) <= halfHeight)
+                hit = raised;
             return hit;
         }
 
