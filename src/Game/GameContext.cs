@@ -2082,7 +2082,16 @@ namespace Game
 
         private bool OnDealingDonePlease(sbyte playerNum) => !ae();
 
-        private void OnPassRequest(sbyte playerNum, in ProtocolHelper.DealInfo msg) => passing?.ProcessPassMessage(in msg);
+        /// <summary>
+        /// The server's pass request, while none of that seat's cards moves: the hand's last card leaves the
+        /// hand as its flight to the pass spot starts and joins the pass pile only when it lands, so the two
+        /// can't be held against the server's cards until then (the server asks again).
+        /// </summary>
+        private void OnPassRequest(sbyte playerNum, in ProtocolHelper.DealInfo msg)
+        {
+            if (game?.GetCards()?.isAnimGoingOn(msg.Mode) != true)
+                passing?.ProcessPassMessage(in msg);
+        }
 
         private void OnPlayRequest(sbyte playerNum, in ProtocolHelper.ActionInfo msg) => playing?.HandlePlayCardRequest(msg);
 

@@ -424,6 +424,31 @@ namespace Hearts.Tests
             Assert.Equal(13, hand.GetNumCards());
         });
 
+        /// <summary>
+        /// The server asks for the pass again (the player made no progress for its wait) while the
+        /// card passed flies to the pass spot: the card lands there once, and the hand is not mended
+        /// from the server's cards. A request that finds a card missing while no card moves mends it.
+        /// </summary>
+        [Fact]
+        public void APassRequestWhileThePassedCardFliesLeavesItToLandOnce() => FlowTests.WithGame((form, game) =>
+        {
+            GameContext table = StartByKeys(game);
+            CardGroup hand = table.m_table.Hands[0].Hand, pile = table.m_table.Hands[0].PassPile;
+            int frames = 0;
+            TableTests.Run(form, table, 2000, () => table.getState().PassingVars.State == PassingController.PassingState.SelectCards && frames++ == 20);
+            // The hand's last card leaves it as its flight starts (the others only when they land).
+            Assert.True(PressCard(game, new CardBasic(hand.GetCard(12))));
+            // The server's wait for progress (15 s) ends while the card flies.
+            form.oj += 15;
+            TableTests.Run(form, table, 2000, () => !game.GetCards().isAnyAnimGoingOn());
+            Assert.Equal((12, 1), (hand.GetNumCards(), pile.GetNumCards()));
+            // A card gone from the hand while no card moves: the next request mends the hand from the server's.
+            hand.RemoveCard(0, false);
+            form.oj += 15;
+            TableTests.Run(form, table, 2000, () => hand.GetNumCards() == 12 && !game.GetCards().isAnyAnimGoingOn());
+            Assert.Equal((12, 1), (hand.GetNumCards(), pile.GetNumCards()));
+        });
+
         private static CardBasic ComputersCard(GameContext table) => new CardBasic(new HeartsPlayer(table.BuildMoveData(), HeartsPlayer.PlayerAction.PlayCard, 0).ChooseCardToPlay());
 
         /// <summary>
