@@ -89,10 +89,9 @@ namespace Account
                                 ii = 14;
 
                             CardBasic cb = new CardBasic((Cards.Suit)(sbyte)(j % 4), (Cards.Rank)(sbyte)ii);
-                            // The duplicate check only fires for a single deck. In a double deck
-                            // the second copy of each card would match the first, so this check
-                            // makes 104 fail here.
-                            if (aa.ContainsCard(cb))
+                            // The duplicate check only covers the first deck. In a double deck
+                            // the second copy of each card matches the first by design.
+                            if (j < 4 && aa.ContainsCard(cb))
                             {
                                 Log2.LogNoteH(null);
                                 // Any failure empties the group so that no half-built deck is left
@@ -202,11 +201,14 @@ namespace Account
                 ShuffleCards(lc, false, 0, true);
 
             // RandomAll may pick 0, and RandomHuman picks 1 to 6. A value with no case below logs
-            // and leaves the counts at 0, so only the preliminary shuffle takes effect.
+            // and leaves the counts at 0, so only a plain random shuffle takes effect.
             if (method == Cards.ShuffleMethod.RandomAll)
                 method = (Cards.ShuffleMethod)(sbyte)RandomHelper.NextIntBelow(7);
             else if (method == Cards.ShuffleMethod.RandomHuman)
                 method = (Cards.ShuffleMethod)(sbyte)RandomHelper.NextIntInRange(1, 7);
+
+            if (method <= 0 && !doSort)
+                ShuffleCards(lc, false, 0, true);
 
             actMethod = method;
             int minOverhand = 0;
