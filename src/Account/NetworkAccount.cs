@@ -1354,6 +1354,8 @@ namespace Account
 
             public RankingData(RankingData source)
             {
+                Type = source.Type;
+                Timestamp = source.Timestamp;
                 if (source.Entries != null)
                 {
                     Entries = new RankingEntry[source.Entries.Length];
