@@ -680,7 +680,7 @@ namespace App.Boards
       {
         Profile.OJ.G();
         Profile.OJ.ao();
-        setProvider.Invoke().RenderBoard();
+        GetBoard()?.RenderBoard();
       }
 
       return true;
