@@ -352,8 +352,8 @@ namespace App.Boards
         }
 
         /// <summary>
-        /// Dialog callback for the auto-login prompt. In both branches the stored flag ends up
-        /// false, and only the toggle's selection differs.
+        /// Dialog callback for the auto-login prompt. The stored flag and the toggle's selection
+        /// both follow the dialog result.
         /// </summary>
         public void OnAutoLoginChanged(WindowManager.DialogResult k)
         {
@@ -379,7 +379,7 @@ namespace App.Boards
             }
             else
             {
-                settings.AutoLogin = false;
+                settings.AutoLogin = true;
                 this.AutoLoginToggle.SetSelection(1, (sbyte)0);
                 this.GetController()?.RefreshMpsiView();
             }
