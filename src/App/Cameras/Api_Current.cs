@@ -441,11 +441,11 @@ namespace App.Cameras
                 // The deck name is always set to a fixed value rather than read from the file.
                 // Only the first 10 of the 16 card backs are carried over.
                 decks.CurDeckNameDesktop = "Belgian 1";
-                decks.CurBackDesktop = o.Decks.Height;
+                decks.CurBackDesktop = o.Decks.CurBack;
                 decks.PublishName = DataHelpers.FixedBytesToString(o.Paths.PublishName);
-                decks.PrintCardsBlurCards = o.Print.ImagesSize > 0;
+                decks.PrintCardsBlurCards = o.Print.BlurCards > 0;
                 decks.PrintCardsCardsShape = o.Print.CardsShape;
-                decks.PrintCardsImagesSize = o.Print.BlurCards;
+                decks.PrintCardsImagesSize = o.Print.ImagesSize;
                 j.DeckOptions = decks;
 
                 j.Gameplay = new OptionsManager.GameplayOptions()
