@@ -119,7 +119,7 @@ namespace App.Cameras
 				if (savedCameraEnabled)						profile.Graphics.EnableCamera (true);
 				else										profile.Graphics.EnableCamera (false);
 			}
-			else if (savedCameraEnabled)					profile.Graphics.DisableCamera ();
+			else if (!savedCameraEnabled)					profile.Graphics.DisableCamera ();
 
 			applied = false;
 		}
