@@ -375,7 +375,7 @@ namespace App.Cameras
 
         public GameRecord GetGame(int e, bool f = true)
         {
-            if (f)
+            if (f && !(e >= 0 && e < GameCount()))
             {
                 Log2.LogCondition(e >= 0 && e < GameCount(), "");
                 return null;
@@ -590,7 +590,15 @@ namespace App.Cameras
             }
 
             if (!SaveStatsFile(path, data))
+            {
+                if (backupPath != null)
+                {
+                    if (FileStore.h(path))
+                        FileStore.G(path, true);
+                    FileStore.a(backupPath, path);
+                }
                 return null;
+            }
 
             trace.ReportEnd("Save data");
             return new byte[] { 1 };
