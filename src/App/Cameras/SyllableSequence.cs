@@ -149,7 +149,7 @@ namespace App.Cameras {
             }
             if (!ListUtil.IsValidIndex(this._words, this._index, false, false)) {
                 Log2.LogHint("Words problem.");
-                this._index = 0;
+                this._index = this._words.Count;
                 _res = true;
                 return(0f);
             }
