@@ -112,6 +112,20 @@ namespace Hearts.Tests
             Assert.Equal(tournament.Players[0].Name, kept.Title);
         });
 
+        /// <summary>A saved tournament that the player closes is gone: it does not load again.</summary>
+        [Fact]
+        public void AClosedTournamentIsNotLoadedAgain() => WithGame((form, game) =>
+        {
+            Tournament tournament = game.GetSavedGameStore();
+            tournament.PlayerCount = 4;
+            Assert.True(tournament.BuildGames());
+            Assert.True(tournament.CreatePlayers());
+            Assert.True(tournament.Save());
+
+            tournament.Close();
+            Assert.False(tournament.Load());
+        });
+
         /// <summary>
         /// Statistics: a game played today is charted, its Games Played bar standing on the
         /// range's last (today's) point and every earlier point empty, plotted inside its panel.

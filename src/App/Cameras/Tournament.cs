@@ -400,8 +400,8 @@ namespace App.Cameras
 		}
 		void Delete()
 		{
-			// The tournament file path is passed to the folder delete call.
-			FileStore.DeleteFolder(GetFilePath(), true);
+			// The tournament file path is passed to the file delete call.
+			FileStore.Delete(GetFilePath(), true);
 		}
 		#region Callbacks
 		internal void InitializeMatch(TournamentSetupScreen dis, TournamentScreen dspu)
