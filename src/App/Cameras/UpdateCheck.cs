@@ -147,7 +147,12 @@ if ( result == WindowManager.DialogResult.Button1 ) {
 OpenCustomerLogin ( _updateInfo.CustomerLoginUrl );
 return;
 }
+if ( result == WindowManager.DialogResult.Button2 ) {
 PrepareDownload ( _updateInfo.DownloadUrl );
+}
+return;
+}
+if ( result != WindowManager.DialogResult.Button1 ) {
 return;
 }
 if ( StringUtil.HasText ( _updateInfo.CustomerLoginUrl ) ) {
@@ -198,6 +203,7 @@ MacSystemServices.ShowPopupImmediately ( MacSystemServices.AlertLevel.Critical, 
 Log2.LogStep ( "No link filename." );
 return false;
 }
+_downloadState = 0;
 if ( interactive ) {
 if ( _downloadWindow != null ) {
 Log2.LogNoteA ( null );
