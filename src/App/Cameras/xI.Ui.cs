@@ -1230,7 +1230,8 @@ namespace App.Cameras {
 
       for (int index = 0; index < wrapped.Length; index++) {
         segment.lines[index] = new BubbleLine() {
-          glyphs = EmoticonPanel.Tokenize(wrapped[index].Value)
+          glyphs = EmoticonPanel.Tokenize(wrapped[index].Value),
+          word = wrapped[index]
         };
 
         if (segment.lines[index].glyphs == null) {
