@@ -585,9 +585,8 @@ namespace App.Core
 
             for (var i = 0; i < array.Length; i++)
             {
-                // A null entry in an array of a reference type makes ToString throw, and this
-                // method has no handler for it.
-                b.Append(array[i].ToString());
+                // A null entry in an array of a reference type is written as "(null)".
+                b.Append(array[i]?.ToString() ?? "(null)");
                 // The separator goes between entries only. Example: {1, 2, 3} gives "1, 2, 3".
                 if (i < array.Length - 1)
                 {
