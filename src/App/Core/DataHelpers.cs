@@ -233,8 +233,8 @@ namespace App.Core
             {
                 FieldInfo g = u.GetField(f.Name);
 
-                // Constants cannot be set, so literal fields are skipped; read-only properties are
-                // not, and make SetValue throw.
+                // Constants cannot be set, so literal fields are skipped; read-only properties and
+                // indexers are skipped in the property loop below.
                 if (g != null && (!g.IsLiteral)) // Copy it.
                 {
                     g.SetValue(target, f.GetValue(source));
@@ -243,9 +243,11 @@ namespace App.Core
 
             foreach (PropertyInfo p in t.GetProperties()) // Go through each property.
             {
+                if (p.GetIndexParameters().Length > 0) continue; // Skip indexers.
+
                 PropertyInfo q = u.GetProperty(p.Name);
 
-                if (q != null) // Copy it.
+                if (q != null && q.CanWrite && p.CanRead && q.GetIndexParameters().Length == 0) // Copy it.
                 {
                     q.SetValue(target, p.GetValue(source, null), null);
                 }
@@ -431,20 +433,19 @@ namespace App.Core
             {
                 if ( expectNull ) // Expect null character.
                 {
-                    // A failed null check below falls back to decoding the whole array, not just
-                    // the range.
+                    // A failed null check below falls back to decoding the range as it is.
                     string s = Encoding.ASCII.GetString (bytes, index, count);
 
                     if ( s.Length < 1 )
                     {
                         Log2.LogStep ("No end char.");
-                        return AsciiBytesToString (bytes);
+                        return s;
                     }
 
                     if ( s[ s.Length -1 ] != '\0' )
                     {
                         Log2.LogStep ("End char is not 0.");
-                        return AsciiBytesToString (bytes);
+                        return s;
                     }
 
                     return s.Substring (0, s.Length -1);
@@ -606,9 +607,9 @@ namespace App.Core
                     if ( s.Length < 1 )
                     {
                         Log2.LogStep ("No end char.");
-                        // An empty range falls back to decoding the whole array, while a missing
-                        // terminator below re-decodes only the range.
-                        return Utf8BytesToString (bytes);
+                        // An empty range, like a missing terminator below, gives the range as it
+                        // is.
+                        return s;
                     }
 
                     if ( s[ s.Length -1 ] != '\0' )
@@ -642,9 +643,8 @@ namespace App.Core
                 int i = Marshal.SizeOf (o);
                 byte[] b = new byte[i];
                 IntPtr p = Marshal.AllocHGlobal (i);
-                // Passing true releases any unmanaged data already at p; the block is fresh from
-                // AllocHGlobal, so this depends on what the buffer happens to hold.
-                Marshal.StructureToPtr (o, p, true);
+                // Passing false leaves the fresh block from AllocHGlobal alone before writing.
+                Marshal.StructureToPtr (o, p, false);
                 Marshal.Copy (p, b, 0, i);
                 Marshal.FreeHGlobal (p);
                 return b;
@@ -1445,7 +1445,7 @@ namespace App.Core
                 }
 
                 using (FileStream file = new FileStream
-                 (s, FileMode.Open))
+                 (s, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     using (StreamReader reader =
                      new StreamReader (file))
