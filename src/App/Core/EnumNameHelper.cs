@@ -324,10 +324,10 @@ namespace App.Core
             if (StringUtil.A(str)) return null;
 
             Regex rx;
-            // subString goes into the pattern unescaped, so characters such as '.' or '(' act as
-            // regex syntax. With isStartOfWord, a word boundary is needed on both sides.
-            if (isStartOfWord) rx = new Regex("^(.*)\\b" + subString + "\\b(.*)$", matchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
-            else rx = new Regex("^(.*)" + subString + "(.*)$", matchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
+            // subString goes into the pattern escaped, so characters such as '.' or '(' match
+            // literally. With isStartOfWord, a word boundary is needed on both sides.
+            if (isStartOfWord) rx = new Regex("^(.*)\\b" + Regex.Escape(subString) + "\\b(.*)$", matchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
+            else rx = new Regex("^(.*)" + Regex.Escape(subString) + "(.*)$", matchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
 
             // Group 1 is greedy, so the last occurrence is the one replaced: "a-b-c" with "-" and
             // "+" gives "a-b+c".
