@@ -192,7 +192,7 @@ namespace App.Core
 
             int vg = LastDotIndex(fileName);
             // A leading or trailing dot means no extension, the same rule as GetExtension.
-            if (vg <= 0 || vg >= fileName.Length - 1)
+            if (vg <= 0 || vg >= fileName.Length - 1 || vg < LastSlashIndex(fileName))
             {
                 // When warnIfNoDot is true, the input comes back unchanged and nothing is logged.
                 if (warnIfNoDot) return fileName;
@@ -406,9 +406,9 @@ namespace App.Core
         /// <returns>The combined path, or null/empty on not valid.</returns>
         public static string CombineOrAbsolute(string path, string fileOrFolder, bool tryToCreateIfBase = false, bool tryToCreateIfNew = false)
         {
-            // When this check on path passes, the two parts are joined. Otherwise fileOrFolder
-            // comes back unjoined, after the optional create step.
-            if (StringUtil.a(path)) return CombinePath(path, fileOrFolder, tryToCreateIfBase, tryToCreateIfNew);
+            // When this check on path passes and fileOrFolder is not rooted, the two parts are
+            // joined. Otherwise fileOrFolder comes back unjoined, after the optional create step.
+            if (StringUtil.a(path) && !System.IO.Path.IsPathRooted(fileOrFolder)) return CombinePath(path, fileOrFolder, tryToCreateIfBase, tryToCreateIfNew);
 
             if (tryToCreateIfNew && !FileStore.h(fileOrFolder, true)) return null;
             return fileOrFolder;
