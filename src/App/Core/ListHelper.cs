@@ -130,9 +130,8 @@ namespace App.Core
 
             for (var i = 0; i < list.Count; i++)
             {
-                // A null element in a list of a reference type throws here, because there is no
-                // handler in this method.
-                b.Append(list[i].ToString());
+                // A null element in a list of a reference type is written as "(null)".
+                b.Append(list[i] == null ? "(null)" : list[i].ToString());
                 if (i < list.Count - 1)
                 {
                     b.Append(", ");
