@@ -369,6 +369,26 @@ namespace Hearts.Tests
             }
         }
 
+        /// <summary>A row's "##" stands for '#' and leaves the next part whole; a row with "\n" may end in '\'.</summary>
+        [Fact]
+        public void LocalizationRowsKeepTheirPartsAfterADoubledHashAndAnEndingBackslash()
+        {
+            File.WriteAllText(Path.Combine(folder, "English.txt"), "Language=English\nFlagCountryCode=UK\nT_Hash=A##B#C\nT_Slash=x\\ny\\\n");
+            try
+            {
+                Localization.k();
+                Assert.True(Localization.A(folder, null, false));
+                Localization.B();
+                Assert.Equal("A#B", Localization.B("T_Hash", 0).Value);
+                Assert.Equal("C", Localization.B("T_Hash", 1).Value);
+                Assert.Equal("x\ny\\", Localization.D("T_Slash").Value);
+            }
+            finally
+            {
+                Localization.k();
+            }
+        }
+
         internal static string RepoRoot()
         {
             string root = AppContext.BaseDirectory;

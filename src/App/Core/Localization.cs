@@ -779,7 +779,7 @@ namespace App.Core
                                     part = head.Substring(partStart);
                                     for (int c = 0; c < count; c++)
                                     {
-                                        if (part[c] == '\\' && part[c + 1] == 'n') { text += "\n"; partLength--; c++; }
+                                        if (part[c] == '\\' && c + 1 < count && part[c + 1] == 'n') { text += "\n"; partLength--; c++; }
                                         else { text += part[c].ToString(); }
                                     }
                                 }
@@ -796,7 +796,6 @@ namespace App.Core
                                 if (escape >= 0)
                                 {
                                     text = text.Substring(0, escape) + text.Substring(escape + 1);
-                                    partStart++;
                                 }
 
                                 // Only spaces are trimmed. The part is added even if SetText
