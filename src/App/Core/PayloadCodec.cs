@@ -878,7 +878,22 @@ namespace App.Core
 		}
 		public static bool EncryptSegmentInPlace(string f, byte[] g, int h, int i)
 		{
-			return EncryptedStore.BlowfishDecryptRange(f, g, h, i);
+			try
+			{
+				byte[] array = new byte[i];
+				Buffer.BlockCopy(g, h, array, 0, i);
+				if (!EncryptedStore.BlowfishEncryptInPlace(f, array, 0))
+				{
+					return false;
+				}
+				Buffer.BlockCopy(array, 0, g, h, i);
+				return true;
+			}
+			catch (Exception value)
+			{
+				Log2.LogException(value, null);
+			}
+			return false;
 		}
 		private static byte[] CompressBytes(byte[] f)
 		{
