@@ -479,6 +479,7 @@ public bool AddPhonePortraitButtons(global::App.Widgets.Window target)
 		AppleButton.B(1f, 1f, 1f, 0.8f);
 		AppleButton.b(1.0f, 1.0f);
 		AppleButton.A(TextRenderer.HorizontalAlign.Centre);
+		AppleButton.C("AccNewSel_LoginApple");
 	} else ok = false;
 
 
@@ -614,6 +615,7 @@ public bool AddPhoneLandscapeButtons(global::App.Widgets.Window target)
 		AppleButton.B(1f, 1f, 1f, 0.8f);
 		AppleButton.b(1.0f, 1.0f);
 		AppleButton.A(TextRenderer.HorizontalAlign.Centre);
+		AppleButton.C("AccNewSel_LoginApple");
 	} else ok = false;
 
 
@@ -755,6 +757,7 @@ public bool AddTabletPortraitButtons(global::App.Widgets.Window target)
 		AppleButton.B(1f, 1f, 1f, 0.8f);
 		AppleButton.b(1.0f, 1.0f);
 		AppleButton.A(TextRenderer.HorizontalAlign.Centre);
+		AppleButton.C("AccNewSel_LoginApple");
 	} else ok = false;
 
 
@@ -895,6 +898,7 @@ public bool AddTabletLandscapeButtons(global::App.Widgets.Window target)
 		AppleButton.B(1f, 1f, 1f, 0.8f);
 		AppleButton.b(1.0f, 1.0f);
 		AppleButton.A(TextRenderer.HorizontalAlign.Centre);
+		AppleButton.C("AccNewSel_LoginApple");
 	} else ok = false;
 
 
