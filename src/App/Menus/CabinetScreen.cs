@@ -103,6 +103,10 @@ namespace App.Menus
 					mSheetsContainer = null;
 				}
 			}
+			else
+			{
+				PrepareSortedSheet();
+			}
 			PrepareDecorRendersData();
 			PrepareGrid();
 			prepare_cup_data();
