@@ -110,8 +110,8 @@ namespace App.Menus
 
         /// <summary>
         /// Hides the base method with "new", so it runs only when called through a GameRulesScreen
-        /// reference. It refreshes both the window and DeviceInfo from the owner. The owner and its
-        /// window are dereferenced after the logged check, so both must be non-null.
+        /// reference. It refreshes both the window and DeviceInfo from the owner. The owner is
+        /// dereferenced after the logged check, so it must be non-null.
         /// </summary>
         public new void BindContext(ScreenHost i_owner)
         {
@@ -120,7 +120,7 @@ namespace App.Menus
             window = i_owner.GetWindow();
             // Keeps DeviceInfo in step with the newly bound window, since the layout code reads
             // its prefs.
-            DeviceInfo = window.Profile;
+            DeviceInfo = window != null ? window.Profile : null;
         }
 
         /// <summary>
