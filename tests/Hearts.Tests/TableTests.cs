@@ -130,5 +130,16 @@ namespace Hearts.Tests
             Assert.True(rules.GetBackButton().IsVisible());
             Assert.False(rules.GetSecondaryButton().IsVisible());
         });
+
+        /// <summary>At a local table with both clocks on, the game clock stands below the local clock.</summary>
+        [Fact]
+        public void BothClocksAtTheLocalTableStandOneBelowTheOther() => WithScreens((form, game, screens) =>
+        {
+            AtTheTable(form, game, screens);
+            game.GetGameState(true).bQt.bpH = true;
+            game.GetGameState(true).bQt.bpI = 1;
+            screens.GameMenu.OnShow();
+            Assert.True(Field<Button>(screens.GameMenu, "gameClockButton").GetY() > Field<Button>(screens.GameMenu, "localClockButton").GetBottom());
+        });
     }
 }

@@ -565,7 +565,7 @@ namespace App.Menus
                     if (timeText.Count >= 2)
                     {
                         timeText[1].d(rightMargin);
-                        timeText[1].E(topMargin);
+                        timeText[1].E(timeText[0].aG() + topMargin);
                     }
                 }
                 else if (timeText.Count == 1)
