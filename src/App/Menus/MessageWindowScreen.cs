@@ -45,15 +45,15 @@ public class MessageWindowScreen : App.Widgets.Control
 		}
 	}
 	/// <summary>
-	/// LogCondition logs the check but does not stop execution. pMCol and its window must be
-	/// non-null, because both are dereferenced on the following lines.
+	/// LogCondition logs the check but does not stop execution. pMCol must be non-null, because
+	/// it is dereferenced on the following lines. Device is set only when its window is available.
 	/// </summary>
 	public void BindContext(App.Widgets.ScreenHost pMCol)
 	{
 		global::Utilities.Log2.LogCondition(pMCol != null && pMCol.GetWindow() != null, "");
 		base.BindContext(pMCol);
 		window = pMCol.GetWindow();
-		Device = window.Wi;
+		Device = window != null ? window.Wi : null;
 	}
 	/// <summary>
 	/// The screen is bound before it is handed to the host, so Device is set before any window
