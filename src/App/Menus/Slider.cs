@@ -433,14 +433,14 @@ namespace App.Menus
             {
                 if (Binding.BpO != null)
                 {
-                    Binding.BpO.A(MathUtil.a(min));
+                    Binding.BpO.A(MathUtil.a(Binding.Bpo > 0 ? min / Binding.Bpo : min));
                 }
             }
             else if (Binding.BpM == BindingKind.Fifth)
             {
                 if (Binding.BpS != null)
                 {
-                    Binding.BpS.A(MathUtil.a(min));
+                    Binding.BpS.A(MathUtil.a(Binding.Bps > 0 ? min / Binding.Bps : min));
                 }
             }
             else if (Binding.BpM == BindingKind.FifthAlt)
@@ -449,7 +449,7 @@ namespace App.Menus
                 {
                     // The int is read as uint before widening, so -1 would be stored as
                     // 4294967295.
-                    Binding.BpT.A((ulong)(uint)MathUtil.a(min));
+                    Binding.BpT.A((ulong)(uint)MathUtil.a(Binding.Bpt > 0 ? min / Binding.Bpt : min));
                 }
             }
             else if (Binding.BpM == BindingKind.Sixth)
@@ -630,7 +630,7 @@ namespace App.Menus
                 return;
             }
             // The int holder value is multiplied by the binding's scale factor. The reverse
-            // scaling is not applied on write-back (see ApplyValue).
+            // scaling is applied on write-back (see ApplyValue).
             SetValueAndNotify(min.A() * Binding.Bpo, min3);
         }
         public void BindLongHolder(LongHolder min, int min2, bool min3)
