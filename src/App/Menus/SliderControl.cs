@@ -378,7 +378,14 @@ namespace App.Menus
                     {
                         if (Binding.BpO != null)
                         {
-                            Binding.BpO.SetValue(MathUtil.a(newValue));
+                            if (Binding.Bpo > 0)
+                            {
+                                Binding.BpO.SetValue(MathUtil.a(newValue / Binding.Bpo));
+                            }
+                            else
+                            {
+                                Binding.BpO.SetValue(MathUtil.a(newValue));
+                            }
                         }
                     }
                     else
