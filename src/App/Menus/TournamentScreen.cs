@@ -94,7 +94,7 @@ namespace App.Menus {
 				var match = matches == null ? null : ArrayUtil.a<Schedule.Match2>(matches, _currentTableViewed, true, true);
 				// Building stops at the first round that has no match at this table. Rows for that
 				// round and every later one stay null, and RefreshGames checks for that.
-				if (match == null) return true;
+				if (match == null) break;
 				// Every seat at the table must have a player, so the seat count must equal the
 				// player count. If they differ the cells are not built at all.
 				if (ArrayUtil.B<Schedule.Seat>(match.Seats, false) != tournament.PlayerCount) { Log2.LogStep("Bad table player numbers."); return true; }
@@ -233,7 +233,8 @@ namespace App.Menus {
 					if (_currentTableViewed < 0 || _currentTableViewed >= tableCount) { Log2.LogStep("Bad _currentTableViewed: " + _currentTableViewed.ToString()); _currentTableViewed = 0; }
 
 					for (int i = 0; i < roundCount; i++) {
-						var match = tournament.Games[i].Matches[_currentTableViewed];
+						var match = tournament.Games[i].GetMatch(_currentTableViewed);
+						if (match == null) break;
 						var seatCount = ArrayUtil.B<Schedule.Seat>(match.Seats, false);
 
 						var row = _table_buts.j(); _table_buts.A(row, 0, (i + 1).ToString()); // num of round
