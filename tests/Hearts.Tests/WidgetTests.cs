@@ -224,6 +224,16 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void AnArrowChoiceTakesNoSelection()
+        {
+            Button choice = new Button(this.manager, "Passing", null, Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", " ", 0f, 0f, 180f, 30f);
+            choice.SetStrings(3, new[] { "Left", "Right", "Across" });
+            choice.SetSelected(true);
+            choice.SetSelection(-1, 0);
+            Assert.Equal(-1, choice.GetSelection());
+        }
+
+        [Fact]
         public void AButtonOutsideAGroupContinuesToItsLinkedButton()
         {
             Button info = new Button(this.manager, "Info", null, Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "i", 0f, 0f, 20f, 20f);

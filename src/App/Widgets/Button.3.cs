@@ -33,7 +33,11 @@ namespace App.Widgets {
 					this.SetCaption(Choice.Layout(Choice.LineCount, this));
 				} else {
 					if (Choice.Segments != null) {
-						this.SetCaption(Choice.Segments[Choice.LineCount]);
+						if (Choice.LineCount >= 0) {
+							this.SetCaption(Choice.Segments[Choice.LineCount]);
+						} else {
+							this.SetCaptionText("");
+						}
 					} else {
 						if (Choice.Theme != null) {
 							this.SetCaptionText(Choice.Theme(Choice.LineCount, this));
