@@ -943,7 +943,7 @@ namespace App.Widgets
 				this.listState.StartX = 0;
 			}
 			if (this.listState.StartX + this.listState.StartY > this.Display.Oi.a().H) {
-				this.listState.StartY -= this.Display.Oi.a().H - this.listState.StartX;
+				this.listState.StartY -= this.listState.StartX + this.listState.StartY - this.Display.Oi.a().H;
 			}
 			// With no up arrow, a half-row top cap is drawn, centred on the body's top edge and
 			// clamped to the screen.
