@@ -1144,9 +1144,9 @@ namespace App.Widgets
                 // Moves the view by the distance past the visible edge, not to the middle.
                 SetScrollOffset( Pager.Left - ( first - target ) );
             }
-            if ( target > end )
+            if ( target >= end )
             {
-                SetScrollOffset( Pager.Left + ( target - end ) );
+                SetScrollOffset( Pager.Left + ( target - end + 1 ) );
             }
         }
 
