@@ -407,7 +407,7 @@ entry.BtD=blue;
 entry.Btd=alpha;
 HasOverlayTextures=true;
 if(!LoadOverlayTextures()) {
-	ReleaseTextures();
+	ReleaseOverlayTextures();
 	HasOverlayTextures=false;
 	return false;
 }
