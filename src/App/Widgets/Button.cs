@@ -1550,7 +1550,6 @@ namespace App.Widgets
             if (this.Kind == Button.ButtonKind.Plus)
             {
                 right = right - (metrics.Bso + metrics.Bsn);
-                right = right - (metrics.Bso + metrics.Bsn);
             }
             // Example: Bounds X 0, W 100, left 10, right 80 gives insets 10 and 20, so left moves
             // to 20.
