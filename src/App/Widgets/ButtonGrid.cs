@@ -524,7 +524,7 @@ namespace App.Widgets {
 		/// <summary>
 		/// Only clears the sub-grid that is actually stored at the grid's recorded parent cell. A
 		/// sub-grid from another parent, or an outdated one, is refused. The cell's SubGrid
-		/// reference is left in place here, and Clear sets it to null itself.
+		/// reference is set to null here once the sub-grid is cleared.
 		/// </summary>
 		private bool RemoveGridCore(ButtonGrid grid) {
 			if(grid == null) {
@@ -542,6 +542,7 @@ namespace App.Widgets {
 				return false;
 			}
 			cell.SubGrid.Clear();
+			cell.SubGrid = null;
 			if(cell.Button != null) {
 				Log2.LogHint(@"Has a button also.");
 				RemoveCellButton(cell);
