@@ -184,12 +184,12 @@ namespace App.Widgets
                 m_viewEnclosing.Layer.BackgroundColor = new CGColor(0.8f, 0.803f, 0.801f);
                 m_dialog.AccessoryView = m_viewEnclosing;
                 // A first button is added when a label or a callback is given; the callback may
-                // still be null, in which case pressing it would throw.
+                // still be null, in which case pressing it does nothing.
                 if (!String.IsNullOrEmpty(butName) || fnc != null)
                 {
                     NSButton button1 = m_dialog.AddButton(butName);
                     button1.Activated += delegate {
-                        fnc();
+                        fnc?.Invoke();
                     };
                 }
                 return true;
