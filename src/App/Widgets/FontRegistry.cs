@@ -54,6 +54,7 @@ namespace App.Widgets
                         Id = null;
                         Settings = new TextRenderer.FontSettings("");
                         IsLoaded = false;
+                        IsProgramFont = false;
                         Styles.Clear();
                   }
             }
