@@ -13,7 +13,15 @@ namespace App.Widgets
 			{
 				Log2.LogInfo("Getting host entry for: " + hostName);
 			}
-			var hostEntry = Dns.GetHostEntry(hostName);
+			IPHostEntry hostEntry;
+			try
+			{
+				hostEntry = Dns.GetHostEntry(hostName);
+			}
+			catch (SocketException)
+			{
+				hostEntry = null;
+			}
 			if (hostEntry == null)
 			{
 				Log2.LogStep("No ipHostInfo.");
