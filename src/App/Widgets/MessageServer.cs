@@ -596,6 +596,22 @@ namespace App.Widgets
 		{
 			if (!client.MessageType2.HasValue)
 			{
+				if (client.MessageData != null)
+				{
+					byte[] joined = new byte[client.MessageData.Length + count];
+					Buffer.BlockCopy(client.MessageData, 0, joined, 0, client.MessageData.Length);
+					Buffer.BlockCopy(buffer, offset, joined, client.MessageData.Length, count);
+					buffer = joined;
+					offset = 0;
+					count = joined.Length;
+					client.MessageData = null;
+				}
+				if (count < 8)
+				{
+					client.MessageData = new byte[count];
+					Buffer.BlockCopy(buffer, offset, client.MessageData, 0, count);
+					return true;
+				}
 				var data = buffer;
 				var start = offset;
 				var length = count;
@@ -670,7 +686,11 @@ namespace App.Widgets
 			if (num2 == 0)
 			{
 				Log2.LogCritical("No more data to read for current message.");
-				CompleteMessage(client, stream, ref decodeFailed, ref disconnect, options);
+				if (!CompleteMessage(client, stream, ref decodeFailed, ref disconnect, options))
+				{
+					return false;
+				}
+				return ProcessChunk(client, stream, buffer, offset, count, ref decodeFailed, ref disconnect, options);
 			}
 			if (count == num2)
 			{
