@@ -109,16 +109,15 @@ namespace App.Widgets
                     return null;
                 }
 
-                // Joins the lines with single spaces. A single line keeps its trailing space,
-                // because the trim only runs for more than one line. HasNotification compares
-                // these exact strings.
+                // Joins the lines with single spaces and drops the trailing space. HasNotification
+                // compares these exact strings.
                 var r = "";
                 foreach (var t in messageLines)
                 {
                     r += (t.text == null ? null : TextExtensions.Text(t.text)) + " ";
                 }
 
-                if (messageLines.Length > 1 && r.EndsWith(" "))
+                if (r.EndsWith(" "))
                 {
                     r = r.Substring(0, r.Length - 1);
                 }
