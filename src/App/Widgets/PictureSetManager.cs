@@ -809,6 +809,8 @@ namespace App.Widgets
                 new_set.Name2 = "Set " + d_sets.Count.ToString();
             }
 
+            new_set.Check = d_type_check_is_set;
+
             this.set_reset(
                  new_set.Playback);
 
@@ -2933,6 +2935,10 @@ namespace App.Widgets
             if (!dim.HasValue)
             {
                 Log2.LogStep("No pos.");
+                if (anim_alpha.BlendType > 0)
+                {
+                    d_profile.Graphics.ResetBlendMode();
+                }
                 return;
             }
 
