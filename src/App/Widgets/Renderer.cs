@@ -1639,6 +1639,13 @@ namespace App.Widgets
         return false;
       }
 
+      //For all state or none state, exit
+      if (state == State.None || state == State.All)
+      {
+        Log2.LogStep("State is: " + state.ToString());
+        return false;
+      }
+
       // The state falls back to Normal exactly as in DrawButtonRect.
       if (buttons[texbutid].States[(int)state].TextureIndex < 0)
       {
