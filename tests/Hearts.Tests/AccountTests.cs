@@ -1,4 +1,7 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Account;
 using App.Core;
 using Game;
@@ -152,5 +155,38 @@ namespace Hearts.Tests
             Assert.Contains("refused", error);
             Assert.False(AccountService.LogIn(null, "Ann", "secret1", false));
         });
+
+        [Fact]
+        public void ARankingsReplyEndingInTwoPartsIsReadAndAnUnansweredRequestEndsAtTheTimeOut()
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 8120);
+            server.Start();
+            App.Menus.NetworkClient client = new App.Menus.NetworkClient("127.0.0.1", 1);
+            try
+            {
+                Assert.True(client.Connect(out string error));
+                using TcpClient accepted = server.AcceptTcpClient();
+                Task<App.Menus.NetworkClient.Diagnostics2> reply = client.ExchangeSessionAsync(0, 0, false, true, Competitive, "game", new App.Core.Messages.SeatInfo[0]);
+                NetworkStream stream = accepted.GetStream();
+                stream.Read(new byte[4096], 0, 4096);
+                byte[] payload = PayloadCodec.EncryptAndDeflate("NewtorkEncV100", DataHelpers.SerializeProto(new App.Core.Messages.RankingList { Error = "Busy" }, true), false);
+                stream.WriteByte(17);
+                stream.Write(payload, 0, payload.Length);
+                stream.Write(new byte[] { 0, 0 }, 0, 2);
+                System.Threading.Thread.Sleep(300);
+                stream.Write(new byte[] { 0, 0 }, 0, 2);
+                Assert.True(reply.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal("Busy", reply.Result.Response?.Error);
+
+                reply = client.ExchangeSessionAsync(0, 0, false, true, Competitive, "game", new App.Core.Messages.SeatInfo[0]);
+                Assert.True(reply.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Null(reply.Result.Response);
+            }
+            finally
+            {
+                client.Abort();
+                server.Stop();
+            }
+        }
     }
 }

@@ -4,6 +4,7 @@ namespace App.Widgets
     using System;
     using System.Net;
     using System.Net.Sockets;
+    using System.Threading;
     using System.Threading.Tasks;
     using Utilities;
 
@@ -548,9 +549,9 @@ namespace App.Widgets
                 this.WriteRequest(Stream, code, data);
                 Stream.ReadTimeout = (int)(this.timeOutSeconds * 1000);
                 ReceiveState responseData = new ReceiveState();
-                // ReadTimeout applies to synchronous Read, so this loop's wait is governed by the
-                // stream's async behaviour rather than the value set above.
-                while (!responseData.IsComplete && (responseData.BytesRead = await Stream.ReadAsync(this.buffer, 0, this.buffer.Length)) > 0)
+                // ReadTimeout applies to synchronous Read, so each async read is bounded by the
+                // same time-out through ReadWithTimeoutAsync instead.
+                while (!responseData.IsComplete && (responseData.BytesRead = await this.ReadWithTimeoutAsync(Stream)) > 0)
                 {
                     // ProcessBytes
                     this.ProcessBytes(responseData);
@@ -584,6 +585,15 @@ namespace App.Widgets
             {
                 Log2.LogException(ex, null);
                 return null;
+            }
+        }
+
+        /// <summary>Reads one chunk into the buffer, cancelling the read if it does not complete within the time-out.</summary>
+        private async Task<int> ReadWithTimeoutAsync(NetworkStream stream)
+        {
+            using (CancellationTokenSource cancel = new CancellationTokenSource(TimeSpan.FromSeconds(this.timeOutSeconds)))
+            {
+                return await stream.ReadAsync(this.buffer, 0, this.buffer.Length, cancel.Token);
             }
         }
 
@@ -623,8 +633,8 @@ namespace App.Widgets
             {
                 data.MessageType = this.buffer[0];
             }
-            // A chunk ends the reply only when its own last four bytes are zero. A terminator
-            // split across two reads is not detected here, and those zero bytes stay in Data.
+            // A chunk ends the reply when its own last four bytes are zero. A terminator split
+            // across two reads is detected below, once the accumulated Data ends with it.
             if (data.BytesRead >= sizeEnd && this.buffer[data.BytesRead - 1] == 0 && this.buffer[data.BytesRead - 2] == 0
                     && this.buffer[data.BytesRead - 3] == 0 && this.buffer[data.BytesRead - 4] == 0)
             {
@@ -660,6 +670,12 @@ namespace App.Widgets
                     {
                         ArrayHelper.AppendRange(ref data.Data, this.buffer, sizeStart, data.BytesRead - sizeStart);
                     }
+                }
+                if (data.Data != null && data.Data.Length >= 4 && data.Data[data.Data.Length - 1] == 0 && data.Data[data.Data.Length - 2] == 0
+                        && data.Data[data.Data.Length - 3] == 0 && data.Data[data.Data.Length - 4] == 0)
+                {
+                    Array.Resize(ref data.Data, data.Data.Length - 4);
+                    data.IsComplete = true;
                 }
             }
         }
