@@ -183,7 +183,8 @@ namespace App.Widgets
 			}
 			// One-shot timer, since the period is Timeout.Infinite. The callback runs on a
 			// thread-pool thread, not the draw thread.
-			_timer = new Timer(Dispose, null, (int) (seconds * 1000.0f), Timeout.Infinite);
+			_timer = new Timer(Dispose, null, Timeout.Infinite, Timeout.Infinite);
+			_timer.Change((int) (seconds * 1000.0f), Timeout.Infinite);
 		}
 
 		/// <summary>
@@ -422,7 +423,9 @@ namespace App.Widgets
 			{
 				return;
 			}
-			if (_spriteBatch == null || _spriteBatch.IsDisposed)
+			var spriteBatch = _spriteBatch;
+			var backdrop = _backdrop;
+			if (spriteBatch == null || spriteBatch.IsDisposed)
 			{
 				return;
 			}
@@ -431,28 +434,28 @@ namespace App.Widgets
 				return;
 			}
 
-			if (_backdrop != null)
+			if (backdrop != null)
 			{
 				// The backdrop is drawn first in its own scope, so the text is drawn over it.
 				using (var scope = new BlendModes.RenderScope(_profile.Engine, true, true, false))
 				{
-					_backdrop.Draw();
+					backdrop.Draw();
 				}
 			}
 
 			using (var scope = new BlendModes.RenderScope(_profile.Engine, true, true, false))
 			{
-				_spriteBatch.Begin();
+				spriteBatch.Begin();
 				if (StringUtil.HasText(_line1))
 				{
-					_font.DrawString2(_spriteBatch, _line1, _line1Position, _line1Colour, _line1Scale);
+					_font.DrawString2(spriteBatch, _line1, _line1Position, _line1Colour, _line1Scale);
 				}
 				if (StringUtil.HasText(_line2))
 				{
-					_font.DrawString2(_spriteBatch, _line2, _line2Position, _line2Colour, _line2Scale);
+					_font.DrawString2(spriteBatch, _line2, _line2Position, _line2Colour, _line2Scale);
 				}
 
-				_spriteBatch.End();
+				spriteBatch.End();
 			}
 		}
 
