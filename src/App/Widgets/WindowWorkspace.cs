@@ -743,7 +743,7 @@ namespace App.Widgets
 
 			if (this.Owner.IsDemoMode () == true)
 			{
-				if (this.demoWindow != null)
+				if (this.demoWindow == null)
 				{
 					this.demoWindow = this.GetFirstWindow ();
 				}
