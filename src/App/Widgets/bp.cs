@@ -129,7 +129,8 @@ namespace App.Widgets
 			s_PopupMessage = message;
 			s_PopupAfterExit = afterExit;
 			if(s_HasExited) { ShowPendingPopup(); }
-			else { ExitWithCallback(game, 0, null); }
+			else if(game != null) { game.Exit(); }
+			else { Log2.LogNoteD(null); }
 		}
 		public static void ShowPopupImmediately(AlertLevel popupType, string title, string message, ExitHandler afterExit = null)
 		{
