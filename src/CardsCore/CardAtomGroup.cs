@@ -341,7 +341,7 @@ namespace CardsCore
 
             bool ok = true;
             // Reads through the indexer, so c[i] is never null here while i is in range.
-            for (int i = 0; i < c.NumCards; i++)
+            for (int i = 0, n = c.NumCards; i < n; i++)
             {
                 // Duplicates are not checked, and a failed card does not stop the rest from being
                 // added.
@@ -604,15 +604,15 @@ namespace CardsCore
 
         /// <summary>
         /// Sorts the cards by rank, ascending or descending as DataHelpers.RandomBool()
-        /// decides for each comparison.
+        /// decides once per call.
         /// </summary>
         public void SortByConfiguredRank()
         {
-            // The direction is picked again for every comparison, so the result has no fixed order
-            // and may differ on each call.
+            // The direction is picked once per call, so the order may differ between calls.
+            bool ascending = DataHelpers.RandomBool();
             Cards.Sort(delegate (CardAtom x, CardAtom y)
             {
-                if (DataHelpers.RandomBool())
+                if (ascending)
                     return x.Rank.CompareTo(y.Rank);
                 return y.Rank.CompareTo(x.Rank);
             });
