@@ -816,7 +816,7 @@ namespace CardsCore
                     }
                     else
                     {
-                        Array.Sort<CardBasic>(this.AllCards, (CardBasic first, CardBasic second) => second.Rank.CompareTo(first.Rank));
+                        Array.Sort<CardBasic>(this.AllCards, (CardBasic first, CardBasic second) => first.Rank.CompareTo(second.Rank));
                     }
                 }
                 else
@@ -827,7 +827,7 @@ namespace CardsCore
                     }
                     else
                     {
-                        Array.Sort<CardBasic>(array, (CardBasic first, CardBasic second) => second.Rank.CompareTo(first.Rank));
+                        Array.Sort<CardBasic>(array, (CardBasic first, CardBasic second) => first.Rank.CompareTo(second.Rank));
                     }
                     for (int i = 0; i < array.Length; i++)
                     {
@@ -1432,7 +1432,14 @@ namespace CardsCore
                     {
                         while (cardBasicGroup.ContainsCard(other[j]))
                         {
-                            cardBasicGroup.Remove(other[j], true);
+                            for (int k = 0; k < cardBasicGroup.NumCards; k++)
+                            {
+                                if (cardBasicGroup.AllCards[k].HasSuitAndRank(other[j].Suit, other[j].Rank))
+                                {
+                                    cardBasicGroup.RemoveAt(k, true);
+                                    break;
+                                }
+                            }
                         }
                     }
                 }
