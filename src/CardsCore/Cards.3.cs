@@ -741,7 +741,7 @@ namespace CardsCore
 				lDetail.NextCard = new Card(lToCard, false) ;
 
 				if (pbCancelledOK && lToCard != null)
-					lToCard.ResetBackAnimPercent() ;
+					lDetail.NextCard.ResetBackAnimPercent() ;
 
 				lDetail.Index = (short) lFromIndex ;
 				lDetail.Layer = (short) lToIndex ;
