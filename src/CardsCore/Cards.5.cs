@@ -393,6 +393,7 @@ namespace CardsCore
                     }
                 }
             }
+            IsScanning = false;
             return foundSomething;
         }
 
@@ -1145,7 +1146,7 @@ namespace CardsCore
             ColourBase image;
             for (int suit = 0; suit < 4; suit++)
             {
-                for (int rank = 1; rank < MaxPartIndex; rank++)
+                for (int rank = 1; rank <= MaxPartIndex; rank++)
                 {
                     path = OutputPath + "/" + GetRankSuitCode((Suit)suit, (Rank)rank) + ".tga";
                     if (!FileStore.FileExists(path, false))
