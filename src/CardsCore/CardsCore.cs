@@ -210,6 +210,9 @@ namespace CardsCore {
             int len = CategoryLabels[ handSize ].Length;
             // The current category's label must sit right before the extension, compared without
             // case.
+            if( fj.Length < 4+len ) {
+                return false;
+            }
             ext	= fj.Substring( fj.Length-4-len );
             if( !ext.StartsWith( CategoryLabels[ handSize ], StringComparison.OrdinalIgnoreCase ) ) {
                 return false;
