@@ -547,7 +547,7 @@ namespace Game
                 return false;
             }
 
-            return preGame.HasLeft(player);
+            return !preGame.HasLeft(player);
         }
 
         public int GetTrickCount()
