@@ -195,6 +195,9 @@ namespace Game {
 		public void Wake(Button e) {
 			if (state == null) {
 				this.Restore(e);
+			} else if (state.Stage == 0) {
+				state = null;
+				dimAt = null;
 			} else {
 				state.Stage = 9;
 			}
