@@ -295,6 +295,7 @@ namespace Game
             if(_mp != null)
             {
                 _dbg.K(null);
+                _mp.Disconnect();
                 _mp = null;
             }
 
