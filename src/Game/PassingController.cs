@@ -1017,13 +1017,13 @@ public class PassingController
         GameContext.PassingPlayerVars pp = m_pv.Players[playerNum] ;
         GameContext.PlayerCardSet hand = m_cm.m_table.Hands[playerNum] ;
         
-        // The current hand is copied for every player. Only human hands are reordered below, so
-        // for the others SortedHand equals the dealt order.
+        // The current hand is copied for every player. Only non-human hands are reordered below,
+        // so for human hands SortedHand equals the dealt order.
         for (int i = 0 ; i < hand.Hand.Fn.NumCards ; i ++ ) 
            {
             pp.SortedHand[i].TrySetFrom(hand.Hand.FM[i]) ;
            }
-        if (vars.Players[playerNum].Kind != GameTypes.SlotKind.Human) {return ;}
+        if (vars.Players[playerNum].Kind == GameTypes.SlotKind.Human) {return ;}
       
         bool sorted = false ;
         // Each pass fixes one out-of-order neighbour and restarts from the start. The loop ends
@@ -1375,7 +1375,7 @@ public class PassingController
            {
             // The target hand is grown before the cards arrive, and its alignment is switched off
             // until RearrangeHand runs.
-            toGroup.allocate(toGroup.Fn.NumCards) ;
+            toGroup.allocate(toGroup.Fn.NumCards + fromGroup.Fn.NumCards) ;
             toGroup.Fn.Align = CardGroup.AlignType.None ;
            }
         // The completion callback arranges the target's hand, so the target is recorded here
@@ -1391,7 +1391,7 @@ public class PassingController
         timeInterval = TimeUtil.RandomRange (this.m_tmeGiveCardsMin , this.m_tmeGiveCardsMax , false) ;
         fromGroup.setFocusCard(- 1 , false , 0f , 0f , 0f , 0f , false) ;
         // The whole pass pile moves in one call.
-        m_cards.moveCards(fromGroup.Fn.NumCards , fromGroup.Fn.NumCards , 2 , fromGroup , toGroup , faceUp , timeInterval , null , true) ;
+        m_cards.moveCards(fromGroup.Fn.NumCards , fromGroup.Fn.NumCards , 2 , fromGroup , toGroup , faceUp , timeInterval , new Cards.CountAction(RearrangeHand) , true) ;
         if (passInfo.TargetPlayer == m_cm.m_localPlayerNum)
            {
             // For a local target, each card's end position is shifted upward so the received cards
