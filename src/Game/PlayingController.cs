@@ -535,7 +535,7 @@ namespace Game
                 //We are on same round as server so should be same card, etc.
                 GameContext.PlayingPlayerVars pv = playingVars.Players[msg.Flag];
                 CardsCore.CardGroup cg = context.aHg.bMS[msg.Flag].bMo;
-                var isBehind = true;
+                var isBehind = false;
                 
                 if (msg.Flag == context.aHH)
                 {
