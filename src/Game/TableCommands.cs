@@ -223,8 +223,8 @@ namespace Game
 			}
 			else if (slot >= 0)
 			{
-				// This line reads the timers without a null check, unlike the calls after it.
-				game.GetTimers().aVz.Current = slot;
+				// This line reads the timers with a null check, like the calls after it.
+				if (game.GetTimers() != null) { game.GetTimers().aVz.Current = slot; }
 				game.GetTimers()?.A(-1, null);
 				game.ResetTimers(false);
 				// The table's cards are placed through the camera: the new one lays them out again.
