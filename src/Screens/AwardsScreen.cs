@@ -222,6 +222,11 @@ namespace Screens
                 App.Core.ScreenId[] array = new App.Core.ScreenId[awardList.Count];
                 for (num = 0; num < awardList.Count; num++)
                 {
+                    if (awardList[num] == null)
+                    {
+                        flag = true;
+                        continue;
+                    }
                     array[num] = new App.Core.ScreenId((uint)awardList[num].A());
                 }
                 awardList = awards.D();
@@ -229,7 +234,7 @@ namespace Screens
                 {
                     for (num = 0; num < awardList.Count; num++)
                     {
-                        if (awardList[num].A() != array[num])
+                        if (awardList[num] == null || awardList[num].A() != array[num])
                         {
                             flag = true;
                             break;
