@@ -379,7 +379,7 @@ namespace Screens
         /// <summary>
         /// Tries, in order, an existing account by extra id, then by email for social account
         /// types, then registers a new user name. Every path ends in one callback call, except an
-        /// early Register return or an unknown name check result.
+        /// early Register return.
         /// </summary>
         public static void StartConnection(NetworkAccount.AccountType accountType, DisplayProfile displayProfile, WindowManager windowManager, LaunchManager launchManager, string userName, string requestedName, string email, string extraId, string extraData, ConnectCallback callback)
         {
@@ -528,11 +528,11 @@ namespace Screens
                 return;
             }
 
-            // A null result returns without calling Finish, so the callback never fires and the
-            // static state stays set.
+            // A null result ends the connection with result 0.
             bool? available = AccountService.CheckAccountByName(newUserName.Value, out string message);
             if (!available.HasValue)
             {
+                Finish(0);
                 return;
             }
             if (!available.Value)
