@@ -37,8 +37,8 @@ namespace Screens
         public override void OnData(object e)
         {
             // Options page.
-            this.MainWindow = this.Effects.GetWindow();
-            this.MainWindow.GetPanel().Reset();
+            this.MainWindow = this.Effects?.GetWindow() ?? this.MainWindow;
+            this.MainWindow?.GetPanel().Reset();
 
             if (this.Rotation != null &&
                 this.Rotation.IsActive())
@@ -146,7 +146,7 @@ namespace Screens
 
             this.CardCore.GetStateMachine().GetLayout().GetAnimator(false).Animate(this.Background);
             App.Menus.LaunchManager modules = this.CardCore.GetModules();
-            this.MainWindow.StartTransition(modules?.State?.IsReady == true,
+            this.MainWindow?.StartTransition(modules?.State?.IsReady == true,
                                            0.1,
                                            false,
                                            1f,
