@@ -438,11 +438,13 @@ namespace Screens
                     if (profile.TotalSeconds - exitStartTime >= 3)
                     {
 						if (!exitButton.IsEnabled ()) { if (Localization.Has ("Common_ButtonExit")) exitButton.SetTextKey ("Common_ButtonExit"); else exitButton.SetCaption ("Exit"); exitButton.Activate (); }
-                        return;
                     }
+                    else
+                    {
                     int			_i			= (int) (profile.TotalSeconds - exitStartTime);
                     if (Localization.Has ("Common_ButtonExit"))	exitButton.SetLabel (Localization.GetText ("Common_ButtonExit")?.Value + " (" + (3 - _i).ToString () + ")");
 					else										exitButton.SetLabel ("Exit (" + (3 - _i).ToString () + ")");
+                    }
                 }
             }
 
