@@ -187,7 +187,7 @@ namespace Screens
         /// </summary>
         internal void GetPageModel()
         {
-            if (!Context.GetPlayerSettings().IsUserSetup())
+            if (!(Context.GetPlayerSettings()?.IsUserSetup() ?? false))
             {
                 this.ShowAccountError();
                 return;
