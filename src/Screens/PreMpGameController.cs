@@ -476,10 +476,11 @@ namespace Screens
                 return DataHelpers.SerializeProto(outgoing, true);
             }
             // The incoming state replaces the local one entirely. On a null result the previous
-            // state is lost and nothing is sent back.
-            this.serverState = DataHelpers.DeserializeProto<ServerState>(data, true);
-            if(this.serverState == null)
+            // state is kept and nothing is sent back.
+            ServerState incoming = DataHelpers.DeserializeProto<ServerState>(data, true);
+            if(incoming == null)
                 return null;
+            this.serverState = incoming;
             for(int seat = 0; seat < PreMpGameController.MaxSeats; seat++)
                 this.serverState.Scores[seat] = NetworkMessages.ToHostOrder(this.serverState.Scores[seat]);
             if(this.game.pendingSettings.aLB > 0)
