@@ -324,8 +324,8 @@ namespace Screens
 
 		private void UpdateVerifyStatus ()
 		{
-			// contacts must be non-null here. Populate always sets it before this is called.
-			if (showVerify && contacts.Count() > 0) {
+			// contacts can be null here when Close dropped an owned list before loading finished.
+			if (showVerify && contacts != null && contacts.Count() > 0) {
 				infoButton?.SetVisible (StringUtil.HasText (recipient));
 
 				statusLabel?.Show ();
