@@ -220,8 +220,8 @@ namespace Screens
 
         private void ApplyMenuSounds(App.Widgets.Button.ButtonSnapshot abF)
         {
-            // The on flag is taken from the stored volume, so any volume above 0 counts as on.
-            this.game.GetGameState(true).Sound.MenuSoundsOn = this.game.GetGameState(true).Sound.MenuSoundsVolume > 0;
+            // The on flag stays off once cleared, and a stored volume of 0 also counts as off.
+            this.game.GetGameState(true).Sound.MenuSoundsOn = this.game.GetGameState(true).Sound.MenuSoundsOn && this.game.GetGameState(true).Sound.MenuSoundsVolume > 0;
             // Turning menu sounds on while global sound is off switches global sound on and
             // applies the settings before the popups restart.
             if (this.game.GetGameState(true).Sound.MenuSoundsOn && !this.game.GetModules().Module.Settings.SoundOn)

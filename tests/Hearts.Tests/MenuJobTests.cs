@@ -87,5 +87,20 @@ namespace Hearts.Tests
             Assert.True(modules.Display.TryLoadUser("Bob", null, true, out string error, out bool converted, out bool newUser, out Account2 bob), error);
             Assert.True(File.Exists(Path.Combine(users, "Bob" + NetworkAccount.AccountFileSuffix)));
         });
+
+        /// <summary>
+        /// Menu sounds the player turned off stay off when the Sounds tab of the options opens.
+        /// </summary>
+        [Fact]
+        public void MenuSoundsTurnedOffStayOffWhenTheSoundsPageOpens() => FlowTests.WithGame((form, game) =>
+        {
+            game.GetGameState(true).Sound.MenuSoundsOn = false;
+            GameScreen screens = game.GetStateMachine();
+            Assert.True(((ScreenHost)screens).Initialize());
+            screens.GoTo(ActionIds.aWe, null);
+            Assert.True(screens.Actions.A(false).B(GameScreen.SoundsOptionsState));
+            Assert.False(game.GetGameState(true).Sound.MenuSoundsOn);
+            Assert.False(game.GetResolutionSettings().MenuSoundsOn);
+        });
     }
 }
