@@ -725,7 +725,7 @@ namespace Utilities
                 // Reads CrossDeviceInfo.Current again instead of reusing deviceInfo. Any exception
                 // in this step is caught below and gives null.
                 Version version = CrossDeviceInfo.Current.VersionNumber;
-                return version.Major + "_" + version.Minor + "_" + version.Build;
+                return version.Major + "_" + version.Minor + "_" + Math.Max(0, version.Build);
             }
             catch(Exception e)
             {
