@@ -652,14 +652,14 @@ namespace Utilities
 
         [DebuggerStepThrough] public void WarnOrError(bool error, string text)
         {
-            if (error) Log(Log2.LogLevel2.Warn, Log2.LogDestination.None, null, text, null, GetCaller(true));
-            else Log(Log2.LogLevel2.Error, Log2.LogDestination.None, null, text, null, GetCaller(true));
+            if (error) Log(Log2.LogLevel2.Error, Log2.LogDestination.None, null, text, null, GetCaller(true));
+            else Log(Log2.LogLevel2.Warn, Log2.LogDestination.None, null, text, null, GetCaller(true));
         }
 
         [DebuggerStepThrough] public void WarnOrErrorNamed(string name, bool error, string text)
         {
-            if (error) Log(Log2.LogLevel2.Warn, Log2.LogDestination.None, name, text, null, GetCaller(true));
-            else Log(Log2.LogLevel2.Error, Log2.LogDestination.None, name, text, null, GetCaller(true));
+            if (error) Log(Log2.LogLevel2.Error, Log2.LogDestination.None, name, text, null, GetCaller(true));
+            else Log(Log2.LogLevel2.Warn, Log2.LogDestination.None, name, text, null, GetCaller(true));
         }
 
         [DebuggerStepThrough] public void ErrorException(Exception ex, string text = null)
