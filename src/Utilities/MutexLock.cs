@@ -126,7 +126,7 @@ namespace Utilities
             try
             {
                 // Returns false after a timeout. An abandoned mutex makes WaitOne throw
-                // AbandonedMutexException, which the catch logs and turns into false.
+                // AbandonedMutexException, which the catch logs and turns into true, since this thread then owns it.
                 if (mutex.WaitOne(waitTimeoutMs))
                 {
                     return true;
@@ -136,6 +136,12 @@ namespace Utilities
                 // ReleaseMutex then throws, and Unlock catches that exception and logs it.
                 Unlock();
                 return false;
+            }
+            catch (AbandonedMutexException ex)
+            {
+                // The previous owner exited without releasing; this thread now owns the mutex.
+                Log2.LogException (ex, null);
+                return true;
             }
             catch (Exception ex)
             {
@@ -236,6 +242,12 @@ namespace Utilities
                     Log2.LogBanner("Could not lock mutex.");
                     return false;
                 }
+            }
+            catch (AbandonedMutexException ex)
+            {
+                // The previous owner exited without releasing; this thread now owns the mutex.
+                Log2.LogException (ex, null);
+                return true;
             }
             catch (Exception ex)
             {
