@@ -22,14 +22,14 @@ namespace Utilities
         public static String ToSuperscript(this Int32 v_int)
         {
             // Each decimal digit indexes the table through char - '0', so 42 becomes "⁴²". A
-            // negative value throws IndexOutOfRangeException, because '-' - '0' is -3.
+            // leading '-' on a negative value becomes the superscript minus '⁻'.
             var str = v_int.ToString();
             var len = str.Length;
 
             var result = "";
             for (var i = 0; i < len; i++)
             {
-                result += SuperscriptDigits[str[i] - '0'];
+                result += str[i] == '-' ? '⁻' : SuperscriptDigits[str[i] - '0'];
             }
 
             return result;
@@ -46,8 +46,8 @@ namespace Utilities
             for (var i = 0; i < len; i++)
             {
                 // This uses the same digit mapping as ToSuperscript, so 42 becomes "₄₂", and
-                // negative values throw in the same way.
-                result += SubscriptDigits[str[i] - '0'];
+                // a leading '-' on a negative value becomes the subscript minus '₋'.
+                result += str[i] == '-' ? '₋' : SubscriptDigits[str[i] - '0'];
             }
 
             return result;
