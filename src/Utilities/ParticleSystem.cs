@@ -146,10 +146,12 @@ namespace Utilities
             }
 
             // elapsed divides the origin step below. Zero would make the step infinite, so a
-            // default particle is returned instead.
+            // particle marked as not alive is returned instead.
             if (elapsed <= 0f) {
                 Log2.LogStep("time counter<= 0");
-                return new Particle();
+                Particle unused = new Particle();
+                unused.Age = InactiveAge;
+                return unused;
             }
 
             Microsoft.Xna.Framework.Vector3 step;
@@ -765,8 +767,12 @@ namespace Utilities
                 pending = parms.EmitCount;
             }
 
-            // delta is measured from lastUpdateTime, which moves only in the update branch below.
+            // delta is measured from lastUpdateTime, which moves in the update branch below, or
+            // here in emit mode 0, which has no update branch.
             delta = time - lastUpdateTime;
+            if (parms.EmitMode == 0) {
+                lastUpdateTime = time;
+            }
 
             if (parms.OscillationModes[0] > 0 || parms.OscillationModes[1] > 0 || parms.OscillationModes[2] > 0) {
                 for (int axis = 0; axis < 3; axis++) {
@@ -863,7 +869,7 @@ namespace Utilities
                     if (particles[index].Age <= InactiveAge)
                     {
                         // delta is passed as the interpolation span, so it must be above zero or
-                        // EmitParticle returns a default particle.
+                        // EmitParticle returns a particle that is not alive.
                         particles[index] = EmitParticle(delta);
                         --emitCount;
                     }
