@@ -400,7 +400,7 @@ namespace Utilities
                 return false;
             }
 
-            if (a_pos1 <= 0)
+            if (a_pos1 < 0)
                 return true;
 
             if (a_pos2 >= a_str.Length)
