@@ -220,10 +220,9 @@ namespace Utilities
 
         public static string GetCommonPath(string subFolder, bool create = false)
         {
-            // Never asks GetCommonFolder to create the base folder. With create true, only the
-            // final path component is created, so this fails when the common folder does not exist
-            // yet.
-            return SystemPaths.CombinePath(SystemPaths.GetCommonFolder(false), subFolder, create);
+            // Passes create on to GetCommonFolder, so with create true the base folder is created
+            // as well as the final path component.
+            return SystemPaths.CombinePath(SystemPaths.GetCommonFolder(create), subFolder, create);
         }
 
         public static string GetWorkingFolder(bool logErrors = true)
