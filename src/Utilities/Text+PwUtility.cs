@@ -140,9 +140,9 @@ if ( whole.MeasuredWidth == null || whole.MeasuredWidth <= 0 ) {
 Log2.LogStep( "No text width." );
 return null; }
 
-// A string that fits in one line is returned as its own measured object, so the caller gets a
-// single entry and no copy.
-if ( ( whole.MeasuredWidth.Value * scale ) < maxWidth ) {
+// A string that fits in one line and has no newline is returned as its own measured object, so the
+// caller gets a single entry and no copy.
+if ( ( ( whole.MeasuredWidth.Value * scale ) < maxWidth ) && ( text.IndexOf( '\n' ) < 0 ) ) {
 return new LocalizedText[] { whole }; }
 
 var lines = new List <string>( );
@@ -167,13 +167,13 @@ if ( lineWidth < maxWidth ) {
 continue; }
 
 // Walk back from the overflowing character to the nearest space, tab or punctuation. If none is
-// found before position 0, cut at the overflowing character itself, splitting the word.
+// found after the line start, cut at the overflowing character itself, splitting the word.
 var breakAt = index;
 if ( breakAt > 0 ) {
-for ( ; ( ( breakAt > 0 ) && ( !IsBreakChar( text[ breakAt ] ) ) ) ; breakAt-- ) {
+for ( ; ( ( breakAt > lineStart ) && ( !IsBreakChar( text[ breakAt ] ) ) ) ; breakAt-- ) {
 ; }
 
-if ( breakAt == 0 ) {
+if ( breakAt <= lineStart ) {
 breakAt = index; } }
 
 // A punctuation mark (or, for a forced cut, the overflowing character) stays on the current line.
@@ -191,7 +191,9 @@ lineStart = breakAt;
 for ( ; ( ( lineStart < text.Length ) && ( IsWhitespace( text[ lineStart ] ) ) ) ; lineStart++ ) {
 ; }
 
-lineWidth = 0; }
+lineWidth = 0;
+for ( var carried = lineStart; carried <= index; carried++ ) {
+lineWidth += renderer.MeasureCharAdvance( text[ carried ], false, true ) * scale; } }
 
 // No newline or overflow produced a cut, so the whole text is one line.
 if ( lines.Count == 0 ) {

@@ -431,6 +431,16 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void BubbleTextBreaksAtNewlinesAndLongWordsStayWithinTheWidth()
+        {
+            TextRenderer text = new TextRenderer(profile, new TextRenderer.FontSettings("DejaVuSans") { FontSize = 24 });
+            Assert.True(text.LoadFont());
+            Assert.Equal(new[] { "Hi", "all" }, Array.ConvertAll(TextWrapper.WrapText("Hi\nall", 200f, 1f, text), line => line.Value));
+            float widest = 200f + text.MeasureCharAdvance('m', false, true);
+            Assert.All(TextWrapper.WrapText("Hi " + new string('m', 40), 200f, 1f, text), line => Assert.True(line.MeasuredWidth < widest));
+        }
+
+        [Fact]
         public void LightingShadesWorldTrianglesByTheirNormals()
         {
             BlendModes state = profile.OJ;
