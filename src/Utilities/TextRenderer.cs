@@ -36,6 +36,7 @@ namespace Utilities
 			this.ResetState();
 
 			this.Settings = new TextRenderer.FontSettings(classSetup);
+			this.UpdateScaling();
 
 			this.host.A(new RenderHost.HostUpdateHandler(this.OnHostReset));
 		}
@@ -54,6 +55,7 @@ namespace Utilities
 		public void A(TextRenderer.FontSettings classSetup)
 		{
 			this.Settings = new TextRenderer.FontSettings(classSetup);
+			this.UpdateScaling();
 		}
 
 		private void ResetState()
@@ -318,6 +320,7 @@ namespace Utilities
 			// Dynamic fonts have no width table; their line height comes from FontSize.
 			if (this.DynamicFont != null)
 			{
+				this.maxGlyphHeight = 0f;
 				this.UpdateMaxLineHeight((float)this.Settings.FontSize);
 			}
 
@@ -628,6 +631,7 @@ namespace Utilities
 		{
 			this.scaleIsSet = false;
 			this.scale = new Vector2(1f, 1f);
+			this.UpdateScaling();
 		}
 
 		public void SetScale(float x, float y)
@@ -704,6 +708,7 @@ namespace Utilities
 			{
 				this.scaleIsSet = false;
 				this.scale = new Microsoft.Xna.Framework.Vector2(1f, 1f);
+				this.UpdateScaling();
 				return;
 			}
 
