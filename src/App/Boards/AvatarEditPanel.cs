@@ -294,8 +294,8 @@ namespace App.Boards
 		// Collect the address(es) of the object(s) from the frame for later referencing
 		public void BindContext( Widgets.ScreenHost frame )
 		{
-			// The check only logs. The lines below still run, so a caller must pass a frame whose
-			// window is set.
+			// The check only logs. The lines below still run, so a caller must pass a frame; UiHost
+			// stays null when its window is not set.
 			global::Utilities.Log2.LogCondition( (frame != null) && (frame.GetWindow() != null), "" );
 			
 			base.BindContext( frame );
@@ -303,7 +303,7 @@ namespace App.Boards
 			// The window comes from the frame. UiHost follows from it, so both are replaced on
 			// each bind.
 			window = frame.GetWindow();
-			UiHost = window.Profile;
+			UiHost = window != null ? window.Profile : null;
 		}
 
 		//----
