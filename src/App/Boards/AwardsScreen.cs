@@ -56,7 +56,7 @@ namespace App.Boards
 			// The window is taken from the group rather than kept from the constructor, so
 			// rebinding to another host also moves DeviceInfo to that host's display profile.
 			window=aGroup.GetWindow();
-			DeviceInfo=window.Wi;
+			DeviceInfo=window != null ? window.Wi : null;
 		}
 
 		public bool Show(ScreenHost aGroup, ScreenId style)
