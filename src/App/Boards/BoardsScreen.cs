@@ -91,12 +91,12 @@ namespace App.Boards
 
 		public void BindContext(ScreenHost e)
 		{
-			// This only logs the condition. If the host or its window is null, execution goes on
-			// and the lines below still dereference them.
+			// This only logs the condition. If the host is null, execution goes on
+			// and the lines below still dereference it.
 			Log2.LogCondition(e != null && e.GetWindow() != null, "");
 			base.BindContext(e);
 			window = e.GetWindow();
-			Profile = window.Wi;
+			Profile = window != null ? window.Wi : null;
 		}
 
 		//------------------------------------------------------------------------------------------------------------------------
