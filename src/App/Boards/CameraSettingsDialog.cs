@@ -70,11 +70,11 @@ namespace App.Boards
         /// </summary>
         public new void BindContext(ScreenHost sc)
         {
-            // The check only logs. A null host or window still throws on the following lines.
+            // The check only logs. A null host still throws on the following lines.
             Log2.LogCondition(sc != null && sc.GetWindow() != null, "");
             base.BindContext(sc);
             this.window = sc.GetWindow();
-            this.Manager = this.window.Wi;
+            this.Manager = this.window != null ? this.window.Wi : null;
         }
 
         public new bool ShowWithOptions(ScreenHost sc, ScreenId msgk)
