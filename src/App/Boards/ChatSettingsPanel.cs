@@ -95,10 +95,10 @@ namespace App.Boards {
             // Record.
             base.BindContext( pDesktop );
             // The window is taken from the desktop again here because the log call above only
-            // records a failed check and does not stop execution. The following line reads
-            // window.Profile, so a desktop with no window fails at that point.
+            // records a failed check and does not stop execution. With no window,
+            // CurrentProfile stays null.
             window = pDesktop.GetWindow();
-            CurrentProfile = window.Profile;
+            CurrentProfile = window != null ? window.Profile : null;
         }
 
 
