@@ -161,14 +161,14 @@ namespace App.Boards
     public void BindContext(ScreenHost e)
       {
       // Both the host and its window are expected to be non-null here. The lines below dereference
-      // e and window without any further test.
+      // e without any further test.
       global::Utilities.Log2.LogCondition(e != null && e.GetWindow() != null, "");
       base.BindContext(e);
       // The window is taken from the host after the base bind, so Profile always follows the host
       // most recently bound.
       window = e.GetWindow();
       
-      Profile = window.Profile;
+      Profile = window != null ? window.Profile : null;
       }
 
     /**
