@@ -59,7 +59,7 @@ namespace App.Boards
 			global::Utilities.Log2.LogCondition(e != null && e.GetWindow() != null, "");
 			base.BindContext(e);
 			window = e.GetWindow();
-			UiManager = window.Wi;
+			UiManager = window != null ? window.Wi : null;
 		}
 
 		// Use this interface
