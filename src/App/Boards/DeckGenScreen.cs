@@ -81,7 +81,7 @@ namespace App.Boards
             Log2.LogCondition(win != null && win.GetWindow() != null, "");
             base.BindContext(win);
             window = win.GetWindow();
-            uiContext = window.Wi;
+            uiContext = window != null ? window.Wi : null;
         }
 
         public bool TryOpenCollection(ScreenHost win, App.Core.ScreenId seed)
