@@ -142,8 +142,8 @@ namespace App.Boards
 
 		/// <summary>
 		/// Binds this screen to a host and caches that host's window and its Wi profile. The
-		/// condition is only logged, so a null host or window still reaches the dereferences below
-		/// and throws.
+		/// condition is only logged, so a null host still reaches the dereferences below and
+		/// throws.
 		/// </summary>
 		public void BindContext(ScreenHost layout)
 		{
@@ -155,7 +155,7 @@ namespace App.Boards
 
 			// Every Create*Window method reads ScreenProfile.Oi.Sx, so this must be set before any
 			// window is built.
-			ScreenProfile = window.Wi;
+			ScreenProfile = window != null ? window.Wi : null;
 		}
 
 		/// <summary>
