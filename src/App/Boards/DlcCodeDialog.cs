@@ -36,8 +36,6 @@ namespace App.Boards
             this.OnLoad();
             if (sc != null)
             {
-                // BindContext dereferences the host's window without a null check, so a host
-                // passed here must already have a window.
                 this.BindContext(sc);
             }
             if (this.window != null)
@@ -69,12 +67,12 @@ namespace App.Boards
         /// </summary>
         public new void BindContext(ScreenHost sc)
         {
-            // LogCondition only records a failed check. Execution goes on, and a null host or
-            // window still throws on the lines below.
+            // LogCondition only records a failed check. Execution goes on, and a null host
+            // still throws on the lines below.
             Log2.LogCondition(sc != null && sc.GetWindow() != null, "");
             base.BindContext(sc);
             this.window = sc.GetWindow();
-            this.Manager = this.window.Wi;
+            this.Manager = this.window != null ? this.window.Wi : null;
         }
     
         /// <summary>
