@@ -96,7 +96,7 @@ namespace App.Boards
             base.BindContext(p);                              // Call base class so it can remember the game object
 
             window = p.GetWindow();
-            Display = window.Wi;
+            Display = window != null ? window.Wi : null;
         }
 
         public bool Open(ScreenHost p, ScreenId m)
