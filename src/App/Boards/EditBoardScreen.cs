@@ -140,8 +140,8 @@ namespace App.Boards
         /** Store window data. */
         public void BindContext(ScreenHost host)
         {
-            // Precondition is a non-null host with a non-null window. The check only logs, so the
-            // dereferences below still run on bad input.
+            // Precondition is a non-null host. The check only logs, so the
+            // host is still dereferenced below on bad input.
             Log2.LogCondition(host != null && host.GetWindow() != null, "");
 
             // The base binds first. The window and its Profile are then read from the same host,
@@ -150,7 +150,7 @@ namespace App.Boards
             // This window replaces any window set earlier, including one from the base
             // constructor.
             window = host.GetWindow();
-            Gui = window.Profile;
+            Gui = window != null ? window.Profile : null;
         }
 
         /** Load window onto display */
