@@ -61,12 +61,12 @@ namespace App.Boards
         /// </summary>
         public new void BindContext(ScreenHost sc)
         {
-            // LogCondition only records the failure. A null host or window still throws on the
+            // LogCondition only records the failure. A null host still throws on the
             // lines that follow.
             Log2.LogCondition(sc != null && sc.GetWindow() != null, "");
             base.BindContext(sc);
             this.window = sc.GetWindow();
-            this.Manager = this.window.Wi;
+            this.Manager = this.window != null ? this.window.Wi : null;
         }
 
         public new bool ShowWithOptions(ScreenHost sc, ScreenId msgk)
