@@ -90,12 +90,12 @@ namespace App.Boards {
 		/// </summary>
 		public void BindContext(ScreenHost host) {
 			// The condition is only logged with an empty message. The lines below still
-			// dereference host and its window, so a null host throws.
+			// dereference host, so a null host throws.
 			Log2.LogCondition(host!=null && host.GetWindow()!=null,"");
 			base.BindContext(host);
 			// window must be assigned before Display is read from it on the next line.
 			window		= host.GetWindow();
-			Display		= window.Wi;
+			Display		= window != null ? window.Wi : null;
 		}
 
 
