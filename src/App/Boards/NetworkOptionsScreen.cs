@@ -74,7 +74,7 @@ namespace App.Boards {
             }
         }
         /// <summary>
-        /// Precondition: host and its window must be non-null. LogCondition only reports the
+        /// Precondition: host must be non-null. LogCondition only reports the
         /// failure; it does not stop the method. With a null host, the following dereference
         /// throws.
         /// </summary>
@@ -84,7 +84,7 @@ namespace App.Boards {
             // The window is cached here because the Create*Window methods later read
             // DisplayProfile.Options from it.
             window = host.GetWindow();
-            DisplayProfile = window.Profile;
+            DisplayProfile = window != null ? window.Profile : null;
         }
         /// <summary>
         /// Binds before showing, so the screen already has a window and profile when the host
