@@ -95,7 +95,7 @@ namespace App.Boards
         /// This hides the base BindContext with 'new', so only calls made through a
         /// NetworkSelectMenu reference also refresh window and Profile. LogCondition only records
         /// the check and does not stop the method. A null host will therefore fail at
-        /// host.GetWindow(), and a host with no window will fail when window.Profile is read.
+        /// host.GetWindow(), and a host with no window leaves Profile null.
         /// </summary>
         public new void BindContext(ScreenHost host)
         {
@@ -104,7 +104,7 @@ namespace App.Boards
             // the base sets up is in place first.
             base.BindContext(host);
             window = host.GetWindow();
-            Profile = window.Profile;
+            Profile = window != null ? window.Profile : null;
         }
 
         /// <summary>
