@@ -50,8 +50,8 @@ namespace App.Boards {
             }
         }
         /// <summary>
-        /// Precondition: Cfg and Cfg.GetWindow() must be non-null. The LogCondition call only
-        /// records the check and does not return, and the next lines dereference both.
+        /// Precondition: Cfg must be non-null. The LogCondition call only
+        /// records the check and does not return, and the next lines dereference Cfg.
         /// </summary>
         public void BindContext( ScreenHost Cfg ) {
             Log2.LogCondition( ( Cfg != null && Cfg.GetWindow() != null ), "" );
@@ -59,7 +59,7 @@ namespace App.Boards {
             // The window is re-read from Cfg on every bind, so rebinding to another host also
             // replaces Display.
             base.window = Cfg.GetWindow();
-            Display = base.window.Wi;
+            Display = base.window != null ? base.window.Wi : null;
         }
         /// <summary>
         /// Binds to Cfg before handing this control to Cfg.A, so Display and base.window are set
