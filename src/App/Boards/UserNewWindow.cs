@@ -119,7 +119,7 @@ namespace App.Boards
 		/// <param name="host">The screen host</param>
 		public void BindContext(ScreenHost host)
 		{
-			// The condition is only logged, not enforced; with a null host or host window the
+			// The condition is only logged, not enforced; with a null host the
 			// lines below throw.
 			Log2.LogCondition((host != null && host.GetWindow() != null), "");
 
@@ -127,7 +127,7 @@ namespace App.Boards
 			// Screen is taken from the host window here, so BindContext must run before any Create
 			// method reads Screen.
 			window = host.GetWindow();
-			Screen = window.Wi;
+			Screen = window != null ? window.Wi : null;
 		}
 
 		/// <summary>
