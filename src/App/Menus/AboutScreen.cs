@@ -70,14 +70,13 @@ namespace App.Menus {
         //-------------------------------------------------------------------
         // UI Elements
         public void BindContext(ScreenHost host) {
-            // This only logs when the condition fails. The calls below still run and expect a host
-            // that has a window.
+            // This only logs when the condition fails. The calls below still run and expect a host.
             Log2.LogCondition((host != null) && (host.GetWindow() != null), "");
             base.BindContext(host);
             window = host.GetWindow();
             // Every Create method reads config.Display, so config has to come from the bound
             // window before any layout is built.
-            config = window.Profile;
+            config = window != null ? window.Profile : null;
         }
 
         public bool BindAndShow(ScreenHost host, ScreenId screen) {
