@@ -67,12 +67,12 @@ namespace App.Menus
 		/// </summary>
 		public void BindContext(ScreenHost host)
 		{
-			// The condition is only logged. Execution continues and the next lines use host and
-			// its window directly.
+			// The condition is only logged. Execution continues and the next lines use host
+			// directly.
 			Log2.LogCondition(host != null && host.GetWindow() != null, "");
 			base.BindContext(host);
 			window = host.GetWindow();
-			ScreenInfo = window.Wi;
+			ScreenInfo = window != null ? window.Wi : null;
 		}
 		
 		/// <summary>
