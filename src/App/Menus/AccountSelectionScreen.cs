@@ -78,7 +78,7 @@ public void BindContext(global::App.Widgets.ScreenHost host)
 	base.BindContext(host);
 	// Display is read through window, so window has to be assigned first.
 	window = host.GetWindow();
-	Display = window.Wi;
+	Display = window != null ? window.Wi : null;
 }
 
 
