@@ -71,7 +71,7 @@ namespace App.Menus
 			window = e.GetWindow();
 
 			// Keep track of layout
-			Display = window.Wi;
+			Display = window != null ? window.Wi : null;
 		}
 
 		/// <summary>
