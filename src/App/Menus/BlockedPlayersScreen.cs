@@ -66,8 +66,8 @@ namespace App.Menus
         }
 
         /// <summary>
-        /// Callers must pass a manager whose GetWindow() is non-null, because the lines after the
-        /// log call use both without checking. This sets both window and Device, and Device is what
+        /// Callers must pass a non-null manager, because the lines after the log call use it
+        /// without checking. This sets both window and Device, and Device is what
         /// the phone layouts later read.
         /// </summary>
         public void BindContext(ScreenHost iWinMgr)
@@ -76,7 +76,7 @@ namespace App.Menus
             base.BindContext(iWinMgr);
 
             window = iWinMgr.GetWindow();
-            Device = window.Wi;
+            Device = window != null ? window.Wi : null;
         }
         /// <summary>
         /// Binds first so that window and Device are current before the host is asked to show this
