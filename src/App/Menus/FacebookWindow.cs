@@ -51,7 +51,7 @@ namespace App.Menus {
 			base.BindContext(parentWin);
 
 			window = parentWin.GetWindow();
-			Profile = window.Profile;
+			Profile = window != null ? window.Profile : null;
 		}
 		public bool TryBind(ScreenHost parentWin, App.Core.ScreenId tab) {
 			// Param assertions
