@@ -66,14 +66,14 @@ namespace App.Menus
         // setup
         public void BindContext(ScreenHost mySS)
         {
-            // This only logs the condition and does not return. A null host or a host without a
-            // window still reaches the dereferences below.
+            // This only logs the condition and does not return. A null host still reaches the
+            // dereferences below.
             Log2.LogCondition(mySS != null && mySS.GetWindow() != null, "");
 
             // necessary so that handlers know what window to look at in callbacks
             base.BindContext(mySS);
             window = mySS.GetWindow();
-            Settings = window.player;
+            Settings = window != null ? window.player : null;
         }
         /// <summary>
         /// Binds to the host before handing this control to Setup, so the settings are in place
