@@ -79,14 +79,14 @@ namespace App.Menus
         // setup
         public void BindContext(ScreenHost mySS)
         {
-            // This only logs the condition. Execution continues and dereferences mySS and its
-            // window anyway.
+            // This only logs the condition. Execution continues and dereferences mySS
+            // anyway.
             Log2.LogCondition(mySS != null && mySS.GetWindow() != null, "");
 
             // necessary so that handlers know what window to look at in callbacks
             base.BindContext(mySS);
             window = mySS.GetWindow();
-            Settings = window.player;
+            Settings = window != null ? window.player : null;
         }
         /// <summary>
         /// Binds first so that Settings is set when Setup goes on to build this screen's windows.
