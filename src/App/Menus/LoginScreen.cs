@@ -49,7 +49,7 @@ public class LoginScreen : Control {
 
 
 	/// <summary>
-	/// Precondition: the host and its window must not be null. The check only logs, so a null host
+	/// Precondition: the host must not be null. The check only logs, so a null host
 	/// still fails on the next lines. This must run before any Create*Window call, because those
 	/// read displayProfile without a null check.
 	/// </summary>
@@ -60,7 +60,7 @@ public class LoginScreen : Control {
 		base.BindContext(user);
 		window = user.GetWindow();
 
-		displayProfile = window.Wi;
+		displayProfile = window != null ? window.Wi : null;
 	}
 
 
