@@ -72,7 +72,7 @@ namespace App.Menus
 
   }
   /// <summary>
-  /// Expects a non-null host and host window. The condition is only logged, so a null w still
+  /// Expects a non-null host. The condition is only logged, so a null w still
   /// throws on the next line's dereference.
   /// </summary>
   public void BindContext( ScreenHost w )
@@ -82,7 +82,7 @@ namespace App.Menus
     // ScreenInfo matches it.
     base.BindContext( w );
     window = w.GetWindow();
-    ScreenInfo = window.Wi;
+    ScreenInfo = window != null ? window.Wi : null;
     //
   }
   /// <summary>
