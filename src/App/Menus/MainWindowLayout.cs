@@ -60,8 +60,8 @@ namespace App.Menus
     }
 
     /// <summary>
-    /// Precondition: host must be non-null and must return a window. LogCondition only logs and
-    /// does not return, so the lines after it dereference both host and its window. This is what
+    /// Precondition: host must be non-null. LogCondition only logs and
+    /// does not return, so the lines after it dereference host. This is what
     /// sets DeviceProfile. Every Create*Window method reads DeviceProfile.Settings, so binding has
     /// to happen before any window is built.
     /// </summary>
@@ -70,7 +70,7 @@ namespace App.Menus
       Log2.LogCondition( host != null && host.GetWindow() != null, "" );
       base.BindContext( host );
       window = host.GetWindow();
-      DeviceProfile = window.Profile;
+      DeviceProfile = window != null ? window.Profile : null;
     }
 
     /// <summary>
