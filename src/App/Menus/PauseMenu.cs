@@ -55,7 +55,7 @@ public class PauseMenu : Control
 
         base.BindContext (sim);
         window = sim.GetWindow();
-        Display = window.Wi;
+        Display = window != null ? window.Wi : null;
     }
 
     /// <summary>
