@@ -77,16 +77,15 @@ namespace App.Menus
 		/// </summary>
 		public void BindContext( ScreenHost wr )
 		{
-			// The check is logged and nothing returns early, so the two lines after
-			// base.BindContext still dereference wr and its window. Callers must pass a host that
-			// already has a window.
+			// The check is logged and nothing returns early, so the line after
+			// base.BindContext still dereferences wr. Callers must pass a host.
 			Log2.LogCondition( ( wr != null && wr.GetWindow() != null ), "" );
 			base.BindContext( wr );
 
 			// Screen has to be set here, before any Create*Window method runs, because each of
 			// them reads Screen.Settings to choose the border.
 			window = wr.GetWindow();
-			Screen = window.Profile;
+			Screen = window != null ? window.Profile : null;
 		}
 
 		/// <summary>
