@@ -64,8 +64,6 @@ namespace App.Menus
             
             if(host != null)
             {
-                // BindContext reads host.GetWindow() and dereferences the result. The host's
-                // window must exist here, or Profile assignment throws NullReferenceException.
                 BindContext(host);
             }        
             if(window != null)
@@ -105,7 +103,7 @@ namespace App.Menus
         public void BindContext(App.Widgets.ScreenHost host)
         {
             // The condition is logged with an empty message. Execution continues to the
-            // dereferences below, which need both host and its window to be non-null.
+            // dereferences below, which need host to be non-null.
             global::Utilities.Log2.LogCondition((((host != null) && (host.GetWindow() != null))), "");
             
             // The base must bind first; the window and Profile are then read from the same host.
@@ -115,7 +113,7 @@ namespace App.Menus
             window = host.GetWindow();        
             // Profile always follows the window just taken from the host. Rebinding to another
             // host therefore also replaces the Profile used for layout decisions.
-            Profile = window.Wi;        
+            Profile = window != null ? window.Wi : null;        
         }
       
 //===============================================================================
