@@ -54,7 +54,7 @@ namespace App.Menus
             Log2.LogCondition(pParentHandler != null && pParentHandler.GetWindow() != null, ""); 
             base.BindContext(pParentHandler);
             this.window = pParentHandler.GetWindow();
-            this.Display = this.window.Display;
+            this.Display = this.window != null ? this.window.Display : null;
         }
         
         /// <summary>
