@@ -58,15 +58,14 @@ namespace App.Menus
 
 		/// <summary>
 		/// Hides rather than overrides the base BindContext. The LogCondition call only logs, so a
-		/// null host or a host with no window still reaches ssm.GetWindow() or window.Wi and
-		/// throws.
+		/// null host still reaches ssm.GetWindow() and throws.
 		/// </summary>
 		public void BindContext (ScreenHost ssm)
 		{
 			Log2.LogCondition((ssm != null && ssm.GetWindow() != null), "invalid state state manager");
 			base.BindContext(ssm);
 			window = ssm.GetWindow();
-			DisplayInfo = window.Wi;
+			DisplayInfo = window != null ? window.Wi : null;
 		}
 
 		/// <summary>
