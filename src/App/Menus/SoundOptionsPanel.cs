@@ -62,14 +62,14 @@ namespace App.Menus
         /// <summary>
         /// Binds the panel to a host and caches that host's window and its display profile. The
         /// logged condition expects both the host and its window to be non-null. The lines after it
-        /// dereference both without further checks.
+        /// dereference the host without further checks.
         /// </summary>
         public void BindContext(ScreenHost desk)
         {
             Log2.LogCondition((desk != null) && (desk.GetWindow() != null), "");
             base.BindContext(desk);
             window = desk.GetWindow();
-            DisplayOptions = window.Profile;
+            DisplayOptions = window != null ? window.Profile : null;
         }
         
         /// <summary>
