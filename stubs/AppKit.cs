@@ -1,5 +1,5 @@
 // Stands in for AppKit of the macOS host bindings (Xamarin.Mac / .NET for macOS), as the game
-// calls it (Hearts/Mac/Program.mac.cs, App/Widgets/bp.cs, App/Widgets/DialogWindow.Mac.cs,
+// calls it (Hearts/Mac/Program.mac.cs, App/Widgets/MacSystemServices.cs, App/Widgets/DialogWindow.Mac.cs,
 // App/Cameras/UpdateCheck.cs). This host's dialogs are the console: an alert writes its title, text
 // and buttons to stderr and, as on the host, waits until the program ends the modal or a button is
 // pressed (a line on stdin: the button's number, or Enter for the first); with no one at the console
