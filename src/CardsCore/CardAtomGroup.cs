@@ -141,10 +141,9 @@ namespace CardsCore
         }
 
         /// <summary>
-        /// Whether the group has a list with cards in it (every caller reads it so, e.g. it is
-        /// checked before Cards[0] is read).
+        /// Whether the group has a list with cards in it.
         /// </summary>
-        public bool IsEmptyOrNull()
+        public bool HasCards()
         {
             return ListUtil.HasAny(Cards);
         }

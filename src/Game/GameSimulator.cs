@@ -443,7 +443,7 @@ namespace Game
             roundNum++;
             simData.leaderIndex = winnerCardIndex.Value;
             simData.startingPlayer = simData.leaderIndex;
-            if (!simData.hands[0].IsEmptyOrNull())
+            if (!simData.hands[0].HasCards())
             {
                isRoundOver = true;
             }
@@ -479,7 +479,7 @@ namespace Game
                // Do this to sort the score cards for debugging.
                scoreCards.SortBySuit(false);
 
-               if (_verboseLogging && scoreCards.IsEmptyOrNull())
+               if (_verboseLogging && scoreCards.HasCards())
                {
                   LogPlay(scoreCards.ToString());
                }

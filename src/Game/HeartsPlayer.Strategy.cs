@@ -30,9 +30,9 @@ namespace Game {
 
       CardAtom lPlayCard = GetPlayCard();
       if (DebugSettings.A()) {
-        // The fallback below only runs when validCards is empty, so a card chosen outside the
-        // valid set is never replaced when valid cards exist.
-        if (validCards?.IsEmptyOrNull() ?? false) {
+        // The fallback below only runs when validCards has cards; a missing card is then
+        // replaced by a random valid one.
+        if (validCards?.HasCards() ?? false) {
           if ((lPlayCard == null) || !validCards.ContainsCard(lPlayCard)) {
             if (lPlayCard == null) {
               Log2.LogStep("No play card");
@@ -341,9 +341,8 @@ namespace Game {
         return 2;
       }
 
-      // This needs an empty spade suit, so both FilterRankAbove counts come from empty or unseen
-      // groups.
-      if (mySpades.IsEmptyOrNull() && !CardAtomGroupExtensions.HasQueenOfSpades(mySpades)) {
+      // This needs spades in hand but not the queen of spades.
+      if (mySpades.HasCards() && !CardAtomGroupExtensions.HasQueenOfSpades(mySpades)) {
         int lHighUnseenSpades = CardGroupExtensions.FilterRankAbove(unseenSpades, Rank.Jack, null).NumCards; 
         int lHighSpades = CardGroupExtensions.FilterRankAbove(mySpades, Rank.Queen, null).NumCards;
         if (lHighUnseenSpades > (lHighSpades + 1)) {
@@ -1259,8 +1258,8 @@ namespace Game {
             (lLeadSuit.Cards[0].Rank > lHighestPlayed.Rank)) {
           // FilterRankBelow keeps cards below the highest played card, which lose the trick.
           CardAtomGroup lLowWinningCards = CardGroupExtensions.FilterRankBelow(lLeadSuit, lHighestPlayed.Rank, null);
-          // Only runs when that group is empty, and then reads its first card.
-          if (lLowWinningCards.IsEmptyOrNull()) {
+          // Only runs when that group has cards, and then reads its first card.
+          if (lLowWinningCards.HasCards()) {
             if (!HasStoppers(leadSuit) || 
                 (CountUnseenHigher(lLeadSuit.Cards[0]) == 
                  CountUnseenHigher(lLowWinningCards.Cards[0]))) {
@@ -1613,7 +1612,7 @@ namespace Game {
           }
 
           // Keep stopper
-          if (lStop && CardGroupExtensions.FilterRankBelow(unseenBySuit[(int)lPlayedCard.Suit], lPlayedCard.Rank, null).IsEmptyOrNull()) {
+          if (lStop && CardGroupExtensions.FilterRankBelow(unseenBySuit[(int)lPlayedCard.Suit], lPlayedCard.Rank, null).HasCards()) {
             if (CardGroupExtensions.CountCards(mySuits[(int)lPlayedCard.Suit], false) == 1) {
               lScore -= 5;
               if (lDebugFlag) {
@@ -1877,7 +1876,7 @@ namespace Game {
 
           if (shootPossible && lStop) {
             lExtraFlag = true;
-          } else if (shootPossible && SafeCards(Suit.Hearts).IsEmptyOrNull()) {
+          } else if (shootPossible && SafeCards(Suit.Hearts).HasCards()) {
             lExtraFlag = true;
           }
 
@@ -2298,8 +2297,8 @@ namespace Game {
 
         CardAtomGroup lMyRunnableSuitCards = OfSuit(validCards, lRunnableSuits.Cards[0].Suit);
 
-        // Only runs when the runnable suit has no valid card.
-        if (lMyRunnableSuitCards.IsEmptyOrNull()) {
+        // Only runs when the runnable suit has a valid card.
+        if (lMyRunnableSuitCards.HasCards()) {
           lMyRunnableSuitCards.SortByRank(true);
           CardAtom lRunnableCard = LowestWinner(lRunnableSuits.Cards[0].Suit);
 
@@ -2337,8 +2336,8 @@ namespace Game {
             CardAtomGroup lMyEntrySuit = OfSuit(validCards, lEntrySuit);
             lMyEntrySuit.SortByRank(false);
 
-            // Only runs when the group is empty, and then reads its first card.
-            if (lMyEntrySuit.IsEmptyOrNull() && !CardAtomExtensions.IsQueenOfSpades(lMyEntrySuit.Cards[0])) {
+            // Only runs when the group has cards, and then reads its first card.
+            if (lMyEntrySuit.HasCards() && !CardAtomExtensions.IsQueenOfSpades(lMyEntrySuit.Cards[0])) {
               if (verbose) {
                 Log2.LogWarn("   Playing low card from suit with entry but no winner: " + lMyEntrySuit.Cards[0]);
               }
@@ -2439,8 +2438,8 @@ namespace Game {
       // Play Queen of Spades (as can win)
       if (CardAtomGroupExtensions.HasQueenOfSpades(validCards)) {
         unseenSpades.SortByRank(false);
-        // Only runs when no spade is unseen, and then reads the first unseen spade.
-        if (unseenSpades.IsEmptyOrNull() && (unseenSpades.Cards[0].Rank < Rank.Queen)) {
+        // Only runs when a spade is still unseen, and then reads the first unseen spade.
+        if (unseenSpades.HasCards() && (unseenSpades.Cards[0].Rank < Rank.Queen)) {
           if (verbose) {
             Log2.LogWarn("   Playing the winning Queen of Spades: ");
           }
@@ -3878,8 +3877,8 @@ namespace Game {
 
       CardAtomGroup lLowerCards = Below(lCards, pCard);
 
-      // Only runs when the group is empty, and then reads its first card.
-      if (lLowerCards.IsEmptyOrNull()) {
+      // Only runs when the group has cards, and then reads its first card.
+      if (lLowerCards.HasCards()) {
         lLowerCards.SortByRank(true);
         if (bonusCard != null && bonusCard.Matches(lLowerCards.Cards[0]) && lLowerCards.NumCards > 1) {
           return lLowerCards.Cards[1];
@@ -4231,8 +4230,8 @@ namespace Game {
         bool lIAmGood = false;
 
         CardAtomGroup lMySuitCards = mySuits[(int)leadSuit];
-        // Only runs when our lead-suit group is empty, then compares its ranks.
-        if (lMySuitCards.IsEmptyOrNull()) {
+        // Only runs when our lead-suit group has cards, then compares its ranks.
+        if (lMySuitCards.HasCards()) {
           Rank? lMyHigh = CardGroupExtensions.GetHighestRank(lMySuitCards);
           Rank? lMyLow = CardGroupExtensions.GetLowestRank(lMySuitCards);
           if (lMyLow > lWinningRank) {
