@@ -1380,7 +1380,7 @@ namespace Game
             byte msgNum = sendMsg.Priority;
             if (LocalPlayerNum >= 0 && dest == LocalPlayerNum)
             {
-                if (this.IsGameActive(true /* checkDone */))
+                if (this.HasLocalPlayerLeft(true /* checkDone */))
                 {
                     Log.Warn("Not sending message " + GetMessageName(msgNum) +
                                      " to ourself as we have left the game.");

@@ -666,7 +666,7 @@ namespace Game
         /// Returns true when the local player is marked disconnected or has started leaving
         /// locally. It returns false for an unset or out-of-range local number.
         /// </summary>
-        public bool IsGameActive(bool warn = true) {
+        public bool HasLocalPlayerLeft(bool warn = true) {
             // Return whether local player has left.
             if (LocalPlayerNum < 0) {
                 if (warn) {
