@@ -688,7 +688,7 @@ public static class GameTypes
         [ProtoMember(9)] public sbyte Dealer;
         [ProtoMember(10)] public GameTypes.MainState MainState;
         [ProtoMember(11)] public GameTypes.PassRoundState PassState;
-        [ProtoMember(12)] public bool IsPaused;
+        [ProtoMember(12)] public bool IsReadyToPlay;
         [ProtoMember(13)] public GameTypes.RoundState RoundState;
         [ProtoMember(14)] public GameTypes.RoundState PreviousRound;
         [ProtoMember(15)] public bool GameOver;

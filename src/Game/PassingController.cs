@@ -246,9 +246,9 @@ public class PassingController
                }
             case PassingState.VerifyCards:
                {
-                // Received cards are processed only while vars are paused. Otherwise any
+                // Received cards are processed only once the vars are ready to play. Otherwise any
                 // difference from the server sends the round back to SelectCards.
-                if (vars.IsPaused) 
+                if (vars.IsReadyToPlay) 
                    {
                     for (sbyte i = 0 ; i < vars.NumPlayers ; i ++ ) {this.CheckPlayerAccept(i) ;}
                    }

@@ -848,7 +848,7 @@ namespace Game
                  msg_vars.NumRounds == GetVarsRef().RoundState.NumRounds
                   || msg_vars.NumRounds == GetVarsRef().RoundState.NumRounds + 1)
             {
-                GetVarsRef().IsPaused = true;
+                GetVarsRef().IsReadyToPlay = true;
                 GetVarsRef().MainState = (GameTypes.MainState)msg.Status;
                 GetVarsRef().RoundState = msg_vars;
 

@@ -461,7 +461,7 @@ namespace Game
                 return false;
             }
             
-            if (!gv.IsPaused)
+            if (!gv.IsReadyToPlay)
             {
                 if (context.aHi.aho >= 1)
                     log.E("Not ready to play yet.");

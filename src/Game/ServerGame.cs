@@ -469,7 +469,7 @@ namespace Game
 					v.PassState.Players[i] = default(GameTypes.CardPassInfo);
 					v.PassState.Players[i].Initialize();
 				}
-			v.IsPaused = false;
+			v.IsReadyToPlay = false;
 
 			// ---
 
@@ -1524,7 +1524,7 @@ namespace Game
 
 			//-------
 
-			v.IsPaused = true;
+			v.IsReadyToPlay = true;
 
 			var msgx = new ProtocolHelper.PlayerStatus();
 			msgx.Status = (sbyte) v.MainState;
@@ -2828,7 +2828,7 @@ namespace Game
 		{
 			ref GameTypes.GameVariables v = ref GetVars();
 
-			if(v.IsPaused != true)
+			if(v.IsReadyToPlay != true)
 				{ log.i("We are not ready to play yet."); return false; }
 
 			var msgx = new ProtocolHelper.PlayerStatus();
@@ -3356,7 +3356,7 @@ namespace Game
 			q.Hand.Cards.TryAddAll(q.PassPile.Cards);
 			q.PassPile.Cards.Clear(true);
 			bf.ClearCards();
-			v.IsPaused = false;
+			v.IsReadyToPlay = false;
 
 			RequestSync();
 		}

@@ -451,7 +451,7 @@ namespace App.Cameras
                 {
                     ServerGame.ResetRoundState(ref vars);
                     vars.RoundState.NoPointCardsLeftInHand = false;
-                    vars.IsPaused        = true;
+                    vars.IsReadyToPlay   = true;
 
                     // From here on hands start from StartingHands, the cards held after passing,
                     // rather than from DealtHands.
