@@ -2728,7 +2728,7 @@ namespace Game
             }
             onClosing?.Invoke(this);
             NetClient?.DisconnectAllPeers(null);
-            NetClient?.PollEvents();
+            NetClient?.Stop();
         }
     }
 }

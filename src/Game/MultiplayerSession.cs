@@ -1283,9 +1283,9 @@ namespace Game
                 this.logger.i("Game client is not setup.");
                 return false;
             }
-            // Events are polled once before Create, so pending events from a previous run do not
-            // reach the new handlers.
-            this.GetGameClient().PollEvents();
+            // A game client from a previous run is stopped first, as Start would replace its
+            // manager without stopping it.
+            this.GetGameClient().Stop();
             if (!this.GetGameClient().IsCreated()) {
                 ((PeerHelper.MultiplayerClientBase)this.GetGameClient()).Create();
             }

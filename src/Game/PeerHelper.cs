@@ -1233,7 +1233,7 @@ namespace Game
             /// <summary>
             /// Stop service a client.
             /// </summary>
-            public void PollEvents() {
+            public void Stop() {
                 client?.Stop();
             }
 
