@@ -2497,11 +2497,11 @@ namespace Game
         // Per-frame work //
 
         /// <summary>
-        /// Network work: reads what has arrived (MultiplayerClientBase.Shutdown polls), then runs the game start and the timers.
+        /// Network work: reads what has arrived (MultiplayerClientBase.PollEvents), then runs the game start and the timers.
         /// </summary>
         public void p()
         {
-            NetClient?.Shutdown();
+            NetClient?.PollEvents();
             ah();
         }
 

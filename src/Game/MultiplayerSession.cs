@@ -1426,7 +1426,7 @@ namespace Game
                 }
             }
 
-            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.Shutdown();
+            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.PollEvents();
             // Until the deadline this returns done false, so the same step is polled again on the
             // next call.
             if (DateTime.UtcNow < this.connectDeadline) {
@@ -1543,7 +1543,7 @@ namespace Game
 
         private bool LoginStepWaitForInit(out bool done) {
             done = true;
-            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.Shutdown();
+            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.PollEvents();
             if (this.serverDisconnected) {
                 this.logger.i("Got disconnected waiting for INIT response from the online server.");
                 this.errorMessage = "The connection to the server was disconnected.";
@@ -1811,7 +1811,7 @@ namespace Game
 
         private bool LoginStepWaitForLogin(out bool done) {
             done = true;
-            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.Shutdown();
+            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.PollEvents();
 
             // The deadline applies only while no reply is recorded. A reply that arrived just
             // before the deadline is still honoured.
@@ -5379,10 +5379,10 @@ namespace Game
             }
             this.sessionEvent = SessionEvent.None;
             if (this.lobbyClient?.IsRunning() ?? false) {
-                this.lobbyClient.Shutdown();
+                this.lobbyClient.PollEvents();
             }
             if (this.GetGameClient()?.IsRunning() ?? false) {
-                this.GetGameClient().Shutdown();
+                this.GetGameClient().PollEvents();
             }
         }
 

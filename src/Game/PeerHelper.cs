@@ -1132,9 +1132,9 @@ namespace Game
             }
 
             /// <summary>
-            /// Shut down the client.
+            /// Poll the client's network events.
             /// </summary>
-            public void Shutdown() {
+            public void PollEvents() {
                 this.client?.PollEvents2();
             }
 
