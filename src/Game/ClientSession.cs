@@ -1661,7 +1661,7 @@ namespace Game
             if (pNum < 0)
             {
                 Log.Warn($"Unknown peer {peer} ({address}).");
-                NetClient.Kick(peer);
+                NetClient.IsPeerConnected(peer);
                 return;
             }
 

@@ -260,7 +260,7 @@ namespace Game
             // Both ends of a punched link connect; when the connection our join client took is
             // dropped for the other one, the join goes on over the other.
             JoinClientState joinClient = this.lobby.JoinClient;
-            if ((joinClient?.Step == JoinClientStep.Connected || joinClient?.Step == JoinClientStep.Done) && !(this.GetGameClient()?.Kick(joinClient.Peer) ?? false)) {
+            if ((joinClient?.Step == JoinClientStep.Connected || joinClient?.Step == JoinClientStep.Done) && !(this.GetGameClient()?.IsPeerConnected(joinClient.Peer) ?? false)) {
                 joinClient.Step = JoinClientStep.WaitingForConnection;
                 joinClient.DisconnectDeadline = null;
             }

@@ -3599,10 +3599,10 @@ namespace Game
                     done = true;
                     return true;
                 case JoinClientStep.Done:
-                    // If the join client's peer cannot be kicked, it is treated as gone. After a 2
+                    // If the join client's peer is not connected, it is treated as gone. After a 2
                     // s grace period the join client is destroyed and the game ended.
                     if (this.lobby.IsJoiningGame) {
-                        if (!(this.GetGameClient()?.Kick(this.lobby.JoinClient.Peer) ?? false)) {
+                        if (!(this.GetGameClient()?.IsPeerConnected(this.lobby.JoinClient.Peer) ?? false)) {
                             if (!this.lobby.JoinClient.DisconnectDeadline.HasValue) {
                                 this.logger.i(string.Format("Join client peer ({0}) is not connected anymore.", this.lobby.JoinClient.Peer));
                                 this.lobby.JoinClient.DisconnectDeadline = DateTime.UtcNow.AddSeconds(2d);

@@ -979,11 +979,11 @@ namespace Game
             }
 
             /// <summary>
-            /// Disconnect the peer.
+            /// Whether the peer is connected.
             /// </summary>
-            /// <param name="peerId">The peer id to disconnect.j</param>
-            /// <returns>False on failure, true on success.</returns>
-            public bool Kick(PeerHelper.PeerRef peerId) {
+            /// <param name="peerId">The peer id to check.</param>
+            /// <returns>True if the peer is connected.</returns>
+            public bool IsPeerConnected(PeerHelper.PeerRef peerId) {
                 if (!this.IsRunning()) {
                     Log2.LogNoteR();
                     return false;
