@@ -999,11 +999,11 @@ namespace Game
 
 
             /// <summary>
-            /// Disconnect the peer.
+            /// Whether the peer is connected.
             /// </summary>
             /// <param name="peer">The peer.</param>
-            /// <returns>False on failure, true on success.</returns>
-            public bool KickNetPeer(NetPeer peer) {
+            /// <returns>True if the peer is connected.</returns>
+            public bool IsNetPeerConnected(NetPeer peer) {
                 if (!this.IsRunning()) {
                     Log2.LogNoteR();
                     return false;
