@@ -1998,9 +1998,9 @@ namespace Game
             }
 
             /// <summary>
-            /// Stop the server and end listening for requests.
+            /// Poll the server's network events.
             /// </summary>
-            public void Stop() {
+            public void PollEvents() {
                 this.UpdateServer();
             }
 
