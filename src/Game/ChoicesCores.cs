@@ -646,7 +646,7 @@ namespace Game
                     extendedScoring = context.Options.IsBonusEnabled() > 0,
                     strictHeartsLead = context.Options.GetFlagW() > 0,
                     queenIsPoint = context.Options.GetFlagX() > 0,
-                    pointLeadBlocked = context.Options.GetFlagY() > 0,
+                    pointsOnFirstTrick = context.Options.GetFlagY() > 0,
                     bonusCard = context.Options.GetSpecialCard(),
                     twoOfClubsStarts = context.Options.IsZeroFlag(),
                     shootRule = (HeartsPlayer.ShootRule)context.Options.GetFlagR(),

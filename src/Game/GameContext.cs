@@ -844,7 +844,7 @@ namespace Game
                 extendedScoring = Options.IsBonusEnabled() > 0,
                 strictHeartsLead = Options.GetFlagW() > 0,
                 queenIsPoint = Options.GetFlagX() > 0,
-                pointLeadBlocked = Options.GetFlagY() > 0,
+                pointsOnFirstTrick = Options.GetFlagY() > 0,
                 bonusCard = Options.GetSpecialCard(),
                 twoOfClubsStarts = Options.IsZeroFlag(),
                 shootRule = (HeartsPlayer.ShootRule)Options.GetFlagR(),

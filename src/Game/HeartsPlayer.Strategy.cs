@@ -2744,7 +2744,7 @@ namespace Game {
       extendedScoring = pStateInfo.options.extendedScoring;
       strictHeartsLead = pStateInfo.options.strictHeartsLead;
       queenIsPoint = pStateInfo.options.queenIsPoint;
-      pointsOnFirstTrick = pStateInfo.options.pointLeadBlocked;
+      pointsOnFirstTrick = pStateInfo.options.pointsOnFirstTrick;
       bonusCard = (pStateInfo.options.bonusCard != null) ? (new CardAtom(pStateInfo.options.bonusCard)) : null;
       twoOfClubsStarts = pStateInfo.options.twoOfClubsStarts;
       shootRule = pStateInfo.options.shootRule;

@@ -106,7 +106,7 @@ namespace Game {
       /// Copied into pointsOnFirstTrick; while false, point cards may not be played on the first
       /// trick unless the hand holds nothing else.
       /// </summary>
-      public bool             pointLeadBlocked;
+      public bool             pointsOnFirstTrick;
       /// <summary>
       /// Null disables every bonus-card rule; when set, the card is kept back from most discards
       /// and leads.
