@@ -264,8 +264,8 @@ namespace Game {
     private bool             strictHeartsLead;
     private bool             queenIsPoint;
     /// <summary>
-    /// True means point cards are restricted on the first trick; the name is the reverse of that
-    /// meaning.
+    /// True means point cards may be played on the first trick; while false they are restricted
+    /// there.
     /// </summary>
     private bool             pointsOnFirstTrick;
     private bool             twoOfClubsStarts;
