@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Hearts.Tests
 {
-    /// <summary>The window layer's drags, the exit-or-windowed question and typed spaces (issue 28).</summary>
+    /// <summary>The window layer's drags, the exit-or-windowed question and typed spaces.</summary>
     public class WidgetDragTests : IClassFixture<WindowProfileFixture>
     {
         private sealed class Owner : Control
