@@ -55,8 +55,8 @@ namespace App.Boards
 
             if (p != null)
             {
-                // BindContext reads p.GetWindow().Wi with no null check of its own, so a host
-                // passed here must already have a window.
+                // BindContext takes Display from the host's window, and leaves it null when the
+                // host has no window.
                 BindContext(p);
             }
 

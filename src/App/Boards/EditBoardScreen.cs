@@ -126,7 +126,7 @@ namespace App.Boards
 
             if (host != null)
             {
-                // BindContext reads host.GetWindow(), so a host without a window fails here.
+                // BindContext reads host.GetWindow(); a host without a window leaves Gui null.
                 BindContext(host);
             }
 
