@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 namespace Account
 {
     /// <summary>STUN client (RFC 5389 Binding request over UDP) that finds our public address.</summary>
-    public static class u
+    public static class StunClient
     {
         private const ushort BindingRequest = 0x0001;
         private const ushort BindingResponse = 0x0101;
