@@ -15,7 +15,7 @@ namespace Account
         private const uint MagicCookie = 0x2112A442;
 
         /// <summary>Asks the STUN server through socket (already bound); UdpBlocked when no usable answer comes.</summary>
-        public static v A(string host, int port, Socket socket)
+        public static StunResult A(string host, int port, Socket socket)
         {
             byte[] request = new byte[20];
             Put16(request, 0, BindingRequest);
@@ -35,7 +35,7 @@ namespace Account
                     if (mapped != null)
                     {
                         bool open = mapped.Equals(socket.LocalEndPoint);
-                        return new v(open ? v.NetType.OpenInternet : v.NetType.BehindNat, mapped);
+                        return new StunResult(open ? StunResult.NetType.OpenInternet : StunResult.NetType.BehindNat, mapped);
                     }
                 }
             }
@@ -43,7 +43,7 @@ namespace Account
             {
                 Utilities.Log2.LogWarn("STUN> " + e.Message);
             }
-            return new v(v.NetType.UdpBlocked, null);
+            return new StunResult(StunResult.NetType.UdpBlocked, null);
         }
 
         /// <summary>The mapped address of a Binding response to request; null for any other packet.</summary>

@@ -5289,7 +5289,7 @@ namespace Game
                         Log2.LogWarn(string.Format("STUN> Trying to connect to STUN server ({0}:{1})...", stunServerNum, localPortNum));
                     }
 
-                    global::Account.v result = global::Account.StunClient.A(stunServerAddress, StunServerPort, socket);
+                    global::Account.StunResult result = global::Account.StunClient.A(stunServerAddress, StunServerPort, socket);
                     if ((int)result.A() == 0) {
                         if (stunVerbose) {
                             Log2.LogWarn("STUN> Blocked or bad STUN server.");

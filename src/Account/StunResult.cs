@@ -3,7 +3,7 @@ using System.Net;
 namespace Account
 {
     /// <summary>The answer of a STUN server: what kind of network we are on and our public address.</summary>
-    public class v
+    public class StunResult
     {
         public enum NetType
         {
@@ -15,7 +15,7 @@ namespace Account
         private readonly NetType netType;
         private readonly IPEndPoint publicEndPoint;
 
-        public v(NetType netType, IPEndPoint publicEndPoint)
+        public StunResult(NetType netType, IPEndPoint publicEndPoint)
         {
             this.netType = netType;
             this.publicEndPoint = publicEndPoint;
