@@ -245,7 +245,7 @@ namespace Game
          if (!texture.A(path, true, Texture.RenderPass.BMS))
             return false;
 
-         texture.A(Utilities.Ba.a(new Engine.TexCoords(true)), false);
+         texture.A(Utilities.FileTexCoords.a(new Engine.TexCoords(true)), false);
 
          return true;
       }

@@ -2,7 +2,7 @@ namespace Utilities
 {
     using Engine;
 
-    public static class Ba
+    public static class FileTexCoords
     {
         /// <summary>
         /// Texture coordinates for a picture loaded from a file. MonoGame loads pictures top row
