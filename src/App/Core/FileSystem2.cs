@@ -26,7 +26,7 @@ namespace App.Core
 
         /// <summary>Settings shared by every player of this installation.</summary>
         [ProtoBuf.ProtoContract]
-        public class C
+        public class SharedSettings
         {
             [ProtoBuf.ProtoMember(1)]
             public bool BeL;
@@ -41,13 +41,13 @@ namespace App.Core
         private readonly cel loadHandler;
         private readonly cek converter;
         private readonly string appId;
-        private C shared;
+        private SharedSettings shared;
         private UserChangeHandler onChangeUser;
 
         public string SharedFolderName;
         public Action TextDirectionChanged;
 
-        public FileSystem2(DisplayProfile profile, LaunchManager launcher, float fileVersion, sbyte previousVersion, EncryptedStore primaryStore, EncryptedStore secondaryStore, cej firstHandler, Type extraDataType, cel loadHandler, cek converter, string appId, string sharedFolderName, b deleteHandler, C settings)
+        public FileSystem2(DisplayProfile profile, LaunchManager launcher, float fileVersion, sbyte previousVersion, EncryptedStore primaryStore, EncryptedStore secondaryStore, cej firstHandler, Type extraDataType, cel loadHandler, cek converter, string appId, string sharedFolderName, b deleteHandler, SharedSettings settings)
         {
             this.profile = profile;
             this.launcher = launcher;
@@ -213,12 +213,12 @@ namespace App.Core
         }
 
         /// <summary>The shared settings, read from their file the first time; create makes them when missing.</summary>
-        public C a(bool create, bool logErrors)
+        public SharedSettings a(bool create, bool logErrors)
         {
             if (shared != null) return shared;
             string path = profile?.Append(SharedSettingsFile, create);
-            if (path != null && FileStore.h(path, false)) shared = FileStore.K<C>(path);
-            if (shared == null && create) shared = new C();
+            if (path != null && FileStore.h(path, false)) shared = FileStore.K<SharedSettings>(path);
+            if (shared == null && create) shared = new SharedSettings();
             if (shared == null && logErrors) Log2.LogStep("No shared settings.");
             return shared;
         }
