@@ -21,7 +21,7 @@ namespace App.Core
         public delegate void cej();
         public delegate bool cel(Account2 account, bool newUser, bool cancel);
         public delegate bool cek(DisplayProfile profile, LaunchManager launcher, FileSystem2 fileSystem, EncryptedStore store, string userFileName, string serializedUserFileName);
-        public delegate void b(string fileNamePrefix, bool doPreventDeletion);
+        public delegate void DeleteUserFilesHandler(string fileNamePrefix, bool doPreventDeletion);
         public delegate void UserChangeHandler(string ownerName, string previousName, string newName);
 
         /// <summary>Settings shared by every player of this installation.</summary>
@@ -47,7 +47,7 @@ namespace App.Core
         public string SharedFolderName;
         public Action TextDirectionChanged;
 
-        public FileSystem2(DisplayProfile profile, LaunchManager launcher, float fileVersion, sbyte previousVersion, EncryptedStore primaryStore, EncryptedStore secondaryStore, cej firstHandler, Type extraDataType, cel loadHandler, cek converter, string appId, string sharedFolderName, b deleteHandler, SharedSettings settings)
+        public FileSystem2(DisplayProfile profile, LaunchManager launcher, float fileVersion, sbyte previousVersion, EncryptedStore primaryStore, EncryptedStore secondaryStore, cej firstHandler, Type extraDataType, cel loadHandler, cek converter, string appId, string sharedFolderName, DeleteUserFilesHandler deleteHandler, SharedSettings settings)
         {
             this.profile = profile;
             this.launcher = launcher;

@@ -155,7 +155,7 @@ namespace App.Menus
             FileSystem2.cel cel = new FileSystem2.cel(StartUserSession);
             FileSystem2.cek cek = new FileSystem2.cek(UserFileConverter.ConvertUserFile);
             string IDFilePath = "TelriLia Hearts";
-            FileSystem2.b ManifestHandler = new FileSystem2.b(DeleteUserFiles);
+            FileSystem2.DeleteUserFilesHandler ManifestHandler = new FileSystem2.DeleteUserFilesHandler(DeleteUserFiles);
 
             LaunchManager.LaunchState launchState = new LaunchManager.LaunchState()
             {
