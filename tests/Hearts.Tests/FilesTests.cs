@@ -199,7 +199,7 @@ namespace Hearts.Tests
         {
             LoginSession.Initialize(true, true, 2, 3, false, true, true, 4, true);
             Account2 started = null;
-            FileSystem2.cel startSession = (account, newUser, cancel) => { started = account; return true; };
+            FileSystem2.UserLoadedHandler startSession = (account, newUser, cancel) => { started = account; return true; };
             App.Menus.LaunchManager launcher = new App.Menus.LaunchManager(null, "Hearts", 3.22f, null);
             FileSystem2 firstStart = new FileSystem2(null, launcher, 2.84f, 2, null, null, null, typeof(OptionsManager.UserExtraData), startSession, null, "Test Hearts", null, null, null);
             Assert.True(firstStart.TryLoadUser("Ann", "Ann L", true, out _, out bool converted, out bool newUser, out Account2 created));

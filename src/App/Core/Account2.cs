@@ -43,7 +43,7 @@ namespace App.Core
 
         public class LoadHandlers
         {
-            public FileSystem2.cel LoadHandler;
+            public FileSystem2.UserLoadedHandler LoadHandler;
         }
 
         public Account2()

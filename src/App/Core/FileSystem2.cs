@@ -19,7 +19,7 @@ namespace App.Core
         private const string SharedSettingsFile = "Shared.set";
 
         public delegate void cej();
-        public delegate bool cel(Account2 account, bool newUser, bool cancel);
+        public delegate bool UserLoadedHandler(Account2 account, bool newUser, bool cancel);
         public delegate bool cek(DisplayProfile profile, LaunchManager launcher, FileSystem2 fileSystem, EncryptedStore store, string userFileName, string serializedUserFileName);
         public delegate void DeleteUserFilesHandler(string fileNamePrefix, bool doPreventDeletion);
         public delegate void UserChangeHandler(string ownerName, string previousName, string newName);
@@ -38,7 +38,7 @@ namespace App.Core
         private readonly EncryptedStore primaryStore;
         private readonly EncryptedStore secondaryStore;
         private readonly Type extraDataType;
-        private readonly cel loadHandler;
+        private readonly UserLoadedHandler loadHandler;
         private readonly cek converter;
         private readonly string appId;
         private SharedSettings shared;
@@ -47,7 +47,7 @@ namespace App.Core
         public string SharedFolderName;
         public Action TextDirectionChanged;
 
-        public FileSystem2(DisplayProfile profile, LaunchManager launcher, float fileVersion, sbyte previousVersion, EncryptedStore primaryStore, EncryptedStore secondaryStore, cej firstHandler, Type extraDataType, cel loadHandler, cek converter, string appId, string sharedFolderName, DeleteUserFilesHandler deleteHandler, SharedSettings settings)
+        public FileSystem2(DisplayProfile profile, LaunchManager launcher, float fileVersion, sbyte previousVersion, EncryptedStore primaryStore, EncryptedStore secondaryStore, cej firstHandler, Type extraDataType, UserLoadedHandler loadHandler, cek converter, string appId, string sharedFolderName, DeleteUserFilesHandler deleteHandler, SharedSettings settings)
         {
             this.profile = profile;
             this.launcher = launcher;

@@ -152,7 +152,7 @@ namespace App.Menus
             // GetUserExtraData returns null for extra data of any other type, so this must stay
             // OptionsManager.UserExtraData.
             Type extraDataType = typeof(OptionsManager.UserExtraData);
-            FileSystem2.cel cel = new FileSystem2.cel(StartUserSession);
+            FileSystem2.UserLoadedHandler cel = new FileSystem2.UserLoadedHandler(StartUserSession);
             FileSystem2.cek cek = new FileSystem2.cek(UserFileConverter.ConvertUserFile);
             string IDFilePath = "TelriLia Hearts";
             FileSystem2.DeleteUserFilesHandler ManifestHandler = new FileSystem2.DeleteUserFilesHandler(DeleteUserFiles);
