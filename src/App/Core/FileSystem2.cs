@@ -20,7 +20,7 @@ namespace App.Core
 
         public delegate void cej();
         public delegate bool UserLoadedHandler(Account2 account, bool newUser, bool cancel);
-        public delegate bool cek(DisplayProfile profile, LaunchManager launcher, FileSystem2 fileSystem, EncryptedStore store, string userFileName, string serializedUserFileName);
+        public delegate bool UserFileConvertHandler(DisplayProfile profile, LaunchManager launcher, FileSystem2 fileSystem, EncryptedStore store, string userFileName, string serializedUserFileName);
         public delegate void DeleteUserFilesHandler(string fileNamePrefix, bool doPreventDeletion);
         public delegate void UserChangeHandler(string ownerName, string previousName, string newName);
 
@@ -39,7 +39,7 @@ namespace App.Core
         private readonly EncryptedStore secondaryStore;
         private readonly Type extraDataType;
         private readonly UserLoadedHandler loadHandler;
-        private readonly cek converter;
+        private readonly UserFileConvertHandler converter;
         private readonly string appId;
         private SharedSettings shared;
         private UserChangeHandler onChangeUser;
@@ -47,7 +47,7 @@ namespace App.Core
         public string SharedFolderName;
         public Action TextDirectionChanged;
 
-        public FileSystem2(DisplayProfile profile, LaunchManager launcher, float fileVersion, sbyte previousVersion, EncryptedStore primaryStore, EncryptedStore secondaryStore, cej firstHandler, Type extraDataType, UserLoadedHandler loadHandler, cek converter, string appId, string sharedFolderName, DeleteUserFilesHandler deleteHandler, SharedSettings settings)
+        public FileSystem2(DisplayProfile profile, LaunchManager launcher, float fileVersion, sbyte previousVersion, EncryptedStore primaryStore, EncryptedStore secondaryStore, cej firstHandler, Type extraDataType, UserLoadedHandler loadHandler, UserFileConvertHandler converter, string appId, string sharedFolderName, DeleteUserFilesHandler deleteHandler, SharedSettings settings)
         {
             this.profile = profile;
             this.launcher = launcher;

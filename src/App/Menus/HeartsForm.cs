@@ -153,7 +153,7 @@ namespace App.Menus
             // OptionsManager.UserExtraData.
             Type extraDataType = typeof(OptionsManager.UserExtraData);
             FileSystem2.UserLoadedHandler cel = new FileSystem2.UserLoadedHandler(StartUserSession);
-            FileSystem2.cek cek = new FileSystem2.cek(UserFileConverter.ConvertUserFile);
+            FileSystem2.UserFileConvertHandler cek = new FileSystem2.UserFileConvertHandler(UserFileConverter.ConvertUserFile);
             string IDFilePath = "TelriLia Hearts";
             FileSystem2.DeleteUserFilesHandler ManifestHandler = new FileSystem2.DeleteUserFilesHandler(DeleteUserFiles);
 

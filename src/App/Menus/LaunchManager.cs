@@ -88,7 +88,7 @@ namespace App.Menus
 		// Display
 		//
 
-		public void StartDisplay( float value, sbyte code, EncryptedStore firstStore, EncryptedStore secondStore, FileSystem2.cej firstHandler, System.Type type, FileSystem2.UserLoadedHandler secondHandler, FileSystem2.cek thirdHandler, string firstName, string secondName, FileSystem2.DeleteUserFilesHandler callbacks, FileSystem2.SharedSettings settings, in LaunchManager.LaunchState userModule )
+		public void StartDisplay( float value, sbyte code, EncryptedStore firstStore, EncryptedStore secondStore, FileSystem2.cej firstHandler, System.Type type, FileSystem2.UserLoadedHandler secondHandler, FileSystem2.UserFileConvertHandler thirdHandler, string firstName, string secondName, FileSystem2.DeleteUserFilesHandler callbacks, FileSystem2.SharedSettings settings, in LaunchManager.LaunchState userModule )
 		{
 			// Copies the caller's state members into the existing State instance, keeping the same
 			// object reference.
