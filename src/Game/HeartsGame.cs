@@ -1008,13 +1008,13 @@ namespace Game
 			}
 		}
 
-		internal void ChangeScreen(DisplayProfile.cio screenLayout, bool force)
+		internal void ChangeScreen(DisplayProfile.ScreenOrientation screenLayout, bool force)
 		{
 			if (HasUser())
 			{
 				if (GetGameState(true).Gameplay.bpp == OptionsManager.SkillLevel.Alternate)
 				{
-					if (screenLayout == DisplayProfile.cio.Bjl || screenLayout == DisplayProfile.cio.BjM)
+					if (screenLayout == DisplayProfile.ScreenOrientation.Bjl || screenLayout == DisplayProfile.ScreenOrientation.BjM)
 					{
 						if (program.ar())
 						{
@@ -1022,13 +1022,13 @@ namespace Game
 						}
 						else
 						{
-							screenLayout = DisplayProfile.cio.Bjk;
+							screenLayout = DisplayProfile.ScreenOrientation.Bjk;
 						}
 					}
 				}
 				else if (GetGameState(true).Gameplay.bpp == OptionsManager.SkillLevel.Extended)
 				{
-					if ((int)screenLayout == 0 || screenLayout == DisplayProfile.cio.BjL)
+					if ((int)screenLayout == 0 || screenLayout == DisplayProfile.ScreenOrientation.BjL)
 					{
 						if (program.aS())
 						{
@@ -1036,7 +1036,7 @@ namespace Game
 						}
 						else
 						{
-							screenLayout = DisplayProfile.cio.Bjl;
+							screenLayout = DisplayProfile.ScreenOrientation.Bjl;
 						}
 					}
 				}
@@ -2449,7 +2449,7 @@ namespace Game
 			launchManager.HandleInput(windowManager);
 		}
 
-		public void ShowScoreCards(DisplayProfile.cio screenLayout, bool force) => ChangeScreen(screenLayout, force);
+		public void ShowScoreCards(DisplayProfile.ScreenOrientation screenLayout, bool force) => ChangeScreen(screenLayout, force);
 
 		public void ShowScoreCards(in Dimension area, bool highlight)
 		{

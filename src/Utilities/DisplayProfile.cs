@@ -40,7 +40,7 @@ namespace Utilities
         /// <summary>
         /// Screen orientation: 0 unknown, Bjk/BjL portrait, Bjl/BjM landscape.
         /// </summary>
-        public enum cio
+        public enum ScreenOrientation
         {
             Bjk = 1,
             BjL = 2,
@@ -100,7 +100,7 @@ namespace Utilities
         private DrawHandler drawHandlers;
         private cig updateHandlers;
         private Layout layout;
-        private cio orientation;
+        private ScreenOrientation orientation;
         private bool loaded;
         private bool started;
         private bool finished;
@@ -963,16 +963,16 @@ namespace Utilities
         /// <summary>
         /// The orientation asked for by the game; the window's own shape while none was asked.
         /// </summary>
-        public cio ap()
+        public ScreenOrientation ap()
         {
             if (orientation != 0)
             {
                 return orientation;
             }
-            return ar() ? cio.Bjk : cio.Bjl;
+            return ar() ? ScreenOrientation.Bjk : ScreenOrientation.Bjl;
         }
 
-        public void A(cio screenOrientation)
+        public void A(ScreenOrientation screenOrientation)
         {
             orientation = screenOrientation;
         }
