@@ -51,7 +51,7 @@ namespace Utilities
         /// <summary>
         /// Pointer mode; Bjd shows the system mouse cursor over the window.
         /// </summary>
-        public enum chz
+        public enum PointerMode
         {
             Bjd
         }
@@ -1145,9 +1145,9 @@ namespace Utilities
         /// <summary>
         /// Sets the pointer mode.
         /// </summary>
-        protected void A(chz mode)
+        protected void A(PointerMode mode)
         {
-            IsMouseVisible = mode == chz.Bjd;
+            IsMouseVisible = mode == PointerMode.Bjd;
         }
 
         #endregion

@@ -84,7 +84,7 @@ namespace App.Menus
             InitializeModule();
             RegisterMovedFiles();
 
-            base.A(DisplayProfile.chz.Bjd);
+            base.A(DisplayProfile.PointerMode.Bjd);
             Oi.A(true, true);
             Oi.A(true);
         }
