@@ -62,7 +62,7 @@ namespace Utilities
             HiDef
         }
 
-        public delegate void cif();
+        public delegate void WindowedModeHandler();
 
         public delegate void cig();
 
@@ -132,7 +132,7 @@ namespace Utilities
         /// <summary>
         /// The "windowed" action offered by the exit dialog.
         /// </summary>
-        public cif OC;
+        public WindowedModeHandler OC;
 
         /// <summary>
         /// The program's main font.

@@ -81,7 +81,7 @@ namespace App.Menus
 			Module = new WindowDefs(profile, store, loader);
 			Module.A( in moduleInfo );
 			// Needs Module to be built first, because it reads Module.g.
-			profile.OC = new DisplayProfile.cif(Module.g);
+			profile.OC = new DisplayProfile.WindowedModeHandler(Module.g);
 		}
 
 		//
