@@ -64,7 +64,7 @@ namespace Utilities
 
         public delegate void WindowedModeHandler();
 
-        public delegate void cig();
+        public delegate void UpdateHandler();
 
         public delegate bool CreateHandler();
 
@@ -98,7 +98,7 @@ namespace Utilities
         private ResetHandler resetHandlers;
         private ReleaseHandler releaseHandlers;
         private DrawHandler drawHandlers;
-        private cig updateHandlers;
+        private UpdateHandler updateHandlers;
         private Layout layout;
         private ScreenOrientation orientation;
         private bool loaded;
@@ -550,7 +550,7 @@ namespace Utilities
             Invalidate();
         }
 
-        public void A(cig handler)
+        public void A(UpdateHandler handler)
         {
             updateHandlers += handler;
         }

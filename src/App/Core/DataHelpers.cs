@@ -43,7 +43,7 @@ namespace App.Core
                 SetValue (InitialValue);
                 // Registers Update with the profile so the value follows the keys; nothing shown
                 // removes it again.
-                this.profile.A (new DisplayProfile.cig (Update));
+                this.profile.A (new DisplayProfile.UpdateHandler (Update));
             }
 
             // Properties
