@@ -719,7 +719,7 @@ namespace App.Widgets
             {
                 // An immediate hide uses a time of 1 rather than FadeOutTime (0.2). The callback
                 // stores the delay given back for the next fade-in.
-                fade.A(e ? 1 : FadeOutTime, true, new Transition.ciw(SetFadeDelay), e);
+                fade.A(e ? 1 : FadeOutTime, true, new Transition.FadedOutHandler(SetFadeDelay), e);
             }
         }
         public void Refresh()

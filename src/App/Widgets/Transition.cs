@@ -9,7 +9,7 @@ namespace App.Widgets
 	/// </summary>
 	public class Transition
 	{
-		public delegate void ciw (double? delay);
+		public delegate void FadedOutHandler (double? delay);
 
 		readonly DisplayProfile display;
 		string textureName;
@@ -22,7 +22,7 @@ namespace App.Widgets
 		double delay;
 		bool running;
 		bool fadingOut;
-		ciw onFadedOut;
+		FadedOutHandler onFadedOut;
 
 		//	sound: CI.SetupFade (never called in src) passes it; no caller shows a transition playing one.
 		public Transition (
@@ -107,7 +107,7 @@ namespace App.Widgets
 		public void A (
 			float time,
 			bool fadeOut,
-			ciw done,
+			FadedOutHandler done,
 			bool now)
 		{
 			this.fadingOut = fadeOut;
@@ -123,7 +123,7 @@ namespace App.Widgets
 		{
 			this.running = false;
 			this.fadingOut = false;
-			ciw done = this.onFadedOut;
+			FadedOutHandler done = this.onFadedOut;
 			this.onFadedOut = null;
 			done?.Invoke (this.delay > 0.0 ? this.delay : (double?) null);
 		}
