@@ -298,7 +298,7 @@ namespace App.Menus
                 {
                     psiLogoColour = Engine.ColourRGBA.a(this.heartsGame.GetStateMachine().I().C());
                 }
-                game.SetBackdropButton(this.heartsGame.GetHeartsGame().aB(), new Engine.TexCoords(0f, 0.375f, 1f, 0.5f), new Texture.ckb(5f, 0f, 0.015f, 0f, true), psiLogoColour, true, new Engine.Margin(0f, margin));
+                game.SetBackdropButton(this.heartsGame.GetHeartsGame().aB(), new Engine.TexCoords(0f, 0.375f, 1f, 0.5f), new Texture.BackdropParts(5f, 0f, 0.015f, 0f, true), psiLogoColour, true, new Engine.Margin(0f, margin));
             }
             else
             {

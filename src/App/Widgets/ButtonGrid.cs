@@ -283,7 +283,7 @@ namespace App.Widgets {
 		/// Returns null without creating a backdrop when the path is empty, the file is missing or
 		/// the texture fails to load.
 		/// </summary>
-		public Button SetBackdropImage(string path, TexCoords? texCoords = null, Texture.ckb? parts = null, ColourRGBA? colour = null,
+		public Button SetBackdropImage(string path, TexCoords? texCoords = null, Texture.BackdropParts? parts = null, ColourRGBA? colour = null,
 			bool padded = true, Margin? margin = null) {
 			if(StringUtil.A(path)) {
 				Log2.LogNoteD(null);
@@ -310,7 +310,7 @@ namespace App.Widgets {
 			}
 			return backdropButton;
 		}
-		public Button SetBackdropButton(Texture texture, TexCoords? texCoords, Texture.ckb? parts = null, ColourRGBA? colour = null,
+		public Button SetBackdropButton(Texture texture, TexCoords? texCoords, Texture.BackdropParts? parts = null, ColourRGBA? colour = null,
 			bool padded = true, Margin? margin = null) {
 			if(texture == null) {
 				Log2.LogNoteD(null);

@@ -78,16 +78,16 @@ namespace App.Widgets
 		}
 
 		/// <summary>PartsData under the name the backdrop callers use.</summary>
-		public struct ckb
+		public struct BackdropParts
 		{
 			public PartsData Parts;
 
-			public ckb(float edgeWidth, float edgeHeight, float texEdgeU, float texEdgeV, bool fillCentre)
+			public BackdropParts(float edgeWidth, float edgeHeight, float texEdgeU, float texEdgeV, bool fillCentre)
 			{
 				Parts = new PartsData(edgeWidth, edgeHeight, texEdgeU, texEdgeV, fillCentre);
 			}
 
-			public static implicit operator PartsData(ckb value)
+			public static implicit operator PartsData(BackdropParts value)
 			{
 				return value.Parts;
 			}
