@@ -1301,7 +1301,7 @@ namespace App.Core {
           BoardMesh = null;
         }
         // Each grid cell is two triangles, so a 5 by 4 grid needs 40 triangles.
-        BoardMesh = new Mesh(profile, Mesh.ckm.Bmy, MeshColumns * MeshRows * 2, FullTexture);
+        BoardMesh = new Mesh(profile, Mesh.WorldMeshKind.Bmy, MeshColumns * MeshRows * 2, FullTexture);
         LayoutBoardMesh();
       }
       return true;

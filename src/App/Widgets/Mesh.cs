@@ -18,7 +18,7 @@ namespace App.Widgets
 		}
 
 		/// <summary>Textured triangles for the world (the board).</summary>
-		public enum ckm
+		public enum WorldMeshKind
 		{
 			Bmy
 		}
@@ -38,7 +38,7 @@ namespace App.Widgets
 			Resize(triangleCount);
 		}
 
-		public Mesh(DisplayProfile profile, ckm kind, int triangleCount, Texture texture) : this(profile, MeshKind.Triangles, triangleCount, texture)
+		public Mesh(DisplayProfile profile, WorldMeshKind kind, int triangleCount, Texture texture) : this(profile, MeshKind.Triangles, triangleCount, texture)
 		{
 		}
 
