@@ -7,11 +7,11 @@ namespace Utilities
 {
 	/// <summary>
 	/// The virtual 640x480 layout space mapped onto the game window. ScaleX and ScaleY are window
-	/// pixels per layout unit; ckn handlers are raised when the window size changes.
+	/// pixels per layout unit; SizeChangedHandler handlers are raised when the window size changes.
 	/// </summary>
 	public class Metrics
 	{
-		public delegate void ckn(Metrics metrics);
+		public delegate void SizeChangedHandler(Metrics metrics);
 
 		/// <summary>A system status bar over the top of the screen (handhelds); its height in layout units.</summary>
 		public class StatusBarArea
@@ -37,7 +37,7 @@ namespace Utilities
 		public const float LayoutHeight = 480f;
 
 		private readonly Microsoft.Xna.Framework.Game game;
-		private ckn handlers;
+		private SizeChangedHandler handlers;
 		private bool resized;
 
 		public Metrics(Microsoft.Xna.Framework.Game game)
@@ -156,12 +156,12 @@ namespace Utilities
 			game.Window.AllowAltF4 = allowAltEnter;
 		}
 
-		public void A(ckn handler)
+		public void A(SizeChangedHandler handler)
 		{
 			handlers += handler;
 		}
 
-		public void a(ckn handler)
+		public void a(SizeChangedHandler handler)
 		{
 			handlers -= handler;
 		}

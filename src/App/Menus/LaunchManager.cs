@@ -296,7 +296,7 @@ namespace App.Menus
 					// The draw-area callback is registered only when the splash set is kept.
 					// Dispose unregisters it with a delegate built from the same method.
 					if ( useSplash )
-						profile.Oi.A( new Metrics.ckn(UpdateDrawArea) );
+						profile.Oi.A( new Metrics.SizeChangedHandler(UpdateDrawArea) );
 					else
 					{
 						// Without usable sets or textures, the graphics are released and
@@ -342,7 +342,7 @@ namespace App.Menus
 			{
 				// Unregisters with a new delegate built from the same method as the one added in
 				// BeginLoad. Delegate equality matches target and method.
-				profile.Oi.a( new Metrics.ckn(UpdateDrawArea) );
+				profile.Oi.a( new Metrics.SizeChangedHandler(UpdateDrawArea) );
 				pictureSets.ReleaseGraphics(-1);
 				pictureSets = null;
 			}
