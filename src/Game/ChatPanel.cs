@@ -369,7 +369,7 @@ namespace Game
             this.SendTypingNotice(false);
             if (this.chatSession != null)
             {
-                this.chatSession.A(this.sendButton, App.Widgets.ChatSession.cln.Bnt, this.GetPopupScale(), null, false, false);
+                this.chatSession.A(this.sendButton, App.Widgets.ChatSession.PopupPlacement.Bnt, this.GetPopupScale(), null, false, false);
             }
             else if (global::Utilities.DeviceDetector.IsHybridPhoneOrTablet() || global::Utilities.DeviceDetector.IsHeadless())
             {
@@ -392,10 +392,10 @@ namespace Game
 
             if (p == null)
             {
-                return this.chatSession.A(this.windowManager, App.Widgets.ChatSession.cln.Bnt, this.GetPopupScale(), null, q, false);
+                return this.chatSession.A(this.windowManager, App.Widgets.ChatSession.PopupPlacement.Bnt, this.GetPopupScale(), null, q, false);
             }
 
-            return this.chatSession.A(p, App.Widgets.ChatSession.cln.Bnt, this.GetPopupScale(), null, q, false);
+            return this.chatSession.A(p, App.Widgets.ChatSession.PopupPlacement.Bnt, this.GetPopupScale(), null, q, false);
         }
 
         private System.Nullable<Microsoft.Xna.Framework.Vector2> GetPopupScale()

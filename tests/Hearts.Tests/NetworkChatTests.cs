@@ -47,7 +47,7 @@ namespace Hearts.Tests
             WindowManager manager = fixture.OpenManager();
             chat.A(kind => new List<string> { "Bob" }, ShippedTexts, null, item => { sent.Add(item.Bnr); return true; }, null);
             chat.A(true, false);
-            Assert.True(chat.A(manager, ChatSession.cln.Bnt, null, null, false, false));
+            Assert.True(chat.A(manager, ChatSession.PopupPlacement.Bnt, null, null, false, false));
             return manager;
         }
 
@@ -70,14 +70,14 @@ namespace Hearts.Tests
             WindowManager manager = fixture.OpenManager();
             chat.A(kind => null, ShippedTexts, null, item => true, null);
             Button right = ChatButton(manager, fixture.Profile.Oi.a().W - 100f);
-            Assert.True(chat.A(right, ChatSession.cln.Bnt, new Microsoft.Xna.Framework.Vector2(.7f), null, false, false));
+            Assert.True(chat.A(right, ChatSession.PopupPlacement.Bnt, new Microsoft.Xna.Framework.Vector2(.7f), null, false, false));
             Assert.Equal(right.GetScreenBounds().Right, Popup(manager).Right, 2);
             Assert.Equal(right.GetScreenBounds().Y - 5f, Popup(manager).Bottom, 2);
             Assert.Equal(.7f, manager.GetDialogList().TextScaleY);
 
             chat.A();
             Button left = ChatButton(manager, 20f);
-            Assert.True(chat.A(left, ChatSession.cln.Bnt, null, null, false, false));
+            Assert.True(chat.A(left, ChatSession.PopupPlacement.Bnt, null, null, false, false));
             Assert.Equal(5f, Popup(manager).X, 2);
             Assert.Equal(1f, manager.GetDialogList().TextScaleY);
         }
@@ -92,7 +92,7 @@ namespace Hearts.Tests
             chat.A(kind => null, ShippedTexts, null, item => true, null);
             Button button = ChatButton(manager, fixture.Profile.Oi.a().W - 100f);
             float right = button.GetScreenBounds().Right;
-            Assert.True(chat.A(button, ChatSession.cln.Bnt, null, null, false, keep));
+            Assert.True(chat.A(button, ChatSession.PopupPlacement.Bnt, null, null, false, keep));
             button.SetBounds(button.x().X - 50f, button.x().Y, 80f, 30f);
 
             Click(manager, 5);

@@ -149,7 +149,7 @@ namespace App.Boards
             menu = new ChatSession();
             menu.A("Chat Settings", item => { pendingMenuItem = 0; return true; }, false);
             menu.A("Blocked Players", item => { pendingMenuItem = 1; return true; }, false);
-            menu.A(MenuButton, ChatSession.cln.Bnt, null, null, false, true);
+            menu.A(MenuButton, ChatSession.PopupPlacement.Bnt, null, null, false, true);
         }
 
         public override void OnRedraw()

@@ -1282,7 +1282,7 @@ namespace App.Menus
                 this.menuButton.e(config.BSZ);
                 this.menuButton.g(menuOverride.Value.Right);
             }
-            this.contextMenu.A(this.menuButton, ChatSession.cln.Bnt, null, null, false, true);
+            this.contextMenu.A(this.menuButton, ChatSession.PopupPlacement.Bnt, null, null, false, true);
             if (menuOverride.HasValue)
             {
                 this.menuButton.a(menuOverride.Value);

@@ -37,7 +37,7 @@ namespace App.Widgets
         /// <summary>
         /// Where the pop-up opens relative to what it is opened from.
         /// </summary>
-        public enum cln
+        public enum PopupPlacement
         {
             Bnt = 0,
         }
@@ -399,12 +399,12 @@ namespace App.Widgets
         /// chat settings and blocked players menus are; keep holds the button's area as it is now,
         /// else every page shown is placed at the button's area then. popupScale scales its list.
         /// </summary>
-        public bool A(Button from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
+        public bool A(Button from, PopupPlacement placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
             return Open(from?.J(), from, popupScale, toggle, keep);
         }
 
-        public bool A(WindowManager from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
+        public bool A(WindowManager from, PopupPlacement placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
             return Open(from, null, popupScale, toggle, keep);
         }
