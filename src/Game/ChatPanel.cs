@@ -553,7 +553,7 @@ namespace Game
                     App.Widgets.ChatSession.f cm = this.chatSession.A(false);
                     for (int i = 0; i < cm.BOI.Count; i++)
                     {
-                        App.Widgets.ChatSession.clj item = cm.BOI[i];
+                        App.Widgets.ChatSession.ChatItem item = cm.BOI[i];
                         if (item.Bnq != null && !global::Utilities.StringUtil.A(item.Bnr, "Game") && !global::Utilities.StringUtil.A(item.Bnr, "Main"))
                         {
                             cp.a(item);
@@ -568,7 +568,7 @@ namespace Game
                         flag = false;
                         for (int j = 0; j < cm.BOI.Count; j++)
                         {
-                            App.Widgets.ChatSession.clj item = cm.BOI[j];
+                            App.Widgets.ChatSession.ChatItem item = cm.BOI[j];
                             if (item.Bnq != null && !global::Utilities.StringUtil.A(item.Bnr, "Game") && !global::Utilities.StringUtil.A(item.Bnr, "Main"))
                             {
                                 cm.A(item.Bnq);
@@ -579,7 +579,7 @@ namespace Game
 
                     for (int j = 0; j < cp.BOI.Count; j++)
                     {
-                        App.Widgets.ChatSession.clj item = cp.BOI[j];
+                        App.Widgets.ChatSession.ChatItem item = cp.BOI[j];
                         cm.a(item);
                     }
 
@@ -605,7 +605,7 @@ namespace Game
         /// Sending a preset item goes through the input line so it uses the normal send path. It
         /// always returns true, even for an empty item.
         /// </summary>
-        private bool HandleChatItem(App.Widgets.ChatSession.clj p)
+        private bool HandleChatItem(App.Widgets.ChatSession.ChatItem p)
         {
             if (p == null)
             {

@@ -1439,7 +1439,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the scores window
         /// </summary>
-        private bool OnScoresChosen(ChatSession.clj item)
+        private bool OnScoresChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.Scores;
             return true;
@@ -1448,7 +1448,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the rules window
         /// </summary>
-        private bool OnRulesChosen(ChatSession.clj item)
+        private bool OnRulesChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.Rules;
             return true;
@@ -1457,7 +1457,7 @@ namespace App.Menus
         /// <summary>
         /// Queue ending the game
         /// </summary>
-        private bool OnEndGameChosen(ChatSession.clj item)
+        private bool OnEndGameChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.EndGame;
             return true;
@@ -1466,7 +1466,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the options window
         /// </summary>
-        private bool OnOptionsChosen(ChatSession.clj item)
+        private bool OnOptionsChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.Options;
             return true;
@@ -1475,7 +1475,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the chat settings window
         /// </summary>
-        private bool OnChatSettingsChosen(ChatSession.clj item)
+        private bool OnChatSettingsChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.ChatSettings;
             return true;
@@ -1484,7 +1484,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the blocked players window
         /// </summary>
-        private bool OnBlockedPlayersChosen(ChatSession.clj item)
+        private bool OnBlockedPlayersChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.BlockedPlayers;
             return true;
@@ -1493,7 +1493,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the return to the menus
         /// </summary>
-        private bool OnMenusChosen(ChatSession.clj item)
+        private bool OnMenusChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.Menus;
             return true;

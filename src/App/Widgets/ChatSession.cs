@@ -48,12 +48,12 @@ namespace App.Widgets
 
         public delegate bool ChatTextFilter(string text);
 
-        public delegate bool ChatTextErrorHandler(clj item);
+        public delegate bool ChatTextErrorHandler(ChatItem item);
 
         /// <summary>
         /// An item: its text, the page it opens (Bnq) and the bubble effect sent with it (BnS).
         /// </summary>
-        public class clj
+        public class ChatItem
         {
             public f Bnq;
 
@@ -76,14 +76,14 @@ namespace App.Widgets
         {
             public readonly string Name;
 
-            public List<clj> BOI = new List<clj>();
+            public List<ChatItem> BOI = new List<ChatItem>();
 
             public f(string name)
             {
                 Name = name;
             }
 
-            public void a(clj item)
+            public void a(ChatItem item)
             {
                 BOI.Add(item);
             }
@@ -183,7 +183,7 @@ namespace App.Widgets
                 }
                 return;
             }
-            foreach (clj item in page.BOI)
+            foreach (ChatItem item in page.BOI)
             {
                 main.a(item);
             }
@@ -275,7 +275,7 @@ namespace App.Widgets
         /// </summary>
         public void A(string text, ChatTextErrorHandler handler, bool first)
         {
-            clj item = new clj { Bnr = text, Handler = handler };
+            ChatItem item = new ChatItem { Bnr = text, Handler = handler };
             if (first)
             {
                 A(false).BOI.Insert(0, item);
@@ -322,7 +322,7 @@ namespace App.Widgets
                 if (line.StartsWith(">", StringComparison.Ordinal))
                 {
                     string name = line.Substring(1).Trim();
-                    page.a(new clj { Bnr = name, Bnq = A(name, true, false) });
+                    page.a(new ChatItem { Bnr = name, Bnq = A(name, true, false) });
                     continue;
                 }
 
@@ -333,7 +333,7 @@ namespace App.Widgets
 
                 foreach (string text in ExpandNames(line))
                 {
-                    page.a(new clj { Bnr = text });
+                    page.a(new ChatItem { Bnr = text });
                 }
             }
         }
@@ -516,7 +516,7 @@ namespace App.Widgets
                 return false;
             }
 
-            clj item = page.BOI[index];
+            ChatItem item = page.BOI[index];
             if (item.Bnq != null)
             {
                 Fill(item.Bnq);
