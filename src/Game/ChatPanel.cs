@@ -549,8 +549,8 @@ namespace Game
 
                 if (this.chatSession.c())
                 {
-                    App.Widgets.ChatSession.f cp = new App.Widgets.ChatSession.f("GameTemp");
-                    App.Widgets.ChatSession.f cm = this.chatSession.A(false);
+                    App.Widgets.ChatSession.ChatPage cp = new App.Widgets.ChatSession.ChatPage("GameTemp");
+                    App.Widgets.ChatSession.ChatPage cm = this.chatSession.A(false);
                     for (int i = 0; i < cm.BOI.Count; i++)
                     {
                         App.Widgets.ChatSession.ChatItem item = cm.BOI[i];

@@ -55,7 +55,7 @@ namespace App.Widgets
         /// </summary>
         public class ChatItem
         {
-            public f Bnq;
+            public ChatPage Bnq;
 
             public string Bnr;
 
@@ -72,13 +72,13 @@ namespace App.Widgets
         /// <summary>
         /// A page of items.
         /// </summary>
-        public class f
+        public class ChatPage
         {
             public readonly string Name;
 
             public List<ChatItem> BOI = new List<ChatItem>();
 
-            public f(string name)
+            public ChatPage(string name)
             {
                 Name = name;
             }
@@ -91,7 +91,7 @@ namespace App.Widgets
             /// <summary>
             /// Removes the first item that opens the given page.
             /// </summary>
-            public void A(f page)
+            public void A(ChatPage page)
             {
                 int index = BOI.FindIndex(item => item.Bnq == page);
                 if (index >= 0)
@@ -107,9 +107,9 @@ namespace App.Widgets
 
         private const string MainPage = "Main";
 
-        private readonly List<f> pages = new List<f>();
+        private readonly List<ChatPage> pages = new List<ChatPage>();
 
-        private readonly Stack<f> shown = new Stack<f>();
+        private readonly Stack<ChatPage> shown = new Stack<ChatPage>();
 
         private ChatTextCallback namesCallback;
 
@@ -143,10 +143,10 @@ namespace App.Widgets
 
         public ChatSession()
         {
-            pages.Add(new f(MainPage));
+            pages.Add(new ChatPage(MainPage));
         }
 
-        public f A(bool create)
+        public ChatPage A(bool create)
         {
             return A(MainPage, create, false);
         }
@@ -154,12 +154,12 @@ namespace App.Widgets
         /// <summary>
         /// The page of that name; made when create is true.
         /// </summary>
-        public f A(string name, bool? create, bool log)
+        public ChatPage A(string name, bool? create, bool log)
         {
-            f page = pages.Find(p => StringUtil.AreEqual(p.Name, name));
+            ChatPage page = pages.Find(p => StringUtil.AreEqual(p.Name, name));
             if (page == null && create == true)
             {
-                page = new f(name);
+                page = new ChatPage(name);
                 pages.Add(page);
             }
             if (page == null && log)
@@ -172,9 +172,9 @@ namespace App.Widgets
         /// <summary>
         /// Puts the items of a page on the main page.
         /// </summary>
-        public void a(f page, bool log)
+        public void a(ChatPage page, bool log)
         {
-            f main = A(false);
+            ChatPage main = A(false);
             if (page == null || page == main)
             {
                 if (log)
@@ -194,13 +194,13 @@ namespace App.Widgets
         /// </summary>
         public void a(string name, bool? onlyIfEmpty, bool log)
         {
-            f page = A(name, false, log);
+            ChatPage page = A(name, false, log);
             if (page == null || onlyIfEmpty == true && page.BOI.Count > 0)
             {
                 return;
             }
             pages.Remove(page);
-            foreach (f other in pages)
+            foreach (ChatPage other in pages)
             {
                 other.BOI.RemoveAll(item => item.Bnq == page);
             }
@@ -250,12 +250,12 @@ namespace App.Widgets
         {
             A();
             pages.Clear();
-            pages.Add(new f(MainPage));
+            pages.Add(new ChatPage(MainPage));
         }
 
         public void D()
         {
-            foreach (f page in pages)
+            foreach (ChatPage page in pages)
             {
                 page.BOI.Clear();
             }
@@ -298,7 +298,7 @@ namespace App.Widgets
             }
         }
 
-        private void Read(f page, string[] lines)
+        private void Read(ChatPage page, string[] lines)
         {
             if (lines == null)
             {
@@ -338,7 +338,7 @@ namespace App.Widgets
             }
         }
 
-        private void Fill(f page)
+        private void Fill(ChatPage page)
         {
             if (page.BOI.Count == 0 && loader != null)
             {
@@ -417,7 +417,7 @@ namespace App.Widgets
                 return false;
             }
 
-            f main = A(false);
+            ChatPage main = A(false);
             Fill(main);
             if (main.BOI.Count == 0)
             {
@@ -441,7 +441,7 @@ namespace App.Widgets
         /// </summary>
         private void ShowPage()
         {
-            f page = GetShownPage();
+            ChatPage page = GetShownPage();
             if (popupHost == null || page == null)
             {
                 return;
@@ -499,7 +499,7 @@ namespace App.Widgets
         /// <summary>
         /// The page shown.
         /// </summary>
-        public f GetShownPage()
+        public ChatPage GetShownPage()
         {
             return a() ? shown.Peek() : null;
         }
@@ -510,7 +510,7 @@ namespace App.Widgets
         /// </summary>
         public bool Choose(int index)
         {
-            f page = GetShownPage();
+            ChatPage page = GetShownPage();
             if (page == null || index < 0 || index >= page.BOI.Count)
             {
                 return false;
@@ -547,7 +547,7 @@ namespace App.Widgets
         /// </summary>
         public bool A(in InputEvents.InputEvent e)
         {
-            f page = GetShownPage();
+            ChatPage page = GetShownPage();
             if (page == null || popupWindow != null)
             {
                 return false;
