@@ -558,7 +558,7 @@ namespace Screens
 			bounds = this.shapeControls.CAF.x();
 			Engine.Dimension shapeBounds = this.shapeControls.CAe.x();
 			this.shapeControls.CAF.A(shapeBounds.X, bounds.Y, 150f, bounds.H);
-			this.baseControls.bZi.A<Engine.ColourRGB>(cards.RenderSettings.Bar, new ColourPicker.cnm(this.OnBackgroundColourChanged));
+			this.baseControls.bZi.A<Engine.ColourRGB>(cards.RenderSettings.Bar, new ColourPicker.ColourPickedHandler(this.OnBackgroundColourChanged));
 			this.baseControls.bZj.SetToken(2, "Common_NoYesList");
 			this.baseControls.bZj.SetValueWithFlag<bool>(cards.RenderSettings.ShowBorder, new Button.ButtonCallback(this.OnShowBorderChanged), false);
 			((Button)this.baseControls.bZi).A(cards.RenderSettings.ShowBorder);
@@ -566,10 +566,10 @@ namespace Screens
 			this.suitsControls.CAJ.SetValueWithFlag<bool>(cards.RenderSettings.IsHighlighted, new Button.ButtonCallback(this.OnHighlightChanged), false);
 			this.suitsControls.CAK.SetToken(2, "DeckGen_WhiteBlackList");
 			this.suitsControls.CAK.SetValueWithFlag<sbyte>(cards.RenderSettings.TextAlign, new Button.ButtonCallback(this.OnTextAlignChanged), false);
-			this.suitsControls.CAL.A<Engine.ColourRGB>(cards.RenderSettings.HeartsColour, new ColourPicker.cnm(this.OnHeartsColourChanged));
-			this.suitsControls.CAN.A<Engine.ColourRGB>(cards.RenderSettings.DiamondsColour, new ColourPicker.cnm(this.OnDiamondsColourChanged));
-			this.suitsControls.CAM.A<Engine.ColourRGB>(cards.RenderSettings.ClubsColour, new ColourPicker.cnm(this.OnClubsColourChanged));
-			this.suitsControls.CAO.A<Engine.ColourRGB>(cards.RenderSettings.SpadesColour, new ColourPicker.cnm(this.OnSpadesColourChanged));
+			this.suitsControls.CAL.A<Engine.ColourRGB>(cards.RenderSettings.HeartsColour, new ColourPicker.ColourPickedHandler(this.OnHeartsColourChanged));
+			this.suitsControls.CAN.A<Engine.ColourRGB>(cards.RenderSettings.DiamondsColour, new ColourPicker.ColourPickedHandler(this.OnDiamondsColourChanged));
+			this.suitsControls.CAM.A<Engine.ColourRGB>(cards.RenderSettings.ClubsColour, new ColourPicker.ColourPickedHandler(this.OnClubsColourChanged));
+			this.suitsControls.CAO.A<Engine.ColourRGB>(cards.RenderSettings.SpadesColour, new ColourPicker.ColourPickedHandler(this.OnSpadesColourChanged));
 			this.suitsControls.CAo.at();
 			this.suitsControls.CAP.at();
 			this.ranksControls.bzy.SetSegmentsEnabled(true);

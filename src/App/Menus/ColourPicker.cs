@@ -14,7 +14,7 @@ namespace App.Menus
     {
         public delegate void ColourChangedHandler(ColourPicker picker);
 
-        public delegate void cnm(ColourPicker picker);
+        public delegate void ColourPickedHandler(ColourPicker picker);
 
         private static readonly ColourRGB[] StandardColours = new ColourRGB[]
         {
@@ -148,7 +148,7 @@ namespace App.Menus
 
         public ColourRGB j() => this.GetColour();
         public void A(out ColourRGB value) => value = this.GetColour();
-        public void A<T>(T value, cnm handler) => this.SetValueWithHandler(value, handler == null ? null : new ColourChangedHandler(handler));
+        public void A<T>(T value, ColourPickedHandler handler) => this.SetValueWithHandler(value, handler == null ? null : new ColourChangedHandler(handler));
         public void A(ColourRGB[] colours, int? selected, Action<int> handler) => this.SetPalette(colours, selected, handler);
     }
 }
