@@ -945,7 +945,7 @@ namespace App.Menus
 
             if (currentValue != valID)
             {
-                base.RaiseEvent(WindowManager.cnn.BRn);
+                base.RaiseEvent(WindowManager.ButtonNotice.BRn);
             }
 
             return true;

@@ -428,12 +428,12 @@ namespace App.Menus
             {
                 if (eventKind == 1)
                 {
-                    RaiseEvent(WindowManager.cnn.BRN);
+                    RaiseEvent(WindowManager.ButtonNotice.BRN);
                 }
                 else
                     if (eventKind == 2)
                     {
-                        RaiseEvent(WindowManager.cnn.BRn);
+                        RaiseEvent(WindowManager.ButtonNotice.BRn);
                     }
             }
         }
@@ -929,7 +929,7 @@ namespace App.Menus
                 }
             if (currentValue != previous)
             {
-                RaiseEvent(WindowManager.cnn.BRn);
+                RaiseEvent(WindowManager.ButtonNotice.BRn);
             }
             return true;
         }

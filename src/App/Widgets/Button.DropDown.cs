@@ -49,7 +49,7 @@ namespace App.Widgets
 						handled = this.Controller.e(true).A(this, this.CreateRequest());
 					}
 					if (handled && this.Kind == Button.ButtonKind.Word) {
-						this.RaiseEvent(WindowManager.cnn.BRm);
+						this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 					}
 					// The host refresh (ab) runs only while the button is still valid after the
 					// handler. A stale button returns false here, but true at the end of the
@@ -75,7 +75,7 @@ namespace App.Widgets
 			// self. With none set the press returns false.
 			if (this.GridSource != null) {
 				if (this.Kind == Button.ButtonKind.Word) {
-					this.RaiseEvent(WindowManager.cnn.BRm);
+					this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 				}
 				if (snapshot != null) {
 					this.GridSource(this.Host, snapshot, this.Offsets[0], this.Offsets[1]);
@@ -86,19 +86,19 @@ namespace App.Widgets
 			}
 			else if (this.ListSource != null) {
 				if (this.Kind == Button.ButtonKind.Word) {
-					this.RaiseEvent(WindowManager.cnn.BRm);
+					this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 				}
 				this.ListSource();
 			}
 			else if (this.OnPressController != null) {
 				if (this.Kind == Button.ButtonKind.Word) {
-					this.RaiseEvent(WindowManager.cnn.BRm);
+					this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 				}
 				this.OnPressController(this.Controller);
 			}
 			else if (this.OnPressSelf != null) {
 				if (this.Kind == Button.ButtonKind.Word) {
-					this.RaiseEvent(WindowManager.cnn.BRm);
+					this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 				}
 				this.OnPressSelf(this);
 			}
@@ -876,7 +876,7 @@ namespace App.Widgets
 			if (this.listState.Phase == 1) {
 				this.listState.Phase = 2;
 			}
-			this.RaiseEvent(WindowManager.cnn.BRn);
+			this.RaiseEvent(WindowManager.ButtonNotice.BRn);
 			this.LayoutList();
 			return true;
 		}

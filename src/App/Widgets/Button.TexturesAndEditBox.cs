@@ -828,7 +828,7 @@ if(State.Text.Value==null) State.Text.SetValue("");
 // character.
 State.CaretIndex=TextExtensions.Length(State.Text);
 IsActive3=true;
-RaiseEvent(WindowManager.cnn.BRn);
+RaiseEvent(WindowManager.ButtonNotice.BRn);
 if(Controller!=null && Controller.yn!=null) Controller.yn.C();
 if(Controller!=null) Controller.Bd();
 Press();
@@ -878,7 +878,7 @@ internal void Deactivate(int reason) {
 	else if(Binding.UShortValue!=null) Binding.UShortValue.A((ushort)(GetIntOrZero()));
 	// Reason 0 closes quietly with no loss-of-focus event. HandleMousePress uses 0 when a click
 	// lands outside the box.
-	if(reason!=0) RaiseEvent(WindowManager.cnn.BRN);
+	if(reason!=0) RaiseEvent(WindowManager.ButtonNotice.BRN);
 	if(HasSource(false) && n()) {
 		ButtonSnapshot snapshot=CreateRequest();
 		snapshot.Index=reason;

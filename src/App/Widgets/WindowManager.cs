@@ -65,14 +65,14 @@ namespace App.Widgets
 				this.value = value;
 			}
 			public static implicit operator ChangeNotice (ControlEvent e) { return new ChangeNotice ((int) e); }
-			public static implicit operator ChangeNotice (cnn e) { return new ChangeNotice (100 + (int) e); }
+			public static implicit operator ChangeNotice (ButtonNotice e) { return new ChangeNotice (100 + (int) e); }
 			public static bool operator == (ChangeNotice x, ChangeNotice y) { return x.value == y.value; }
 			public static bool operator != (ChangeNotice x, ChangeNotice y) { return x.value != y.value; }
 			public override bool Equals (object o) { return o is ChangeNotice other && other.value == this.value; }
 			public override int GetHashCode () { return this.value; }
 		}
 
-		public enum cnn
+		public enum ButtonNotice
 		{
 			BRm, BRn, BRN
 		}
