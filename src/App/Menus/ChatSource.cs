@@ -35,7 +35,7 @@ namespace App.Menus
             public bool CJk;
         }
 
-        public class cqh
+        public class ColumnOptions
         {
             public bool CJo;
             public bool CJQ;

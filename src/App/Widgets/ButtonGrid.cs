@@ -936,7 +936,7 @@ namespace App.Widgets {
 		}
 		#endregion
 		#region Custom
-		public GridCell AddCustomButton(int column, int row, ChatSource.RowOptions rowOptions = null, ChatSource.cqh rowSource = null, int? count = null, ChatSource.ButtonAnchor? anchor = null, int? anchorOffset = null,
+		public GridCell AddCustomButton(int column, int row, ChatSource.RowOptions rowOptions = null, ChatSource.ColumnOptions rowSource = null, int? count = null, ChatSource.ButtonAnchor? anchor = null, int? anchorOffset = null,
 			string section = "Main", string category = "Buttons", ColourRGBA? colour = null, Button.ListSource2 source = null, CellOptions options = null) {
 			ButtonSpec data = new ButtonSpec {
 				Kind = Button.ButtonKind.Tab,

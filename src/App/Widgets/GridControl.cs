@@ -18,7 +18,7 @@ namespace App.Widgets
         {
         }
 
-        public class GridColumnOptions : ChatSource.cqh
+        public class GridColumnOptions : ChatSource.ColumnOptions
         {
         }
 
@@ -593,7 +593,7 @@ namespace App.Widgets
         /// <summary>
         /// The first two appearance switches of SetStyle (padding, shadow), in its order.
         /// </summary>
-        public void SetColumnOptions(ChatSource.cqh options)
+        public void SetColumnOptions(ChatSource.ColumnOptions options)
         {
             this.SetStyle(options.CJo, null, null, null, options.CJQ, null, null, null, null, null, null, null, null, null);
         }
@@ -1128,7 +1128,7 @@ namespace App.Widgets
             this.SetRowOptions(options);
             return true;
         }
-        public void A(ChatSource.cqh options) => this.SetColumnOptions(options);
+        public void A(ChatSource.ColumnOptions options) => this.SetColumnOptions(options);
         public void A(bool selectable, bool scrollable) => this.SetSelectable(selectable, scrollable);
         public void c(bool includeTitle) => this.BeginCellDrawing(includeTitle);
         public void AutoUpdateCache_Start(bool includeTitle) => this.BeginCellDrawing(includeTitle);
