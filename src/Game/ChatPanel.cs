@@ -848,7 +848,7 @@ namespace Game
                     if (line.Emoticons != null)
                     {
                         this.EnsureEmoticons();
-                        this.chatSource.A(num5, 2, new App.Menus.ChatSource.cqf(this.DrawEmoticonCell), line.Emoticons);
+                        this.chatSource.A(num5, 2, new App.Menus.ChatSource.CellDrawer(this.DrawEmoticonCell), line.Emoticons);
                     }
                 }
             }

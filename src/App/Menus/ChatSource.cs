@@ -51,7 +51,7 @@ namespace App.Menus
             public sbyte CJz;
         }
 
-        public delegate void cqf(ChatSource list, int row, int column, LocalizedText text, Dimension area, ColourRGBA? colour, object data);
+        public delegate void CellDrawer(ChatSource list, int row, int column, LocalizedText text, Dimension area, ColourRGBA? colour, object data);
 
         public ChatSource(WindowManager host, string name, ButtonContainer container, string texture, float x, float y, float width, float height) : base(host, name, container, texture, x, y, width, height)
         {

@@ -41,7 +41,7 @@ namespace App.Widgets
             public float? Scale;
             public ColourRGBA?[] CellColours;
             public Vector2?[] CellScales;
-            public ChatSource.cqf[] Drawers;
+            public ChatSource.CellDrawer[] Drawers;
             public object[] DrawData;
             public Button[] Children;
             public ButtonContainer[] Groups;
@@ -334,7 +334,7 @@ namespace App.Widgets
             }
         }
 
-        public void SetCellDrawer(int row, int column, ChatSource.cqf drawer, object data)
+        public void SetCellDrawer(int row, int column, ChatSource.CellDrawer drawer, object data)
         {
             Row target = this.GetCellRow(row, column);
             if (target != null)
@@ -1074,7 +1074,7 @@ namespace App.Widgets
         public void A(int row, ColourRGBA? colour) => this.SetRowColour(row, colour);
         public void A(int row, ColourRGBA? colour, Renderer.StandardTexture texture) => this.SetRowBackground(row, colour, texture);
         public void a(int row, ColourRGBA colour) => this.SetRowBackground(row, colour, Renderer.StandardTexture.White);
-        public void A(int row, int column, ChatSource.cqf drawer, object data) => this.SetCellDrawer(row, column, drawer, data);
+        public void A(int row, int column, ChatSource.CellDrawer drawer, object data) => this.SetCellDrawer(row, column, drawer, data);
         public void A(int row, int column, Button child, Vector2? padding) => this.SetCellButton(row, column, child, padding);
         public void SetCell(int row, int column, Button child, Vector2? padding) => this.SetCellButton(row, column, child, padding);
         public void Y() => this.Refresh(false);
