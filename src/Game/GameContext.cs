@@ -248,7 +248,7 @@ namespace Game
         }
 
         /// <summary>View modes of the in-game menu.</summary>
-        public enum dbq
+        public enum ReplayCommand
         {
             bmm,
             bmn,
@@ -1639,7 +1639,7 @@ namespace Game
         public PlayerClient aHP => getClient(m_localPlayerNum);
 
         /// <summary>A replay control of the in-game menu: first step, previous/next hand, previous/next step, last step.</summary>
-        public void A(dbq mode, string detail)
+        public void A(ReplayCommand mode, string detail)
         {
             if (detail != null)
                 setStatusText(detail, null);
@@ -1649,12 +1649,12 @@ namespace Game
             ref GameTypes.GameVariables v = ref server.GetVars();
             switch (mode)
             {
-                case dbq.bmm: replay.GoToStart(ref v); break;
-                case dbq.bmn: replay.StepBackward(ref v); break;
-                case dbq.bmo: replay.PreviousStep(ref v); break;
-                case dbq.bmP: replay.NextStep(ref v); break;
-                case dbq.bmO: replay.NextRound(ref v); break;
-                case dbq.bmN: replay.GoToEnd(ref v); break;
+                case ReplayCommand.bmm: replay.GoToStart(ref v); break;
+                case ReplayCommand.bmn: replay.StepBackward(ref v); break;
+                case ReplayCommand.bmo: replay.PreviousStep(ref v); break;
+                case ReplayCommand.bmP: replay.NextStep(ref v); break;
+                case ReplayCommand.bmO: replay.NextRound(ref v); break;
+                case ReplayCommand.bmN: replay.GoToEnd(ref v); break;
             }
             KeepReplayStep(replay);
             replayStepTime = game?.GetProgram()?.CurrentTime ?? 0;

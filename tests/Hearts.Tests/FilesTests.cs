@@ -460,7 +460,7 @@ namespace Hearts.Tests
                 ReplayController replay = table.D().GetClientNotifier();
                 Assert.True(replay.StepCount() > 52);
                 Assert.Equal(0, replay.CurrentStepIndex());
-                table.A(GameContext.dbq.bmN, null);
+                table.A(GameContext.ReplayCommand.bmN, null);
                 Assert.Equal(replay.StepCount() - 1, replay.CurrentStepIndex());
                 for (int seat = 0; seat < save.Game.NumPlayers; seat++)
                     Assert.Equal(save.Game.Players[seat].Score, table.getVars().Players[seat].Score);

@@ -98,7 +98,7 @@ namespace Hearts.Tests
                 Assert.Equal(0, replay.CurrentStepIndex());
 
                 for (int i = 0; i < 7; i++)
-                    game.GetHeartsGame().A(GameContext.dbq.bmP, null);
+                    game.GetHeartsGame().A(GameContext.ReplayCommand.bmP, null);
                 Assert.Equal(7, replay.CurrentStepIndex());
                 replay = ViewFromReplaysScreen(form, game);
                 Assert.Equal(7, replay.CurrentStepIndex());

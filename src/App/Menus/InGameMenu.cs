@@ -1585,32 +1585,32 @@ namespace App.Menus
 
             internal void SetModeMain()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmm, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmm, null);
             }
 
             internal void SetModeSecond()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmn, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmn, null);
             }
 
             internal void SetModeThird()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmo, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmo, null);
             }
 
             internal void SetModeFourth()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmP, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmP, null);
             }
 
             internal void SetModeFifth()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmO, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmO, null);
             }
 
             internal void SetModeSixth()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmN, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmN, null);
             }
 
             internal void SelectSlotSeven()
