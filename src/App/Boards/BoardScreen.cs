@@ -66,7 +66,7 @@ namespace App.Boards
 
     private ScreenChangedAction screenChanged;
 
-    private ActionIds.dkj boundsHandler;
+    private ActionIds.BoundsHandler boundsHandler;
 
     private EngineConstants.dla visibilityCheck;
 
@@ -76,7 +76,7 @@ namespace App.Boards
 
     #region Constructors ====================================================
 
-    public BoardScreen(ScreenHost engine, LaunchManager modules, ActionIds options, FileSystem scene, ContentLoader loader, bool onlineButtonVisible, BoardSetProvider setups, ScreenChangedAction screenChanged, BoardChangedAction boardChanged, ActionIds.dkj boundsHandler, EngineConstants.dla visibilityCheck, EngineConstants.dld closeCheck)
+    public BoardScreen(ScreenHost engine, LaunchManager modules, ActionIds options, FileSystem scene, ContentLoader loader, bool onlineButtonVisible, BoardSetProvider setups, ScreenChangedAction screenChanged, BoardChangedAction boardChanged, ActionIds.BoundsHandler boundsHandler, EngineConstants.dla visibilityCheck, EngineConstants.dld closeCheck)
       : base(engine)
     {
       launchManager = modules;
@@ -553,7 +553,7 @@ namespace App.Boards
           {
             return;
           }
-          ActionIds.dkj gb = boundsHandler;
+          ActionIds.BoundsHandler gb = boundsHandler;
           if (gb != null)
           {
             viewPort = Profile.Oi.C();
@@ -589,7 +589,7 @@ namespace App.Boards
       {
         return;
       }
-      ActionIds.dkj gb3 = boundsHandler;
+      ActionIds.BoundsHandler gb3 = boundsHandler;
       if (gb3 != null)
       {
         viewPort = RenderBgButton.am();
@@ -603,7 +603,7 @@ namespace App.Boards
         {
           Profile.OJ.L();
           Profile.OJ.aL();
-          ActionIds.dkj gb4 = boundsHandler;
+          ActionIds.BoundsHandler gb4 = boundsHandler;
           if (gb4 != null)
           {
             viewPort = Profile.Oi.C();
@@ -615,7 +615,7 @@ namespace App.Boards
         else
         {
           Log2.LogNoteQ(null);
-          ActionIds.dkj gb5 = boundsHandler;
+          ActionIds.BoundsHandler gb5 = boundsHandler;
           if (gb5 != null)
           {
             viewPort = Profile.Oi.C();

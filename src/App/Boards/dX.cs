@@ -26,12 +26,12 @@ namespace App.Boards
 		public Window CeV;
 
 		private readonly BoardScreen.BoardSetProvider setProvider;
-		private readonly ActionIds.dkj boundsHandler;
+		private readonly ActionIds.BoundsHandler boundsHandler;
 		private readonly System.Action closed;
 		private readonly EngineConstants.dld closeCheck;
 		private int part = 1;
 
-		public dX(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.dkj boundsHandler, System.Action closed, EngineConstants.dld closeCheck) : base(host)
+		public dX(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.BoundsHandler boundsHandler, System.Action closed, EngineConstants.dld closeCheck) : base(host)
 		{
 			setProvider = setups;
 			this.boundsHandler = boundsHandler;

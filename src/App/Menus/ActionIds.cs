@@ -32,7 +32,7 @@ namespace App.Menus
 		public static readonly ScreenId StartupPage = new ScreenId("oSTR");
 		public static readonly ScreenId DisplayModePage = new ScreenId("oDSP");
 
-		public delegate void dkj(in Dimension area, bool show);
+		public delegate void BoundsHandler(in Dimension area, bool show);
 		public delegate void RegionHandler(in Dimension area, bool show);
 
 		private readonly ScreenHost screens;
