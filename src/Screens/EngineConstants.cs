@@ -28,7 +28,7 @@ namespace Screens
 		public delegate void CloseHandler(bool force);
 		public delegate bool ApplyCallback();
 		public delegate bool ConditionCallback();
-		public delegate bool dla();
+		public delegate bool VisibilityCheck();
 		public delegate bool dld();
 
 		/// <summary>

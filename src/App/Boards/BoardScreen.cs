@@ -68,7 +68,7 @@ namespace App.Boards
 
     private ActionIds.BoundsHandler boundsHandler;
 
-    private EngineConstants.dla visibilityCheck;
+    private EngineConstants.VisibilityCheck visibilityCheck;
 
     private EngineConstants.dld closeCheck;
 
@@ -76,7 +76,7 @@ namespace App.Boards
 
     #region Constructors ====================================================
 
-    public BoardScreen(ScreenHost engine, LaunchManager modules, ActionIds options, FileSystem scene, ContentLoader loader, bool onlineButtonVisible, BoardSetProvider setups, ScreenChangedAction screenChanged, BoardChangedAction boardChanged, ActionIds.BoundsHandler boundsHandler, EngineConstants.dla visibilityCheck, EngineConstants.dld closeCheck)
+    public BoardScreen(ScreenHost engine, LaunchManager modules, ActionIds options, FileSystem scene, ContentLoader loader, bool onlineButtonVisible, BoardSetProvider setups, ScreenChangedAction screenChanged, BoardChangedAction boardChanged, ActionIds.BoundsHandler boundsHandler, EngineConstants.VisibilityCheck visibilityCheck, EngineConstants.dld closeCheck)
       : base(engine)
     {
       launchManager = modules;
