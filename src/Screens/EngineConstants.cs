@@ -29,7 +29,7 @@ namespace Screens
 		public delegate bool ApplyCallback();
 		public delegate bool ConditionCallback();
 		public delegate bool VisibilityCheck();
-		public delegate bool dld();
+		public delegate bool CloseCheck();
 
 		/// <summary>
 		/// A text shown in the default language until the key is found in the loaded language.

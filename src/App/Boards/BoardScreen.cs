@@ -70,13 +70,13 @@ namespace App.Boards
 
     private EngineConstants.VisibilityCheck visibilityCheck;
 
-    private EngineConstants.dld closeCheck;
+    private EngineConstants.CloseCheck closeCheck;
 
     #endregion
 
     #region Constructors ====================================================
 
-    public BoardScreen(ScreenHost engine, LaunchManager modules, ActionIds options, FileSystem scene, ContentLoader loader, bool onlineButtonVisible, BoardSetProvider setups, ScreenChangedAction screenChanged, BoardChangedAction boardChanged, ActionIds.BoundsHandler boundsHandler, EngineConstants.VisibilityCheck visibilityCheck, EngineConstants.dld closeCheck)
+    public BoardScreen(ScreenHost engine, LaunchManager modules, ActionIds options, FileSystem scene, ContentLoader loader, bool onlineButtonVisible, BoardSetProvider setups, ScreenChangedAction screenChanged, BoardChangedAction boardChanged, ActionIds.BoundsHandler boundsHandler, EngineConstants.VisibilityCheck visibilityCheck, EngineConstants.CloseCheck closeCheck)
       : base(engine)
     {
       launchManager = modules;

@@ -28,10 +28,10 @@ namespace App.Boards
 		private readonly BoardScreen.BoardSetProvider setProvider;
 		private readonly ActionIds.BoundsHandler boundsHandler;
 		private readonly System.Action closed;
-		private readonly EngineConstants.dld closeCheck;
+		private readonly EngineConstants.CloseCheck closeCheck;
 		private int part = 1;
 
-		public dX(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.BoundsHandler boundsHandler, System.Action closed, EngineConstants.dld closeCheck) : base(host)
+		public dX(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.BoundsHandler boundsHandler, System.Action closed, EngineConstants.CloseCheck closeCheck) : base(host)
 		{
 			setProvider = setups;
 			this.boundsHandler = boundsHandler;

@@ -21,7 +21,7 @@ namespace App.Core
 		private readonly dX editScreen;
 
 		public FileSystem(LaunchManager launcher, ScreenHost screens, ActionIds actions, ContentLoader loader, bool onlineButtonVisible, bool showBoards, bool showEditor,
-			EngineConstants.VisibilityCheck visibilityCheck, EngineConstants.dld closeCheck, ActionIds.BoundsHandler boundsHandler, BoardScreen.ScreenChangedAction screenChanged,
+			EngineConstants.VisibilityCheck visibilityCheck, EngineConstants.CloseCheck closeCheck, ActionIds.BoundsHandler boundsHandler, BoardScreen.ScreenChangedAction screenChanged,
 			BoardScreen.BoardSetProvider setups, BoardScreen.BoardChangedAction boardChanged)
 		{
 			this.screens = screens;
