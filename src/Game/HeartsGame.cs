@@ -437,7 +437,7 @@ namespace Game
 			return GetStateMachine().l().a(false);
 		}
 
-		public App.Boards.dX GetAudio()
+		public App.Boards.BoardEditor GetAudio()
 		{
 			return GetStateMachine().n().a(false);
 		}

@@ -879,7 +879,7 @@ namespace App.Boards
         OnLoad();
         bT2?.at();
         bT3?.at();
-        dX editScreen = fileSystem.a(false);
+        BoardEditor editScreen = fileSystem.a(false);
         editScreen.A(z);
         ((Control)editScreen).OnData((object)null);
         this.actionIds.A(false).a(BackgroundButton);

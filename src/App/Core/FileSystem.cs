@@ -18,7 +18,7 @@ namespace App.Core
 
 		private readonly ScreenHost screens;
 		private readonly BoardScreen boardScreen;
-		private readonly dX editScreen;
+		private readonly BoardEditor editScreen;
 
 		public FileSystem(LaunchManager launcher, ScreenHost screens, ActionIds actions, ContentLoader loader, bool onlineButtonVisible, bool showBoards, bool showEditor,
 			EngineConstants.VisibilityCheck visibilityCheck, EngineConstants.CloseCheck closeCheck, ActionIds.BoundsHandler boundsHandler, BoardScreen.ScreenChangedAction screenChanged,
@@ -32,7 +32,7 @@ namespace App.Core
 			}
 			if (showEditor)
 			{
-				editScreen = new dX(screens, setups, boundsHandler, () => { bool self; boardScreen?.ResolveVisibility(false, out self); }, closeCheck);
+				editScreen = new BoardEditor(screens, setups, boundsHandler, () => { bool self; boardScreen?.ResolveVisibility(false, out self); }, closeCheck);
 			}
 		}
 
@@ -45,7 +45,7 @@ namespace App.Core
 			return boardScreen;
 		}
 
-		public dX a(bool log)
+		public BoardEditor a(bool log)
 		{
 			if (log)
 			{

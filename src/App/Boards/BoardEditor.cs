@@ -12,7 +12,7 @@ namespace App.Boards
 	/// widgets are added to the page's window. It edits the selected saved board's appearance in
 	/// place, part by part (background or table), and Save writes it to the board's file.
 	/// </summary>
-	public class dX : EditBoardScreen
+	public class BoardEditor : EditBoardScreen
 	{
 		private static readonly string[] Parts = { "Background", "Table" };
 		private static readonly string[] Types = { "None", "Texture", "File" };
@@ -31,7 +31,7 @@ namespace App.Boards
 		private readonly EngineConstants.CloseCheck closeCheck;
 		private int part = 1;
 
-		public dX(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.BoundsHandler boundsHandler, System.Action closed, EngineConstants.CloseCheck closeCheck) : base(host)
+		public BoardEditor(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.BoundsHandler boundsHandler, System.Action closed, EngineConstants.CloseCheck closeCheck) : base(host)
 		{
 			setProvider = setups;
 			this.boundsHandler = boundsHandler;
