@@ -432,7 +432,7 @@ namespace Game
 			gameScreen.IsOpen().RefreshHearts();
 		}
 
-		public Screens.Eo GetGameView()
+		public Screens.CameraScreen GetGameView()
 		{
 			return GetStateMachine().l().a(false);
 		}

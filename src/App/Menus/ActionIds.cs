@@ -45,7 +45,7 @@ namespace App.Menus
 		private readonly global::Screens.LightsPanel lightsPanel;
 		private readonly StartupOptionsScreen startupScreen;
 		private readonly DisplayModeScreen displayModeScreen;
-		private readonly Eo cameraScreen;
+		private readonly CameraScreen cameraScreen;
 
 		public ActionIds(DisplayProfile profile, LaunchManager launcher, ScreenHost screens, WindowManager windows, UserScreenHost userScreens, ContentLoader loader,
 			bool animateCredits, bool showKeys, bool keysTrackFocus, bool showDisplayMode, bool showStartup, bool showLights, bool f7, bool showLogs, bool showStore,
@@ -85,7 +85,7 @@ namespace App.Menus
 			{
 				displayModeScreen = new DisplayModeScreen(screens, launcher);
 			}
-			cameraScreen = new Eo(screens, cameraGetter, cameraReset, cameraOptionsGetter, regionHandler);
+			cameraScreen = new CameraScreen(screens, cameraGetter, cameraReset, cameraOptionsGetter, regionHandler);
 		}
 
 		public ScreenHost GetScreenHost()
@@ -110,7 +110,7 @@ namespace App.Menus
 
 		public KeyHelpScreen D(bool log) => Checked(keyHelpScreen, log);
 
-		public Eo a(bool log) => Checked(cameraScreen, log);
+		public CameraScreen a(bool log) => Checked(cameraScreen, log);
 
 		public global::Screens.LightsPanel C(bool log) => Checked(lightsPanel, log);
 

@@ -10,14 +10,14 @@ namespace Screens
 	/// The camera page: shows and edits the current camera preset (position, distance, height,
 	/// side, field of view, aspect) and restores the presets.
 	/// </summary>
-	public class Eo : CameraSettingsDialog
+	public class CameraScreen : CameraSettingsDialog
 	{
 		private readonly Func<CameraController2> cameraGetter;
 		private readonly Action cameraReset;
 		private readonly Func<CameraController2.CameraOptions> optionsGetter;
 		private readonly App.Menus.ActionIds.RegionHandler regionHandler;
 
-		public Eo(ScreenHost host, Func<CameraController2> cameraGetter, Action cameraReset, Func<CameraController2.CameraOptions> optionsGetter, App.Menus.ActionIds.RegionHandler regionHandler) : base(host)
+		public CameraScreen(ScreenHost host, Func<CameraController2> cameraGetter, Action cameraReset, Func<CameraController2.CameraOptions> optionsGetter, App.Menus.ActionIds.RegionHandler regionHandler) : base(host)
 		{
 			this.cameraGetter = cameraGetter;
 			this.cameraReset = cameraReset;
