@@ -176,7 +176,7 @@ namespace Screens {
 				GenerateDeckImages();
 			}
 			if (IsInDecks()) {
-				cardsRendererLoaded = cR.a(ScreenProfile);
+				cardsRendererLoaded = LockOverlay.a(ScreenProfile);
 			}
 			return true;
 		}
@@ -403,7 +403,7 @@ namespace Screens {
 				cardBacks[i] = null;
 			}
 			if (cardsRendererLoaded) {
-				cR.A();
+				LockOverlay.A();
 				cardsRendererLoaded = false;
 			}
 		}
@@ -1166,7 +1166,7 @@ namespace Screens {
 			iconArea = new Engine.Dimension(area.X + area.W - iconSize.W - 2.0f,
 					area.CenterY - iconSize.H / 2.0f, iconSize.W,
 					iconSize.H);
-			cR.A(ScreenProfile, iconArea, 0.4f
+			LockOverlay.A(ScreenProfile, iconArea, 0.4f
 					* (tint != null
 					? tint.Value.dmn
 					: 1.0f));

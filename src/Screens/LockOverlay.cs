@@ -5,7 +5,7 @@ namespace Screens {
 	/// <summary>
 	/// The padlock drawn over decks that are not unlocked.
 	/// </summary>
-	public static class cR {
+	public static class LockOverlay {
 		public static readonly string LockImagePath = DeviceDetector.AssetsFolder + "/Common/Lock.png";
 
 		private static Texture lockTexture;
