@@ -35,7 +35,7 @@ namespace Screens
 		/// Each control group forwards its commands to the owning screen, so all command dispatch
 		/// happens in DeckGenScreen.OnCommand.
 		/// </summary>
-		private class MainPipsControls : App.Boards.df
+		private class MainPipsControls : App.Boards.DeckGenPipsPage
 		{
 			private DeckGenScreen owner;
 
@@ -50,7 +50,7 @@ namespace Screens
 			}
 		}
 
-		private class ShapeControls : App.Boards.dg
+		private class ShapeControls : App.Boards.DeckGenShapePage
 		{
 			private DeckGenScreen owner;
 
@@ -65,7 +65,7 @@ namespace Screens
 			}
 		}
 
-		private class BaseControls : App.Boards.dE
+		private class BaseControls : App.Boards.DeckGenBasePage
 		{
 			private DeckGenScreen owner;
 
@@ -80,7 +80,7 @@ namespace Screens
 			}
 		}
 
-		private class SuitsControls : App.Boards.dH
+		private class SuitsControls : App.Boards.DeckGenSuitsPage
 		{
 			private DeckGenScreen owner;
 
@@ -95,7 +95,7 @@ namespace Screens
 			}
 		}
 
-		private class RanksControls : App.Boards.dG
+		private class RanksControls : App.Boards.DeckGenRanksPage
 		{
 			private DeckGenScreen owner;
 
@@ -125,7 +125,7 @@ namespace Screens
 			}
 		}
 
-		private class CourtControls : App.Boards.dF
+		private class CourtControls : App.Boards.DeckGenCourtPage
 		{
 			private DeckGenScreen owner;
 

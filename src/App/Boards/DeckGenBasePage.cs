@@ -7,14 +7,14 @@ namespace App.Boards
 	/// Layout of the deck generator's Base page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dE : DeckGenPage
+	public class DeckGenBasePage : DeckGenPage
 	{
 		public Button bZg;
 		public Button bZh;
 		public ColourPicker bZi;
 		public Button bZj;
 
-		public dE(WindowManager host, ScreenHost win) : base(host, win)
+		public DeckGenBasePage(WindowManager host, ScreenHost win) : base(host, win)
 		{
 		}
 

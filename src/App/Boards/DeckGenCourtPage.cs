@@ -7,7 +7,7 @@ namespace App.Boards
 	/// Layout of the deck generator's Court page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dF : DeckGenPage
+	public class DeckGenCourtPage : DeckGenPage
 	{
 		public Button bzd;
 		public Button bzh;
@@ -30,7 +30,7 @@ namespace App.Boards
 		public SliderControl bzm;
 		public SliderControl bzN;
 
-		public dF(WindowManager host, ScreenHost win) : base(host, win)
+		public DeckGenCourtPage(WindowManager host, ScreenHost win) : base(host, win)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace App.Boards
 	/// Layout of the deck generator's MainPips page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class df : DeckGenPage
+	public class DeckGenPipsPage : DeckGenPage
 	{
 		public Button bzP;
 		public SliderControl bzQ;
@@ -22,7 +22,7 @@ namespace App.Boards
 		public SliderControl bzu;
 		public SliderControl bzV;
 
-		public df(WindowManager host, ScreenHost win) : base(host, win)
+		public DeckGenPipsPage(WindowManager host, ScreenHost win) : base(host, win)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace App.Boards
 	/// Layout of the deck generator's Ranks page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dG : DeckGenPage
+	public class DeckGenRanksPage : DeckGenPage
 	{
 		public Button bzX;
 		public Button bzY;
@@ -19,7 +19,7 @@ namespace App.Boards
 		public SliderControl CAb;
 		public SliderControl CAC;
 
-		public dG(WindowManager host, ScreenHost win) : base(host, win)
+		public DeckGenRanksPage(WindowManager host, ScreenHost win) : base(host, win)
 		{
 		}
 

@@ -7,13 +7,13 @@ namespace App.Boards
 	/// Layout of the deck generator's Shape page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dg : DeckGenPage
+	public class DeckGenShapePage : DeckGenPage
 	{
 		public Button CAE;
 		public Button CAe;
 		public Button CAF;
 
-		public dg(WindowManager host, ScreenHost win) : base(host, win)
+		public DeckGenShapePage(WindowManager host, ScreenHost win) : base(host, win)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace App.Boards
 	/// Layout of the deck generator's Suits page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dH : DeckGenPage
+	public class DeckGenSuitsPage : DeckGenPage
 	{
 		public Button CAH;
 		public Button CAI;
@@ -25,7 +25,7 @@ namespace App.Boards
 		public Button CAn;
 		public Button CAp;
 
-		public dH(WindowManager host, ScreenHost win) : base(host, win)
+		public DeckGenSuitsPage(WindowManager host, ScreenHost win) : base(host, win)
 		{
 		}
 
