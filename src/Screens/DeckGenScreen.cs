@@ -13,7 +13,7 @@ namespace Screens
 	/// Deck artwork editor screen. It binds the settings controls to the current user deck,
 	/// rebuilds the images on each change and polls the edited element file for outside edits.
 	/// </summary>
-	public class DeckGenScreen : App.Boards.de
+	public class DeckGenScreen : App.Boards.DeckGenLayout
 	{
 		private const int EditSetCount = 9;
 		private const int MaxImagesPerSet = 13;

@@ -31,13 +31,13 @@ namespace App.Boards
 			bool ok = true;
 			bZg = win.GetBuilder().AddButton("BasebZg", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= bZg != null;
-			ok &= de.AddPageLabel(win, "BasebZhText", "Base Set", 80.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "BasebZhText", "Base Set", 80.0f);
 			bZh = win.GetBuilder().AddButton("BasebZh", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= bZh != null;
-			ok &= de.AddPageLabel(win, "BasebZiText", "Background", 105.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "BasebZiText", "Background", 105.0f);
 			bZi = win.GetBuilder().AddColourPicker("BasebZi", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 105.0f, 300f, 19f);
 			ok &= bZi != null;
-			ok &= de.AddPageLabel(win, "BasebZjText", "Border", 130.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "BasebZjText", "Border", 130.0f);
 			bZj = win.GetBuilder().AddButton("BasebZj", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 130.0f, 300f, 19f);
 			ok &= bZj != null;
 			return ok;

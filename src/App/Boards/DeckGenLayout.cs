@@ -10,7 +10,7 @@ namespace App.Boards
 	/// its edit button, the preview, and the rows of image slots. The pages add their controls to
 	/// the same window.
 	/// </summary>
-	public class de : Control
+	public class DeckGenLayout : Control
 	{
 		public const int FirstRowSlots = 14;
 		public const int SecondRowSlots = 9;
@@ -59,7 +59,7 @@ namespace App.Boards
 		public Button bZy;
 		public Button bzA;
 
-		public de(ScreenHost host) : base(host)
+		public DeckGenLayout(ScreenHost host) : base(host)
 		{
 			if (host != null)
 			{

@@ -29,7 +29,7 @@ namespace App.Boards
 			bool ok = true;
 			CAE = win.GetBuilder().AddButton("ShapeCAE", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= CAE != null;
-			ok &= de.AddPageLabel(win, "ShapeText", "Shape", 80.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "ShapeText", "Shape", 80.0f);
 			CAe = win.GetBuilder().AddButton("ShapeCAe", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= CAe != null;
 			CAF = win.GetBuilder().AddButton("ShapeCAF", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 156.0f, 109f, 71f);
