@@ -92,7 +92,7 @@ namespace Utilities
 		}
 
 		/// <summary>True on a desktop (not handheld) device, where windows open centred.</summary>
-		public bool Sx
+		public bool IsDesktop
 		{
 			get { return !DeviceDetector.IsHandheld(); }
 		}

@@ -173,7 +173,7 @@ namespace App.Boards
 			{	global::Utilities.Log2.LogStep("Could not add buttons to window");
 			}
 
-			if (UiManager.Oi.Sx)
+			if (UiManager.Oi.IsDesktop)
 			{	w.A(true, true);
 			}
 

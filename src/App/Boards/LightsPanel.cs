@@ -332,7 +332,7 @@ namespace App.Boards
             }
             
             // Enable editing when the display profile asks for it
-            if (Gui != null && Gui.Oi.Sx == true)
+            if (Gui != null && Gui.Oi.IsDesktop == true)
             {
                 MainWindow.A(true, true);
             }

@@ -393,7 +393,7 @@ namespace App.Boards {
 
 			// Display is dereferenced without a null check, so the screen must be bound to a host
 			// first. Desktop passes (true,true); every other layout passes (true,false).
-			if (Display.Oi.Sx) {
+			if (Display.Oi.IsDesktop) {
 				MainWindow.A(true,true);
 				}
 			
@@ -1000,7 +1000,7 @@ namespace App.Boards {
 				}
 
 
-			if (Display.Oi.Sx) {
+			if (Display.Oi.IsDesktop) {
 				MainWindow.A(true,false);
 				}
 			
@@ -1581,7 +1581,7 @@ namespace App.Boards {
 				}
 
 
-			if (Display.Oi.Sx) {
+			if (Display.Oi.IsDesktop) {
 				MainWindow.A(true,false);
 				}
 			
@@ -2164,7 +2164,7 @@ namespace App.Boards {
 				}
 
 
-			if (Display.Oi.Sx) {
+			if (Display.Oi.IsDesktop) {
 				MainWindow.A(true,false);
 				}
 			
@@ -2748,7 +2748,7 @@ namespace App.Boards {
 				}
 
 
-			if (Display.Oi.Sx) {
+			if (Display.Oi.IsDesktop) {
 				MainWindow.A(true,false);
 				}
 			
