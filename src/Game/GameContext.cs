@@ -449,7 +449,7 @@ namespace Game
 
         public ServerGame D() => server;
 
-        public sbyte aHH => m_localPlayerNum;
+        public sbyte LocalPlayerNum => m_localPlayerNum;
 
         public Table Board => m_table;
 

@@ -61,17 +61,17 @@ namespace Game
                 case RoundPhase.Starting:
                 case RoundPhase.AwaitingCard:
                 {
-                    if (playingVars.LocalCurPlayer == context.aHH && !rs.Players[context.aHH].HasPlayed)
+                    if (playingVars.LocalCurPlayer == context.LocalPlayerNum && !rs.Players[context.LocalPlayerNum].HasPlayed)
                     {
                         // A leader who can take every trick left claims them before a card is led, as the
                         // server waits for (Message13; it asks again with Message21 when frozen).
-                        if (rs.Leader == context.aHH && rs.Players[context.aHH].CanTakeAllTricks == 1)
+                        if (rs.Leader == context.LocalPlayerNum && rs.Players[context.LocalPlayerNum].CanTakeAllTricks == 1)
                         {
-                            context.C(context.aHH)?.A(ProtocolHelper.MessageType.Message13);
+                            context.C(context.LocalPlayerNum)?.A(ProtocolHelper.MessageType.Message13);
                             SetRoundState(RoundPhase.CardPlayed);
                             break;
                         }
-                        context.c(context.aHH);
+                        context.c(context.LocalPlayerNum);
                         context.A(true, false, false);
                         context.C("Your turn: play a card.");
                         CheckPlayTimeout(true);
@@ -92,7 +92,7 @@ namespace Game
                     else if (CheckPlayTimeout(false))
                     {
                         // Out of time: the first card that may be played goes.
-                        CardGroup hand = context.aHg.bMS[context.aHH].bMo;
+                        CardGroup hand = context.aHg.bMS[context.LocalPlayerNum].bMo;
                         for (int i = 0; i < hand.Fn.NumCards; i++)
                         {
                             if (IsLegalPlay(i, false))

@@ -423,22 +423,22 @@ namespace Game
         /// <param name="g">The dialog result.</param>
         private void SetLocalShootType(WindowManager.DialogResult g)
         {
-            if (context.aHH < 0 || context.aHH >= playingVars.LocalNumPlayers)
+            if (context.LocalPlayerNum < 0 || context.LocalPlayerNum >= playingVars.LocalNumPlayers)
             {
-                log.i($"Bad local player {context.aHH}.");
+                log.i($"Bad local player {context.LocalPlayerNum}.");
                 return;
             }
             
             // BSO sets shoot type 0; any other dialog result, including a cancel, sets 1.
             if (g == WindowManager.DialogResult.BSO)
             {
-                playingVars.Players[context.aHH].ShootType = 0;
+                playingVars.Players[context.LocalPlayerNum].ShootType = 0;
             }
             else
             {
-                playingVars.Players[context.aHH].ShootType = 1;
+                playingVars.Players[context.LocalPlayerNum].ShootType = 1;
             }
-            LogDebug("Local P" + context.aHH + " shoot type: " + playingVars.Players[context.aHH].ShootType, 1);
+            LogDebug("Local P" + context.LocalPlayerNum + " shoot type: " + playingVars.Players[context.LocalPlayerNum].ShootType, 1);
         }
 
         /// <summary>
@@ -467,8 +467,8 @@ namespace Game
                     log.E("Not ready to play yet.");
                 
                 //Ask for this player type again, as we may have updated it
-                if (context.b(context.aHH))
-                    context.C(context.aHH).A(ProtocolHelper.MessageType.SetPlayerType);
+                if (context.b(context.LocalPlayerNum))
+                    context.C(context.LocalPlayerNum).A(ProtocolHelper.MessageType.SetPlayerType);
                 
                 return true;
             }
@@ -481,8 +481,8 @@ namespace Game
                     log.E($"GV not in playing state yet ({gv.MainState}).");
                 
                 //Ask for this player type again, as we may have updated it
-                if (context.b(context.aHH))
-                    context.C(context.aHH).A(ProtocolHelper.MessageType.SetPlayerType);
+                if (context.b(context.LocalPlayerNum))
+                    context.C(context.LocalPlayerNum).A(ProtocolHelper.MessageType.SetPlayerType);
                 
                 return true;
             }
@@ -494,10 +494,10 @@ namespace Game
                 if (context.c().State == GameContext.GamePhase.bMC)
                 {
                     //If this message is for us - we know the server wants us to pass
-                    if (msg.Flag == context.aHH)
+                    if (msg.Flag == context.LocalPlayerNum)
                     {
                         GameContext.PassingVars pv = context.c().PassingVars;
-                        GameContext.PassingPlayerVars ppv = pv.Players[context.aHH];
+                        GameContext.PassingPlayerVars ppv = pv.Players[context.LocalPlayerNum];
                         
                         if (context.aHi.aho >= 1)
                             log.E($"We are still in passing state ({pv.State}, {ppv.PassState}).");
@@ -513,8 +513,8 @@ namespace Game
                     else
                     {
                         //Try to sync our state as actual server is other player
-                        if (context.b(context.aHH))
-                            context.C(context.aHH).A(ProtocolHelper.MessageType.RequestInfo);
+                        if (context.b(context.LocalPlayerNum))
+                            context.C(context.LocalPlayerNum).A(ProtocolHelper.MessageType.RequestInfo);
                     }
 
                     return true;
@@ -537,7 +537,7 @@ namespace Game
                 CardsCore.CardGroup cg = context.aHg.bMS[msg.Flag].bMo;
                 var isBehind = false;
                 
-                if (msg.Flag == context.aHH)
+                if (msg.Flag == context.LocalPlayerNum)
                 {
                     ServerGame.SortCardGroup(msg.Pile.bHK);
                 }
@@ -587,7 +587,7 @@ namespace Game
                     context.aHg.bMS[msg.Flag].bMQ.t();
 
                     // If we were at the end of a round then goto back - doing round
-                    if (playingVars.State == PlayingPhase.RoundEnding && msg.Flag == context.aHH)
+                    if (playingVars.State == PlayingPhase.RoundEnding && msg.Flag == context.LocalPlayerNum)
                     {
                         log.c("Going back from round end to doing round.");
                         SetState(PlayingPhase.Playing);
@@ -596,9 +596,9 @@ namespace Game
                     // If we have status of game as start of round - go ahead and prompt for a card to play.
                     if (playingVars.State == PlayingPhase.Playing)
                     {
-                        if (msg.Flag == context.aHH)
+                        if (msg.Flag == context.LocalPlayerNum)
                         {
-                            log.c($"Local player {context.aHH} needs to play.");
+                            log.c($"Local player {context.LocalPlayerNum} needs to play.");
                             ResetDelays(playingVars.LocalCurPlayer);
                             SetRoundState(RoundPhase.AwaitingCard);
                         }
@@ -622,7 +622,7 @@ namespace Game
                         Turn = playingVars.LocalNumRounds,
                         Card = new CardsCore.CardBasic(pv.CardToPlay)
                     };
-                    LogDebug($"Sending card played message for P{context.aHH} ({msgTx.Card})", 1);
+                    LogDebug($"Sending card played message for P{context.LocalPlayerNum} ({msgTx.Card})", 1);
                     
                     //Tell player they played a card (sync only)
                     if (context.b(msg.Flag))
@@ -651,7 +651,7 @@ namespace Game
                     }
                     
                     //We need to request the server to sync us again as we won a trick and we are now losing agian for some reason
-                    if (msg.Flag == context.aHH && playingVars.LocalCurPlayer != context.aHH)
+                    if (msg.Flag == context.LocalPlayerNum && playingVars.LocalCurPlayer != context.LocalPlayerNum)
                     {
                         log.i($"[W{handSyncWarnings}] Server saying we need to play but current player is {playingVars.LocalCurPlayer}.");
                         // A full resync is asked for only on every second mismatch, so a single
@@ -1148,7 +1148,7 @@ namespace Game
             }
             else
             {
-                hand = context.aHg.bMS[context.aHH].bMo;
+                hand = context.aHg.bMS[context.LocalPlayerNum].bMo;
             }
 
             if (hand == null)
@@ -1178,7 +1178,7 @@ namespace Game
             }
             
             //Check lead or following suit rules
-            if (playingVars.LocalLeader != context.aHH && hand.A(context.aHg.bMS[playingVars.LocalLeader].bMQ.FM[0].ex))
+            if (playingVars.LocalLeader != context.LocalPlayerNum && hand.A(context.aHg.bMS[playingVars.LocalLeader].bMQ.FM[0].ex))
             {
                 if (t.ex != context.aHg.bMS[playingVars.LocalLeader].bMQ.FM[0].ex)
                 {
@@ -1213,7 +1213,7 @@ namespace Game
             }
             
             //Cannot lead hearts until they are broken
-            if (gameOptions.GetFlagW() > 0 && playingVars.LocalLeader == context.aHH && IsPointCard(t))
+            if (gameOptions.GetFlagW() > 0 && playingVars.LocalLeader == context.LocalPlayerNum && IsPointCard(t))
             {
                 bool allHearts = true;
                 for (int i=0; i < hand.Fn.NumCards; i++)
@@ -1264,13 +1264,13 @@ namespace Game
         /// <param name="force">True to check also on touch devices.</param>
         public void PlayHoveredCard(bool force = false)
         {
-            if (cards.G((int)context.aHH))
+            if (cards.G((int)context.LocalPlayerNum))
                 return;
 
             if (!force && global::Utilities.DeviceDetector.IsHybridPhoneOrTablet())
                 return;
 
-            if (playingVars.State == PlayingPhase.Playing && playingVars.LocalCurPlayer == context.aHH &&
+            if (playingVars.State == PlayingPhase.Playing && playingVars.LocalCurPlayer == context.LocalPlayerNum &&
                 playingVars.RoundState == RoundPhase.AwaitingHumanCard)
             {
                 context.agz.D();
@@ -1319,7 +1319,7 @@ namespace Game
                         return true;
                     }
                     
-                    if (playingVars.LocalCurPlayer == context.aHH)
+                    if (playingVars.LocalCurPlayer == context.LocalPlayerNum)
                     {
                         game.RecordTime();
 
@@ -1342,7 +1342,7 @@ namespace Game
                         // Selecting a card that was pressed
                         if (playingVars.RoundState == RoundPhase.AwaitingHumanCard)
                         {
-                            if (passingVars.HoverCard >= 0 && !cards.G((int) context.aHH))
+                            if (passingVars.HoverCard >= 0 && !cards.G((int) context.LocalPlayerNum))
                             {
                                 bool can = this.IsLegalPlay((int) passingVars.HoverCard, true);
                                 if (can)
@@ -1411,13 +1411,13 @@ namespace Game
         {
             // The legal-play check runs before the hover index is tested for a negative value, so
             // an unset hover card fails at this first check.
-            if (context.aHH < 0 || playingVars.State != PlayingPhase.Playing || playingVars.LocalCurPlayer!=context.aHH || !this.IsLegalPlay((int)passingVars.HoverCard, true))
+            if (context.LocalPlayerNum < 0 || playingVars.State != PlayingPhase.Playing || playingVars.LocalCurPlayer!=context.LocalPlayerNum || !this.IsLegalPlay((int)passingVars.HoverCard, true))
             {
                 return false;
             }
 
-            GameContext.PlayingPlayerVars pv = playingVars.Players[context.aHH];
-            CardGroup xH = context.aHg.bMS[context.aHH].bMo;
+            GameContext.PlayingPlayerVars pv = playingVars.Players[context.LocalPlayerNum];
+            CardGroup xH = context.aHg.bMS[context.LocalPlayerNum].bMo;
             
             if (playingVars.RoundState != RoundPhase.AwaitingHumanCard)
             {
@@ -1429,7 +1429,7 @@ namespace Game
                 return false;
             }
             
-            if (cards.G((int)context.aHH))
+            if (cards.G((int)context.LocalPlayerNum))
             {
                 return false;
             }
@@ -1449,10 +1449,10 @@ namespace Game
                 context.C(playingVars.LocalCurPlayer).A<ProtocolHelper.CardPlay>(ProtocolHelper.MessageType.CardPlayed, msg);
             
             //Animate
-            AnimatePlayCard(context.aHH);
+            AnimatePlayCard(context.LocalPlayerNum);
 
             SetRoundState(RoundPhase.CardPlayed);
-            context.D(context.aHH);
+            context.D(context.LocalPlayerNum);
             passingVars.HoverCard = -1;
 
             return true;
@@ -1464,7 +1464,7 @@ namespace Game
         /// <returns>A list of players by index</returns>
         public System.Collections.Generic.List<sbyte> GetPlayersToAct()
         {
-            if (playingVars == null || context.aHH < 0 || playingVars.LocalNumPlayers <= 0)
+            if (playingVars == null || context.LocalPlayerNum < 0 || playingVars.LocalNumPlayers <= 0)
             {
                 log.N(null);
                 return null;
@@ -1526,7 +1526,7 @@ namespace Game
             if (playingVars.State != PlayingPhase.Playing)
                 return false;
             
-            if (playingVars.LocalCurPlayer != context.aHH)
+            if (playingVars.LocalCurPlayer != context.LocalPlayerNum)
                 return false;
             
             if (playingVars.RoundState != RoundPhase.AwaitingHumanCard)

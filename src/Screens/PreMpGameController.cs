@@ -1015,7 +1015,7 @@ namespace Screens
                 return;
             // Submission requires a 3- or 4-player table where every game seat is a session
             // player.
-            bool? lowestScore = server.IsLowestScorePlayer(this.context.aHH);
+            bool? lowestScore = server.IsLowestScorePlayer(this.context.LocalPlayerNum);
             this.game.GetLobbyHost().TryPrepareSavedPlayers(1f, lowestScore);
             bool submitting = false;
             if((session.c() == 3 || session.c() == 4) && server.GetVars().NumPlayers == session.c())

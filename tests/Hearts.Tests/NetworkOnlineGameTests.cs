@@ -133,7 +133,7 @@ namespace Hearts.Tests
         public void HostAndGuestStartAnOnlineGameTheGuestsPassReachesTheHostAndTheGuestFollowsTheTrick() => WithHostAndGuest((hostTable, guestTable, games, run) =>
         {
             Assert.Equal(GameContext.SessionType.Online, guestTable.GetSessionType());
-            Assert.Equal(1, guestTable.aHH);
+            Assert.Equal(1, guestTable.LocalPlayerNum);
             // The guest's table shows the deal the host's server made.
             Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().PlayersCards[1].Hand.Cards.NumCards == 13));
             Assert.Equal(4, hostTable.getVars().NumPlayers);
@@ -183,9 +183,9 @@ namespace Hearts.Tests
         /// </summary>
         private static void PassFirstThree(GameContext table)
         {
-            ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.aHH, Group = new CardBasicGroup(3, null, false) };
+            ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.LocalPlayerNum, Group = new CardBasicGroup(3, null, false) };
             for (int i = 0; i < 3; i++)
-                pass.Group.AddCard(table.getVars().PlayersCards[table.aHH].Hand.Cards.GetCard(i), false);
+                pass.Group.AddCard(table.getVars().PlayersCards[table.LocalPlayerNum].Hand.Cards.GetCard(i), false);
             Assert.True(table.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
         }
 

@@ -138,7 +138,7 @@ namespace Hearts.Tests
             table.BeginSession();
             for (int step = 0; step < 100 && table.getVars().MainState != GameTypes.MainState.Passing; step++)
                 table.ai();
-            var seat = table.D().GetClientNotifier().GetGame().Players[table.aHH];
+            var seat = table.D().GetClientNotifier().GetGame().Players[table.LocalPlayerNum];
             Assert.Equal(game.GetUser().GetName(true), seat.Name);
             Assert.Equal(game.GetUser().GetId(), seat.Flags);
         });

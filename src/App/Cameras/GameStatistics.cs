@@ -334,7 +334,7 @@ namespace App.Cameras
             {
                 Date = now,
                 GameMode = gameType,
-                UserPlayerIndex = _game.GetHeartsGame().aHH,
+                UserPlayerIndex = _game.GetHeartsGame().LocalPlayerNum,
                 Players = new PlayerRecord[vars.NumPlayers],
                 Rules = _game.GetHeartsGame().aHB.A(false)
             };
