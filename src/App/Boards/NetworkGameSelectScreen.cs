@@ -319,7 +319,7 @@ namespace App.Boards
                 this.MainWindow.c("Subscription");
                 // Indexed by the layout profile value, so that value must be within 0 to 4.
                 float[] widths = {80, 150, 120, 130, 100};
-                this.MainWindow.yo.BWz = widths[(int)this.Profile.A(DisplayProfile.Layout.Unset)];
+                this.MainWindow.Options.BWz = widths[(int)this.Profile.A(DisplayProfile.Layout.Unset)];
 
                 this.MainWindow.c(true);
             }

@@ -1272,9 +1272,9 @@ namespace App.Widgets
                 float clipRight = this.Controller.yp.X + this.Controller.yp.W;
                 float clipBottom = this.Controller.yp.Y + this.Controller.yp.H;
                 // The clip rectangle is inset by metrics.BsA / metrics.Bsa only when the parent
-                // has Zc and a non-empty yo.BWT. Each axis is inset only if the parent's yP on
+                // has Zc and a non-empty Options.BWT. Each axis is inset only if the parent's yP on
                 // that axis is smaller than the display.
-                if (this.Controller.Zc && StringUtil.HasText(this.Controller.yo.BWT))
+                if (this.Controller.Zc && StringUtil.HasText(this.Controller.Options.BWT))
                 {
                     if (this.Controller.yP.W < this.Display.Oi.a().W)
                     {

@@ -297,7 +297,7 @@ namespace App.Widgets
 		public WindowWorkspace Workspace;
 		public string Id;
 		public DisplayProfile.Layout DisplayLayout;
-		public WindowOptions yo;
+		public WindowOptions Options;
 		public string yN
 		{
 			get { return this.Id; }
@@ -366,7 +366,7 @@ namespace App.Widgets
 			this.Id = id;
 			this.Workspace = workspace;
 			this.DisplayLayout = layout;
-			this.yo = info ?? new WindowOptions ();
+			this.Options = info ?? new WindowOptions ();
 			this.Containers.Add (new ButtonContainer (owner, this));
 			this.UpdateLayout ();
 			this.CreateFrameButtons ();
@@ -384,27 +384,27 @@ namespace App.Widgets
 		{
 			if (this.backgroundButton == null && this.HasBackground ())
 			{
-				this.backgroundButton = this.Bm ().A ("WIN_BG", Button.ButtonKind.Space, this.yo.BWT, "", 0f, 0f, this.yP.W, this.yP.H);
-				this.backgroundButton?.SetTint (this.yo.BWu);
+				this.backgroundButton = this.Bm ().A ("WIN_BG", Button.ButtonKind.Space, this.Options.BWT, "", 0f, 0f, this.yP.W, this.yP.H);
+				this.backgroundButton?.SetTint (this.Options.BWu);
 			}
-			if (this.titleButton == null && this.yo.BWr)
+			if (this.titleButton == null && this.Options.BWr)
 			{
-				this.titleButton = this.AddFrameButton ("WIN_TITLE", Button.ButtonKind.Space, this.yo.BWs, this.yo.BWX, this.yo.BWS, this.yP.W, null);
-				this.titleButton?.A (this.yo.BWU);
+				this.titleButton = this.AddFrameButton ("WIN_TITLE", Button.ButtonKind.Space, this.Options.BWs, this.Options.BWX, this.Options.BWS, this.yP.W, null);
+				this.titleButton?.A (this.Options.BWU);
 			}
-			if (this.backButton == null && this.yo.BWq)
+			if (this.backButton == null && this.Options.BWq)
 			{
-				this.backButton = this.AddFrameButton ("WIN_BACK", Button.ButtonKind.Word, this.yo.BWv, this.yo.BWx, this.yo.BWV ?? "Back", 120f, this.yo.BWZ);
+				this.backButton = this.AddFrameButton ("WIN_BACK", Button.ButtonKind.Word, this.Options.BWv, this.Options.BWx, this.Options.BWV ?? "Back", 120f, this.Options.BWZ);
 			}
-			if (this.secondButton == null && this.yo.BWR)
+			if (this.secondButton == null && this.Options.BWR)
 			{
-				this.secondButton = this.AddFrameButton ("WIN_NEXT", Button.ButtonKind.Word, this.yo.BWw, this.yo.BWY, this.yo.BWW ?? "", 120f, this.yo.BWz);
+				this.secondButton = this.AddFrameButton ("WIN_NEXT", Button.ButtonKind.Word, this.Options.BWw, this.Options.BWY, this.Options.BWW ?? "", 120f, this.Options.BWz);
 			}
 			this.PlaceFrameButtons ();
 		}
 		bool HasBackground ()
 		{
-			return StringUtil.HasText (this.yo.BWT) && this.yo.BWT != "MWIN_TEXBUT_NONE";
+			return StringUtil.HasText (this.Options.BWT) && this.Options.BWT != "MWIN_TEXBUT_NONE";
 		}
 		Button AddFrameButton (
 			string id,
@@ -417,9 +417,9 @@ namespace App.Widgets
 		{
 			float standard = this.Owner != null && this.Owner.M ().BSz > 0f ? this.Owner.M ().BSz : 27f;
 			Button button = this.Bm ().A (id, kind, texture ?? "MWIN_TEXBUT_DEFAULT", this.Translate (key, text), 0f, 0f, width, height ?? (this.band > 0f ? this.band : standard));
-			if (button != null && StringUtil.HasText (this.yo.BWt))
+			if (button != null && StringUtil.HasText (this.Options.BWt))
 			{
-				button.SetFont (this.yo.BWt);
+				button.SetFont (this.Options.BWt);
 			}
 			return button;
 		}
@@ -450,13 +450,13 @@ namespace App.Widgets
 		public void UpdateLayout ()
 		{
 			Size screen = this.GetScreenSize ();
-			float x = this.yo.BWO;
-			float y = this.yo.BWo;
-			float width = this.yo.BWP > 0f ? this.yo.BWP : screen.W - x;
-			float height = this.yo.BWp > 0f ? Math.Min (this.yo.BWp, screen.H - y) : screen.H - y;
+			float x = this.Options.BWO;
+			float y = this.Options.BWo;
+			float width = this.Options.BWP > 0f ? this.Options.BWP : screen.W - x;
+			float height = this.Options.BWp > 0f ? Math.Min (this.Options.BWp, screen.H - y) : screen.H - y;
 
 			//	Centre and Top centre the window in the screen area right of / below BWO, BWo.
-			switch (this.yo.BWQ)
+			switch (this.Options.BWQ)
 			{
 				case WindowAnchor.Centre:
 					x += (screen.W - x - width) / 2f;
@@ -485,7 +485,7 @@ namespace App.Widgets
 		}
 		float BandHeight ()
 		{
-			return this.yo.BWr && this.Owner != null ? this.Owner.M ().BSw : 0f;
+			return this.Options.BWr && this.Owner != null ? this.Owner.M ().BSw : 0f;
 		}
 		//	In area units less the scroll, so the frame stays put: background over the area, title
 		//	across the band (moved by B), back (F) and second (H) at the band's ends, else at the
@@ -736,8 +736,8 @@ namespace App.Widgets
 			float x,
 			float y)
 		{
-			this.yo.BWO = x;
-			this.yo.BWo = y + this.BandHeight ();
+			this.Options.BWO = x;
+			this.Options.BWo = y + this.BandHeight ();
 			this.UpdateLayout ();
 		}
 		//	The screens' scroll offset counts from the area, below the band (0, 0: the content's top).
@@ -817,7 +817,7 @@ namespace App.Widgets
 				area.H = Math.Min (area.H, screen.H - band);
 				area.Y = Math.Max (area.Y, band);
 			}
-			this.yo.A (area);
+			this.Options.A (area);
 			this.UpdateLayout ();
 		}
 		public void ScreenCut (Dimension area, bool fit) { this.A (area, fit); }
@@ -825,8 +825,8 @@ namespace App.Widgets
 		public void CentreOnScreen ()
 		{
 			Size screen = this.GetScreenSize ();
-			this.yo.BWO = (screen.W - this.yP.W) / 2f;
-			this.yo.BWo = (screen.H - this.yP.H + this.band) / 2f;
+			this.Options.BWO = (screen.W - this.yP.W) / 2f;
+			this.Options.BWo = (screen.H - this.yP.H + this.band) / 2f;
 			this.UpdateLayout ();
 		}
 		public void Maximise ()
@@ -844,7 +844,7 @@ namespace App.Widgets
 				right = Math.Max (right, button.Bounds2.X + button.Bounds2.W);
 				bottom = Math.Max (bottom, button.Bounds2.Y + button.Bounds2.H);
 			}
-			this.A (new Dimension (this.yo.BWO, this.yo.BWo, right, bottom), false);
+			this.A (new Dimension (this.Options.BWO, this.Options.BWo, right, bottom), false);
 		}
 		//	The frame's back (BWq) and second (BWR) buttons on or off.
 		public void A (
@@ -855,7 +855,7 @@ namespace App.Widgets
 		}
 		public bool aO ()
 		{
-			return this.yo.BWq || this.yo.BWR;
+			return this.Options.BWq || this.Options.BWR;
 		}
 		public void ResetPosition ()
 		{
@@ -944,7 +944,7 @@ namespace App.Widgets
 		public void d (
 			string title)
 		{
-			this.yo.BWS = title;
+			this.Options.BWS = title;
 			if (this.titleButton != null)
 			{
 				this.titleButton.SetText (title);
@@ -956,8 +956,8 @@ namespace App.Widgets
 		public void E (
 			string key)
 		{
-			this.yo.BWX = key;
-			this.d (this.Translate (key, this.yo.BWS));
+			this.Options.BWX = key;
+			this.d (this.Translate (key, this.Options.BWS));
 		}
 		public Button E (
 			bool report)
@@ -968,8 +968,8 @@ namespace App.Widgets
 		public void c (
 			string key)
 		{
-			this.yo.BWY = key;
-			this.secondButton?.SetText (this.Translate (key, this.yo.BWW ?? key));
+			this.Options.BWY = key;
+			this.secondButton?.SetText (this.Translate (key, this.Options.BWW ?? key));
 		}
 
 
@@ -1026,7 +1026,7 @@ namespace App.Widgets
 		}
 		public string TextStyle
 		{
-			get { return this.yo.BWt; }
+			get { return this.Options.BWt; }
 		}
 		public WindowManager YV
 		{
@@ -1038,7 +1038,7 @@ namespace App.Widgets
 		//	State
 		public WindowAnchor2 GetAnchor ()
 		{
-			return this.yo.BWn;
+			return this.Options.BWn;
 		}
 		public bool IsFocused ()
 		{
@@ -1100,18 +1100,18 @@ namespace App.Widgets
 		public void c (
 			bool shown)
 		{
-			this.yo.BWR = shown;
+			this.Options.BWR = shown;
 			this.ShowFrameButton (this.secondButton, shown);
-			if (this.secondButton != null && this.yo.BWz.HasValue)
+			if (this.secondButton != null && this.Options.BWz.HasValue)
 			{
-				this.secondButton.SetBounds (0f, 0f, this.secondButton.Bounds2.W, this.yo.BWz.Value);
+				this.secondButton.SetBounds (0f, 0f, this.secondButton.Bounds2.W, this.Options.BWz.Value);
 				this.PlaceFrameButtons ();
 			}
 		}
 		public void C (
 			bool shown)
 		{
-			this.yo.BWq = shown;
+			this.Options.BWq = shown;
 			this.ShowFrameButton (this.backButton, shown);
 		}
 		void ShowFrameButton (
