@@ -728,7 +728,7 @@ namespace Hearts.Tests
             Button first = window.Bm().A("First", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "<<<", 30f, 10f, 40f, 20f);
             Button last = window.Bm().A("Last", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", ">>>", 90f, 10f, 40f, 20f);
             window.A(new[] { first, last }, true, false);
-            float left = (window.yP.W - 100f) / 2f;
+            float left = (window.Size.W - 100f) / 2f;
             Assert.Equal(new[] { left, left + 60f }, new[] { first.Bounds2.X, last.Bounds2.X });
         }
 

@@ -451,17 +451,17 @@ namespace App.Widgets
                     height = metrics.BSz;
                 }
             }
-            // Negative coordinates centre the button in the parent's yP, using the already
-            // resolved size. Example: yP.W 800 and width 200 give x 300.
+            // Negative coordinates centre the button in the parent's Size, using the already
+            // resolved size. Example: Size.W 800 and width 200 give x 300.
             if (this.Controller != null)
             {
                 if (x < 0f)
                 {
-                    x = this.Controller.yP.W / 2f - width / 2f;
+                    x = this.Controller.Size.W / 2f - width / 2f;
                 }
                 if (y < 0f)
                 {
-                    y = this.Controller.yP.H / 2f - height / 2f;
+                    y = this.Controller.Size.H / 2f - height / 2f;
                 }
             }
             this.IsMeasured = false;
@@ -1208,19 +1208,19 @@ namespace App.Widgets
             {
                 this.Bounds.Y = this.Bounds2.Y;
             }
-            // When the parent has yr set and a positive yP.W, the horizontal placement is
-            // proportional instead of a plain offset. The yP.W > 0 test also keeps
+            // When the parent has yr set and a positive Size.W, the horizontal placement is
+            // proportional instead of a plain offset. The Size.W > 0 test also keeps
             // ComputeTextSlice from dividing by zero.
-            if (this.Controller != null && this.Controller.yr && this.Controller.yP.W > 0f)
+            if (this.Controller != null && this.Controller.yr && this.Controller.Size.W > 0f)
             {
-                this.ComputeTextSlice(this.Bounds2.X, this.Bounds2.W, this.Controller.yP.W, this.Controller.yp.X, this.Controller.yp.W, this.Controller.yl.X, out this.Bounds.X, out this.Bounds.W);
+                this.ComputeTextSlice(this.Bounds2.X, this.Bounds2.W, this.Controller.Size.W, this.Controller.yp.X, this.Controller.yp.W, this.Controller.yl.X, out this.Bounds.X, out this.Bounds.W);
                 // The vertical slice uses the same proportions as the horizontal one. Example:
-                // Bounds2.Y 30, H 20, yP.H 300, yp.H 600, yp.Y+yl.Y 10 gives Y 70 and H 40. The
+                // Bounds2.Y 30, H 20, Size.H 300, yp.H 600, yp.Y+yl.Y 10 gives Y 70 and H 40. The
                 // parent's F() and H() children keep the unscaled Y from above and their own H.
-                if (this.Controller.yP.H > 0f && this != this.Controller.F() && this != this.Controller.H())
+                if (this.Controller.Size.H > 0f && this != this.Controller.F() && this != this.Controller.H())
                 {
-                    float topRatio = this.Bounds2.Y / this.Controller.yP.H;
-                    float bottomRatio = (this.Bounds2.Y + this.Bounds2.H) / this.Controller.yP.H;
+                    float topRatio = this.Bounds2.Y / this.Controller.Size.H;
+                    float bottomRatio = (this.Bounds2.Y + this.Bounds2.H) / this.Controller.Size.H;
                     this.Bounds.Y = this.Controller.yp.Y + this.Controller.yl.Y;
                     this.Bounds.Y += topRatio * this.Controller.yp.H;
                     float bottom = this.Controller.yp.Y + this.Controller.yl.Y;
@@ -1272,16 +1272,16 @@ namespace App.Widgets
                 float clipRight = this.Controller.yp.X + this.Controller.yp.W;
                 float clipBottom = this.Controller.yp.Y + this.Controller.yp.H;
                 // The clip rectangle is inset by metrics.BsA / metrics.Bsa only when the parent
-                // has Zc and a non-empty Options.BWT. Each axis is inset only if the parent's yP on
+                // has Zc and a non-empty Options.BWT. Each axis is inset only if the parent's Size on
                 // that axis is smaller than the display.
                 if (this.Controller.Zc && StringUtil.HasText(this.Controller.Options.BWT))
                 {
-                    if (this.Controller.yP.W < this.Display.Oi.a().W)
+                    if (this.Controller.Size.W < this.Display.Oi.a().W)
                     {
                         clipLeft += metrics.BsA;
                         clipRight -= metrics.BsA;
                     }
-                    if (this.Controller.yP.H < this.Display.Oi.a().H)
+                    if (this.Controller.Size.H < this.Display.Oi.a().H)
                     {
                         clipTop += metrics.Bsa;
                         clipBottom -= metrics.Bsa;

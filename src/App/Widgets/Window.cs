@@ -308,7 +308,7 @@ namespace App.Widgets
 		}
 		public Dimension Bounds;
 		public Vector2 yl;
-		public Size yP;
+		public Size Size;
 		public bool yr;
 		//	Border shown: buttons are clipped inside the frame (BWT) edges.
 		public bool Zc
@@ -384,12 +384,12 @@ namespace App.Widgets
 		{
 			if (this.backgroundButton == null && this.HasBackground ())
 			{
-				this.backgroundButton = this.Bm ().A ("WIN_BG", Button.ButtonKind.Space, this.Options.BWT, "", 0f, 0f, this.yP.W, this.yP.H);
+				this.backgroundButton = this.Bm ().A ("WIN_BG", Button.ButtonKind.Space, this.Options.BWT, "", 0f, 0f, this.Size.W, this.Size.H);
 				this.backgroundButton?.SetTint (this.Options.BWu);
 			}
 			if (this.titleButton == null && this.Options.BWr)
 			{
-				this.titleButton = this.AddFrameButton ("WIN_TITLE", Button.ButtonKind.Space, this.Options.BWs, this.Options.BWX, this.Options.BWS, this.yP.W, null);
+				this.titleButton = this.AddFrameButton ("WIN_TITLE", Button.ButtonKind.Space, this.Options.BWs, this.Options.BWX, this.Options.BWS, this.Size.W, null);
 				this.titleButton?.A (this.Options.BWU);
 			}
 			if (this.backButton == null && this.Options.BWq)
@@ -477,7 +477,7 @@ namespace App.Widgets
 			//	The placed rect yp (children are clipped to it, the frame drawn round it) takes in the
 			//	band above the area; yl moves the content down past it, so layouts count from the area.
 			float band = this.BandHeight ();
-			this.yP = new Size (width, height);
+			this.Size = new Size (width, height);
 			this.Bounds = new Dimension (x, y - band, width, height + band);
 			this.yl.Y += band - this.band;
 			this.band = band;
@@ -494,8 +494,8 @@ namespace App.Widgets
 		{
 			float shift = this.band - this.yl.Y;
 			float top = shift - this.band;
-			this.backgroundButton?.SetBounds (0f, shift, this.yP.W, this.yP.H);
-			this.titleButton?.SetBounds (this.titleOffset.X, top + this.titleOffset.Y, this.yP.W, this.band > 0f ? this.band : this.titleButton.Bounds2.H);
+			this.backgroundButton?.SetBounds (0f, shift, this.Size.W, this.Size.H);
+			this.titleButton?.SetBounds (this.titleOffset.X, top + this.titleOffset.Y, this.Size.W, this.band > 0f ? this.band : this.titleButton.Bounds2.H);
 			foreach (Button button in new Button [] { this.backButton, this.secondButton })
 			{
 				if (button == null)
@@ -503,8 +503,8 @@ namespace App.Widgets
 					continue;
 				}
 				float margin = this.band > 0f ? 0f : 10f;
-				float x = button == this.backButton ? margin : this.yP.W - button.Bounds2.W - margin;
-				float y = this.band > 0f ? top + (this.band - button.Bounds2.H) / 2f : shift + this.yP.H - button.Bounds2.H - margin;
+				float x = button == this.backButton ? margin : this.Size.W - button.Bounds2.W - margin;
+				float y = this.band > 0f ? top + (this.band - button.Bounds2.H) / 2f : shift + this.Size.H - button.Bounds2.H - margin;
 				button.SetBounds (x, y, button.Bounds2.W, button.Bounds2.H);
 			}
 		}
@@ -762,13 +762,13 @@ namespace App.Widgets
 		}
 		public void UpdateScroll ()
 		{
-			if (this.scrollSize.Y <= this.yP.H)
+			if (this.scrollSize.Y <= this.Size.H)
 			{
 				this.yl = new Vector2 (0f, this.band);
 			}
-			else if (this.yl.Y < this.band + this.yP.H - this.scrollSize.Y)
+			else if (this.yl.Y < this.band + this.Size.H - this.scrollSize.Y)
 			{
-				this.yl.Y = this.band + this.yP.H - this.scrollSize.Y;
+				this.yl.Y = this.band + this.Size.H - this.scrollSize.Y;
 			}
 			this.RefreshButtons ();
 		}
@@ -825,8 +825,8 @@ namespace App.Widgets
 		public void CentreOnScreen ()
 		{
 			Size screen = this.GetScreenSize ();
-			this.Options.BWO = (screen.W - this.yP.W) / 2f;
-			this.Options.BWo = (screen.H - this.yP.H + this.band) / 2f;
+			this.Options.BWO = (screen.W - this.Size.W) / 2f;
+			this.Options.BWo = (screen.H - this.Size.H + this.band) / 2f;
 			this.UpdateLayout ();
 		}
 		public void Maximise ()
@@ -977,11 +977,11 @@ namespace App.Widgets
 		//	Sizes (design units)
 		public float ad ()
 		{
-			return this.yP.W;
+			return this.Size.W;
 		}
 		public float aE ()
 		{
-			return this.yP.H;
+			return this.Size.H;
 		}
 		public float aP ()
 		{
@@ -1018,7 +1018,7 @@ namespace App.Widgets
 		}
 		public Dimension GetContentBounds ()
 		{
-			return new Dimension (0f, this.GetYOffset (), this.yP.W, this.yP.H - this.GetYOffset () - this.GetBottomMargin ());
+			return new Dimension (0f, this.GetYOffset (), this.Size.W, this.Size.H - this.GetYOffset () - this.GetBottomMargin ());
 		}
 		public bool UseScaling
 		{
@@ -1404,8 +1404,8 @@ namespace App.Widgets
 				bottom = Math.Max (bottom, button.Bounds2.Y + button.Bounds2.H);
 			}
 			float shift = offset ?? 0f;
-			float dx = horizontal ? (this.yP.W - (right - left)) / 2f - left + shift : 0f;
-			float dy = vertical ? (this.yP.H - (bottom - top)) / 2f - top + shift : 0f;
+			float dx = horizontal ? (this.Size.W - (right - left)) / 2f - left + shift : 0f;
+			float dy = vertical ? (this.Size.H - (bottom - top)) / 2f - top + shift : 0f;
 			foreach (Button button in buttons)
 			{
 				button.SetBounds (button.Bounds2.X + dx, button.Bounds2.Y + dy, button.Bounds2.W, button.Bounds2.H);
@@ -1654,9 +1654,9 @@ namespace App.Widgets
 			{
 				return true;
 			}
-			if (this.scrollSize.Y > this.yP.H)
+			if (this.scrollSize.Y > this.Size.H)
 			{
-				this.yl.Y = MathHelper.Clamp (this.yl.Y + amount, this.band + this.yP.H - this.scrollSize.Y, this.band);
+				this.yl.Y = MathHelper.Clamp (this.yl.Y + amount, this.band + this.Size.H - this.scrollSize.Y, this.band);
 				this.RefreshButtons ();
 				return true;
 			}
@@ -1725,7 +1725,7 @@ namespace App.Widgets
 		//	Scrolls so the focused button is in view.
 		public void ShowMenuNode ()
 		{
-			if (this.focusedButton == null || this.scrollSize.Y <= this.yP.H)
+			if (this.focusedButton == null || this.scrollSize.Y <= this.Size.H)
 			{
 				return;
 			}
@@ -1735,9 +1735,9 @@ namespace App.Widgets
 			{
 				this.ScrollTo (this.yl.X, this.yl.Y - top);
 			}
-			else if (bottom > this.yP.H)
+			else if (bottom > this.Size.H)
 			{
-				this.ScrollTo (this.yl.X, this.yl.Y - (bottom - this.yP.H));
+				this.ScrollTo (this.yl.X, this.yl.Y - (bottom - this.Size.H));
 			}
 		}
 		//	Input is ignored for some seconds (a dialog just opened).
