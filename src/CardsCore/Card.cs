@@ -28,7 +28,7 @@ namespace CardsCore
 
         public sbyte DeckNum;
         /// <summary>Face up.</summary>
-        public bool eZ;
+        public bool IsFaceUp;
         /// <summary>Both sides are drawn: the card turns in place, or flies (FH).</summary>
         public bool ez { get => turning || FH != 0; set => turning = value; }
         /// <summary>Position.</summary>
@@ -52,7 +52,7 @@ namespace CardsCore
         /// <summary>The card's world matrix, made by m() from position, rotation and scale.</summary>
         public Matrix Fj = Matrix.Identity;
         /// <summary>Face up: the name a move sets the face the card arrives with by.</summary>
-        public bool Angle { get => eZ; set => eZ = value; }
+        public bool Angle { get => IsFaceUp; set => IsFaceUp = value; }
         public bool IsAnimating;
         public ColourRGBA dwhiteColor;
         public ColourRGBA dclubColor;
@@ -76,12 +76,12 @@ namespace CardsCore
 
         public Card(Cards.Suit suit, Cards.Rank rank, bool faceUp = true) : base(suit, rank)
         {
-            eZ = faceUp;
+            IsFaceUp = faceUp;
         }
 
         public Card(in CardBasic cb, bool faceUp) : base(in cb)
         {
-            eZ = faceUp;
+            IsFaceUp = faceUp;
         }
 
         public Card(Card card, bool keepDeckNum) : base(Cards.Suit.Unset, Cards.Rank.Unset)
@@ -150,7 +150,7 @@ namespace CardsCore
             Rank = source.Rank;
             if (!keepDeckNum)
                 DeckNum = source.DeckNum;
-            eZ = source.eZ;
+            IsFaceUp = source.IsFaceUp;
             turning = source.turning;
             Fa = source.Fa;
             FA = source.FA;
@@ -192,7 +192,7 @@ namespace CardsCore
         public void A(Cards cards, bool faceUp, Cards.Suit suit, Cards.Rank rank, sbyte deckNum, float x, float y, float angle)
         {
             Set(suit, rank);
-            eZ = faceUp;
+            IsFaceUp = faceUp;
             DeckNum = deckNum;
             Fa = new Vector3(x, y, 0f);
             FC = new Vector3(0f, 0f, angle);
@@ -254,7 +254,7 @@ namespace CardsCore
                 Scale = Fb,
                 Suit2 = (sbyte)Suit,
                 Rank2 = (sbyte)Rank,
-                Facing = (sbyte)(eZ ? 1 : 0),
+                Facing = (sbyte)(IsFaceUp ? 1 : 0),
                 IsVisible = !Fh
             };
             return cardData;

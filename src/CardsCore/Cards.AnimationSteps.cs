@@ -150,7 +150,7 @@ namespace CardsCore
 
 						// The face state is always copied. Position and rotation are copied only
 						// when a slot was given.
-						data.Card.eZ = data.NextCard.eZ;
+						data.Card.IsFaceUp = data.NextCard.IsFaceUp;
 						if (data.Layer != -1)
 						{
 							data.Card.FC = data.NextCard.FC;
@@ -210,12 +210,12 @@ namespace CardsCore
 
 					// The card is added to the destination once, with its final face state, only
 					// so the landing slot can be read. Its face state is restored afterwards.
-					bool wasFaceUp = data.Card.eZ;
-					data.Card.eZ = data.NextCard.eZ;
+					bool wasFaceUp = data.Card.IsFaceUp;
+					data.Card.IsFaceUp = data.NextCard.IsFaceUp;
 					toGroup.A(data.Card, false, true, true);
-					data.Card.eZ = wasFaceUp;
-					bool savedFaceUp = data.Card.eZ;
-					data.Card.eZ = data.NextCard.eZ;
+					data.Card.IsFaceUp = wasFaceUp;
+					bool savedFaceUp = data.Card.IsFaceUp;
+					data.Card.IsFaceUp = data.NextCard.IsFaceUp;
 					if (data.Layer >= 0)
 					{
 						data.Target = toGroup.A(data.Layer, true).Fa;
@@ -227,7 +227,7 @@ namespace CardsCore
 						data.Anchor = Vector3.Zero;
 					}
 
-					data.Card.eZ = savedFaceUp;
+					data.Card.IsFaceUp = savedFaceUp;
 				}
 				else
 				{
@@ -399,7 +399,7 @@ namespace CardsCore
 								return;
 							}
 
-							entry.Card.eZ = entry.NextCard.eZ;
+							entry.Card.IsFaceUp = entry.NextCard.IsFaceUp;
 							toGroup.A(entry.Card, false, true, true);
 						}
 						else
@@ -598,7 +598,7 @@ namespace CardsCore
 
 				entry.Card.Fa = entry.NextCard.Fa;
 				entry.Card.FA = entry.NextCard.FA;
-				entry.Card.eZ = entry.NextCard.eZ;
+				entry.Card.IsFaceUp = entry.NextCard.IsFaceUp;
 				entry.Card.Fb = entry.NextCard.Fb;
 				entry.Card.FC = entry.NextCard.FC;
 				entry.Card.m();
@@ -669,7 +669,7 @@ namespace CardsCore
 					Vector3? rotation = data.Tilt;
 					card.A(in position, in rotation);
 
-					if (data.NextCard.eZ != data.Card.eZ)
+					if (data.NextCard.IsFaceUp != data.Card.IsFaceUp)
 					{
 						fromGroup.A(i).ez = true;
 					}
@@ -907,7 +907,7 @@ namespace CardsCore
 
 				data.Angle = 10000f;
 				data.IsVisible = false;
-				data.Card.eZ = data.NextCard.eZ;
+				data.Card.IsFaceUp = data.NextCard.IsFaceUp;
 				toGroup.A(data.Card, false, false, false);
 
 				CopyCardFace(toGroup.A(toGroup.f() - 1, true), data.NextCard);
@@ -1006,7 +1006,7 @@ namespace CardsCore
 			data.Tilt.Z = data.Origin.Z * data.Angle + data.EndPos.Z;
 
 			// An arced move that keeps the same face travels in a straight line in Z with no lift.
-			if (pile.Direction == AnimationKind.Arced && data.Card.eZ == data.NextCard.eZ)
+			if (pile.Direction == AnimationKind.Arced && data.Card.IsFaceUp == data.NextCard.IsFaceUp)
 			{
 				data.Spread.Z = data.StartPos.Z * data.Angle + data.Offset.Z;
 				return;
@@ -1024,7 +1024,7 @@ namespace CardsCore
 				// A face-changing move turns the card half a rotation over its travel. IsDealt
 				// chooses the direction, and an arced flip doubles the lift so the card clears the
 				// table while turning.
-				if (!data.Card.eZ && data.NextCard.eZ)
+				if (!data.Card.IsFaceUp && data.NextCard.IsFaceUp)
 				{
 					if (pile.IsDealt)
 					{
@@ -1040,7 +1040,7 @@ namespace CardsCore
 						height *= 2f;
 					}
 				}
-				else if (data.Card.eZ && !data.NextCard.eZ)
+				else if (data.Card.IsFaceUp && !data.NextCard.IsFaceUp)
 				{
 					if (pile.IsDealt)
 					{
@@ -1056,7 +1056,7 @@ namespace CardsCore
 						height *= 2f;
 					}
 				}
-				else if (!data.Card.eZ || !data.NextCard.eZ)
+				else if (!data.Card.IsFaceUp || !data.NextCard.IsFaceUp)
 				{
 					data.Tilt.Y += 3.14159274f;
 				}

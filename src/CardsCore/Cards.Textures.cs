@@ -618,8 +618,8 @@ namespace CardsCore {
       } else {
         GetCardMatrix(cg, card, out mDisplay);
         GameProgram.OJ.B(ref mDisplay);
-        // FaceDirection overrides the card: 1 forces the face, -1 forces the back, and 0 uses eZ.
-        if (card.eZ || FaceDirection == 1) { if (FaceDirection != -1) { DrawCardTop(cg, index, in card.Fa, (int)card.Fg); } else { DrawCardBack(cg, index, in card.Fa, card.FH); } } else { DrawCardBack(cg, index, in card.Fa, card.FH); };
+        // FaceDirection overrides the card: 1 forces the face, -1 forces the back, and 0 uses IsFaceUp.
+        if (card.IsFaceUp || FaceDirection == 1) { if (FaceDirection != -1) { DrawCardTop(cg, index, in card.Fa, (int)card.Fg); } else { DrawCardBack(cg, index, in card.Fa, card.FH); } } else { DrawCardBack(cg, index, in card.Fa, card.FH); };
         if (card.FI && DrawCallback != null) { DrawCallback(card); }
       }
     }

@@ -639,7 +639,7 @@ namespace Hearts.Tests
             cards.UpdateAll();
             Assert.False(cards.isAnyAnimGoingOn());
             Assert.Equal(1, seat.TrickPile.GetNumCards());
-            Assert.True(seat.TrickPile.FM[0].eZ);
+            Assert.True(seat.TrickPile.FM[0].IsFaceUp);
         }
 
         /// <summary>
@@ -651,7 +651,7 @@ namespace Hearts.Tests
         {
             Cards cards = game.GetCards();
             GameContext.PlayerCardSet seat = table.m_table.Hands[3];
-            Assert.False(seat.Hand.FM[0].eZ);
+            Assert.False(seat.Hand.FM[0].IsFaceUp);
             cards.A((sbyte)2);
             Assert.True(cards.A(seat.Hand, seat.PassPile, 0, false, 1f, null, true));
             game.GetProgram().Op = 0.5f;
@@ -664,7 +664,7 @@ namespace Hearts.Tests
             cards.UpdateAll();
             cards.UpdateAll();
             Assert.False(cards.isAnyAnimGoingOn());
-            Assert.False(seat.PassPile.FM[seat.PassPile.GetNumCards() - 1].eZ);
+            Assert.False(seat.PassPile.FM[seat.PassPile.GetNumCards() - 1].IsFaceUp);
         }
 
         /// <summary>A card of the fanned hand raised as passing raises it (along its turn) keeps its turn.</summary>
