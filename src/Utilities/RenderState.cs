@@ -56,14 +56,14 @@ namespace Utilities
 		private Vector2 offset;
 
 		/// <summary>The textured, vertex-coloured effect triangles and fonts are drawn with.</summary>
-		public readonly BasicEffect lj;
+		public readonly BasicEffect Effect;
 
 		public RenderState(GraphicsDevice device, Metrics metrics)
 		{
 			Device = device;
 			Metrics = metrics;
 			batch = new SpriteBatch(device);
-			lj = new BasicEffect(device) { VertexColorEnabled = true, TextureEnabled = false, LightingEnabled = false };
+			Effect = new BasicEffect(device) { VertexColorEnabled = true, TextureEnabled = false, LightingEnabled = false };
 		}
 
 		/// <summary>Window pixels per layout unit.</summary>
@@ -78,13 +78,13 @@ namespace Utilities
 
 		/// <summary>
 		/// The sprite batch, opened if it is not open yet: in window pixels, or after E() through
-		/// the effect lj, drawing at once so each draw takes the world transform of its moment.
+		/// Effect, drawing at once so each draw takes the world transform of its moment.
 		/// </summary>
 		public SpriteBatch A()
 		{
 			if (!batchActive)
 			{
-				batch.Begin(effectBatch ? SpriteSortMode.Immediate : SpriteSortMode.Deferred, blend, Sampler, DepthStencilState.None, Scissored, effectBatch ? lj : null);
+				batch.Begin(effectBatch ? SpriteSortMode.Immediate : SpriteSortMode.Deferred, blend, Sampler, DepthStencilState.None, Scissored, effectBatch ? Effect : null);
 				batchActive = true;
 			}
 			return batch;
@@ -574,13 +574,13 @@ namespace Utilities
 				Flush();
 				effectBatch = true;
 			}
-			lj.World = world;
-			lj.View = aF();
-			lj.Projection = aE();
-			lj.LightingEnabled = false;
-			lj.TextureEnabled = true;
-			lj.VertexColorEnabled = true;
-			lj.DiffuseColor = Vector3.One;
+			Effect.World = world;
+			Effect.View = aF();
+			Effect.Projection = aE();
+			Effect.LightingEnabled = false;
+			Effect.TextureEnabled = true;
+			Effect.VertexColorEnabled = true;
+			Effect.DiffuseColor = Vector3.One;
 		}
 
 		// Lighting
@@ -588,7 +588,7 @@ namespace Utilities
 		/// <summary>Ambient light level (0 to 1).</summary>
 		public void A(float ambient)
 		{
-			lj.AmbientLightColor = new Vector3(ambient);
+			Effect.AmbientLightColor = new Vector3(ambient);
 		}
 
 		/// <summary>Turns directional lighting on.</summary>
@@ -596,7 +596,7 @@ namespace Utilities
 		{
 			lighting = true;
 			pointLighting = false;
-			lj.DirectionalLight0.Enabled = true;
+			Effect.DirectionalLight0.Enabled = true;
 		}
 
 		/// <summary>Turns point lighting on: the lights set with A(index, ...) light each vertex from their position.</summary>
@@ -614,7 +614,7 @@ namespace Utilities
 
 		public void B(in ColourRGB colour)
 		{
-			lj.DirectionalLight0.DiffuseColor = new Vector3(colour.R, colour.G, colour.B);
+			Effect.DirectionalLight0.DiffuseColor = new Vector3(colour.R, colour.G, colour.B);
 		}
 
 		/// <summary>The main light shines from the position toward the origin.</summary>
@@ -626,7 +626,7 @@ namespace Utilities
 		/// <summary>The direction the main light shines from.</summary>
 		public void a(float x, float y, float z)
 		{
-			lj.DirectionalLight0.Direction = Vector3.Normalize(-new Vector3(x, y, z));
+			Effect.DirectionalLight0.Direction = Vector3.Normalize(-new Vector3(x, y, z));
 		}
 
 		/// <summary>
@@ -909,16 +909,16 @@ namespace Utilities
 			Device.DepthStencilState = depthTest && !screen ? DepthStencilState.Default : DepthStencilState.None;
 			Device.RasterizerState = screen ? Scissored : RasterizerState.CullNone;
 			Device.SamplerStates[0] = Sampler;
-			lj.World = screen ? Matrix.Identity : world;
-			lj.View = screen ? Matrix.Identity : aF();
-			lj.Projection = screen ? Matrix.Identity : aE();
+			Effect.World = screen ? Matrix.Identity : world;
+			Effect.View = screen ? Matrix.Identity : aF();
+			Effect.Projection = screen ? Matrix.Identity : aE();
 			Texture2D useTexture = withTexture ?? texture;
-			lj.Texture = useTexture;
-			lj.TextureEnabled = useTexture != null;
-			lj.VertexColorEnabled = true;
-			lj.DiffuseColor = Vector3.One;
-			lj.LightingEnabled = lighting && withNormals && !screen;
-			return lj;
+			Effect.Texture = useTexture;
+			Effect.TextureEnabled = useTexture != null;
+			Effect.VertexColorEnabled = true;
+			Effect.DiffuseColor = Vector3.One;
+			Effect.LightingEnabled = lighting && withNormals && !screen;
+			return Effect;
 		}
 
 		/// <summary>
@@ -936,7 +936,7 @@ namespace Utilities
 				float top = 1f;
 				for (int i = 0; i < data.Length; i++)
 				{
-					levels[i] = PointLightLevel(lj.AmbientLightColor, pointLights, Vector3.Transform(data[i].Position, world), Vector3.Normalize(Vector3.TransformNormal(data[i].Normal, world)));
+					levels[i] = PointLightLevel(Effect.AmbientLightColor, pointLights, Vector3.Transform(data[i].Position, world), Vector3.Normalize(Vector3.TransformNormal(data[i].Normal, world)));
 					top = Math.Max(top, Math.Max(levels[i].X, Math.Max(levels[i].Y, levels[i].Z)));
 				}
 				data = (LitVertex[])data.Clone();

@@ -1601,7 +1601,7 @@ namespace Utilities
 						this.renderState.B(ref resClassMatrix);
 						this.renderState.E(); //apply
 
-						foreach (var fxPass in this.renderState.lj.CurrentTechnique.Passes)
+						foreach (var fxPass in this.renderState.Effect.CurrentTechnique.Passes)
 						{
 							fxPass.Apply();
 
