@@ -551,9 +551,9 @@ namespace Game
                 {
                     App.Widgets.ChatSession.ChatPage cp = new App.Widgets.ChatSession.ChatPage("GameTemp");
                     App.Widgets.ChatSession.ChatPage cm = this.chatSession.A(false);
-                    for (int i = 0; i < cm.BOI.Count; i++)
+                    for (int i = 0; i < cm.Items.Count; i++)
                     {
-                        App.Widgets.ChatSession.ChatItem item = cm.BOI[i];
+                        App.Widgets.ChatSession.ChatItem item = cm.Items[i];
                         if (item.Bnq != null && !global::Utilities.StringUtil.A(item.Bnr, "Game") && !global::Utilities.StringUtil.A(item.Bnr, "Main"))
                         {
                             cp.a(item);
@@ -566,9 +566,9 @@ namespace Game
                     do
                     {
                         flag = false;
-                        for (int j = 0; j < cm.BOI.Count; j++)
+                        for (int j = 0; j < cm.Items.Count; j++)
                         {
-                            App.Widgets.ChatSession.ChatItem item = cm.BOI[j];
+                            App.Widgets.ChatSession.ChatItem item = cm.Items[j];
                             if (item.Bnq != null && !global::Utilities.StringUtil.A(item.Bnr, "Game") && !global::Utilities.StringUtil.A(item.Bnr, "Main"))
                             {
                                 cm.A(item.Bnq);
@@ -577,9 +577,9 @@ namespace Game
                         }
                     } while (flag);
 
-                    for (int j = 0; j < cp.BOI.Count; j++)
+                    for (int j = 0; j < cp.Items.Count; j++)
                     {
-                        App.Widgets.ChatSession.ChatItem item = cp.BOI[j];
+                        App.Widgets.ChatSession.ChatItem item = cp.Items[j];
                         cm.a(item);
                     }
 

@@ -76,7 +76,7 @@ namespace App.Widgets
         {
             public readonly string Name;
 
-            public List<ChatItem> BOI = new List<ChatItem>();
+            public List<ChatItem> Items = new List<ChatItem>();
 
             public ChatPage(string name)
             {
@@ -85,7 +85,7 @@ namespace App.Widgets
 
             public void a(ChatItem item)
             {
-                BOI.Add(item);
+                Items.Add(item);
             }
 
             /// <summary>
@@ -93,10 +93,10 @@ namespace App.Widgets
             /// </summary>
             public void A(ChatPage page)
             {
-                int index = BOI.FindIndex(item => item.Bnq == page);
+                int index = Items.FindIndex(item => item.Bnq == page);
                 if (index >= 0)
                 {
-                    BOI.RemoveAt(index);
+                    Items.RemoveAt(index);
                 }
             }
         }
@@ -183,7 +183,7 @@ namespace App.Widgets
                 }
                 return;
             }
-            foreach (ChatItem item in page.BOI)
+            foreach (ChatItem item in page.Items)
             {
                 main.a(item);
             }
@@ -195,14 +195,14 @@ namespace App.Widgets
         public void a(string name, bool? onlyIfEmpty, bool log)
         {
             ChatPage page = A(name, false, log);
-            if (page == null || onlyIfEmpty == true && page.BOI.Count > 0)
+            if (page == null || onlyIfEmpty == true && page.Items.Count > 0)
             {
                 return;
             }
             pages.Remove(page);
             foreach (ChatPage other in pages)
             {
-                other.BOI.RemoveAll(item => item.Bnq == page);
+                other.Items.RemoveAll(item => item.Bnq == page);
             }
         }
 
@@ -257,7 +257,7 @@ namespace App.Widgets
         {
             foreach (ChatPage page in pages)
             {
-                page.BOI.Clear();
+                page.Items.Clear();
             }
         }
 
@@ -266,7 +266,7 @@ namespace App.Widgets
             pages.RemoveAll(p => !StringUtil.AreEqual(p.Name, MainPage));
             if (!keepMain)
             {
-                A(false).BOI.Clear();
+                A(false).Items.Clear();
             }
         }
 
@@ -278,7 +278,7 @@ namespace App.Widgets
             ChatItem item = new ChatItem { Bnr = text, Handler = handler };
             if (first)
             {
-                A(false).BOI.Insert(0, item);
+                A(false).Items.Insert(0, item);
             }
             else
             {
@@ -340,7 +340,7 @@ namespace App.Widgets
 
         private void Fill(ChatPage page)
         {
-            if (page.BOI.Count == 0 && loader != null)
+            if (page.Items.Count == 0 && loader != null)
             {
                 Read(page, loader(page.Name));
             }
@@ -419,7 +419,7 @@ namespace App.Widgets
 
             ChatPage main = A(false);
             Fill(main);
-            if (main.BOI.Count == 0)
+            if (main.Items.Count == 0)
             {
                 return false;
             }
@@ -449,8 +449,8 @@ namespace App.Widgets
 
             float row = Math.Max(popupHost.M().BSz, 20f) * scale.Y;
             string title = StringUtil.AreEqual(page.Name, MainPage) ? null : page.Name;
-            float height = (title != null ? row + 10f : 10f) + page.BOI.Count * (row + 2f) + row + 20f;
-            popupHost.ShowChooser(title, null, page.BOI.Count, page.BOI.Count, 260f * scale.X, height, (index, button) => page.BOI[index].ToString(), false, true, new Engine.IntHolder(selected), index => pendingChoice = index, null, OnPopupClosed);
+            float height = (title != null ? row + 10f : 10f) + page.Items.Count * (row + 2f) + row + 20f;
+            popupHost.ShowChooser(title, null, page.Items.Count, page.Items.Count, 260f * scale.X, height, (index, button) => page.Items[index].ToString(), false, true, new Engine.IntHolder(selected), index => pendingChoice = index, null, OnPopupClosed);
             popupWindow = popupHost.GetLastDialog();
             popupHost.GetDialogList()?.b(scale.X, scale.Y);
             Engine.Dimension? at = anchorRect ?? anchor?.GetScreenBounds();
@@ -461,7 +461,7 @@ namespace App.Widgets
             }
             if (itemPainter != null)
             {
-                popupHost.GetDialogList()?.SetRenderHandler((Button button, in Engine.Dimension area, Renderer.State state, Engine.ColourRGBA? tint, int index, object data) => itemPainter(button, in area, state, tint, index, page.BOI.GetAtOrNull(index)), null);
+                popupHost.GetDialogList()?.SetRenderHandler((Button button, in Engine.Dimension area, Renderer.State state, Engine.ColourRGBA? tint, int index, object data) => itemPainter(button, in area, state, tint, index, page.Items.GetAtOrNull(index)), null);
             }
         }
 
@@ -511,12 +511,12 @@ namespace App.Widgets
         public bool Choose(int index)
         {
             ChatPage page = GetShownPage();
-            if (page == null || index < 0 || index >= page.BOI.Count)
+            if (page == null || index < 0 || index >= page.Items.Count)
             {
                 return false;
             }
 
-            ChatItem item = page.BOI[index];
+            ChatItem item = page.Items[index];
             if (item.Bnq != null)
             {
                 Fill(item.Bnq);
@@ -564,11 +564,11 @@ namespace App.Widgets
             }
             else if (e.BjB == KeyCode.Up)
             {
-                selected = selected > 0 ? selected - 1 : page.BOI.Count - 1;
+                selected = selected > 0 ? selected - 1 : page.Items.Count - 1;
             }
             else if (e.BjB == KeyCode.Down)
             {
-                selected = selected < page.BOI.Count - 1 ? selected + 1 : 0;
+                selected = selected < page.Items.Count - 1 ? selected + 1 : 0;
             }
             else if (e.BjB == KeyCode.Escape)
             {
