@@ -1554,7 +1554,7 @@ namespace Game
 
             if (e.BJZ == Utilities.InputEvents.InputKind.BJv)
             {
-                if (e.BjB == Utilities.KeyCode.nM)
+                if (e.Key == Utilities.KeyCode.nM)
                 {
                     if (this.enterOpensInput)
                     {
@@ -1577,7 +1577,7 @@ namespace Game
                     }
                 }
 
-                return this.HandleKey(e.BjB);
+                return this.HandleKey(e.Key);
             }
             else if (e.BJZ == Utilities.InputEvents.InputKind.BJV)
             {

@@ -1591,10 +1591,10 @@ namespace Game
 					handled = HandlePointerButton(inputEvent.BjA, inputEvent.Bja);
 					break;
 				case InputEvents.InputKind.BJv:
-					handled = HandleKeyDown(inputEvent.BjB);
+					handled = HandleKeyDown(inputEvent.Key);
 					break;
 				case InputEvents.InputKind.BJV:
-					handled = HandleKeyUp(inputEvent.BjB);
+					handled = HandleKeyUp(inputEvent.Key);
 					break;
 				case InputEvents.InputKind.BJW:
 					UpdateCursor(in inputEvent.BJz);

@@ -173,7 +173,7 @@ namespace Game {
 					}
 				}
 			} else if (e.BJZ == InputEvents.InputKind.BJV || e.BJZ == InputEvents.InputKind.BJv) {
-				if (((int)e.BjB >= 65 && (int)e.BjB <= 90) || e.BjB == KeyCode.nM || e.BjB == KeyCode.mJ || e.BjB == KeyCode.MU) {
+				if (((int)e.Key >= 65 && (int)e.Key <= 90) || e.Key == KeyCode.nM || e.Key == KeyCode.mJ || e.Key == KeyCode.MU) {
 					s = true;
 				}
 			} else

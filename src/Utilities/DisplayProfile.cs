@@ -302,12 +302,12 @@ namespace Utilities
                 }
                 // Alt + Enter switches between full screen and a window (the keys help lists it
                 // where there is a screen); its press and release go no further.
-                if (ev.BJZ == InputEvents.InputKind.BJv && ev.BjB == KeyCode.Enter && IsAltHeld() && !DeviceDetector.IsHeadless())
+                if (ev.BJZ == InputEvents.InputKind.BJv && ev.Key == KeyCode.Enter && IsAltHeld() && !DeviceDetector.IsHeadless())
                 {
                     fullScreenKey = aN();
                     continue;
                 }
-                if (ev.BJZ == InputEvents.InputKind.BJV && ev.BjB == KeyCode.Enter && fullScreenKey)
+                if (ev.BJZ == InputEvents.InputKind.BJV && ev.Key == KeyCode.Enter && fullScreenKey)
                 {
                     fullScreenKey = false;
                     continue;

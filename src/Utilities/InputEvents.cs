@@ -39,7 +39,7 @@ namespace Utilities
             /// <summary>The mouse button; for a wheel event the notches turned (away from the user positive).</summary>
             public sbyte BjA;
             public bool Bja;
-            public KeyCode BjB;
+            public KeyCode Key;
             public char BjC;
 
             public InputKind Kind { get { return BJZ; } }
@@ -70,7 +70,7 @@ namespace Utilities
 
         public void AddKey(Keys key, bool down)
         {
-            queued.Enqueue(new InputEvent { BJZ = down ? InputKind.BJv : InputKind.BJV, Bja = down, BjB = (KeyCode)(int)key });
+            queued.Enqueue(new InputEvent { BJZ = down ? InputKind.BJv : InputKind.BJV, Bja = down, Key = (KeyCode)(int)key });
         }
 
         public void AddText(char character)

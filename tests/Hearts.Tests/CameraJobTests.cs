@@ -83,7 +83,7 @@ namespace Hearts.Tests
             HeartsGame game = fixture.Game;
             game.SetMode(HeartsGame.GameMode.Menu);
             Assert.NotEqual(0, game.GetTimers().Options.Current);
-            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.mb });
+            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = KeyCode.mb });
             Assert.Equal(0, game.GetTimers().Options.Current);
 
             HeartsGame.LayoutVars lv = game.GetLayoutVars();

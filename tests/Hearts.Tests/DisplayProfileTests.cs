@@ -106,10 +106,10 @@ namespace Hearts.Tests
             List<InputEvents.InputEvent> events = Collect(input, Mouse(400, 300, false));
 
             Assert.Equal(new[] { InputEvents.InputKind.BJv, InputEvents.InputKind.BJv, InputEvents.InputKind.BJy, InputEvents.InputKind.BJV }, events.ConvertAll(ev => ev.BJZ));
-            Assert.Equal(KeyCode.mJ, events[0].BjB);
-            Assert.Equal(65, (int)events[1].BjB);
+            Assert.Equal(KeyCode.mJ, events[0].Key);
+            Assert.Equal(65, (int)events[1].Key);
             Assert.Equal('a', events[2].BjC);
-            Assert.Equal(KeyCode.Enter, events[3].BjB);
+            Assert.Equal(KeyCode.Enter, events[3].Key);
             Assert.Equal(new Vector2(0.5f, 0.5f), events[3].BJz);
             Assert.Empty(Collect(input, Mouse(400, 300, false)));
         }

@@ -241,8 +241,8 @@ namespace Hearts.Tests
             // A key pressed and released, as the game's input hands it to the screen shown.
             Func<KeyCode, bool> key = k =>
             {
-                bool taken = ((App.Widgets.ScreenHost)games[0].GetStateMachine()).HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = k });
-                games[0].HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJV, BjB = k });
+                bool taken = ((App.Widgets.ScreenHost)games[0].GetStateMachine()).HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = k });
+                games[0].HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJV, Key = k });
                 return taken;
             };
             for (int i = 1; i <= 3; i++)
@@ -585,10 +585,10 @@ namespace Hearts.Tests
                 PauseTheTablesChat(game, host);
                 game.GetMultiplayer().Leave();
 
-                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.nM });
+                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = KeyCode.nM });
                 foreach (char c in "Hi all")
                     host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJy, BjC = c });
-                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.mJ });
+                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = KeyCode.mJ });
                 Assert.True(NetworkTests.PollUntil(() => guest.i().GetLineCount() == 1, () => { game.GetProgram().oj += 0.05; host.p(); guest.p(); }));
                 Assert.Equal(("Alice", "Hi all"), (guest.i().GetLineName(0), guest.i().GetLineText(0)));
             }

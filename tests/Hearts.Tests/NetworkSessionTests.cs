@@ -128,7 +128,7 @@ namespace Hearts.Tests
 
         private static void Key(ClientSession session, InputEvents.InputKind kind, KeyCode key, char c = '\0')
         {
-            session.A(new InputEvents.InputEvent { BJZ = kind, BjB = key, BjC = c });
+            session.A(new InputEvents.InputEvent { BJZ = kind, Key = key, BjC = c });
         }
 
         /// <summary>

@@ -149,12 +149,12 @@ namespace Hearts.Tests
             lobby.SetChatVisible(false, true);
             chat.Tick(false);
 
-            chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.Space });
+            chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = KeyCode.Space });
             foreach (char c in " Hello Bob")
             {
                 chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJy, BjC = c });
             }
-            chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.Enter });
+            chat.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = KeyCode.Enter });
             Assert.Equal(new[] { "Hello Bob" }, sent);
             Assert.Equal("Chat", lobby.ChatSendButton.GetText());
             Assert.True(lobby.ChatSendButton.IsVisible());

@@ -50,8 +50,8 @@ namespace Hearts.Tests
         /// <summary>A key pressed and released: the game's input goes to the screen shown before the windows' buttons.</summary>
         private static bool Key(HeartsGame game, KeyCode key)
         {
-            bool taken = ((ScreenHost)game.GetStateMachine()).HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = key });
-            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJV, BjB = key });
+            bool taken = ((ScreenHost)game.GetStateMachine()).HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = key });
+            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJV, Key = key });
             return taken;
         }
 
@@ -102,7 +102,7 @@ namespace Hearts.Tests
             table.BeginSession();
             game.SetMode(HeartsGame.GameMode.Menu);
             screens.GoTo(GameScreen.NewGameState, null);
-            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.Escape });
+            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = KeyCode.Escape });
             Assert.Equal(GameScreen.LocalState, screens.GetCurrentScreen());
             Assert.Contains(((ScreenBase)screens.OptionsMenu).FindWindow().GetButtons().Buttons, b => b.GetText() == "Continue Game");
         });

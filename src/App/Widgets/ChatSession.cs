@@ -558,19 +558,19 @@ namespace App.Widgets
                 return true;
             }
 
-            if (e.BjB == KeyCode.nM)
+            if (e.Key == KeyCode.nM)
             {
                 Choose(selected);
             }
-            else if (e.BjB == KeyCode.Up)
+            else if (e.Key == KeyCode.Up)
             {
                 selected = selected > 0 ? selected - 1 : page.Items.Count - 1;
             }
-            else if (e.BjB == KeyCode.Down)
+            else if (e.Key == KeyCode.Down)
             {
                 selected = selected < page.Items.Count - 1 ? selected + 1 : 0;
             }
-            else if (e.BjB == KeyCode.Escape)
+            else if (e.Key == KeyCode.Escape)
             {
                 shown.Pop();
                 selected = 0;

@@ -1123,9 +1123,9 @@ namespace App.Widgets
 					this.MovePointer (position.X, position.Y);
 					return this.HandlePointerButton (false);
 				case InputEvents.InputKind.BJv:
-					return this.HandleKey (input.BjB, true);
+					return this.HandleKey (input.Key, true);
 				case InputEvents.InputKind.BJV:
-					return this.HandleKey (input.BjB, false);
+					return this.HandleKey (input.Key, false);
 				case InputEvents.InputKind.BJy:
 					return this.HandleChar (input.BjC);
 				case InputEvents.InputKind.MouseWheel:
