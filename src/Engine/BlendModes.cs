@@ -95,7 +95,7 @@ namespace Engine
 			}
 		}
 
-		public BlendModes(RenderHost host) : base(host.GraphicsDevice, host.Oi)
+		public BlendModes(RenderHost host) : base(host.GraphicsDevice, host.ScreenMetrics)
 		{
 		}
 

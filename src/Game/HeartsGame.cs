@@ -1680,7 +1680,7 @@ namespace Game
 
 			if (key == KeyCode.mK && ((App.Widgets.ScreenHost)gameScreen).GetCurrentScreen() == GameScreen.MainState && !windowManager.aN())
 			{
-				if (!program.Oi.Sl && !DeviceDetector.IsHeadless())
+				if (!program.ScreenMetrics.Sl && !DeviceDetector.IsHeadless())
 				{
 					windowManager.aO();
 					windowManager.a(Localization.B("Main_ExitOrWindowedButtons", 0).ToString(), Localization.B("Main_ExitOrWindowedButtons", 1).ToString(), (string)null);

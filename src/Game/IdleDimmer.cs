@@ -65,7 +65,7 @@ namespace Game {
 						}
 					}
 					state.OriginalBounds = focus.x();
-					lastMousePos = game.program.Oi.e();
+					lastMousePos = game.program.ScreenMetrics.e();
 					lastMoveTime = DateTime.Now;
 					state.Timer = new TimeUtil.Timer2(game.program) { BHl=0.1f, BHp=false, BHM=0.5f, BHP=false };
 					((DisplayProfile)game.program).i();
@@ -85,7 +85,7 @@ namespace Game {
 							state.Stage += 1;
 						} else {
 							if (state.Stage == 3) {
-								float m = game.program.Oi.a().W * 0.6f;
+								float m = game.program.ScreenMetrics.a().W * 0.6f;
 								Dimension n = focus.x();
 								var o = TimeUtil.B(ref state.Progress, game.program.Op * 0.05f, out var p);
 								if (p) {
@@ -163,7 +163,7 @@ namespace Game {
 		public bool HandleInput(in InputEvents.InputEvent e, Button focus) {
 			bool s = false;
 			if (e.BJZ == InputEvents.InputKind.MouseMove) {
-				Vector2 t = game.program.Oi.e();
+				Vector2 t = game.program.ScreenMetrics.e();
 				if (DateTime.Now > lastMoveTime.AddSeconds(2)) {
 					lastMousePos = t;
 					lastMoveTime = DateTime.Now;

@@ -121,12 +121,12 @@ namespace Screens
             {
                 _ = MainWindow.H().at();
             }
-            if (DeviceInfo.Oi.D() && BackgroundControl != null)
+            if (DeviceInfo.ScreenMetrics.D() && BackgroundControl != null)
             {
                 // Keeps the list's horizontal offset inside the background, so after resizing the
                 // list sits with the same inset on both sides.
                 float inset = TasksList.ac() - BackgroundControl.ac();
-                BackgroundControl.e(DeviceInfo.Oi.a().W - 20);
+                BackgroundControl.e(DeviceInfo.ScreenMetrics.a().W - 20);
                 // The background is capped at 700 wide, however wide the display is.
                 if (BackgroundControl.ad() > 700f)
                 {

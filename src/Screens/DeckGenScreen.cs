@@ -1744,7 +1744,7 @@ namespace Screens
 		{
 			// External editing requires windowed mode. From fullscreen the user is asked to switch
 			// instead.
-			if (this.bZK.Oi != null && !this.bZK.Oi.Sl)
+			if (this.bZK.ScreenMetrics != null && !this.bZK.ScreenMetrics.Sl)
 			{
 				base.window.b(null, Localization.D("DeckGen_SwitchToWindowedMode")?.CRz, new WindowManager.DialogCallback(this.OnWindowedDialogResult));
 				return;
@@ -1770,7 +1770,7 @@ namespace Screens
 			{
 				return;
 			}
-			if (this.bZK.Oi != null && !this.bZK.Oi.Sl)
+			if (this.bZK.ScreenMetrics != null && !this.bZK.ScreenMetrics.Sl)
 			{
 				// Unsaved settings are saved before the display mode switch.
 				this.SaveIfChanged();

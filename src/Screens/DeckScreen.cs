@@ -561,7 +561,7 @@ namespace Screens {
 			Button button;
 			button = Card1Button;
 			while (button != Card12Button.GetNext()) {
-				button.CentreVertically(50.0f * ScreenProfile.Oi.So);
+				button.CentreVertically(50.0f * ScreenProfile.ScreenMetrics.So);
 				button = button.GetNext();
 			}
 		}
@@ -1162,7 +1162,7 @@ namespace Screens {
 			}
 			Engine.Size iconSize;
 			Engine.Dimension iconArea;
-			iconSize = new Engine.Size(16.0f * ScreenProfile.Oi.SN, area.H - 10.0f);
+			iconSize = new Engine.Size(16.0f * ScreenProfile.ScreenMetrics.SN, area.H - 10.0f);
 			iconArea = new Engine.Dimension(area.X + area.W - iconSize.W - 2.0f,
 					area.CenterY - iconSize.H / 2.0f, iconSize.W,
 					iconSize.H);

@@ -171,7 +171,7 @@ namespace Utilities
             screenView = new ScreenView(this);
             scaleView = new ScaleView(this);
 
-            Oi = new global::Utilities.Metrics(this);
+            ScreenMetrics = new global::Utilities.Metrics(this);
             Content.RootDirectory = contentRoot ?? ".";
             Window.Title = name ?? string.Empty;
             Window.ClientSizeChanged += OnClientSizeChanged;
@@ -706,7 +706,7 @@ namespace Utilities
 
         public global::Utilities.Metrics GetMetrics()
         {
-            return Oi;
+            return ScreenMetrics;
         }
 
         public BlendModes Graphics { get { return OJ; } }
@@ -730,7 +730,7 @@ namespace Utilities
         /// </summary>
         public Vector2 k()
         {
-            return new Vector2(Oi.ScaleX, Oi.ScaleY);
+            return new Vector2(ScreenMetrics.ScaleX, ScreenMetrics.ScaleY);
         }
 
         /// <summary>
@@ -738,7 +738,7 @@ namespace Utilities
         /// </summary>
         public Dimension L()
         {
-            return Oi.C();
+            return ScreenMetrics.C();
         }
 
         public Dimension j()
@@ -768,7 +768,7 @@ namespace Utilities
         /// </summary>
         public Vector2 A(in Vector2 position)
         {
-            Size area = Oi.a();
+            Size area = ScreenMetrics.a();
             return new Vector2(position.X * area.W, position.Y * area.H);
         }
 
@@ -982,7 +982,7 @@ namespace Utilities
         /// </summary>
         public bool ar()
         {
-            Dimension size = Oi.A();
+            Dimension size = ScreenMetrics.A();
             return size.H > size.W;
         }
 
@@ -998,7 +998,7 @@ namespace Utilities
 
         public bool IsWidescreen()
         {
-            Dimension size = Oi.A();
+            Dimension size = ScreenMetrics.A();
             return size.H > 0f && size.W / size.H > 1.5f;
         }
 
@@ -1438,7 +1438,7 @@ namespace Utilities
             {
                 get
                 {
-                    Dimension size = owner.Oi.A();
+                    Dimension size = owner.ScreenMetrics.A();
                     return size.H > 0f ? size.W / size.H : 1f;
                 }
             }
@@ -1468,12 +1468,12 @@ namespace Utilities
 
             public Size VirtualSize()
             {
-                return owner.Oi.a();
+                return owner.ScreenMetrics.a();
             }
 
             public Size GetSize()
             {
-                Dimension size = owner.Oi.A();
+                Dimension size = owner.ScreenMetrics.A();
                 return new Size(size.W, size.H);
             }
 
@@ -1523,7 +1523,7 @@ namespace Utilities
 
             public Size GetSize()
             {
-                Dimension size = owner.Oi.A();
+                Dimension size = owner.ScreenMetrics.A();
                 return new Size(size.W, size.H);
             }
         }

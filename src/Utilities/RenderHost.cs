@@ -26,7 +26,7 @@ namespace Utilities
         /// <summary>
         /// The screen metrics (virtual 640x480 space mapped onto the window).
         /// </summary>
-        public Metrics Oi;
+        public Metrics ScreenMetrics;
 
         /// <summary>
         /// The render state and blend modes; null until the graphics device exists.
@@ -40,7 +40,7 @@ namespace Utilities
 
         public Metrics T()
         {
-            return Oi;
+            return ScreenMetrics;
         }
 
         public RenderState t()

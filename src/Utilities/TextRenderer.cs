@@ -742,8 +742,8 @@ namespace Utilities
 			else
 			{
 				this.renderScale = this.Settings.Stretch * this.renderState.MP;
-				// When no scale is set, localScale takes Oi.Sm in place of scale.
-				this.localScale = this.Settings.Stretch * this.host.Oi.Sm;
+				// When no scale is set, localScale takes ScreenMetrics.Sm in place of scale.
+				this.localScale = this.Settings.Stretch * this.host.ScreenMetrics.Sm;
 			}
 		}
 

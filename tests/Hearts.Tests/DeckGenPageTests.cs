@@ -99,7 +99,7 @@ namespace Hearts.Tests
 
         internal static void Click(HeartsForm form, WindowManager menu, Button button, sbyte which)
         {
-            Size screen = form.Oi.a();
+            Size screen = form.ScreenMetrics.a();
             Vector2 at = new Vector2((button.Extent.X + button.Extent.W / 2f) / screen.W, (button.Extent.Y + button.Extent.H / 2f) / screen.H);
             menu.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJt, BJz = at });
             menu.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = at, BjA = which, Bja = true });

@@ -53,7 +53,7 @@ namespace Hearts.Tests
 
         private Button ChatButton(WindowManager manager, float x)
         {
-            Engine.Size screen = fixture.Profile.Oi.a();
+            Engine.Size screen = fixture.Profile.ScreenMetrics.a();
             Window window = manager.N().AddCollection("Table" + x).AddWindow("Table", new Window.WindowOptions { Placement = Window.WindowAnchor2.Standard, X = 0f, Y = 0f, Width = screen.W, Height = screen.H });
             return window.Bm().A("Chat", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Chat", x, screen.H - 40f, 80f, 30f);
         }
@@ -69,7 +69,7 @@ namespace Hearts.Tests
             ChatSession chat = new ChatSession();
             WindowManager manager = fixture.OpenManager();
             chat.A(kind => null, ShippedTexts, null, item => true, null);
-            Button right = ChatButton(manager, fixture.Profile.Oi.a().W - 100f);
+            Button right = ChatButton(manager, fixture.Profile.ScreenMetrics.a().W - 100f);
             Assert.True(chat.A(right, ChatSession.PopupPlacement.Bnt, new Microsoft.Xna.Framework.Vector2(.7f), null, false, false));
             Assert.Equal(right.GetScreenBounds().Right, Popup(manager).Right, 2);
             Assert.Equal(right.GetScreenBounds().Y - 5f, Popup(manager).Bottom, 2);
@@ -90,7 +90,7 @@ namespace Hearts.Tests
             ChatSession chat = new ChatSession();
             WindowManager manager = fixture.OpenManager();
             chat.A(kind => null, ShippedTexts, null, item => true, null);
-            Button button = ChatButton(manager, fixture.Profile.Oi.a().W - 100f);
+            Button button = ChatButton(manager, fixture.Profile.ScreenMetrics.a().W - 100f);
             float right = button.GetScreenBounds().Right;
             Assert.True(chat.A(button, ChatSession.PopupPlacement.Bnt, null, null, false, keep));
             button.SetBounds(button.x().X - 50f, button.x().Y, 80f, 30f);

@@ -422,7 +422,7 @@ namespace Hearts.Tests
                 state.textPainter = text;
                 state.window = manager;
                 state.scaleFactor = 1f;
-                state.spacing = gfx.Profile.Oi.a().H - 5f;
+                state.spacing = gfx.Profile.ScreenMetrics.a().H - 5f;
                 panel.UpdateLayout();
 
                 MessagePanel.PanelLayout layout = (MessagePanel.PanelLayout)typeof(MessagePanel).GetField("layout", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);

@@ -34,7 +34,7 @@ namespace Hearts.Tests
 
         private InputEvents.InputEvent Pointer(InputEvents.InputKind kind, float x, float y, bool down = false)
         {
-            return new InputEvents.InputEvent { BJZ = kind, BJz = new Vector2(x / fixture.Profile.Oi.a().W, y / fixture.Profile.Oi.a().H), Bja = down };
+            return new InputEvents.InputEvent { BJZ = kind, BJz = new Vector2(x / fixture.Profile.ScreenMetrics.a().W, y / fixture.Profile.ScreenMetrics.a().H), Bja = down };
         }
 
         private Window OpenWindow(WindowManager manager, Owner owner = null)
@@ -57,7 +57,7 @@ namespace Hearts.Tests
             slider.SetFloatRange(0f, 10f);
             manager.Update();
             WindowManager.DialogListItem style = slider.Bo();
-            Size design = fixture.Profile.Oi.a();
+            Size design = fixture.Profile.ScreenMetrics.a();
             int x = (int)(slider.Extent.X + style.BsK + style.Bsh / 2f), y = (int)slider.Extent.Y + 10;
             int to = x + (int)((200f - style.Bsh - style.BsK * 2f) / 2f);
             InputEvents input = new InputEvents();

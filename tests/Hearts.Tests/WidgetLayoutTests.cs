@@ -83,7 +83,7 @@ namespace Hearts.Tests
             Assert.All(new[] { buttons[0], buttons[1] }, button => Assert.True(button.IsVisible() && button.Group?.Buttons.Contains(button) == true));
 
             Engine.Dimension area = buttons[1].GetScreenBounds();
-            Vector2 at = new Vector2((area.X + area.W / 2f) / form.Oi.a().W, (area.Y + area.H / 2f) / form.Oi.a().H);
+            Vector2 at = new Vector2((area.X + area.W / 2f) / form.ScreenMetrics.a().W, (area.Y + area.H / 2f) / form.ScreenMetrics.a().H);
             game.GetMenu().A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJt, BJz = at });
             game.GetMenu().A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = at, Bja = true });
             game.GetMenu().A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJU, BJz = at, Bja = false });

@@ -51,8 +51,8 @@ namespace Hearts.Tests
         /// </summary>
         public bool Click(WindowManager manager, float x, float y)
         {
-            float px = x / Profile.Oi.a().W;
-            float py = y / Profile.Oi.a().H;
+            float px = x / Profile.ScreenMetrics.a().W;
+            float py = y / Profile.ScreenMetrics.a().H;
             manager.A(Pointer(InputEvents.InputKind.BJt, px, py));
             manager.A(Pointer(InputEvents.InputKind.BJU, px, py, true));
             return manager.A(Pointer(InputEvents.InputKind.BJU, px, py, false));
@@ -191,7 +191,7 @@ namespace Hearts.Tests
         {
             WindowManager manager = OpenManager();
             Window window = OpenWindow(manager, new RecordingScreen(manager), Window.WindowAnchor.Centre);
-            Size screen = fixture.Profile.Oi.a();
+            Size screen = fixture.Profile.ScreenMetrics.a();
 
             Assert.Equal(100f + (screen.W - 100f - 200f) / 2f, window.Bounds.X);
             Assert.Equal(50f + (screen.H - 50f - 100f) / 2f, window.Bounds.Y);
@@ -698,7 +698,7 @@ namespace Hearts.Tests
             list.SetFocusable(true, true);
             list.CE();
             manager.Update();
-            float px = (list.Extent.X + 20f) / fixture.Profile.Oi.a().W, py = (list.Extent.Y + 20f) / fixture.Profile.Oi.a().H;
+            float px = (list.Extent.X + 20f) / fixture.Profile.ScreenMetrics.a().W, py = (list.Extent.Y + 20f) / fixture.Profile.ScreenMetrics.a().H;
             manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJt, BJz = new Vector2(px, py) });
             manager.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.MouseWheel, BJz = new Vector2(px, py), BjA = -2 });
             Assert.Equal(2f, list.GetScrollOffset());

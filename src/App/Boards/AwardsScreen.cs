@@ -263,7 +263,7 @@ namespace App.Boards
 				Log2.LogStep("Could not add buttons to window");
 
 			//Show
-			if (DeviceInfo.Oi.IsDesktop)
+			if (DeviceInfo.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, true);
 
 			//Show
@@ -412,7 +412,7 @@ namespace App.Boards
 				Log2.LogStep("Could not add buttons to window");
 
 			//Show
-			if (DeviceInfo.Oi.IsDesktop)
+			if (DeviceInfo.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			//Show
@@ -555,7 +555,7 @@ namespace App.Boards
 				Log2.LogStep("Could not add buttons to window");
 
 			//Show
-			if (DeviceInfo.Oi.IsDesktop)
+			if (DeviceInfo.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			//Show
@@ -700,7 +700,7 @@ namespace App.Boards
 				Log2.LogStep("Could not add buttons to window");
 
 			//Show
-			if (DeviceInfo.Oi.IsDesktop)
+			if (DeviceInfo.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			//Show
@@ -841,7 +841,7 @@ namespace App.Boards
 				Log2.LogStep("Could not add buttons to window");
 
 			//Show
-			if (DeviceInfo.Oi.IsDesktop)
+			if (DeviceInfo.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			//Show

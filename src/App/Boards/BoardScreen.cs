@@ -556,7 +556,7 @@ namespace App.Boards
           ActionIds.BoundsHandler gb = boundsHandler;
           if (gb != null)
           {
-            viewPort = Profile.Oi.C();
+            viewPort = Profile.ScreenMetrics.C();
             gb.Invoke(in viewPort, true);
           }
           if (ViewButton == null || !ViewButton.L())
@@ -606,7 +606,7 @@ namespace App.Boards
           ActionIds.BoundsHandler gb4 = boundsHandler;
           if (gb4 != null)
           {
-            viewPort = Profile.Oi.C();
+            viewPort = Profile.ScreenMetrics.C();
             gb4.Invoke(in viewPort, true);
           }
           Profile.OJ.F(true);
@@ -618,7 +618,7 @@ namespace App.Boards
           ActionIds.BoundsHandler gb5 = boundsHandler;
           if (gb5 != null)
           {
-            viewPort = Profile.Oi.C();
+            viewPort = Profile.ScreenMetrics.C();
             gb5.Invoke(in viewPort, true);
           }
         }

@@ -58,7 +58,7 @@ namespace App.Boards
 			// If the pointer to the class instance that is managing this class is not null then bind to it.
 			if (f != null) BindContext(f);
 			// Profile stays null when no window is available. The window builders later read
-			// Profile.Oi without checking it.
+			// Profile.ScreenMetrics without checking it.
 			if (window != null)
 			{
 				// Store a reference to main interface state for fast access.
@@ -331,7 +331,7 @@ namespace App.Boards
 			if (!CreateButtons(MainWindow)) Log2.LogStep("Could not add buttons to window");
 			// Profile is read without a null check, so BindContext must have run with a host that
 			// has a window. Otherwise this line throws.
-			if (Profile.Oi.IsDesktop) MainWindow.A(true, true);
+			if (Profile.ScreenMetrics.IsDesktop) MainWindow.A(true, true);
 			MainWindow.A(this);
 			return MainWindow;
 		}
@@ -487,7 +487,7 @@ namespace App.Boards
 			if (!CreatePhonePortraitButtons(MainWindow)) Log2.LogStep("Could not add buttons to window");
 			// Phone and tablet windows pass false as the second flag here, where the desktop
 			// window passes true.
-			if (Profile.Oi.IsDesktop) MainWindow.A(true, false);
+			if (Profile.ScreenMetrics.IsDesktop) MainWindow.A(true, false);
 			MainWindow.A(this);
 			return MainWindow;
 		}
@@ -568,7 +568,7 @@ namespace App.Boards
 			MainWindow.B(0f, 0f);
 			// Add buttons to the window
 			if (!CreatePhoneLandscapeButtons(MainWindow)) Log2.LogStep("Could not add buttons to window");
-			if (Profile.Oi.IsDesktop) MainWindow.A(true, false);
+			if (Profile.ScreenMetrics.IsDesktop) MainWindow.A(true, false);
 			MainWindow.A(this);
 			return MainWindow;
 		}
@@ -645,7 +645,7 @@ namespace App.Boards
 			MainWindow.B(0f, 0f);
 			// Add buttons to the window
 			if (!CreateTabletPortraitButtons(MainWindow)) Log2.LogStep("Could not add buttons to window");
-			if (Profile.Oi.IsDesktop) MainWindow.A(true, false);
+			if (Profile.ScreenMetrics.IsDesktop) MainWindow.A(true, false);
 			MainWindow.A(this);
 			return MainWindow;
 		}
@@ -736,7 +736,7 @@ namespace App.Boards
 			MainWindow.B(0f, 0f);
 			// Add buttons to the window
 			if (!CreateTabletLandscapeButtons(MainWindow)) Log2.LogStep("Could not add buttons to window");
-			if (Profile.Oi.IsDesktop) MainWindow.A(true, false);
+			if (Profile.ScreenMetrics.IsDesktop) MainWindow.A(true, false);
 			MainWindow.A(this);
 			return MainWindow;
 		}

@@ -240,7 +240,7 @@ namespace App.Boards
             }
             // Throws when Manager is null, so the screen must be bound to a window before this
             // runs.
-            if (this.Manager.Oi.IsDesktop)
+            if (this.Manager.ScreenMetrics.IsDesktop)
             {
                 this.MainWindow.A(true, true);
             }

@@ -173,7 +173,7 @@ namespace App.Boards
 			{	global::Utilities.Log2.LogStep("Could not add buttons to window");
 			}
 
-			if (UiManager.Oi.IsDesktop)
+			if (UiManager.ScreenMetrics.IsDesktop)
 			{	w.A(true, true);
 			}
 

@@ -280,7 +280,7 @@ namespace App.Boards
 			}
 			// Profile must be non-null here. It is set only by BindContext, so a screen built
 			// without a bound host fails at this line.
-			if (Profile.Oi.IsDesktop) {
+			if (Profile.ScreenMetrics.IsDesktop) {
 				MainWindow.A (true, true);
 			}
 			MainWindow.A (this);
@@ -398,7 +398,7 @@ namespace App.Boards
 			if (!this.AddPhonePortraitButtons (MainWindow)) {
 				Log2.LogStep ("Could not add buttons to window");
 			}
-			if (Profile.Oi.IsDesktop) {
+			if (Profile.ScreenMetrics.IsDesktop) {
 				MainWindow.A (true, true);
 			}
 			MainWindow.A (this);
@@ -511,7 +511,7 @@ namespace App.Boards
 			if (!this.AddPhoneLandscapeButtons (MainWindow)) {
 				Log2.LogStep ("Could not add buttons to window");
 			}
-			if (Profile.Oi.IsDesktop) {
+			if (Profile.ScreenMetrics.IsDesktop) {
 				MainWindow.A (true, true);
 			}
 			MainWindow.A (this);
@@ -622,7 +622,7 @@ namespace App.Boards
 			if (!this.AddTabletPortraitButtons (MainWindow)) {
 				Log2.LogStep ("Could not add buttons to window");
 			}
-			if (Profile.Oi.IsDesktop) {
+			if (Profile.ScreenMetrics.IsDesktop) {
 				MainWindow.A (true, true);
 			}
 			MainWindow.A (this);
@@ -733,7 +733,7 @@ namespace App.Boards
 			if (!this.AddTabletLandscapeButtons (MainWindow)) {
 				Log2.LogStep ("Could not add buttons to window");
 			}
-			if (Profile.Oi.IsDesktop) {
+			if (Profile.ScreenMetrics.IsDesktop) {
 				MainWindow.A (true, true);
 			}
 			MainWindow.A (this);

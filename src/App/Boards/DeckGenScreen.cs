@@ -245,7 +245,7 @@ namespace App.Boards
             }
             // This needs uiContext, which BindContext sets. Without a bound context it would be
             // null here.
-            if (uiContext.Oi.IsDesktop)
+            if (uiContext.ScreenMetrics.IsDesktop)
             {
                 mainWindow.A(true, true);
             }

@@ -153,7 +153,7 @@ namespace App.Boards
 			base.BindContext(layout);
 			window = layout.GetWindow();
 
-			// Every Create*Window method reads ScreenProfile.Oi.IsDesktop, so this must be set before any
+			// Every Create*Window method reads ScreenProfile.ScreenMetrics.IsDesktop, so this must be set before any
 			// window is built.
 			ScreenProfile = window != null ? window.Wi : null;
 		}
@@ -445,7 +445,7 @@ namespace App.Boards
 
 			// ScreenProfile must already be set by BindContext, or this throws. Desktop passes
 			// (true, true); every other layout passes (true, false).
-			if(ScreenProfile.Oi.IsDesktop)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, true);
 
 			// The window is tied to this screen last, once its widgets are in place.
@@ -2093,7 +2093,7 @@ namespace App.Boards
 			if(!AddPhonePortraitButtons(MainWindow))//Add widgets
 				Log2.LogStep("Could not add buttons to window");
 
-			if(ScreenProfile.Oi.IsDesktop)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			MainWindow.A(this);
@@ -2945,7 +2945,7 @@ namespace App.Boards
 			if(!AddPhoneLandscapeButtons(MainWindow))//Add widgets
 				Log2.LogStep("Could not add buttons to window");
 
-			if(ScreenProfile.Oi.IsDesktop)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			MainWindow.A(this);
@@ -3779,7 +3779,7 @@ namespace App.Boards
 			if(!AddTabletPortraitButtons(MainWindow))//Add widgets
 				Log2.LogStep("Could not add buttons to window");
 
-			if(ScreenProfile.Oi.IsDesktop)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			MainWindow.A(this);
@@ -4632,7 +4632,7 @@ namespace App.Boards
 			if(!AddTabletLandscapeButtons(MainWindow))//Add widgets
 				Log2.LogStep("Could not add buttons to window");
 
-			if(ScreenProfile.Oi.IsDesktop)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			MainWindow.A(this);

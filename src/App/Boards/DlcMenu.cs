@@ -456,9 +456,9 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            // This reads Display.Oi, so Display must be set, by a constructor or BindContext,
+            // This reads Display.ScreenMetrics, so Display must be set, by a constructor or BindContext,
             // before any window is built.
-            if (Display.Oi.IsDesktop == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 // Desktop passes (true, true); every phone and tablet window passes (true, false).
                 MainWindow.A(true, true);
@@ -707,7 +707,7 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            if (Display.Oi.IsDesktop == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 MainWindow.A(true, false);
             }
@@ -959,7 +959,7 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            if (Display.Oi.IsDesktop == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 MainWindow.A(true, false);
             }
@@ -1207,7 +1207,7 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            if (Display.Oi.IsDesktop == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 MainWindow.A(true, false);
             }
@@ -1457,7 +1457,7 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            if (Display.Oi.IsDesktop == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 MainWindow.A(true, false);
             }

@@ -229,7 +229,7 @@ namespace App.Boards
             }
             // Throws if Manager is null, which happens when the screen was never bound to a
             // window. Bind it before building.
-            if (this.Manager.Oi.IsDesktop)
+            if (this.Manager.ScreenMetrics.IsDesktop)
             {
                 this.FileWindow.A(true, true);
             }

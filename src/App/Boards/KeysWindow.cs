@@ -204,7 +204,7 @@ namespace App.Boards
 			}
 			// Profile must already be set by BindContext. Without a bound host this dereference
 			// fails.
-			if (Profile.Oi.IsDesktop) {
+			if (Profile.ScreenMetrics.IsDesktop) {
 				MainWindow.A (true, true);
 			}
 			MainWindow.A (this);

@@ -332,7 +332,7 @@ namespace App.Boards
             }
             
             // Enable editing when the display profile asks for it
-            if (Gui != null && Gui.Oi.IsDesktop == true)
+            if (Gui != null && Gui.ScreenMetrics.IsDesktop == true)
             {
                 MainWindow.A(true, true);
             }

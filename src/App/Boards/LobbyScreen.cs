@@ -53,7 +53,7 @@ namespace App.Boards {
 			// ** Init thyself
 			OnLoad();
 			// A null host is allowed here. Display then stays null, and any Build method will
-			// throw at its Display.Oi check until BindContext is called.
+			// throw at its Display.ScreenMetrics check until BindContext is called.
 			if (host!=null) {
 				BindContext(host);
 			}
@@ -86,7 +86,7 @@ namespace App.Boards {
 
 		/// <summary>
 		/// Rebinds this screen to a host. Display must be set here because every Build method reads
-		/// Display.Oi.
+		/// Display.ScreenMetrics.
 		/// </summary>
 		public void BindContext(ScreenHost host) {
 			// The condition is only logged with an empty message. The lines below still
@@ -393,7 +393,7 @@ namespace App.Boards {
 
 			// Display is dereferenced without a null check, so the screen must be bound to a host
 			// first. Desktop passes (true,true); every other layout passes (true,false).
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				MainWindow.A(true,true);
 				}
 			
@@ -1000,7 +1000,7 @@ namespace App.Boards {
 				}
 
 
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				MainWindow.A(true,false);
 				}
 			
@@ -1581,7 +1581,7 @@ namespace App.Boards {
 				}
 
 
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				MainWindow.A(true,false);
 				}
 			
@@ -2164,7 +2164,7 @@ namespace App.Boards {
 				}
 
 
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				MainWindow.A(true,false);
 				}
 			
@@ -2748,7 +2748,7 @@ namespace App.Boards {
 				}
 
 
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				MainWindow.A(true,false);
 				}
 			

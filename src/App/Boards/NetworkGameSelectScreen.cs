@@ -328,7 +328,7 @@ namespace App.Boards
                 this.MainWindow.aT();
             }
 
-            if (this.Profile.Oi.D())
+            if (this.Profile.ScreenMetrics.D())
             {
                 // UI has been resized.
                 this.MainWindow.aW();

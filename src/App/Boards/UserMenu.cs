@@ -9,7 +9,7 @@ namespace App.Boards {
     /// </summary>
     public class UserMenu : Control {
         /// <summary>
-        /// Set only after a window is bound. Every Build*Window method reads Display.Oi.IsDesktop, so
+        /// Set only after a window is bound. Every Build*Window method reads Display.ScreenMetrics.IsDesktop, so
         /// Display must be non-null before any of them runs.
         /// </summary>
         public DisplayProfile Display;
@@ -272,7 +272,7 @@ namespace App.Boards {
 
             // Display must already be set, or this line throws. Display is assigned only by the
             // constructors and BindContext.
-            if( Display.Oi.IsDesktop ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             // This is the last step, after the window and its controls exist.
@@ -453,7 +453,7 @@ namespace App.Boards {
                 Log2.LogStep( "Could not add buttons to window" );
             }
 
-            if( Display.Oi.IsDesktop ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             MainWindow.A( this );
@@ -634,7 +634,7 @@ namespace App.Boards {
                 Log2.LogStep( "Could not add buttons to window" );
             }
 
-            if( Display.Oi.IsDesktop ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             MainWindow.A( this );
@@ -815,7 +815,7 @@ namespace App.Boards {
                 Log2.LogStep( "Could not add buttons to window" );
             }
 
-            if( Display.Oi.IsDesktop ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             MainWindow.A( this );
@@ -995,7 +995,7 @@ namespace App.Boards {
                 Log2.LogStep( "Could not add buttons to window" );
             }
 
-            if( Display.Oi.IsDesktop ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             MainWindow.A( this );

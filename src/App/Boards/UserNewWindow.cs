@@ -384,7 +384,7 @@ namespace App.Boards
 
 				// Screen must be set before this runs, which the constructors and BindContext do
 				// from the host window; with no host bound, this line dereferences a null Screen.
-				if (Screen.Oi.IsDesktop)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}
@@ -605,7 +605,7 @@ namespace App.Boards
 					Log2.LogStep("Could not add buttons to window");
 				}
 
-				if (Screen.Oi.IsDesktop)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}
@@ -822,7 +822,7 @@ namespace App.Boards
 					Log2.LogStep("Could not add buttons to window");
 				}
 
-				if (Screen.Oi.IsDesktop)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}
@@ -1037,7 +1037,7 @@ namespace App.Boards
 					Log2.LogStep("Could not add buttons to window");
 				}
 
-				if (Screen.Oi.IsDesktop)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}
@@ -1256,7 +1256,7 @@ namespace App.Boards
 					Log2.LogStep("Could not add buttons to window");
 				}
 
-				if (Screen.Oi.IsDesktop)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}

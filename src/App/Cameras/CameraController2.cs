@@ -325,7 +325,7 @@ namespace App.Cameras
 
         public void ApplyCameraLayout(int camera, DisplayProfile.Layout layout)
         {
-            if (program == null || program.Oi == null)
+            if (program == null || program.ScreenMetrics == null)
             {
                 Log2.LogNoteH(null);
                 return;
@@ -360,7 +360,7 @@ namespace App.Cameras
                 LookAt.Y = -cameraSetting.From.Y;
                 LookAt.Z = cameraSetting.From.Z;
                 program.OJ.A(cameraSetting.FOV, false);
-                program.OJ.a(program.Oi.Sp, true);
+                program.OJ.a(program.ScreenMetrics.Sp, true);
                 UpdateView();
             }
         }
@@ -487,7 +487,7 @@ namespace App.Cameras
 
         public void HandleDragMove(Vector2 screenPoint, Vector3 worldPoint)
         {
-            if (this.program.Oi == null)
+            if (this.program.ScreenMetrics == null)
                 return;
             if (this.dragStartPoint.HasValue)
             {

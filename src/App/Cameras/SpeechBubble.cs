@@ -1370,8 +1370,8 @@ namespace App.Cameras {
         float topY = (corners.Value.TopLeft.Y + corners.Value.TopRight.Y) / 2f;
         float screenHeight = MathUtil.A((corners.Value.BottomLeft.Y + corners.Value.BottomRight.Y) / 2f - topY);
 
-        scale.X *= (screenWidth * 7) / display.Oi.a().W;
-        scale.Y *= (screenHeight * 7) / display.Oi.a().H;
+        scale.X *= (screenWidth * 7) / display.ScreenMetrics.a().W;
+        scale.Y *= (screenHeight * 7) / display.ScreenMetrics.a().H;
       } // if
 
       // A segment with exactly one line holding exactly one emoticon token is drawn as a single
@@ -1422,7 +1422,7 @@ namespace App.Cameras {
           toLeft = false;
         } // if
 
-        if (!toLeft && jawArea.Right + size.W > display.Oi.a().W) {
+        if (!toLeft && jawArea.Right + size.W > display.ScreenMetrics.a().W) {
           toLeft = true;
         } // if
 
@@ -1432,8 +1432,8 @@ namespace App.Cameras {
           top = size.H;
         } // if
 
-        if (top > display.Oi.a().H) {
-          top = display.Oi.a().H;
+        if (top > display.ScreenMetrics.a().H) {
+          top = display.ScreenMetrics.a().H;
         } // if
 
         if (toLeft) {
@@ -1441,8 +1441,8 @@ namespace App.Cameras {
             left = size.W;
           } // if
         } else {
-          if (right + size.W > display.Oi.a().W) {
-            right = display.Oi.a().W - size.W;
+          if (right + size.W > display.ScreenMetrics.a().W) {
+            right = display.ScreenMetrics.a().W - size.W;
           } // if
 
           if (right < 0f) {

@@ -164,7 +164,7 @@ namespace App.Core
       float width = 1f;
       float height = 1f;
 
-      // The factors stay at 1 unless the layout passes the a check and the screen ratio Oi.Sp is
+      // The factors stay at 1 unless the layout passes the a check and the screen ratio ScreenMetrics.Sp is
       // below the device's expected ratio. When the ratio is below the threshold, the fudge value
       // is less than 1, so width and height shrink by the same amount. For example, a ratio of
       // 0.657 in phone portrait gives 0.9.
@@ -174,7 +174,7 @@ namespace App.Core
         {
           float fudge = GetAspectScale(settings, layout);
           // && binds tighter than ||, so each device check pairs only with its own threshold.
-          if (settings.B(layout) && settings.Oi.Sp < A_EpsPhoneP || settings.c(layout) && settings.Oi.Sp < A_EpsPadP) // for really small screens
+          if (settings.B(layout) && settings.ScreenMetrics.Sp < A_EpsPhoneP || settings.c(layout) && settings.ScreenMetrics.Sp < A_EpsPadP) // for really small screens
           {
             width *= fudge;
             height *= fudge;
@@ -183,7 +183,7 @@ namespace App.Core
         else  //    ----- landscape
         {
           float fudge = GetAspectScale(settings, layout);
-          if (settings.B(layout) && settings.Oi.Sp < A_EpsPhoneL || settings.c(layout) && settings.Oi.Sp < A_EpsPadL) // for really small screens
+          if (settings.B(layout) && settings.ScreenMetrics.Sp < A_EpsPhoneL || settings.c(layout) && settings.ScreenMetrics.Sp < A_EpsPadL) // for really small screens
           {
             width *= fudge;
             height *= fudge;
@@ -196,7 +196,7 @@ namespace App.Core
     }
 
     /// <summary>
-    /// Same as GetScaleFactors, except that when Oi.SO is below 1 a shrunken height is reset to 1
+    /// Same as GetScaleFactors, except that when ScreenMetrics.SO is below 1 a shrunken height is reset to 1
     /// and only the width stays reduced.
     /// </summary>
     public static void GetClampedScaleFactors(DisplayProfile settings, out float w, out float h, DisplayProfile.Layout layout = DisplayProfile.Layout.Unset)
@@ -204,7 +204,7 @@ namespace App.Core
       LayoutScaler.GetScaleFactors(settings, out w, out h, layout);
 
       // if there is extra blank area on the the right crop this size board
-      if (settings.Oi.SO < 1f && h < 1f)
+      if (settings.ScreenMetrics.SO < 1f && h < 1f)
       {
         // maximize the used height to cover the space
         h = 1f;
@@ -232,20 +232,20 @@ namespace App.Core
       {
         if (settings.E(layout))
         {
-          return settings.Oi.Sp / A_EpsPhoneP;
+          return settings.ScreenMetrics.Sp / A_EpsPhoneP;
         }
         else
         {
-          return settings.Oi.Sp / A_EpsPhoneL;
+          return settings.ScreenMetrics.Sp / A_EpsPhoneL;
         }
       }
       else if (settings.E(layout)) // Portrait tablet
       {
-        return settings.Oi.Sp / A_EpsPadP;
+        return settings.ScreenMetrics.Sp / A_EpsPadP;
       }
       else // Landscape tablet
       {
-        return settings.Oi.Sp / A_EpsPadL;
+        return settings.ScreenMetrics.Sp / A_EpsPadL;
       }
     }
 

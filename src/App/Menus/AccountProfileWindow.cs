@@ -63,7 +63,7 @@ namespace App.Menus
 		
 		/// <summary>
 		/// Binds the screen to a host and takes ScreenInfo from the host's window. Every
-		/// Build*Window method reads ScreenInfo.Oi.IsDesktop, so this must run before any layout is built.
+		/// Build*Window method reads ScreenInfo.ScreenMetrics.IsDesktop, so this must run before any layout is built.
 		/// </summary>
 		public void BindContext(ScreenHost host)
 		{
@@ -323,7 +323,7 @@ namespace App.Menus
             }
             // Only applied when the display profile has IsDesktop set. It must follow control creation in
             // the same way in every layout.
-            if (ScreenInfo.Oi.IsDesktop)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }
@@ -618,7 +618,7 @@ namespace App.Menus
             {
                 Log2.LogStep("Could not add buttons to window");
             }
-            if (ScreenInfo.Oi.IsDesktop)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }
@@ -907,7 +907,7 @@ namespace App.Menus
             {
                 Log2.LogStep("Could not add buttons to window");
             }
-            if (ScreenInfo.Oi.IsDesktop)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }
@@ -1189,7 +1189,7 @@ namespace App.Menus
             {
                 Log2.LogStep("Could not add buttons to window");
             }
-            if (ScreenInfo.Oi.IsDesktop)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }
@@ -1475,7 +1475,7 @@ namespace App.Menus
             {
                 Log2.LogStep("Could not add buttons to window");
             }
-            if (ScreenInfo.Oi.IsDesktop)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }

@@ -28,7 +28,7 @@ public global::App.Widgets.Button BackButton;
 
 /// <summary>
 /// The order matters. OnLoad clears the widget fields, and only then does BindContext set window
-/// and Display. Display stays null when host is null, and every window builder reads Display.Oi.IsDesktop,
+/// and Display. Display stays null when host is null, and every window builder reads Display.ScreenMetrics.IsDesktop,
 /// so a host must be bound before any window is built.
 /// </summary>
 public AccountSelectionScreen(global::App.Widgets.WindowManager manager, global::App.Widgets.ScreenHost host) : base(manager, host)
@@ -250,7 +250,7 @@ public global::App.Widgets.Window AddDesktopWindow(global::App.Widgets.WindowWor
 	if (!AddDesktopButtons(MainWindow)) global::Utilities.Log2.LogStep("Could not add buttons to window");
 	// This runs after the buttons exist. The desktop window passes (true, true), while every other
 	// layout passes (true, false).
-	if (Display.Oi.IsDesktop) MainWindow.A(true, true);
+	if (Display.ScreenMetrics.IsDesktop) MainWindow.A(true, true);
 	// The screen is passed to the window only after all buttons are in place.
 	MainWindow.A(this);
 	return MainWindow;
@@ -392,7 +392,7 @@ public global::App.Widgets.Window AddPhonePortraitWindow(global::App.Widgets.Win
 	MainWindow.A(TextRenderer.HorizontalAlign.Centre);
 	MainWindow.B(0f, 0f);
 	if (!AddPhonePortraitButtons(MainWindow)) global::Utilities.Log2.LogStep("Could not add buttons to window");
-	if (Display.Oi.IsDesktop) MainWindow.A(true, false);
+	if (Display.ScreenMetrics.IsDesktop) MainWindow.A(true, false);
 	MainWindow.A(this);
 	return MainWindow;
 }
@@ -532,7 +532,7 @@ public global::App.Widgets.Window AddPhoneLandscapeWindow(global::App.Widgets.Wi
 	MainWindow.A(TextRenderer.HorizontalAlign.Centre);
 	MainWindow.B(0f, 0f);
 	if (!AddPhoneLandscapeButtons(MainWindow)) global::Utilities.Log2.LogStep("Could not add buttons to window");
-	if (Display.Oi.IsDesktop) MainWindow.A(true, false);
+	if (Display.ScreenMetrics.IsDesktop) MainWindow.A(true, false);
 	MainWindow.A(this);
 	return MainWindow;
 }
@@ -670,7 +670,7 @@ public global::App.Widgets.Window AddTabletPortraitWindow(global::App.Widgets.Wi
 	MainWindow.A(TextRenderer.HorizontalAlign.Centre);
 	MainWindow.B(0f, 0f);
 	if (!AddTabletPortraitButtons(MainWindow)) global::Utilities.Log2.LogStep("Could not add buttons to window");
-	if (Display.Oi.IsDesktop) MainWindow.A(true, false);
+	if (Display.ScreenMetrics.IsDesktop) MainWindow.A(true, false);
 	MainWindow.A(this);
 	return MainWindow;
 }
@@ -811,7 +811,7 @@ public global::App.Widgets.Window AddTabletLandscapeWindow(global::App.Widgets.W
 	MainWindow.A(TextRenderer.HorizontalAlign.Centre);
 	MainWindow.B(0f, 0f);
 	if (!AddTabletLandscapeButtons(MainWindow)) global::Utilities.Log2.LogStep("Could not add buttons to window");
-	if (Display.Oi.IsDesktop) MainWindow.A(true, false);
+	if (Display.ScreenMetrics.IsDesktop) MainWindow.A(true, false);
 	MainWindow.A(this);
 	return MainWindow;
 }

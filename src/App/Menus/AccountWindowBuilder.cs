@@ -312,7 +312,7 @@ namespace App.Menus
 				Log2.LogStep ("Could not add buttons to window");
 			}
 			// Add resize for desktop
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				tempWin.A (true, true);
 			}
 			// This control is attached after its children exist. It is the handler for the window.
@@ -620,7 +620,7 @@ namespace App.Menus
 				Log2.LogStep ("Could not add buttons to window");
 			}
 			// Add resize
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				tempWin.A (true, false);
 			}
 			tempWin.A (this);
@@ -927,7 +927,7 @@ namespace App.Menus
 				Log2.LogStep ("Could not add buttons to window");
 			}
 			// Add resize
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				tempWin.A (true, false);
 			}
 			tempWin.A (this);
@@ -1235,7 +1235,7 @@ namespace App.Menus
 				Log2.LogStep ("Could not add buttons to window");
 			}
 			// Add resize
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				tempWin.A (true, false);
 			}
 			tempWin.A (this);
@@ -1540,7 +1540,7 @@ namespace App.Menus
 				Log2.LogStep ("Could not add buttons to window");
 			}
 			// Add resize
-			if (Display.Oi.IsDesktop) {
+			if (Display.ScreenMetrics.IsDesktop) {
 				tempWin.A (true, false);
 			}
 			tempWin.A (this);

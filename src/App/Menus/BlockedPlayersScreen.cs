@@ -472,7 +472,7 @@ namespace App.Menus
 
             // This reads Device, which is set by BindContext or the constructor, so the screen
             // must be bound before this layout is built.
-            if (Device.Oi.IsDesktop)
+            if (Device.ScreenMetrics.IsDesktop)
             {
                 Window.A(true, false);
             }
@@ -594,7 +594,7 @@ namespace App.Menus
             }
 
             // Like phone portrait, this depends on Device already being set.
-            if (Device.Oi.IsDesktop)
+            if (Device.ScreenMetrics.IsDesktop)
             {
                 Window.A(true, false);
             }

@@ -252,11 +252,11 @@ namespace App.Menus
 			mDecorRenders = new LayoutRects();
 			mDecorRenders.PanelRect = new Engine.Dimension(0f, 10f, 620f, 415f);
 			// The taller panel is used only when the window is more than 840 wide.
-			if (mDisplay.Oi.a().W - 640 > 200)
+			if (mDisplay.ScreenMetrics.a().W - 640 > 200)
 			{
 				mDecorRenders.PanelRect.H = 460f;
 			}
-			mDecorRenders.PanelRect.CenterX = mDisplay.Oi.B().X;
+			mDecorRenders.PanelRect.CenterX = mDisplay.ScreenMetrics.B().X;
 			// Once the buttons exist, the panel fills the space between the top buttons and the
 			// bottom buttons, with a 5-pixel gap on each side.
 			if (mPrevButton != null && mBackButton != null)
@@ -433,9 +433,9 @@ namespace App.Menus
 			}
 
 			// The layout is rebuilt whenever the window size differs from the last one seen.
-			if (mDecorRenders == null || !mLastWindowSize.HasValue || !mDisplay.Oi.a().IsEqualTo(mLastWindowSize.Value))
+			if (mDecorRenders == null || !mLastWindowSize.HasValue || !mDisplay.ScreenMetrics.a().IsEqualTo(mLastWindowSize.Value))
 			{
-				mLastWindowSize = mDisplay.Oi.a();
+				mLastWindowSize = mDisplay.ScreenMetrics.a();
 				PrepareGrid();
 			}
 			// The buffer state is saved here and restored after drawing.

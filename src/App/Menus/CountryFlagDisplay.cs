@@ -489,16 +489,16 @@ namespace App.Menus
 				yOffset = 2f;
 			}
 
-			// The width also scales by Oi.SN, but the height does not. The three branches set
+			// The width also scales by ScreenMetrics.SN, but the height does not. The three branches set
 			// height to 0.8, 0.5 or 1 times the base size.
 			if (DeviceDetector.IsHybridDesktopOrOff())
-				flagSize = new Size(size * this.Game.Oi.SN, size * LargeAspectRatio);
+				flagSize = new Size(size * this.Game.ScreenMetrics.SN, size * LargeAspectRatio);
 
 			else if (this.Game.ar())
-				flagSize = new Size(size * this.Game.Oi.SN, size * SmallAspectRatio);
+				flagSize = new Size(size * this.Game.ScreenMetrics.SN, size * SmallAspectRatio);
 
 			else
-				flagSize = new Size(size * this.Game.Oi.SN, size * UnitScale);
+				flagSize = new Size(size * this.Game.ScreenMetrics.SN, size * UnitScale);
 
 
 			// The horizontal margin yOffset is taken off both sides before fitting. For a 50-wide

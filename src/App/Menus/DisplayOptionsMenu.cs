@@ -473,7 +473,7 @@ namespace App.Menus
 
 			// Options must be non-null here, which means a window was bound earlier. A null
 			// Options throws.
-			if ( Options.Oi.IsDesktop )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, true );
 
 			// The page registers itself with its window only after all widgets exist.
@@ -796,7 +796,7 @@ namespace App.Menus
 			if ( !AddPhonePortraitControls ( MainWindow ) )
 				Log2.LogStep ( "Could not add buttons to window" );
 
-			if ( Options.Oi.IsDesktop )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, false );
 
 			MainWindow.A ( ( Control ) this );
@@ -1014,7 +1014,7 @@ namespace App.Menus
 			if ( !AddPhoneLandscapeControls ( MainWindow ) )
 				Log2.LogStep ( "Could not add buttons to window" );
 
-			if ( Options.Oi.IsDesktop )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, false );
 
 			MainWindow.A ( ( Control ) this );
@@ -1227,7 +1227,7 @@ namespace App.Menus
 			if ( !AddTabletPortraitControls ( MainWindow ) )
 				Log2.LogStep ( "Could not add buttons to window" );
 
-			if ( Options.Oi.IsDesktop )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, false );
 
 			MainWindow.A ( ( Control ) this );
@@ -1468,7 +1468,7 @@ namespace App.Menus
 			if ( !AddTabletLandscapeControls ( MainWindow ) )
 				Log2.LogStep ( "Could not add buttons to window" );
 
-			if ( Options.Oi.IsDesktop )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, false );
 
 			MainWindow.A ( ( Control ) this );

@@ -85,8 +85,8 @@ namespace App.Menus
             RegisterMovedFiles();
 
             base.A(DisplayProfile.PointerMode.Bjd);
-            Oi.A(true, true);
-            Oi.A(true);
+            ScreenMetrics.A(true, true);
+            ScreenMetrics.A(true);
         }
 
         /// <summary>
@@ -516,14 +516,14 @@ namespace App.Menus
         /// <returns>An <see cref="bool"/> value indicating success.</returns>
         protected override bool d()
         {
-            // Returns false when OJ is null. When Oi is null, it returns true without running the
+            // Returns false when OJ is null. When ScreenMetrics is null, it returns true without running the
             // test step or back handling.
             if (OJ == null)
             {
                 return false;
             }
 
-            if (Oi == null)
+            if (ScreenMetrics == null)
             {
                 return true;
             }
@@ -612,7 +612,7 @@ namespace App.Menus
         /// <returns>A true/false value returned by the game.</returns>
         protected override bool A(in InputEvents.InputEvent ap)
         {
-            if (Oi == null)
+            if (ScreenMetrics == null)
             {
                 return false;
             }

@@ -505,7 +505,7 @@ namespace App.Menus
                 // button, 10 units from the right. The window then lays out the items between
                 // them.
                 ListUtil.A(items, true).d(leftMargin);
-                ListUtil.a(items, true).g(this.form.Oi.a().W - leftMargin);
+                ListUtil.a(items, true).g(this.form.ScreenMetrics.a().W - leftMargin);
                 base.FindWindow(true).A(items, true, false, null);
                 this.mpsiButton?.at();
             }
@@ -524,7 +524,7 @@ namespace App.Menus
                     6.000f,
                 }[(int)this.form.A(DisplayProfile.Layout.Unset)];
                 float topMargin = 5f;
-                this.menuButton.g(this.form.Oi.a().W - rightMargin);
+                this.menuButton.g(this.form.ScreenMetrics.a().W - rightMargin);
                 if (this.localClockButton != null)
                 {
                     this.localClockButton.d(rightMargin);
@@ -577,7 +577,7 @@ namespace App.Menus
                 {
                     timeText[0].d(rightMargin);
                     timeText[0].E(topMargin);
-                    timeText[1].g(this.form.Oi.a().W - rightMargin);
+                    timeText[1].g(this.form.ScreenMetrics.a().W - rightMargin);
                     timeText[1].E(topMargin);
                     // Pushes animated content to start 5 units below the second clock.
                     this.heartsGame.GetAnimator().A(timeText[1].aG() + 5f);
@@ -1212,7 +1212,7 @@ namespace App.Menus
             // In full screen the menu area is squeezed vertically, so Y is scaled back. For
             // example, an area of 360 on a 480 screen gives 0.75, and y = 300 maps to 400.
             float scale = (float)this.fullScreenArea.H /
-                (float)this.form.Oi.A().H;
+                (float)this.form.ScreenMetrics.A().H;
             datum.Y /= scale;
         }
 

@@ -276,7 +276,7 @@ namespace App.Menus
 					// Can do?
 					if ( pictureSets.CreateGraphics(-1) && pictureSets.GetSetCount() > 0 && pictureSets.GetTextureCount() > 0 )
 					{
-						Engine.Dimension area = profile.Oi.C();
+						Engine.Dimension area = profile.ScreenMetrics.C();
 						pictureSets.SetDrawArea( in area );
 
 						if ( State != null && State.StartAlpha.HasValue )
@@ -296,7 +296,7 @@ namespace App.Menus
 					// The draw-area callback is registered only when the splash set is kept.
 					// Dispose unregisters it with a delegate built from the same method.
 					if ( useSplash )
-						profile.Oi.A( new Metrics.SizeChangedHandler(UpdateDrawArea) );
+						profile.ScreenMetrics.A( new Metrics.SizeChangedHandler(UpdateDrawArea) );
 					else
 					{
 						// Without usable sets or textures, the graphics are released and
@@ -320,7 +320,7 @@ namespace App.Menus
 			if ( sets == null )
 				return;
 
-			Engine.Dimension area = profile.Oi.C();
+			Engine.Dimension area = profile.ScreenMetrics.C();
 
 			sets.SetDrawArea( in area );
 		}
@@ -342,7 +342,7 @@ namespace App.Menus
 			{
 				// Unregisters with a new delegate built from the same method as the one added in
 				// BeginLoad. Delegate equality matches target and method.
-				profile.Oi.a( new Metrics.SizeChangedHandler(UpdateDrawArea) );
+				profile.ScreenMetrics.a( new Metrics.SizeChangedHandler(UpdateDrawArea) );
 				pictureSets.ReleaseGraphics(-1);
 				pictureSets = null;
 			}

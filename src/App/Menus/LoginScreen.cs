@@ -23,7 +23,7 @@ public class LoginScreen : Control {
 			BindContext(user);
 		}
 		// This reads the same value BindContext just set; without a host it leaves displayProfile
-		// null, and the Create*Window methods then fail when they read displayProfile.Oi.
+		// null, and the Create*Window methods then fail when they read displayProfile.ScreenMetrics.
 		if (window != null) {
 			displayProfile = window.Wi;
 		}
@@ -330,7 +330,7 @@ public class LoginScreen : Control {
 		}
 
 		// Needs displayProfile. This throws if the screen was never bound to a host.
-		if (displayProfile.Oi.IsDesktop) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -590,7 +590,7 @@ public class LoginScreen : Control {
 			Log2.LogStep("Could not add buttons to window");
 		}
 
-		if (displayProfile.Oi.IsDesktop) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -848,7 +848,7 @@ public class LoginScreen : Control {
 			Log2.LogStep("Could not add buttons to window");
 		}
 
-		if (displayProfile.Oi.IsDesktop) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -1098,7 +1098,7 @@ public class LoginScreen : Control {
 			Log2.LogStep("Could not add buttons to window");
 		}
 
-		if (displayProfile.Oi.IsDesktop) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -1353,7 +1353,7 @@ public class LoginScreen : Control {
 			Log2.LogStep("Could not add buttons to window");
 		}
 
-		if (displayProfile.Oi.IsDesktop) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -1585,7 +1585,7 @@ public class LoginScreen : Control {
 
 	/// <summary>
 	/// Set by BindContext from the host's window. It is read when a window is created, to check
-	/// Oi.IsDesktop.
+	/// ScreenMetrics.IsDesktop.
 	/// </summary>
 	public DisplayProfile displayProfile;
 	public WindowWorkspace loginCollection;

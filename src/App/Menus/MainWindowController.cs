@@ -350,7 +350,7 @@ namespace App.Menus
       our.Log2.LogStep( "Could not add buttons to window" );
     }
     //
-    if ( ScreenInfo.Oi.IsDesktop == true )
+    if ( ScreenInfo.ScreenMetrics.IsDesktop == true )
     {
       MainWindow.A( true, true );
     }
@@ -481,7 +481,7 @@ namespace App.Menus
       our.Log2.LogStep( "Could not add buttons to window" );
     }
     //
-    if ( ScreenInfo.Oi.IsDesktop == true )
+    if ( ScreenInfo.ScreenMetrics.IsDesktop == true )
     {
       MainWindow.A( true, true );
     }
@@ -613,7 +613,7 @@ namespace App.Menus
       our.Log2.LogStep( "Could not add buttons to window" );
     }
     //
-    if ( ScreenInfo.Oi.IsDesktop == true )
+    if ( ScreenInfo.ScreenMetrics.IsDesktop == true )
     {
       MainWindow.A( true, true );
     }
@@ -744,7 +744,7 @@ namespace App.Menus
       our.Log2.LogStep( "Could not add buttons to window" );
     }
     //
-    if ( ScreenInfo.Oi.IsDesktop == true )
+    if ( ScreenInfo.ScreenMetrics.IsDesktop == true )
     {
       MainWindow.A( true, true );
     }
@@ -875,7 +875,7 @@ namespace App.Menus
       our.Log2.LogStep( "Could not add buttons to window" );
     }
     //
-    if ( ScreenInfo.Oi.IsDesktop == true )
+    if ( ScreenInfo.ScreenMetrics.IsDesktop == true )
     {
       MainWindow.A( true, true );
     }

@@ -288,7 +288,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		// Device is read without a null check. The screen must be bound through BindContext, a
 		// constructor with a host, or AttachAndRun before any Create*Window runs, or this line
 		// throws.
-		if (Device.Oi.IsDesktop)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}
@@ -456,7 +456,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		{
 			global::Utilities.Log2.LogStep("Could not add buttons to window");
 		}
-		if (Device.Oi.IsDesktop)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}
@@ -622,7 +622,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		{
 			global::Utilities.Log2.LogStep("Could not add buttons to window");
 		}
-		if (Device.Oi.IsDesktop)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}
@@ -783,7 +783,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		{
 			global::Utilities.Log2.LogStep("Could not add buttons to window");
 		}
-		if (Device.Oi.IsDesktop)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}
@@ -943,7 +943,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		{
 			global::Utilities.Log2.LogStep("Could not add buttons to window");
 		}
-		if (Device.Oi.IsDesktop)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}

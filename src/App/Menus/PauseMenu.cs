@@ -238,7 +238,7 @@ public class PauseMenu : Control
 
         // Display is read without a null check, so BindContext must have set it before a window is
         // built.
-        if (Display.Oi.IsDesktop)
+        if (Display.ScreenMetrics.IsDesktop)
         {
             MainWindow.A (true, true);
         }
@@ -328,7 +328,7 @@ public class PauseMenu : Control
                 // Don't return. Continue to build window.
         }
 
-        if (Display.Oi.IsDesktop)
+        if (Display.ScreenMetrics.IsDesktop)
         {
             MainWindow.A (true, true);
         }

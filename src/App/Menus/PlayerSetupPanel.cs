@@ -9,7 +9,7 @@ namespace App.Menus
         /// The panel keeps one reference per widget it builds. The Build*Widgets methods null every
         /// one of them first and then refill them, so the fields always describe the most recent
         /// layout, or hold null where creation failed. Profile must be non-null before any
-        /// Create*Window method runs, because each one reads Profile.Oi.IsDesktop without checking it.
+        /// Create*Window method runs, because each one reads Profile.ScreenMetrics.IsDesktop without checking it.
         /// </summary>
         public global::Utilities.DisplayProfile Profile;
         
@@ -444,7 +444,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.IsDesktop)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Desktop passes (true, true); every other layout passes (true, false) at this
                 // point. Profile must be non-null here.
@@ -868,7 +868,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.IsDesktop)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Phone portrait passes false as the second argument, where desktop passes true.
                 MainWindow.A(true, false);
@@ -1282,7 +1282,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.IsDesktop)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Same (true, false) arguments as the other non-desktop layouts.
                 MainWindow.A(true, false);
@@ -1700,7 +1700,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.IsDesktop)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Same (true, false) arguments as the phone layouts.
                 MainWindow.A(true, false);
@@ -2107,7 +2107,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.IsDesktop)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Same (true, false) arguments as the other non-desktop layouts.
                 MainWindow.A(true, false);

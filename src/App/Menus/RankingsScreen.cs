@@ -10,7 +10,7 @@ namespace App.Menus
 	public class RankingsScreen : Control
 	{
 		/// <summary>
-		/// Stays null until BindContext succeeds; every CreateXxxWindow reads DisplayInfo.Oi.IsDesktop
+		/// Stays null until BindContext succeeds; every CreateXxxWindow reads DisplayInfo.ScreenMetrics.IsDesktop
 		/// with no null check, so a window can only be built after a host with a window has been
 		/// bound.
 		/// </summary>
@@ -293,7 +293,7 @@ namespace App.Menus
 
             // Only the desktop layout passes true as the second argument here; every phone and
             // tablet layout passes false.
-            if (DisplayInfo.Oi.IsDesktop)
+            if (DisplayInfo.ScreenMetrics.IsDesktop)
                 MainWindow.A(true, true);
 
             // Registers this screen with the window, which is done last, after all controls exist.
@@ -472,7 +472,7 @@ namespace App.Menus
             if (!AddPhonePortraitControls(MainWindow))
                 Log2.LogStep("Could not add buttons to window");
 
-            if (DisplayInfo.Oi.IsDesktop)
+            if (DisplayInfo.ScreenMetrics.IsDesktop)
                 MainWindow.A(true, false);
 
             MainWindow.A(this);
@@ -643,7 +643,7 @@ namespace App.Menus
             if (!AddPhoneLandscapeControls(MainWindow))
                 Log2.LogStep("Could not add buttons to window");
 
-            if (DisplayInfo.Oi.IsDesktop)
+            if (DisplayInfo.ScreenMetrics.IsDesktop)
                 MainWindow.A(true, false);
 
             MainWindow.A(this);
@@ -813,7 +813,7 @@ namespace App.Menus
             if (!AddTabletPortraitControls(MainWindow))
                 Log2.LogStep("Could not add buttons to window");
 
-            if (DisplayInfo.Oi.IsDesktop)
+            if (DisplayInfo.ScreenMetrics.IsDesktop)
                 MainWindow.A(true, false);
 
             MainWindow.A(this);
@@ -980,7 +980,7 @@ namespace App.Menus
             if (!AddTabletLandscapeControls(MainWindow))
                 Log2.LogStep("Could not add buttons to window");
 
-            if (DisplayInfo.Oi.IsDesktop)
+            if (DisplayInfo.ScreenMetrics.IsDesktop)
                 MainWindow.A(true, false);
 
             MainWindow.A(this);

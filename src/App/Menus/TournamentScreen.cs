@@ -582,14 +582,14 @@ namespace App.Menus {
 				var topBottomS = _justFinishedCompetitionMult.H;
 				var titleHeightIncludingAdsOffset = 0f;
 				if (_table_button != null) {
-					var refSizeH = _layout.Oi.a().HalfWidth;
+					var refSizeH = _layout.ScreenMetrics.a().HalfWidth;
 					// This is the offset of the table button from the half-width, as a fraction of
 					// the half-width. It is used to shift the trophy and the spread by the same
 					// amount.
 					titleHeightIncludingAdsOffset = (refSizeH - _table_button.ag()) / refSizeH;
 				}
-				var trophyArea = DimensionExtensions.SetSizeAroundCenter2(_layout.Oi.C(), 0.3f * leftRightS * _justFinishedCompetitionMaxScale.W, 0.22f * topBottomS * _justFinishedCompetitionMaxScale.H);
-				var movedArea = DimensionExtensions.Translate(in trophyArea, -titleHeightIncludingAdsOffset * _layout.Oi.a().HalfWidth, _layout.Oi.a().H * 0.007f * topBottomS);
+				var trophyArea = DimensionExtensions.SetSizeAroundCenter2(_layout.ScreenMetrics.C(), 0.3f * leftRightS * _justFinishedCompetitionMaxScale.W, 0.22f * topBottomS * _justFinishedCompetitionMaxScale.H);
+				var movedArea = DimensionExtensions.Translate(in trophyArea, -titleHeightIncludingAdsOffset * _layout.ScreenMetrics.a().HalfWidth, _layout.ScreenMetrics.a().H * 0.007f * topBottomS);
 				_animation.DrawTrophy(_table_button?.Bn(), _justFinishedCompetitionData, in movedArea, false, _justFinishedCompetitionDataAccum);
 				_animation.DrawSpread(_justFinishedCompetitionData.Kind, -titleHeightIncludingAdsOffset, 0, 0.87f * _justFinishedCompetitionMult.W * _justFinishedCompetitionMaxScale.W, 0.85f * _justFinishedCompetitionMult.H * _justFinishedCompetitionMaxScale.H, _justFinishedCompetitionDataAccum);
 			}

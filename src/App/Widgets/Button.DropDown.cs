@@ -910,7 +910,7 @@ namespace App.Widgets
 			// with Point.Y 100, H 40 and screen height 600, rowsAbove is 2 and rowsBelow is
 			// (600-100-40)/40+1 = 12.
 			int rowsAbove = (int)(this.listState.Point.Y / this.Bounds.H);
-			int rowsBelow = (int)((this.Display.Oi.a().H - this.listState.Point.Y - this.Bounds.H) / this.Bounds.H) + 1;
+			int rowsBelow = (int)((this.Display.ScreenMetrics.a().H - this.listState.Point.Y - this.Bounds.H) / this.Bounds.H) + 1;
 			// The row counts are clamped so the window never starts before item 0 or runs past
 			// ReleaseCount. Below this point StartIndex >= 0 and EndIndex <= ReleaseCount should
 			// hold.
@@ -942,8 +942,8 @@ namespace App.Widgets
 				this.listState.StartY -= -this.listState.StartX;
 				this.listState.StartX = 0;
 			}
-			if (this.listState.StartX + this.listState.StartY > this.Display.Oi.a().H) {
-				this.listState.StartY -= this.listState.StartX + this.listState.StartY - this.Display.Oi.a().H;
+			if (this.listState.StartX + this.listState.StartY > this.Display.ScreenMetrics.a().H) {
+				this.listState.StartY -= this.listState.StartX + this.listState.StartY - this.Display.ScreenMetrics.a().H;
 			}
 			// With no up arrow, a half-row top cap is drawn, centred on the body's top edge and
 			// clamped to the screen.
@@ -959,8 +959,8 @@ namespace App.Widgets
 			if (!this.listState.IsSwiping) {
 				this.listState.DragY = this.Bounds.H / 2;
 				this.listState.DragX = this.listState.StartX + this.listState.StartY - this.listState.DragY / 2;
-				if (this.listState.DragX > this.Display.Oi.a().H - this.listState.DragY) {
-					this.listState.DragX = this.Display.Oi.a().H - this.listState.DragY;
+				if (this.listState.DragX > this.Display.ScreenMetrics.a().H - this.listState.DragY) {
+					this.listState.DragX = this.Display.ScreenMetrics.a().H - this.listState.DragY;
 				}
 			}
 			// Speed is the y of the highlight. It is updated only when the hover row is visible,

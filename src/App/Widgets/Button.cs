@@ -1276,12 +1276,12 @@ namespace App.Widgets
                 // that axis is smaller than the display.
                 if (this.Controller.Zc && StringUtil.HasText(this.Controller.Options.BWT))
                 {
-                    if (this.Controller.Size.W < this.Display.Oi.a().W)
+                    if (this.Controller.Size.W < this.Display.ScreenMetrics.a().W)
                     {
                         clipLeft += metrics.BsA;
                         clipRight -= metrics.BsA;
                     }
-                    if (this.Controller.Size.H < this.Display.Oi.a().H)
+                    if (this.Controller.Size.H < this.Display.ScreenMetrics.a().H)
                     {
                         clipTop += metrics.Bsa;
                         clipBottom -= metrics.Bsa;
@@ -1350,7 +1350,7 @@ namespace App.Widgets
             {
                 this.IsOnScreen = false;
             }
-            else if (this.Bounds.Y > this.Display.Oi.a().H)
+            else if (this.Bounds.Y > this.Display.ScreenMetrics.a().H)
             {
                 this.IsOnScreen = false;
             }
@@ -1358,7 +1358,7 @@ namespace App.Widgets
             {
                 this.IsOnScreen = false;
             }
-            else if (this.Bounds.X > this.Display.Oi.a().W)
+            else if (this.Bounds.X > this.Display.ScreenMetrics.a().W)
             {
                 this.IsOnScreen = false;
             }

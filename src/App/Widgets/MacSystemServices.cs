@@ -597,7 +597,7 @@ namespace App.Widgets
 			bool unfullScreen = false;
 			// aN() is called before the modal and called again after it on every exit path,
 			// including the exception path, so the game's display state is restored.
-			if(game != null && (game.Oi.Sl is false))
+			if(game != null && (game.ScreenMetrics.Sl is false))
 			{
 				unfullScreen = true;
 				game.aN();

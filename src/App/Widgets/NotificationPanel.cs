@@ -62,7 +62,7 @@ namespace App.Widgets
                         dposY = fh + 7;
                         newHeight += dposY;
                     }
-                    bounds = new Dimension(Fonts.Oi.a().W - boxHeight - 2, PosY, boxHeight, newHeight);
+                    bounds = new Dimension(Fonts.ScreenMetrics.a().W - boxHeight - 2, PosY, boxHeight, newHeight);
 
                     var linePos = PosY + 6 + fh / 2 + dposY;
                     foreach (var line in messageLines)

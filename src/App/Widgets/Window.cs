@@ -512,7 +512,7 @@ namespace App.Widgets
 		{
 			if (this.Owner != null && this.Owner.Wi != null)
 			{
-				Size size = this.Owner.Wi.Oi.a ();
+				Size size = this.Owner.Wi.ScreenMetrics.a ();
 				if (size.W > 0f && size.H > 0f)
 				{
 					return size;

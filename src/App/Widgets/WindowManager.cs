@@ -694,7 +694,7 @@ namespace App.Widgets
 			{
 				this.Wu = new Renderer (profile, this);
 				this.WV = new FontRegistry (profile, this);
-				this.Metrics = profile.Oi;
+				this.Metrics = profile.ScreenMetrics;
 			}
 			this.isSetup = true;
 			Active = this;
@@ -811,7 +811,7 @@ namespace App.Widgets
 		public float GetOffset () { return this.M ().BsA; }
 		public Size GetDesignSize ()
 		{
-			return this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+			return this.Wi != null ? this.Wi.ScreenMetrics.a () : new Size (640f, 480f);
 		}
 		public Vector2 GetScreenScale ()
 		{
@@ -1076,7 +1076,7 @@ namespace App.Widgets
 			{
 				return;
 			}
-			Size design = this.Wi.Oi.a ();
+			Size design = this.Wi.ScreenMetrics.a ();
 			this.Wu.DrawStdButton (App.Widgets.Renderer.StandardTexture.Black, App.Widgets.Renderer.State.Normal, new Dimension (0f, 0f, design.W, design.H), new ColourRGBA (0f, 0f, 0f, amount));
 		}
 		internal void DrawFrame (
@@ -1634,7 +1634,7 @@ namespace App.Widgets
 			{
 				return null;
 			}
-			Size design = this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+			Size design = this.Wi != null ? this.Wi.ScreenMetrics.a () : new Size (640f, 480f);
 			var options = new Window.WindowOptions
 			{
 				BWn = Window.WindowAnchor2.Dominant,
@@ -1990,7 +1990,7 @@ namespace App.Widgets
 			float itemHeight = Math.Max (this.M ().BSz, 20f);
 			float top = StringUtil.HasText (title) ? itemHeight + 10f : 10f;
 			float textHeight = StringUtil.HasText (text) ? text.Split ('\n').Length * itemHeight + 10f : 0f;
-			Size design = this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+			Size design = this.Wi != null ? this.Wi.ScreenMetrics.a () : new Size (640f, 480f);
 			float listHeight = Math.Min (Math.Max (height, itemHeight), design.H - top - textHeight - itemHeight - 40f);
 			float dialogWidth = Math.Min (Math.Max (width + 20f, 200f), design.W);
 			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("Back"), new DialogResult [] { DialogResult.BSP }, DialogResult.BSP, callback, dialogWidth, top + textHeight + listHeight + itemHeight + 30f);
