@@ -562,12 +562,12 @@ namespace CardsCore {
     /// order, so the two must be paired.
     /// </summary>
     public void BeginDraw() {
-      if (!UseModels) { if (UseAlphaBlend) { GameProgram.OJ.k(); } }
-      GameProgram.OJ.A(false, false);
+      if (!UseModels) { if (UseAlphaBlend) { GameProgram.RenderState.k(); } }
+      GameProgram.RenderState.A(false, false);
     }
     public void EndDraw() {
-      GameProgram.OJ.p();
-      if (!UseModels) { if (UseAlphaBlend) { GameProgram.OJ.L(); } }
+      GameProgram.RenderState.p();
+      if (!UseModels) { if (UseAlphaBlend) { GameProgram.RenderState.L(); } }
     }
     public void ApplyStackTransform(CardGroup deck) {
       // Groups with fewer than two cards get no stack transform. The Z scale is the stack height,
@@ -575,7 +575,7 @@ namespace CardsCore {
       if (deck == null || deck.Fn.NumCards < 2) return;
       Matrix m = Matrix.CreateScale(StackScaleFactor.X, StackScaleFactor.Y, deck.Fn.StackHeight);
       m = Matrix.Multiply(m, deck.FN);
-      GameProgram.OJ.B(ref m);
+      GameProgram.RenderState.B(ref m);
       CloseDeckSide(deck);
     }
     public void DrawGroupCards(CardGroup cg) {
@@ -604,20 +604,20 @@ namespace CardsCore {
           Matrix mm = Matrix.CreateRotationY((float)Math.PI);
           mm = Matrix.Multiply(mm, mDisplay);
           if (faceUp) {
-            GameProgram.OJ.B(ref mm);
+            GameProgram.RenderState.B(ref mm);
             DrawCardBack(cg, index, in card.Fa, card.FH);
-            GameProgram.OJ.B(ref mDisplay);
+            GameProgram.RenderState.B(ref mDisplay);
             DrawCardTop(cg, index, in card.Fa, (int)card.Fg);
           } else {
-            GameProgram.OJ.B(ref mDisplay); DrawCardTop(cg, index, in card.Fa, (int)card.Fg);
-            GameProgram.OJ.B(ref mm);
+            GameProgram.RenderState.B(ref mDisplay); DrawCardTop(cg, index, in card.Fa, (int)card.Fg);
+            GameProgram.RenderState.B(ref mm);
             DrawCardBack(cg, index, in card.Fa, card.FH);
           }
-          if (card.FI && DrawCallback != null) { if (!faceUp) GameProgram.OJ.B(ref mDisplay); DrawCallback(card); return; }
+          if (card.FI && DrawCallback != null) { if (!faceUp) GameProgram.RenderState.B(ref mDisplay); DrawCallback(card); return; }
         }
       } else {
         GetCardMatrix(cg, card, out mDisplay);
-        GameProgram.OJ.B(ref mDisplay);
+        GameProgram.RenderState.B(ref mDisplay);
         // FaceDirection overrides the card: 1 forces the face, -1 forces the back, and 0 uses IsFaceUp.
         if (card.IsFaceUp || FaceDirection == 1) { if (FaceDirection != -1) { DrawCardTop(cg, index, in card.Fa, (int)card.Fg); } else { DrawCardBack(cg, index, in card.Fa, card.FH); } } else { DrawCardBack(cg, index, in card.Fa, card.FH); };
         if (card.FI && DrawCallback != null) { DrawCallback(card); }
@@ -631,7 +631,7 @@ namespace CardsCore {
       if (card == null) return;
       if (card.Fh) { /* The card has been flat out deleted */ return; }
       GetCardMatrix(cg, card, out Matrix mDisplay);
-      GameProgram.OJ.B(ref mDisplay);
+      GameProgram.RenderState.B(ref mDisplay);
       DrawCardShadow(cg, index, in card.Fa, card.FH);
     }
 
@@ -679,7 +679,7 @@ namespace CardsCore {
         // the cards.
         m = Matrix.Multiply(Matrix.CreateScale(1.14f, ay + .14f, 1), m);
       }
-      GameProgram.OJ.B(ref m);
+      GameProgram.RenderState.B(ref m);
       if (TheHighLight != null) { var s = TheHighLight.Value; OutlineTexture.A(in s); }
       // Picks a quarter of the outline texture by span: under 1.5, 1.5, 2.5, and 3.5 or more units
       // each use a different band.
@@ -763,7 +763,7 @@ namespace CardsCore {
       Matrix m = Matrix.CreateTranslation(x, y, z);
       // The rotation is applied before the translation, so the texture turns about its own centre.
       if (angle != 0) m = Matrix.Multiply(Matrix.CreateRotationZ(angle), m);
-      GameProgram.OJ.B(ref m);
+      GameProgram.RenderState.B(ref m);
       tex.H();
     }
     #endregion

@@ -1247,7 +1247,7 @@ namespace Game
             if (!this.IsVisible()) return;
             if (this.textRenderer == null) return;
 
-            bool cn = this.display.OJ.G(true);
+            bool cn = this.display.RenderState.G(true);
             if (this.overlayMode && this.mode != ChatPanel.ChatMode2.Secondary)
             {
                 if (this.backdrop != null) this.backdrop.b();
@@ -1344,7 +1344,7 @@ namespace Game
             }
 
             this.textRenderer.EndDrawing();
-            if (cn) this.display.OJ.aL();
+            if (cn) this.display.RenderState.aL();
         }
 
         public void SetCanvasOffset(System.Nullable<float> p = null)

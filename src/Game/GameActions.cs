@@ -40,9 +40,9 @@ namespace Game {
 
 		public void HandleLink(bool render = true) {
 			if (DeviceDetector.IsHybridPhoneOrTablet()) {
-				this.program.OJ.ao();
+				this.program.RenderState.ao();
 			} else {
-				this.program.OJ.B(0, cameraHeight, 0);
+				this.program.RenderState.B(0, cameraHeight, 0);
 			}
 			if (render) {
 				this.game.GetUiPanels().RenderBoard();

@@ -1176,7 +1176,7 @@ namespace Game
         {
             Cards cards = game?.GetCards();
             HeartsGame.LayoutVars lv = game?.GetLayoutVars();
-            if (cards == null || lv == null || game.GetProgram()?.OJ == null)
+            if (cards == null || lv == null || game.GetProgram()?.RenderState == null)
                 return;
             int numPlayers = IsReady(false) ? getVars().NumPlayers : lv.PlayersHandPosFour.Length;
             bool four = numPlayers != 3;
@@ -1213,7 +1213,7 @@ namespace Game
         /// </summary>
         private void Place(Cards cards, CardGroup group, string name, int maxCards, bool visible, bool faceUp, Vector2 pos, float angle, CardGroup.AlignType align, float spread)
         {
-            Vector2 scale = game.GetProgram().OJ.MP;
+            Vector2 scale = game.GetProgram().RenderState.MP;
             Vector2 pixels = pos * scale;
             Vector2 next = (pos + new Vector2(spread, 0f)) * scale;
             if (!cards.TryProject(in pixels, 0f, out Vector3 world) || !cards.TryProject(in next, 0f, out Vector3 step))
@@ -1498,7 +1498,7 @@ namespace Game
         {
             pointer = cursor;
             Cards cards = game?.GetCards();
-            Vector2 pixels = new Vector2((cursor.X + 1f) / 2f * Metrics.LayoutWidth, (1f - cursor.Y) / 2f * Metrics.LayoutHeight) * (game?.GetProgram().OJ?.MP ?? Vector2.One);
+            Vector2 pixels = new Vector2((cursor.X + 1f) / 2f * Metrics.LayoutWidth, (1f - cursor.Y) / 2f * Metrics.LayoutHeight) * (game?.GetProgram().RenderState?.MP ?? Vector2.One);
             if (!inputEnabled || cards == null || m_localPlayerNum < 0 || !cards.TryProject(in pixels, 0f, out Vector3 point))
                 return;
             bool passingNow = passing != null && IsReady(false) && getVars().MainState == GameTypes.MainState.Passing;

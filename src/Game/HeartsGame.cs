@@ -541,11 +541,11 @@ namespace Game
 
 		void ResetScene()
 		{
-			if (program.OJ != null)
+			if (program.RenderState != null)
 			{
-				program.OJ.G();
-				program.OJ.J();
-				program.OJ.B(false);
+				program.RenderState.G();
+				program.RenderState.J();
+				program.RenderState.B(false);
 			}
 			ApplyViewMode(0);
 			ResetTimers(false);
@@ -612,12 +612,12 @@ namespace Game
 
 			if (DeviceDetector.IsHybridPhoneOrTablet())
 			{
-				program.OJ.A(0.3f);
-				program.OJ.X();
-				BlendModes blend = program.OJ;
+				program.RenderState.A(0.3f);
+				program.RenderState.X();
+				BlendModes blend = program.RenderState;
 				ColourRGB white = Colour.White;
 				blend.B(in white);
-				BlendModes lightBlend = program.OJ;
+				BlendModes lightBlend = program.RenderState;
 				Vector3 lightPosition = new Vector3(50f, 50f, 100f);
 				lightBlend.A(in lightPosition);
 			}
@@ -626,10 +626,10 @@ namespace Game
 				LightingSettings.Options lighting = GetGameState(true).InputSettings;
 				if ((sbyte)lighting.System == 0)
 				{
-					program.OJ.A(lighting.DirectionalAmbientLevel);
-					program.OJ.X();
-					program.OJ.B(in lighting.MainColour);
-					program.OJ.a(100f, -100f, 150f);
+					program.RenderState.A(lighting.DirectionalAmbientLevel);
+					program.RenderState.X();
+					program.RenderState.B(in lighting.MainColour);
+					program.RenderState.a(100f, -100f, 150f);
 				}
 				else
 				{
@@ -638,8 +638,8 @@ namespace Game
 						logger.U(null);
 						lightingWarnings++;
 					}
-					program.OJ.x();
-					program.OJ.A(0, lighting.MainColour, Colour.Black, new Vector3(0f, 0f, lighting.PointHeight), 400f, lighting.PointIntensity, 1f, 0f, 0f);
+					program.RenderState.x();
+					program.RenderState.A(0, lighting.MainColour, Colour.Black, new Vector3(0f, 0f, lighting.PointHeight), 400f, lighting.PointIntensity, 1f, 0f, 0f);
 				}
 			}
 
@@ -969,15 +969,15 @@ namespace Game
 			{
 				if (DeviceDetector.IsHybridDesktopOrOff() && board.CurrentAppearance.BEX == 0)
 				{
-					program.OJ.A(in board.CurrentAppearance.BEy);
+					program.RenderState.A(in board.CurrentAppearance.BEy);
 					return;
 				}
 
-				program.OJ.A(in ThemeColours.Ld);
+				program.RenderState.A(in ThemeColours.Ld);
 				return;
 			}
 
-			program.OJ.A(in ThemeColours.Ld);
+			program.RenderState.A(in ThemeColours.Ld);
 		}
 
 		internal void OnSceneReady()
@@ -1000,7 +1000,7 @@ namespace Game
 				SetGameActive(!focused);
 				if (!focused)
 				{
-					if (program.OJ?.R() ?? false)
+					if (program.RenderState?.R() ?? false)
 					{
 						HandleCancel();
 					}
@@ -1507,7 +1507,7 @@ namespace Game
 
 		void ApplyViewMode(sbyte mode)
 		{
-			if (program.OJ == null)
+			if (program.RenderState == null)
 			{
 				return;
 			}
@@ -1517,7 +1517,7 @@ namespace Game
 				mode = viewMode;
 			}
 
-			program.OJ.A(0.1f, 200f, true);
+			program.RenderState.A(0.1f, 200f, true);
 			viewMode = mode;
 			if (HasUser())
 			{
@@ -2356,7 +2356,7 @@ namespace Game
 
 		public void UpdateRender()
 		{
-			if (program.OJ == null)
+			if (program.RenderState == null)
 			{
 				return;
 			}
@@ -2398,11 +2398,11 @@ namespace Game
 		{
 			if (overlayOnly)
 			{
-				bool restore = program.OJ.W();
+				bool restore = program.RenderState.W();
 				gameActions.HandleLink(true);
 				if (restore)
 				{
-					program.OJ.u();
+					program.RenderState.u();
 				}
 				return;
 			}
@@ -2416,20 +2416,20 @@ namespace Game
 			{
 				if (board.CurrentAppearance.BEX == 0 || board.BackgroundTexture == null || !board.BackgroundTexture.G())
 				{
-					program.OJ.G();
+					program.RenderState.G();
 				}
 				else
 				{
-					program.OJ.e(true);
-					if (!program.OJ.A(false, false))
+					program.RenderState.e(true);
+					if (!program.RenderState.A(false, false))
 					{
 						return;
 					}
 
 					board.BackgroundTexture.A(1f, 1f, 1f, 1f);
 					board.BackgroundTexture.H();
-					program.OJ.p();
-					program.OJ.aL();
+					program.RenderState.p();
+					program.RenderState.aL();
 				}
 			}
 
@@ -2483,13 +2483,13 @@ namespace Game
 
 			menuCardGroup.A(2f, 1.5f, true);
 			GetTimers()?.ApplyCamera(-1, null);
-			program.OJ.B(in area);
+			program.RenderState.B(in area);
 			gameActions.HandleLink(highlight);
 			cards.BeginDraw();
 			menuCardGroup.o();
 			cards.EndDraw();
 			gameActions.a();
-			program.OJ.aS();
+			program.RenderState.aS();
 		}
 
 		UserCabinet GetCabinet(Tournament source)

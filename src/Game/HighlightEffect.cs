@@ -298,8 +298,8 @@ namespace Game
 
 				if( w > 0.0f && h > 0.0f )
 				{
-					mMonoGame_.OJ.k() ;
-					mMonoGame_.OJ.A( false  , false ) ;
+					mMonoGame_.RenderState.k() ;
+					mMonoGame_.RenderState.A( false  , false ) ;
 
 					float a ;
 					// Alpha rises until 0.5 and then falls, reaching 0 at 2. For example, at 0.5
@@ -312,18 +312,18 @@ namespace Game
 					// The left and right halves are drawn from two different texture regions and
 					// are moved apart by woff.
 					mImageSpell_.B( -w + xoff , -h / 2.0f , w , h ) ;
-					mMonoGame_.OJ.B( p.bMJ.X - woff , p.bMJ.Y , p.bMJ.Z ) ;
+					mMonoGame_.RenderState.B( p.bMJ.X - woff , p.bMJ.Y , p.bMJ.Z ) ;
 
 					mImageSpell_.B( new Engine.TexCoords( 0.125f , 0.001f , 0.48f , 0.5f ) , false ) ;
 
 					mImageSpell_.B( 0.0f - xoff , -h / 2.0f , w , h ) ;
-					mMonoGame_.OJ.B( p.bMJ.X + woff , p.bMJ.Y , p.bMJ.Z ) ;
+					mMonoGame_.RenderState.B( p.bMJ.X + woff , p.bMJ.Y , p.bMJ.Z ) ;
 
 					mImageSpell_.B( new Engine.TexCoords( 0.52f , 0.001f , 0.875f , 0.5f ) , false ) ;
 
 
-					mMonoGame_.OJ.p() ;
-					mMonoGame_.OJ.L() ;
+					mMonoGame_.RenderState.p() ;
+					mMonoGame_.RenderState.L() ;
 				}
 			}
 
@@ -335,8 +335,8 @@ namespace Game
 
 				if( w > 0.0f && h > 0.0f )
 				{
-					mMonoGame_.OJ.k() ;
-					mMonoGame_.OJ.A( false  , false ) ;
+					mMonoGame_.RenderState.k() ;
+					mMonoGame_.RenderState.A( false  , false ) ;
 
 					float a = (1.0f - p.bMl ) ;
 
@@ -345,12 +345,12 @@ namespace Game
 					mImageChrist_.B( -w / 2.0f , -h / 2.0f , w , h ) ;
 					Vector3 off = new Vector3( 0.0f , 0.0f , p.bMm ) ;
 
-					mMonoGame_.OJ.A( p.bMM , off ) ;
+					mMonoGame_.RenderState.A( p.bMM , off ) ;
 
 					mImageChrist_.B( new Engine.TexCoords( 0.1f , 0.1f , 0.9f , 0.9f ) , false ) ;
 
-					mMonoGame_.OJ.p() ;
-					mMonoGame_.OJ.L() ;
+					mMonoGame_.RenderState.p() ;
+					mMonoGame_.RenderState.L() ;
 				}
 			}
 
@@ -369,8 +369,8 @@ namespace Game
 
 				if( rotW > 0.0f )
 				{
-					mMonoGame_.OJ.k() ;
-					mMonoGame_.OJ.A( false  , false ) ;
+					mMonoGame_.RenderState.k() ;
+					mMonoGame_.RenderState.A( false  , false ) ;
 
 					float a = (1.0f - p.bMK ) ;
 					mImageSpell_.A( 1.0f , 1.0f , 1.0f , a * 1.5f) ;
@@ -386,12 +386,12 @@ namespace Game
 						mScreenCenterOffset_.Z -= 6.2831854820251465f ;
 					}
 
-					mMonoGame_.OJ.A( p.bMk , mScreenCenterOffset_ ) ;
+					mMonoGame_.RenderState.A( p.bMk , mScreenCenterOffset_ ) ;
 
 					mImageSpell_.B( new Engine.TexCoords( 0.01f , 0.51f , 0.49f , 0.99f ) , false ) ;
 
-					mMonoGame_.OJ.p() ;
-					mMonoGame_.OJ.L() ;
+					mMonoGame_.RenderState.p() ;
+					mMonoGame_.RenderState.L() ;
 				}
 			}
 
@@ -418,19 +418,19 @@ namespace Game
 
 					if( piecesH > 0.0f )
 					{
-						mMonoGame_.OJ.k() ;
-						mMonoGame_.OJ.A( false  , false ) ;
+						mMonoGame_.RenderState.k() ;
+						mMonoGame_.RenderState.A( false  , false ) ;
 
 						mImageSpell_.A( 1.0f , 1.0f , 1.0f , 0.5f) ;
 
 						mImageSpell_.B( -piecesH / 2.0f , -piecesH / 2.0f , piecesH , piecesH ) ;
 
-						mMonoGame_.OJ.B( off ) ;
+						mMonoGame_.RenderState.B( off ) ;
 
 						mImageSpell_.B( new Engine.TexCoords( 0.51f , 0.51f , 0.99f , 0.99f ) , false ) ;
 
-						mMonoGame_.OJ.p() ;
-						mMonoGame_.OJ.L() ;
+						mMonoGame_.RenderState.p() ;
+						mMonoGame_.RenderState.L() ;
 					}
 				}
 

@@ -972,14 +972,14 @@ namespace Screens
 
             // Reads this state before k and restores it with aL after drawing only if it was set,
             // so drawing here leaves it as it was found.
-            bool isTickUpdateNext = UiHost.OJ.f(false);
-            UiHost.OJ.k();
+            bool isTickUpdateNext = UiHost.RenderState.f(false);
+            UiHost.RenderState.k();
 
             Engine.Dimension area = AvatarBackground.am();
             character.ShowBubble(in area, false, true, true, false);
             if (isTickUpdateNext)
             {
-                UiHost.OJ.aL();
+                UiHost.RenderState.aL();
             }
         }
 

@@ -1063,7 +1063,7 @@ namespace Screens {
 				sbyte faceDirection;
 				faceDirection = cards.GetFaceDirection();
 				cards.SetFaceUp();
-				began = ScreenProfile.OJ.G(true);
+				began = ScreenProfile.RenderState.G(true);
 				cards.BeginDraw();
 				slot = DeckSlot1;
 				for (int i = 0; i < CardSlotCount; i++) {
@@ -1114,14 +1114,14 @@ namespace Screens {
 				cards.SetFaceDirection(faceDirection);
 				cards.EndDraw();
 				if (began) {
-					ScreenProfile.OJ.aL();
+					ScreenProfile.RenderState.aL();
 				}
 			} else {
 				/* Draw the fronts for that backs' window. */
 				if (decks.Options.DeckControlMenuCurrentSet != 0) {
 					return;
 				}
-				began = ScreenProfile.OJ.f(true);
+				began = ScreenProfile.RenderState.f(true);
 				cards.BeginDraw();
 				slot = DeckSlot1;
 				for (int i = 0; i < CardSlotCount; i++) {
@@ -1147,7 +1147,7 @@ namespace Screens {
 				}
 				cards.EndDraw();
 				if (began) {
-					ScreenProfile.OJ.aL();
+					ScreenProfile.RenderState.aL();
 				}
 			}
 		}

@@ -242,7 +242,7 @@ namespace Utilities
 
         protected override void Initialize()
         {
-            OJ = new BlendModes(this);
+            RenderState = new BlendModes(this);
             Oh = new TextRenderer(this, new TextRenderer.FontSettings(programFont ?? DynamicFontFactory.DefaultFont) { FontSize = DynamicFontFactory.DefaultSize });
             OO = new DimOverlay(this);
             WatchMouseButtons();
@@ -709,21 +709,21 @@ namespace Utilities
             return ScreenMetrics;
         }
 
-        public BlendModes Graphics { get { return OJ; } }
+        public BlendModes Graphics { get { return RenderState; } }
 
-        public BlendModes Engine { get { return OJ; } }
+        public BlendModes Engine { get { return RenderState; } }
 
-        public BlendModes Renderer { get { return OJ; } }
+        public BlendModes Renderer { get { return RenderState; } }
 
-        public BlendModes Batcher { get { return OJ; } }
+        public BlendModes Batcher { get { return RenderState; } }
 
-        public BlendModes Batch { get { return OJ; } }
+        public BlendModes Batch { get { return RenderState; } }
 
-        public BlendModes Instance { get { return OJ; } }
+        public BlendModes Instance { get { return RenderState; } }
 
-        public BlendModes Cameras { get { return OJ; } }
+        public BlendModes Cameras { get { return RenderState; } }
 
-        public BlendModes Smoothing { get { return OJ; } }
+        public BlendModes Smoothing { get { return RenderState; } }
 
         /// <summary>
         /// Pixels per virtual unit on each axis.

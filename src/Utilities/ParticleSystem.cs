@@ -538,7 +538,7 @@ namespace Utilities
         /****************************************************************************/
 
         public ParticleSystem(DisplayProfile owner)  {
-            // The host must be non-null. Create and Draw read host.OJ without a check.
+            // The host must be non-null. Create and Draw read host.RenderState without a check.
             host = owner;
             Reset();
         }
@@ -598,7 +598,7 @@ namespace Utilities
                 return false;
             }
             if (created) {
-                // A recreate always frees the quad list too. It is rebuilt below only when host.OJ
+                // A recreate always frees the quad list too. It is rebuilt below only when host.RenderState
                 // allows.
                 Release(true);
             }
@@ -622,9 +622,9 @@ namespace Utilities
             ResetParticles();
             RefreshDrawFlags();
 
-            // Without a usable host.OJ no quad list exists, and DrawQuads then logs and draws
+            // Without a usable host.RenderState no quad list exists, and DrawQuads then logs and draws
             // nothing.
-            if (host.OJ != null && host.OJ.R()) {
+            if (host.RenderState != null && host.RenderState.R()) {
                 CreateQuadList();
             }
 
@@ -881,7 +881,7 @@ namespace Utilities
 
         /// @returns True on success, False on failure.
         public bool Draw(Nullable<float> opacity = default)  {
-            if (host.OJ == null || !host.OJ.R()) { return false; }
+            if (host.RenderState == null || !host.RenderState.R()) { return false; }
             if (!created || particles == null) { return false; }
 
             bool stateSaved = false;
@@ -889,38 +889,38 @@ namespace Utilities
             if (!parms.SkipStateSave) {
                 // The saved-state result is kept so that the restore at the end runs only if the
                 // save happened.
-                stateSaved = host.OJ.j();
+                stateSaved = host.RenderState.j();
             }
-            restoreAfter = host.OJ.W();
-            bool depthTest = host.OJ.M();
+            restoreAfter = host.RenderState.W();
+            bool depthTest = host.RenderState.M();
             // Depth testing is changed only when it differs, and it is put back after drawing.
             if (parms.DepthTest != depthTest) {
-                host.OJ.C(parms.DepthTest);
+                host.RenderState.C(parms.DepthTest);
             }
             switch (parms.BlendState) {
-            case 0: host.OJ.a(BlendModes.BlendMode.BiV); break;
-            case 1: host.OJ.a(BlendModes.BlendMode.BJh); break;
-            case 2: host.OJ.a(BlendModes.BlendMode.BJI); break;
-            case 3: host.OJ.a(BlendModes.BlendMode.BiY); break;
-            case 4: host.OJ.a(BlendModes.BlendMode.BiR); break;
-            case 5: host.OJ.a(BlendModes.BlendMode.BJi); break;
+            case 0: host.RenderState.a(BlendModes.BlendMode.BiV); break;
+            case 1: host.RenderState.a(BlendModes.BlendMode.BJh); break;
+            case 2: host.RenderState.a(BlendModes.BlendMode.BJI); break;
+            case 3: host.RenderState.a(BlendModes.BlendMode.BiY); break;
+            case 4: host.RenderState.a(BlendModes.BlendMode.BiR); break;
+            case 5: host.RenderState.a(BlendModes.BlendMode.BJi); break;
             default: Log2.LogStep("Unsupported blend type: " + parms.BlendState.ToString()); break;
             }
             // Every state change above must happen before DrawQuads, and the restores below must
             // come after it.
-            host.OJ.A(false, false);
+            host.RenderState.A(false, false);
 
             DrawQuads(opacity);
-            host.OJ.p();
+            host.RenderState.p();
 
             if (parms.DepthTest != depthTest) {
-                host.OJ.C(depthTest); //! Restore.
+                host.RenderState.C(depthTest); //! Restore.
             }
-            host.OJ.L();
+            host.RenderState.L();
             if (!parms.SkipStateSave) {
-                if (stateSaved) { host.OJ.i(); }
+                if (stateSaved) { host.RenderState.i(); }
             }
-            if (restoreAfter) { host.OJ.u(); }
+            if (restoreAfter) { host.RenderState.u(); }
             return true;
         }
 

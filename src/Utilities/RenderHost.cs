@@ -31,7 +31,7 @@ namespace Utilities
         /// <summary>
         /// The render state and blend modes; null until the graphics device exists.
         /// </summary>
-        public BlendModes OJ;
+        public BlendModes RenderState;
 
         protected RenderHost()
         {
@@ -45,7 +45,7 @@ namespace Utilities
 
         public RenderState t()
         {
-            return OJ;
+            return RenderState;
         }
 
         public ContentManager U()

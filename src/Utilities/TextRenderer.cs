@@ -1605,7 +1605,7 @@ namespace Utilities
 						{
 							fxPass.Apply();
 
-							this.DynamicFont.DrawString(this.host.OJ.A(),
+							this.DynamicFont.DrawString(this.host.RenderState.A(),
 								txtLine,
 								Vector2.Zero,
 								this.colour,
@@ -1624,7 +1624,7 @@ namespace Utilities
 						foreach (var fxPass in this.effect.CurrentTechnique.Passes)
 						{
 							fxPass.Apply();
-							this.host.OJ.A().DrawString(this.Font,
+							this.host.RenderState.A().DrawString(this.Font,
 								txtLine,
 								new Microsoft.Xna.Framework.Vector2(x_new, y_new),
 								this.colour,
@@ -1640,7 +1640,7 @@ namespace Utilities
 				{
 					if (this.Font != null)
 					{
-						this.host.OJ.A().DrawString(this.Font,
+						this.host.RenderState.A().DrawString(this.Font,
 							txtLine,
 							new Microsoft.Xna.Framework.Vector2(x_new, y_new),
 							this.colour,
@@ -1653,7 +1653,7 @@ namespace Utilities
 					else if (this.DynamicFont != null)
 					{
 						this.DynamicFont.DrawString(
-							this.host.OJ.A(),
+							this.host.RenderState.A(),
 							txtLine,
 							new Microsoft.Xna.Framework.Vector2(x_new, y_new),
 							this.colour,

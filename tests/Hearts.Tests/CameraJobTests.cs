@@ -89,7 +89,7 @@ namespace Hearts.Tests
             HeartsGame.LayoutVars lv = game.GetLayoutVars();
             for (int seat = 0; seat < 4; seat++)
             {
-                Vector2 pixels = lv.PlayersHandPosFour[seat] * game.GetProgram().OJ.MP;
+                Vector2 pixels = lv.PlayersHandPosFour[seat] * game.GetProgram().RenderState.MP;
                 Assert.True(game.GetCards().TryProject(in pixels, 0f, out Vector3 at));
                 Vector3 pos = fixture.Table.m_table.Hands[seat].Hand.Fn.Pos;
                 Assert.True(Vector3.Distance(at, pos) < 0.01f, $"{pos} is not at {at}");

@@ -344,7 +344,7 @@ namespace Hearts.Tests
                 device.SetRenderTarget(target);
                 device.Clear(Color.Black);
                 draw();
-                profile.OJ.Flush();
+                profile.RenderState.Flush();
                 device.SetRenderTarget(null);
                 Color[] pixels = new Color[64 * 48];
                 target.GetData(pixels);
@@ -419,7 +419,7 @@ namespace Hearts.Tests
             Assert.True(text.LoadFont());
             text.SetColour((ColourRGBA?)new ColourRGBA(1f, 1f, 1f, 1f));
             text.SetScale(0.01f, 0.01f);
-            profile.OJ.ResetWorldMatrix();
+            profile.RenderState.ResetWorldMatrix();
             Color[] drawn = Render(profile, () =>
             {
                 text.BeginDrawingPure();
@@ -443,7 +443,7 @@ namespace Hearts.Tests
         [Fact]
         public void LightingShadesWorldTrianglesByTheirNormals()
         {
-            BlendModes state = profile.OJ;
+            BlendModes state = profile.RenderState;
             Mesh mesh = new Mesh(profile, Mesh.MeshKind.Triangles, 2, null);
             mesh.SetRect(0, 1, new Vector3(-1f, -1f, 0f), new Vector3(1f, 1f, 0f));
             ColourRGB white = Colour.White;
@@ -466,7 +466,7 @@ namespace Hearts.Tests
         [Fact]
         public void PointLightFallsOffWithAngleAndEndsAtItsRange()
         {
-            BlendModes state = profile.OJ;
+            BlendModes state = profile.RenderState;
             Mesh mesh = new Mesh(profile, Mesh.MeshKind.Triangles, 2, null);
             mesh.SetRect(0, 1, new Vector3(-1f, -1f, 0f), new Vector3(1f, 1f, 0f));
             state.A(0f);
@@ -481,7 +481,7 @@ namespace Hearts.Tests
         [Fact]
         public void AreaDrawingEndsOnTheWholeWindowAndRestartDropsTheBlend()
         {
-            BlendModes state = profile.OJ;
+            BlendModes state = profile.RenderState;
             state.B(new Dimension(0f, 0f, 320f, 240f));
             Assert.False(state.IsFullSize());
             state.aS();

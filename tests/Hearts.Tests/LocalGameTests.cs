@@ -710,7 +710,7 @@ namespace Hearts.Tests
         /// <summary>A layout position (layout units) projected onto the table is where the group stands.</summary>
         private void AssertAt(Vector2 layout, Vector3 pos)
         {
-            Vector2 pixels = layout * game.GetProgram().OJ.MP;
+            Vector2 pixels = layout * game.GetProgram().RenderState.MP;
             Assert.True(game.GetCards().TryProject(in pixels, 0f, out Vector3 at));
             Assert.True(Vector3.Distance(at, pos) < 0.01f, $"{pos} is not at {at}");
         }

@@ -530,7 +530,7 @@ namespace App.Boards
 
     public override void OnEvent(InputEvent G)
     {
-      if (!Profile.OJ.R())
+      if (!Profile.RenderState.R())
       {
         return;
       }
@@ -601,16 +601,16 @@ namespace App.Boards
       {
         if (DeviceDetector.IsHybridPhoneOrTablet())
         {
-          Profile.OJ.L();
-          Profile.OJ.aL();
+          Profile.RenderState.L();
+          Profile.RenderState.aL();
           ActionIds.BoundsHandler gb4 = boundsHandler;
           if (gb4 != null)
           {
             viewPort = Profile.ScreenMetrics.C();
             gb4.Invoke(in viewPort, true);
           }
-          Profile.OJ.F(true);
-          Profile.OJ.k();
+          Profile.RenderState.F(true);
+          Profile.RenderState.k();
         }
         else
         {
@@ -676,10 +676,10 @@ namespace App.Boards
 
       // Rendering happens only when errorsOut is false. With true, this only checks whether a
       // render would be possible.
-      if (!errorsOut && Profile.OJ != null)
+      if (!errorsOut && Profile.RenderState != null)
       {
-        Profile.OJ.G();
-        Profile.OJ.ao();
+        Profile.RenderState.G();
+        Profile.RenderState.ao();
         GetBoard()?.RenderBoard();
       }
 

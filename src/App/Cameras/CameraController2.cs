@@ -276,7 +276,7 @@ namespace App.Cameras
                     Log2.LogNoteH(null);
                     return;
                 }
-                if (program.OJ == null)
+                if (program.RenderState == null)
                     return;
 
                 CameraSetting cameraSetting;
@@ -314,11 +314,11 @@ namespace App.Cameras
                 }
                 cameraSetting.UpdateLookFromAndAtVectors(ref LookFrom, ref LookAt);
 
-                program.OJ.A(cameraSetting.FOV, false);
+                program.RenderState.A(cameraSetting.FOV, false);
                 if (aspectScale.HasValue)
-                    program.OJ.B(cameraSetting.Aspect * aspectScale.Value, true);
+                    program.RenderState.B(cameraSetting.Aspect * aspectScale.Value, true);
                 else
-                    program.OJ.B(cameraSetting.Aspect, true);
+                    program.RenderState.B(cameraSetting.Aspect, true);
                 UpdateView();
             }
         }
@@ -330,7 +330,7 @@ namespace App.Cameras
                 Log2.LogNoteH(null);
                 return;
             }
-            if (program.OJ == null)
+            if (program.RenderState == null)
                 return;
             if (camera < 0)
                 camera = Options.Current;
@@ -359,8 +359,8 @@ namespace App.Cameras
                 LookAt.X = cameraSetting.From.X;
                 LookAt.Y = -cameraSetting.From.Y;
                 LookAt.Z = cameraSetting.From.Z;
-                program.OJ.A(cameraSetting.FOV, false);
-                program.OJ.a(program.ScreenMetrics.Sp, true);
+                program.RenderState.A(cameraSetting.FOV, false);
+                program.RenderState.a(program.ScreenMetrics.Sp, true);
                 UpdateView();
             }
         }
@@ -374,9 +374,9 @@ namespace App.Cameras
 
         public void UpdateView()
         {
-            if (program.OJ == null)
+            if (program.RenderState == null)
                 return;
-            program.OJ.E(in LookFrom, in LookAt);
+            program.RenderState.E(in LookFrom, in LookAt);
         }
 
         public static float GetZoomScale()
@@ -573,12 +573,12 @@ namespace App.Cameras
                 Log2.LogNoteH(null);
                 return new float?();
             }
-            if (this.program.OJ == null || !this.program.OJ.R())
+            if (this.program.RenderState == null || !this.program.RenderState.R())
                 return new float?();
-            // The limit is 90% of the value from ak, and it is cached in maxDistance. When OJ is
+            // The limit is 90% of the value from ak, and it is cached in maxDistance. When RenderState is
             // missing or R() is false, null is returned, no limit applies, and the cached value is
             // left unchanged.
-            this.maxDistance = new float?(this.program.OJ.ak() * 0.9f);
+            this.maxDistance = new float?(this.program.RenderState.ak() * 0.9f);
             return this.maxDistance;
         }
 

@@ -1363,7 +1363,7 @@ namespace App.Cameras {
       if (!onScreen) {
         display.a(ref scale.X);
         
-        corners = display.OJ.a(0f);
+        corners = display.RenderState.a(0f);
 
         float leftX = (corners.Value.BottomLeft.X + corners.Value.TopLeft.X) / 2f;
         float screenWidth = MathUtil.A((corners.Value.BottomRight.X + corners.Value.TopRight.X) / 2f - leftX);
@@ -1456,7 +1456,7 @@ namespace App.Cameras {
         Dimension leftScreen = Texture.a(display, in leftBox);
         Dimension rightScreen = Texture.a(display, in rightBox);
 
-        Vector3 offset = display.OJ.ag().Translation;
+        Vector3 offset = display.RenderState.ag().Translation;
 
         leftScreen = DimensionExtensions.Translate(in leftScreen, offset.X, offset.Y);
         rightScreen = DimensionExtensions.Translate(in rightScreen, offset.X, offset.Y);
@@ -1596,7 +1596,7 @@ namespace App.Cameras {
         return;
       } // if
 
-      display.OJ.A(false, false);
+      display.RenderState.A(false, false);
 
       textures.SpeechBalloonsLayer.A(alpha);
 
@@ -1622,7 +1622,7 @@ namespace App.Cameras {
         } // if
       } // if
 
-      display.OJ.p();
+      display.RenderState.p();
     } // DrawBalloon
 
     public void DrawAll (bool onScreen = true, bool drawText = true, bool drawDecor = true, bool drawAvatar = true) {
@@ -1632,14 +1632,14 @@ namespace App.Cameras {
       
       // The prior batch state is captured so the method can restore it; a batch it starts itself
       // on screen is ended again below.
-      bool wasDrawing = display.OJ.q();
+      bool wasDrawing = display.RenderState.q();
       bool begun = false;
 
       if (onScreen) {
-        begun = display.OJ.f(true);
+        begun = display.RenderState.f(true);
       } // if
 
-      display.OJ.A(false, true);
+      display.RenderState.A(false, true);
 
       if (drawDecor) {
         DrawDecor(onScreen);
@@ -1750,7 +1750,7 @@ namespace App.Cameras {
         } // try
       } // if
 
-      display.OJ.p();
+      display.RenderState.p();
 
       if (drawText) {
         DrawSegments(onScreen);
@@ -1758,11 +1758,11 @@ namespace App.Cameras {
 
       // Only a batch begun here is ended, so a caller's open batch is left running.
       if (begun) {
-        display.OJ.aL();
+        display.RenderState.aL();
       } // if
 
       if (wasDrawing) {
-        display.OJ.A(false, false);
+        display.RenderState.A(false, false);
       } // if
     } // DrawAll
 
@@ -1771,21 +1771,21 @@ namespace App.Cameras {
         return;
       } // if
       
-      bool wasDrawing = display.OJ.q();
+      bool wasDrawing = display.RenderState.q();
       bool begun = false;
 
       if (onScreen) {
-        begun = display.OJ.f(true);
+        begun = display.RenderState.f(true);
       } // if
 
       DrawSegments(onScreen);
 
       if (begun) {
-        display.OJ.aL();
+        display.RenderState.aL();
       } // if
 
       if (wasDrawing) {
-        display.OJ.A(false, false);
+        display.RenderState.A(false, false);
       } // if
     } // DrawBubble
 
@@ -1993,14 +1993,14 @@ namespace App.Cameras {
         return;
       } // if
 
-      bool wasDrawing = display.OJ.q();
+      bool wasDrawing = display.RenderState.q();
       bool begun = false;
 
       if (onScreen) {
-        begun = display.OJ.f(true);
+        begun = display.RenderState.f(true);
       } // if
 
-      display.OJ.A(false, false);
+      display.RenderState.A(false, false);
 
       if (colour != null && fadeAlpha != null) {
         ColourRGBA tint = colour.Value;
@@ -2020,14 +2020,14 @@ namespace App.Cameras {
 
       textures.MarkerLayer.H();
 
-      display.OJ.p();
+      display.RenderState.p();
 
       if (begun) {
-        display.OJ.aL();
+        display.RenderState.aL();
       } // if
       
       if (wasDrawing) {
-        display.OJ.A(false, false);
+        display.RenderState.A(false, false);
       } // if
     } // DrawBox
 

@@ -1871,25 +1871,25 @@ namespace App.Core {
         {
           if (mobileFullScreen)
           {
-            bool needsReset = profile.OJ.f(true);
-            bool needsPop = profile.OJ.Q();
+            bool needsReset = profile.RenderState.f(true);
+            bool needsPop = profile.RenderState.Q();
             MobileTexture.H();
             if (needsPop)
             {
-              profile.OJ.p();
+              profile.RenderState.p();
             }
             if (needsReset)
             {
-              profile.OJ.aL();
+              profile.RenderState.aL();
             }
           }
           else
           {
-            bool needsPop = profile.OJ.Q();
+            bool needsPop = profile.RenderState.Q();
             MobileTexture.h();
             if (needsPop)
             {
-              profile.OJ.p();
+              profile.RenderState.p();
             }
           }
         }
@@ -1901,7 +1901,7 @@ namespace App.Core {
             Log2.LogStep("Board main tex not ok.");
             missingTextureLogCount++;
           }
-          profile.OJ.H();
+          profile.RenderState.H();
         }
       }
       else
@@ -1917,20 +1917,20 @@ namespace App.Core {
           return;
         }
 
-        profile.OJ.k();
+        profile.RenderState.k();
         // Unlit tables switch lighting state off for the draw and back on after it.
         if (!cache.TableLit)
         {
-          profile.OJ.V();
+          profile.RenderState.V();
         }
-        profile.OJ.A(false, false);
+        profile.RenderState.A(false, false);
         BoardMesh.D();
-        profile.OJ.p();
+        profile.RenderState.p();
         if (!cache.TableLit)
         {
-          profile.OJ.u();
+          profile.RenderState.u();
         }
-        profile.OJ.L();
+        profile.RenderState.L();
       }
     }
 

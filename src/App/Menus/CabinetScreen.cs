@@ -439,8 +439,8 @@ namespace App.Menus
 				PrepareGrid();
 			}
 			// The buffer state is saved here and restored after drawing.
-			bool _IntraFrame2DBuffer = mDisplay.OJ.f(true);
-			mDisplay.OJ.A(false, false);
+			bool _IntraFrame2DBuffer = mDisplay.RenderState.f(true);
+			mDisplay.RenderState.A(false, false);
 			mGraphicsInGame.A(mDialog0Alpha);
 			for (int m = 0; m < mGrid.slotRects.Length; m++)
 			{
@@ -501,10 +501,10 @@ namespace App.Menus
 			mGraphicsInGame.B(in mDecorRendersData.CornerUpper, false);
 			mGraphicsInGame.a(in mDecorRenders.ListBottomRightRect, true);
 			mGraphicsInGame.B(in mDecorRendersData.EdgeUpperRight, false);
-			mDisplay.OJ.p();
+			mDisplay.RenderState.p();
 			if (_IntraFrame2DBuffer)
 			{
-				mDisplay.OJ.aL();
+				mDisplay.RenderState.aL();
 			}
 		}
 

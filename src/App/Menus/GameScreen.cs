@@ -573,13 +573,13 @@ namespace App.Menus {
 		}
 
 		/// <summary>
-		/// Sets OJ to zero when it exists and shows the state machine window only while the game is
+		/// Sets RenderState to zero when it exists and shows the state machine window only while the game is
 		/// in Menu mode.
 		/// </summary>
 		public override void OnShowing() {
 			this.RefreshScreens();
-			if (profile.OJ != null) {
-				this.profile.OJ.A(0f, 0f, 0f);
+			if (profile.RenderState != null) {
+				this.profile.RenderState.A(0f, 0f, 0f);
 			}
 
 			game.GetGroup()?.SetMpsiFlags(true, true);

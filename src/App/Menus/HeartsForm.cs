@@ -516,9 +516,9 @@ namespace App.Menus
         /// <returns>An <see cref="bool"/> value indicating success.</returns>
         protected override bool d()
         {
-            // Returns false when OJ is null. When ScreenMetrics is null, it returns true without running the
+            // Returns false when RenderState is null. When ScreenMetrics is null, it returns true without running the
             // test step or back handling.
-            if (OJ == null)
+            if (RenderState == null)
             {
                 return false;
             }
@@ -592,7 +592,7 @@ namespace App.Menus
         /// </summary>
         protected override void E()
         {
-            if (OJ == null)
+            if (RenderState == null)
             {
                 return;
             }

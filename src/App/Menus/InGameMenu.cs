@@ -475,7 +475,7 @@ namespace App.Menus
                 this.UpdateVisibility();
                 // In full screen the cards use the area above the menu button, minus 6 units of
                 // gap.
-                this.fullScreenArea = this.form.OJ.d(0, 0, this.form.j().W, (int)this.menuButton.aF() - 6);
+                this.fullScreenArea = this.form.RenderState.d(0, 0, this.form.j().W, (int)this.menuButton.aF() - 6);
                 this.heartsGame.GetCards().A(in this.fullScreenArea);
                 List<Button> items = new List<Button>();
                 if (this.chatButton?.n() ?? false)
@@ -877,7 +877,7 @@ namespace App.Menus
             {
                 return;
             }
-            this.form.OJ.A(in this.fullScreenArea);
+            this.form.RenderState.A(in this.fullScreenArea);
         }
 
         /// <summary>
@@ -889,7 +889,7 @@ namespace App.Menus
             {
                 return;
             }
-            this.form.OJ.aS();
+            this.form.RenderState.aS();
         }
 
         /// <summary>
@@ -1426,7 +1426,7 @@ namespace App.Menus
             this.networkPanel = null;
             this.networkButtons = null;
             // Restores the default 640x480 area used before any full-screen layout.
-            this.fullScreenArea = this.form.OJ.d(0, 0, 640, 480);
+            this.fullScreenArea = this.form.RenderState.d(0, 0, 640, 480);
             this.heartsGame.GetCards().D();
             if (DeviceDetector.IsHybridPhoneOrTablet() == true)
             {

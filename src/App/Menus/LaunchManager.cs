@@ -432,41 +432,41 @@ namespace App.Menus
 				if ( splashTexture == null )
 				{
 					// With nothing to draw, this call runs instead and returns early.
-					profile.OJ.H();
+					profile.RenderState.H();
 					return;
 				}
 
 				// Fetch if HW set
-				bool isHw = profile.OJ.f(true);
+				bool isHw = profile.RenderState.f(true);
 
-				profile.OJ.A(false, false);
+				profile.RenderState.A(false, false);
 
 				// Pass to render
 				splashTexture.H();
 
 				// Reset default
-				profile.OJ.p();
+				profile.RenderState.p();
 
 				// Flip back if expected
 				if ( isHw )
-					profile.OJ.aL();
+					profile.RenderState.aL();
 			}
 			else
 			{
 				if ( pictureSets == null )
 				{
-					profile.OJ.H();
+					profile.RenderState.H();
 					return;
 				}
 
 				// Fetch HW setting
-				bool isHw = profile.OJ.f(true);
+				bool isHw = profile.RenderState.f(true);
 
 				pictureSets.UpdateAllSets();
 
 				// Flip back if expected
 				if ( isHw )
-					profile.OJ.aL();
+					profile.RenderState.aL();
 			}
 		}
 

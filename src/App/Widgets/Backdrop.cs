@@ -152,7 +152,7 @@ namespace App.Widgets
 		/// <summary>Draws the quads in use.</summary>
 		public void b()
 		{
-			RenderState state = profile?.OJ;
+			RenderState state = profile?.RenderState;
 			if (state == null || !state.R() || used == 0)
 			{
 				return;

@@ -179,7 +179,7 @@ namespace App.Widgets
 
 		private void Render(RenderState.LitVertex[] data, bool onScreen)
 		{
-			RenderState state = profile?.OJ;
+			RenderState state = profile?.RenderState;
 			if (state == null || !state.R())
 			{
 				return;

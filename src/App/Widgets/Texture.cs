@@ -122,7 +122,7 @@ namespace App.Widgets
 
 		private RenderState State
 		{
-			get { return profile?.OJ; }
+			get { return profile?.RenderState; }
 		}
 
 		// Loading
@@ -728,7 +728,7 @@ namespace App.Widgets
 		/// <summary>The rectangle in layout units that the world rectangle (plane z = 0, y up) covers on the screen.</summary>
 		public static Dimension a(DisplayProfile display, in Dimension world)
 		{
-			RenderState state = display?.OJ;
+			RenderState state = display?.RenderState;
 			if (state == null)
 			{
 				return world;
