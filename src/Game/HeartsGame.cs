@@ -501,11 +501,11 @@ namespace Game
 			SkinLoader.ApplyDefaultLayout(windowManager);
 			if (DeviceDetector.IsXbox())
 			{
-				windowManager.Wr.BTX[0].BsJ *= 1.5f;
-				windowManager.Wr.BTX[0].BsI *= 1.5f;
+				windowManager.SkinOptions.BTX[0].BsJ *= 1.5f;
+				windowManager.SkinOptions.BTX[0].BsI *= 1.5f;
 			}
-			windowManager.Wr.BTG = 0;
-			windowManager.Wr.BTg = false;
+			windowManager.SkinOptions.BTG = 0;
+			windowManager.SkinOptions.BTg = false;
 			ButtonLayoutStyler.ApplyButtonLayout(program, windowManager);
 		}
 

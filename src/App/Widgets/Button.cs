@@ -404,7 +404,7 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// host must be non-null, because its Wi and Wr are read directly. ResetState3 runs first
+        /// host must be non-null, because its Wi and SkinOptions are read directly. ResetState3 runs first
         /// so every field has its default before the host-dependent fields are set.
         /// </summary>
         private void Construct(WindowManager host, string label, ButtonContainer group, Button.ButtonKind kind, string textureName, string text, float x, float y, float width, float height)
@@ -434,7 +434,7 @@ namespace App.Widgets
             this.IsActive4 = true;
             this.Opacity = 0f;
             this.Zoom = 1f;
-            this.WrapText = host.Wr.BTk;
+            this.WrapText = host.SkinOptions.BTk;
             SetTextureName(textureName);
             // Negative sizes are replaced with metric defaults only for a valid kind with a Host.
             // An Invalid kind passes the negative size on, and SetBounds then turns it into an

@@ -429,7 +429,7 @@ namespace App.Widgets
             }
             // A nonzero BTG means the top collection must be reselected first; if none qualifies,
             // back navigation is refused.
-            if (owner.Wr.BTG != 0)
+            if (owner.SkinOptions.BTG != 0)
             {
                 if (!ActivateTopCollection())
                 {

@@ -122,7 +122,7 @@ namespace App.Widgets
 			}
 		}
 
-		//	Skin sizes for one layout (SkinLoader fills one per layout in Wr.BTX).
+		//	Skin sizes for one layout (SkinLoader fills one per layout in SkinOptions.BTX).
 		public class DialogListItem
 		{
 			public float BSZ = 60f, BSw = 30f, BSz = 20f;
@@ -633,7 +633,7 @@ namespace App.Widgets
 		public DisplayProfile Wi;
 		public Renderer Wu;
 		public FontRegistry WV;
-		public SkinSettings Wr = new SkinSettings ();
+		public SkinSettings SkinOptions = new SkinSettings ();
 		public InputState Input = new InputState ();
 		public ClockState Clock = new ClockState ();
 		public LayoutSettings Layout = new LayoutSettings ();
@@ -796,11 +796,11 @@ namespace App.Widgets
 		public DialogListItem M ()
 		{
 			int index = (int) this.b ();
-			if (index < 0 || index >= this.Wr.BTX.Length)
+			if (index < 0 || index >= this.SkinOptions.BTX.Length)
 			{
 				index = 0;
 			}
-			return this.Wr.BTX [index];
+			return this.SkinOptions.BTX [index];
 		}
 		public DialogListItem GetMetrics () { return this.M (); }
 		public DialogListItem GetStyle () { return this.M (); }
