@@ -32,7 +32,7 @@ namespace App.Boards
 			// DeviceInfo is copied from the window only when one already exists, so it stays null
 			// until BindContext runs or the base constructor supplies a window.
 			if (window!=null)
-				DeviceInfo=window.Wi;
+				DeviceInfo=window.Profile;
 		}
 
 		public AwardsScreen(ScreenHost aGroup) : base(aGroup)
@@ -44,7 +44,7 @@ namespace App.Boards
 				BindContext(aGroup);
 
 			if (window!=null)
-				DeviceInfo=window.Wi;
+				DeviceInfo=window.Profile;
 		}
 
 		public void BindContext(ScreenHost aGroup)
@@ -56,7 +56,7 @@ namespace App.Boards
 			// The window is taken from the group rather than kept from the constructor, so
 			// rebinding to another host also moves DeviceInfo to that host's display profile.
 			window=aGroup.GetWindow();
-			DeviceInfo=window != null ? window.Wi : null;
+			DeviceInfo=window != null ? window.Profile : null;
 		}
 
 		public bool Show(ScreenHost aGroup, ScreenId style)

@@ -62,7 +62,7 @@ namespace App.Boards
 			if (window != null)
 			{
 				// Store a reference to main interface state for fast access.
-				Profile = window.Wi;
+				Profile = window.Profile;
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace App.Boards
 			if (window != null)
 			{
 				// Store a reference to main interface state for fast access.
-				Profile = window.Wi;
+				Profile = window.Profile;
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace App.Boards
 			Log2.LogCondition(e != null && e.GetWindow() != null, "");
 			base.BindContext(e);
 			window = e.GetWindow();
-			Profile = window != null ? window.Wi : null;
+			Profile = window != null ? window.Profile : null;
 		}
 
 		//------------------------------------------------------------------------------------------------------------------------

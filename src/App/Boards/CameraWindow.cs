@@ -32,7 +32,7 @@ namespace App.Boards
 			OnLoad();
 			if (f != null) BindContext(f);
 			// Store a reference to device handlers and controls for MWINs
-			if (window != null) UiManager = window.Wi;
+			if (window != null) UiManager = window.Profile;
 			return;
 		}
 		public CameraWindow(Widgets.ScreenHost e) : base(e)
@@ -40,7 +40,7 @@ namespace App.Boards
 			OnLoad();
 			if (e != null) BindContext(e);
 			// Store a reference to device handlers and controls for MWINs
-			if (window != null) UiManager = window.Wi;
+			if (window != null) UiManager = window.Profile;
 			return;
 		}
 
@@ -50,7 +50,7 @@ namespace App.Boards
 			global::Utilities.Log2.LogCondition(e != null && e.GetWindow() != null, "");
 			base.BindContext(e);
 			window = e.GetWindow();
-			UiManager = window != null ? window.Wi : null;
+			UiManager = window != null ? window.Profile : null;
 		}
 
 		// Use this interface

@@ -41,7 +41,7 @@ namespace App.Boards
 			OnLoad();
 			if (f != null) BindContext(f);
 			// Store a reference to device handlers and controls for MWINs
-			if (window != null) UiManager = window.Wi;
+			if (window != null) UiManager = window.Profile;
 			return;
 		}
 		public ControllerWindow(Widgets.ScreenHost e) : base(e)
@@ -49,7 +49,7 @@ namespace App.Boards
 			OnLoad();
 			if (e != null) BindContext(e);
 			// Store a reference to device handlers and controls for MWINs
-			if (window != null) UiManager = window.Wi;
+			if (window != null) UiManager = window.Profile;
 			return;
 		}
 
@@ -59,7 +59,7 @@ namespace App.Boards
 			global::Utilities.Log2.LogCondition(e != null && e.GetWindow() != null, "");
 			base.BindContext(e);
 			window = e.GetWindow();
-			UiManager = window != null ? window.Wi : null;
+			UiManager = window != null ? window.Profile : null;
 		}
 
 		// Use this interface

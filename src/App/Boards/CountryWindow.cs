@@ -30,7 +30,7 @@ namespace App.Boards
 			Profile = null; this.OnLoad (); if (i != null) { this.BindContext (i); }
 
 			if (window != null) {
-				Profile = window.Wi;
+				Profile = window.Profile;
 			}
 		}
 
@@ -39,7 +39,7 @@ namespace App.Boards
 			Profile = null; this.OnLoad (); if (i != null) { this.BindContext (i); }
 
 			if (window != null) {
-				Profile = window.Wi;
+				Profile = window.Profile;
 			}
 		}
 
@@ -53,7 +53,7 @@ namespace App.Boards
 			base.BindContext (i);
 			window = i.GetWindow ();
 			// We also cache the display profile we were built against.
-			Profile = window.Wi;
+			Profile = window.Profile;
 		}
 			
 		/// <summary>

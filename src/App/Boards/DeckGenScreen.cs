@@ -55,7 +55,7 @@ namespace App.Boards
             }
             if (window != null)
             {
-                uiContext = window.Wi;
+                uiContext = window.Profile;
             }
         }
 
@@ -69,7 +69,7 @@ namespace App.Boards
             }
             if (window != null)
             {
-                uiContext = window.Wi;
+                uiContext = window.Profile;
             }
         }
 
@@ -81,7 +81,7 @@ namespace App.Boards
             Log2.LogCondition(win != null && win.GetWindow() != null, "");
             base.BindContext(win);
             window = win.GetWindow();
-            uiContext = window != null ? window.Wi : null;
+            uiContext = window != null ? window.Profile : null;
         }
 
         public bool TryOpenCollection(ScreenHost win, App.Core.ScreenId seed)

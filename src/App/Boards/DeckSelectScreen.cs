@@ -122,7 +122,7 @@ namespace App.Boards
 			if(layout != null)
 				BindContext(layout);
 			if(window != null)
-				ScreenProfile = window.Wi;
+				ScreenProfile = window.Profile;
 		}
 			
 		/// <summary>
@@ -137,11 +137,11 @@ namespace App.Boards
 			if(layout != null)
 				BindContext(layout);
 			if(window != null)
-				ScreenProfile = window.Wi;
+				ScreenProfile = window.Profile;
 		}
 
 		/// <summary>
-		/// Binds this screen to a host and caches that host's window and its Wi profile. The
+		/// Binds this screen to a host and caches that host's window and its Profile. The
 		/// condition is only logged, so a null host still reaches the dereferences below and
 		/// throws.
 		/// </summary>
@@ -155,7 +155,7 @@ namespace App.Boards
 
 			// Every Create*Window method reads ScreenProfile.ScreenMetrics.IsDesktop, so this must be set before any
 			// window is built.
-			ScreenProfile = window != null ? window.Wi : null;
+			ScreenProfile = window != null ? window.Profile : null;
 		}
 
 		/// <summary>

@@ -42,7 +42,7 @@ namespace App.Boards
             {
                 // This repeats what BindContext set. It only matters when no host was passed and
                 // the base constructor supplied the window.
-                this.Manager = this.window.Wi;
+                this.Manager = this.window.Profile;
             }
         }
     
@@ -57,7 +57,7 @@ namespace App.Boards
             }
             if (this.window != null)
             {
-                this.Manager = this.window.Wi;
+                this.Manager = this.window.Profile;
             }
         }
     
@@ -72,7 +72,7 @@ namespace App.Boards
             Log2.LogCondition(sc != null && sc.GetWindow() != null, "");
             base.BindContext(sc);
             this.window = sc.GetWindow();
-            this.Manager = this.window != null ? this.window.Wi : null;
+            this.Manager = this.window != null ? this.window.Profile : null;
         }
     
         /// <summary>

@@ -64,7 +64,7 @@ namespace App.Boards
             {
                 // This assignment repeats what BindContext already set; it keeps Display filled
                 // when the host was null but the base class supplied a window.
-                Display = window.Wi;
+                Display = window.Profile;
             }
         }
 
@@ -84,7 +84,7 @@ namespace App.Boards
             // Get the visual helper objects
             if (window != null)
             {
-                Display = window.Wi;
+                Display = window.Profile;
             }
         }
 
@@ -96,7 +96,7 @@ namespace App.Boards
             base.BindContext(p);                              // Call base class so it can remember the game object
 
             window = p.GetWindow();
-            Display = window != null ? window.Wi : null;
+            Display = window != null ? window.Profile : null;
         }
 
         public bool Open(ScreenHost p, ScreenId m)

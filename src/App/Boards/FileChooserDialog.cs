@@ -36,7 +36,7 @@ namespace App.Boards
             }
             if (this.window != null)
             {
-                this.Manager = this.window.Wi;
+                this.Manager = this.window.Profile;
             }
         }
 
@@ -51,7 +51,7 @@ namespace App.Boards
             }
             if (this.window != null)
             {
-                this.Manager = this.window.Wi;
+                this.Manager = this.window.Profile;
             }
         }
 
@@ -66,7 +66,7 @@ namespace App.Boards
             Log2.LogCondition(sc != null && sc.GetWindow() != null, "");
             base.BindContext(sc);
             this.window = sc.GetWindow();
-            this.Manager = this.window != null ? this.window.Wi : null;
+            this.Manager = this.window != null ? this.window.Profile : null;
         }
 
         public new bool ShowWithOptions(ScreenHost sc, ScreenId msgk)

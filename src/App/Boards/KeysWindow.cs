@@ -28,7 +28,7 @@ namespace App.Boards
 			Profile = null; this.OnLoad (); if (i != null) { this.BindContext (i); }
 
 			if (window != null) {
-				Profile = window.Wi;
+				Profile = window.Profile;
 			}
 		}
 
@@ -37,7 +37,7 @@ namespace App.Boards
 			Profile = null; this.OnLoad (); if (i != null) { this.BindContext (i); }
 
 			if (window != null) {
-				Profile = window.Wi;
+				Profile = window.Profile;
 			}
 		}
 
@@ -47,7 +47,7 @@ namespace App.Boards
 			base.BindContext (i);
 			window = i.GetWindow ();
 			// We also cache the display profile we were built against.
-			Profile = window.Wi;
+			Profile = window.Profile;
 		}
 			
 		public bool ShowInSession (ScreenHost mwin, ScreenId pg)

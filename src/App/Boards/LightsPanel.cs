@@ -65,7 +65,7 @@ namespace App.Boards
             // from it, so Gui stays null only when no window is known.
             if (window != null)
             {
-                Gui = window.Wi;
+                Gui = window.Profile;
             }
         }
 
@@ -88,7 +88,7 @@ namespace App.Boards
             // from it, so Gui stays null only when no window is known.
             if (window != null)
             {
-                Gui = window.Wi;
+                Gui = window.Profile;
             }
         }
 
@@ -105,7 +105,7 @@ namespace App.Boards
             
             window = e.GetWindow();
 
-            Gui = window.Wi;
+            Gui = window.Profile;
         }
 
         // Bind to the screen host and open the page on the given screen

@@ -60,7 +60,7 @@ namespace App.Boards {
 			// window is a base-class field. When a host was given it has just been assigned by
 			// BindContext, so this line sets Display again to the same value.
 			if (window!=null) {
-				Display	= window.Wi;
+				Display	= window.Profile;
 			}
 		}
 
@@ -79,7 +79,7 @@ namespace App.Boards {
 				BindContext(host);
 			}
 			if (window!=null) {
-				Display	= window.Wi;
+				Display	= window.Profile;
 			}
 		}
 
@@ -95,7 +95,7 @@ namespace App.Boards {
 			base.BindContext(host);
 			// window must be assigned before Display is read from it on the next line.
 			window		= host.GetWindow();
-			Display		= window != null ? window.Wi : null;
+			Display		= window != null ? window.Profile : null;
 		}
 
 

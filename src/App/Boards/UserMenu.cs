@@ -30,7 +30,7 @@ namespace App.Boards {
             // Without a ScreenHost, base.window may still be set by the base constructor, so
             // Display is taken from it when present.
             if( base.window != null ) {
-                Display = base.window.Wi;
+                Display = base.window.Profile;
             }
         }
         /// <summary>
@@ -46,7 +46,7 @@ namespace App.Boards {
                 BindContext( Cfg );
             }
             if( base.window != null ) {
-                Display = base.window.Wi;
+                Display = base.window.Profile;
             }
         }
         /// <summary>
@@ -59,7 +59,7 @@ namespace App.Boards {
             // The window is re-read from Cfg on every bind, so rebinding to another host also
             // replaces Display.
             base.window = Cfg.GetWindow();
-            Display = base.window != null ? base.window.Wi : null;
+            Display = base.window != null ? base.window.Profile : null;
         }
         /// <summary>
         /// Binds to Cfg before handing this control to Cfg.A, so Display and base.window are set

@@ -91,7 +91,7 @@ namespace App.Boards
 			// window; the same rule as BindContext then sets Screen.
 			if (window != null)
 			{
-				Screen = window.Wi;
+				Screen = window.Profile;
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace App.Boards
 
 			if (window != null)
 			{
-				Screen = window.Wi;
+				Screen = window.Profile;
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace App.Boards
 			// Screen is taken from the host window here, so BindContext must run before any Create
 			// method reads Screen.
 			window = host.GetWindow();
-			Screen = window != null ? window.Wi : null;
+			Screen = window != null ? window.Profile : null;
 		}
 
 		/// <summary>

@@ -42,7 +42,7 @@ namespace App.Menus
 			// BindContext has already set ScreenInfo when a host was given. This repeats it from
 			// the base window so that the manager-only path gets it too.
 			if (window != null) {
-				ScreenInfo = window.Wi;
+				ScreenInfo = window.Profile;
 			}
 		}
 		
@@ -57,7 +57,7 @@ namespace App.Menus
 				this.BindContext(host);
 			}
 			if (window != null) {
-				ScreenInfo = window.Wi;
+				ScreenInfo = window.Profile;
 			}
 		}
 		
@@ -72,7 +72,7 @@ namespace App.Menus
 			Log2.LogCondition(host != null && host.GetWindow() != null, "");
 			base.BindContext(host);
 			window = host.GetWindow();
-			ScreenInfo = window != null ? window.Wi : null;
+			ScreenInfo = window != null ? window.Profile : null;
 		}
 		
 		/// <summary>

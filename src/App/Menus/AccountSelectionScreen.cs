@@ -36,7 +36,7 @@ public AccountSelectionScreen(global::App.Widgets.WindowManager manager, global:
 	Display = null;
 	OnLoad();
 	if (host != null) BindContext(host);
-	if (window != null) Display = window.Wi;
+	if (window != null) Display = window.Profile;
 }
 
 
@@ -49,7 +49,7 @@ public AccountSelectionScreen(global::App.Widgets.ScreenHost host) : base(host)
 	Display = null;
 	OnLoad();
 	if (host != null) BindContext(host);
-	if (window != null) Display = window.Wi;
+	if (window != null) Display = window.Profile;
 }
 
 
@@ -78,7 +78,7 @@ public void BindContext(global::App.Widgets.ScreenHost host)
 	base.BindContext(host);
 	// Display is read through window, so window has to be assigned first.
 	window = host.GetWindow();
-	Display = window != null ? window.Wi : null;
+	Display = window != null ? window.Profile : null;
 }
 
 

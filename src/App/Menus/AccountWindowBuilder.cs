@@ -44,7 +44,7 @@ namespace App.Menus
 			// This re-reads Display from window, which BindContext may just have set. With a null
 			// host it still picks up a window the base constructor may have provided.
 			if( window != null )
-				Display = window.Wi;
+				Display = window.Profile;
 		}
 		public AccountWindowBuilder(ScreenHost e) : base(e){
 			Display = null;
@@ -52,7 +52,7 @@ namespace App.Menus
 			if( e != null )
 				this.BindContext( e );
 			if( window != null )
-				Display = window.Wi;
+				Display = window.Profile;
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace App.Menus
 			window = e.GetWindow();
 
 			// Keep track of layout
-			Display = window != null ? window.Wi : null;
+			Display = window != null ? window.Profile : null;
 		}
 
 		/// <summary>

@@ -43,7 +43,7 @@ namespace App.Menus
             // Device is filled only if that is non-null.
             if (window != null)
             {
-                Device = window.Wi;
+                Device = window.Profile;
             }
         }
         /// <summary>
@@ -61,7 +61,7 @@ namespace App.Menus
 
             if (window != null)
             {
-                Device = window.Wi;
+                Device = window.Profile;
             }
         }
 
@@ -76,7 +76,7 @@ namespace App.Menus
             base.BindContext(iWinMgr);
 
             window = iWinMgr.GetWindow();
-            Device = window != null ? window.Wi : null;
+            Device = window != null ? window.Profile : null;
         }
         /// <summary>
         /// Binds first so that window and Device are current before the host is asked to show this

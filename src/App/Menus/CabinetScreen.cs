@@ -50,7 +50,7 @@ namespace App.Menus
 		{
 			mGame = g;
 			mObjMgr = objMgr;
-			mDisplay = mObjMgr.GetWindow().Wi;
+			mDisplay = mObjMgr.GetWindow().Profile;
 			Log2.LogCondition(mDisplay != null, "");
 
 			mTrophyRenderer = new TrophyRenderer(mDisplay);

@@ -155,7 +155,7 @@ namespace App.Menus
 			// Options is read again from the inherited window field, so a window set by the base
 			// constructor still supplies the profile when no host was given.
 			if ( window != null )
-				Options = window.Wi;
+				Options = window.Profile;
 		}
 
 
@@ -169,7 +169,7 @@ namespace App.Menus
 				BindContext ( state );
 
 			if ( window != null )
-				Options = window.Wi;
+				Options = window.Profile;
 		}
 
 
@@ -188,7 +188,7 @@ namespace App.Menus
 			window = state.GetWindow ( );
 			// Options always follows the window just bound. Code that caches the profile elsewhere
 			// goes stale after a rebind.
-			Options = window.Wi;
+			Options = window.Profile;
 		}
 
 

@@ -25,7 +25,7 @@ public class LoginScreen : Control {
 		// This reads the same value BindContext just set; without a host it leaves displayProfile
 		// null, and the Create*Window methods then fail when they read displayProfile.ScreenMetrics.
 		if (window != null) {
-			displayProfile = window.Wi;
+			displayProfile = window.Profile;
 		}
 	}
 
@@ -43,7 +43,7 @@ public class LoginScreen : Control {
 			BindContext(user);
 		}
 		if (window != null) {
-			displayProfile = window.Wi;
+			displayProfile = window.Profile;
 		}
 	}
 
@@ -60,7 +60,7 @@ public class LoginScreen : Control {
 		base.BindContext(user);
 		window = user.GetWindow();
 
-		displayProfile = window != null ? window.Wi : null;
+		displayProfile = window != null ? window.Profile : null;
 	}
 
 

@@ -44,7 +44,7 @@ namespace App.Menus
     if ( window != null )
     {
       // This is reached when the base constructor has already set window even though w is null.
-      ScreenInfo = window.Wi;
+      ScreenInfo = window.Profile;
     }
     //
   }
@@ -67,7 +67,7 @@ namespace App.Menus
     //
     if ( window != null )
     {
-      ScreenInfo = window.Wi;
+      ScreenInfo = window.Profile;
     }
 
   }
@@ -82,7 +82,7 @@ namespace App.Menus
     // ScreenInfo matches it.
     base.BindContext( w );
     window = w.GetWindow();
-    ScreenInfo = window != null ? window.Wi : null;
+    ScreenInfo = window != null ? window.Profile : null;
     //
   }
   /// <summary>

@@ -28,7 +28,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		}
 		if (window != null)
 		{
-			Device = window.Wi;
+			Device = window.Profile;
 		}
 	}
 	public MessageWindowScreen(App.Widgets.ScreenHost pMCol) : base(pMCol)
@@ -41,7 +41,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		}
 		if (window != null)
 		{
-			Device = window.Wi;
+			Device = window.Profile;
 		}
 	}
 	/// <summary>
@@ -53,7 +53,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		global::Utilities.Log2.LogCondition(pMCol != null && pMCol.GetWindow() != null, "");
 		base.BindContext(pMCol);
 		window = pMCol.GetWindow();
-		Device = window != null ? window.Wi : null;
+		Device = window != null ? window.Profile : null;
 	}
 	/// <summary>
 	/// The screen is bound before it is handed to the host, so Device is set before any window

@@ -30,7 +30,7 @@ public class PauseMenu : Control
         }
         if (window != null)
         {
-            Display = window.Wi;
+            Display = window.Profile;
         }
     }
 
@@ -44,7 +44,7 @@ public class PauseMenu : Control
         }
         if (window != null)
         {
-            Display = window.Wi;
+            Display = window.Profile;
         }
     }
 
@@ -55,7 +55,7 @@ public class PauseMenu : Control
 
         base.BindContext (sim);
         window = sim.GetWindow();
-        Display = window != null ? window.Wi : null;
+        Display = window != null ? window.Profile : null;
     }
 
     /// <summary>

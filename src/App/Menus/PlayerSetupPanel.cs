@@ -71,7 +71,7 @@ namespace App.Menus
                 // This covers the case where host was null but the base constructor already
                 // supplied window. When BindContext ran, this repeats its assignment with the same
                 // value.
-                Profile = window.Wi;
+                Profile = window.Profile;
             }        
         }
         
@@ -94,7 +94,7 @@ namespace App.Menus
             {
                 // Reached even without a host, so a window set by the base constructor still
                 // yields a Profile.
-                Profile = window.Wi;
+                Profile = window.Profile;
             }
         }
 
@@ -113,7 +113,7 @@ namespace App.Menus
             window = host.GetWindow();        
             // Profile always follows the window just taken from the host. Rebinding to another
             // host therefore also replaces the Profile used for layout decisions.
-            Profile = window != null ? window.Wi : null;        
+            Profile = window != null ? window.Profile : null;        
         }
       
 //===============================================================================

@@ -38,7 +38,7 @@ namespace App.Menus
             public PushButton(WindowManager manager, string name, ButtonContainer container, string textureName, string overlayName, float left, float top, float width, float height) : base(manager, name, container, Button.ButtonKind.Mark, textureName, overlayName, left, top, width, height)
             {
                   // Display Settings
-                  metrics = manager.Wi.T();
+                  metrics = manager.Profile.T();
                   // Starts from the no-close-button state. A close button is added only by
                   // SetAction or SetActionWithArgs.
                   Reset();

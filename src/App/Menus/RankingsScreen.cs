@@ -39,7 +39,7 @@ namespace App.Menus
 			// Covers the case where the base constructor already set window from MWIN while ssm
 			// was null, so DisplayInfo is still picked up.
 			if (window != null)
-				DisplayInfo = window.Wi;
+				DisplayInfo = window.Profile;
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace App.Menus
 			if (ssm != null)
 				BindContext(ssm);
 			if (window != null)
-				DisplayInfo = window.Wi;
+				DisplayInfo = window.Profile;
 		}
 
 		/// <summary>
@@ -65,7 +65,7 @@ namespace App.Menus
 			Log2.LogCondition((ssm != null && ssm.GetWindow() != null), "invalid state state manager");
 			base.BindContext(ssm);
 			window = ssm.GetWindow();
-			DisplayInfo = window != null ? window.Wi : null;
+			DisplayInfo = window != null ? window.Profile : null;
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ namespace App.Menus {
 		public TournamentScreen(CabinetSession session, ScreenHost host, ScreenId screenId) : base(host, screenId) {
 			_model_tournament = session;
 			_gameControl = host;
-			_layout = _gameControl.GetWindow().Wi;
+			_layout = _gameControl.GetWindow().Profile;
 			Log2.LogCondition(_layout != null, "");
 			_animation = new TrophyRenderer(_layout);
 		}

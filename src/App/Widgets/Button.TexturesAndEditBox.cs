@@ -446,7 +446,7 @@ for(index=0;index<(int)(4);++index) {
 	entry=NormalTextures.Bte[index];
 	if(!string.IsNullOrEmpty(entry.BTZ)) {
 		// A texture object is created once per slot and reused when the same slot is loaded again.
-		if(entry.BtE==null) entry.BtE=new Texture(Host.Wi,"Button - Custom",false);
+		if(entry.BtE==null) entry.BtE=new Texture(Host.Profile,"Button - Custom",false);
 		if(!entry.BtE.A(entry.BTZ,entry.BTx,entry.BTY)) {
 			Log2.LogStep("Could not load custom texture state "+index.ToString()+" <"+entry.BTZ+">");
 			HasNormalTextures=false;
@@ -467,7 +467,7 @@ if(!HasOverlayTextures) return true;
 for(index=0;index<(int)(4);++index) {
 	entry=OverlayTextures.Bte[index];
 	if(!string.IsNullOrEmpty(entry.BTZ)) {
-		if(entry.BtE==null) entry.BtE=new Texture(Host.Wi,"Button - Custom",false);
+		if(entry.BtE==null) entry.BtE=new Texture(Host.Profile,"Button - Custom",false);
 		if(!entry.BtE.A(entry.BTZ,entry.BTx,entry.BTY)) {
 			Log2.LogStep("Could not load custom texture state "+index.ToString()+" <"+entry.BTZ+">");
 			HasOverlayTextures=false;
@@ -779,7 +779,7 @@ private bool UpdateCaretBlink() {
 		IsPressed=true;
 		Host.ab();
 	}//if
-	double now=Host.Wi.oj;
+	double now=Host.Profile.oj;
 	// The caret visibility flips every 0.3 seconds of host time. The method returns true every
 	// frame while the box is open.
 	if(now-lastBlinkTime>=0.3) {
@@ -921,7 +921,7 @@ private void DrawEditBox() {
 		else renderer.SetScale(TextScaleX*@as(),TextScaleY*aT()*1.5f);
 		renderer.DrawTextCentred(caretX,Bounds.Y+Bounds.H*0.5f,State.CaretGlyph,true);
 		BO();
-		Host.Wi.aa();
+		Host.Profile.aa();
 		return;
 	}//if
 	if(!State.IsWordWrap) {Bm();return;}

@@ -404,14 +404,14 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// host must be non-null, because its Wi and SkinOptions are read directly. ResetState3 runs first
+        /// host must be non-null, because its Profile and SkinOptions are read directly. ResetState3 runs first
         /// so every field has its default before the host-dependent fields are set.
         /// </summary>
         private void Construct(WindowManager host, string label, ButtonContainer group, Button.ButtonKind kind, string textureName, string text, float x, float y, float width, float height)
         {
             this.ResetState3();
             this.Host = host;
-            this.Display = host.Wi;
+            this.Display = host.Profile;
             this.Label = label;
             this.Group = group;
             if (this.Group != null)

@@ -249,8 +249,8 @@ namespace App.Widgets {
 		#endregion
 		#region Constructors
 		public ButtonGrid(Window window, int columns = 1, int rows = 1, bool autoFit = true, sbyte gap = (sbyte)0, sbyte secondaryGap = (sbyte)0) {
-			Log2.LogCondition(window?.YV?.Wi != null, "");
-			this.displayProfile = window?.YV?.Wi;
+			Log2.LogCondition(window?.YV?.Profile != null, "");
+			this.displayProfile = window?.YV?.Profile;
 			this.Gap = gap;
 			this.secondaryGap = secondaryGap;
 			this.InitializeTracks(columns, rows);
@@ -292,7 +292,7 @@ namespace App.Widgets {
 			if(!FileStore.h(path, true)) {
 				return null;
 			}
-			backdropTexture = new Texture(this.window.YV.Wi, null, false);
+			backdropTexture = new Texture(this.window.YV.Profile, null, false);
 			if(!backdropTexture.A(path, false, Texture.RenderPass.BMv)) {
 				backdropTexture = null;
 				return null;

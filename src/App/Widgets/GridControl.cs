@@ -908,7 +908,7 @@ namespace App.Widgets
             if (button == 0 && pressed && this.Host != null)
             {
                 Vector2 pointer = this.Host.Mouse;
-                (this.tap ??= new TouchTracker(this.Host.Wi)).BeginTouch(0, pointer, false);
+                (this.tap ??= new TouchTracker(this.Host.Profile)).BeginTouch(0, pointer, false);
                 if (this.HasTitleRow() && pointer.Y < this.GetRowsArea().Y)
                 {
                     int column = this.GetColumnAt(pointer.X);

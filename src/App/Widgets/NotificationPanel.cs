@@ -169,7 +169,7 @@ namespace App.Widgets
         public NotificationPanel(WindowManager manager)
         {
             windowManager = manager;
-            profile = windowManager.Wi;
+            profile = windowManager.Profile;
             whiteTexture = -1;
             // Box widths are indexed by the DisplayProfile layout value, so there must be one
             // entry per layout.

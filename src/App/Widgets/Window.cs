@@ -510,9 +510,9 @@ namespace App.Widgets
 		}
 		Size GetScreenSize ()
 		{
-			if (this.Owner != null && this.Owner.Wi != null)
+			if (this.Owner != null && this.Owner.Profile != null)
 			{
-				Size size = this.Owner.Wi.ScreenMetrics.a ();
+				Size size = this.Owner.Profile.ScreenMetrics.a ();
 				if (size.W > 0f && size.H > 0f)
 				{
 					return size;

@@ -319,7 +319,7 @@ namespace App.Widgets
 					return;
 				}
 				//	What is batched so far draws under the scissor it was drawn with.
-				this.owner.Wi?.Batch?.Flush ();
+				this.owner.Profile?.Batch?.Flush ();
 				if (this.clip.HasValue == false)
 				{
 					device.ScissorRectangle = device.Viewport.Bounds;
@@ -707,8 +707,8 @@ namespace App.Widgets
 		public DisplayProfile player { get { return this.Wi; } }
 		public DisplayProfile B () { return this.Wi; }
 		public DisplayProfile GraphicsDevice { get { return this.Wi; } }
-		public GraphicsDevice XnaDevice { get { return this.Wi != null ? this.Wi.GraphicsDevice : null; } }
-		public BlendModes Batch { get { return this.Wi.Batch; } }
+		public GraphicsDevice XnaDevice { get { return this.Profile != null ? this.Profile.GraphicsDevice : null; } }
+		public BlendModes Batch { get { return this.Profile.Batch; } }
 		public SkinDrawer Skin { get { return this.Renderer; } }
 		public SkinDrawer Drawer { get { return this.Renderer; } }
 		public ThemeSettings GetTheme () { return this.Theme; }
@@ -785,11 +785,11 @@ namespace App.Widgets
 		//	Layout and screen size
 		public DisplayProfile.Layout b ()
 		{
-			if (this.Wi == null)
+			if (this.Profile == null)
 			{
 				return DisplayProfile.Layout.Desktop;
 			}
-			return this.Wi.GetLayout (DisplayProfile.Layout.Unset);
+			return this.Profile.GetLayout (DisplayProfile.Layout.Unset);
 		}
 		public DisplayProfile.Layout GetLayout () { return this.b (); }
 		public DisplayProfile.Layout DLayout () { return this.b (); }
@@ -807,11 +807,11 @@ namespace App.Widgets
 		public DialogListItem GetListItemStyle () { return this.M (); }
 		public DialogListItem GetListItemMetrics () { return this.M (); }
 		public DialogListItem GetMessagePanelSize () { return this.M (); }
-		public float GetUnitWidth () { return this.Wi != null ? this.Wi.k ().X : 1f; }
+		public float GetUnitWidth () { return this.Profile != null ? this.Profile.k ().X : 1f; }
 		public float GetOffset () { return this.M ().BsA; }
 		public Size GetDesignSize ()
 		{
-			return this.Wi != null ? this.Wi.ScreenMetrics.a () : new Size (640f, 480f);
+			return this.Profile != null ? this.Profile.ScreenMetrics.a () : new Size (640f, 480f);
 		}
 		public Vector2 GetScreenScale ()
 		{
@@ -948,7 +948,7 @@ namespace App.Widgets
 		//	Frame: time, per-frame update of workspaces, drawing (windows, overlays, dialogs)
 		public bool Update ()
 		{
-			float delta = this.Wi != null ? this.Wi.FrameTime : 0f;
+			float delta = this.Profile != null ? this.Profile.FrameTime : 0f;
 			this.Clock.Delta = delta;
 			this.Clock.Now += delta;
 			this.desktop.Update ();
@@ -1076,7 +1076,7 @@ namespace App.Widgets
 			{
 				return;
 			}
-			Size design = this.Wi.ScreenMetrics.a ();
+			Size design = this.Profile.ScreenMetrics.a ();
 			this.Wu.DrawStdButton (App.Widgets.Renderer.StandardTexture.Black, App.Widgets.Renderer.State.Normal, new Dimension (0f, 0f, design.W, design.H), new ColourRGBA (0f, 0f, 0f, amount));
 		}
 		internal void DrawFrame (
@@ -1107,7 +1107,7 @@ namespace App.Widgets
 				return true;
 			}
 			//	Event positions are fractions of the window; the windows work in design units.
-			Vector2 position = this.Wi != null ? this.Wi.A (in input.Position) : input.Position;
+			Vector2 position = this.Profile != null ? this.Profile.A (in input.Position) : input.Position;
 			switch (input.Kind)
 			{
 				case InputEvents.InputKind.BJt:
@@ -1634,7 +1634,7 @@ namespace App.Widgets
 			{
 				return null;
 			}
-			Size design = this.Wi != null ? this.Wi.ScreenMetrics.a () : new Size (640f, 480f);
+			Size design = this.Profile != null ? this.Profile.ScreenMetrics.a () : new Size (640f, 480f);
 			var options = new Window.WindowOptions
 			{
 				BWn = Window.WindowAnchor2.Dominant,
@@ -1990,7 +1990,7 @@ namespace App.Widgets
 			float itemHeight = Math.Max (this.M ().BSz, 20f);
 			float top = StringUtil.HasText (title) ? itemHeight + 10f : 10f;
 			float textHeight = StringUtil.HasText (text) ? text.Split ('\n').Length * itemHeight + 10f : 0f;
-			Size design = this.Wi != null ? this.Wi.ScreenMetrics.a () : new Size (640f, 480f);
+			Size design = this.Profile != null ? this.Profile.ScreenMetrics.a () : new Size (640f, 480f);
 			float listHeight = Math.Min (Math.Max (height, itemHeight), design.H - top - textHeight - itemHeight - 40f);
 			float dialogWidth = Math.Min (Math.Max (width + 20f, 200f), design.W);
 			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("Back"), new DialogResult [] { DialogResult.BSP }, DialogResult.BSP, callback, dialogWidth, top + textHeight + listHeight + itemHeight + 30f);
