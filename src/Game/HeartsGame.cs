@@ -488,8 +488,8 @@ namespace Game
 			windowManager.wD = true;
 			windowManager.a(true);
 			SkinLoader.LoadButtonTextures(windowManager, ResourcePaths.ContentRootPath, "Buttons.png");
-			windowManager.WV.a();
-			windowManager.WV.A("Main");
+			windowManager.Fonts.a();
+			windowManager.Fonts.A("Main");
 			SkinLoader.LoadTextFonts(windowManager, 0);
 			ConfigureWindowManager();
 			achievements.GetAwardsList().A(HeartsSoundManager.GetEngine());

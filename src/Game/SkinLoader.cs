@@ -1020,48 +1020,48 @@ namespace Game
 		/// <summary>Sets the standard text fonts.</summary>
 		public static bool LoadTextFonts(App.Widgets.WindowManager mwin, int fontid = -1)
 		{
-			// Returns false before any style is registered when the manager or its WV is missing.
+			// Returns false before any style is registered when the manager or its Fonts is missing.
 			if (mwin == null)
 			{ Utilities.Log2.LogStep("No mwin"); return false; }
-            if (mwin.WV == null)
+            if (mwin.Fonts == null)
             { Utilities.Log2.LogStep("No mwin fonts"); return false; }
 
 			// Each style has two scale values and an RGBA colour. Most styles use equal scales and
 			// black at 0.7–0.8 alpha.
-			mwin.WV.A(fontid, "Buttons", 1.0f, 1.0f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
-			mwin.WV.A(fontid, "Title", 1.2f, 1.2f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
-			mwin.WV.A(fontid, "Small", 0.9f, 0.9f, new Engine.ColourRGBA(0f, 0f, 0f, 0.740f));
-			mwin.WV.A(fontid, "Small2", 0.80f, 0.80f, new Engine.ColourRGBA(0f, 0f, 0f, 0.740f));
-			mwin.WV.A(fontid, "Heading1", 1.6f, 1.6f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
-			mwin.WV.A(fontid, "Heading2", 1.3f, 1.3f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
+			mwin.Fonts.A(fontid, "Buttons", 1.0f, 1.0f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
+			mwin.Fonts.A(fontid, "Title", 1.2f, 1.2f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
+			mwin.Fonts.A(fontid, "Small", 0.9f, 0.9f, new Engine.ColourRGBA(0f, 0f, 0f, 0.740f));
+			mwin.Fonts.A(fontid, "Small2", 0.80f, 0.80f, new Engine.ColourRGBA(0f, 0f, 0f, 0.740f));
+			mwin.Fonts.A(fontid, "Heading1", 1.6f, 1.6f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
+			mwin.Fonts.A(fontid, "Heading2", 1.3f, 1.3f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
 			// The two scale values differ here (0.75 and 0.9). Low, GetFile and Thin2 also use
 			// unequal scales.
-			mwin.WV.A(fontid, "Thin", 0.75f, 0.9f, new Engine.ColourRGBA(0f, 0f, 0f, 0.700f));
-			mwin.WV.A(fontid, "Low", 0.7f, 0.6f, new Engine.ColourRGBA(0f, 0f, 0f, 0.700f));
-			mwin.WV.A(fontid, "Small3", 0.71f, 0.71f, new Engine.ColourRGBA(0f, 0f, 0f, 0.740f));
+			mwin.Fonts.A(fontid, "Thin", 0.75f, 0.9f, new Engine.ColourRGBA(0f, 0f, 0f, 0.700f));
+			mwin.Fonts.A(fontid, "Low", 0.7f, 0.6f, new Engine.ColourRGBA(0f, 0f, 0f, 0.700f));
+			mwin.Fonts.A(fontid, "Small3", 0.71f, 0.71f, new Engine.ColourRGBA(0f, 0f, 0f, 0.740f));
 			// This is one of the few white styles, for text drawn on dark backgrounds. Thin2 and
 			// VerySmall are the others.
-			mwin.WV.A(fontid, "SmallWhite", 0.8f, 0.8f, new Engine.ColourRGBA(1f, 1f, 1f, 0.82f));
+			mwin.Fonts.A(fontid, "SmallWhite", 0.8f, 0.8f, new Engine.ColourRGBA(1f, 1f, 1f, 0.82f));
 			// This style is the only one set to full opacity.
-			mwin.WV.A(fontid, "GetFile", 0.6f, 0.9f, new Engine.ColourRGBA(0f, 0f, 0f, 1f));
-			mwin.WV.A(fontid, "Heading", 1.8f, 1.8f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
-			mwin.WV.A(fontid, "Thin2", 0.80f, 1.0f, new Engine.ColourRGBA(1f, 1f, 1f, 0.700f));
+			mwin.Fonts.A(fontid, "GetFile", 0.6f, 0.9f, new Engine.ColourRGBA(0f, 0f, 0f, 1f));
+			mwin.Fonts.A(fontid, "Heading", 1.8f, 1.8f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
+			mwin.Fonts.A(fontid, "Thin2", 0.80f, 1.0f, new Engine.ColourRGBA(1f, 1f, 1f, 0.700f));
 
-			mwin.WV.A(fontid, "Yellow", 1.0f, 1.0f, new Engine.ColourRGBA(0.76f, 0.71f, 0f, 0.800f));
+			mwin.Fonts.A(fontid, "Yellow", 1.0f, 1.0f, new Engine.ColourRGBA(0.76f, 0.71f, 0f, 0.800f));
 
-			mwin.WV.A(fontid, "Heading 2 Yellow", 1.3f, 1.3f, new Engine.ColourRGBA(0.69f, 0.67f, 0f, 0.800f));
-			mwin.WV.A(fontid, "ButtonsXL", 1.5f, 1.5f, new Engine.ColourRGBA(0.09f, 0.09f, 0.09f, 0.700f));
-			mwin.WV.A(fontid, "VerySmall", 0.70f, 0.70f, new Engine.ColourRGBA(1f, 1f, 1f, 0.700f));
-			mwin.WV.A(fontid, "HeadingLargeGreen", 1.85f, 1.85f, new Engine.ColourRGBA(0f, 0.64f, 0.08f, 0.8f));
-			mwin.WV.A(fontid, "Heading3", 1.15f, 1.15f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
-			mwin.WV.A(fontid, "Heading 2 Orange", 1.15f, 1.15f, new Engine.ColourRGBA(1.00f, 0.68f, 0.24f, 0.8f));
-			mwin.WV.A(fontid, "Small Gray", 0.8f, 0.8f, new Engine.ColourRGBA(0.54f, 0.53f, 0.50f, 0.8f));
-			mwin.WV.A(fontid, "Heading 2 Blue", 1.15f, 1.15f, new Engine.ColourRGBA(0.36f, 0.74f, 1f, 0.8f));
-			mwin.WV.A(fontid, "Small Yellow", 0.9f, 0.9f, new Engine.ColourRGBA(0.81f, 0.71f, 0f, 0.8f));
-			mwin.WV.A(fontid, "Blue", 1.0f, 1.0f, new Engine.ColourRGBA(0.00f, 0.36f, 0.65f, 0.8f));
-			mwin.WV.A(fontid, "Orange", 1.0f, 1.0f, new Engine.ColourRGBA(0.95f, 0.56f, 0f, 0.8f));
+			mwin.Fonts.A(fontid, "Heading 2 Yellow", 1.3f, 1.3f, new Engine.ColourRGBA(0.69f, 0.67f, 0f, 0.800f));
+			mwin.Fonts.A(fontid, "ButtonsXL", 1.5f, 1.5f, new Engine.ColourRGBA(0.09f, 0.09f, 0.09f, 0.700f));
+			mwin.Fonts.A(fontid, "VerySmall", 0.70f, 0.70f, new Engine.ColourRGBA(1f, 1f, 1f, 0.700f));
+			mwin.Fonts.A(fontid, "HeadingLargeGreen", 1.85f, 1.85f, new Engine.ColourRGBA(0f, 0.64f, 0.08f, 0.8f));
+			mwin.Fonts.A(fontid, "Heading3", 1.15f, 1.15f, new Engine.ColourRGBA(0f, 0f, 0f, 0.800f));
+			mwin.Fonts.A(fontid, "Heading 2 Orange", 1.15f, 1.15f, new Engine.ColourRGBA(1.00f, 0.68f, 0.24f, 0.8f));
+			mwin.Fonts.A(fontid, "Small Gray", 0.8f, 0.8f, new Engine.ColourRGBA(0.54f, 0.53f, 0.50f, 0.8f));
+			mwin.Fonts.A(fontid, "Heading 2 Blue", 1.15f, 1.15f, new Engine.ColourRGBA(0.36f, 0.74f, 1f, 0.8f));
+			mwin.Fonts.A(fontid, "Small Yellow", 0.9f, 0.9f, new Engine.ColourRGBA(0.81f, 0.71f, 0f, 0.8f));
+			mwin.Fonts.A(fontid, "Blue", 1.0f, 1.0f, new Engine.ColourRGBA(0.00f, 0.36f, 0.65f, 0.8f));
+			mwin.Fonts.A(fontid, "Orange", 1.0f, 1.0f, new Engine.ColourRGBA(0.95f, 0.56f, 0f, 0.8f));
 
-			// Always true once the checks pass. The results of the WV.A calls are not checked.
+			// Always true once the checks pass. The results of the Fonts.A calls are not checked.
 			return true;
 		}
         /// <summary>

@@ -83,7 +83,7 @@ namespace Hearts.Tests
         [Fact]
         public void TextStylesGoOnTheMainFont()
         {
-            FontRegistry fonts = this.manager.WV;
+            FontRegistry fonts = this.manager.Fonts;
             Assert.True(fonts.a());
             Assert.Equal(0, fonts.A("Main"));
             Assert.True(SkinLoader.LoadTextFonts(this.manager, 0));

@@ -905,7 +905,7 @@ private void DrawEditBox() {
 	metrics=Bo();
 	// IsLocked is the blink phase; the caret is drawn only in the visible half of the blink.
 	if(IsActive3 && State.IsLocked) {
-		renderer=Host.WV.A(Layer,true);
+		renderer=Host.Fonts.A(Layer,true);
 		if(renderer==null) return;
 		maskedCaretX=0.0f;
 		renderer.SetCursorIndex(State.CaretIndex);
@@ -940,7 +940,7 @@ private float MeasureTextWidth() {
 	if(Host==null) return 0.0f;
 	metrics=Bo();
 	if(!A(0)) return 0.0f;
-	renderer=Host.WV.A(Layer,true);
+	renderer=Host.Fonts.A(Layer,true);
 	if(renderer==null) return 0.0f;
 	caretX=0.0f;
 	glyphWidth=renderer.MeasureTextWidth("*",true,true);
@@ -978,7 +978,7 @@ private void HandleMousePress() {
 		int index;
 	if(Host.A(Bounds,null)) {
 	if(State.Text!=null) {
-		TextRenderer renderer=Host.WV.A(Layer,true);
+		TextRenderer renderer=Host.Fonts.A(Layer,true);
 		WindowManager.DialogListItem metrics=Bo();
 		if(renderer!=null) {
 			int caret=-1;

@@ -178,7 +178,7 @@ namespace App.Widgets
 
         private TextRenderer GetTextRenderer()
         {
-            var bz = windowManager.WV;
+            var bz = windowManager.Fonts;
             return bz?.A(true);
         }
 

@@ -760,7 +760,7 @@ namespace App.Widgets
 			{
 				loaded = false;
 			}
-			if (this.WV != null && this.WV.LoadFonts () == false)
+			if (this.Fonts != null && this.Fonts.LoadFonts () == false)
 			{
 				loaded = false;
 			}
@@ -1463,7 +1463,7 @@ namespace App.Widgets
 		TextRenderer LayerFont (
 			int layer)
 		{
-			return this.WV != null ? (this.WV.GetFontGraphics (layer, false) ?? this.WV.GetStandardFontGraphics (false)) : null;
+			return this.Fonts != null ? (this.Fonts.GetFontGraphics (layer, false) ?? this.Fonts.GetStandardFontGraphics (false)) : null;
 		}
 		//	Text in the font its caller names (a window's text font: "MWIN_FONT_DEFAULT" is the standard one), else in the
 		//	layer's font.
@@ -1481,7 +1481,7 @@ namespace App.Widgets
 			bool fit,
 			bool wrap)
 		{
-			int named = font != null && this.WV != null ? this.WV.FindFontIndex (font, false) : -2;
+			int named = font != null && this.Fonts != null ? this.Fonts.FindFontIndex (font, false) : -2;
 			this.DrawText (named >= -1 ? named : layer, align, padding, x, y, width, height, clip, text, true, fit, wrap);
 		}
 
@@ -1516,7 +1516,7 @@ namespace App.Widgets
 		public int GetTextureId (
 			string name)
 		{
-			return this.WV != null ? this.WV.FindFontIndex (name) : -2;
+			return this.Fonts != null ? this.Fonts.FindFontIndex (name) : -2;
 		}
 		public int A (string name) { return this.GetTextureId (name); }
 		public bool TryGetStyle (
@@ -1537,7 +1537,7 @@ namespace App.Widgets
 		{
 			scale = Vector2.One;
 			colour = new ColourRGBA (0f, 0f, 0f, 1f);
-			FontRegistry.FontStyle? found = this.WV != null ? this.WV.FindStyle (layer, style) : null;
+			FontRegistry.FontStyle? found = this.Fonts != null ? this.Fonts.FindStyle (layer, style) : null;
 			if (found.HasValue == false)
 			{
 				return false;
