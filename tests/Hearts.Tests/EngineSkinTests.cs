@@ -31,7 +31,7 @@ namespace Hearts.Tests
             try
             {
                 Assert.True(SkinLoader.LoadButtonTextures(this.manager, folder, "Buttons.png"));
-                Renderer skin = this.manager.Wu;
+                Renderer skin = this.manager.Textures;
 
                 Renderer.TextureButton back = skin.FindButton("Back1");
                 Assert.Equal(2, back.HorizontalMode);
@@ -62,7 +62,7 @@ namespace Hearts.Tests
             try
             {
                 SkinLoader.LoadButtonTextures(this.manager, folder, "Buttons.png");
-                Renderer skin = this.manager.Wu;
+                Renderer skin = this.manager.Textures;
                 Assert.True(skin.A(Renderer.StandardTexture.WinTitle));
                 Assert.Equal(-1, skin.a(Renderer.StandardTexture.WinTitle));
                 Assert.False(skin.A(Renderer.StandardTexture.WinTitle));

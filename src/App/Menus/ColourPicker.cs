@@ -141,7 +141,7 @@ namespace App.Menus
             this.DrawBackground(state);
             Dimension swatch = DimensionExtensions.Deflate(in this.Bounds, Math.Min(this.Bounds.W, this.Bounds.H) * 0.2f);
             ColourRGBA fill = new ColourRGBA(this.colour, this.GetEnabled() ? 1f : 0.5f);
-            this.Host.Wu.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, swatch, this.A((ColourRGBA?)fill));
+            this.Host.Textures.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, swatch, this.A((ColourRGBA?)fill));
             this.DrawCaption();
             this.DrawForeground(state);
         }

@@ -135,7 +135,7 @@ namespace App.Menus
             // Draw the title
             internal override void Draw()
             {
-                  if (Host == null || Host.Wu == null)
+                  if (Host == null || Host.Textures == null)
                   {
                         return;
                   }
@@ -170,8 +170,8 @@ namespace App.Menus
                         Present();
 
                         // Draw the heading as a special tile bar
-                        Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.BackHeading), Renderer.State.Normal, Bounds.X, Bounds.Y, width, titleHeight, colour);
-                        Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.BackMain), Renderer.State.Normal, Bounds.X, Bounds.Y + titleHeight, Bounds.W, Bounds.H - titleHeight, colour);
+                        Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.BackHeading), Renderer.State.Normal, Bounds.X, Bounds.Y, width, titleHeight, colour);
+                        Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.BackMain), Renderer.State.Normal, Bounds.X, Bounds.Y + titleHeight, Bounds.W, Bounds.H - titleHeight, colour);
 
                         // Draw the backgound widgets
                         float savedHeight = Bounds.H; Bounds.H = titleHeight;
@@ -207,7 +207,7 @@ namespace App.Menus
                               }
 
                               // Close button rectangle
-                              Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.PushButton), state, closeX, Bounds.Y + item.BTd, item.BTc, closeHeight, colour);
+                              Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.PushButton), state, closeX, Bounds.Y + item.BTd, item.BTc, closeHeight, colour);
 
                               if (!az())
                               {

@@ -828,11 +828,11 @@ namespace App.Menus
 
             if (HasTint)
             {
-                Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.Progress), Renderer.State.Normal, f2, f6_TY1, f3, f7_Height, (lV1 ? fillColour : emptyColour) * Tint);
+                Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.Progress), Renderer.State.Normal, f2, f6_TY1, f3, f7_Height, (lV1 ? fillColour : emptyColour) * Tint);
             }
             else
             {
-                Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.Progress), Renderer.State.Normal, f2, f6_TY1, f3, f7_Height, (lV1 ? fillColour : emptyColour));
+                Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.Progress), Renderer.State.Normal, f2, f6_TY1, f3, f7_Height, (lV1 ? fillColour : emptyColour));
             }
         }
         /// <summary>

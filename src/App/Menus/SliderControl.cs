@@ -785,13 +785,13 @@ namespace App.Menus
             tint = A(tint);
             if (CanScrollBack)
             {
-                Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.LeftArrow), state, Bounds.X + style.Bsg, top, style.Bsf, style.BsH, tint);
+                Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.LeftArrow), state, Bounds.X + style.Bsg, top, style.Bsf, style.BsH, tint);
             }
             if (CanScrollForward)
             {
-                Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.RightArrow), state, Bounds.X + Bounds.W - style.Bsf - style.Bsg, top, style.Bsf, style.BsH, tint);
+                Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.RightArrow), state, Bounds.X + Bounds.W - style.Bsf - style.Bsg, top, style.Bsf, style.BsH, tint);
             }
-            Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.ScrollButton), Renderer.State.Normal, thumbX, top, style.Bsh * @as(), thumbHeight, tint);
+            Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.ScrollButton), Renderer.State.Normal, thumbX, top, style.Bsh * @as(), thumbHeight, tint);
         }
 
         /// <summary>

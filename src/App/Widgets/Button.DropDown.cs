@@ -998,8 +998,8 @@ namespace App.Widgets
 					tint = this.Tint;
 				}
 				tint = this.A(tint);
-				this.Host.Wu.A(this.Host.Wu.a(Renderer.StandardTexture.UpArrow), state, x, y, metrics.BsM, metrics.Bsm / 2, tint);
-				this.Host.Wu.A(this.Host.Wu.a(Renderer.StandardTexture.DownArrow), state, x, y + metrics.Bsm / 2, metrics.BsM, metrics.Bsm / 2, tint);
+				this.Host.Textures.A(this.Host.Textures.a(Renderer.StandardTexture.UpArrow), state, x, y, metrics.BsM, metrics.Bsm / 2, tint);
+				this.Host.Textures.A(this.Host.Textures.a(Renderer.StandardTexture.DownArrow), state, x, y + metrics.Bsm / 2, metrics.BsM, metrics.Bsm / 2, tint);
 			}
 			return;
 		}
@@ -1112,7 +1112,7 @@ namespace App.Widgets
 			}
 		}
 		private void DrawTexture(Renderer.State state, Renderer.StandardTexture texture, float x, float y, float width, float height) {
-			this.Host.Wu.A(this.Host.Wu.a(texture), state, x, y, width, height, default(ColourRGBA?));
+			this.Host.Textures.A(this.Host.Textures.a(texture), state, x, y, width, height, default(ColourRGBA?));
 			return;
 		}
 		private bool ScrollBy2(float amount) {

@@ -307,7 +307,7 @@ namespace App.Widgets
             }
             if (this.DrawLayer >= 0)
             {
-                this.Host.Wu.DrawButtonRect(this.DrawLayer, state, x, y, width, height, this.GetSkinTint());
+                this.Host.Textures.DrawButtonRect(this.DrawLayer, state, x, y, width, height, this.GetSkinTint());
             }
         }
 
@@ -319,7 +319,7 @@ namespace App.Widgets
             ColourRGBA? tint = this.GetSkinTint();
             if (this.OverlayIndex >= 0)
             {
-                this.Host.Wu.DrawButton(this.OverlayIndex, state, this.Bounds, tint);
+                this.Host.Textures.DrawButton(this.OverlayIndex, state, this.Bounds, tint);
             }
             if (this.ActionTarget != null)
             {

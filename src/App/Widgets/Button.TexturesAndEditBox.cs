@@ -121,8 +121,8 @@ internal void ApplyDefaultTexture() {
 	TextureName="MWIN_TEXBUT_DEFAULT";
 	UsesDefaultTexture=true;
 	// With no host or texture store the name is set but DrawLayer keeps its old value.
-	if(Host==null || Host.Wu==null) return;
-	DrawLayer=Host.Wu.a(ToStandardTexture(Kind));
+	if(Host==null || Host.Textures==null) return;
+	DrawLayer=Host.Textures.a(ToStandardTexture(Kind));
 	return;}
 
 
@@ -210,8 +210,8 @@ internal bool SetTextureName(string name) {
 		ClearTexture();
 	}else {
 		TextureName=name;
-		if(Host==null || Host.Wu==null) return false;
-		DrawLayer=Host.Wu.a(name);
+		if(Host==null || Host.Textures==null) return false;
+		DrawLayer=Host.Textures.a(name);
 		// A non-empty name that the store cannot resolve fails, but TextureName has already been
 		// set to it.
 		if(StringUtil.a(name) && DrawLayer<0) return false;
@@ -226,8 +226,8 @@ internal bool SetOverlayName(string name) {
 		ClearOverlay();
 	}else {
 		OverlayName=name;
-		if(Host==null || Host.Wu==null) return false;
-		OverlayIndex=Host.Wu.a(name);
+		if(Host==null || Host.Textures==null) return false;
+		OverlayIndex=Host.Textures.a(name);
 		if(StringUtil.a(name) && OverlayIndex<0) return false;
 	}
 	return true;
@@ -235,13 +235,13 @@ internal bool SetOverlayName(string name) {
 
 
 public bool SetStandardTexture(Renderer.StandardTexture texture) {
-if(Host==null || Host.Wu==null) {
+if(Host==null || Host.Textures==null) {
 	Log2.LogNoteR(null);
 	return false;
 }
 // Standard textures go through the name path, and the custom state flags are cleared only on
 // success.
-if(!SetTextureName(Host.Wu.B(texture))) return false;
+if(!SetTextureName(Host.Textures.B(texture))) return false;
 HasNormalTextures=false;
 UsesDefaultTexture=false;
 return true;}//SetStandardTexture
@@ -250,11 +250,11 @@ return true;}//SetStandardTexture
 public bool A(Renderer.StdOverlay overlay) => SetStandardOverlay(overlay);
 
 public bool SetStandardOverlay(Renderer.StdOverlay overlay) {
-if(Host==null || Host.Wu==null) {
+if(Host==null || Host.Textures==null) {
 	Log2.LogNoteR(null);
 	return false;
 }
-if(!SetOverlayName(Host.Wu.B(overlay))) return false;
+if(!SetOverlayName(Host.Textures.B(overlay))) return false;
 return true;}//SetStandardOverlay
 
 

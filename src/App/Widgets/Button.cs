@@ -1182,12 +1182,12 @@ namespace App.Widgets
 
         /// <summary>
         /// Turns the parent-relative Bounds2 into screen-space Bounds, then derives Extent (Bounds
-        /// clipped to the parent and grown by draw offsets), Gap and IsOnScreen. If Host or Host.Wu
+        /// clipped to the parent and grown by draw offsets), Gap and IsOnScreen. If Host or Host.Textures
         /// is null, all of these keep their previous values.
         /// </summary>
         public void UpdateLayout2()
         {
-            if (this.Host == null || this.Host.Wu == null)
+            if (this.Host == null || this.Host.Textures == null)
             {
                 return;
             }
@@ -1318,7 +1318,7 @@ namespace App.Widgets
             float offsetBottom;
             // Draw offsets are added after clipping, so Extent can reach past the clip rectangle
             // by offsetX and offsetTop/offsetBottom. The Slash kind never gets these offsets.
-            if (this.DrawLayer >= 0 && this.Kind != Button.ButtonKind.Slash && this.Host.Wu.GetButtonOffsets(this.DrawLayer, out offsetX, out offsetTop, out offsetBottom))
+            if (this.DrawLayer >= 0 && this.Kind != Button.ButtonKind.Slash && this.Host.Textures.GetButtonOffsets(this.DrawLayer, out offsetX, out offsetTop, out offsetBottom))
             {
                 this.Extent.X -= offsetX;
                 this.Extent.W += offsetX * 2f;

@@ -822,15 +822,15 @@ namespace App.Widgets
                     float y = this.GetRowsTop() + (row - this.GetFirstVisibleRow()) * height;
                     if (this.rows[row].BackColour.HasValue)
                     {
-                        this.Host.Wu.DrawStdButton(this.rows[row].BackTexture, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.rows[row].BackColour));
+                        this.Host.Textures.DrawStdButton(this.rows[row].BackTexture, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.rows[row].BackColour));
                     }
                     if (row == this.selectedRow && this.rowsSelectable)
                     {
-                        this.Host.Wu.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.High, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
+                        this.Host.Textures.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.High, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
                     }
                     else if (row == hovered)
                     {
-                        this.Host.Wu.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
+                        this.Host.Textures.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
                     }
                 }
                 this.EndCellDrawing();
@@ -863,7 +863,7 @@ namespace App.Widgets
                 colour = this.A(colour);
                 if (this.columnBackColours[column].HasValue)
                 {
-                    this.Host.Wu.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, cell, this.columnBackColours[column]);
+                    this.Host.Textures.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, cell, this.columnBackColours[column]);
                 }
                 LocalizedText text = cells != null && column < cells.Length ? cells[column] : null;
                 if (row != null && row.Drawers != null && column < row.Drawers.Length && row.Drawers[column] != null)
@@ -891,7 +891,7 @@ namespace App.Widgets
             }
             if (this.showGrid && rowIndex >= 0)
             {
-                this.Host.Wu.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y + height - 1f, this.GetContentArea().W, 1f), this.A(this.BaseColour.MultiplyAlpha(this.gridAlpha)));
+                this.Host.Textures.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y + height - 1f, this.GetContentArea().W, 1f), this.A(this.BaseColour.MultiplyAlpha(this.gridAlpha)));
             }
         }
 

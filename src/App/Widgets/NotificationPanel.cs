@@ -310,7 +310,7 @@ namespace App.Widgets
             {
                 return false;
             }
-            var renderer = windowManager?.Wu;
+            var renderer = windowManager?.Textures;
             if (renderer == null)
             {
                 return false;
@@ -324,7 +324,7 @@ namespace App.Widgets
             // unavailable, and nothing is drawn.
             if (whiteTexture < 0)
             {
-                whiteTexture = windowManager.Wu.a(Renderer.StandardTexture.White);
+                whiteTexture = windowManager.Textures.a(Renderer.StandardTexture.White);
             }
             if (whiteTexture < 0)
             {
@@ -345,7 +345,7 @@ namespace App.Widgets
                     grey = grey.B(0.2f);
                     colour = new ColourRGBA(in grey, opacity);
                 }
-                windowManager.Wu.A(whiteTexture, Renderer.State.Normal, item.bounds, colour);
+                windowManager.Textures.A(whiteTexture, Renderer.State.Normal, item.bounds, colour);
                 textRenderer.SetUniformScaleInUnitsAll(item.textScale);
                 textRenderer.BeginDrawing(1, true);
                 if (item.titleLine != null)

@@ -424,12 +424,12 @@ namespace App.Widgets
 			public int GetTextureIndex (
 				string name)
 			{
-				return this.owner.Wu.GetButtonIndex (name);
+				return this.owner.Textures.GetButtonIndex (name);
 			}
 			public int GetTextureIndex (
 				App.Widgets.Renderer.StandardTexture texture)
 			{
-				return this.owner.Wu.GetStdTextureIndex (texture);
+				return this.owner.Textures.GetStdTextureIndex (texture);
 			}
 			public int IndexOf (string name) { return this.GetTextureIndex (name); }
 			public int GetStandardTexture (App.Widgets.Renderer.StandardTexture texture) { return this.GetTextureIndex (texture); }
@@ -442,7 +442,7 @@ namespace App.Widgets
 				float width,
 				float height)
 			{
-				return this.owner.Wu.DrawButtonRect (index, state, x, y, width, height, null);
+				return this.owner.Textures.DrawButtonRect (index, state, x, y, width, height, null);
 			}
 			public bool DrawTexture (
 				int index,
@@ -450,7 +450,7 @@ namespace App.Widgets
 				Dimension area,
 				ColourRGBA? colour)
 			{
-				return this.owner.Wu.DrawButton (index, state, area, colour);
+				return this.owner.Textures.DrawButton (index, state, area, colour);
 			}
 			public bool DrawTexture (
 				int index,
@@ -459,7 +459,7 @@ namespace App.Widgets
 				TexCoords coords,
 				ColourRGBA? colour)
 			{
-				return this.owner.Wu.DrawButtonWithCoords (index, state, area, coords, colour);
+				return this.owner.Textures.DrawButtonWithCoords (index, state, area, coords, colour);
 			}
 			public bool DrawElement (int index, App.Widgets.Renderer.State state, Dimension area, ColourRGBA? colour) { return this.DrawTexture (index, state, area, colour); }
 			public bool DrawElement (
@@ -471,7 +471,7 @@ namespace App.Widgets
 				float height,
 				ColourRGBA? colour)
 			{
-				return this.owner.Wu.DrawButtonRect (index, state, x, y, width, height, colour);
+				return this.owner.Textures.DrawButtonRect (index, state, x, y, width, height, colour);
 			}
 		}
 
@@ -756,7 +756,7 @@ namespace App.Widgets
 		public bool k ()
 		{
 			bool loaded = true;
-			if (this.Wu != null && this.Wu.LoadTextures () == false)
+			if (this.Textures != null && this.Textures.LoadTextures () == false)
 			{
 				loaded = false;
 			}
@@ -775,7 +775,7 @@ namespace App.Widgets
 		public void Unload ()
 		{
 			this.desktop.ResetAll ();
-			this.Wu?.UnloadTextures ();
+			this.Textures?.UnloadTextures ();
 			this.graphicsCreated = false;
 		}
 		public void ReleaseGraphics () { this.Unload (); }
@@ -1072,23 +1072,23 @@ namespace App.Widgets
 		internal void DrawShade (
 			float amount)
 		{
-			if (this.XnaDevice == null || this.Wu == null)
+			if (this.XnaDevice == null || this.Textures == null)
 			{
 				return;
 			}
 			Size design = this.Profile.ScreenMetrics.a ();
-			this.Wu.DrawStdButton (App.Widgets.Renderer.StandardTexture.Black, App.Widgets.Renderer.State.Normal, new Dimension (0f, 0f, design.W, design.H), new ColourRGBA (0f, 0f, 0f, amount));
+			this.Textures.DrawStdButton (App.Widgets.Renderer.StandardTexture.Black, App.Widgets.Renderer.State.Normal, new Dimension (0f, 0f, design.W, design.H), new ColourRGBA (0f, 0f, 0f, amount));
 		}
 		internal void DrawFrame (
 			Dimension area,
 			ColourRGBA colour,
 			bool focused)
 		{
-			if (this.Wu == null)
+			if (this.Textures == null)
 			{
 				return;
 			}
-			this.Wu.DrawStdButton (App.Widgets.Renderer.StandardTexture.Outline, focused ? App.Widgets.Renderer.State.High : App.Widgets.Renderer.State.Normal, area, colour);
+			this.Textures.DrawStdButton (App.Widgets.Renderer.StandardTexture.Outline, focused ? App.Widgets.Renderer.State.High : App.Widgets.Renderer.State.Normal, area, colour);
 		}
 
 
