@@ -753,10 +753,10 @@ namespace Account
 
         public void UpdateMenuItems(App.Widgets.Button accountItem, App.Widgets.Button actionItem)
         {
-            // Menu text is rebuilt at most once per 10 units of profile.oj. ResetRefreshTime sets
+            // Menu text is rebuilt at most once per 10 units of profile.Time. ResetRefreshTime sets
             // the next refresh to 0 to force one.
-            if (profile.oj < nextMenuRefresh) return;
-            nextMenuRefresh = profile.oj + 10;
+            if (profile.Time < nextMenuRefresh) return;
+            nextMenuRefresh = profile.Time + 10;
 
             if (accountItem != null)
             {

@@ -987,7 +987,7 @@ namespace Game
         {
             if (!this.isTyping) return;
             this.isTyping = false;
-            this.typingEndedAt = this.display.oj;
+            this.typingEndedAt = this.display.Time;
         }
 
         /// <summary>
@@ -999,7 +999,7 @@ namespace Game
             if (this.isTyping) return true;
             if (p)
             {
-                if (this.display.oj < this.typingEndedAt + 0.5) return true;
+                if (this.display.Time < this.typingEndedAt + 0.5) return true;
             }
 
             return false;
@@ -1059,7 +1059,7 @@ namespace Game
             this.typingEntries.Add(new ChatPanel.TypingEntry()
             {
                 Name = p,
-                LastActive = this.display.oj,
+                LastActive = this.display.Time,
             });
         }
 
@@ -1194,9 +1194,9 @@ namespace Game
                     // A row stays fully opaque for FadeDelay seconds, or OverlayFadeDelay in
                     // overlay mode, then fades linearly over FadeDuration. For example, with the
                     // 25 s delay, a row 25.5 s old has alpha 0.5.
-                    if (this.display.oj >= x.Layout.Timestamp + num)
+                    if (this.display.Time >= x.Layout.Timestamp + num)
                     {
-                        float num2 = (float) (this.display.oj - x.Layout.Timestamp - num);
+                        float num2 = (float) (this.display.Time - x.Layout.Timestamp - num);
                         x.Layout.Alpha = 1f - num2 / FadeDuration;
                         if (x.Layout.Alpha <= 0f)
                         {
@@ -1678,7 +1678,7 @@ namespace Game
 
                         x.Text.SetValue(text);
                         x.IsUpdated = true;
-                        x.Layout.Timestamp = this.display.oj;
+                        x.Layout.Timestamp = this.display.Time;
                         this.SyncInputButton();
                     }
                 }
@@ -1783,7 +1783,7 @@ namespace Game
             }
 
             x.IsUpdated = true;
-            x.Layout.Timestamp = this.display.oj;
+            x.Layout.Timestamp = this.display.Time;
             this.inputLine.Text.SetValue(text);
             this.UpdateCursor();
             this.SyncInputButton();
@@ -2043,7 +2043,7 @@ namespace Game
             }
 
             this.inputLine.Text = new Utilities.LocalizedText("");
-            this.inputLine.Layout.Timestamp = this.display.oj;
+            this.inputLine.Layout.Timestamp = this.display.Time;
             this.inputLine.Layout.Alpha = 1f;
             this.inputLine.IsUpdated = true;
             this.LayoutLines();
@@ -2227,7 +2227,7 @@ namespace Game
             x.Emoticons = App.Cameras.EmoticonPanel.Tokenize(r);
             x.Layout.Y = this.savedInputLine.Layout.Y;
             x.Layout.Alpha = 1f;
-            x.Layout.Timestamp = this.display.oj;
+            x.Layout.Timestamp = this.display.Time;
             x.IsUpdated = t;
             if (this.visibleLines.Count > 0)
             {
@@ -2367,7 +2367,7 @@ namespace Game
             }
 
             this.inputLine.Layout.Y = this.topOffset + this.lineHeight * this.visibleLines.Count;
-            this.inputLine.Layout.Timestamp = this.display.oj;
+            this.inputLine.Layout.Timestamp = this.display.Time;
             this.inputLine.Layout.Alpha = 1f;
             this.inputLine.IsUpdated = true;
             if (p[0] != ' ')

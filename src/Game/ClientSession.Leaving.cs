@@ -183,11 +183,11 @@ namespace Game
             }
 
             // LastPlayerLeftTime is only reset once no leave is pending and 4 seconds of
-            // GameClock.oj have passed. Example: a leave at 100.0 is cleared by the first valid
+            // GameClock.Time have passed. Example: a leave at 100.0 is cleared by the first valid
             // message at or after 104.0. Until then, OnPlayerLeaving treats any further leave as
             // recent.
             if (LastPlayerLeftTime > 0 && PendingPlayerNum < 0 && LeftPlayerNum < 0) {
-                if (GameClock.oj >= LastPlayerLeftTime + 4.0) {
+                if (GameClock.Time >= LastPlayerLeftTime + 4.0) {
                     // We have waited long enough to ensure that all players received the player left message.
                     if (LogLevelExtra > 0) {
                         Log.C($"Resetting last player left flag.");
@@ -261,7 +261,7 @@ namespace Game
                     slot.IsReconnecting = true;
                     // PingDeviation records when the suspension began. ClearSuspended resets it to
                     // 0.
-                    slot.PingDeviation = GameClock.oj;
+                    slot.PingDeviation = GameClock.Time;
                     HasLeftPlayers = true;
                 } else {
                     // The player is unsuspended.
@@ -535,7 +535,7 @@ namespace Game
                 // If the local player was inactive within the limit when another player leaves,
                 // the local player quits instead of continuing.
                 if (pNum != LocalPlayerNum && DisconnectMonitor.BXX > 0) {
-                    if (GameClock.oj < DisconnectMonitor.BXX + A(InactivityLimitSeconds)) {
+                    if (GameClock.Time < DisconnectMonitor.BXX + A(InactivityLimitSeconds)) {
                         if (LogLevelExtra > 0) {
                             Log.C("Local player inactive recently so making local quit.");
                         }
@@ -753,7 +753,7 @@ namespace Game
             // (pNum == aaE) does not trigger this.
             if (LastPlayerLeftTime > 0) {
                 // Another player left very recently.
-                if (GameClock.oj < LastPlayerLeftTime + A(30.0) && pNum != aaE) {
+                if (GameClock.Time < LastPlayerLeftTime + A(30.0) && pNum != aaE) {
                     if (LogLevelExtra > 0) {
                         Log.C(string.Format("Another player left recently - not recovering ({0}, {1}).", pNum, aaE));
                     }
@@ -835,7 +835,7 @@ namespace Game
                 aad = reason;
             }
             aaE = pNum;
-            LastPlayerLeftTime = GameClock.oj;
+            LastPlayerLeftTime = GameClock.Time;
 
             return true;
         }

@@ -269,7 +269,7 @@ namespace Game
         /// <summary>
         /// Tracks per-player ping and reconnect timing. A lastReceivedTimes entry above zero means
         /// that player is flagged as dropped; zero means not tracked. All times are read from
-        /// transport.oj.
+        /// transport.Time.
         /// </summary>
         private class DisconnectTracker2
         {
@@ -344,7 +344,7 @@ namespace Game
                 for (sbyte i = 0; i < session.PlayerCount; i++)
                 {
                     PlayerSlot slot = session.Players[i];
-                    if (i == session.C() || slot.IsDisconnected || transport.oj < nextPingTimes[i])
+                    if (i == session.C() || slot.IsDisconnected || transport.Time < nextPingTimes[i])
                     {
                         continue;
                     }
@@ -361,7 +361,7 @@ namespace Game
                     // outstanding ping, and the timeout pass below skips such players.
                     if (pingSentTimes[i] == 0d)
                     {
-                        pingSentTimes[i] = transport.oj;
+                        pingSentTimes[i] = transport.Time;
                     }
 
                     if (slot.IsDisconnected)
@@ -419,7 +419,7 @@ namespace Game
                     return;
                 }
 
-                if (transport.oj < nextCheckTime)
+                if (transport.Time < nextCheckTime)
                 {
                     return;
                 }
@@ -436,8 +436,8 @@ namespace Game
                     // A player already flagged as dropped times out after 6 units; a healthy one
                     // uses the longer aay window.
                     bool overdue = lastReceivedTimes[i] > 0d
-                        ? transport.oj > pingSentTimes[i] + session.A(6d, default(double?))
-                        : transport.oj > pingSentTimes[i] + session.A(aay, default(double?));
+                        ? transport.Time > pingSentTimes[i] + session.A(6d, default(double?))
+                        : transport.Time > pingSentTimes[i] + session.A(aay, default(double?));
                     if (!overdue)
                     {
                         continue;
@@ -524,7 +524,7 @@ namespace Game
                 // give-up limit in UpdateReconnects.
                 if (lastReceivedTimes[index] == 0d)
                 {
-                    lastReceivedTimes[index] = transport.oj;
+                    lastReceivedTimes[index] = transport.Time;
                 }
 
                 // The first reconnect attempt is set 2 units out, and a deadline already set is
@@ -550,7 +550,7 @@ namespace Game
 
                 // The reconnect time starts a 4-unit settling window in UpdateReconnects before
                 // the connection is logged as established.
-                reconnectedAt[index] = transport.oj;
+                reconnectedAt[index] = transport.Time;
                 pingSentTimes[index] = 0d;
                 lastReceivedTimes[index] = 0d;
                 reconnectDeadlines[index] = 0d;
@@ -590,7 +590,7 @@ namespace Game
                 {
                     if (reconnectedAt[i] > 0d)
                     {
-                        if (transport.oj > reconnectedAt[i] + session.A(4d, default(double?)))
+                        if (transport.Time > reconnectedAt[i] + session.A(4d, default(double?)))
                         {
                             reconnectedAt[i] = 0d;
                             if (logLevel >= 1)
@@ -604,7 +604,7 @@ namespace Game
                         disconnectionDetected = true;
                         // A player still unreachable 40 units after the first drop is removed;
                         // before that a NAT introduction is retried every 2 units.
-                        if (transport.oj > lastReceivedTimes[i] + session.A(40d, true, default(double?)))
+                        if (transport.Time > lastReceivedTimes[i] + session.A(40d, true, default(double?)))
                         {
                             if (logLevel >= 1)
                             {
@@ -613,7 +613,7 @@ namespace Game
 
                             session.PlayerLeft(i, DisconnectReason.ReconnectFailed, false, false, null);
                         }
-                        else if (transport.oj > reconnectDeadlines[i])
+                        else if (transport.Time > reconnectDeadlines[i])
                         {
                             string address = session.A(session.LocalPlayerNum, i);
                             if (logLevel >= 1)
@@ -634,7 +634,7 @@ namespace Game
 
             public void MarkPongReceived(sbyte index)
             {
-                pingSentTimes[index] = transport.oj;
+                pingSentTimes[index] = transport.Time;
                 missedPings[index] = 0;
             }
 

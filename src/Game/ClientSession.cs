@@ -856,7 +856,7 @@ namespace Game
 
         private double Now()
         {
-            return GameClock?.oj ?? clock.Elapsed.TotalSeconds;
+            return GameClock?.Time ?? clock.Elapsed.TotalSeconds;
         }
 
         public void Lock()

@@ -94,10 +94,10 @@ namespace Game {
 			}
 
 			if (this.game.GetScoreBoard() != null && this.game.GetGameState(true).bQt.bpK != 5) {
-				// Updates the scoreboard at most once every 15 time units of oj.
-				if (this.program.oj >= this.NextScoreUpdate) {
+				// Updates the scoreboard at most once every 15 time units of Time.
+				if (this.program.Time >= this.NextScoreUpdate) {
 					this.game.GetScoreBoard().A();
-					this.NextScoreUpdate = this.program.oj + 15d;
+					this.NextScoreUpdate = this.program.Time + 15d;
 				}
 			}
 

@@ -46,7 +46,7 @@ namespace Game
 			// by that amount. For example, a clock at 500 with 90 stored seconds gives a start of
 			// 410.
 			game.GetGameState(true).bQp = 0;
-			startTime = displayProfile.oj;
+			startTime = displayProfile.Time;
 			paused = false;
 			displayText.SetValue("");
 			started = true;
@@ -64,7 +64,7 @@ namespace Game
 			firstTick = false;
 			paused = false;
 			finished = false;
-			startTime = displayProfile.oj - game.GetGameState(true).bQp;
+			startTime = displayProfile.Time - game.GetGameState(true).bQp;
 		}
 		
 		/// <summary>
@@ -79,7 +79,7 @@ namespace Game
 			if (!started) { return; }
 			if (paused) { return; }
 			
-			pauseTime = displayProfile.oj;
+			pauseTime = displayProfile.Time;
 			paused = true;
 		}
 		
@@ -92,7 +92,7 @@ namespace Game
 			if (!started) { return; }
 			if (!paused) { return; }
 			
-			double pausedFor = displayProfile.oj - pauseTime;
+			double pausedFor = displayProfile.Time - pauseTime;
 			// Moving the start forward by the paused span keeps that span out of the elapsed time.
 			// For example, a pause from 100 to 130 adds 30 to the start.
 			startTime += pausedFor;
@@ -104,7 +104,7 @@ namespace Game
 		/// </summary>
 		public void Finish()
 		{
-			finishTime = displayProfile.oj;
+			finishTime = displayProfile.Time;
 			finished = true;
 			UpdateDisplay(true);
 		}
@@ -132,7 +132,7 @@ namespace Game
 
 				// The start is held at the current time until the card animation stops, so no
 				// seconds count during the opening deal.
-				startTime = displayProfile.oj; // so that the time doesn't forward for the first tick
+				startTime = displayProfile.Time; // so that the time doesn't forward for the first tick
 
 				if (game.GetCards().h()) { return displayText; } // card moving
 				firstTick = false;
@@ -157,7 +157,7 @@ namespace Game
 			}
 			else
 			{
-				elapsed = displayProfile.oj - startTime;
+				elapsed = displayProfile.Time - startTime;
 			}
 			
 			// Unchanged time skips the formatting unless forced. The elapsed value is cut to whole

@@ -928,7 +928,7 @@ namespace Game
 
 		public void RecordTime()
 		{
-			recordedTime = program.oj;
+			recordedTime = program.Time;
 		}
 
 		public void OnTimerElapsed(int index, bool flag1, bool flag2)
@@ -938,7 +938,7 @@ namespace Game
 
 		void CheckRecordedTime()
 		{
-			if (recordedTime != 0d && program.oj > recordedTime + 1.5)
+			if (recordedTime != 0d && program.Time > recordedTime + 1.5)
 			{
 				recordedTime = 0d;
 			}
@@ -960,7 +960,7 @@ namespace Game
 
 		public void RecordNextCheck()
 		{
-			nextCheckTime = program.oj + 1d;
+			nextCheckTime = program.Time + 1d;
 		}
 
 		public void ApplyCursor(bool force = false)
@@ -1614,7 +1614,7 @@ namespace Game
 
 		bool HandlePointerButton(sbyte button, bool pressed)
 		{
-			if (gameMode == GameMode.Menu && metrics != null && program.oj > nextCheckTime)
+			if (gameMode == GameMode.Menu && metrics != null && program.Time > nextCheckTime)
 			{
 				gameContext.A(button, pressed);
 			}

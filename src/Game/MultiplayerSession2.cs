@@ -1226,7 +1226,7 @@ namespace Game
                     if(this.savedPlayers.savedPlayerSlots[i] != null)
                         this.savedPlayers.savedPlayerSlots[i].slotName = session.a(i);
 
-                this.savedPlayers.savedAtTime = this.displayProfile.oj;
+                this.savedPlayers.savedAtTime = this.displayProfile.Time;
 
                 if(this.quitDebugLevel != 0)
                 {
@@ -1272,7 +1272,7 @@ namespace Game
                         if(this.quitDebugLevel != 0)
                             this.log.g("Player " + i + " has already left (r:" + slot.leftReason + ").");
 
-                        this.savedPlayers.savedAtTime = this.displayProfile.oj;
+                        this.savedPlayers.savedAtTime = this.displayProfile.Time;
                         return true;
                     }
                 }
@@ -1296,7 +1296,7 @@ namespace Game
                 if(this.quitDebugLevel != 0)
                     this.log.g("All players present.");
 
-                this.savedPlayers.savedAtTime = this.displayProfile.oj;
+                this.savedPlayers.savedAtTime = this.displayProfile.Time;
                 return true;
             }
 

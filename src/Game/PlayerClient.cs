@@ -164,8 +164,8 @@ namespace Game
             SendState(GameTypes.MainState.Dealing, true, 0);
 
             // Moves the timer back so the periodic resend in UpdateState fires about 1 s from now
-            // instead of the full 4 s. Example: oj=10 gives 10+1-4=7, and 7+4=11.
-            waiting_for_vars_since = ccore.oj + 1 - secs_to_get_vars_from_server;
+            // instead of the full 4 s. Example: Time=10 gives 10+1-4=7, and 7+4=11.
+            waiting_for_vars_since = ccore.Time + 1 - secs_to_get_vars_from_server;
         }
 
         public void HandleTakeover()
@@ -177,7 +177,7 @@ namespace Game
             SendState(GameTypes.MainState.TakenOver, false, 0);
 
             // Same early-resend offset as in StartSetup.
-            waiting_for_vars_since = ccore.oj + 1 - secs_to_get_vars_from_server;
+            waiting_for_vars_since = ccore.Time + 1 - secs_to_get_vars_from_server;
         }
 
         public void SendState(GameTypes.MainState sta, bool wait, sbyte limit = 0)
@@ -225,7 +225,7 @@ namespace Game
             // temp_vars_time_in_seconds_period (2 s).
             if ((sbyte)GetVarsRef().MainState > 1)
             {
-                if (GetVarsRef().MainState == GameTypes.MainState.RoundOver && ccore.oj >= (waiting_for_vars_since + temp_vars_time_in_seconds_period))
+                if (GetVarsRef().MainState == GameTypes.MainState.RoundOver && ccore.Time >= (waiting_for_vars_since + temp_vars_time_in_seconds_period))
                 {
                     Log("Requesting vars from server as waiting for deal.", 1);
 
@@ -302,7 +302,7 @@ namespace Game
 
                 // Asks for vars again every secs_to_get_vars_from_server (4 s). SendMessage resets
                 // waiting_for_vars_since, which spaces out the requests.
-                if (ccore.oj >= (waiting_for_vars_since + secs_to_get_vars_from_server))
+                if (ccore.Time >= (waiting_for_vars_since + secs_to_get_vars_from_server))
                 {
                     SendState(GameTypes.MainState.Dealing, true, 0);
                 }
@@ -336,7 +336,7 @@ namespace Game
             }
 
             // Every outgoing message restarts the vars wait timer, not only vars requests.
-            waiting_for_vars_since = ccore.oj;
+            waiting_for_vars_since = ccore.Time;
             return send_message_callback(num, NetworkMessages.BuildPacket<T>(msg, (byte)tipo, NetworkMessages.CompressionMethod.Default));
         }
 
@@ -375,7 +375,7 @@ namespace Game
                 // Message2 with ReplayStep 0 is dropped; replay steps still pass through.
                 // got_vars_at stays 0 until the first accepted vars, so the first copy is never
                 // dropped here.
-                if (ccore.oj < (got_vars_at + secs_to_get_vars_from_server))
+                if (ccore.Time < (got_vars_at + secs_to_get_vars_from_server))
                 {
                     var vv = NetworkMessages.DeserializeStruct<GameTypes.GameVariables>(dat, out var got_vars_success);
                     if (got_vars_success)
@@ -634,7 +634,7 @@ namespace Game
 
             your_num_is_callback(num);
 
-            got_vars_at = ccore.oj;
+            got_vars_at = ccore.Time;
 
             // Assignment copies the struct's value fields; CopyFrom then copies the rest from the
             // same source. Keep both and keep the order, so CopyFrom is the last write.
@@ -998,7 +998,7 @@ namespace Game
             // s.
             if (GetVarsRef().MainState == GameTypes.MainState.RoundOver)
             {
-                if (ccore.oj >= (waiting_for_vars_since + temp_vars_time_in_seconds_period))
+                if (ccore.Time >= (waiting_for_vars_since + temp_vars_time_in_seconds_period))
                 {
                     Log("Requesting vars from server as server wants dealing done.", 1);
 

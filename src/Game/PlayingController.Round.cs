@@ -44,7 +44,7 @@ namespace Game
                 if (trickWon)
                 {
                     // The full trick stays on the table while the winner is shown.
-                    postRoundDelay = displayProfile.oj + showWinner1Sec;
+                    postRoundDelay = displayProfile.Time + showWinner1Sec;
                     SetRoundState(RoundPhase.Resolving);
                 }
                 else
@@ -176,7 +176,7 @@ namespace Game
                     for (int i = 0; i < v.NumPlayers; i++)
                         text += " " + v.Players[i].GetName() + " " + v.Players[i].Score + (i < v.NumPlayers - 1 ? "," : "");
                     context.C(text);
-                    postEndHandDelay = displayProfile.oj + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
+                    postEndHandDelay = displayProfile.Time + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
                     SetEndRoundState(EndRoundPhase.Tallying);
                     break;
                 }
@@ -194,7 +194,7 @@ namespace Game
                     }
                     else
                     {
-                        postEndHandDelay = displayProfile.oj + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
+                        postEndHandDelay = displayProfile.Time + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
                         SetEndRoundState(EndRoundPhase.AwaitingNext);
                     }
                     break;

@@ -277,10 +277,10 @@ namespace Game
                 // index resets only that seat.
                 if (g < 0 || g == i)
                 {
-                    lookingDelay[i] = displayProfile.oj; //Now
+                    lookingDelay[i] = displayProfile.Time; //Now
                     lookingDuration[i] = TimeUtil.A(winningToCenterMinSec, winningToCenterMaxSec, false);
                     scanningStart[i] = 0;        //Not yet
-                    scanningStop[i] = displayProfile.oj; //Now
+                    scanningStop[i] = displayProfile.Time; //Now
                 }
             }
             
@@ -290,8 +290,8 @@ namespace Game
                 collectScanning = TimeUtil.A(selectCardMinSec, selectCardMaxSec, false);
                 // Both post delays are absolute times: the current time plus a random span, for
                 // example 2 to 3 seconds after now.
-                postEndHandDelay = displayProfile.oj + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
-                postRoundDelay = displayProfile.oj + TimeUtil.A(postCardMinWaitSec, postCardMaxWaitSec, false);
+                postEndHandDelay = displayProfile.Time + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
+                postRoundDelay = displayProfile.Time + TimeUtil.A(postCardMinWaitSec, postCardMaxWaitSec, false);
             }
         }
         
@@ -304,7 +304,7 @@ namespace Game
         {
             // Times are seconds from the start of the game; an end time equal to the current time
             // already counts as passed.
-            if (displayProfile.oj >= g)
+            if (displayProfile.Time >= g)
                 return true;
             return false;
         }
@@ -1353,7 +1353,7 @@ namespace Game
                                         delayedPlayCard = passingVars.HoverCard;
                                         // In touch mode 1 the play is delayed by 0.7 seconds,
                                         // which leaves time to press again and cancel.
-                                        delayedPlayTime = displayProfile.oj + 0.7;
+                                        delayedPlayTime = displayProfile.Time + 0.7;
                                     }
                                     else
                                     {
@@ -1516,7 +1516,7 @@ namespace Game
             if ((double) lastPlayedTime == 0)
             {
                 LogDebug("Last played time was reset.", 2);
-                lastPlayedTime = displayProfile.oj;
+                lastPlayedTime = displayProfile.Time;
                 return false;
             }
             //Okay to call this when get to end game, we will test state
@@ -1535,7 +1535,7 @@ namespace Game
             // The play timeout applies only while the local player is being asked for a card: 20
             // seconds in competitive sessions and 50 in casual ones. Without a lobby host there is
             // never a timeout.
-            double n = displayProfile.oj - lastPlayedTime;
+            double n = displayProfile.Time - lastPlayedTime;
             LogDebug($"Time playing card: {n:N1}", 1);
             
             MultiplayerSession2 cd = game.GetLobbyHost();

@@ -955,7 +955,7 @@ namespace Game
 
 					syncPending = false;
 
-					lastSyncTime = form.oj;
+					lastSyncTime = form.Time;
 
 					for(sbyte p = 0; p < v.NumPlayers; p++)
 						{
@@ -1157,11 +1157,11 @@ namespace Game
 			if(posCt != lastPosCount)
 				{
 					lastPosCount = (uint) posCt;
-					nextUnfreezeTime = form.oj + freezeSeconds;
+					nextUnfreezeTime = form.Time + freezeSeconds;
 				}
 			else
 				{
-					if(form.oj >= nextUnfreezeTime)
+					if(form.Time >= nextUnfreezeTime)
 						{
 							bool kth = Unfreeze((uint) posCt);
 							if(kth != true)
@@ -1169,7 +1169,7 @@ namespace Game
 									log.i("Cannot un-Freeze.");
 									RequestSync();
 								}
-							nextUnfreezeTime = form.oj + freezeSeconds;
+							nextUnfreezeTime = form.Time + freezeSeconds;
 						}
 				}
 
@@ -1288,7 +1288,7 @@ namespace Game
 
 			// ------------------
 
-			if(lastSyncTime > 0.0 && form.oj < lastSyncTime + 7.0)
+			if(lastSyncTime > 0.0 && form.Time < lastSyncTime + 7.0)
 				{
 					if(logLevel >= 2)
 						{ log.e("Sync'd recently."); }
@@ -3104,7 +3104,7 @@ namespace Game
 			if(logLevel >= 2)
 				{ LogMessage($"Sending {msgType} to C{client}", 1); }
 
-			lastSendTimes[client] = form.oj;
+			lastSendTimes[client] = form.Time;
 
 			if(client < 0 || client >= GetVars().NumPlayers)
 				{
@@ -3134,7 +3134,7 @@ namespace Game
 			bool ok = true;
 			for(sbyte p = 0; p < GetVars().NumPlayers; p++)
 				{
-					lastSendTimes[p] = form.oj;
+					lastSendTimes[p] = form.Time;
 
 					NetworkMessages.NetworkPacket packet = NetworkMessages.BuildPacket<T>(msg, (byte) msgType,
 						NetworkMessages.CompressionMethod.Auto);

@@ -286,7 +286,7 @@ namespace Utilities
             Op = (float)elapsed;
             oj += elapsed;
             OO.Update(Op);
-            if (banner != null && oj >= bannerUntil)
+            if (banner != null && Time >= bannerUntil)
             {
                 banner.Dispose();
                 banner = null;
@@ -631,7 +631,7 @@ namespace Utilities
         /// </summary>
         public double C(double seconds)
         {
-            return oj - seconds;
+            return Time - seconds;
         }
 
         /// <summary>
@@ -640,11 +640,11 @@ namespace Utilities
         /// </summary>
         public bool A(ref double? timer, double interval)
         {
-            if (timer.HasValue && oj - timer.Value < interval)
+            if (timer.HasValue && Time - timer.Value < interval)
             {
                 return false;
             }
-            timer = oj;
+            timer = Time;
             return true;
         }
 
@@ -1259,7 +1259,7 @@ namespace Utilities
             Y();
             // Dropped on the frame's own thread (Update): the banner's timer disposes it from a pool
             // thread, which could take its sprite batch away in the middle of its Draw.
-            bannerUntil = oj + seconds;
+            bannerUntil = Time + seconds;
         }
 
         public void BeginDim(double seconds, ColourRGBA? colour)

@@ -67,7 +67,7 @@ namespace App.Core
             private void Update()
             {
                 // At most one adjustment per 0.1 time units, set after each change.
-                if (profile.oj >= nextTime) // Check time is up.
+                if (profile.Time >= nextTime) // Check time is up.
                 {
                     if (!RequireStateE || profile.aE()) // Check first state.
                     {
@@ -120,7 +120,7 @@ namespace App.Core
 
                                     // The delay starts only after a real change, so idle frames
                                     // keep checking the keys.
-                                    nextTime = profile.oj + 0.1;
+                                    nextTime = profile.Time + 0.1;
                                 }
                             }
                         }

@@ -931,7 +931,7 @@ namespace App.Menus
             this.FindWindow(false);
             // Runs a fade-out that Hide postponed because the menu had been shown only moments
             // before.
-            if (this.fadeOutTime > 0f && this.menuVisible == true && this.form.oj > this.fadeOutTime)
+            if (this.fadeOutTime > 0f && this.menuVisible == true && this.form.Time > this.fadeOutTime)
             {
                 this.Hide(true);
             }
@@ -984,7 +984,7 @@ namespace App.Menus
         {
             // The game clock refreshes at most once per second unless forced. A zero time means it
             // has never run, so it always passes.
-            if (forceIn == false && this.nextGameClockUpdate != 0f && this.form.oj < this.nextGameClockUpdate)
+            if (forceIn == false && this.nextGameClockUpdate != 0f && this.form.Time < this.nextGameClockUpdate)
             {
                 return;
             }
@@ -1004,7 +1004,7 @@ namespace App.Menus
                     this.gameClockButton.A(this.heartsGame.GetHelpOverlay().c()?.Value);
                 }
             }
-            this.nextGameClockUpdate = this.form.oj + 1f;
+            this.nextGameClockUpdate = this.form.Time + 1f;
         }
 
         /// <summary>
@@ -1018,7 +1018,7 @@ namespace App.Menus
                 return;
             }
             // Throttled to once a minute. The minute can therefore lag by up to 60 seconds.
-            if (forceIn == false && this.nextLocalClockUpdate != 0f && this.form.oj < this.nextLocalClockUpdate)
+            if (forceIn == false && this.nextLocalClockUpdate != 0f && this.form.Time < this.nextLocalClockUpdate)
             {
                 return;
             }
@@ -1043,7 +1043,7 @@ namespace App.Menus
                 hour = 12;
             }
             this.localClockButton.A(String.Format("{0}:{1:D2}", hour, minute));
-            this.nextLocalClockUpdate = this.form.oj + 60f;
+            this.nextLocalClockUpdate = this.form.Time + 60f;
         }
 
         /// <summary>
@@ -1067,7 +1067,7 @@ namespace App.Menus
                 this.Opacity = 1.0f;
                 this.UpdateVisibility();
             }
-            this.fadeInStartTime = this.form.oj;
+            this.fadeInStartTime = this.form.Time;
             this.fadeOutTime = 0f;
             this.heartsGame.GetAnimator().a();
         }
@@ -1085,9 +1085,9 @@ namespace App.Menus
         {
             // A hide request within 2 seconds of showing is postponed by 2 seconds from now, and
             // the per-frame processing carries it out.
-            if (forceOut == false && this.form.oj < this.fadeInStartTime + 2d)
+            if (forceOut == false && this.form.Time < this.fadeInStartTime + 2d)
             {
-                this.fadeOutTime = this.form.oj + 2d;
+                this.fadeOutTime = this.form.Time + 2d;
                 return;
             }
             if (this.heartsGame.GetGameState(true).bQt.bpi == true)

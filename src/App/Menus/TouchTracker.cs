@@ -69,7 +69,7 @@ namespace App.Menus
 			slot.StartPosition = position;
 
 			// Start time
-			slot.StartTime = profile.oj;
+			slot.StartTime = profile.Time;
 
 			slot.IsLocked = locked;
 
@@ -108,7 +108,7 @@ namespace App.Menus
 			{
 				// On touch, a drag counts only after 0.15 s. A move of more than 4 units on either
 				// axis then cancels the tap.
-				if ( profile.oj > slot.StartTime + touchDelay )
+				if ( profile.Time > slot.StartTime + touchDelay )
 				{
 					// Limited area on touch
 					if ( MathUtil.A(slot.StartPosition.X - position.X) > 4f || MathUtil.A(slot.StartPosition.Y - position.Y) > 4f )
@@ -122,7 +122,7 @@ namespace App.Menus
 			else
 			{
 				// The mouse has no delay, but allows 20 units on either axis before it cancels.
-				if ( profile.oj > slot.StartTime + mouseDelay )
+				if ( profile.Time > slot.StartTime + mouseDelay )
 				{
 					// Conservative area for the mouse
 					if ( MathUtil.A(slot.StartPosition.X - position.X) > mouseThreshold || MathUtil.A(slot.StartPosition.Y - position.Y) > mouseThreshold )

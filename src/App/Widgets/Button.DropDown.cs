@@ -790,7 +790,7 @@ namespace App.Widgets
 			this.listState.EndIndex = -1;
 			this.listState.TapCount = 0;
 			this.listState.DefaultIndex = Button.InitialRepeatMs;
-			this.listState.Elapsed = this.Host.Profile.oj;
+			this.listState.Elapsed = this.Host.Profile.Time;
 			this.LayoutList();
 			// If the first layout leaves no visible rows below, the list origin shifts down one
 			// row. If the window ends too early, it shifts up one row. The list is then laid out
@@ -855,13 +855,13 @@ namespace App.Widgets
 			}
 			// Scrolling repeats only after DefaultIndex milliseconds have passed since the last
 			// step. DefaultIndex is in ms and the clock is in seconds, so 200 ms gives 0.2.
-			if (this.Host.Profile.oj < this.lastScrollTime + this.listState.DefaultIndex / 1000.0) {
+			if (this.Host.Profile.Time < this.lastScrollTime + this.listState.DefaultIndex / 1000.0) {
 				return true;
 			}
-			this.lastScrollTime = this.Host.Profile.oj;
+			this.lastScrollTime = this.Host.Profile.Time;
 			// Nothing scrolls until ScrollStartDelay has passed since the list opened. This stops
 			// the list from jumping at once when it opens with the hover row on an arrow.
-			if (this.Host.Profile.oj < this.listState.Elapsed + Button.ScrollStartDelay) {
+			if (this.Host.Profile.Time < this.listState.Elapsed + Button.ScrollStartDelay) {
 				return true;
 			}
 			// Each repeat shortens the interval by RepeatStepMs, down to a floor of 5 ms. Holding

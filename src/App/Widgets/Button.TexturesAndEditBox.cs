@@ -779,7 +779,7 @@ private bool UpdateCaretBlink() {
 		IsPressed=true;
 		Host.ab();
 	}//if
-	double now=Host.Profile.oj;
+	double now=Host.Profile.Time;
 	// The caret visibility flips every 0.3 seconds of host time. The method returns true every
 	// frame while the box is open.
 	if(now-lastBlinkTime>=0.3) {
