@@ -115,7 +115,7 @@ namespace CardsCore
 				{
 					if (data.Facing == 1)
 					{
-						data.Angle += floatHolder.A() * data.Speed * GameProgram.Op;
+						data.Angle += floatHolder.A() * data.Speed * GameProgram.DeltaSeconds;
 					}
 					else if (pile.Cards[i + pile.Columns - 1].Angle > 1f / pile.Rows)
 					{
@@ -300,7 +300,7 @@ namespace CardsCore
 				// OffsetY accumulates a fractional count of cards due to launch, scaled by weight.
 				// At 2.7, cards 0 and 1 have started and Columns is 2. The third card starts when
 				// the count reaches 3.
-				pile.OffsetY += weight * floatHolder.A() * GameProgram.Op;
+				pile.OffsetY += weight * floatHolder.A() * GameProgram.DeltaSeconds;
 				while (pile.Columns < (int)pile.OffsetY && pile.Columns < pile.GetCount())
 				{
 					CardData data = pile.Cards[pile.Columns];
@@ -379,7 +379,7 @@ namespace CardsCore
 
 				if (entry.Facing == 1)
 				{
-					entry.Angle += floatHolder.A() * entry.Speed * GameProgram.Op;
+					entry.Angle += floatHolder.A() * entry.Speed * GameProgram.DeltaSeconds;
 					if (entry.Angle >= 1f)
 					{
 						entry.IsVisible = false;
@@ -568,7 +568,7 @@ namespace CardsCore
 			for (int i = 0; i < pile.GetCount(); i++)
 			{
 				CardData entry = pile.Cards[i];
-				entry.Angle += floatHolder.A() * entry.Speed * GameProgram.Op;
+				entry.Angle += floatHolder.A() * entry.Speed * GameProgram.DeltaSeconds;
 			}
 
 			// Only the first card's Angle decides completion. Every card advances by its own Speed
@@ -679,7 +679,7 @@ namespace CardsCore
 				else if (data.Facing == 1)
 				{
 					// Transfer and flip moves advance by pile.Radius, not by each card's Speed.
-					data.Angle += floatHolder.A() * pile.Radius * GameProgram.Op;
+					data.Angle += floatHolder.A() * pile.Radius * GameProgram.DeltaSeconds;
 					if (data.Angle < 1f)
 					{
 						UpdateCardPosition(animation, i + pile.Columns);
@@ -780,7 +780,7 @@ namespace CardsCore
 						continue;
 
 					case 1:
-						data.Angle += floatHolder.A() * pile.Radius * GameProgram.Op;
+						data.Angle += floatHolder.A() * pile.Radius * GameProgram.DeltaSeconds;
 						if (data.Angle < 1f)
 						{
 							UpdateCardPosition(animation, i);
@@ -890,7 +890,7 @@ namespace CardsCore
 					continue;
 				}
 
-				data.Angle += floatHolder.A() * data.Speed * GameProgram.Op;
+				data.Angle += floatHolder.A() * data.Speed * GameProgram.DeltaSeconds;
 				if (data.Angle < 1f)
 				{
 					UpdateCardPosition(animation, i);

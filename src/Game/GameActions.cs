@@ -77,7 +77,7 @@ namespace Game {
 				// that range, the scale is set once to bpl/100 and pulsing stops.
 				if (this.game.GetGameState(true).bQt.bpK == 3 || (j.bWj && ((j.bWK >= 0 && j.bWK <= this.game.GetGameState(true).bQt.bpL) || this.game.GetGameState(true).bQt.bpK == 0 || (this.game.GetGameState(true).bQt.bpK == 2 && j.bWK <= 25) || (this.game.GetGameState(true).bQt.bpK == 1 && j.bWK <= 50)))) {
 					if (j.bWj && j.bWK >= 0 && j.bWK <= this.game.GetGameState(true).bQt.bpL) {
-						this.game.GetScoreBoard().A(TimeUtil.A(ref pulseTime, this.program.Op));
+						this.game.GetScoreBoard().A(TimeUtil.A(ref pulseTime, this.program.DeltaSeconds));
 						this.pulsing = true;
 					} else if (this.pulsing) {
 						this.game.GetScoreBoard().A(this.game.GetGameState(true).bQt.bpl / 100.0f);

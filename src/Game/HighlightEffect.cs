@@ -202,7 +202,7 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Call this once per frame. Op scales each step, so the speed follows real time. Progress
+		/// Call this once per frame. DeltaSeconds scales each step, so the speed follows real time. Progress
 		/// ends at 2 for the flash and at 1 for the others. For example, the flash lasts 1s (2 /
 		/// 2.0), the timed flash and the pulse last about 1.33s (1 / 0.75), and the shrink lasts 5s
 		/// (1 / 0.2).
@@ -215,7 +215,7 @@ namespace Game
 			{
 				if( p.bMi < 2.0f )
 				{
-					p.bMi += 2.0f * mMonoGame_.Op ;
+					p.bMi += 2.0f * mMonoGame_.DeltaSeconds ;
 					// When progress reaches the end it goes back to zero and the flag is cleared
 					// in the same frame, so Draw never sees a finished value.
 					if( p.bMi >= 2.0f )
@@ -233,7 +233,7 @@ namespace Game
 			{
 				if( p.bMl < 1.0f )
 				{
-					p.bMl += 0.75f * mMonoGame_.Op ;
+					p.bMl += 0.75f * mMonoGame_.DeltaSeconds ;
 					if( p.bMl >= 1.0f )
 					{
 						p.bMl = 0.0f ;
@@ -248,7 +248,7 @@ namespace Game
 			{
 				if( p.bMK < 1.0f )
 				{
-					p.bMK += 0.75f * mMonoGame_.Op ;
+					p.bMK += 0.75f * mMonoGame_.DeltaSeconds ;
 					if( p.bMK >= 1.0f )
 					{
 						p.bMK = 0.0f ;
@@ -263,7 +263,7 @@ namespace Game
 			{
 				if( p.bMn < 1.0f )
 				{
-					p.bMn += 0.2f * mMonoGame_.Op ;
+					p.bMn += 0.2f * mMonoGame_.DeltaSeconds ;
 					if( p.bMn >= 1.0f )
 					{
 						p.bMn = 0.0f ;
@@ -379,7 +379,7 @@ namespace Game
 
 					// This spin angle is stored on the instance, not in the shared state, so it
 					// keeps going between pulses. It wraps at 2π so the float stays small.
-					mScreenCenterOffset_.Z += 6.0f * mMonoGame_.Op ;
+					mScreenCenterOffset_.Z += 6.0f * mMonoGame_.DeltaSeconds ;
 
 					if( mScreenCenterOffset_.Z >= 6.2831854820251465f )
 					{

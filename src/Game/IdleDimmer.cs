@@ -87,7 +87,7 @@ namespace Game {
 							if (state.Stage == 3) {
 								float m = game.program.ScreenMetrics.a().W * 0.6f;
 								Dimension n = focus.x();
-								var o = TimeUtil.B(ref state.Progress, game.program.Op * 0.05f, out var p);
+								var o = TimeUtil.B(ref state.Progress, game.program.DeltaSeconds * 0.05f, out var p);
 								if (p) {
 									o = 1;
 								}
@@ -124,7 +124,7 @@ namespace Game {
 									if (state.Progress < 1) {
 										// Progress is clamped to 1, so the last lerp lands exactly
 										// on OriginalBounds.
-										state.Progress += game.program.Op * state.Timer.BHM;
+										state.Progress += game.program.DeltaSeconds * state.Timer.BHM;
 										if (state.Progress > 1) {
 											state.Progress = 1;
 										}

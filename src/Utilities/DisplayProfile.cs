@@ -285,7 +285,7 @@ namespace Utilities
             double elapsed = gameTime.ElapsedGameTime.TotalSeconds;
             Op = (float)elapsed;
             oj += elapsed;
-            OO.Update(Op);
+            OO.Update(DeltaSeconds);
             if (banner != null && Time >= bannerUntil)
             {
                 banner.Dispose();

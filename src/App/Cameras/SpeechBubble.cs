@@ -233,7 +233,7 @@ namespace App.Cameras {
       // The sad cycle mirrors it toward -1 with a 1.5 second hold.
       switch (happyStage) {
         case 1:
-          emphasisLevel += (2 * display.Op);
+          emphasisLevel += (2 * display.DeltaSeconds);
 
           if (emphasisLevel >= 1f) {
             emphasisLevel = 1f;
@@ -253,7 +253,7 @@ namespace App.Cameras {
           break;
 
         case 3:
-          emphasisLevel -= (1 * display.Op);
+          emphasisLevel -= (1 * display.DeltaSeconds);
 
           if (emphasisLevel <= 0f) {
             emphasisLevel = 0f;
@@ -272,7 +272,7 @@ namespace App.Cameras {
 
       switch (sadStage) {
         case 1:
-          emphasisLevel -= (2 * display.Op);
+          emphasisLevel -= (2 * display.DeltaSeconds);
 
           if (emphasisLevel <= -1f) {
             emphasisLevel = -1f;
@@ -292,7 +292,7 @@ namespace App.Cameras {
           break;
 
         case 3:
-          emphasisLevel += (1 * display.Op);
+          emphasisLevel += (1 * display.DeltaSeconds);
 
           if (emphasisLevel >= 0f) {
             emphasisLevel = 0f;

@@ -108,9 +108,9 @@ namespace App.Core
                                         d *= ScaleInStateA.Value;
                                     }
 
-                                    // The step is scaled by profile.Op; for example Rate 60 and Op
+                                    // The step is scaled by profile.DeltaSeconds; for example Rate 60 and DeltaSeconds
                                     // 0.5 change the value by 30.
-                                    SetValue( GetValue() + d * profile.Op);
+                                    SetValue( GetValue() + d * profile.DeltaSeconds);
 
                                     if (StringUtil.a (Label))
                                     {

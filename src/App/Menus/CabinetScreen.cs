@@ -402,14 +402,14 @@ namespace App.Menus
 		}
 
 		/// <summary>
-		/// Fade-in grows by 2 * mDisplay.Op per call and stops at 1. mDialogAlpha maps a tween
+		/// Fade-in grows by 2 * mDisplay.DeltaSeconds per call and stops at 1. mDialogAlpha maps a tween
 		/// value of 0 to 1.0 and a tween value of 1 to 0.4.
 		/// </summary>
 		public override void OnHide()
 		{
 			if (mDialog0Alpha < 1.0f)
 			{
-				mDialog0Alpha += 2.0f * mDisplay.Op;
+				mDialog0Alpha += 2.0f * mDisplay.DeltaSeconds;
 				if (mDialog0Alpha > 1.0f)
 				{
 					mDialog0Alpha = 1.0f;

@@ -904,9 +904,9 @@ namespace App.Menus
             {
                 if (this.Opacity < 1f)
                 {
-                    // Fading in runs at twice the fade-out rate. From 0 it reaches 1 after Op has
+                    // Fading in runs at twice the fade-out rate. From 0 it reaches 1 after DeltaSeconds has
                     // totalled 0.5, against 1.0 for the fade-out.
-                    this.Opacity += 2f * this.form.Op;
+                    this.Opacity += 2f * this.form.DeltaSeconds;
                     if (this.Opacity > 1f)
                     {
                         this.Opacity = 1f;
@@ -918,7 +918,7 @@ namespace App.Menus
             {
                 if (this.heartsGame.GetGameState(true).bQt.bpi == true && this.Opacity > 0f)
                 {
-                    this.Opacity -= 1f * this.form.Op;
+                    this.Opacity -= 1f * this.form.DeltaSeconds;
                     // Clamps at 0, so the menu button hides on the next visibility pass.
                     if (this.Opacity <= 0f)
                     {

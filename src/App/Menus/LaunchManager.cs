@@ -377,7 +377,7 @@ namespace App.Menus
 					// Resolve ramp
 					float j;
 
-					// With no rate set, the ramp moves one unit per unit of profile.Op.
+					// With no rate set, the ramp moves one unit per unit of profile.DeltaSeconds.
 					if ( alphaRate.HasValue )
 						j = alphaRate.Value;
 					else
@@ -386,10 +386,10 @@ namespace App.Menus
 					// Ramp
 					if ( g < h )
 					{
-						// Moves toward the target by rate times profile.Op, then clamps so it
-						// never overshoots. With current 0.2, target 1, rate 2 and Op 0.1, the
+						// Moves toward the target by rate times profile.DeltaSeconds, then clamps so it
+						// never overshoots. With current 0.2, target 1, rate 2 and DeltaSeconds 0.1, the
 						// step gives 0.4.
-						g = g + j * profile.Op;
+						g = g + j * profile.DeltaSeconds;
 
 						if ( g > h )
 							g = h;
@@ -397,7 +397,7 @@ namespace App.Menus
 					else
 						if ( g > h )
 						{
-							g = g - j * profile.Op;
+							g = g - j * profile.DeltaSeconds;
 
 							if ( g < h )
 							{

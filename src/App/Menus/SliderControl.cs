@@ -1038,8 +1038,8 @@ namespace App.Menus
 
         /// <summary>
         /// Horizontal stick movement moves the slider by a fraction of the whole range. That
-        /// fraction is x × 0.2 × acceleration × Display.Op, per call. For example, with x at 1, a
-        /// factor of 1 and Op at 0.016, it moves about 0.32% of the range.
+        /// fraction is x × 0.2 × acceleration × Display.DeltaSeconds, per call. For example, with x at 1, a
+        /// factor of 1 and DeltaSeconds at 0.016, it moves about 0.32% of the range.
         /// </summary>
         internal override bool HandleAnalogPair(float x, float y)
         {
@@ -1052,7 +1052,7 @@ namespace App.Menus
                 accelerator = new DragAccelerator(1);
             }
             var factor = accelerator.Accelerate(Display, x);
-            MoveBy(x * 0.2f * factor * Display.Op, true);
+            MoveBy(x * 0.2f * factor * Display.DeltaSeconds, true);
             return true;
         }
 

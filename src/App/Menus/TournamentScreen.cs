@@ -569,7 +569,7 @@ namespace App.Menus {
 				if (_justFinishedCompetitionDataAccum < 1 && !_focusOnline) {
 					// The trophy reveal moves from 0 to 1 at twice the frame time and stops at 1,
 					// so it takes about half a second. It is paused while the table fades.
-					_justFinishedCompetitionDataAccum += _layout.Op * 2;
+					_justFinishedCompetitionDataAccum += _layout.DeltaSeconds * 2;
 					if (_justFinishedCompetitionDataAccum > 1) _justFinishedCompetitionDataAccum = 1;
 				}
 				if (!_focusOnline) _animation.GetSpread(false).c();

@@ -41,9 +41,9 @@ namespace App.Widgets
                         {
                             factor = 1;
                         }
-                        // The growth is scaled by Op, so the rate is tied to elapsed time rather
+                        // The growth is scaled by DeltaSeconds, so the rate is tied to elapsed time rather
                         // than to the number of updates.
-                        factor += power * profile.Op;
+                        factor += power * profile.DeltaSeconds;
                     }
                     else
                     {

@@ -255,7 +255,7 @@ namespace App.Widgets
 
         /// <summary>
         /// Returns false when nothing is left to show. The slide upward is capped at maxSlideSpeed
-        /// × Op per update, for example 200 × 0.016 = 3.2 units.
+        /// × DeltaSeconds per update, for example 200 × 0.016 = 3.2 units.
         /// </summary>
         internal bool UpdateItems()
         {
@@ -275,7 +275,7 @@ namespace App.Widgets
             }
             if (slide > 0)
             {
-                var maxSlide = maxSlideSpeed * profile.Op;
+                var maxSlide = maxSlideSpeed * profile.DeltaSeconds;
                 if (slide > maxSlide)
                 {
                     slide = maxSlide;
