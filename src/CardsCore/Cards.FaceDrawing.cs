@@ -176,9 +176,9 @@ namespace CardsCore
                                     {
                                         x = canvas.rt - iconWidth;
                                     }
-                                    if ((y + iconHeight) > canvas.rU)
+                                    if ((y + iconHeight) > canvas.Height)
                                     {
-                                        y = canvas.rU - iconHeight;
+                                        y = canvas.Height - iconHeight;
                                     }
                                     if (x < 0)
                                     {
@@ -364,14 +364,14 @@ namespace CardsCore
                                 // half of the source over the full face.
                                 if (align == 1)
                                 {
-                                    if (faceHeight > canvas.rU)
+                                    if (faceHeight > canvas.Height)
                                     {
-                                        faceHeight = canvas.rU;
+                                        faceHeight = canvas.Height;
                                     }
                                     int faceY = (topOffset / 2) + (TextureHeight / 2) - (faceHeight / 2) + shiftY;
-                                    if ((faceY + faceHeight) > canvas.rU)
+                                    if ((faceY + faceHeight) > canvas.Height)
                                     {
-                                        faceY = canvas.rU - faceHeight;
+                                        faceY = canvas.Height - faceHeight;
                                     }
                                     if (faceY < 0)
                                     {
@@ -388,9 +388,9 @@ namespace CardsCore
                                     // TextureHeight, so a large PaddingRect.Y cannot push the face
                                     // off the card.
                                     int baseY = (topOffset / 2) + ((TextureHeight - faceHeight) / 2);
-                                    if ((baseY + faceHeight) > canvas.rU)
+                                    if ((baseY + faceHeight) > canvas.Height)
                                     {
-                                        baseY = canvas.rU - faceHeight;
+                                        baseY = canvas.Height - faceHeight;
                                     }
                                     if (baseY < 0)
                                     {
@@ -537,8 +537,8 @@ namespace CardsCore
                                         pipX += (int)((canvas.rt - pipWidth) * (1f - Options.InnerRect.W) * 0.5f);
                                         pipX += (int)((canvas.rt - pipWidth) * Options.InnerRect.X);
                                         pipY = (int)(pipY * Options.InnerRect.H);
-                                        pipY += (int)((canvas.rU - pipHeight) * (1f - Options.InnerRect.H) * 0.5f);
-                                        pipY += (int)((canvas.rU - pipHeight) * Options.InnerRect.Y);
+                                        pipY += (int)((canvas.Height - pipHeight) * (1f - Options.InnerRect.H) * 0.5f);
+                                        pipY += (int)((canvas.Height - pipHeight) * Options.InnerRect.Y);
                                     }
                                     if (topOffset != 0)
                                     {
@@ -555,17 +555,17 @@ namespace CardsCore
                                     {
                                         pipWidth = canvas.rt;
                                     }
-                                    if (pipHeight > canvas.rU)
+                                    if (pipHeight > canvas.Height)
                                     {
-                                        pipHeight = canvas.rU;
+                                        pipHeight = canvas.Height;
                                     }
                                     if ((pipX + pipWidth) > canvas.rt)
                                     {
                                         pipX = canvas.rt - pipWidth;
                                     }
-                                    if ((pipY + pipHeight) > canvas.rU)
+                                    if ((pipY + pipHeight) > canvas.Height)
                                     {
-                                        pipY = canvas.rU - pipHeight;
+                                        pipY = canvas.Height - pipHeight;
                                     }
                                     if (pipX < 0)
                                     {
@@ -625,9 +625,9 @@ namespace CardsCore
                                     {
                                         cornerX = canvas.rt - cornerWidth;
                                     }
-                                    if ((cornerY + cornerHeight) > canvas.rU)
+                                    if ((cornerY + cornerHeight) > canvas.Height)
                                     {
-                                        cornerY = canvas.rU - cornerHeight;
+                                        cornerY = canvas.Height - cornerHeight;
                                     }
                                     if (cornerX < 0)
                                     {
@@ -700,9 +700,9 @@ namespace CardsCore
                             {
                                 bonusX = canvas.rt - bonusWidth;
                             }
-                            if ((bonusY + bonusHeight) > canvas.rU)
+                            if ((bonusY + bonusHeight) > canvas.Height)
                             {
-                                bonusY = canvas.rU - bonusHeight;
+                                bonusY = canvas.Height - bonusHeight;
                             }
                             if (bonusX < 0)
                             {
@@ -827,11 +827,11 @@ namespace CardsCore
             {
                 return false;
             }
-            if (!Log2.IsEnabledFor((image.rt > HandLimit) && (image.rU > HandLimit), "Invalid data dimensions"))
+            if (!Log2.IsEnabledFor((image.rt > HandLimit) && (image.Height > HandLimit), "Invalid data dimensions"))
             {
                 return false;
             }
-            if (!Log2.IsEnabledFor(image.rt == image.rU, "Invalid data dimensions (2)"))
+            if (!Log2.IsEnabledFor(image.rt == image.Height, "Invalid data dimensions (2)"))
             {
                 return false;
             }
@@ -849,9 +849,9 @@ namespace CardsCore
             for (int i = 0; i < passes; i++)
             {
                 int lastX = image.rt - 1;
-                int lastY = image.rU - 1;
+                int lastY = image.Height - 1;
                 ColourBase.Pixel[] blurred = new ColourBase.Pixel[image.rV];
-                for (int y = 0; y < image.rU; y++)
+                for (int y = 0; y < image.Height; y++)
                 {
                     // At y = 0, prevRow is negative and nextRow at the last row points past the
                     // end. Both are read only behind the y > 0 and y < lastY guards.
@@ -962,7 +962,7 @@ namespace CardsCore
                         pixel.BmQ = (byte)a;
                     }
                 }
-                for (int m = 0; m < image.rU; m++)
+                for (int m = 0; m < image.Height; m++)
                 {
                     for (int n = 0; n < image.rt; n++)
                     {

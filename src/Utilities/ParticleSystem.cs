@@ -1045,7 +1045,7 @@ namespace Utilities
 
             System.Collections.Generic.List<IVector2d> points = new System.Collections.Generic.List<IVector2d>();
 
-            for(int row = 0; row < image.rU; row++) {
+            for(int row = 0; row < image.Height; row++) {
                 int rowStart = row * image.rt;
                 for(int column = 0; column < image.rt; column++) {
                     ref App.Widgets.ColourBase.Pixel pixel = ref image.rT[rowStart + column];
@@ -1056,7 +1056,7 @@ namespace Utilities
                     {
                         // The row is flipped so that Y grows upward. For example, row 0 of a
                         // 64-row image gives Y 63.
-                        points.Add(new IVector2d(column, image.rU - 1 - row));
+                        points.Add(new IVector2d(column, image.Height - 1 - row));
                     }
                 }
             }

@@ -1281,7 +1281,7 @@ namespace App.Core {
         }
         if (mask.a())
         {
-          board.A(0, 0, mask.rt, mask.rU, mask, 0, 0, board.rt, board.rU, false, false, ColourBase.TgaBlendMode.BmL, false, 1f, false);
+          board.A(0, 0, mask.rt, mask.Height, mask, 0, 0, board.rt, board.Height, false, false, ColourBase.TgaBlendMode.BmL, false, 1f, false);
         }
         mask.b();
 
@@ -1483,7 +1483,7 @@ namespace App.Core {
       Board.BoardAppearance cache = GetCurrentAppearance();
       // Requires 32-bit buffers of at least 256 pixels per side so the quarter tiles below are
       // never empty.
-      if (data == null || data.rT == null || data.rV <= 0 || data.rt < 256 || data.rU < 256 || data.ru != 32)
+      if (data == null || data.rT == null || data.rV <= 0 || data.rt < 256 || data.Height < 256 || data.ru != 32)
       {
         Log2.LogStep("Tga data is not ok.");
         return false;
@@ -1552,7 +1552,7 @@ namespace App.Core {
       if (tilingX <= 0 && tilingY <= 0)
       {
         // Stretch whole
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, data.rU, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         img.E();
         return true;
       }
@@ -1562,7 +1562,7 @@ namespace App.Core {
       {
         // Flip 4
         int halfW = data.rt / 2;
-        int halfH = data.rU / 2;
+        int halfH = data.Height / 2;
         data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         data.A(0, 0, img.e(), img.F(), img, halfW, 0, halfW, halfH, tilingX == 2, false, ColourBase.TgaBlendMode.BmF, 0f);
         data.A(0, 0, img.e(), img.F(), img, 0, halfH, halfW, halfH, false, tilingY == 2, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1574,15 +1574,15 @@ namespace App.Core {
       {
         // Flip 2
         int halfW = data.rt / 2;
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, data.rU, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, halfW, 0, halfW, data.rU, tilingX == 2, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, halfW, 0, halfW, data.Height, tilingX == 2, false, ColourBase.TgaBlendMode.BmF, 0f);
         img.E();
         return true;
       }
       if (tilingX == 0 && (tilingY == 1 || tilingY == 2))
       {
         // Flip 2
-        int halfH = data.rU / 2;
+        int halfH = data.Height / 2;
         data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         data.A(0, 0, img.e(), img.F(), img, 0, halfH, data.rt, halfH, false, tilingY == 2, ColourBase.TgaBlendMode.BmF, 0f);
         img.E();
@@ -1594,8 +1594,8 @@ namespace App.Core {
       {
         // Flip/repeat 4
         int halfW = data.rt / 2;
-        int halfH = data.rU / 2;
-        int quarterW = data.rt / 4, quarterH = data.rU / 4;
+        int halfH = data.Height / 2;
+        int quarterW = data.rt / 4, quarterH = data.Height / 4;
         int threeQuarterW = halfW + quarterW, threeQuarterH = halfH + quarterH;
 
         data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1623,7 +1623,7 @@ namespace App.Core {
       {
         // Flip/repeat 4
         int halfW = data.rt / 2;
-        int halfH = data.rU / 2;
+        int halfH = data.Height / 2;
         int quarterW = data.rt / 4;
         int threeQuarterW = halfW + quarterW;
 
@@ -1643,8 +1643,8 @@ namespace App.Core {
       {
         // Flip/repeat 4
         int halfW = data.rt / 2;
-        int halfH = data.rU / 2;
-        int quarterH = data.rU / 4;
+        int halfH = data.Height / 2;
+        int quarterH = data.Height / 4;
         int threeQuarterH = halfH + quarterH;
 
         data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1665,10 +1665,10 @@ namespace App.Core {
         int halfW = data.rt / 2;
         int quarterW = data.rt / 4;
         int threeQuarterW = halfW + quarterW;
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, data.rU, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, quarterW, 0, quarterW, data.rU, tilingX == 4, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, halfW, 0, quarterW, data.rU, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, threeQuarterW, 0, quarterW, data.rU, tilingX == 4, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, quarterW, 0, quarterW, data.Height, tilingX == 4, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, halfW, 0, quarterW, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, threeQuarterW, 0, quarterW, data.Height, tilingX == 4, false, ColourBase.TgaBlendMode.BmF, 0f);
 
         img.E();
         return true;
@@ -1676,8 +1676,8 @@ namespace App.Core {
       if (tilingX == 0 && (tilingY == 3 || tilingY == 4))
       {
         // Flip/repeat 2
-        int halfH = data.rU / 2;
-        int quarterH = data.rU / 4;
+        int halfH = data.Height / 2;
+        int quarterH = data.Height / 4;
         int threeQuarterH = halfH + quarterH;
         data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         data.A(0, 0, img.e(), img.F(), img, 0, quarterH, data.rt, quarterH, false, tilingY == 4, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1699,15 +1699,15 @@ namespace App.Core {
     /// </summary>
     public bool FillBoardTexture(bool background, ColourBase data)
     {
-      if (data == null || data.rT == null || data.rV <= 0 || data.rt < 256 || data.rU < 256 || data.ru != 32)
+      if (data == null || data.rT == null || data.rV <= 0 || data.rt < 256 || data.Height < 256 || data.ru != 32)
       {
         return false;
       }
-      if (!ComputeTexel((sbyte)(background ? 2 : 1), 0, 0, ref data.rT, 0, data.rt, data.rU))
+      if (!ComputeTexel((sbyte)(background ? 2 : 1), 0, 0, ref data.rT, 0, data.rt, data.Height))
       {
         return true;
       }
-      for (int j = 0; j < data.rU; j++)
+      for (int j = 0; j < data.Height; j++)
       {
         for (int i = 0; i < data.rt; i++)
         {
