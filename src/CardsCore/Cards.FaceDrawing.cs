@@ -172,9 +172,9 @@ namespace CardsCore
                                     // Right and bottom clamping runs before left and top clamping.
                                     // When an icon is larger than the canvas it therefore ends up
                                     // at 0 rather than at a negative position.
-                                    if ((x + iconWidth) > canvas.rt)
+                                    if ((x + iconWidth) > canvas.Width)
                                     {
-                                        x = canvas.rt - iconWidth;
+                                        x = canvas.Width - iconWidth;
                                     }
                                     if ((y + iconHeight) > canvas.Height)
                                     {
@@ -534,8 +534,8 @@ namespace CardsCore
                                     if (useInnerRect)
                                     {
                                         pipX = (int)(pipX * Options.InnerRect.W);
-                                        pipX += (int)((canvas.rt - pipWidth) * (1f - Options.InnerRect.W) * 0.5f);
-                                        pipX += (int)((canvas.rt - pipWidth) * Options.InnerRect.X);
+                                        pipX += (int)((canvas.Width - pipWidth) * (1f - Options.InnerRect.W) * 0.5f);
+                                        pipX += (int)((canvas.Width - pipWidth) * Options.InnerRect.X);
                                         pipY = (int)(pipY * Options.InnerRect.H);
                                         pipY += (int)((canvas.Height - pipHeight) * (1f - Options.InnerRect.H) * 0.5f);
                                         pipY += (int)((canvas.Height - pipHeight) * Options.InnerRect.Y);
@@ -551,17 +551,17 @@ namespace CardsCore
                                     // Sizes are capped to the canvas before positions are clamped,
                                     // so the right and bottom clamps cannot produce a negative
                                     // start.
-                                    if (pipWidth > canvas.rt)
+                                    if (pipWidth > canvas.Width)
                                     {
-                                        pipWidth = canvas.rt;
+                                        pipWidth = canvas.Width;
                                     }
                                     if (pipHeight > canvas.Height)
                                     {
                                         pipHeight = canvas.Height;
                                     }
-                                    if ((pipX + pipWidth) > canvas.rt)
+                                    if ((pipX + pipWidth) > canvas.Width)
                                     {
-                                        pipX = canvas.rt - pipWidth;
+                                        pipX = canvas.Width - pipWidth;
                                     }
                                     if ((pipY + pipHeight) > canvas.Height)
                                     {
@@ -621,9 +621,9 @@ namespace CardsCore
                                     float v = corner.TexV + ((Options.OuterRect.Y * ((float)1f)) * direction);
                                     int cornerX = (int)((u * TextureWidth) - ((float)(cornerWidth / 2))) + (cornerWidth * -direction);
                                     int cornerY = (int)((v * TextureHeight) - ((float)(cornerHeight / 2))) + (cornerHeight * -direction);
-                                    if ((cornerX + cornerWidth) > canvas.rt)
+                                    if ((cornerX + cornerWidth) > canvas.Width)
                                     {
-                                        cornerX = canvas.rt - cornerWidth;
+                                        cornerX = canvas.Width - cornerWidth;
                                     }
                                     if ((cornerY + cornerHeight) > canvas.Height)
                                     {
@@ -652,14 +652,14 @@ namespace CardsCore
                                     }
                                     // Layer 1 keeps only the non-mirrored corner. Layer 3 adds a
                                     // copy reflected across the vertical centre line: x becomes
-                                    // canvas.rt minus the width minus x.
+                                    // canvas.Width minus the width minus x.
                                     if ((Options.Layer != 1) || !corner.IsMirrored)
                                     {
                                         canvas.A(quadrantX[suit], quadrantY[suit], element.PageIndex, element.PageCount, BaseColours[suit], cornerX, cornerY, cornerWidth, cornerHeight, corner.IsMirrored, corner.IsMirrored, blend, false, opacity, false);
                                     }
                                     if (Options.Layer == 3)
                                     {
-                                        cornerX = ((canvas.rt - cornerWidth) - cornerX);
+                                        cornerX = ((canvas.Width - cornerWidth) - cornerX);
                                         canvas.A(quadrantX[suit], quadrantY[suit], element.PageIndex, element.PageCount, BaseColours[suit], cornerX, cornerY, cornerWidth, cornerHeight, corner.IsMirrored, corner.IsMirrored, blend, false, opacity, false);
                                     }
                                 }
@@ -696,9 +696,9 @@ namespace CardsCore
                             float bonusV = bonus.TexV + ((Options.MarginRect.Y * ((float)1f)) * bonusDirection);
                             int bonusX = (int)((bonusU * TextureWidth) - (bonusWidth / 2)) + ((bonusWidth / 2) * -bonusDirection);
                             int bonusY = (int)((bonusV * TextureHeight) - (bonusHeight / 2)) + ((bonusHeight / 2) * -bonusDirection);
-                            if ((bonusX + bonusWidth) > canvas.rt)
+                            if ((bonusX + bonusWidth) > canvas.Width)
                             {
-                                bonusX = canvas.rt - bonusWidth;
+                                bonusX = canvas.Width - bonusWidth;
                             }
                             if ((bonusY + bonusHeight) > canvas.Height)
                             {
@@ -827,17 +827,17 @@ namespace CardsCore
             {
                 return false;
             }
-            if (!Log2.IsEnabledFor((image.rt > HandLimit) && (image.Height > HandLimit), "Invalid data dimensions"))
+            if (!Log2.IsEnabledFor((image.Width > HandLimit) && (image.Height > HandLimit), "Invalid data dimensions"))
             {
                 return false;
             }
-            if (!Log2.IsEnabledFor(image.rt == image.Height, "Invalid data dimensions (2)"))
+            if (!Log2.IsEnabledFor(image.Width == image.Height, "Invalid data dimensions (2)"))
             {
                 return false;
             }
             // Only square images with a side of 32 to 2048 that is a power of two are smoothed.
             // Any other size logs and returns false, leaving the image untouched.
-            int size = image.rt;
+            int size = image.Width;
             bool validSize = (size == 32) || (size == 64) || (size == 128) || (size == 256) || (size == 512) || (size == 1024) || (size == 2048);
             if (!Log2.IsEnabledFor(validSize, "Invalid data dimensions (2)"))
             {
@@ -848,17 +848,17 @@ namespace CardsCore
             // smoothed in this pass. The copy back happens only after the whole buffer is filled.
             for (int i = 0; i < passes; i++)
             {
-                int lastX = image.rt - 1;
+                int lastX = image.Width - 1;
                 int lastY = image.Height - 1;
                 ColourBase.Pixel[] blurred = new ColourBase.Pixel[image.rV];
                 for (int y = 0; y < image.Height; y++)
                 {
                     // At y = 0, prevRow is negative and nextRow at the last row points past the
                     // end. Both are read only behind the y > 0 and y < lastY guards.
-                    int prevRow = (y - 1) * image.rt;
-                    int row = y * image.rt;
-                    int nextRow = (y + 1) * image.rt;
-                    for (int x = 0; x < image.rt; x++)
+                    int prevRow = (y - 1) * image.Width;
+                    int row = y * image.Width;
+                    int nextRow = (y + 1) * image.Width;
+                    for (int x = 0; x < image.Width; x++)
                     {
                         ColourBase.Pixel[] neighbours = new ColourBase.Pixel[9];
                         // This is a 3x3 kernel with corners 0.25, edges 0.5 and centre 1, which
@@ -964,9 +964,9 @@ namespace CardsCore
                 }
                 for (int m = 0; m < image.Height; m++)
                 {
-                    for (int n = 0; n < image.rt; n++)
+                    for (int n = 0; n < image.Width; n++)
                     {
-                        int index = (m * image.rt) + n;
+                        int index = (m * image.Width) + n;
                         image.rT[index] = blurred[index];
                     }
                 }

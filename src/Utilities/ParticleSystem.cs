@@ -1046,8 +1046,8 @@ namespace Utilities
             System.Collections.Generic.List<IVector2d> points = new System.Collections.Generic.List<IVector2d>();
 
             for(int row = 0; row < image.Height; row++) {
-                int rowStart = row * image.rt;
-                for(int column = 0; column < image.rt; column++) {
+                int rowStart = row * image.Width;
+                for(int column = 0; column < image.Width; column++) {
                     ref App.Widgets.ColourBase.Pixel pixel = ref image.rT[rowStart + column];
                     // 32-bit images test one channel and lower depths test any of three channels.
                     // A pixel counts as a shape point at 128 or above.

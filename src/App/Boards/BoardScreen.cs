@@ -1072,7 +1072,7 @@ namespace App.Boards
 
       // The image is reduced repeatedly until both dimensions fit within num. Each failure frees
       // the images still held before returning false.
-      while (hud.rt > num || hud.Height > num)
+      while (hud.Width > num || hud.Height > num)
       {
         ColourBase bg = new ColourBase();
         if (!bg.a(hud, true))

@@ -1281,7 +1281,7 @@ namespace App.Core {
         }
         if (mask.a())
         {
-          board.A(0, 0, mask.rt, mask.Height, mask, 0, 0, board.rt, board.Height, false, false, ColourBase.TgaBlendMode.BmL, false, 1f, false);
+          board.A(0, 0, mask.Width, mask.Height, mask, 0, 0, board.Width, board.Height, false, false, ColourBase.TgaBlendMode.BmL, false, 1f, false);
         }
         mask.b();
 
@@ -1483,7 +1483,7 @@ namespace App.Core {
       Board.BoardAppearance cache = GetCurrentAppearance();
       // Requires 32-bit buffers of at least 256 pixels per side so the quarter tiles below are
       // never empty.
-      if (data == null || data.rT == null || data.rV <= 0 || data.rt < 256 || data.Height < 256 || data.ru != 32)
+      if (data == null || data.rT == null || data.rV <= 0 || data.Width < 256 || data.Height < 256 || data.ru != 32)
       {
         Log2.LogStep("Tga data is not ok.");
         return false;
@@ -1552,7 +1552,7 @@ namespace App.Core {
       if (tilingX <= 0 && tilingY <= 0)
       {
         // Stretch whole
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.Width, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         img.E();
         return true;
       }
@@ -1561,7 +1561,7 @@ namespace App.Core {
       if ((tilingX == 1 || tilingX == 2) && (tilingY == 1 || tilingY == 2))
       {
         // Flip 4
-        int halfW = data.rt / 2;
+        int halfW = data.Width / 2;
         int halfH = data.Height / 2;
         data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         data.A(0, 0, img.e(), img.F(), img, halfW, 0, halfW, halfH, tilingX == 2, false, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1573,7 +1573,7 @@ namespace App.Core {
       if ((tilingX == 1 || tilingX == 2) && tilingY == 0)
       {
         // Flip 2
-        int halfW = data.rt / 2;
+        int halfW = data.Width / 2;
         data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         data.A(0, 0, img.e(), img.F(), img, halfW, 0, halfW, data.Height, tilingX == 2, false, ColourBase.TgaBlendMode.BmF, 0f);
         img.E();
@@ -1583,8 +1583,8 @@ namespace App.Core {
       {
         // Flip 2
         int halfH = data.Height / 2;
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, 0, halfH, data.rt, halfH, false, tilingY == 2, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.Width, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, halfH, data.Width, halfH, false, tilingY == 2, ColourBase.TgaBlendMode.BmF, 0f);
         img.E();
         return true;
       }
@@ -1593,9 +1593,9 @@ namespace App.Core {
       if ((tilingX == 3 || tilingX == 4) && (tilingY == 3 || tilingY == 4))
       {
         // Flip/repeat 4
-        int halfW = data.rt / 2;
+        int halfW = data.Width / 2;
         int halfH = data.Height / 2;
-        int quarterW = data.rt / 4, quarterH = data.Height / 4;
+        int quarterW = data.Width / 4, quarterH = data.Height / 4;
         int threeQuarterW = halfW + quarterW, threeQuarterH = halfH + quarterH;
 
         data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1622,9 +1622,9 @@ namespace App.Core {
       if ((tilingX == 3 || tilingX == 4) && (tilingY == 1 || tilingY == 2))
       {
         // Flip/repeat 4
-        int halfW = data.rt / 2;
+        int halfW = data.Width / 2;
         int halfH = data.Height / 2;
-        int quarterW = data.rt / 4;
+        int quarterW = data.Width / 4;
         int threeQuarterW = halfW + quarterW;
 
         data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1642,7 +1642,7 @@ namespace App.Core {
       if ((tilingX == 1 || tilingX == 2) && (tilingY == 3 || tilingY == 4))
       {
         // Flip/repeat 4
-        int halfW = data.rt / 2;
+        int halfW = data.Width / 2;
         int halfH = data.Height / 2;
         int quarterH = data.Height / 4;
         int threeQuarterH = halfH + quarterH;
@@ -1662,8 +1662,8 @@ namespace App.Core {
       if ((tilingX == 3 || tilingX == 4) && tilingY == 0)
       {
         // Flip/repeat 2
-        int halfW = data.rt / 2;
-        int quarterW = data.rt / 4;
+        int halfW = data.Width / 2;
+        int quarterW = data.Width / 4;
         int threeQuarterW = halfW + quarterW;
         data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         data.A(0, 0, img.e(), img.F(), img, quarterW, 0, quarterW, data.Height, tilingX == 4, false, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1679,10 +1679,10 @@ namespace App.Core {
         int halfH = data.Height / 2;
         int quarterH = data.Height / 4;
         int threeQuarterH = halfH + quarterH;
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, 0, quarterH, data.rt, quarterH, false, tilingY == 4, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, 0, halfH, data.rt, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, 0, threeQuarterH, data.rt, quarterH, false, tilingY == 4, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.Width, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, quarterH, data.Width, quarterH, false, tilingY == 4, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, halfH, data.Width, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, threeQuarterH, data.Width, quarterH, false, tilingY == 4, ColourBase.TgaBlendMode.BmF, 0f);
 
         img.E();
         return true;
@@ -1699,20 +1699,20 @@ namespace App.Core {
     /// </summary>
     public bool FillBoardTexture(bool background, ColourBase data)
     {
-      if (data == null || data.rT == null || data.rV <= 0 || data.rt < 256 || data.Height < 256 || data.ru != 32)
+      if (data == null || data.rT == null || data.rV <= 0 || data.Width < 256 || data.Height < 256 || data.ru != 32)
       {
         return false;
       }
-      if (!ComputeTexel((sbyte)(background ? 2 : 1), 0, 0, ref data.rT, 0, data.rt, data.Height))
+      if (!ComputeTexel((sbyte)(background ? 2 : 1), 0, 0, ref data.rT, 0, data.Width, data.Height))
       {
         return true;
       }
       for (int j = 0; j < data.Height; j++)
       {
-        for (int i = 0; i < data.rt; i++)
+        for (int i = 0; i < data.Width; i++)
         {
           // Pixels are row-major, so index j * width + i matches the layout of the data buffer.
-          ComputeTexel(0, i, j, ref data.rT, j * data.rt + i, 0, 0);
+          ComputeTexel(0, i, j, ref data.rT, j * data.Width + i, 0, 0);
         }
       }
       return true;
