@@ -106,14 +106,14 @@ namespace CardsCore
             if (created && (rank != -1))
             {
                 element = Elements[0];
-                if (element.IsLoaded && (element.ExtraData.rT != null) && !canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.BmG, true, 1f, false))
+                if (element.IsLoaded && (element.ExtraData.Pixels != null) && !canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.BmG, true, 1f, false))
                 {
                     created = false;
                 }
                 else
                 {
                     element = Elements[1];
-                    if (element.IsLoaded && (element.ExtraData.rT != null) && !canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.Bmf, false, 1f, false))
+                    if (element.IsLoaded && (element.ExtraData.Pixels != null) && !canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.Bmf, false, 1f, false))
                     {
                         created = false;
                     }
@@ -131,7 +131,7 @@ namespace CardsCore
                         if (((Options.IconAlign == 1) || (Options.IconAlign == 2)) || (Options.IconAlign == 4))
                         {
                             element = Elements[2];
-                            if (element.IsLoaded && (element.ExtraData.rT != null) && (BaseColours[suit].rT != null))
+                            if (element.IsLoaded && (element.ExtraData.Pixels != null) && (BaseColours[suit].Pixels != null))
                             {
                                 int iconCount = 2;
                                 // Layer 1 means a single top mark, so only the first LowBounds
@@ -236,7 +236,7 @@ namespace CardsCore
                             elementIndex = 4;
                         }
                         element = Elements[elementIndex];
-                        if (element.IsLoaded && (element.ExtraData.rT != null))
+                        if (element.IsLoaded && (element.ExtraData.Pixels != null))
                         {
                             int srcX;
                             int srcY;
@@ -418,7 +418,7 @@ namespace CardsCore
                         }
                     }
                     element = Elements[2];
-                    if (element.IsLoaded && (element.ExtraData.rT != null) && (BaseColours[suit].rT != null))
+                    if (element.IsLoaded && (element.ExtraData.Pixels != null) && (BaseColours[suit].Pixels != null))
                     {
                         // EdgeMode 0 draws no pips and no corner marks, since both sit inside this
                         // branch. Any mode not listed falls back to BaseRules. Every pip set is
@@ -669,7 +669,7 @@ namespace CardsCore
                     element = Elements[3];
                     // Bonus marks need LayerOrder above 0 and use the per-rank source cell partX
                     // and partY, together with SuitColours instead of BaseColours.
-                    if ((element.IsLoaded && (element.ExtraData.rT != null) && (SuitColours[suit].rT != null)) && (Options.LayerOrder > 0))
+                    if ((element.IsLoaded && (element.ExtraData.Pixels != null) && (SuitColours[suit].Pixels != null)) && (Options.LayerOrder > 0))
                     {
                         float bonusOpacity = opacity;
                         // Rotation fades the bonus marks only when it lies strictly between 0 and
@@ -739,7 +739,7 @@ namespace CardsCore
                     // Rank 0 gets Elements[8] as a full-size layer. Elements[9] is overlaid only
                     // when Elements[8] has data.
                     element = Elements[8];
-                    if (element.IsLoaded && (element.ExtraData.rT != null))
+                    if (element.IsLoaded && (element.ExtraData.Pixels != null))
                     {
                         canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.Bmf, false, 1f, false);
                         element = Elements[9];
@@ -752,7 +752,7 @@ namespace CardsCore
                 else if (rank == -1)
                 {
                     element = Elements[10];
-                    if (element.IsLoaded && (element.ExtraData.rT != null))
+                    if (element.IsLoaded && (element.ExtraData.Pixels != null))
                     {
                         canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.BmF, false, 1f, false);
                     }
@@ -763,7 +763,7 @@ namespace CardsCore
                     return false;
                 }
                 // SizeScale 2 chains the step twice, from canvas to scaled to scaledTwice. The
-                // file is written from the last buffer in that chain whose rT is non-null.
+                // file is written from the last buffer in that chain whose Pixels is non-null.
                 if (SizeScale == 2)
                 {
                     scaled.a(canvas, true);
@@ -776,7 +776,7 @@ namespace CardsCore
                 // The output is always a .tga named by the suit and rank code, so a second call
                 // for the same card replaces the earlier file.
                 string fileName = OutputPath + "/" + GetRankSuitCode((Suit)(sbyte)suit, (Rank)(sbyte)rank) + ".tga";
-                if (scaledTwice.rT != null)
+                if (scaledTwice.Pixels != null)
                 {
                     // Only ranked faces are smoothed. Rank 0 and rank -1 are saved unsmoothed.
                     if (rank > 0)
@@ -785,7 +785,7 @@ namespace CardsCore
                     }
                     created = scaledTwice.A(fileName);
                 }
-                else if (scaled.rT != null)
+                else if (scaled.Pixels != null)
                 {
                     if (rank > 0)
                     {
@@ -823,7 +823,7 @@ namespace CardsCore
             {
                 return true;
             }
-            if (!Log2.IsEnabledFor(((image != null) && (image.rT != null)) && (image.rV > 0), "Invalid data"))
+            if (!Log2.IsEnabledFor(((image != null) && (image.Pixels != null)) && (image.rV > 0), "Invalid data"))
             {
                 return false;
             }
@@ -843,7 +843,7 @@ namespace CardsCore
             {
                 return false;
             }
-            // Each pass reads only from image.rT and writes into a separate buffer, so every
+            // Each pass reads only from image.Pixels and writes into a separate buffer, so every
             // neighbour value comes from the previous pass rather than from pixels already
             // smoothed in this pass. The copy back happens only after the whole buffer is filled.
             for (int i = 0; i < passes; i++)
@@ -867,7 +867,7 @@ namespace CardsCore
                         float[] weights = new float[] { 0.25f, 0.5f, 0.25f, 0.5f, 1f, 0.5f, 0.25f, 0.5f, 0.25f };
                         if ((x > 0) && (y > 0))
                         {
-                            neighbours[0] = image.rT[(x - 1) + prevRow];
+                            neighbours[0] = image.Pixels[(x - 1) + prevRow];
                         }
                         else
                         {
@@ -875,7 +875,7 @@ namespace CardsCore
                         }
                         if (y > 0)
                         {
-                            neighbours[1] = image.rT[x + prevRow];
+                            neighbours[1] = image.Pixels[x + prevRow];
                         }
                         else
                         {
@@ -883,7 +883,7 @@ namespace CardsCore
                         }
                         if ((x < lastX) && (y > 0))
                         {
-                            neighbours[2] = image.rT[(x + 1) + prevRow];
+                            neighbours[2] = image.Pixels[(x + 1) + prevRow];
                         }
                         else
                         {
@@ -891,16 +891,16 @@ namespace CardsCore
                         }
                         if (x > 0)
                         {
-                            neighbours[3] = image.rT[(x - 1) + row];
+                            neighbours[3] = image.Pixels[(x - 1) + row];
                         }
                         else
                         {
                             weights[3] = 0f;
                         }
-                        neighbours[4] = image.rT[x + row];
+                        neighbours[4] = image.Pixels[x + row];
                         if (x < lastX)
                         {
-                            neighbours[5] = image.rT[(x + 1) + row];
+                            neighbours[5] = image.Pixels[(x + 1) + row];
                         }
                         else
                         {
@@ -908,7 +908,7 @@ namespace CardsCore
                         }
                         if ((x > 0) && (y < lastY))
                         {
-                            neighbours[6] = image.rT[(x - 1) + nextRow];
+                            neighbours[6] = image.Pixels[(x - 1) + nextRow];
                         }
                         else
                         {
@@ -916,7 +916,7 @@ namespace CardsCore
                         }
                         if (y < lastY)
                         {
-                            neighbours[7] = image.rT[x + nextRow];
+                            neighbours[7] = image.Pixels[x + nextRow];
                         }
                         else
                         {
@@ -924,7 +924,7 @@ namespace CardsCore
                         }
                         if ((x < lastX) && (y < lastY))
                         {
-                            neighbours[8] = image.rT[(x + 1) + nextRow];
+                            neighbours[8] = image.Pixels[(x + 1) + nextRow];
                         }
                         else
                         {
@@ -967,7 +967,7 @@ namespace CardsCore
                     for (int n = 0; n < image.Width; n++)
                     {
                         int index = (m * image.Width) + n;
-                        image.rT[index] = blurred[index];
+                        image.Pixels[index] = blurred[index];
                     }
                 }
                 blurred = null;

@@ -246,8 +246,8 @@ namespace Hearts.Tests
         {
             ColourBase image = new ColourBase();
             Assert.True(image.Create(3, 2, 32, new ColourRGBA(0f, 0f, 1f, 1f)));
-            image.rT[0] = new ColourBase.Pixel(255, 0, 0, 128);
-            image.rT[5] = new ColourBase.Pixel(0, 255, 0, 255);
+            image.Pixels[0] = new ColourBase.Pixel(255, 0, 0, 128);
+            image.Pixels[5] = new ColourBase.Pixel(0, 255, 0, 255);
             string path = TempFile(".tga");
             try
             {
