@@ -1051,8 +1051,8 @@ namespace Utilities
                     ref App.Widgets.ColourBase.Pixel pixel = ref image.rT[rowStart + column];
                     // 32-bit images test one channel and lower depths test any of three channels.
                     // A pixel counts as a shape point at 128 or above.
-                    if ((image.ru == 32 && pixel.BmQ >= 128) ||
-                        (image.ru < 32 && (pixel.Bmo >= 128 || pixel.BmP >= 128 || pixel.Bmp >= 128)))
+                    if ((image.Depth == 32 && pixel.BmQ >= 128) ||
+                        (image.Depth < 32 && (pixel.Bmo >= 128 || pixel.BmP >= 128 || pixel.Bmp >= 128)))
                     {
                         // The row is flipped so that Y grows upward. For example, row 0 of a
                         // 64-row image gives Y 63.

@@ -1483,7 +1483,7 @@ namespace App.Core {
       Board.BoardAppearance cache = GetCurrentAppearance();
       // Requires 32-bit buffers of at least 256 pixels per side so the quarter tiles below are
       // never empty.
-      if (data == null || data.Pixels == null || data.rV <= 0 || data.Width < 256 || data.Height < 256 || data.ru != 32)
+      if (data == null || data.Pixels == null || data.rV <= 0 || data.Width < 256 || data.Height < 256 || data.Depth != 32)
       {
         Log2.LogStep("Tga data is not ok.");
         return false;
@@ -1699,7 +1699,7 @@ namespace App.Core {
     /// </summary>
     public bool FillBoardTexture(bool background, ColourBase data)
     {
-      if (data == null || data.Pixels == null || data.rV <= 0 || data.Width < 256 || data.Height < 256 || data.ru != 32)
+      if (data == null || data.Pixels == null || data.rV <= 0 || data.Width < 256 || data.Height < 256 || data.Depth != 32)
       {
         return false;
       }
