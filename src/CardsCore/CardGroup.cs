@@ -131,7 +131,7 @@ namespace CardsCore
             Card slot = new Card(deck);
             if (at != null)
             {
-                slot.A(at.Fa, at.FC, at.Fb);
+                slot.A(at.Position, at.FC, at.Fb);
                 slot.FA = at.FA;
             }
             return slot;

@@ -66,7 +66,7 @@ namespace CardsCore
 
 					if (data.Layer >= 0)
 					{
-						data.Target = toGroup.A(data.Layer, true).Fa;
+						data.Target = toGroup.A(data.Layer, true).Position;
 						data.Anchor = data.NextCard.FC;
 					}
 					else
@@ -218,7 +218,7 @@ namespace CardsCore
 					data.Card.IsFaceUp = data.NextCard.IsFaceUp;
 					if (data.Layer >= 0)
 					{
-						data.Target = toGroup.A(data.Layer, true).Fa;
+						data.Target = toGroup.A(data.Layer, true).Position;
 						data.Anchor = data.NextCard.FC;
 					}
 					else
@@ -244,7 +244,7 @@ namespace CardsCore
 						return false;
 					}
 
-					data.Target = fromGroup.A(data.Layer, true).Fa;
+					data.Target = fromGroup.A(data.Layer, true).Position;
 					data.Anchor = data.NextCard.FC;
 				}
 			}
@@ -315,7 +315,7 @@ namespace CardsCore
 					data.Facing = 1;
 					data.IsVisible = true;
 					data.Angle = 0f;
-					data.Offset = data.Card.Fa;
+					data.Offset = data.Card.Position;
 					data.EndPos = data.Card.FC;
 
 					if (!ReferenceEquals(data.Group, data.TargetGroup))
@@ -489,7 +489,7 @@ namespace CardsCore
 				for (int i = 0; i < pile.GetCount(); i++)
 				{
 					CardData entry = pile.Cards[i];
-					entry.Offset = entry.Card.Fa;
+					entry.Offset = entry.Card.Position;
 					entry.EndPos = entry.Card.FC;
 					entry.Spread = entry.Offset;
 					entry.Tilt = entry.EndPos;
@@ -535,7 +535,7 @@ namespace CardsCore
 				for (int i = 0; i < pile.GetCount(); i++)
 				{
 					CardData entry = pile.Cards[i];
-					entry.Target = entry.NextCard.Fa;
+					entry.Target = entry.NextCard.Position;
 					entry.Anchor = entry.NextCard.FC;
 				}
 
@@ -643,12 +643,12 @@ namespace CardsCore
 				if (data.Facing == 0)
 				{
 					data.Angle = 0f;
-					data.Offset = data.Card.Fa;
+					data.Offset = data.Card.Position;
 					data.EndPos = data.Card.FC;
 					data.Spread = data.Offset;
 					data.Tilt = data.EndPos;
 
-					data.Target = data.NextCard.Fa;
+					data.Target = data.NextCard.Position;
 					data.Anchor = data.NextCard.FC;
 
 					data.StartPos.X = data.Target.X - data.Offset.X;
@@ -755,8 +755,8 @@ namespace CardsCore
 						continue;
 
 					case 0:
-						data.Offset = data.Card.Fa;
-						data.Target = data.NextCard.Fa;
+						data.Offset = data.Card.Position;
+						data.Target = data.NextCard.Position;
 						data.StartPos.X = data.Target.X - data.Offset.X;
 						data.StartPos.Y = data.Target.Y - data.Offset.Y;
 						data.StartPos.Z = data.Target.Z - data.Offset.Z;
@@ -859,7 +859,7 @@ namespace CardsCore
 						return;
 					}
 
-					data.Offset = data.Card.Fa;
+					data.Offset = data.Card.Position;
 					data.EndPos = data.Card.FC;
 					data.Spread = data.Offset;
 					data.Tilt = data.EndPos;
@@ -872,7 +872,7 @@ namespace CardsCore
 						fromGroup.B(true);
 					}
 
-					data.Target = data.NextCard.Fa;
+					data.Target = data.NextCard.Position;
 					data.Anchor = data.NextCard.FC;
 					data.StartPos = data.Target - data.Offset;
 					data.Origin = data.Anchor - data.EndPos;

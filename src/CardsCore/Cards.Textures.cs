@@ -656,8 +656,8 @@ namespace CardsCore {
           Card cs = cg.A(StartCard);
           Card ce = cg.A(EndCard);
           if (cs == null || ce == null) return false;
-          float wys = cs.Fa.Y + StackPadding.Y;
-          float wye = ce.Fa.Y - StackPadding.Y;
+          float wys = cs.Position.Y + StackPadding.Y;
+          float wye = ce.Position.Y - StackPadding.Y;
           // The highlight spans from the first card's Y plus padding down to the last card's Y
           // minus padding. For example, 2 and -1 with padding 0.1 give a height of 3.2 centred at
           // 0.5. A zero or negative span fails.
@@ -665,7 +665,7 @@ namespace CardsCore {
           if (wy <= 0) return false;
           ays = (wys - wye) / 2 + wye;
           ay = wy / StackScale.Y;
-          az = ce.Fa.Z;
+          az = ce.Position.Z;
           m = cg.FN;
         } else if (amounty == 1) {
           Card c = cg.A(StartCard);

@@ -1523,7 +1523,7 @@ namespace Game
             sbyte hit = -1;
             for (int i = 0; i < group.GetNumCards(); i++)
             {
-                Vector3 at = Vector3.Transform(group.FM[i].Fa, group.FN);
+                Vector3 at = Vector3.Transform(group.FM[i].Position, group.FN);
                 if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
                     hit = (sbyte)i;
             }

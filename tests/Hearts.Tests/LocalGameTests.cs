@@ -611,7 +611,7 @@ namespace Hearts.Tests
                 Assert.True(Vector3.Distance(table.m_table.Hands[seat].TrickPile.Fn.Pos, middle) < Vector3.Distance(hands[seat], middle));
             CardGroup hand = table.m_table.Hands[0].Hand;
             Assert.Equal(table.getVars().StartNumCardsPerPlayer, hand.GetNumCards());
-            Assert.True(hand.FM[0].Fa.X < 0f && hand.FM[hand.GetNumCards() - 1].Fa.X > 0f);
+            Assert.True(hand.FM[0].Position.X < 0f && hand.FM[hand.GetNumCards() - 1].Position.X > 0f);
         }
 
         /// <summary>
@@ -632,7 +632,7 @@ namespace Hearts.Tests
             table.ad();
             Cards.CardPile pile = cards.Piles[1];
             Assert.Equal(0f, pile.Cards[0].PrevCard.Rotation.X, 3);
-            Vector3 at = Vector3.Transform(pile.Cards[0].PrevCard.Fa, pile.Group.FN);
+            Vector3 at = Vector3.Transform(pile.Cards[0].PrevCard.Position, pile.Group.FN);
             Vector3 from = seat.Hand.Fn.Pos, to = seat.TrickPile.Fn.Pos;
             Assert.True(Vector3.Distance(at, from) < Vector3.Distance(to, from) && Vector3.Distance(at, to) < Vector3.Distance(to, from), $"{at} is not between {from} and {to}");
             cards.UpdateAll();
@@ -674,9 +674,9 @@ namespace Hearts.Tests
             Card card = new Card(table.m_table.Hands[0].Hand.FM[0], false);
             float turn = card.Rotation.Z;
             Assert.NotEqual(0f, turn);
-            card.setPosition(card.Fa.X - (float)Math.Sin(turn), card.Fa.Y + (float)Math.Cos(turn), card.Fa.Z, true, false);
+            card.setPosition(card.Position.X - (float)Math.Sin(turn), card.Position.Y + (float)Math.Cos(turn), card.Position.Z, true, false);
             Assert.Equal(turn, card.Rotation.Z);
-            Assert.Equal(card.Fa, card.FA);
+            Assert.Equal(card.Position, card.FA);
         }
 
         /// <summary>
