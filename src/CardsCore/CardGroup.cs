@@ -131,7 +131,7 @@ namespace CardsCore
             Card slot = new Card(deck);
             if (at != null)
             {
-                slot.A(at.Position, at.FC, at.Fb);
+                slot.A(at.Position, at.Rotation, at.Fb);
                 slot.FA = at.FA;
             }
             return slot;
@@ -465,7 +465,7 @@ namespace CardsCore
                         break;
                     case AlignType.None:
                         pos = card.FA;
-                        tilt = card.FC.Z;
+                        tilt = card.Rotation.Z;
                         break;
                     default:
                         pos = new Vector3(0f, 0f, i * 0.01f);

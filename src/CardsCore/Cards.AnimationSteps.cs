@@ -47,7 +47,7 @@ namespace CardsCore
 					}
 
 					data.Offset = data.Card.O();
-					data.EndPos = data.Card.FC;
+					data.EndPos = data.Card.Rotation;
 
 					// When the card is last in the source group, the count shrinks at once.
 					// Otherwise the card stays in place and only its Fh flag is set.
@@ -67,7 +67,7 @@ namespace CardsCore
 					if (data.Layer >= 0)
 					{
 						data.Target = toGroup.A(data.Layer, true).Position;
-						data.Anchor = data.NextCard.FC;
+						data.Anchor = data.NextCard.Rotation;
 					}
 					else
 					{
@@ -219,7 +219,7 @@ namespace CardsCore
 					if (data.Layer >= 0)
 					{
 						data.Target = toGroup.A(data.Layer, true).Position;
-						data.Anchor = data.NextCard.FC;
+						data.Anchor = data.NextCard.Rotation;
 					}
 					else
 					{
@@ -245,7 +245,7 @@ namespace CardsCore
 					}
 
 					data.Target = fromGroup.A(data.Layer, true).Position;
-					data.Anchor = data.NextCard.FC;
+					data.Anchor = data.NextCard.Rotation;
 				}
 			}
 
@@ -316,7 +316,7 @@ namespace CardsCore
 					data.IsVisible = true;
 					data.Angle = 0f;
 					data.Offset = data.Card.Position;
-					data.EndPos = data.Card.FC;
+					data.EndPos = data.Card.Rotation;
 
 					if (!ReferenceEquals(data.Group, data.TargetGroup))
 					{
@@ -490,7 +490,7 @@ namespace CardsCore
 				{
 					CardData entry = pile.Cards[i];
 					entry.Offset = entry.Card.Position;
-					entry.EndPos = entry.Card.FC;
+					entry.EndPos = entry.Card.Rotation;
 					entry.Spread = entry.Offset;
 					entry.Tilt = entry.EndPos;
 				}
@@ -536,7 +536,7 @@ namespace CardsCore
 				{
 					CardData entry = pile.Cards[i];
 					entry.Target = entry.NextCard.Position;
-					entry.Anchor = entry.NextCard.FC;
+					entry.Anchor = entry.NextCard.Rotation;
 				}
 
 				// One U() call per card added in the loop above. The landing slots must be read
@@ -644,12 +644,12 @@ namespace CardsCore
 				{
 					data.Angle = 0f;
 					data.Offset = data.Card.Position;
-					data.EndPos = data.Card.FC;
+					data.EndPos = data.Card.Rotation;
 					data.Spread = data.Offset;
 					data.Tilt = data.EndPos;
 
 					data.Target = data.NextCard.Position;
-					data.Anchor = data.NextCard.FC;
+					data.Anchor = data.NextCard.Rotation;
 
 					data.StartPos.X = data.Target.X - data.Offset.X;
 					data.StartPos.Y = data.Target.Y - data.Offset.Y;
@@ -761,8 +761,8 @@ namespace CardsCore
 						data.StartPos.Y = data.Target.Y - data.Offset.Y;
 						data.StartPos.Z = data.Target.Z - data.Offset.Z;
 
-						data.EndPos = data.Card.FC;
-						data.Anchor = data.NextCard.FC;
+						data.EndPos = data.Card.Rotation;
+						data.Anchor = data.NextCard.Rotation;
 						data.Origin.X = data.Anchor.X - data.EndPos.X;
 						data.Origin.Y = data.Anchor.Y - data.EndPos.Y;
 						data.Origin.Z = data.Anchor.Z - data.EndPos.Z;
@@ -860,7 +860,7 @@ namespace CardsCore
 					}
 
 					data.Offset = data.Card.Position;
-					data.EndPos = data.Card.FC;
+					data.EndPos = data.Card.Rotation;
 					data.Spread = data.Offset;
 					data.Tilt = data.EndPos;
 
@@ -873,7 +873,7 @@ namespace CardsCore
 					}
 
 					data.Target = data.NextCard.Position;
-					data.Anchor = data.NextCard.FC;
+					data.Anchor = data.NextCard.Rotation;
 					data.StartPos = data.Target - data.Offset;
 					data.Origin = data.Anchor - data.EndPos;
 					data.Facing = 1;
