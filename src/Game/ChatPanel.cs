@@ -1552,7 +1552,7 @@ namespace Game
                 return this.chatSession.A(e);
             }
 
-            if (e.BJZ == Utilities.InputEvents.InputKind.BJv)
+            if (e.Kind == Utilities.InputEvents.InputKind.BJv)
             {
                 if (e.Key == Utilities.KeyCode.nM)
                 {
@@ -1579,14 +1579,14 @@ namespace Game
 
                 return this.HandleKey(e.Key);
             }
-            else if (e.BJZ == Utilities.InputEvents.InputKind.BJV)
+            else if (e.Kind == Utilities.InputEvents.InputKind.BJV)
             {
                 // Key events of this kind are consumed while typing, so game controls do not react
                 // to them.
                 if (this.isTyping) return true;
                 return false;
             }
-            else if (e.BJZ == Utilities.InputEvents.InputKind.BJy)
+            else if (e.Kind == Utilities.InputEvents.InputKind.BJy)
             {
                 if (this.isTyping)
                 {

@@ -1582,7 +1582,7 @@ namespace Game
 			}
 
 			bool handled = false;
-			switch (inputEvent.BJZ)
+			switch (inputEvent.Kind)
 			{
 				case InputEvents.InputKind.BJt:
 					UpdateCursor(in inputEvent.BJz);

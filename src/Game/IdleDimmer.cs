@@ -162,7 +162,7 @@ namespace Game {
 		/// </summary>
 		public bool HandleInput(in InputEvents.InputEvent e, Button focus) {
 			bool s = false;
-			if (e.BJZ == InputEvents.InputKind.MouseMove) {
+			if (e.Kind == InputEvents.InputKind.MouseMove) {
 				Vector2 t = game.program.ScreenMetrics.e();
 				if (DateTime.Now > lastMoveTime.AddSeconds(2)) {
 					lastMousePos = t;
@@ -172,7 +172,7 @@ namespace Game {
 						s = true;
 					}
 				}
-			} else if (e.BJZ == InputEvents.InputKind.BJV || e.BJZ == InputEvents.InputKind.BJv) {
+			} else if (e.Kind == InputEvents.InputKind.BJV || e.Kind == InputEvents.InputKind.BJv) {
 				if (((int)e.Key >= 65 && (int)e.Key <= 90) || e.Key == KeyCode.nM || e.Key == KeyCode.mJ || e.Key == KeyCode.MU) {
 					s = true;
 				}

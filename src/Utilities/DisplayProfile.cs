@@ -296,18 +296,18 @@ namespace Utilities
             input.Collect(Mouse.GetState(), Window.ClientBounds.Size, events);
             foreach (InputEvents.InputEvent ev in events)
             {
-                if (ev.BJZ != InputEvents.InputKind.BJt)
+                if (ev.Kind != InputEvents.InputKind.BJt)
                 {
                     Invalidate();
                 }
                 // Alt + Enter switches between full screen and a window (the keys help lists it
                 // where there is a screen); its press and release go no further.
-                if (ev.BJZ == InputEvents.InputKind.BJv && ev.Key == KeyCode.Enter && IsAltHeld() && !DeviceDetector.IsHeadless())
+                if (ev.Kind == InputEvents.InputKind.BJv && ev.Key == KeyCode.Enter && IsAltHeld() && !DeviceDetector.IsHeadless())
                 {
                     fullScreenKey = aN();
                     continue;
                 }
-                if (ev.BJZ == InputEvents.InputKind.BJV && ev.Key == KeyCode.Enter && fullScreenKey)
+                if (ev.Kind == InputEvents.InputKind.BJV && ev.Key == KeyCode.Enter && fullScreenKey)
                 {
                     fullScreenKey = false;
                     continue;

@@ -118,7 +118,7 @@ namespace Utilities
             while (queued.Count > 0)
             {
                 InputEvent ev = queued.Dequeue();
-                if (ev.BJZ != InputKind.BJU)
+                if (ev.Kind != InputKind.BJU)
                 {
                     ev.BJz = position;
                 }

@@ -105,7 +105,7 @@ namespace Hearts.Tests
             input.AddKey(Keys.Enter, false);
             List<InputEvents.InputEvent> events = Collect(input, Mouse(400, 300, false));
 
-            Assert.Equal(new[] { InputEvents.InputKind.BJv, InputEvents.InputKind.BJv, InputEvents.InputKind.BJy, InputEvents.InputKind.BJV }, events.ConvertAll(ev => ev.BJZ));
+            Assert.Equal(new[] { InputEvents.InputKind.BJv, InputEvents.InputKind.BJv, InputEvents.InputKind.BJy, InputEvents.InputKind.BJV }, events.ConvertAll(ev => ev.Kind));
             Assert.Equal(KeyCode.mJ, events[0].Key);
             Assert.Equal(65, (int)events[1].Key);
             Assert.Equal('a', events[2].BjC);
@@ -125,14 +125,14 @@ namespace Hearts.Tests
 
             List<InputEvents.InputEvent> press = Collect(input, Mouse(400, 150, true));
             Assert.Single(press);
-            Assert.Equal(InputEvents.InputKind.BJU, press[0].BJZ);
+            Assert.Equal(InputEvents.InputKind.BJU, press[0].Kind);
             Assert.Equal(0, press[0].BjA);
             Assert.True(press[0].Bja);
 
             List<InputEvents.InputEvent> release = Collect(input, Mouse(800, 600, false));
             Assert.Equal(2, release.Count);
             Assert.Equal(new Vector2(1f, 1f), release[0].BJz);
-            Assert.Equal(InputEvents.InputKind.BJU, release[1].BJZ);
+            Assert.Equal(InputEvents.InputKind.BJU, release[1].Kind);
             Assert.False(release[1].IsDown);
         }
 

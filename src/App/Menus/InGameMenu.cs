@@ -1131,13 +1131,13 @@ namespace App.Menus
         /// </summary>
         public override bool HandleInput(in InputEvents.InputEvent input)
         {
-            if (input.BJZ == InputEvents.InputKind.BJV && this.tableKey == input.Key)
+            if (input.Kind == InputEvents.InputKind.BJV && this.tableKey == input.Key)
             {
                 this.tableKey = null;
                 return true;
             }
             KeyCode key = input.Key;
-            if (input.BJZ != InputEvents.InputKind.BJv || (key != KeyCode.Left && key != KeyCode.Right && key != KeyCode.Enter && key != KeyCode.Space) ||
+            if (input.Kind != InputEvents.InputKind.BJv || (key != KeyCode.Left && key != KeyCode.Right && key != KeyCode.Enter && key != KeyCode.Space) ||
                 this.heartsGame.GetMode() != HeartsGame.GameMode.Menu || base.GetHost().aN() == true || this.contextMenu?.a() == true ||
                 this.heartsGame.GetLobbyHost()?.IsInGameOrWaiting() == true)
             {

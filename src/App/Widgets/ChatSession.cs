@@ -553,7 +553,7 @@ namespace App.Widgets
                 return false;
             }
 
-            if (e.BJZ != InputEvents.InputKind.BJv)
+            if (e.Kind != InputEvents.InputKind.BJv)
             {
                 return true;
             }
