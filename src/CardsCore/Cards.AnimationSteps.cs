@@ -53,7 +53,7 @@ namespace CardsCore
 					// Otherwise the card stays in place and only its Fh flag is set.
 					if (data.Index == fromGroup.f() - 1)
 					{
-						fromGroup.Fn.NumCards--;
+						fromGroup.GroupData.NumCards--;
 						fromGroup.B(true);
 					}
 					else
@@ -329,7 +329,7 @@ namespace CardsCore
 
 						if (data.Index == fromGroup.f() - 1)
 						{
-							fromGroup.Fn.NumCards--;
+							fromGroup.GroupData.NumCards--;
 							fromGroup.B(true);
 						}
 						else
@@ -866,7 +866,7 @@ namespace CardsCore
 
 					// Every collected card reduces the source count, but B(true) runs only for the
 					// first. The start and finish events also fire only for the first card.
-					fromGroup.Fn.NumCards--;
+					fromGroup.GroupData.NumCards--;
 					if (i == 0)
 					{
 						fromGroup.B(true);

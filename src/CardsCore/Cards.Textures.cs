@@ -572,8 +572,8 @@ namespace CardsCore {
     public void ApplyStackTransform(CardGroup deck) {
       // Groups with fewer than two cards get no stack transform. The Z scale is the stack height,
       // so the deck-side model is stretched to match.
-      if (deck == null || deck.Fn.NumCards < 2) return;
-      Matrix m = Matrix.CreateScale(StackScaleFactor.X, StackScaleFactor.Y, deck.Fn.StackHeight);
+      if (deck == null || deck.GroupData.NumCards < 2) return;
+      Matrix m = Matrix.CreateScale(StackScaleFactor.X, StackScaleFactor.Y, deck.GroupData.StackHeight);
       m = Matrix.Multiply(m, deck.FN);
       GameProgram.RenderState.B(ref m);
       CloseDeckSide(deck);
@@ -581,10 +581,10 @@ namespace CardsCore {
     public void DrawGroupCards(CardGroup cg) {
       // Stacked groups are skipped here because they are drawn through the stack transform
       // instead.
-      if (cg.Fn.Align == CardGroup.AlignType.Stacked) return;
-      if (cg.Fn.NumCards == 0) return;
+      if (cg.GroupData.Align == CardGroup.AlignType.Stacked) return;
+      if (cg.GroupData.NumCards == 0) return;
       if (!cg.L()) return;
-      for (int i = 0; i < cg.Fn.NumCards; ++i) { DrawCardSimple(cg, i, cg.FM[i]); }
+      for (int i = 0; i < cg.GroupData.NumCards; ++i) { DrawCardSimple(cg, i, cg.FM[i]); }
     }
 
 
@@ -744,12 +744,12 @@ namespace CardsCore {
       // On phone and tablet, the shared space texture is drawn with per-type coordinates.
       // Elsewhere, the group's own texture is used.
       if (DeviceDetector.IsHybridPhoneOrTablet()) {
-        if (cg.Fn.CardSpaceType == CardSpaceType.None) return;
+        if (cg.GroupData.CardSpaceType == CardSpaceType.None) return;
         if (!SpaceTexture.G()) return;
-        SpaceTexture.A(in SpaceTexCoords[(sbyte)cg.Fn.CardSpaceType], false);
-        DrawTextureAt(-1, in SpaceTexture, cg.Fn.Pos.X, cg.Fn.Pos.Y, cg.Fn.Pos.Z, cg.Fn.Angle);
+        SpaceTexture.A(in SpaceTexCoords[(sbyte)cg.GroupData.CardSpaceType], false);
+        DrawTextureAt(-1, in SpaceTexture, cg.GroupData.Pos.X, cg.GroupData.Pos.Y, cg.GroupData.Pos.Z, cg.GroupData.Angle);
       } else {
-        DrawTextureAt((int)cg.FO, in cg.Fo, cg.Fn.Pos.X, cg.Fn.Pos.Y, cg.Fn.Pos.Z, cg.Fn.Angle);
+        DrawTextureAt((int)cg.FO, in cg.Fo, cg.GroupData.Pos.X, cg.GroupData.Pos.Y, cg.GroupData.Pos.Z, cg.GroupData.Angle);
       }
     }
 

@@ -1094,7 +1094,7 @@ namespace Game
         public void A(sbyte dealerNum) => getVars().Dealer = dealerNum;
 
         /// <summary>Whether cards going from a seat's score pile to the deck turn to the deck's angle.</summary>
-        public bool? d(sbyte seat) => m_table.Deck.Fn.Angle != m_table.Hands[seat].ScoreCards.Fn.Angle;
+        public bool? d(sbyte seat) => m_table.Deck.GroupData.Angle != m_table.Hands[seat].ScoreCards.GroupData.Angle;
 
         /// <summary>The seat has played its card.</summary>
         public void D(sbyte seat) => setPlayerDone(seat);
@@ -1322,7 +1322,7 @@ namespace Game
                 cards.DrawGroupCards(group);
             foreach (CardGroup group in AllGroups())
             {
-                if (!group.L() || group.Fn.Align == CardGroup.AlignType.Stacked)
+                if (!group.L() || group.GroupData.Align == CardGroup.AlignType.Stacked)
                     continue;
                 for (int i = 0; i < group.GetNumCards(); i++)
                     cards.DrawCard(group, i, in group.FM[i]);

@@ -467,7 +467,7 @@ public class PassingController
                                {
                                 // The local player's own pass pile is excluded. Only other
                                 // players' piles decide whether to show the waiting message.
-                                if ((i != m_cm.m_localPlayerNum) && (m_cm.m_table.Hands[i].PassPile.Fn.NumCards < vars.StartNumCardsToPass))
+                                if ((i != m_cm.m_localPlayerNum) && (m_cm.m_table.Hands[i].PassPile.GroupData.NumCards < vars.StartNumCardsToPass))
                                    {
                                     allp = false ;
                                    }
@@ -795,7 +795,7 @@ public class PassingController
                {
                 if (! m_cards.isAnimGoingOn(aid))
                    {
-                    if (hand.PassPile.Fn.NumCards > 0) {this.SetPlayerPassState(aid, PlayerPassState.SendingCards) ;}
+                    if (hand.PassPile.GroupData.NumCards > 0) {this.SetPlayerPassState(aid, PlayerPassState.SendingCards) ;}
                     // Done passing for this player.
                     else 
                        {
@@ -900,7 +900,7 @@ public class PassingController
                            {
                             int insertIdx = - 1 ;
                             bool faceUp ;
-                            for (int n = 0 ; n < hand.Hand.Fn.NumCards ; n ++ )
+                            for (int n = 0 ; n < hand.Hand.GroupData.NumCards ; n ++ )
                                {
                                 Card card = hand.Hand.getCard(n) ;
                                 Card received = hand.ReceivedPile.getTopCard(true) ;
@@ -955,7 +955,7 @@ public class PassingController
                    {
                     // Swaps one misplaced card per pass, then goes back through state 2. The
                     // compare loop then restarts from the beginning on a later update.
-                    for (short k = 0 ; k < hand.Hand.Fn.NumCards ; k ++ )
+                    for (short k = 0 ; k < hand.Hand.GroupData.NumCards ; k ++ )
                        {
                         if (! hand.Hand.FM[k].isSameAs(pp.SortedHand[k]))
                            {
@@ -1019,7 +1019,7 @@ public class PassingController
         
         // The current hand is copied for every player. Only non-human hands are reordered below,
         // so for human hands SortedHand equals the dealt order.
-        for (int i = 0 ; i < hand.Hand.Fn.NumCards ; i ++ ) 
+        for (int i = 0 ; i < hand.Hand.GroupData.NumCards ; i ++ ) 
            {
             pp.SortedHand[i].TrySetFrom(hand.Hand.FM[i]) ;
            }
@@ -1031,7 +1031,7 @@ public class PassingController
         while (! sorted) 
            {
             sorted = true ;
-            for (int i = 0 ; i < hand.Hand.Fn.NumCards ; i ++ ) 
+            for (int i = 0 ; i < hand.Hand.GroupData.NumCards ; i ++ ) 
                {
                 Cards.Suit suit0 = pp.SortedHand[i].Suit ;
                 Cards.Rank rank0 = pp.SortedHand[i].Rank ;
@@ -1044,7 +1044,7 @@ public class PassingController
                     suitPrev = pp.SortedHand[i - 1].Suit ;
                     rankPrev = pp.SortedHand[i - 1].Rank ;
                    }
-                if (i < hand.Hand.Fn.NumCards - 1)
+                if (i < hand.Hand.GroupData.NumCards - 1)
                    {
                     suitNext = pp.SortedHand[i + 1].Suit ;
                     rankNext = pp.SortedHand[i + 1].Rank ;
@@ -1080,7 +1080,7 @@ public class PassingController
         if (! vars.IsSetUp(true)) {return ;}
         GameContext.PassingPlayerVars pp = m_pv.Players[playerNum] ;
         GameContext.PlayerCardSet hand = m_cm.m_table.Hands[playerNum] ;
-        for (int i = 0 ; i < hand.Hand.Fn.NumCards ; i ++ ) 
+        for (int i = 0 ; i < hand.Hand.GroupData.NumCards ; i ++ ) 
            {
             // Rewrites the slot values in place instead of moving cards, so no animation is
             // involved.
@@ -1119,7 +1119,7 @@ public class PassingController
         m_cm.getState().Players[playerNum].SplitHandForAnimCardNum = (sbyte) cardIdx.Value ;
         // Alignment is switched off while the card flies, so the remaining cards don't re-layout
         // mid-move. RearrangeHand restores it.
-        hand.Hand.Fn.Align = CardGroup.AlignType.None ;
+        hand.Hand.GroupData.Align = CardGroup.AlignType.None ;
         pp.RearrageHandNum = playerNum ;
         m_cards.prepareAnimation(playerNum) ;
         float timeInterval = TimeUtil.RandomRange (this.m_tmePassCardMin , this.m_tmePassCardMax , false) ;
@@ -1165,10 +1165,10 @@ public class PassingController
            }
         // State 2 tells OnRearrangeDone to decrement the pass count instead of incrementing it.
         pp.UndoLastPassedCard = 2 ;
-        hand.Hand.Fn.Align = CardGroup.AlignType.None ;
+        hand.Hand.GroupData.Align = CardGroup.AlignType.None ;
         pp.RearrageHandNum = playerNum ;
         int insertIdx = - 1 ;
-        for (int i = 0 ; i < hand.Hand.Fn.NumCards ; i ++ )
+        for (int i = 0 ; i < hand.Hand.GroupData.NumCards ; i ++ )
            {
             Card handCard = hand.Hand.getCard(i) ;
             Card passCard = hand.PassPile.getTopCard(true) ;
@@ -1225,15 +1225,15 @@ public class PassingController
         // spread from the edge only when that option is set.
         if ((pp.RearrageHandNum == m_cm.m_localPlayerNum) && (! m_cm.isThreeCards()))
            {
-            grp.Fn.Align = CardGroup.AlignType.HorzFromCenter ;
+            grp.GroupData.Align = CardGroup.AlignType.HorzFromCenter ;
            } 
         else if (m_cm.m_bSortHandsFromEdge) 
            {
-            grp.Fn.Align = CardGroup.AlignType.HorzSpreadFan2 ;
+            grp.GroupData.Align = CardGroup.AlignType.HorzSpreadFan2 ;
            } 
         else 
            {
-            grp.Fn.Align = CardGroup.AlignType.HorzFromCenter ;
+            grp.GroupData.Align = CardGroup.AlignType.HorzFromCenter ;
            }
         
         m_cards.prepareAnimation(playerNum) ;
@@ -1241,7 +1241,7 @@ public class PassingController
            {
             LogPassing("REARRANGE", pp.RearrageHandNum , 2) ;
             // Only the local hand gets per-card timing, scaled by its card count.
-            float tme = m_cm.avgTimerForAnims(m_cm.m_table.Hands[pp.RearrageHandNum].Hand.Fn.NumCards) ;
+            float tme = m_cm.avgTimerForAnims(m_cm.m_table.Hands[pp.RearrageHandNum].Hand.GroupData.NumCards) ;
             m_cards.arrangeGroup(grp, this.m_tmeArrange, 0, new Cards.CountAction(OnRearrangeDone), false, true, tme, 0f, tme, 0f) ;
            }
         else 
@@ -1370,13 +1370,13 @@ public class PassingController
             toGroup = m_cm.m_table.Hands[passInfo.TargetPlayer].Hand ;
             toReceivedPile = false ;
            }
-        if (fromGroup.Fn.NumCards <= 0) {m_logBase.Error("No cards to move") ; return false ;}
+        if (fromGroup.GroupData.NumCards <= 0) {m_logBase.Error("No cards to move") ; return false ;}
         if (! toReceivedPile)
            {
             // The target hand is grown before the cards arrive, and its alignment is switched off
             // until RearrangeHand runs.
-            toGroup.allocate(toGroup.Fn.NumCards + fromGroup.Fn.NumCards) ;
-            toGroup.Fn.Align = CardGroup.AlignType.None ;
+            toGroup.allocate(toGroup.GroupData.NumCards + fromGroup.GroupData.NumCards) ;
+            toGroup.GroupData.Align = CardGroup.AlignType.None ;
            }
         // The completion callback arranges the target's hand, so the target is recorded here
         // rather than the passer.
@@ -1391,7 +1391,7 @@ public class PassingController
         timeInterval = TimeUtil.RandomRange (this.m_tmeGiveCardsMin , this.m_tmeGiveCardsMax , false) ;
         fromGroup.setFocusCard(- 1 , false , 0f , 0f , 0f , 0f , false) ;
         // The whole pass pile moves in one call.
-        m_cards.moveCards(fromGroup.Fn.NumCards , fromGroup.Fn.NumCards , 2 , fromGroup , toGroup , faceUp , timeInterval , new Cards.CountAction(RearrangeHand) , true) ;
+        m_cards.moveCards(fromGroup.GroupData.NumCards , fromGroup.GroupData.NumCards , 2 , fromGroup , toGroup , faceUp , timeInterval , new Cards.CountAction(RearrangeHand) , true) ;
         if (passInfo.TargetPlayer == m_cm.m_localPlayerNum)
            {
             // For a local target, each card's end position is shifted upward so the received cards
@@ -1418,7 +1418,7 @@ public class PassingController
         if (m_cards.isAnimGoingOn(m_cm.m_localPlayerNum)) {return ;}
         if (m_pv.State == PassingState.SelectCards)
            {
-            if (m_cm.m_table.Hands[m_cm.m_localPlayerNum].PassPile.Fn.NumCards >= vars.StartNumCardsToPass) {return ;}
+            if (m_cm.m_table.Hands[m_cm.m_localPlayerNum].PassPile.GroupData.NumCards >= vars.StartNumCardsToPass) {return ;}
             if (! DeviceDetector.IsHybridPhoneOrTablet() && (m_pv.Players[m_cm.m_localPlayerNum].UndoLastPassedCard == 0) && (m_pv.Players[m_cm.m_localPlayerNum].NumCardsPassed < vars.StartNumCardsToPass))
                {
                 this.UpdateHoverCard() ;
@@ -1580,7 +1580,7 @@ public class PassingController
         CardGroup cardGroup = m_cm.m_table.Hands[m_cm.m_localPlayerNum].Hand ;
         if (pp.UndoLastPassedCard != 0) {return false ;}
         if (m_cards.isAnimGoingOn (m_cm.m_localPlayerNum)) {return false ;}
-        if (m_cm.m_table.Hands[m_cm.m_localPlayerNum].PassPile.Fn.NumCards >= vars.StartNumCardsToPass) {return false ;}
+        if (m_cm.m_table.Hands[m_cm.m_localPlayerNum].PassPile.GroupData.NumCards >= vars.StartNumCardsToPass) {return false ;}
         if (! ArrayUtil.IsValidIndex<CardBasic>(pp.CardsToPass, pp.NumCardsPassed , true , true))
            {
             m_logBase.Error("Pass card not found.") ;

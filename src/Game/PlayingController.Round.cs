@@ -93,7 +93,7 @@ namespace Game
                     {
                         // Out of time: the first card that may be played goes.
                         CardGroup hand = context.aHg.bMS[context.LocalPlayerNum].bMo;
-                        for (int i = 0; i < hand.Fn.NumCards; i++)
+                        for (int i = 0; i < hand.GroupData.NumCards; i++)
                         {
                             if (IsLegalPlay(i, false))
                             {

@@ -794,7 +794,7 @@ namespace Game
             // The hand is split at the played card so the gap shows during the move.
             context.c().Players[g].SplitHandForAnimCardNum = (sbyte)n;
 
-            jg.bMo.Fn.Align = CardGroup.AlignType.None;
+            jg.bMo.GroupData.Align = CardGroup.AlignType.None;
             passingVars.Players[g].RearrageHandNum = g;
 
             cards.A(g);
@@ -874,7 +874,7 @@ namespace Game
         {
             // Effects need exactly one card on the seat's play pile; any other count asks for a
             // resync.
-            if (context.aHg.bMS[g].bMQ.Fn.NumCards != 1)
+            if (context.aHg.bMS[g].bMQ.GroupData.NumCards != 1)
             {
                 log.i("No play pile card");
                 context.i();
@@ -898,7 +898,7 @@ namespace Game
             //Queen of Spades
             if (cr.a(Cards.Suit.Spades, Cards.Rank.Queen))
             {
-                context.aHC.PlayFlashTimed(cr.O(), context.aHg.bMS[g].bMQ.Fn.Angle);
+                context.aHC.PlayFlashTimed(cr.O(), context.aHg.bMS[g].bMQ.GroupData.Angle);
             }
             
             //Jack Diamonds
@@ -935,7 +935,7 @@ namespace Game
                 n++;
                 if (n >= playingVars.LocalNumPlayers) n = 0;
                 
-                if (context.aHg.bMS[n].bMQ.Fn.NumCards == 1)
+                if (context.aHg.bMS[n].bMQ.GroupData.NumCards == 1)
                 {
                     fromPlayer = n;
                     // Setting i to the bound ends the loop after the first match.
@@ -1006,7 +1006,7 @@ namespace Game
             CardGroup cg = context.aHg.bMS[player].bMq;
             // Only the first scoring card is moved; the animation callback calls this method
             // again, so cards move one after another until none score.
-            for (int i=0; i < cg.Fn.NumCards; i++)
+            for (int i=0; i < cg.GroupData.NumCards; i++)
             {
                 if (ScoreCard(cg.FM[i]) != 0)
                 {
@@ -1014,7 +1014,7 @@ namespace Game
                     CardGroup scoreCG = context.aHg.bMS[player].bMR;
                     // The score pile is grown by one before the move so the moving card has a slot
                     // to land in.
-                    scoreCG.A((short)(scoreCG.Fn.NumCards + 1));
+                    scoreCG.A((short)(scoreCG.GroupData.NumCards + 1));
 
                     cards.A(player);
                     cards.A(cg, scoreCG, i, true, scoreCardMovementSec, CollectPlayerCard, true);
@@ -1037,11 +1037,11 @@ namespace Game
             
             for (sbyte i=0; i < playingVars.LocalNumPlayers; i++)
             {
-                if (context.aHg.bMS[i].bMR.Fn.NumCards > 0)
+                if (context.aHg.bMS[i].bMR.GroupData.NumCards > 0)
                 {
                     // Under FlagZ, a single special card on its own does not count as taking
                     // points; two or more cards, or any other single card, do.
-                    if (gameOptions.GetFlagZ() == 0 || context.aHg.bMS[i].bMR.Fn.NumCards > 1 || !gameOptions.IsSpecialCard(context.aHg.bMS[i].bMR.FM[0]))
+                    if (gameOptions.GetFlagZ() == 0 || context.aHg.bMS[i].bMR.GroupData.NumCards > 1 || !gameOptions.IsSpecialCard(context.aHg.bMS[i].bMR.FM[0]))
                     {
                         numPlayersWithScore++;
                         lastPlayerWithScore = i;
@@ -1100,11 +1100,11 @@ namespace Game
             for (sbyte i=0; i < playingVars.LocalNumPlayers; i++)
             {
                 CardGroup cg = context.aHg.bMS[i].bMR;
-                if (cg.Fn.NumCards > 0)
+                if (cg.GroupData.NumCards > 0)
                 {
                     cards.A(i);
 
-                    cards.A(cg.Fn.NumCards, cg.Fn.NumCards, false, 0, cg, context.aHg.bMr, -1, context.d(i),
+                    cards.A(cg.GroupData.NumCards, cg.GroupData.NumCards, false, 0, cg, context.aHg.bMr, -1, context.d(i),
                         playAgainMovementSec, DealNextCard, true);
                     
                     context.b(false);
@@ -1116,11 +1116,11 @@ namespace Game
             for (sbyte i=0; i < playingVars.LocalNumPlayers; i++)
             {
                 CardGroup cg = context.aHg.bMS[i].bMq;
-                if (cg.Fn.NumCards > 0)
+                if (cg.GroupData.NumCards > 0)
                 {
                     cards.A(i);
 
-                    cards.A(cg.Fn.NumCards, cg.Fn.NumCards, false, 0, cg, context.aHg.bMr, -1, context.d(i),
+                    cards.A(cg.GroupData.NumCards, cg.GroupData.NumCards, false, 0, cg, context.aHg.bMr, -1, context.d(i),
                         playAgainMovementSec, DealNextCard, true);
                     
                     context.b(false);
@@ -1195,7 +1195,7 @@ namespace Game
                 if ((sbyte) t.ex == 0 || t.a(Cards.Suit.Spades, Cards.Rank.Queen))
                 {
                     bool allBad = true;
-                    for (int i = 0; i < hand.Fn.NumCards; i++)
+                    for (int i = 0; i < hand.GroupData.NumCards; i++)
                     {
                         if ((sbyte) hand.FM[i].ex != 0 && !hand.FM[i].a(Cards.Suit.Spades, Cards.Rank.Queen))
                         {
@@ -1216,7 +1216,7 @@ namespace Game
             if (gameOptions.GetFlagW() > 0 && playingVars.LocalLeader == context.LocalPlayerNum && IsPointCard(t))
             {
                 bool allHearts = true;
-                for (int i=0; i < hand.Fn.NumCards; i++)
+                for (int i=0; i < hand.GroupData.NumCards; i++)
                 {
                     if (!IsPointCard(hand.FM[i]))
                     {
@@ -1233,14 +1233,14 @@ namespace Game
                 for (int i=0; i < playingVars.LocalNumPlayers; i++)
                 {
                     CardGroup hcg = context.aHg.bMS[i].bMq;
-                    for (int j=0; j < hcg.Fn.NumCards; j++)
+                    for (int j=0; j < hcg.GroupData.NumCards; j++)
                     {
                         if (IsPointCard(hcg.FM[j]))
                         {
                             heartBroken = true;
                             // Setting both counters to their bounds leaves both loops on the first
                             // point card found.
-                            j = hcg.Fn.NumCards;
+                            j = hcg.GroupData.NumCards;
                             i = playingVars.LocalNumPlayers;
                         }
                     }

@@ -91,7 +91,7 @@ namespace Hearts.Tests
             {
                 Vector2 pixels = lv.PlayersHandPosFour[seat] * game.GetProgram().RenderState.MP;
                 Assert.True(game.GetCards().TryProject(in pixels, 0f, out Vector3 at));
-                Vector3 pos = fixture.Table.m_table.Hands[seat].Hand.Fn.Pos;
+                Vector3 pos = fixture.Table.m_table.Hands[seat].Hand.GroupData.Pos;
                 Assert.True(Vector3.Distance(at, pos) < 0.01f, $"{pos} is not at {at}");
             }
         }

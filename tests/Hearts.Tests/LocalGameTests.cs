@@ -601,14 +601,14 @@ namespace Hearts.Tests
             for (int seat = 0; seat < 4; seat++)
             {
                 GameContext.PlayerCardSet cards = table.m_table.Hands[seat];
-                hands[seat] = cards.Hand.Fn.Pos;
-                middle += cards.TrickPile.Fn.Pos / 4f;
+                hands[seat] = cards.Hand.GroupData.Pos;
+                middle += cards.TrickPile.GroupData.Pos / 4f;
                 AssertAt(lv.PlayersHandPosFour[seat], hands[seat]);
-                AssertAt(lv.PlayPilePosFour[seat], cards.TrickPile.Fn.Pos);
+                AssertAt(lv.PlayPilePosFour[seat], cards.TrickPile.GroupData.Pos);
             }
             Assert.True(hands[0].Y < middle.Y && hands[2].Y > middle.Y && hands[1].X < middle.X && hands[3].X > middle.X);
             for (int seat = 0; seat < 4; seat++)
-                Assert.True(Vector3.Distance(table.m_table.Hands[seat].TrickPile.Fn.Pos, middle) < Vector3.Distance(hands[seat], middle));
+                Assert.True(Vector3.Distance(table.m_table.Hands[seat].TrickPile.GroupData.Pos, middle) < Vector3.Distance(hands[seat], middle));
             CardGroup hand = table.m_table.Hands[0].Hand;
             Assert.Equal(table.getVars().StartNumCardsPerPlayer, hand.GetNumCards());
             Assert.True(hand.FM[0].Position.X < 0f && hand.FM[hand.GetNumCards() - 1].Position.X > 0f);
@@ -633,7 +633,7 @@ namespace Hearts.Tests
             Cards.CardPile pile = cards.Piles[1];
             Assert.Equal(0f, pile.Cards[0].PrevCard.Rotation.X, 3);
             Vector3 at = Vector3.Transform(pile.Cards[0].PrevCard.Position, pile.Group.FN);
-            Vector3 from = seat.Hand.Fn.Pos, to = seat.TrickPile.Fn.Pos;
+            Vector3 from = seat.Hand.GroupData.Pos, to = seat.TrickPile.GroupData.Pos;
             Assert.True(Vector3.Distance(at, from) < Vector3.Distance(to, from) && Vector3.Distance(at, to) < Vector3.Distance(to, from), $"{at} is not between {from} and {to}");
             cards.UpdateAll();
             cards.UpdateAll();
