@@ -584,7 +584,7 @@ namespace CardsCore {
       if (cg.GroupData.Align == CardGroup.AlignType.Stacked) return;
       if (cg.GroupData.NumCards == 0) return;
       if (!cg.L()) return;
-      for (int i = 0; i < cg.GroupData.NumCards; ++i) { DrawCardSimple(cg, i, cg.FM[i]); }
+      for (int i = 0; i < cg.GroupData.NumCards; ++i) { DrawCardSimple(cg, i, cg.Cards[i]); }
     }
 
 

@@ -1053,7 +1053,7 @@ namespace Game
                 return -1;
             for (int i = 0; i < group.GetNumCards(); i++)
             {
-                if (group.FM[i] != null && group.FM[i].Matches(m_lastClickedCard.Suit, m_lastClickedCard.Rank))
+                if (group.Cards[i] != null && group.Cards[i].Matches(m_lastClickedCard.Suit, m_lastClickedCard.Rank))
                     return (sbyte)i;
             }
             return -1;
@@ -1325,7 +1325,7 @@ namespace Game
                 if (!group.L() || group.GroupData.Align == CardGroup.AlignType.Stacked)
                     continue;
                 for (int i = 0; i < group.GetNumCards(); i++)
-                    cards.DrawCard(group, i, in group.FM[i]);
+                    cards.DrawCard(group, i, in group.Cards[i]);
             }
             foreach (Cards.CardPile pile in cards.Piles)
             {
@@ -1510,7 +1510,7 @@ namespace Game
                 // under it can be taken back.
                 CardGroup pile = m_table.Hands[m_localPlayerNum].PassPile;
                 sbyte passed = CardAt(cards, pile, in point);
-                m_lastClickedCard = hover >= 0 ? m_table.Hands[m_localPlayerNum].Hand.FM[hover] : passed >= 0 ? pile.FM[passed] : null;
+                m_lastClickedCard = hover >= 0 ? m_table.Hands[m_localPlayerNum].Hand.Cards[hover] : passed >= 0 ? pile.Cards[passed] : null;
                 passing.CheckHoverPass();
             }
             SetPointerCard(hover);
@@ -1523,7 +1523,7 @@ namespace Game
             sbyte hit = -1;
             for (int i = 0; i < group.GetNumCards(); i++)
             {
-                Vector3 at = Vector3.Transform(group.FM[i].Position, group.FN);
+                Vector3 at = Vector3.Transform(group.Cards[i].Position, group.FN);
                 if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
                     hit = (sbyte)i;
             }
@@ -1616,7 +1616,7 @@ namespace Game
             CardGroup hand = m_table.Hands[m_localPlayerNum].Hand;
             if (hover < 0 || hover >= hand.GetNumCards())
                 return false;
-            m_lastClickedCard = hand.FM[hover];
+            m_lastClickedCard = hand.Cards[hover];
             return true;
         }
 
@@ -1963,7 +1963,7 @@ namespace Game
         private void TakeBackPassPile(sbyte seat)
         {
             for (CardGroup pile = m_table.Hands[seat].PassPile; pile.GetNumCards() > 0; pile.RemoveCard(0, false))
-                m_table.Hands[seat].Hand.add(new Card(pile.FM[0].Suit, pile.FM[0].Rank, isHandVisible(seat)), false, false, true);
+                m_table.Hands[seat].Hand.add(new Card(pile.Cards[0].Suit, pile.Cards[0].Rank, isHandVisible(seat)), false, false, true);
         }
 
         /// <summary>

@@ -2469,7 +2469,7 @@ namespace Game
 				menuCardGroup.A(true, (Cards.Suit)3, (Cards.Rank)11, 0, true);
 				menuCardGroup.A(true, (Cards.Suit)0, (Cards.Rank)10, 0, true);
 				menuCardGroup.A(false, (Cards.Suit)0, (Cards.Rank)9, 0, true);
-				foreach (Card card in menuCardGroup.FM)
+				foreach (Card card in menuCardGroup.Cards)
 				{
 					Vector3? position = null;
 					Vector3? rotation = null;

@@ -957,14 +957,14 @@ public class PassingController
                     // compare loop then restarts from the beginning on a later update.
                     for (short k = 0 ; k < hand.Hand.GroupData.NumCards ; k ++ )
                        {
-                        if (! hand.Hand.FM[k].isSameAs(pp.SortedHand[k]))
+                        if (! hand.Hand.Cards[k].isSameAs(pp.SortedHand[k]))
                            {
                             // The index search skips positions that already match. A card missing
                             // from the hand leaves this position as it is, and the scan continues.
                             short? cardIdx = hand.Hand.indexOf(in pp.SortedHand[k], false) ;
                             if (cardIdx.HasValue)
                                {
-                                m_logBase.Message(String.Format("Swapping {0} ({1}) and {2} ({3}).", k, hand.Hand.FM[k], cardIdx, hand.Hand.FM[cardIdx.Value])) ;
+                                m_logBase.Message(String.Format("Swapping {0} ({1}) and {2} ({3}).", k, hand.Hand.Cards[k], cardIdx, hand.Hand.Cards[cardIdx.Value])) ;
                                 m_cards.prepareAnimation(i) ;
                                 m_cards.swapCards(hand.Hand, k, cardIdx.Value, this.m_tmeSortSwap, null, false) ;
                                 m_cm.requestAllCardsInMotion(false, true) ;
@@ -1021,7 +1021,7 @@ public class PassingController
         // so for human hands SortedHand equals the dealt order.
         for (int i = 0 ; i < hand.Hand.GroupData.NumCards ; i ++ ) 
            {
-            pp.SortedHand[i].TrySetFrom(hand.Hand.FM[i]) ;
+            pp.SortedHand[i].TrySetFrom(hand.Hand.Cards[i]) ;
            }
         if (vars.Players[playerNum].Kind == GameTypes.SlotKind.Human) {return ;}
       
@@ -1084,7 +1084,7 @@ public class PassingController
            {
             // Rewrites the slot values in place instead of moving cards, so no animation is
             // involved.
-            hand.Hand.FM[i].set(pp.SortedHand[i].Suit , pp.SortedHand[i].Rank) ;
+            hand.Hand.Cards[i].set(pp.SortedHand[i].Suit , pp.SortedHand[i].Rank) ;
            }
        }
        
@@ -1216,10 +1216,10 @@ public class PassingController
            {
             // Resets the on-top index of every card in every player's piles, not only the arranged
             // hand.
-            foreach (Card card in m_cm.m_table.Hands[i].Hand.FM) {card.setOnTopIdx(0) ;}
-            foreach (Card card in m_cm.m_table.Hands[i].PassPile.FM) {card.setOnTopIdx(0) ;}
-            foreach (Card card in m_cm.m_table.Hands[i].TrickPile.FM) {card.setOnTopIdx(0) ;}
-            foreach (Card card in m_cm.m_table.Hands[i].WonPile.FM) {card.setOnTopIdx(0) ;}
+            foreach (Card card in m_cm.m_table.Hands[i].Hand.Cards) {card.setOnTopIdx(0) ;}
+            foreach (Card card in m_cm.m_table.Hands[i].PassPile.Cards) {card.setOnTopIdx(0) ;}
+            foreach (Card card in m_cm.m_table.Hands[i].TrickPile.Cards) {card.setOnTopIdx(0) ;}
+            foreach (Card card in m_cm.m_table.Hands[i].WonPile.Cards) {card.setOnTopIdx(0) ;}
            }
         // The local hand is laid out from the center unless three-card mode is on. Other hands
         // spread from the edge only when that option is set.
@@ -1441,26 +1441,26 @@ public class PassingController
         oldHover = m_pv.HoverCard ;
         clickedHover = false ;
         // Detects a click on the already raised card even when the click resolves to no index.
-        if ((m_pv.HoverCard >= 0) && (g.FM[m_pv.HoverCard].isSameAs(m_cm.m_lastClickedCard))) {clickedHover = true ;}
+        if ((m_pv.HoverCard >= 0) && (g.Cards[m_pv.HoverCard].isSameAs(m_cm.m_lastClickedCard))) {clickedHover = true ;}
         // The previous hover card is always lowered first. Whichever branch follows then decides
         // whether a card is raised again.
-        if (m_pv.HoverCard >= 0) {this.LowerCard(g.FM[m_pv.HoverCard], in m_pv.SaveHoverCardPos) ;}
+        if (m_pv.HoverCard >= 0) {this.LowerCard(g.Cards[m_pv.HoverCard], in m_pv.SaveHoverCardPos) ;}
         b = m_cm.cardClickedIdx(g) ;
         // Clicking the same card, or clicking off while it is raised, keeps it raised rather than
         // toggling it down.
         if (((b >= 0) && (b == m_pv.HoverCard)) || ((b < 0) && clickedHover))
            {
-            this.RaiseCard(g.FM[m_pv.HoverCard], in m_pv.SaveHoverCardPos) ;
+            this.RaiseCard(g.Cards[m_pv.HoverCard], in m_pv.SaveHoverCardPos) ;
            }
         else if (b < 0) {m_pv.HoverCard = - 1 ;}
         else
            {
             m_pv.HoverCard = b ;
-            Card pass = g.FM[m_pv.HoverCard] ;
+            Card pass = g.Cards[m_pv.HoverCard] ;
             // The unraised position is saved so LowerCard and later raises start from the card's
             // resting place.
             m_pv.SaveHoverCardPos = pass.Position ;
-            this.RaiseCard(g.FM[m_pv.HoverCard], in m_pv.SaveHoverCardPos) ;
+            this.RaiseCard(g.Cards[m_pv.HoverCard], in m_pv.SaveHoverCardPos) ;
            }
         if (m_pv.HoverCard != oldHover) {m_game.RecordTime() ;}
        }
@@ -1588,7 +1588,7 @@ public class PassingController
            }
         // The hovered card is stored at the next free pass slot before it moves.
         // MoveCardToPassPile reads it from there.
-        if (! pp.CardsToPass[pp.NumCardsPassed].TrySetFrom(ArrayUtil.GetAt<Card> (cardGroup.FM , m_pv.HoverCard , true , true)))
+        if (! pp.CardsToPass[pp.NumCardsPassed].TrySetFrom(ArrayUtil.GetAt<Card> (cardGroup.Cards , m_pv.HoverCard , true , true)))
            {
             m_logBase.Error("Could not set pass card.") ;
             return false ;
@@ -1632,7 +1632,7 @@ public class PassingController
        {
         if (m_pv.HoverCard < 0) {return ;}
         CardGroup grp = m_cm.m_table.Hands[m_cm.m_localPlayerNum].Hand ;
-        this.LowerCard(grp.FM[m_pv.HoverCard] , in m_pv.SaveHoverCardPos) ;
+        this.LowerCard(grp.Cards[m_pv.HoverCard] , in m_pv.SaveHoverCardPos) ;
         m_pv.HoverCard = - 1 ;
        }
     

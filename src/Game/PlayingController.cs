@@ -881,7 +881,7 @@ namespace Game
                 return;
             }
 
-            Card cr = context.aHg.bMS[g].bMQ.FM[0];
+            Card cr = context.aHg.bMS[g].bMQ.Cards[0];
             
             //Hearts
             if (IsPointCard(cr))
@@ -1008,7 +1008,7 @@ namespace Game
             // again, so cards move one after another until none score.
             for (int i=0; i < cg.GroupData.NumCards; i++)
             {
-                if (ScoreCard(cg.FM[i]) != 0)
+                if (ScoreCard(cg.Cards[i]) != 0)
                 {
                     //Move this card to the score pile (show at player board)
                     CardGroup scoreCG = context.aHg.bMS[player].bMR;
@@ -1041,7 +1041,7 @@ namespace Game
                 {
                     // Under FlagZ, a single special card on its own does not count as taking
                     // points; two or more cards, or any other single card, do.
-                    if (gameOptions.GetFlagZ() == 0 || context.aHg.bMS[i].bMR.GroupData.NumCards > 1 || !gameOptions.IsSpecialCard(context.aHg.bMS[i].bMR.FM[0]))
+                    if (gameOptions.GetFlagZ() == 0 || context.aHg.bMS[i].bMR.GroupData.NumCards > 1 || !gameOptions.IsSpecialCard(context.aHg.bMS[i].bMR.Cards[0]))
                     {
                         numPlayersWithScore++;
                         lastPlayerWithScore = i;
@@ -1156,7 +1156,7 @@ namespace Game
                 return false;
             }
             
-            Card t = global::Utilities.ArrayUtil.a(hand.FM, hoverCard, true, true);
+            Card t = global::Utilities.ArrayUtil.a(hand.Cards, hoverCard, true, true);
             if (t == null)
             {
                 return false;
@@ -1178,9 +1178,9 @@ namespace Game
             }
             
             //Check lead or following suit rules
-            if (playingVars.LocalLeader != context.LocalPlayerNum && hand.A(context.aHg.bMS[playingVars.LocalLeader].bMQ.FM[0].ex))
+            if (playingVars.LocalLeader != context.LocalPlayerNum && hand.A(context.aHg.bMS[playingVars.LocalLeader].bMQ.Cards[0].ex))
             {
-                if (t.ex != context.aHg.bMS[playingVars.LocalLeader].bMQ.FM[0].ex)
+                if (t.ex != context.aHg.bMS[playingVars.LocalLeader].bMQ.Cards[0].ex)
                 {
                     //Show a warning as we cannot play and do not have to
                     if (showSounds)
@@ -1197,7 +1197,7 @@ namespace Game
                     bool allBad = true;
                     for (int i = 0; i < hand.GroupData.NumCards; i++)
                     {
-                        if ((sbyte) hand.FM[i].ex != 0 && !hand.FM[i].a(Cards.Suit.Spades, Cards.Rank.Queen))
+                        if ((sbyte) hand.Cards[i].ex != 0 && !hand.Cards[i].a(Cards.Suit.Spades, Cards.Rank.Queen))
                         {
                             allBad = false;
                         }
@@ -1218,7 +1218,7 @@ namespace Game
                 bool allHearts = true;
                 for (int i=0; i < hand.GroupData.NumCards; i++)
                 {
-                    if (!IsPointCard(hand.FM[i]))
+                    if (!IsPointCard(hand.Cards[i]))
                     {
                         allHearts = false;
                     }
@@ -1235,7 +1235,7 @@ namespace Game
                     CardGroup hcg = context.aHg.bMS[i].bMq;
                     for (int j=0; j < hcg.GroupData.NumCards; j++)
                     {
-                        if (IsPointCard(hcg.FM[j]))
+                        if (IsPointCard(hcg.Cards[j]))
                         {
                             heartBroken = true;
                             // Setting both counters to their bounds leaves both loops on the first
@@ -1437,12 +1437,12 @@ namespace Game
             context.C(null);
             
             //Send card played to server
-            pv.CardToPlay.TrySetFrom(xH.FM[(int) passingVars.HoverCard]);
+            pv.CardToPlay.TrySetFrom(xH.Cards[(int) passingVars.HoverCard]);
             ProtocolHelper.CardPlay msg = new ProtocolHelper.CardPlay()
             {
                 Seat = playingVars.LocalCurPlayer,
                 Turn = playingVars.LocalNumRounds,
-                Card = new CardsCore.CardBasic(xH.FM[(int) passingVars.HoverCard]),
+                Card = new CardsCore.CardBasic(xH.Cards[(int) passingVars.HoverCard]),
             };
 
             if (context.b(playingVars.LocalCurPlayer))

@@ -68,7 +68,7 @@ namespace Hearts.Tests
         private static bool PressCard(HeartsGame game, CardBasic card)
         {
             CardGroup hand = game.GetHeartsGame().m_table.Hands[0].Hand;
-            int at = Enumerable.Range(0, hand.GetNumCards()).First(i => hand.FM[i].Matches(in card));
+            int at = Enumerable.Range(0, hand.GetNumCards()).First(i => hand.Cards[i].Matches(in card));
             for (int i = 0; i < GameTypes.TrickCount; i++)
                 Key(game, KeyCode.Left);
             for (int i = 0; i < at; i++)
@@ -273,7 +273,7 @@ namespace Hearts.Tests
         private static void PassTheRest(HeartsForm form, GameContext table, HeartsGame game, CardAtomGroup chosen)
         {
             CardAtomGroup kept = chosen;
-            Assert.True(table.m_table.Hands[0].PassPile.FM[0].Matches(kept.CardAt(0)));
+            Assert.True(table.m_table.Hands[0].PassPile.Cards[0].Matches(kept.CardAt(0)));
             Assert.Equal(1, table.getState().PassingVars.Players[0].NumCardsPassed);
             sbyte passed = 1;
             bool[] full = new bool[4];
@@ -379,7 +379,7 @@ namespace Hearts.Tests
                 Point(hand.X, --low);
             Point(hand.X, low -= 2f);
             sbyte raised = table.getState().PassingVars.HoverCard;
-            Card chosen = table.m_table.Hands[0].Hand.FM[raised];
+            Card chosen = table.m_table.Hands[0].Hand.Cards[raised];
             var card = (chosen.Suit, chosen.Rank);
             for (int move = 1; move <= 6; move++)
             {
@@ -388,7 +388,7 @@ namespace Hearts.Tests
             }
             table.A((sbyte)0, true);
             TableTests.Run(form, table, 2000, () => table.m_table.Hands[0].PassPile.GetNumCards() == 1 && !laid.Game.GetCards().isAnyAnimGoingOn());
-            Assert.Equal(card, (table.m_table.Hands[0].PassPile.FM[0].Suit, table.m_table.Hands[0].PassPile.FM[0].Rank));
+            Assert.Equal(card, (table.m_table.Hands[0].PassPile.Cards[0].Suit, table.m_table.Hands[0].PassPile.Cards[0].Rank));
         }
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace Hearts.Tests
             Click(game);
             Run(() => pile.GetNumCards() == 0 && !game.GetCards().isAnyAnimGoingOn());
             Assert.Equal(13, hand.GetNumCards());
-            Assert.Equal(13, hand.FM.Take(13).Select(c => (c.Suit, c.Rank)).Distinct().Count());
+            Assert.Equal(13, hand.Cards.Take(13).Select(c => (c.Suit, c.Rank)).Distinct().Count());
             for (int step = 0; step < 4000 && table.getVars().MainState == GameTypes.MainState.Passing; step++)
                 Step(form, table, game, ref chosen);
             Assert.Equal(Enumerable.Range(0, 3).Select(i => new CardBasic(kept.CardAt(i))).OrderBy(c => c.Suit).ThenBy(c => c.Rank), table.getVars().PassState.Players[0].CardsPassed.Take(3).OrderBy(c => c.Suit).ThenBy(c => c.Rank));
@@ -611,7 +611,7 @@ namespace Hearts.Tests
                 Assert.True(Vector3.Distance(table.m_table.Hands[seat].TrickPile.GroupData.Pos, middle) < Vector3.Distance(hands[seat], middle));
             CardGroup hand = table.m_table.Hands[0].Hand;
             Assert.Equal(table.getVars().StartNumCardsPerPlayer, hand.GetNumCards());
-            Assert.True(hand.FM[0].Position.X < 0f && hand.FM[hand.GetNumCards() - 1].Position.X > 0f);
+            Assert.True(hand.Cards[0].Position.X < 0f && hand.Cards[hand.GetNumCards() - 1].Position.X > 0f);
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace Hearts.Tests
             cards.UpdateAll();
             Assert.False(cards.isAnyAnimGoingOn());
             Assert.Equal(1, seat.TrickPile.GetNumCards());
-            Assert.True(seat.TrickPile.FM[0].IsFaceUp);
+            Assert.True(seat.TrickPile.Cards[0].IsFaceUp);
         }
 
         /// <summary>
@@ -651,7 +651,7 @@ namespace Hearts.Tests
         {
             Cards cards = game.GetCards();
             GameContext.PlayerCardSet seat = table.m_table.Hands[3];
-            Assert.False(seat.Hand.FM[0].IsFaceUp);
+            Assert.False(seat.Hand.Cards[0].IsFaceUp);
             cards.A((sbyte)2);
             Assert.True(cards.A(seat.Hand, seat.PassPile, 0, false, 1f, null, true));
             game.GetProgram().Op = 0.5f;
@@ -664,14 +664,14 @@ namespace Hearts.Tests
             cards.UpdateAll();
             cards.UpdateAll();
             Assert.False(cards.isAnyAnimGoingOn());
-            Assert.False(seat.PassPile.FM[seat.PassPile.GetNumCards() - 1].IsFaceUp);
+            Assert.False(seat.PassPile.Cards[seat.PassPile.GetNumCards() - 1].IsFaceUp);
         }
 
         /// <summary>A card of the fanned hand raised as passing raises it (along its turn) keeps its turn.</summary>
         [Fact]
         public void ARaisedHandCardKeepsItsTurn()
         {
-            Card card = new Card(table.m_table.Hands[0].Hand.FM[0], false);
+            Card card = new Card(table.m_table.Hands[0].Hand.Cards[0], false);
             float turn = card.Rotation.Z;
             Assert.NotEqual(0f, turn);
             card.setPosition(card.Position.X - (float)Math.Sin(turn), card.Position.Y + (float)Math.Cos(turn), card.Position.Z, true, false);
