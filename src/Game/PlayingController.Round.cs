@@ -92,7 +92,7 @@ namespace Game
                     else if (CheckPlayTimeout(false))
                     {
                         // Out of time: the first card that may be played goes.
-                        CardGroup hand = context.Board.bMS[context.LocalPlayerNum].bMo;
+                        CardGroup hand = context.Board.Hands[context.LocalPlayerNum].bMo;
                         for (int i = 0; i < hand.GroupData.NumCards; i++)
                         {
                             if (IsLegalPlay(i, false))
@@ -142,7 +142,7 @@ namespace Game
             bool moving = false;
             for (sbyte i = 0; played != null && i < playingVars.LocalNumPlayers; i++)
             {
-                if (!played[i].HasPlayed || !context.Board.bMS[i].bMo.A(in played[i].CardPlayed))
+                if (!played[i].HasPlayed || !context.Board.Hands[i].bMo.A(in played[i].CardPlayed))
                     continue;
                 playingVars.Players[i].CardToPlay = played[i].CardPlayed;
                 moving |= AnimatePlayCard(i);

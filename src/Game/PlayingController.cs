@@ -534,7 +534,7 @@ namespace Game
             {
                 //We are on same round as server so should be same card, etc.
                 GameContext.PlayingPlayerVars pv = playingVars.Players[msg.Flag];
-                CardsCore.CardGroup cg = context.Board.bMS[msg.Flag].bMo;
+                CardsCore.CardGroup cg = context.Board.Hands[msg.Flag].bMo;
                 var isBehind = false;
                 
                 if (msg.Flag == context.LocalPlayerNum)
@@ -584,7 +584,7 @@ namespace Game
                     //Revert a deal we did not receive
                     GameContext.A(cg, in msg.Pile.Cards, context.E(msg.Flag));
                     pv.CardToPlay.A();
-                    context.Board.bMS[msg.Flag].bMQ.t();
+                    context.Board.Hands[msg.Flag].bMQ.t();
 
                     // If we were at the end of a round then goto back - doing round
                     if (playingVars.State == PlayingPhase.RoundEnding && msg.Flag == context.LocalPlayerNum)
@@ -682,7 +682,7 @@ namespace Game
             if (playingVars.LocalNumRounds == msg.Kind - 1)
             {
                 //We are on a round behind server so get card played and play
-                CardsCore.CardGroup cg = context.Board.bMS[msg.Flag].bMo;
+                CardsCore.CardGroup cg = context.Board.Hands[msg.Flag].bMo;
                 if (cg.f() == (msg.Pile.A() + 1))
                 {
                     short? cardnum = null;
@@ -774,7 +774,7 @@ namespace Game
             }
             
             GameContext.PlayingPlayerVars pv = playingVars.Players[g];
-            GameContext.PlayerCardSet jg = context.Board.bMS[g];
+            GameContext.PlayerCardSet jg = context.Board.Hands[g];
             
             // When the card is not found in the hand the local state is out of step, so a resync
             // is asked for rather than animating.
@@ -874,14 +874,14 @@ namespace Game
         {
             // Effects need exactly one card on the seat's play pile; any other count asks for a
             // resync.
-            if (context.Board.bMS[g].bMQ.GroupData.NumCards != 1)
+            if (context.Board.Hands[g].bMQ.GroupData.NumCards != 1)
             {
                 log.i("No play pile card");
                 context.i();
                 return;
             }
 
-            Card cr = context.Board.bMS[g].bMQ.Cards[0];
+            Card cr = context.Board.Hands[g].bMQ.Cards[0];
             
             //Hearts
             if (IsPointCard(cr))
@@ -898,7 +898,7 @@ namespace Game
             //Queen of Spades
             if (cr.a(Cards.Suit.Spades, Cards.Rank.Queen))
             {
-                context.aHC.PlayFlashTimed(cr.O(), context.Board.bMS[g].bMQ.GroupData.Angle);
+                context.aHC.PlayFlashTimed(cr.O(), context.Board.Hands[g].bMQ.GroupData.Angle);
             }
             
             //Jack Diamonds
@@ -935,7 +935,7 @@ namespace Game
                 n++;
                 if (n >= playingVars.LocalNumPlayers) n = 0;
                 
-                if (context.Board.bMS[n].bMQ.GroupData.NumCards == 1)
+                if (context.Board.Hands[n].bMQ.GroupData.NumCards == 1)
                 {
                     fromPlayer = n;
                     // Setting i to the bound ends the loop after the first match.
@@ -960,7 +960,7 @@ namespace Game
                     if (n >= playingVars.LocalNumPlayers)
                         n = 0;
                     
-                    cards.A(context.Board.bMS[n].bMQ, 0, context.Board.bMS[playingVars.LocalRoundWinner].bMq, -1, false, false);
+                    cards.A(context.Board.Hands[n].bMQ, 0, context.Board.Hands[playingVars.LocalRoundWinner].bMq, -1, false, false);
                 }
                 
                 cards.b(true);
@@ -1003,7 +1003,7 @@ namespace Game
         /// <param name="player"></param>
         public void CollectPlayerCard(int player)
         {
-            CardGroup cg = context.Board.bMS[player].bMq;
+            CardGroup cg = context.Board.Hands[player].bMq;
             // Only the first scoring card is moved; the animation callback calls this method
             // again, so cards move one after another until none score.
             for (int i=0; i < cg.GroupData.NumCards; i++)
@@ -1011,7 +1011,7 @@ namespace Game
                 if (ScoreCard(cg.Cards[i]) != 0)
                 {
                     //Move this card to the score pile (show at player board)
-                    CardGroup scoreCG = context.Board.bMS[player].bMR;
+                    CardGroup scoreCG = context.Board.Hands[player].bMR;
                     // The score pile is grown by one before the move so the moving card has a slot
                     // to land in.
                     scoreCG.A((short)(scoreCG.GroupData.NumCards + 1));
@@ -1037,11 +1037,11 @@ namespace Game
             
             for (sbyte i=0; i < playingVars.LocalNumPlayers; i++)
             {
-                if (context.Board.bMS[i].bMR.GroupData.NumCards > 0)
+                if (context.Board.Hands[i].bMR.GroupData.NumCards > 0)
                 {
                     // Under FlagZ, a single special card on its own does not count as taking
                     // points; two or more cards, or any other single card, do.
-                    if (gameOptions.GetFlagZ() == 0 || context.Board.bMS[i].bMR.GroupData.NumCards > 1 || !gameOptions.IsSpecialCard(context.Board.bMS[i].bMR.Cards[0]))
+                    if (gameOptions.GetFlagZ() == 0 || context.Board.Hands[i].bMR.GroupData.NumCards > 1 || !gameOptions.IsSpecialCard(context.Board.Hands[i].bMR.Cards[0]))
                     {
                         numPlayersWithScore++;
                         lastPlayerWithScore = i;
@@ -1099,7 +1099,7 @@ namespace Game
             // method again, so the piles are emptied one group at a time until none are left.
             for (sbyte i=0; i < playingVars.LocalNumPlayers; i++)
             {
-                CardGroup cg = context.Board.bMS[i].bMR;
+                CardGroup cg = context.Board.Hands[i].bMR;
                 if (cg.GroupData.NumCards > 0)
                 {
                     cards.A(i);
@@ -1115,7 +1115,7 @@ namespace Game
 
             for (sbyte i=0; i < playingVars.LocalNumPlayers; i++)
             {
-                CardGroup cg = context.Board.bMS[i].bMq;
+                CardGroup cg = context.Board.Hands[i].bMq;
                 if (cg.GroupData.NumCards > 0)
                 {
                     cards.A(i);
@@ -1144,11 +1144,11 @@ namespace Game
             // override.
             if (player >= 0 && player <= playingVars.LocalNumPlayers)
             {
-                hand = context.Board.bMS[player].bMo;
+                hand = context.Board.Hands[player].bMo;
             }
             else
             {
-                hand = context.Board.bMS[context.LocalPlayerNum].bMo;
+                hand = context.Board.Hands[context.LocalPlayerNum].bMo;
             }
 
             if (hand == null)
@@ -1178,9 +1178,9 @@ namespace Game
             }
             
             //Check lead or following suit rules
-            if (playingVars.LocalLeader != context.LocalPlayerNum && hand.A(context.Board.bMS[playingVars.LocalLeader].bMQ.Cards[0].ex))
+            if (playingVars.LocalLeader != context.LocalPlayerNum && hand.A(context.Board.Hands[playingVars.LocalLeader].bMQ.Cards[0].ex))
             {
-                if (t.ex != context.Board.bMS[playingVars.LocalLeader].bMQ.Cards[0].ex)
+                if (t.ex != context.Board.Hands[playingVars.LocalLeader].bMQ.Cards[0].ex)
                 {
                     //Show a warning as we cannot play and do not have to
                     if (showSounds)
@@ -1232,7 +1232,7 @@ namespace Game
                 bool heartBroken = false;
                 for (int i=0; i < playingVars.LocalNumPlayers; i++)
                 {
-                    CardGroup hcg = context.Board.bMS[i].bMq;
+                    CardGroup hcg = context.Board.Hands[i].bMq;
                     for (int j=0; j < hcg.GroupData.NumCards; j++)
                     {
                         if (IsPointCard(hcg.Cards[j]))
@@ -1417,7 +1417,7 @@ namespace Game
             }
 
             GameContext.PlayingPlayerVars pv = playingVars.Players[context.LocalPlayerNum];
-            CardGroup xH = context.Board.bMS[context.LocalPlayerNum].bMo;
+            CardGroup xH = context.Board.Hands[context.LocalPlayerNum].bMo;
             
             if (playingVars.RoundState != RoundPhase.AwaitingHumanCard)
             {
