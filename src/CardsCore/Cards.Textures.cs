@@ -688,7 +688,7 @@ namespace CardsCore {
     }
     public void UpdateGlowColour() {
       if (Glow != null) {
-        GlowColour.dmn = Glow.A();
+        GlowColour.A = Glow.A();
       }
     }
     public bool DrawGlow(CardGroup cg, int StartCard, int EndCard) {

@@ -860,7 +860,7 @@ namespace Game
             if (v == null) return;
             List<App.Cameras.EmoticonPanel.EmoticonToken> list = v as System.Collections.Generic.List<App.Cameras.EmoticonPanel.EmoticonToken>;
             if (global::Utilities.ListUtil.A<App.Cameras.EmoticonPanel.EmoticonToken>(list)) return;
-            float num = u.HasValue ? u.Value.dmn : 1f;
+            float num = u.HasValue ? u.Value.A : 1f;
             num *= .8f;
             this.emoticonPanel.LayoutTokens(p.Bn(), t, Utilities.TextRenderer.HorizontalAlign.None, list, num, true, true);
         }
@@ -1331,7 +1331,7 @@ namespace Game
                 Engine.ColourRGBA kc = this.inputColour.c(.6f);
                 this.textRenderer.SetColourValue(kc);
                 this.textRenderer.DrawTextWithWidth(this.textX, this.baselineY, Utilities.TextRenderer.HorizontalAlign.None, Utilities.TextRenderer.VerticalAlign.Bottom, this.promptText, false);
-                kc.dmn = 1f;
+                kc.A = 1f;
                 this.textRenderer.SetColourValue(kc);
                 this.textRenderer.DrawTextWithWidth(this.inputTextX, this.baselineY, Utilities.TextRenderer.HorizontalAlign.None, Utilities.TextRenderer.VerticalAlign.Bottom, this.inputLine.Text, false);
             }

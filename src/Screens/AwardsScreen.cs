@@ -335,11 +335,11 @@ namespace Screens
                         {
                             // Task text alpha is scaled by textAlpha. The green completed colour
                             // has 0.3 base alpha and the next-task colour 0.7.
-                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(CompletedTaskColour.R, CompletedTaskColour.G, CompletedTaskColour.dmm, CompletedTaskColour.dmn * textAlpha));
+                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(CompletedTaskColour.R, CompletedTaskColour.G, CompletedTaskColour.dmm, CompletedTaskColour.A * textAlpha));
                         }
                         else
                         {
-                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(NextTaskColour.R, NextTaskColour.G, NextTaskColour.dmm, NextTaskColour.dmn * textAlpha));
+                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(NextTaskColour.R, NextTaskColour.G, NextTaskColour.dmm, NextTaskColour.A * textAlpha));
                         }
                         TasksList.A(i, nextTaskColumn, (Vector2?)NextTaskScale);
                     }
@@ -389,7 +389,7 @@ namespace Screens
                 return;
             }
             ColourRGBA? listTint = TasksList.BK();
-            float alpha = listTint.HasValue ? listTint.Value.dmn : 1f;
+            float alpha = listTint.HasValue ? listTint.Value.A : 1f;
             TasksList.c(false);
             float barHeight = progressBarHeights[(int)DeviceInfo.A(Utilities.DisplayProfile.Layout.Unset)];
             // Only rows near the visible range are drawn: from two before P() to one after p().

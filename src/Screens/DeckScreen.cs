@@ -1168,7 +1168,7 @@ namespace Screens {
 					iconSize.H);
 			LockOverlay.A(ScreenProfile, iconArea, 0.4f
 					* (tint != null
-					? tint.Value.dmn
+					? tint.Value.A
 					: 1.0f));
 		}
 		bool IsDeckUnlocked(short? index) {

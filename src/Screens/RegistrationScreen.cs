@@ -291,7 +291,7 @@ namespace Screens
 			}
 
 			sprite.Present();
-			launchManager.Overlay.DrawFlagInsetLeft(sprite.GetSelectedIndex2(), area, false, 0f, colour?.dmn);
+			launchManager.Overlay.DrawFlagInsetLeft(sprite.GetSelectedIndex2(), area, false, 0f, colour?.A);
 			sprite.Bp();
 		}
 

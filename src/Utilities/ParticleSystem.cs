@@ -217,7 +217,7 @@ namespace Utilities
                     particle.Colour.A(channel, value + TimeUtil.A(colourVariation[channel]));
                 }
             }
-            particle.Colour.dmn = 1f;
+            particle.Colour.A = 1f;
             particle.StartColour.a();
 
             particle.Colour.B();
@@ -515,12 +515,12 @@ namespace Utilities
                 }
                 // While emitting, alpha follows the elapsed time directly, for example 0.3 seconds
                 // gives alpha 0.3.
-                particle.Colour.dmn = particle.ElapsedTime;
-                particle.StartColour.dmn = particle.ElapsedTime;
+                particle.Colour.A = particle.ElapsedTime;
+                particle.StartColour.A = particle.ElapsedTime;
             } else {
                 particle.Opacity += particle.OpacityRate * delta;
-                particle.Colour.dmn = particle.Opacity;
-                particle.StartColour.dmn = particle.Opacity;
+                particle.Colour.A = particle.Opacity;
+                particle.StartColour.A = particle.Opacity;
             }
 
             particle.Colour.B();
@@ -949,11 +949,11 @@ namespace Utilities
                 if (particle.IsEmitting) {
                     // Alpha is refreshed for every slot, even free ones, using the same rule as
                     // UpdateParticle.
-                    particle.Colour.dmn = particle.ElapsedTime;
-                    particle.StartColour.dmn = particle.ElapsedTime;
+                    particle.Colour.A = particle.ElapsedTime;
+                    particle.StartColour.A = particle.ElapsedTime;
                 } else {
-                    particle.Colour.dmn = particle.Opacity;
-                    particle.StartColour.dmn = particle.Opacity;
+                    particle.Colour.A = particle.Opacity;
+                    particle.StartColour.A = particle.Opacity;
                 }
 
                 if (particle.Age > InactiveAge) {
@@ -982,7 +982,7 @@ namespace Utilities
                         if (parms.BlendState == 1) {
                             // Blend type 1 gets colour multiplied by alpha; the other types get
                             // the raw colour.
-                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * particle.Colour.dmn, particle.Colour.G * particle.Colour.dmn, particle.Colour.dmm * particle.Colour.dmn, particle.Colour.dmn));
+                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * particle.Colour.A, particle.Colour.G * particle.Colour.A, particle.Colour.dmm * particle.Colour.A, particle.Colour.A));
                         } else {
                             if (parms.UseCurrentColour) {
                                 quadList.A(index, particle.Colour);
@@ -994,8 +994,8 @@ namespace Utilities
                         if (parms.BlendState == 1) {
                             // An explicit opacity scales the particle's own alpha. For example,
                             // particle alpha 0.5 with opacity 0.4 draws at 0.2.
-                            float scaledOpacity = particle.Colour.dmn * (float)opacity;
-                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * scaledOpacity, particle.Colour.G * scaledOpacity, particle.Colour.dmm * scaledOpacity, particle.Colour.dmn * scaledOpacity));
+                            float scaledOpacity = particle.Colour.A * (float)opacity;
+                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * scaledOpacity, particle.Colour.G * scaledOpacity, particle.Colour.dmm * scaledOpacity, particle.Colour.A * scaledOpacity));
                         } else {
                             if (parms.UseCurrentColour) {
                                 quadList.A(index, particle.Colour.C((float)opacity));

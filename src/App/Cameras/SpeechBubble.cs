@@ -1135,11 +1135,11 @@ namespace App.Cameras {
       // Beard styles 14 and up are fully opaque, styles 4, 5 and 13 are at least 80% opaque, and
       // the rest take their alpha from LipHeight.
       if (settings.ShirtStyle >= 14) {
-        beardColour.dmn = 1;
+        beardColour.A = 1;
       } else if (settings.ShirtStyle == 4 || settings.ShirtStyle == 5 || settings.ShirtStyle == 13) {
-        beardColour.dmn = 0.8f + (beardColour.dmn * MinorScale);
+        beardColour.A = 0.8f + (beardColour.A * MinorScale);
       } else {
-        beardColour.dmn = (settings.LipHeight * 0.8f) + MinorScale;
+        beardColour.A = (settings.LipHeight * 0.8f) + MinorScale;
       } // if
 
       ColourRGB eyebrowBase = hairColour.B(settings.EyeOpenness * 0.15f);

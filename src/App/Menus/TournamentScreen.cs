@@ -388,7 +388,7 @@ namespace App.Menus {
 				if (doButtonZoom) { if (bubbleArea != null) bubbleArea = DimensionExtensions.G(bubbleArea.Value, buttonzoom_scale); else bubbleArea = DimensionExtensions.G(in area, buttonzoom_scale); }
 				// Avatars are drawn faded by capping their fade alpha for this one draw and then
 				// clearing the cap, so the fade does not carry over to later draws.
-				if (colour != null && colour.Value.dmn < 1) { player.Avatar.SetMaxFadeAlpha(colour.Value.dmn); player.Avatar.ShowBubble(bubbleArea != null ? bubbleArea.Value : area, true, true, true, true); player.Avatar.SetMaxFadeAlpha(null); }
+				if (colour != null && colour.Value.A < 1) { player.Avatar.SetMaxFadeAlpha(colour.Value.A); player.Avatar.ShowBubble(bubbleArea != null ? bubbleArea.Value : area, true, true, true, true); player.Avatar.SetMaxFadeAlpha(null); }
 				else player.Avatar.ShowBubble(bubbleArea != null ? bubbleArea.Value : area, true, true, true, true);
 			} else if (player.Texture != null && player.Rating > 0) {
 				var pictureArea = DimensionExtensions.SetWidthAroundCenter(in area, area.H * player.Rating * sizeScale);
@@ -399,7 +399,7 @@ namespace App.Menus {
 				player.Texture.A(in player.Portrait, false); player.Texture.B(in pictureArea);
 				// The tint is put back to white after drawing because the texture is shared
 				// between every cell that shows this player.
-				if (colour != null && colour.Value.dmn < 1) { player.Texture.A(colour.Value); player.Texture.H(); player.Texture.A((ColourRGBA)Colour.White); }
+				if (colour != null && colour.Value.A < 1) { player.Texture.A(colour.Value); player.Texture.H(); player.Texture.A((ColourRGBA)Colour.White); }
 				else player.Texture.H();
 			}
 		}
