@@ -1339,7 +1339,7 @@ namespace Game
             if (this.isTyping)
             {
                 float num10 = global::Utilities.TimeUtil.A(ref this.cursorPhase, this.display.DeltaSeconds * 7f) * 0.5f + 0.3f;
-                this.textRenderer.SetColourComponents(this.inputColour.R, this.inputColour.G, this.inputColour.dmm, num10);
+                this.textRenderer.SetColourComponents(this.inputColour.R, this.inputColour.G, this.inputColour.B, num10);
                 this.textRenderer.DrawTextWithWidth(this.cursorX, this.baselineY, Utilities.TextRenderer.HorizontalAlign.None, Utilities.TextRenderer.VerticalAlign.Bottom, this.cursorText, false);
             }
 

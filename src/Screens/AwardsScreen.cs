@@ -335,11 +335,11 @@ namespace Screens
                         {
                             // Task text alpha is scaled by textAlpha. The green completed colour
                             // has 0.3 base alpha and the next-task colour 0.7.
-                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(CompletedTaskColour.R, CompletedTaskColour.G, CompletedTaskColour.dmm, CompletedTaskColour.A * textAlpha));
+                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(CompletedTaskColour.R, CompletedTaskColour.G, CompletedTaskColour.B, CompletedTaskColour.A * textAlpha));
                         }
                         else
                         {
-                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(NextTaskColour.R, NextTaskColour.G, NextTaskColour.dmm, NextTaskColour.A * textAlpha));
+                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(NextTaskColour.R, NextTaskColour.G, NextTaskColour.B, NextTaskColour.A * textAlpha));
                         }
                         TasksList.A(i, nextTaskColumn, (Vector2?)NextTaskScale);
                     }

@@ -496,7 +496,7 @@ namespace Utilities
             //! Update particle colour...
             particle.Colour.R += particle.EndColour.R * delta;
             particle.Colour.G += particle.EndColour.G * delta;
-            particle.Colour.dmm += particle.EndColour.dmm * delta;
+            particle.Colour.B += particle.EndColour.B * delta;
 
             //! Update particle size...
             particle.Size += particle.SizeRate * delta;
@@ -982,7 +982,7 @@ namespace Utilities
                         if (parms.BlendState == 1) {
                             // Blend type 1 gets colour multiplied by alpha; the other types get
                             // the raw colour.
-                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * particle.Colour.A, particle.Colour.G * particle.Colour.A, particle.Colour.dmm * particle.Colour.A, particle.Colour.A));
+                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * particle.Colour.A, particle.Colour.G * particle.Colour.A, particle.Colour.B * particle.Colour.A, particle.Colour.A));
                         } else {
                             if (parms.UseCurrentColour) {
                                 quadList.A(index, particle.Colour);
@@ -995,7 +995,7 @@ namespace Utilities
                             // An explicit opacity scales the particle's own alpha. For example,
                             // particle alpha 0.5 with opacity 0.4 draws at 0.2.
                             float scaledOpacity = particle.Colour.A * (float)opacity;
-                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * scaledOpacity, particle.Colour.G * scaledOpacity, particle.Colour.dmm * scaledOpacity, particle.Colour.A * scaledOpacity));
+                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * scaledOpacity, particle.Colour.G * scaledOpacity, particle.Colour.B * scaledOpacity, particle.Colour.A * scaledOpacity));
                         } else {
                             if (parms.UseCurrentColour) {
                                 quadList.A(index, particle.Colour.C((float)opacity));

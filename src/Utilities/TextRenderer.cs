@@ -803,7 +803,7 @@ namespace Utilities
 
 			this.tint.A(in tintAlphaInner);
 
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.A);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
@@ -811,7 +811,7 @@ namespace Utilities
 		{
 			this.tint.A(in col);
 
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.A);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
@@ -829,21 +829,21 @@ namespace Utilities
 
 			this.tint.A(in colourInner);
 
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.A);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
 		public void SetColourComponents(float r, float g, float b, float a)
 		{
 			this.tint.A(r, g, b, a);
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.A);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
 		public void SetColourWithAlpha(ColourRGB colour, float alpha = 1f)
 		{
 			this.tint.A(colour, alpha);
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.A);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
@@ -852,7 +852,7 @@ namespace Utilities
 			this.tint = colour;
 			// Only alpha is multiplied; RGB is copied unchanged from the argument.
 			this.tint.A *= alpha;
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.A);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 

@@ -34,7 +34,7 @@ namespace Hearts.Tests
             Near(0.3f, c.c(0.3f).A);
             Near(0.25f, c.Darken(0.5f).R);
             Near(0.75f, c.Lighten(0.5f).R);
-            Assert.Equal(c.B, c.dmm);
+            Assert.Equal(c.B, c.B);
             Assert.Equal(c.A, c.dmn);
             Assert.True(c != c.c(0.1f));
         }

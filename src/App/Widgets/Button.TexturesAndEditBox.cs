@@ -916,7 +916,7 @@ private void DrawEditBox() {
 		// For masked text, the position measured after the mask glyphs takes the place of the
 		// renderer's cursor position.
 		if(maskedCaretX>0.0f) caretX=maskedCaretX;
-		renderer.SetColourComponents(BaseColour.R,BaseColour.G,BaseColour.dmm,BaseColour.A*0.4f);
+		renderer.SetColourComponents(BaseColour.R,BaseColour.G,BaseColour.B,BaseColour.A*0.4f);
 		if(metrics.BsD.X>0.0f && metrics.BsD.Y>0.0f) renderer.SetScale(TextScaleX*metrics.BsD.X*@as(),TextScaleY*metrics.BsD.Y*aT()*1.5f);
 		else renderer.SetScale(TextScaleX*@as(),TextScaleY*aT()*1.5f);
 		renderer.DrawTextCentred(caretX,Bounds.Y+Bounds.H*0.5f,State.CaretGlyph,true);
