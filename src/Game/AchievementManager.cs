@@ -161,7 +161,7 @@ namespace Game
 		/// </summary>
 		public void ApplySettings()
 		{
-			awards.A(game.GetGameState(true).bQt.bpF);
+			awards.A(game.GetGameState(true).Gameplay.bpF);
 		}
 
 		/// <summary>

@@ -71,16 +71,16 @@ namespace Game {
 
 
 		public void UpdateBuyState() {
-			if (this.game.GetScoreBoard() != null && this.game.GetGameState(true).bQt.bpK != 5 && this.game.GetScoreBoard().B().bWi) {
+			if (this.game.GetScoreBoard() != null && this.game.GetGameState(true).Gameplay.bpK != 5 && this.game.GetScoreBoard().B().bWi) {
 				var j = this.game.GetScoreBoard().B();
 				// Pulses only while the score bK lies between 0 and the limit bpL. When it leaves
 				// that range, the scale is set once to bpl/100 and pulsing stops.
-				if (this.game.GetGameState(true).bQt.bpK == 3 || (j.bWj && ((j.bWK >= 0 && j.bWK <= this.game.GetGameState(true).bQt.bpL) || this.game.GetGameState(true).bQt.bpK == 0 || (this.game.GetGameState(true).bQt.bpK == 2 && j.bWK <= 25) || (this.game.GetGameState(true).bQt.bpK == 1 && j.bWK <= 50)))) {
-					if (j.bWj && j.bWK >= 0 && j.bWK <= this.game.GetGameState(true).bQt.bpL) {
+				if (this.game.GetGameState(true).Gameplay.bpK == 3 || (j.bWj && ((j.bWK >= 0 && j.bWK <= this.game.GetGameState(true).Gameplay.bpL) || this.game.GetGameState(true).Gameplay.bpK == 0 || (this.game.GetGameState(true).Gameplay.bpK == 2 && j.bWK <= 25) || (this.game.GetGameState(true).Gameplay.bpK == 1 && j.bWK <= 50)))) {
+					if (j.bWj && j.bWK >= 0 && j.bWK <= this.game.GetGameState(true).Gameplay.bpL) {
 						this.game.GetScoreBoard().A(TimeUtil.A(ref pulseTime, this.program.DeltaSeconds));
 						this.pulsing = true;
 					} else if (this.pulsing) {
-						this.game.GetScoreBoard().A(this.game.GetGameState(true).bQt.bpl / 100.0f);
+						this.game.GetScoreBoard().A(this.game.GetGameState(true).Gameplay.bpl / 100.0f);
 						this.pulsing = false;
 					}
 					this.game.GetScoreBoard().A(true);
@@ -93,7 +93,7 @@ namespace Game {
 				return;
 			}
 
-			if (this.game.GetScoreBoard() != null && this.game.GetGameState(true).bQt.bpK != 5) {
+			if (this.game.GetScoreBoard() != null && this.game.GetGameState(true).Gameplay.bpK != 5) {
 				// Updates the scoreboard at most once every 15 time units of Time.
 				if (this.program.Time >= this.NextScoreUpdate) {
 					this.game.GetScoreBoard().A();

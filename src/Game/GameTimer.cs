@@ -185,7 +185,7 @@ namespace Game
 			if (minutes != 0) { seconds -= minutes * 60; }
 			uint secs = seconds;
 
-			if (game.GetGameState(true).bQt.bph) { displayText.SetValue(string.Format("{0}:{1:D2}", hours, minutes)); }
+			if (game.GetGameState(true).Gameplay.bph) { displayText.SetValue(string.Format("{0}:{1:D2}", hours, minutes)); }
 			else if (hours > 0) { displayText.SetValue(string.Format("{0}:{1:D2}:{2:D2}", hours, minutes, secs)); }
 			else { displayText.SetValue(string.Format("{0}:{1:D2}", minutes, secs)); }
 			return displayText;

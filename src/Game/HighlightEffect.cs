@@ -61,7 +61,7 @@ namespace Game
 		public void PlayFlash(Vector3? rotOffset )
 		{
 			// When bpf is 3, none of the Play methods change any state, so no effect starts.
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 3 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 3 )
 			{
 				return ;
 			}
@@ -83,12 +83,12 @@ namespace Game
 
 			// The effect only becomes visible when bpf is 0 or 1. When bpf is 2 the sound or popup
 			// still fires, but the running flag stays unchanged.
-			if( mPanel_.GetGameState( true  ).bQt.bpf <= 1 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf <= 1 )
 			{
 				p.bMI = true ;
 			}
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 0 || mPanel_.GetGameState( true  ).bQt.bpf == 2 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 0 || mPanel_.GetGameState( true  ).Gameplay.bpf == 2 )
 			{
 				mPanel_.GetPopups().A( 15 ) ;
 			}
@@ -98,7 +98,7 @@ namespace Game
 
 		public void PlayFlashTimed(Vector3? rotOffset , float mRotationOffset2Z_ )
 		{
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 3 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 3 )
 			{
 				return ;
 			}
@@ -119,12 +119,12 @@ namespace Game
 
 			p.bMl = 0.0f ;
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf <= 1 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf <= 1 )
 			{
 				p.bML = true ;
 			}
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 0 || mPanel_.GetGameState( true  ).bQt.bpf == 2 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 0 || mPanel_.GetGameState( true  ).Gameplay.bpf == 2 )
 			{
 				mPanel_.GetPopups().A( 16 ) ;
 			}
@@ -134,7 +134,7 @@ namespace Game
 
 		public void PlayPulse(Vector3? rotOffset )
 		{
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 3 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 3 )
 			{
 				return ;
 			}
@@ -152,12 +152,12 @@ namespace Game
 
 			p.bMK = 0.0f ;
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf <= 1 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf <= 1 )
 			{
 				p.bMj = true ;
 			}
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 0 || mPanel_.GetGameState( true  ).bQt.bpf == 2 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 0 || mPanel_.GetGameState( true  ).Gameplay.bpf == 2 )
 			{
 				mPanel_.GetPopups().A( 17 ) ;
 			}
@@ -168,7 +168,7 @@ namespace Game
 
 		public void PlayShrink(Vector3? rotOffset )
 		{
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 3 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 3 )
 			{
 				return ;
 			}
@@ -186,12 +186,12 @@ namespace Game
 
 			p.bMn = 0.0f ;
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf <= 1 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf <= 1 )
 			{
 				p.bMN = true ;
 			}
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 0 || mPanel_.GetGameState( true  ).bQt.bpf == 2 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 0 || mPanel_.GetGameState( true  ).Gameplay.bpf == 2 )
 			{
 				// The shrink effect calls d() on the popups, not A with an id like the other three
 				// effects.

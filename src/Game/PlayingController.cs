@@ -1330,7 +1330,7 @@ namespace Game
                             this.PlayHoveredCard(true);
                             // In mode 2 a drag that changed the hovered card counts as handled and
                             // nothing is played.
-                            if (game.GetGameState(true).bQt.bpP == 2)
+                            if (game.GetGameState(true).Gameplay.bpP == 2)
                             {
                                 if (passingVars.HoverCard != oldHC)
                                 {
@@ -1347,7 +1347,7 @@ namespace Game
                                 bool can = this.IsLegalPlay((int) passingVars.HoverCard, true);
                                 if (can)
                                 {
-                                    if (global::Utilities.DeviceDetector.IsHybridPhoneOrTablet() && game.GetGameState(true).bQt.bpP == 1 && !i)
+                                    if (global::Utilities.DeviceDetector.IsHybridPhoneOrTablet() && game.GetGameState(true).Gameplay.bpP == 1 && !i)
                                     {
                                         //Delayed play card
                                         delayedPlayCard = passingVars.HoverCard;

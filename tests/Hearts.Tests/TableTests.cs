@@ -136,8 +136,8 @@ namespace Hearts.Tests
         public void BothClocksAtTheLocalTableStandOneBelowTheOther() => WithScreens((form, game, screens) =>
         {
             AtTheTable(form, game, screens);
-            game.GetGameState(true).bQt.bpH = true;
-            game.GetGameState(true).bQt.bpI = 1;
+            game.GetGameState(true).Gameplay.bpH = true;
+            game.GetGameState(true).Gameplay.bpI = 1;
             screens.GameMenu.OnShow();
             Assert.True(Field<Button>(screens.GameMenu, "gameClockButton").GetY() > Field<Button>(screens.GameMenu, "localClockButton").GetBottom());
         });

@@ -511,7 +511,7 @@ namespace App.Menus
             }
             else
             {
-                bool showGameClock = this.heartsGame.GetGameState(true).bQt.bpH;
+                bool showGameClock = this.heartsGame.GetGameState(true).Gameplay.bpH;
                 bool showCurrentClock = this.ShowLocalClock();
                 // Right-edge inset per display layout. It has the same 0..4 index rule as the
                 // margin table in Attach.
@@ -784,10 +784,10 @@ namespace App.Menus
             // remains.
             this.menuButton.B(
                 this.TryLoad() == true ||
-                this.heartsGame.GetGameState(true).bQt.bpi == false ||
+                this.heartsGame.GetGameState(true).Gameplay.bpi == false ||
                 this.Opacity > 0f);
             this.localClockButton?.B(this.ShowLocalClock());
-            this.gameClockButton?.B(this.heartsGame.GetGameState(true).bQt.bpH);
+            this.gameClockButton?.B(this.heartsGame.GetGameState(true).Gameplay.bpH);
             float alpha = this.GetBaseAlpha();
             // Full screen ignores the fade and uses the base alpha alone. Otherwise the fade
             // multiplies it, so a base of 0.75 at half opacity gives 0.375.
@@ -818,7 +818,7 @@ namespace App.Menus
             {
                 return false;
             }
-            if (this.heartsGame.GetGameState(true).bQt.bpI >= 1)
+            if (this.heartsGame.GetGameState(true).Gameplay.bpI >= 1)
             {
                 return true;
             }
@@ -838,13 +838,13 @@ namespace App.Menus
             {
                 // With fading on, the bar peaks at 0.75. With fading off it uses the game state's
                 // configured alpha.
-                if (this.heartsGame.GetGameState(true).bQt.bpi == true)
+                if (this.heartsGame.GetGameState(true).Gameplay.bpi == true)
                 {
                     return 0.75f;
                 }
                 else
                 {
-                    return this.heartsGame.GetGameState(true).bQt.bpj;
+                    return this.heartsGame.GetGameState(true).Gameplay.bpj;
                 }
             }
         }
@@ -898,7 +898,7 @@ namespace App.Menus
         public override void OnHide()
         {
             bool options = false;
-            if (this.heartsGame.GetGameState(true).bQt.bpi == true &&
+            if (this.heartsGame.GetGameState(true).Gameplay.bpi == true &&
                 this.menuVisible == true &&
                 this.heartsGame.GetMode() == HeartsGame.GameMode.Menu)
             {
@@ -916,7 +916,7 @@ namespace App.Menus
             }
             else
             {
-                if (this.heartsGame.GetGameState(true).bQt.bpi == true && this.Opacity > 0f)
+                if (this.heartsGame.GetGameState(true).Gameplay.bpi == true && this.Opacity > 0f)
                 {
                     this.Opacity -= 1f * this.form.DeltaSeconds;
                     // Clamps at 0, so the menu button hides on the next visibility pass.
@@ -999,7 +999,7 @@ namespace App.Menus
             if (this.heartsGame.GetHelpOverlay().A(forceIn) == true)
             {
                 // A forced call sets the text even when the game clock is set to hidden.
-                if (forceIn == true || this.heartsGame.GetGameState(true).bQt.bpH == true)
+                if (forceIn == true || this.heartsGame.GetGameState(true).Gameplay.bpH == true)
                 {
                     this.gameClockButton.A(this.heartsGame.GetHelpOverlay().c()?.Value);
                 }
@@ -1052,7 +1052,7 @@ namespace App.Menus
         /// <param name="forceIn">No animation if true</param>
         public void Show(bool forceIn)
         {
-            if (this.heartsGame.GetGameState(true).bQt.bpi == true)
+            if (this.heartsGame.GetGameState(true).Gameplay.bpi == true)
             {
                 this.menuVisible = true;
                 if (forceIn == true)
@@ -1090,7 +1090,7 @@ namespace App.Menus
                 this.fadeOutTime = this.form.Time + 2d;
                 return;
             }
-            if (this.heartsGame.GetGameState(true).bQt.bpi == true)
+            if (this.heartsGame.GetGameState(true).Gameplay.bpi == true)
             {
                 this.menuVisible = false;
                 this.heartsGame.GetAnimator().a();
@@ -1161,7 +1161,7 @@ namespace App.Menus
             }
             if (this.menuButton != null)
             {
-                if (this.heartsGame.GetGameState(true).bQt.bpi == true)
+                if (this.heartsGame.GetGameState(true).Gameplay.bpi == true)
                 {
                     // The menu is shown only when the pointer is in a corner of the 640x480
                     // screen, meaning left of 85 or right of 555 and also above 35 or at or below
@@ -1177,7 +1177,7 @@ namespace App.Menus
                 }
                 // Hover highlighting is tracked only while the bar can be seen, and the look is
                 // refreshed only when the state changes.
-                if ((this.heartsGame.GetGameState(true).bQt.bpi == false) ||
+                if ((this.heartsGame.GetGameState(true).Gameplay.bpi == false) ||
                     (this.Opacity > 0))
                 {
                     if (MathUtil.A(x, y, in this.menuButton.Bounds))
