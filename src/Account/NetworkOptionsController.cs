@@ -178,10 +178,10 @@ namespace Account
 				return true;
 			}
 
-			// The host is moved to the aWe screen first so the options page can then be opened
+			// The host is moved to the Options screen first so the options page can then be opened
 			// inside it.
-			if (screenHost.GetCurrentScreen() != global::App.Menus.ActionIds.aWe)
-				screenHost.A(global::App.Menus.ActionIds.aWe, (object)null);
+			if (screenHost.GetCurrentScreen() != global::App.Menus.ActionIds.Options)
+				screenHost.A(global::App.Menus.ActionIds.Options, (object)null);
 			return actionIds.A(false).B(OptionsScreen);
 		}
 

@@ -383,7 +383,7 @@ namespace Game
                           new MultiplayerSession2.StateChangeHandler(this.SetActive),
                           new MultiplayerSession2.ReleaseCallback(OnSessionEnd),
                           (uint)_appSt,
-                          (uint)ActionIds.aWe,
+                          (uint)ActionIds.Options,
                           new MultiplayerSession2.QuitCallback(ReturnToMainScreen),
                           _gameValidatorCb,
                           _startValidatorCb,

@@ -312,7 +312,7 @@ namespace Game
 		/// </summary>
 		public void StartAlternateGame()
 		{
-			ShowScreen((uint)App.Menus.ActionIds.aWe);
+			ShowScreen((uint)App.Menus.ActionIds.Options);
 		}
 	}
 }

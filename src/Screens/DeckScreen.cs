@@ -99,7 +99,7 @@ namespace Screens {
 			return false;
 		}
 		bool IsDecksFromGameActive() {
-			if (window != null && window.I().j() && window.J() == ActionIds.aWe
+			if (window != null && window.I().j() && window.J() == ActionIds.Options
 					&& menuActions != null && menuActions.A(false) != null
 					&& menuActions.A(false).C() == DeckIds.aUW) {
 				return true;

@@ -55,7 +55,7 @@ namespace Hearts.Tests
             Assert.True(((ScreenHost)screens).Initialize());
             game.SetMode(HeartsGame.GameMode.Playing);
             screens.GoTo(GameScreen.MainState, null);
-            screens.GoTo(ActionIds.aWe, null);
+            screens.GoTo(ActionIds.Options, null);
             ActionIds.OptionsScreen options = screens.Actions.A(false);
             options.CEQ.GetButtons().Buttons.Single(b => b.GetText() == "Cameras").Activate(null);
             return options;

@@ -128,7 +128,7 @@ namespace Hearts.Tests
             decks.Options.CurDeckNameDesktop = "Mine";
             GameScreen screens = game.GetStateMachine();
             // Options, then its Decks tab.
-            screens.GoTo(ActionIds.aWe, null);
+            screens.GoTo(ActionIds.Options, null);
             Assert.True(screens.Actions.A(false).B(DeckIds.aUW));
             DeckScreen page = screens.Decks.A();
 

@@ -97,7 +97,7 @@ namespace Hearts.Tests
             game.GetGameState(true).Sound.MenuSoundsOn = false;
             GameScreen screens = game.GetStateMachine();
             Assert.True(((ScreenHost)screens).Initialize());
-            screens.GoTo(ActionIds.aWe, null);
+            screens.GoTo(ActionIds.Options, null);
             Assert.True(screens.Actions.A(false).B(GameScreen.SoundsOptionsState));
             Assert.False(game.GetGameState(true).Sound.MenuSoundsOn);
             Assert.False(game.GetResolutionSettings().MenuSoundsOn);

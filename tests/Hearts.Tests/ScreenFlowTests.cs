@@ -110,7 +110,7 @@ namespace Hearts.Tests
         {
             List<ScreenId> ids = typeof(GameScreen).GetFields(BindingFlags.Public | BindingFlags.Static)
                 .Where(f => f.FieldType == typeof(ScreenId)).Select(f => (ScreenId)f.GetValue(null)).ToList();
-            ids.AddRange(new[] { ActionIds.aWe, ActionIds.Logs, ActionIds.Credits, ActionIds.InGame, ActionIds.EnterCode, ActionIds.aWF,
+            ids.AddRange(new[] { ActionIds.Options, ActionIds.Logs, ActionIds.Credits, ActionIds.InGame, ActionIds.EnterCode, ActionIds.aWF,
                 FileSystem.iA, FileSystem.iB, FileSystem.ia, DeckIds.aUU, DeckIds.aUW, DeckIds.aUu, DeckIds.aUV, UserScreenHost.UserSelectState });
             Assert.True(ids.Count > 20);
             Assert.All(ids, id => Assert.True(id.IsValid()));
@@ -215,8 +215,8 @@ namespace Hearts.Tests
                 page.CRj = () => log.Add("update " + id);
                 options.A(page);
             }
-            host.AddScreen(ActionIds.aWe, options);
-            host.GoTo(ActionIds.aWe, null);
+            host.AddScreen(ActionIds.Options, options);
+            host.GoTo(ActionIds.Options, null);
             return options;
         }
 
@@ -251,7 +251,7 @@ namespace Hearts.Tests
             Assert.True(manager.IsDialogOpen());
             manager.CloseDialog();
 
-            host.GoTo(ActionIds.aWe, null);
+            host.GoTo(ActionIds.Options, null);
             Assert.Single(manager.N().collections, collection => collection.Name == "Sounds");
         }
 
@@ -270,7 +270,7 @@ namespace Hearts.Tests
                 false, false, false, false, null, null, () => false, null, () => left = true, null, null, null, null, null, null, null, null, null);
             actions.C();
 
-            host.GoTo(ActionIds.aWe, ActionIds.DisplayModePage);
+            host.GoTo(ActionIds.Options, ActionIds.DisplayModePage);
             Assert.NotNull(manager.FindButton("Screen", "MainWin", "Resolution", false));
             Button windowMode = manager.FindButton("Screen", "MainWin", "WindowMode", false);
             Assert.True(windowMode.GetBool());
@@ -310,12 +310,12 @@ namespace Hearts.Tests
             MultiplayerSession2.Options options = new MultiplayerSession2.Options();
             Assert.True(new Account.NetworkOptionsController(host, launcher, manager, actions, null, () => null, () => options, null).ShowNetworkOptions(actions));
 
-            host.GoTo(ActionIds.aWe, Account.NetworkOptionsController.OptionsScreen);
+            host.GoTo(ActionIds.Options, Account.NetworkOptionsController.OptionsScreen);
             Dimension back = manager.FindButton("MpOptions", "MainWin", "WIN_BACK", false).GetScreenBounds();
             fixture.Click(manager, back.X + back.W / 2f, back.Y + back.H / 2f);
             Assert.True(host.GetCurrentScreen() == ActionIds.Logs);
 
-            host.GoTo(ActionIds.aWe, Account.NetworkOptionsController.OptionsScreen);
+            host.GoTo(ActionIds.Options, Account.NetworkOptionsController.OptionsScreen);
             fixture.Click(manager, back.X + 5f, back.Y + 200f);
             manager.HandleKey(KeyCode.Escape, true);
             manager.HandleKey(KeyCode.Escape, false);
@@ -348,7 +348,7 @@ namespace Hearts.Tests
                 FileSystem files = new FileSystem(launcher, host, actions, null, true, true, true, () => true, null, null, null, () => board, null);
                 files.A();
                 files.A(actions.A(false));
-                host.GoTo(ActionIds.aWe, FileSystem.iB);
+                host.GoTo(ActionIds.Options, FileSystem.iB);
                 Button edit = manager.FindButton("Sets", "MainWin", "Edit", false);
                 Assert.True(edit.IsEnabled());
                 Dimension area = edit.GetScreenBounds();

@@ -115,7 +115,7 @@ namespace Hearts.Tests
             screens.GoTo(GameScreen.MainState, null);
             screens.GoTo(GameScreen.LocalState, null);
             ((ButtonScreenBase)screens.D()).EnsureLoaded();
-            Assert.Equal(ActionIds.aWe, screens.GetCurrentScreen());
+            Assert.Equal(ActionIds.Options, screens.GetCurrentScreen());
 
             screens.HandleEvent(InputEvent.Escape);
             Assert.Equal(GameScreen.LocalState, screens.GetCurrentScreen());

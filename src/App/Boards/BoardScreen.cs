@@ -274,7 +274,7 @@ namespace App.Boards
 
     private bool IsInOptionsScreen()
     {
-      if (window != null && window.I().j() && window.J() == ActionIds.aWe && actionIds != null && actionIds.A(false) != null && actionIds.A(false).C() == FileSystem.iB)
+      if (window != null && window.I().j() && window.J() == ActionIds.Options && actionIds != null && actionIds.A(false) != null && actionIds.A(false).C() == FileSystem.iB)
       {
         return true;
       }
@@ -661,14 +661,14 @@ namespace App.Boards
       }
       else if (DeviceDetector.IsHybridTabletActive())
       {
-        if (window.J() != ActionIds.aWe || actionIds?.A(false) == null || actionIds.A(false).C() != FileSystem.iB)
+        if (window.J() != ActionIds.Options || actionIds?.A(false) == null || actionIds.A(false).C() != FileSystem.iB)
         {
           return false;
         }
       }
       else
       {
-        if (window.J() != ActionIds.aWe || actionIds?.A(false) == null || actionIds.A(false).C() != FileSystem.iB)
+        if (window.J() != ActionIds.Options || actionIds?.A(false) == null || actionIds.A(false).C() != FileSystem.iB)
         {
           return false;
         }
@@ -1214,7 +1214,7 @@ namespace App.Boards
           return;
         }
       }
-      else if (window.J() != ActionIds.aWe || actionIds == null || actionIds.A(false).C() != FileSystem.iB)
+      else if (window.J() != ActionIds.Options || actionIds == null || actionIds.A(false).C() != FileSystem.iB)
       {
         return;
       }

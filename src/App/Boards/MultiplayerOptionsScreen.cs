@@ -111,7 +111,7 @@ namespace App.Boards
         public void SaveIfConfirmed(bool k)
         {
             // This check prevents a crash that was occurring.
-            if (!this.screen.IsOpen() || (this.window.J() != NetworkOptionsController.RootScreen && (this.window.J() != ActionIds.aWe || _map == null || _map.A(false).C() != NetworkOptionsController.OptionsScreen)))
+            if (!this.screen.IsOpen() || (this.window.J() != NetworkOptionsController.RootScreen && (this.window.J() != ActionIds.Options || _map == null || _map.A(false).C() != NetworkOptionsController.OptionsScreen)))
             {
                 if (!k)
                 {
@@ -450,7 +450,7 @@ namespace App.Boards
 
             // The window is closed only when it reports i() and is on the options root, or in the
             // options host (its page, as SaveIfConfirmed counts it): back to where it was opened from.
-            if (this.window != null && this.window.i() && (this.window.J() == NetworkOptionsController.RootScreen || this.window.J() == ActionIds.aWe))
+            if (this.window != null && this.window.i() && (this.window.J() == NetworkOptionsController.RootScreen || this.window.J() == ActionIds.Options))
             {
                 this.window.A();
             }

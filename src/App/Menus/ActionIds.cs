@@ -123,7 +123,7 @@ namespace App.Menus
 		public bool C()
 		{
 			bool s = true;
-			if (!screens.AddScreen(aWe, optionsScreen))
+			if (!screens.AddScreen(Options, optionsScreen))
 			{
 				s = false;
 			}

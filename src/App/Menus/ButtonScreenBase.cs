@@ -162,7 +162,7 @@ namespace App.Menus
 
         internal void EnsureLoaded()
         {
-            base.GoTo(ActionIds.aWe, null);
+            base.GoTo(ActionIds.Options, null);
         }
 
         internal void Unload()
