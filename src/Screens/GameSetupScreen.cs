@@ -119,9 +119,9 @@ namespace Screens
             // Rules row height. For example, an ItemHeight of 50 gives 40 here, so row 1 is
             // padding + BTC + 50.
             float rulesHeight = metrics.ItemHeight * 0.8f;
-            grid.SetRowPixels(0, grid.CellPadding.CRZ + style.BTC + seatBounds.H);
-            grid.SetRowPixels(1, grid.CellPadding.CRZ + style.BTC + rulesHeight + 10.0f);
-            grid.SetRowPixels(2, grid.CellPadding.CRZ + metrics.ItemHeight + metrics.Gap * 2f);
+            grid.SetRowPixels(0, grid.CellPadding.Vertical + style.BTC + seatBounds.H);
+            grid.SetRowPixels(1, grid.CellPadding.Vertical + style.BTC + rulesHeight + 10.0f);
+            grid.SetRowPixels(2, grid.CellPadding.Vertical + metrics.ItemHeight + metrics.Gap * 2f);
             grid.SetColumnPixels(0, grid.CellPadding.CRy + seatBounds.W);
 
             playersButton = grid.AddPlainButton(0, 0, "Players", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.BwI;

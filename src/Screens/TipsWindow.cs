@@ -61,7 +61,7 @@ namespace Screens
 				ButtonGrid tipGrid = panel.AddSubGrid (0, 1, 2, rowCount, null);
 				tipGrid.SetCellPadding (5f);
 				for (int row = 0; row < rowCount; row++) {
-					tipGrid.SetRowPixels (row, 25f + tipGrid.CellPadding.CRZ);
+					tipGrid.SetRowPixels (row, 25f + tipGrid.CellPadding.Vertical);
 				}
 				int column = 0;
 				ButtonGrid.CellOptions cellOptions = ButtonGrid.FixedWidth (columnWidth);

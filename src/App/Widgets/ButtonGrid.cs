@@ -633,21 +633,21 @@ namespace App.Widgets {
 			if(manager == null) {
 				return 0;
 			}
-			return manager.M().BSz + this.CellPadding.CRZ + extra;
+			return manager.M().BSz + this.CellPadding.Vertical + extra;
 		}
 		public float TallButtonHeight(float extra = 0) {
 			var manager = GetWindowManager();
 			if(manager == null) {
 				return 0;
 			}
-			return manager.M().BSz * 1.5f + this.CellPadding.CRZ + extra;
+			return manager.M().BSz * 1.5f + this.CellPadding.Vertical + extra;
 		}
 		public float ShortButtonHeight(float extra = 0) {
 			var manager = GetWindowManager();
 			if(manager == null) {
 				return 0;
 			}
-			return manager.M().BSz * 0.75f + this.CellPadding.CRZ + extra;
+			return manager.M().BSz * 0.75f + this.CellPadding.Vertical + extra;
 		}
 		public bool FitRowToDoubleButton(int row) {
 			var manager = GetWindowManager();
@@ -655,7 +655,7 @@ namespace App.Widgets {
 				return false;
 			}
 			var metrics = manager.M();
-			return SetRowPixels(row, metrics.BSz * 2f + this.CellPadding.CRZ);
+			return SetRowPixels(row, metrics.BSz * 2f + this.CellPadding.Vertical);
 		}
 		#endregion
 		#region Internals
@@ -1311,11 +1311,11 @@ namespace App.Widgets {
 					result.StarWeight = inner.StarWeight;
 				}
 				if(inner.PixelSize > 0f) {
-					result.PixelSize = inner.PixelSize + CellPadding.CRZ;
+					result.PixelSize = inner.PixelSize + CellPadding.Vertical;
 				} else {
-					result.PixelSize = CellPadding.CRZ;
+					result.PixelSize = CellPadding.Vertical;
 				}
-				result.PixelSize += child.SubGrid.Padding.CRZ;
+				result.PixelSize += child.SubGrid.Padding.Vertical;
 				return result;
 			}
 			var layout = cellLayouts[column, row];
@@ -1324,9 +1324,9 @@ namespace App.Widgets {
 				return result;
 			}
 			if(layout.ResolvedHeight != null) {
-				result.PixelSize = layout.ResolvedHeight.Value + CellPadding.CRZ;
+				result.PixelSize = layout.ResolvedHeight.Value + CellPadding.Vertical;
 			} else if(layout.BaseHeight > 0f) {
-				result.PixelSize = layout.BaseHeight + CellPadding.CRZ;
+				result.PixelSize = layout.BaseHeight + CellPadding.Vertical;
 			}
 			return result;
 		}
@@ -1400,7 +1400,7 @@ namespace App.Widgets {
 							layout.HeightResolved = true;
 							layout.BaseHeight = sizing.MeasuredSize.H;
 							layout.ResolvedHeight = sizing.SpecifiedHeight;
-							layout.TopMargin = CellPadding.CRZ;
+							layout.TopMargin = CellPadding.Vertical;
 						}
 					}
 				}
@@ -1411,7 +1411,7 @@ namespace App.Widgets {
 				return;
 			}
 			AllocateTracks(true, ref columnSizes, ColumnCount(), RowCount(), width, columns, Padding.CRy);
-			AllocateTracks(false, ref rowSizes, RowCount(), ColumnCount(), height, rows, Padding.CRZ, false);
+			AllocateTracks(false, ref rowSizes, RowCount(), ColumnCount(), height, rows, Padding.Vertical, false);
 			FitSubGrids(width, height, fit);
 		}
 		/// <summary>
@@ -1423,7 +1423,7 @@ namespace App.Widgets {
 		private void FitSubGrids(float width, float height, bool fit) {
 			// availableSize and usedSize are also read by GetCellBounds on sub-grids to centre
 			// their content. So Layout has to run before the bounds of any child are asked for.
-			availableSize = new Size(width - Padding.CRy, height - Padding.CRZ);
+			availableSize = new Size(width - Padding.CRy, height - Padding.Vertical);
 			usedSize = new Size(columnSizes.Sum(), rowSizes.Sum());
 			if(parent != null) {
 				var parentBounds = parent.GetCellBounds(parentColumn, parentRow, cellOptions, false);
@@ -1463,7 +1463,7 @@ namespace App.Widgets {
 							}
 						}
 						if(used.H > bounds.H) {
-							var wantedHeight = used.H + Padding.CRZ;
+							var wantedHeight = used.H + Padding.Vertical;
 							if(wantedHeight > rowSizes[j]) {
 								if(wantedHeight < availableSize.H || rowSizes[j] != availableSize.H) {
 									if(rows[j].Mode != TrackMode.Pixel) {
@@ -1669,7 +1669,7 @@ namespace App.Widgets {
 			float width = right - left;
 			float height = bottom - top;
 			width -= CellPadding.CRy;
-			height -= CellPadding.CRZ;
+			height -= CellPadding.Vertical;
 			float fullWidth = width;
 			float baseLeft = left;
 			float? specifiedWidth = null;
