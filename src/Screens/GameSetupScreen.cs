@@ -122,7 +122,7 @@ namespace Screens
             grid.SetRowPixels(0, grid.CellPadding.Vertical + style.BTC + seatBounds.H);
             grid.SetRowPixels(1, grid.CellPadding.Vertical + style.BTC + rulesHeight + 10.0f);
             grid.SetRowPixels(2, grid.CellPadding.Vertical + metrics.ItemHeight + metrics.Gap * 2f);
-            grid.SetColumnPixels(0, grid.CellPadding.CRy + seatBounds.W);
+            grid.SetColumnPixels(0, grid.CellPadding.Horizontal + seatBounds.W);
 
             playersButton = grid.AddPlainButton(0, 0, "Players", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.BwI;
             rulesButton = grid.AddPlainButton(0, 1, "Rules", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.BwI;

@@ -1272,11 +1272,11 @@ namespace App.Widgets {
 					result.StarWeight = inner.StarWeight;
 				}
 				if(inner.PixelSize > 0f) {
-					result.PixelSize = inner.PixelSize + CellPadding.CRy;
+					result.PixelSize = inner.PixelSize + CellPadding.Horizontal;
 				} else {
-					result.PixelSize = CellPadding.CRy;
+					result.PixelSize = CellPadding.Horizontal;
 				}
-				result.PixelSize += child.SubGrid.Padding.CRy;
+				result.PixelSize += child.SubGrid.Padding.Horizontal;
 				return result;
 			}
 			var layout = cellLayouts[column, row];
@@ -1287,9 +1287,9 @@ namespace App.Widgets {
 				return result;
 			}
 			if(layout.ResolvedWidth != null) {
-				result.PixelSize = layout.ResolvedWidth.Value + CellPadding.CRy;
+				result.PixelSize = layout.ResolvedWidth.Value + CellPadding.Horizontal;
 			} else if(layout.BaseWidth > 0f) {
-				result.PixelSize = layout.BaseWidth + CellPadding.CRy;
+				result.PixelSize = layout.BaseWidth + CellPadding.Horizontal;
 			}
 			return result;
 		}
@@ -1374,7 +1374,7 @@ namespace App.Widgets {
 							layout.WidthResolved = true;
 							layout.BaseWidth = sizing.MeasuredSize.W;
 							layout.ResolvedWidth = sizing.SpecifiedWidth;
-							layout.LeftMargin = CellPadding.CRy;
+							layout.LeftMargin = CellPadding.Horizontal;
 						}
 					}
 					if(!layout.HeightResolved) {
@@ -1410,7 +1410,7 @@ namespace App.Widgets {
 			if(ColumnCount() <= 0 || RowCount() <= 0) {
 				return;
 			}
-			AllocateTracks(true, ref columnSizes, ColumnCount(), RowCount(), width, columns, Padding.CRy);
+			AllocateTracks(true, ref columnSizes, ColumnCount(), RowCount(), width, columns, Padding.Horizontal);
 			AllocateTracks(false, ref rowSizes, RowCount(), ColumnCount(), height, rows, Padding.Vertical, false);
 			FitSubGrids(width, height, fit);
 		}
@@ -1423,7 +1423,7 @@ namespace App.Widgets {
 		private void FitSubGrids(float width, float height, bool fit) {
 			// availableSize and usedSize are also read by GetCellBounds on sub-grids to centre
 			// their content. So Layout has to run before the bounds of any child are asked for.
-			availableSize = new Size(width - Padding.CRy, height - Padding.Vertical);
+			availableSize = new Size(width - Padding.Horizontal, height - Padding.Vertical);
 			usedSize = new Size(columnSizes.Sum(), rowSizes.Sum());
 			if(parent != null) {
 				var parentBounds = parent.GetCellBounds(parentColumn, parentRow, cellOptions, false);
@@ -1438,7 +1438,7 @@ namespace App.Widgets {
 						cells[i, j].SubGrid.Layout(bounds.W, bounds.H, false);
 						var used = cells[i, j].SubGrid.usedSize;
 						if(used.W > bounds.W) {
-							var wantedWidth = used.W + Padding.CRy;
+							var wantedWidth = used.W + Padding.Horizontal;
 							if(wantedWidth > columnSizes[i]) {
 								// A track that already equals the full available size is not grown
 								// again. Without this check, a sub-grid wider than the whole
@@ -1668,7 +1668,7 @@ namespace App.Widgets {
 			}
 			float width = right - left;
 			float height = bottom - top;
-			width -= CellPadding.CRy;
+			width -= CellPadding.Horizontal;
 			height -= CellPadding.Vertical;
 			float fullWidth = width;
 			float baseLeft = left;
