@@ -124,8 +124,8 @@ namespace Screens
             grid.SetRowPixels(2, grid.CellPadding.Vertical + metrics.ItemHeight + metrics.Gap * 2f);
             grid.SetColumnPixels(0, grid.CellPadding.Horizontal + seatBounds.W);
 
-            playersButton = grid.AddPlainButton(0, 0, "Players", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.BwI;
-            rulesButton = grid.AddPlainButton(0, 1, "Rules", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.BwI;
+            playersButton = grid.AddPlainButton(0, 0, "Players", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.Button;
+            rulesButton = grid.AddPlainButton(0, 1, "Rules", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.Button;
             rulesLabel = ((Game.ScreenBase)this).FindWindow(true).Bm().A("Rules", "Setup Game Rules", new Dimension(0.0f, 0.0f, metrics.MenuWidth, rulesHeight), "MWIN_TEXBUT_DEFAULT");
             rulesLabel.CopyStyleFrom(rulesButton);
             rulesLabel.A(TextRenderer.HorizontalAlign.Centre);

@@ -71,13 +71,13 @@ namespace Screens
 					selector.Owner = this;
 					selector.Index = index;
 					// Tips fill rows left to right, two per row, so tip index / 2 is its row.
-					lastTipButton = tipGrid.AddToggleButton (column, index / 2, tips [index].Title, new Button.ListSource2 (selector.OnSelected), "MWIN_TEXBUT_DEFAULT", "Main", "Small2", null, false, false, cellOptions)?.BwI;
+					lastTipButton = tipGrid.AddToggleButton (column, index / 2, tips [index].Title, new Button.ListSource2 (selector.OnSelected), "MWIN_TEXBUT_DEFAULT", "Main", "Small2", null, false, false, cellOptions)?.Button;
 					lastTipButton?.Suspend ();
 					column++;
 					if (column == 2)
 						column = 0;
 				}
-				Button credit = panel.AddTextButton (0, 2, "Tips courtesy of 'cardsharp77' from the game's forums.", "MWIN_TEXBUT_NONE", "Main", "Small", null, null, null)?.BwI;
+				Button credit = panel.AddTextButton (0, 2, "Tips courtesy of 'cardsharp77' from the game's forums.", "MWIN_TEXBUT_NONE", "Main", "Small", null, null, null)?.Button;
 				credit?.n (0.6f);
 				credit?.N (credit.F (true) * 0.8f);
 				grid.SetRowAuto (0);
@@ -85,7 +85,7 @@ namespace Screens
 				((ScreenBase)this).FindWindow (true).Z ();
 			} else {
 				grid.SetRowStars (0, 1f);
-				detailsBox = (grid.AddTextInputButton (0, 0, null, "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", null, null, null)?.BwI as DetailsBox);
+				detailsBox = (grid.AddTextInputButton (0, 0, null, "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", null, null, null)?.Button as DetailsBox);
 				detailsBox.A (1, Engine.Colour.SlateGray, 1f, 1.2f);
 				detailsBox.A (2, Engine.Colour.BlueA2, 1f, 0.9f);
 				detailsBox.A (Engine.Colour.Black, 0.8f);

@@ -75,10 +75,10 @@ namespace App.Menus
 			grid.SetColumnPixels(0, d.FixedWidth.Value);
 			grid.SetColumnStars(1, 1f);
 			grid.SetColumnPixels(2, d.FixedWidth.Value);
-			mPrevButton = grid.AddSmallButton(0, 0, "Previous", new Button.ListSource2(ButtonLocationHandleLeftButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.BwI;
-			mNextButton = grid.AddSmallButton(2, 0, "Next", new Button.ListSource2(ButtonLocationHandleRightButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.BwI;
-			mSortButton = grid.AddSmallButton(0, 2, "Sort", new Button.ListSource2(ButtonLocationHandleSortButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.BwI;
-			mBackButton = grid.AddSmallButton(2, 2, "Back", new Button.ListSource2(ButtonLocationHandleBackButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, true, false, d)?.BwI;
+			mPrevButton = grid.AddSmallButton(0, 0, "Previous", new Button.ListSource2(ButtonLocationHandleLeftButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.Button;
+			mNextButton = grid.AddSmallButton(2, 0, "Next", new Button.ListSource2(ButtonLocationHandleRightButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.Button;
+			mSortButton = grid.AddSmallButton(0, 2, "Sort", new Button.ListSource2(ButtonLocationHandleSortButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.Button;
+			mBackButton = grid.AddSmallButton(2, 2, "Back", new Button.ListSource2(ButtonLocationHandleBackButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, true, false, d)?.Button;
 			base.FindWindow(true)?.Y();
 			return true;
 		}

@@ -378,16 +378,16 @@ namespace App.Menus
                 string text7 = DeviceDetector.IsHybridPhoneOrTablet() == true ? "Pause" : "NORMAL";
                 string text8 = DeviceDetector.IsHybridPhoneOrTablet() == true ? "Medium" : "NORMAL";
                 string text9 = DeviceDetector.IsHybridPhoneOrTablet() == true ? "Show" : "NORMAL";
-                this.networkButtons[0] = networkFrame.AddToggleButton(0, 0, "<<<", new Button.ListSource2(handlers.SetModeMain), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[1] = networkFrame.AddToggleButton(1, 0, " << ", new Button.ListSource2(handlers.SetModeSecond), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[2] = networkFrame.AddToggleButton(2, 0, " < ", new Button.ListSource2(handlers.SetModeThird), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[3] = networkFrame.AddTextButton(3, 0, text2, "MWIN_TEXBUT_NONE", "Main", textSize, null, null, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[4] = networkFrame.AddToggleButton(4, 0, " > ", new Button.ListSource2(handlers.SetModeFourth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[5] = networkFrame.AddToggleButton(5, 0, " >> ", new Button.ListSource2(handlers.SetModeFifth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[6] = networkFrame.AddToggleButton(6, 0, ">>>", new Button.ListSource2(handlers.SetModeSixth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[7] = networkFrame.AddToggleButton(7, 0, text7, new Button.ListSource2(handlers.SelectSlotSeven), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[8] = networkFrame.AddToggleButton(8, 0, text8, new Button.ListSource2(handlers.SelectSlotEight), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[9] = networkFrame.AddToggleButton(9, 0, text9, new Button.ListSource2(handlers.SelectSlotNine), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
+                this.networkButtons[0] = networkFrame.AddToggleButton(0, 0, "<<<", new Button.ListSource2(handlers.SetModeMain), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[1] = networkFrame.AddToggleButton(1, 0, " << ", new Button.ListSource2(handlers.SetModeSecond), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[2] = networkFrame.AddToggleButton(2, 0, " < ", new Button.ListSource2(handlers.SetModeThird), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[3] = networkFrame.AddTextButton(3, 0, text2, "MWIN_TEXBUT_NONE", "Main", textSize, null, null, handlers.ButtonLayout)?.Button;
+                this.networkButtons[4] = networkFrame.AddToggleButton(4, 0, " > ", new Button.ListSource2(handlers.SetModeFourth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[5] = networkFrame.AddToggleButton(5, 0, " >> ", new Button.ListSource2(handlers.SetModeFifth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[6] = networkFrame.AddToggleButton(6, 0, ">>>", new Button.ListSource2(handlers.SetModeSixth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[7] = networkFrame.AddToggleButton(7, 0, text7, new Button.ListSource2(handlers.SelectSlotSeven), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[8] = networkFrame.AddToggleButton(8, 0, text8, new Button.ListSource2(handlers.SelectSlotEight), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[9] = networkFrame.AddToggleButton(9, 0, text9, new Button.ListSource2(handlers.SelectSlotNine), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
                 this.heartsGame.GetHeartsGame().A(this.networkButtons[7], false);
                 this.heartsGame.GetHeartsGame().a(this.networkButtons[8], false);
                 this.heartsGame.GetHeartsGame().B(this.networkButtons[9], false);
@@ -1558,7 +1558,7 @@ namespace App.Menus
                     this.AllCreated = false;
                     return null;
                 }
-                Button button = grid.AddToggleButton(row, column, text, action, this.StyleName, "Main", this.SizeName, null, false, false, this.ButtonLayout)?.BwI;
+                Button button = grid.AddToggleButton(row, column, text, action, this.StyleName, "Main", this.SizeName, null, false, false, this.ButtonLayout)?.Button;
                 if (button == null)
                 {
                     this.AllCreated = false;
