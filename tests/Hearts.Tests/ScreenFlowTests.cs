@@ -38,11 +38,11 @@ namespace Hearts.Tests
             Assert.True(new ScreenId("GENL") != new ScreenId("GENo"));
             Assert.Equal(game.GetHashCode(), ((ScreenId)(uint)game).GetHashCode());
             Assert.True(game.IsValid());
-            Assert.False(ScreenId.KQ.IsValid());
+            Assert.False(ScreenId.None.IsValid());
             Assert.False(default(ScreenId).IsValid());
             Assert.False(new ScreenId(null).IsValid());
             game.A();
-            Assert.True(game == ScreenId.KQ);
+            Assert.True(game == ScreenId.None);
         }
 
         private static T Blank<T>()

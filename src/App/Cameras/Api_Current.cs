@@ -407,7 +407,7 @@ namespace App.Cameras
                 j.ScoreTable = o.GameState;
                 // ToLibraryState ignores the block and returns a randomized record.
                 j.AudioSettings = GameStateBlock.ToLibraryState(in o.PlayerState);
-                j.HostOptions = new LaunchManager.Options() { OptionsSubScreenId = ScreenId.KQ };
+                j.HostOptions = new LaunchManager.Options() { OptionsSubScreenId = ScreenId.None };
                 j.CameraSettings = new CameraController2.CameraOptions()
                 {
                     Current = (Int16)o.Camera.Current,

@@ -9,7 +9,7 @@ namespace App.Core
 	[ProtoContract]
 	public struct ScreenId : IEquatable<ScreenId>
 	{
-		public static readonly ScreenId KQ = default(ScreenId);
+		public static readonly ScreenId None = default(ScreenId);
 
 		[ProtoMember(1)] private uint value;
 

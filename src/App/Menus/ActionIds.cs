@@ -337,7 +337,7 @@ namespace App.Menus
 
 			public ScreenId C()
 			{
-				return current != null ? current.CRg : ScreenId.KQ;
+				return current != null ? current.CRg : ScreenId.None;
 			}
 
 			/// <summary>
@@ -495,7 +495,7 @@ namespace App.Menus
 				{
 					return true;
 				}
-				ScreenId shown = screen != null ? screen.GetCurrentScreen() : ScreenId.KQ;
+				ScreenId shown = screen != null ? screen.GetCurrentScreen() : ScreenId.None;
 				current?.CRk?.Invoke(true);
 				ClosePage();
 				current = null;

@@ -623,7 +623,7 @@ namespace App.Menus
 					DateFormat = LaunchManager.DateFormat.RestOfWorld;
 
 				// Default
-				OptionsSubScreenId = ScreenId.KQ;
+				OptionsSubScreenId = ScreenId.None;
 
 				// Default for mode will detect
 				HybridMode = DeviceDetector.HybridMode.Detect;

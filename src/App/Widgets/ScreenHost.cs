@@ -228,7 +228,7 @@ namespace App.Widgets
                 return;
             }
 
-            if (screens.F() == ScreenId.KQ)
+            if (screens.F() == ScreenId.None)
             {
                 return;
             }
@@ -495,7 +495,7 @@ namespace App.Widgets
             if (screens == null)
             {
                 Log2.LogNoteR();
-                return ScreenId.KQ;
+                return ScreenId.None;
             }
 
             return screens.F();
@@ -516,7 +516,7 @@ namespace App.Widgets
             if (screens == null)
             {
                 Log2.LogNoteR();
-                return ScreenId.KQ;
+                return ScreenId.None;
             }
 
             return screens.G();

@@ -68,7 +68,7 @@ namespace App.Widgets
 			if (this.current == id && this.isOn)
 			{
 				this.Leave (id);
-				this.current = ScreenId.KQ;
+				this.current = ScreenId.None;
 			}
 			this.screens.Remove (id);
 			return true;
@@ -97,7 +97,7 @@ namespace App.Widgets
 		{
 			this.isOn = true;
 			ScreenId target = this.next.IsValid () ? this.next : this.current;
-			this.next = ScreenId.KQ;
+			this.next = ScreenId.None;
 			if (target.IsValid ())
 			{
 				this.Enter (target, null);
@@ -133,7 +133,7 @@ namespace App.Widgets
 			}
 			if (this.isOn == false)
 			{
-				this.next = ScreenId.KQ;
+				this.next = ScreenId.None;
 				this.isOn = true;
 				this.Enter (id, data);
 				this.openHandler?.Invoke ();
@@ -182,7 +182,7 @@ namespace App.Widgets
 			}
 			if (this.popup == id)
 			{
-				this.popup = ScreenId.KQ;
+				this.popup = ScreenId.None;
 			}
 		}
 
@@ -192,7 +192,7 @@ namespace App.Widgets
 			if (this.popup.IsValid ())
 			{
 				this.Leave (this.popup);
-				this.popup = ScreenId.KQ;
+				this.popup = ScreenId.None;
 				return true;
 			}
 			if (this.history.Count == 0)
@@ -203,9 +203,9 @@ namespace App.Widgets
 			this.history.RemoveAt (this.history.Count - 1);
 			ScreenId from = this.current;
 			this.Leave (from);
-			this.current = ScreenId.KQ;
+			this.current = ScreenId.None;
 			this.Enter (target, null);
-			this.previous = this.history.Count > 0 ? this.history [this.history.Count - 1] : ScreenId.KQ;
+			this.previous = this.history.Count > 0 ? this.history [this.history.Count - 1] : ScreenId.None;
 			return true;
 		}
 
@@ -276,9 +276,9 @@ namespace App.Widgets
 			}
 			this.screens.Clear ();
 			this.history.Clear ();
-			this.current = ScreenId.KQ;
-			this.next = ScreenId.KQ;
-			this.previous = ScreenId.KQ;
+			this.current = ScreenId.None;
+			this.next = ScreenId.None;
+			this.previous = ScreenId.None;
 			this.isOn = false;
 		}
 		//	Refresh: every shown screen gets the refresh event.

@@ -895,7 +895,7 @@ namespace App.Widgets
 		public ScreenHost GetScreens () { return this.screenHost; }
 		public ScreenHost I () { return this.screenHost; }
 		public ScreenHost GetScreenHost () { return this.screenHost; }
-		public ScreenId J () { return this.screenHost != null ? this.screenHost.GetCurrentScreen () : ScreenId.KQ; }
+		public ScreenId J () { return this.screenHost != null ? this.screenHost.GetCurrentScreen () : ScreenId.None; }
 		public ScreenId GetActiveScreen () { return this.J (); }
 		public ScreenId GetCurrentScreen () { return this.J (); }
 		public ScreenId GetCurrentId () { return this.J (); }
