@@ -1162,7 +1162,7 @@ namespace Game
 		[System.Diagnostics.DebuggerStepThrough]
 		public TextRenderer GetWindowInfo()
 		{
-			return program.Oh;
+			return program.MainFont;
 		}
 
 		[System.Diagnostics.DebuggerStepThrough]

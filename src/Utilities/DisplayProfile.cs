@@ -137,7 +137,7 @@ namespace Utilities
         /// <summary>
         /// The program's main font.
         /// </summary>
-        public TextRenderer Oh;
+        public TextRenderer MainFont;
 
         /// <summary>
         /// The dim overlay, drawn last in the program's E().
@@ -163,7 +163,7 @@ namespace Utilities
         /// <param name="name">Window title and the name of the data folder.</param>
         /// <param name="vsync">Synchronizes presents with the vertical retrace.</param>
         /// <param name="fallbackProfile">The graphics profile used when the device refuses the first.</param>
-        /// <param name="mainFont">Font asset of the program font Oh; null is the default TrueType font.</param>
+        /// <param name="mainFont">Font asset of the program font MainFont; null is the default TrueType font.</param>
         protected DisplayProfile(bool windowed, HostOption? graphicsProfile, string contentRoot, string name, bool vsync, HostOption? fallbackProfile, string mainFont)
         {
             appName = name;
@@ -243,7 +243,7 @@ namespace Utilities
         protected override void Initialize()
         {
             RenderState = new BlendModes(this);
-            Oh = new TextRenderer(this, new TextRenderer.FontSettings(programFont ?? DynamicFontFactory.DefaultFont) { FontSize = DynamicFontFactory.DefaultSize });
+            MainFont = new TextRenderer(this, new TextRenderer.FontSettings(programFont ?? DynamicFontFactory.DefaultFont) { FontSize = DynamicFontFactory.DefaultSize });
             OO = new DimOverlay(this);
             WatchMouseButtons();
             base.Initialize();
@@ -1215,7 +1215,7 @@ namespace Utilities
         /// </summary>
         public void RefreshText()
         {
-            Oh?.LoadFont();
+            MainFont?.LoadFont();
         }
 
         /// <summary>
@@ -1254,7 +1254,7 @@ namespace Utilities
             {
                 banner.Dispose();
             }
-            banner = new TextBanner(this, Oh, text, null, anchor, scale);
+            banner = new TextBanner(this, MainFont, text, null, anchor, scale);
             banner.Show();
             Y();
             // Dropped on the frame's own thread (Update): the banner's timer disposes it from a pool

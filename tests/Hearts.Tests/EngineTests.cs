@@ -407,9 +407,9 @@ namespace Hearts.Tests
         [Fact]
         public void ProgramFontWithoutANameIsTheDefaultTrueTypeFont()
         {
-            Assert.True(profile.Oh.EnsureFontLoaded());
-            Assert.True(profile.Oh.HasFont());
-            Assert.Equal(DynamicFontFactory.DefaultSize, profile.Oh.GetTextHeight(false, true));
+            Assert.True(profile.MainFont.EnsureFontLoaded());
+            Assert.True(profile.MainFont.HasFont());
+            Assert.Equal(DynamicFontFactory.DefaultSize, profile.MainFont.GetTextHeight(false, true));
         }
 
         [Fact]

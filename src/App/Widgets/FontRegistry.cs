@@ -532,14 +532,14 @@ namespace App.Widgets
                   }
                   if (entry.IsProgramFont)
                   {
-                        if (profile.Oh == null)
+                        if (profile.MainFont == null)
                         {
                               Log2.LogStep("No program main font.");
                               return false;
                         }
-                        // The program font is shared through profile.Oh, and the entry keeps no
+                        // The program font is shared through profile.MainFont, and the entry keeps no
                         // renderer of its own. Graphics stays null.
-                        if (!profile.Oh.EnsureFontLoaded())
+                        if (!profile.MainFont.EnsureFontLoaded())
                         {
                               Log2.LogStep("Could not create program main font graphics.");
                               return false;
@@ -589,7 +589,7 @@ namespace App.Widgets
                               entry.Graphics.ReleaseFont();
                               entry.Graphics = null;
                         }
-                        // Program-font entries only drop their flag here. The shared profile.Oh
+                        // Program-font entries only drop their flag here. The shared profile.MainFont
                         // font is not released by this registry.
                         entry.IsLoaded = false;
                   }
@@ -650,7 +650,7 @@ namespace App.Widgets
                         {
                               // A program-font entry returns the shared profile font, not its own
                               // Graphics, which is null.
-                              return profile.Oh;
+                              return profile.MainFont;
                         }
                         return standardFont.Graphics;
                   }
@@ -680,7 +680,7 @@ namespace App.Widgets
                               {
                                     if (fonts[i].IsProgramFont)
                                     {
-                                          return profile.Oh;
+                                          return profile.MainFont;
                                     }
                                     return fonts[i].Graphics;
                               }
@@ -709,7 +709,7 @@ namespace App.Widgets
                   {
                         if (fonts[index].IsProgramFont)
                         {
-                              return profile.Oh;
+                              return profile.MainFont;
                         }
                         return fonts[index].Graphics;
                   }
