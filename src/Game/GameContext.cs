@@ -247,7 +247,7 @@ namespace Game
             public string[] Lines(bool passing) => Visible ? Texts[passing ? 0 : 1] : null;
         }
 
-        /// <summary>View modes of the in-game menu.</summary>
+        /// <summary>The replay controls of the in-game menu (A(ReplayCommand, string) steps the viewed replay).</summary>
         public enum ReplayCommand
         {
             bmm,
