@@ -369,7 +369,7 @@ namespace Game
             this.SendTypingNotice(false);
             if (this.chatSession != null)
             {
-                this.chatSession.A(this.sendButton, App.Widgets.ChatSession.cln.Bnt, this.GetPopupScale(), null, false, false);
+                this.chatSession.A(this.sendButton, App.Widgets.ChatSession.PopupPlacement.Bnt, this.GetPopupScale(), null, false, false);
             }
             else if (global::Utilities.DeviceDetector.IsHybridPhoneOrTablet() || global::Utilities.DeviceDetector.IsHeadless())
             {
@@ -392,10 +392,10 @@ namespace Game
 
             if (p == null)
             {
-                return this.chatSession.A(this.windowManager, App.Widgets.ChatSession.cln.Bnt, this.GetPopupScale(), null, q, false);
+                return this.chatSession.A(this.windowManager, App.Widgets.ChatSession.PopupPlacement.Bnt, this.GetPopupScale(), null, q, false);
             }
 
-            return this.chatSession.A(p, App.Widgets.ChatSession.cln.Bnt, this.GetPopupScale(), null, q, false);
+            return this.chatSession.A(p, App.Widgets.ChatSession.PopupPlacement.Bnt, this.GetPopupScale(), null, q, false);
         }
 
         private System.Nullable<Microsoft.Xna.Framework.Vector2> GetPopupScale()
@@ -549,11 +549,11 @@ namespace Game
 
                 if (this.chatSession.c())
                 {
-                    App.Widgets.ChatSession.f cp = new App.Widgets.ChatSession.f("GameTemp");
-                    App.Widgets.ChatSession.f cm = this.chatSession.A(false);
-                    for (int i = 0; i < cm.BOI.Count; i++)
+                    App.Widgets.ChatSession.ChatPage cp = new App.Widgets.ChatSession.ChatPage("GameTemp");
+                    App.Widgets.ChatSession.ChatPage cm = this.chatSession.A(false);
+                    for (int i = 0; i < cm.Items.Count; i++)
                     {
-                        App.Widgets.ChatSession.clj item = cm.BOI[i];
+                        App.Widgets.ChatSession.ChatItem item = cm.Items[i];
                         if (item.Bnq != null && !global::Utilities.StringUtil.A(item.Bnr, "Game") && !global::Utilities.StringUtil.A(item.Bnr, "Main"))
                         {
                             cp.a(item);
@@ -566,9 +566,9 @@ namespace Game
                     do
                     {
                         flag = false;
-                        for (int j = 0; j < cm.BOI.Count; j++)
+                        for (int j = 0; j < cm.Items.Count; j++)
                         {
-                            App.Widgets.ChatSession.clj item = cm.BOI[j];
+                            App.Widgets.ChatSession.ChatItem item = cm.Items[j];
                             if (item.Bnq != null && !global::Utilities.StringUtil.A(item.Bnr, "Game") && !global::Utilities.StringUtil.A(item.Bnr, "Main"))
                             {
                                 cm.A(item.Bnq);
@@ -577,9 +577,9 @@ namespace Game
                         }
                     } while (flag);
 
-                    for (int j = 0; j < cp.BOI.Count; j++)
+                    for (int j = 0; j < cp.Items.Count; j++)
                     {
-                        App.Widgets.ChatSession.clj item = cp.BOI[j];
+                        App.Widgets.ChatSession.ChatItem item = cp.Items[j];
                         cm.a(item);
                     }
 
@@ -605,7 +605,7 @@ namespace Game
         /// Sending a preset item goes through the input line so it uses the normal send path. It
         /// always returns true, even for an empty item.
         /// </summary>
-        private bool HandleChatItem(App.Widgets.ChatSession.clj p)
+        private bool HandleChatItem(App.Widgets.ChatSession.ChatItem p)
         {
             if (p == null)
             {
@@ -848,7 +848,7 @@ namespace Game
                     if (line.Emoticons != null)
                     {
                         this.EnsureEmoticons();
-                        this.chatSource.A(num5, 2, new App.Menus.ChatSource.cqf(this.DrawEmoticonCell), line.Emoticons);
+                        this.chatSource.A(num5, 2, new App.Menus.ChatSource.CellDrawer(this.DrawEmoticonCell), line.Emoticons);
                     }
                 }
             }
@@ -860,7 +860,7 @@ namespace Game
             if (v == null) return;
             List<App.Cameras.EmoticonPanel.EmoticonToken> list = v as System.Collections.Generic.List<App.Cameras.EmoticonPanel.EmoticonToken>;
             if (global::Utilities.ListUtil.A<App.Cameras.EmoticonPanel.EmoticonToken>(list)) return;
-            float num = u.HasValue ? u.Value.dmn : 1f;
+            float num = u.HasValue ? u.Value.A : 1f;
             num *= .8f;
             this.emoticonPanel.LayoutTokens(p.Bn(), t, Utilities.TextRenderer.HorizontalAlign.None, list, num, true, true);
         }
@@ -987,7 +987,7 @@ namespace Game
         {
             if (!this.isTyping) return;
             this.isTyping = false;
-            this.typingEndedAt = this.display.oj;
+            this.typingEndedAt = this.display.Time;
         }
 
         /// <summary>
@@ -999,7 +999,7 @@ namespace Game
             if (this.isTyping) return true;
             if (p)
             {
-                if (this.display.oj < this.typingEndedAt + 0.5) return true;
+                if (this.display.Time < this.typingEndedAt + 0.5) return true;
             }
 
             return false;
@@ -1059,7 +1059,7 @@ namespace Game
             this.typingEntries.Add(new ChatPanel.TypingEntry()
             {
                 Name = p,
-                LastActive = this.display.oj,
+                LastActive = this.display.Time,
             });
         }
 
@@ -1194,9 +1194,9 @@ namespace Game
                     // A row stays fully opaque for FadeDelay seconds, or OverlayFadeDelay in
                     // overlay mode, then fades linearly over FadeDuration. For example, with the
                     // 25 s delay, a row 25.5 s old has alpha 0.5.
-                    if (this.display.oj >= x.Layout.Timestamp + num)
+                    if (this.display.Time >= x.Layout.Timestamp + num)
                     {
-                        float num2 = (float) (this.display.oj - x.Layout.Timestamp - num);
+                        float num2 = (float) (this.display.Time - x.Layout.Timestamp - num);
                         x.Layout.Alpha = 1f - num2 / FadeDuration;
                         if (x.Layout.Alpha <= 0f)
                         {
@@ -1247,7 +1247,7 @@ namespace Game
             if (!this.IsVisible()) return;
             if (this.textRenderer == null) return;
 
-            bool cn = this.display.OJ.G(true);
+            bool cn = this.display.RenderState.G(true);
             if (this.overlayMode && this.mode != ChatPanel.ChatMode2.Secondary)
             {
                 if (this.backdrop != null) this.backdrop.b();
@@ -1331,20 +1331,20 @@ namespace Game
                 Engine.ColourRGBA kc = this.inputColour.c(.6f);
                 this.textRenderer.SetColourValue(kc);
                 this.textRenderer.DrawTextWithWidth(this.textX, this.baselineY, Utilities.TextRenderer.HorizontalAlign.None, Utilities.TextRenderer.VerticalAlign.Bottom, this.promptText, false);
-                kc.dmn = 1f;
+                kc.A = 1f;
                 this.textRenderer.SetColourValue(kc);
                 this.textRenderer.DrawTextWithWidth(this.inputTextX, this.baselineY, Utilities.TextRenderer.HorizontalAlign.None, Utilities.TextRenderer.VerticalAlign.Bottom, this.inputLine.Text, false);
             }
 
             if (this.isTyping)
             {
-                float num10 = global::Utilities.TimeUtil.A(ref this.cursorPhase, this.display.Op * 7f) * 0.5f + 0.3f;
-                this.textRenderer.SetColourComponents(this.inputColour.R, this.inputColour.G, this.inputColour.dmm, num10);
+                float num10 = global::Utilities.TimeUtil.A(ref this.cursorPhase, this.display.DeltaSeconds * 7f) * 0.5f + 0.3f;
+                this.textRenderer.SetColourComponents(this.inputColour.R, this.inputColour.G, this.inputColour.B, num10);
                 this.textRenderer.DrawTextWithWidth(this.cursorX, this.baselineY, Utilities.TextRenderer.HorizontalAlign.None, Utilities.TextRenderer.VerticalAlign.Bottom, this.cursorText, false);
             }
 
             this.textRenderer.EndDrawing();
-            if (cn) this.display.OJ.aL();
+            if (cn) this.display.RenderState.aL();
         }
 
         public void SetCanvasOffset(System.Nullable<float> p = null)
@@ -1552,9 +1552,9 @@ namespace Game
                 return this.chatSession.A(e);
             }
 
-            if (e.BJZ == Utilities.InputEvents.InputKind.BJv)
+            if (e.Kind == Utilities.InputEvents.InputKind.BJv)
             {
-                if (e.BjB == Utilities.KeyCode.nM)
+                if (e.Key == Utilities.KeyCode.nM)
                 {
                     if (this.enterOpensInput)
                     {
@@ -1577,16 +1577,16 @@ namespace Game
                     }
                 }
 
-                return this.HandleKey(e.BjB);
+                return this.HandleKey(e.Key);
             }
-            else if (e.BJZ == Utilities.InputEvents.InputKind.BJV)
+            else if (e.Kind == Utilities.InputEvents.InputKind.BJV)
             {
                 // Key events of this kind are consumed while typing, so game controls do not react
                 // to them.
                 if (this.isTyping) return true;
                 return false;
             }
-            else if (e.BJZ == Utilities.InputEvents.InputKind.BJy)
+            else if (e.Kind == Utilities.InputEvents.InputKind.BJy)
             {
                 if (this.isTyping)
                 {
@@ -1678,7 +1678,7 @@ namespace Game
 
                         x.Text.SetValue(text);
                         x.IsUpdated = true;
-                        x.Layout.Timestamp = this.display.oj;
+                        x.Layout.Timestamp = this.display.Time;
                         this.SyncInputButton();
                     }
                 }
@@ -1783,7 +1783,7 @@ namespace Game
             }
 
             x.IsUpdated = true;
-            x.Layout.Timestamp = this.display.oj;
+            x.Layout.Timestamp = this.display.Time;
             this.inputLine.Text.SetValue(text);
             this.UpdateCursor();
             this.SyncInputButton();
@@ -2043,7 +2043,7 @@ namespace Game
             }
 
             this.inputLine.Text = new Utilities.LocalizedText("");
-            this.inputLine.Layout.Timestamp = this.display.oj;
+            this.inputLine.Layout.Timestamp = this.display.Time;
             this.inputLine.Layout.Alpha = 1f;
             this.inputLine.IsUpdated = true;
             this.LayoutLines();
@@ -2227,7 +2227,7 @@ namespace Game
             x.Emoticons = App.Cameras.EmoticonPanel.Tokenize(r);
             x.Layout.Y = this.savedInputLine.Layout.Y;
             x.Layout.Alpha = 1f;
-            x.Layout.Timestamp = this.display.oj;
+            x.Layout.Timestamp = this.display.Time;
             x.IsUpdated = t;
             if (this.visibleLines.Count > 0)
             {
@@ -2367,7 +2367,7 @@ namespace Game
             }
 
             this.inputLine.Layout.Y = this.topOffset + this.lineHeight * this.visibleLines.Count;
-            this.inputLine.Layout.Timestamp = this.display.oj;
+            this.inputLine.Layout.Timestamp = this.display.Time;
             this.inputLine.Layout.Alpha = 1f;
             this.inputLine.IsUpdated = true;
             if (p[0] != ' ')

@@ -247,8 +247,8 @@ namespace Game
             public string[] Lines(bool passing) => Visible ? Texts[passing ? 0 : 1] : null;
         }
 
-        /// <summary>View modes of the in-game menu.</summary>
-        public enum dbq
+        /// <summary>The replay controls of the in-game menu (A(ReplayCommand, string) steps the viewed replay).</summary>
+        public enum ReplayCommand
         {
             bmm,
             bmn,
@@ -449,7 +449,7 @@ namespace Game
 
         public ServerGame D() => server;
 
-        public sbyte aHH => m_localPlayerNum;
+        public sbyte LocalPlayerNum => m_localPlayerNum;
 
         public Table Board => m_table;
 
@@ -844,7 +844,7 @@ namespace Game
                 extendedScoring = Options.IsBonusEnabled() > 0,
                 strictHeartsLead = Options.GetFlagW() > 0,
                 queenIsPoint = Options.GetFlagX() > 0,
-                pointLeadBlocked = Options.GetFlagY() > 0,
+                pointsOnFirstTrick = Options.GetFlagY() > 0,
                 bonusCard = Options.GetSpecialCard(),
                 twoOfClubsStarts = Options.IsZeroFlag(),
                 shootRule = (HeartsPlayer.ShootRule)Options.GetFlagR(),
@@ -1053,7 +1053,7 @@ namespace Game
                 return -1;
             for (int i = 0; i < group.GetNumCards(); i++)
             {
-                if (group.FM[i] != null && group.FM[i].Matches(m_lastClickedCard.Suit, m_lastClickedCard.Rank))
+                if (group.Cards[i] != null && group.Cards[i].Matches(m_lastClickedCard.Suit, m_lastClickedCard.Rank))
                     return (sbyte)i;
             }
             return -1;
@@ -1094,7 +1094,7 @@ namespace Game
         public void A(sbyte dealerNum) => getVars().Dealer = dealerNum;
 
         /// <summary>Whether cards going from a seat's score pile to the deck turn to the deck's angle.</summary>
-        public bool? d(sbyte seat) => m_table.Deck.Fn.Angle != m_table.Hands[seat].ScoreCards.Fn.Angle;
+        public bool? d(sbyte seat) => m_table.Deck.GroupData.Angle != m_table.Hands[seat].ScoreCards.GroupData.Angle;
 
         /// <summary>The seat has played its card.</summary>
         public void D(sbyte seat) => setPlayerDone(seat);
@@ -1176,7 +1176,7 @@ namespace Game
         {
             Cards cards = game?.GetCards();
             HeartsGame.LayoutVars lv = game?.GetLayoutVars();
-            if (cards == null || lv == null || game.GetProgram()?.OJ == null)
+            if (cards == null || lv == null || game.GetProgram()?.RenderState == null)
                 return;
             int numPlayers = IsReady(false) ? getVars().NumPlayers : lv.PlayersHandPosFour.Length;
             bool four = numPlayers != 3;
@@ -1213,7 +1213,7 @@ namespace Game
         /// </summary>
         private void Place(Cards cards, CardGroup group, string name, int maxCards, bool visible, bool faceUp, Vector2 pos, float angle, CardGroup.AlignType align, float spread)
         {
-            Vector2 scale = game.GetProgram().OJ.MP;
+            Vector2 scale = game.GetProgram().RenderState.MP;
             Vector2 pixels = pos * scale;
             Vector2 next = (pos + new Vector2(spread, 0f)) * scale;
             if (!cards.TryProject(in pixels, 0f, out Vector3 world) || !cards.TryProject(in next, 0f, out Vector3 step))
@@ -1322,10 +1322,10 @@ namespace Game
                 cards.DrawGroupCards(group);
             foreach (CardGroup group in AllGroups())
             {
-                if (!group.L() || group.Fn.Align == CardGroup.AlignType.Stacked)
+                if (!group.L() || group.GroupData.Align == CardGroup.AlignType.Stacked)
                     continue;
                 for (int i = 0; i < group.GetNumCards(); i++)
-                    cards.DrawCard(group, i, in group.FM[i]);
+                    cards.DrawCard(group, i, in group.Cards[i]);
             }
             foreach (Cards.CardPile pile in cards.Piles)
             {
@@ -1498,7 +1498,7 @@ namespace Game
         {
             pointer = cursor;
             Cards cards = game?.GetCards();
-            Vector2 pixels = new Vector2((cursor.X + 1f) / 2f * Metrics.LayoutWidth, (1f - cursor.Y) / 2f * Metrics.LayoutHeight) * (game?.GetProgram().OJ?.MP ?? Vector2.One);
+            Vector2 pixels = new Vector2((cursor.X + 1f) / 2f * Metrics.LayoutWidth, (1f - cursor.Y) / 2f * Metrics.LayoutHeight) * (game?.GetProgram().RenderState?.MP ?? Vector2.One);
             if (!inputEnabled || cards == null || m_localPlayerNum < 0 || !cards.TryProject(in pixels, 0f, out Vector3 point))
                 return;
             bool passingNow = passing != null && IsReady(false) && getVars().MainState == GameTypes.MainState.Passing;
@@ -1510,7 +1510,7 @@ namespace Game
                 // under it can be taken back.
                 CardGroup pile = m_table.Hands[m_localPlayerNum].PassPile;
                 sbyte passed = CardAt(cards, pile, in point);
-                m_lastClickedCard = hover >= 0 ? m_table.Hands[m_localPlayerNum].Hand.FM[hover] : passed >= 0 ? pile.FM[passed] : null;
+                m_lastClickedCard = hover >= 0 ? m_table.Hands[m_localPlayerNum].Hand.Cards[hover] : passed >= 0 ? pile.Cards[passed] : null;
                 passing.CheckHoverPass();
             }
             SetPointerCard(hover);
@@ -1523,7 +1523,7 @@ namespace Game
             sbyte hit = -1;
             for (int i = 0; i < group.GetNumCards(); i++)
             {
-                Vector3 at = Vector3.Transform(group.FM[i].Fa, group.FN);
+                Vector3 at = Vector3.Transform(group.Cards[i].Position, group.FN);
                 if (Math.Abs(point.X - at.X) <= halfWidth && Math.Abs(point.Y - at.Y) <= halfHeight)
                     hit = (sbyte)i;
             }
@@ -1616,7 +1616,7 @@ namespace Game
             CardGroup hand = m_table.Hands[m_localPlayerNum].Hand;
             if (hover < 0 || hover >= hand.GetNumCards())
                 return false;
-            m_lastClickedCard = hand.FM[hover];
+            m_lastClickedCard = hand.Cards[hover];
             return true;
         }
 
@@ -1639,7 +1639,7 @@ namespace Game
         public PlayerClient aHP => getClient(m_localPlayerNum);
 
         /// <summary>A replay control of the in-game menu: first step, previous/next hand, previous/next step, last step.</summary>
-        public void A(dbq mode, string detail)
+        public void A(ReplayCommand mode, string detail)
         {
             if (detail != null)
                 setStatusText(detail, null);
@@ -1649,12 +1649,12 @@ namespace Game
             ref GameTypes.GameVariables v = ref server.GetVars();
             switch (mode)
             {
-                case dbq.bmm: replay.GoToStart(ref v); break;
-                case dbq.bmn: replay.StepBackward(ref v); break;
-                case dbq.bmo: replay.PreviousStep(ref v); break;
-                case dbq.bmP: replay.NextStep(ref v); break;
-                case dbq.bmO: replay.NextRound(ref v); break;
-                case dbq.bmN: replay.GoToEnd(ref v); break;
+                case ReplayCommand.bmm: replay.GoToStart(ref v); break;
+                case ReplayCommand.bmn: replay.StepBackward(ref v); break;
+                case ReplayCommand.bmo: replay.PreviousStep(ref v); break;
+                case ReplayCommand.bmP: replay.NextStep(ref v); break;
+                case ReplayCommand.bmO: replay.NextRound(ref v); break;
+                case ReplayCommand.bmN: replay.GoToEnd(ref v); break;
             }
             KeepReplayStep(replay);
             replayStepTime = game?.GetProgram()?.CurrentTime ?? 0;
@@ -1963,7 +1963,7 @@ namespace Game
         private void TakeBackPassPile(sbyte seat)
         {
             for (CardGroup pile = m_table.Hands[seat].PassPile; pile.GetNumCards() > 0; pile.RemoveCard(0, false))
-                m_table.Hands[seat].Hand.add(new Card(pile.FM[0].Suit, pile.FM[0].Rank, isHandVisible(seat)), false, false, true);
+                m_table.Hands[seat].Hand.add(new Card(pile.Cards[0].Suit, pile.Cards[0].Rank, isHandVisible(seat)), false, false, true);
         }
 
         /// <summary>

@@ -432,12 +432,12 @@ namespace Game
 			gameScreen.IsOpen().RefreshHearts();
 		}
 
-		public Screens.Eo GetGameView()
+		public Screens.CameraScreen GetGameView()
 		{
 			return GetStateMachine().l().a(false);
 		}
 
-		public App.Boards.dX GetAudio()
+		public App.Boards.BoardEditor GetAudio()
 		{
 			return GetStateMachine().n().a(false);
 		}
@@ -488,8 +488,8 @@ namespace Game
 			windowManager.wD = true;
 			windowManager.a(true);
 			SkinLoader.LoadButtonTextures(windowManager, ResourcePaths.ContentRootPath, "Buttons.png");
-			windowManager.WV.a();
-			windowManager.WV.A("Main");
+			windowManager.Fonts.a();
+			windowManager.Fonts.A("Main");
 			SkinLoader.LoadTextFonts(windowManager, 0);
 			ConfigureWindowManager();
 			achievements.GetAwardsList().A(HeartsSoundManager.GetEngine());
@@ -501,11 +501,11 @@ namespace Game
 			SkinLoader.ApplyDefaultLayout(windowManager);
 			if (DeviceDetector.IsXbox())
 			{
-				windowManager.Wr.BTX[0].BsJ *= 1.5f;
-				windowManager.Wr.BTX[0].BsI *= 1.5f;
+				windowManager.SkinOptions.BTX[0].BsJ *= 1.5f;
+				windowManager.SkinOptions.BTX[0].BsI *= 1.5f;
 			}
-			windowManager.Wr.BTG = 0;
-			windowManager.Wr.BTg = false;
+			windowManager.SkinOptions.BTG = 0;
+			windowManager.SkinOptions.BTg = false;
 			ButtonLayoutStyler.ApplyButtonLayout(program, windowManager);
 		}
 
@@ -541,11 +541,11 @@ namespace Game
 
 		void ResetScene()
 		{
-			if (program.OJ != null)
+			if (program.RenderState != null)
 			{
-				program.OJ.G();
-				program.OJ.J();
-				program.OJ.B(false);
+				program.RenderState.G();
+				program.RenderState.J();
+				program.RenderState.B(false);
 			}
 			ApplyViewMode(0);
 			ResetTimers(false);
@@ -612,12 +612,12 @@ namespace Game
 
 			if (DeviceDetector.IsHybridPhoneOrTablet())
 			{
-				program.OJ.A(0.3f);
-				program.OJ.X();
-				BlendModes blend = program.OJ;
+				program.RenderState.A(0.3f);
+				program.RenderState.X();
+				BlendModes blend = program.RenderState;
 				ColourRGB white = Colour.White;
 				blend.B(in white);
-				BlendModes lightBlend = program.OJ;
+				BlendModes lightBlend = program.RenderState;
 				Vector3 lightPosition = new Vector3(50f, 50f, 100f);
 				lightBlend.A(in lightPosition);
 			}
@@ -626,10 +626,10 @@ namespace Game
 				LightingSettings.Options lighting = GetGameState(true).InputSettings;
 				if ((sbyte)lighting.System == 0)
 				{
-					program.OJ.A(lighting.DirectionalAmbientLevel);
-					program.OJ.X();
-					program.OJ.B(in lighting.MainColour);
-					program.OJ.a(100f, -100f, 150f);
+					program.RenderState.A(lighting.DirectionalAmbientLevel);
+					program.RenderState.X();
+					program.RenderState.B(in lighting.MainColour);
+					program.RenderState.a(100f, -100f, 150f);
 				}
 				else
 				{
@@ -638,8 +638,8 @@ namespace Game
 						logger.U(null);
 						lightingWarnings++;
 					}
-					program.OJ.x();
-					program.OJ.A(0, lighting.MainColour, Colour.Black, new Vector3(0f, 0f, lighting.PointHeight), 400f, lighting.PointIntensity, 1f, 0f, 0f);
+					program.RenderState.x();
+					program.RenderState.A(0, lighting.MainColour, Colour.Black, new Vector3(0f, 0f, lighting.PointHeight), 400f, lighting.PointIntensity, 1f, 0f, 0f);
 				}
 			}
 
@@ -928,7 +928,7 @@ namespace Game
 
 		public void RecordTime()
 		{
-			recordedTime = program.oj;
+			recordedTime = program.Time;
 		}
 
 		public void OnTimerElapsed(int index, bool flag1, bool flag2)
@@ -938,7 +938,7 @@ namespace Game
 
 		void CheckRecordedTime()
 		{
-			if (recordedTime != 0d && program.oj > recordedTime + 1.5)
+			if (recordedTime != 0d && program.Time > recordedTime + 1.5)
 			{
 				recordedTime = 0d;
 			}
@@ -960,7 +960,7 @@ namespace Game
 
 		public void RecordNextCheck()
 		{
-			nextCheckTime = program.oj + 1d;
+			nextCheckTime = program.Time + 1d;
 		}
 
 		public void ApplyCursor(bool force = false)
@@ -969,15 +969,15 @@ namespace Game
 			{
 				if (DeviceDetector.IsHybridDesktopOrOff() && board.CurrentAppearance.BEX == 0)
 				{
-					program.OJ.A(in board.CurrentAppearance.BEy);
+					program.RenderState.A(in board.CurrentAppearance.BEy);
 					return;
 				}
 
-				program.OJ.A(in ThemeColours.Ld);
+				program.RenderState.A(in ThemeColours.Ld);
 				return;
 			}
 
-			program.OJ.A(in ThemeColours.Ld);
+			program.RenderState.A(in ThemeColours.Ld);
 		}
 
 		internal void OnSceneReady()
@@ -1000,7 +1000,7 @@ namespace Game
 				SetGameActive(!focused);
 				if (!focused)
 				{
-					if (program.OJ?.R() ?? false)
+					if (program.RenderState?.R() ?? false)
 					{
 						HandleCancel();
 					}
@@ -1008,13 +1008,13 @@ namespace Game
 			}
 		}
 
-		internal void ChangeScreen(DisplayProfile.cio screenLayout, bool force)
+		internal void ChangeScreen(DisplayProfile.ScreenOrientation screenLayout, bool force)
 		{
 			if (HasUser())
 			{
 				if (GetGameState(true).Gameplay.bpp == OptionsManager.SkillLevel.Alternate)
 				{
-					if (screenLayout == DisplayProfile.cio.Bjl || screenLayout == DisplayProfile.cio.BjM)
+					if (screenLayout == DisplayProfile.ScreenOrientation.Bjl || screenLayout == DisplayProfile.ScreenOrientation.BjM)
 					{
 						if (program.ar())
 						{
@@ -1022,13 +1022,13 @@ namespace Game
 						}
 						else
 						{
-							screenLayout = DisplayProfile.cio.Bjk;
+							screenLayout = DisplayProfile.ScreenOrientation.Bjk;
 						}
 					}
 				}
 				else if (GetGameState(true).Gameplay.bpp == OptionsManager.SkillLevel.Extended)
 				{
-					if ((int)screenLayout == 0 || screenLayout == DisplayProfile.cio.BjL)
+					if ((int)screenLayout == 0 || screenLayout == DisplayProfile.ScreenOrientation.BjL)
 					{
 						if (program.aS())
 						{
@@ -1036,7 +1036,7 @@ namespace Game
 						}
 						else
 						{
-							screenLayout = DisplayProfile.cio.Bjl;
+							screenLayout = DisplayProfile.ScreenOrientation.Bjl;
 						}
 					}
 				}
@@ -1162,7 +1162,7 @@ namespace Game
 		[System.Diagnostics.DebuggerStepThrough]
 		public TextRenderer GetWindowInfo()
 		{
-			return program.Oh;
+			return program.MainFont;
 		}
 
 		[System.Diagnostics.DebuggerStepThrough]
@@ -1507,7 +1507,7 @@ namespace Game
 
 		void ApplyViewMode(sbyte mode)
 		{
-			if (program.OJ == null)
+			if (program.RenderState == null)
 			{
 				return;
 			}
@@ -1517,7 +1517,7 @@ namespace Game
 				mode = viewMode;
 			}
 
-			program.OJ.A(0.1f, 200f, true);
+			program.RenderState.A(0.1f, 200f, true);
 			viewMode = mode;
 			if (HasUser())
 			{
@@ -1582,7 +1582,7 @@ namespace Game
 			}
 
 			bool handled = false;
-			switch (inputEvent.BJZ)
+			switch (inputEvent.Kind)
 			{
 				case InputEvents.InputKind.BJt:
 					UpdateCursor(in inputEvent.BJz);
@@ -1591,10 +1591,10 @@ namespace Game
 					handled = HandlePointerButton(inputEvent.BjA, inputEvent.Bja);
 					break;
 				case InputEvents.InputKind.BJv:
-					handled = HandleKeyDown(inputEvent.BjB);
+					handled = HandleKeyDown(inputEvent.Key);
 					break;
 				case InputEvents.InputKind.BJV:
-					handled = HandleKeyUp(inputEvent.BjB);
+					handled = HandleKeyUp(inputEvent.Key);
 					break;
 				case InputEvents.InputKind.BJW:
 					UpdateCursor(in inputEvent.BJz);
@@ -1614,7 +1614,7 @@ namespace Game
 
 		bool HandlePointerButton(sbyte button, bool pressed)
 		{
-			if (gameMode == GameMode.Menu && metrics != null && program.oj > nextCheckTime)
+			if (gameMode == GameMode.Menu && metrics != null && program.Time > nextCheckTime)
 			{
 				gameContext.A(button, pressed);
 			}
@@ -1680,7 +1680,7 @@ namespace Game
 
 			if (key == KeyCode.mK && ((App.Widgets.ScreenHost)gameScreen).GetCurrentScreen() == GameScreen.MainState && !windowManager.aN())
 			{
-				if (!program.Oi.Sl && !DeviceDetector.IsHeadless())
+				if (!program.ScreenMetrics.Sl && !DeviceDetector.IsHeadless())
 				{
 					windowManager.aO();
 					windowManager.a(Localization.B("Main_ExitOrWindowedButtons", 0).ToString(), Localization.B("Main_ExitOrWindowedButtons", 1).ToString(), (string)null);
@@ -2356,7 +2356,7 @@ namespace Game
 
 		public void UpdateRender()
 		{
-			if (program.OJ == null)
+			if (program.RenderState == null)
 			{
 				return;
 			}
@@ -2398,11 +2398,11 @@ namespace Game
 		{
 			if (overlayOnly)
 			{
-				bool restore = program.OJ.W();
+				bool restore = program.RenderState.W();
 				gameActions.HandleLink(true);
 				if (restore)
 				{
-					program.OJ.u();
+					program.RenderState.u();
 				}
 				return;
 			}
@@ -2416,20 +2416,20 @@ namespace Game
 			{
 				if (board.CurrentAppearance.BEX == 0 || board.BackgroundTexture == null || !board.BackgroundTexture.G())
 				{
-					program.OJ.G();
+					program.RenderState.G();
 				}
 				else
 				{
-					program.OJ.e(true);
-					if (!program.OJ.A(false, false))
+					program.RenderState.e(true);
+					if (!program.RenderState.A(false, false))
 					{
 						return;
 					}
 
 					board.BackgroundTexture.A(1f, 1f, 1f, 1f);
 					board.BackgroundTexture.H();
-					program.OJ.p();
-					program.OJ.aL();
+					program.RenderState.p();
+					program.RenderState.aL();
 				}
 			}
 
@@ -2449,7 +2449,7 @@ namespace Game
 			launchManager.HandleInput(windowManager);
 		}
 
-		public void ShowScoreCards(DisplayProfile.cio screenLayout, bool force) => ChangeScreen(screenLayout, force);
+		public void ShowScoreCards(DisplayProfile.ScreenOrientation screenLayout, bool force) => ChangeScreen(screenLayout, force);
 
 		public void ShowScoreCards(in Dimension area, bool highlight)
 		{
@@ -2469,7 +2469,7 @@ namespace Game
 				menuCardGroup.A(true, (Cards.Suit)3, (Cards.Rank)11, 0, true);
 				menuCardGroup.A(true, (Cards.Suit)0, (Cards.Rank)10, 0, true);
 				menuCardGroup.A(false, (Cards.Suit)0, (Cards.Rank)9, 0, true);
-				foreach (Card card in menuCardGroup.FM)
+				foreach (Card card in menuCardGroup.Cards)
 				{
 					Vector3? position = null;
 					Vector3? rotation = null;
@@ -2483,13 +2483,13 @@ namespace Game
 
 			menuCardGroup.A(2f, 1.5f, true);
 			GetTimers()?.ApplyCamera(-1, null);
-			program.OJ.B(in area);
+			program.RenderState.B(in area);
 			gameActions.HandleLink(highlight);
 			cards.BeginDraw();
 			menuCardGroup.o();
 			cards.EndDraw();
 			gameActions.a();
-			program.OJ.aS();
+			program.RenderState.aS();
 		}
 
 		UserCabinet GetCabinet(Tournament source)

@@ -106,7 +106,7 @@ namespace Game {
       /// Copied into pointsOnFirstTrick; while false, point cards may not be played on the first
       /// trick unless the hand holds nothing else.
       /// </summary>
-      public bool             pointLeadBlocked;
+      public bool             pointsOnFirstTrick;
       /// <summary>
       /// Null disables every bonus-card rule; when set, the card is kept back from most discards
       /// and leads.
@@ -264,8 +264,8 @@ namespace Game {
     private bool             strictHeartsLead;
     private bool             queenIsPoint;
     /// <summary>
-    /// True means point cards are restricted on the first trick; the name is the reverse of that
-    /// meaning.
+    /// True means point cards may be played on the first trick; while false they are restricted
+    /// there.
     /// </summary>
     private bool             pointsOnFirstTrick;
     private bool             twoOfClubsStarts;

@@ -61,7 +61,7 @@ namespace Game
 		public void PlayFlash(Vector3? rotOffset )
 		{
 			// When bpf is 3, none of the Play methods change any state, so no effect starts.
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 3 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 3 )
 			{
 				return ;
 			}
@@ -83,12 +83,12 @@ namespace Game
 
 			// The effect only becomes visible when bpf is 0 or 1. When bpf is 2 the sound or popup
 			// still fires, but the running flag stays unchanged.
-			if( mPanel_.GetGameState( true  ).bQt.bpf <= 1 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf <= 1 )
 			{
 				p.bMI = true ;
 			}
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 0 || mPanel_.GetGameState( true  ).bQt.bpf == 2 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 0 || mPanel_.GetGameState( true  ).Gameplay.bpf == 2 )
 			{
 				mPanel_.GetPopups().A( 15 ) ;
 			}
@@ -98,7 +98,7 @@ namespace Game
 
 		public void PlayFlashTimed(Vector3? rotOffset , float mRotationOffset2Z_ )
 		{
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 3 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 3 )
 			{
 				return ;
 			}
@@ -119,12 +119,12 @@ namespace Game
 
 			p.bMl = 0.0f ;
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf <= 1 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf <= 1 )
 			{
 				p.bML = true ;
 			}
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 0 || mPanel_.GetGameState( true  ).bQt.bpf == 2 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 0 || mPanel_.GetGameState( true  ).Gameplay.bpf == 2 )
 			{
 				mPanel_.GetPopups().A( 16 ) ;
 			}
@@ -134,7 +134,7 @@ namespace Game
 
 		public void PlayPulse(Vector3? rotOffset )
 		{
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 3 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 3 )
 			{
 				return ;
 			}
@@ -152,12 +152,12 @@ namespace Game
 
 			p.bMK = 0.0f ;
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf <= 1 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf <= 1 )
 			{
 				p.bMj = true ;
 			}
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 0 || mPanel_.GetGameState( true  ).bQt.bpf == 2 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 0 || mPanel_.GetGameState( true  ).Gameplay.bpf == 2 )
 			{
 				mPanel_.GetPopups().A( 17 ) ;
 			}
@@ -168,7 +168,7 @@ namespace Game
 
 		public void PlayShrink(Vector3? rotOffset )
 		{
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 3 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 3 )
 			{
 				return ;
 			}
@@ -186,12 +186,12 @@ namespace Game
 
 			p.bMn = 0.0f ;
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf <= 1 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf <= 1 )
 			{
 				p.bMN = true ;
 			}
 
-			if( mPanel_.GetGameState( true  ).bQt.bpf == 0 || mPanel_.GetGameState( true  ).bQt.bpf == 2 )
+			if( mPanel_.GetGameState( true  ).Gameplay.bpf == 0 || mPanel_.GetGameState( true  ).Gameplay.bpf == 2 )
 			{
 				// The shrink effect calls d() on the popups, not A with an id like the other three
 				// effects.
@@ -202,7 +202,7 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Call this once per frame. Op scales each step, so the speed follows real time. Progress
+		/// Call this once per frame. DeltaSeconds scales each step, so the speed follows real time. Progress
 		/// ends at 2 for the flash and at 1 for the others. For example, the flash lasts 1s (2 /
 		/// 2.0), the timed flash and the pulse last about 1.33s (1 / 0.75), and the shrink lasts 5s
 		/// (1 / 0.2).
@@ -215,7 +215,7 @@ namespace Game
 			{
 				if( p.bMi < 2.0f )
 				{
-					p.bMi += 2.0f * mMonoGame_.Op ;
+					p.bMi += 2.0f * mMonoGame_.DeltaSeconds ;
 					// When progress reaches the end it goes back to zero and the flag is cleared
 					// in the same frame, so Draw never sees a finished value.
 					if( p.bMi >= 2.0f )
@@ -233,7 +233,7 @@ namespace Game
 			{
 				if( p.bMl < 1.0f )
 				{
-					p.bMl += 0.75f * mMonoGame_.Op ;
+					p.bMl += 0.75f * mMonoGame_.DeltaSeconds ;
 					if( p.bMl >= 1.0f )
 					{
 						p.bMl = 0.0f ;
@@ -248,7 +248,7 @@ namespace Game
 			{
 				if( p.bMK < 1.0f )
 				{
-					p.bMK += 0.75f * mMonoGame_.Op ;
+					p.bMK += 0.75f * mMonoGame_.DeltaSeconds ;
 					if( p.bMK >= 1.0f )
 					{
 						p.bMK = 0.0f ;
@@ -263,7 +263,7 @@ namespace Game
 			{
 				if( p.bMn < 1.0f )
 				{
-					p.bMn += 0.2f * mMonoGame_.Op ;
+					p.bMn += 0.2f * mMonoGame_.DeltaSeconds ;
 					if( p.bMn >= 1.0f )
 					{
 						p.bMn = 0.0f ;
@@ -298,8 +298,8 @@ namespace Game
 
 				if( w > 0.0f && h > 0.0f )
 				{
-					mMonoGame_.OJ.k() ;
-					mMonoGame_.OJ.A( false  , false ) ;
+					mMonoGame_.RenderState.k() ;
+					mMonoGame_.RenderState.A( false  , false ) ;
 
 					float a ;
 					// Alpha rises until 0.5 and then falls, reaching 0 at 2. For example, at 0.5
@@ -312,18 +312,18 @@ namespace Game
 					// The left and right halves are drawn from two different texture regions and
 					// are moved apart by woff.
 					mImageSpell_.B( -w + xoff , -h / 2.0f , w , h ) ;
-					mMonoGame_.OJ.B( p.bMJ.X - woff , p.bMJ.Y , p.bMJ.Z ) ;
+					mMonoGame_.RenderState.B( p.bMJ.X - woff , p.bMJ.Y , p.bMJ.Z ) ;
 
 					mImageSpell_.B( new Engine.TexCoords( 0.125f , 0.001f , 0.48f , 0.5f ) , false ) ;
 
 					mImageSpell_.B( 0.0f - xoff , -h / 2.0f , w , h ) ;
-					mMonoGame_.OJ.B( p.bMJ.X + woff , p.bMJ.Y , p.bMJ.Z ) ;
+					mMonoGame_.RenderState.B( p.bMJ.X + woff , p.bMJ.Y , p.bMJ.Z ) ;
 
 					mImageSpell_.B( new Engine.TexCoords( 0.52f , 0.001f , 0.875f , 0.5f ) , false ) ;
 
 
-					mMonoGame_.OJ.p() ;
-					mMonoGame_.OJ.L() ;
+					mMonoGame_.RenderState.p() ;
+					mMonoGame_.RenderState.L() ;
 				}
 			}
 
@@ -335,8 +335,8 @@ namespace Game
 
 				if( w > 0.0f && h > 0.0f )
 				{
-					mMonoGame_.OJ.k() ;
-					mMonoGame_.OJ.A( false  , false ) ;
+					mMonoGame_.RenderState.k() ;
+					mMonoGame_.RenderState.A( false  , false ) ;
 
 					float a = (1.0f - p.bMl ) ;
 
@@ -345,12 +345,12 @@ namespace Game
 					mImageChrist_.B( -w / 2.0f , -h / 2.0f , w , h ) ;
 					Vector3 off = new Vector3( 0.0f , 0.0f , p.bMm ) ;
 
-					mMonoGame_.OJ.A( p.bMM , off ) ;
+					mMonoGame_.RenderState.A( p.bMM , off ) ;
 
 					mImageChrist_.B( new Engine.TexCoords( 0.1f , 0.1f , 0.9f , 0.9f ) , false ) ;
 
-					mMonoGame_.OJ.p() ;
-					mMonoGame_.OJ.L() ;
+					mMonoGame_.RenderState.p() ;
+					mMonoGame_.RenderState.L() ;
 				}
 			}
 
@@ -369,8 +369,8 @@ namespace Game
 
 				if( rotW > 0.0f )
 				{
-					mMonoGame_.OJ.k() ;
-					mMonoGame_.OJ.A( false  , false ) ;
+					mMonoGame_.RenderState.k() ;
+					mMonoGame_.RenderState.A( false  , false ) ;
 
 					float a = (1.0f - p.bMK ) ;
 					mImageSpell_.A( 1.0f , 1.0f , 1.0f , a * 1.5f) ;
@@ -379,19 +379,19 @@ namespace Game
 
 					// This spin angle is stored on the instance, not in the shared state, so it
 					// keeps going between pulses. It wraps at 2π so the float stays small.
-					mScreenCenterOffset_.Z += 6.0f * mMonoGame_.Op ;
+					mScreenCenterOffset_.Z += 6.0f * mMonoGame_.DeltaSeconds ;
 
 					if( mScreenCenterOffset_.Z >= 6.2831854820251465f )
 					{
 						mScreenCenterOffset_.Z -= 6.2831854820251465f ;
 					}
 
-					mMonoGame_.OJ.A( p.bMk , mScreenCenterOffset_ ) ;
+					mMonoGame_.RenderState.A( p.bMk , mScreenCenterOffset_ ) ;
 
 					mImageSpell_.B( new Engine.TexCoords( 0.01f , 0.51f , 0.49f , 0.99f ) , false ) ;
 
-					mMonoGame_.OJ.p() ;
-					mMonoGame_.OJ.L() ;
+					mMonoGame_.RenderState.p() ;
+					mMonoGame_.RenderState.L() ;
 				}
 			}
 
@@ -418,19 +418,19 @@ namespace Game
 
 					if( piecesH > 0.0f )
 					{
-						mMonoGame_.OJ.k() ;
-						mMonoGame_.OJ.A( false  , false ) ;
+						mMonoGame_.RenderState.k() ;
+						mMonoGame_.RenderState.A( false  , false ) ;
 
 						mImageSpell_.A( 1.0f , 1.0f , 1.0f , 0.5f) ;
 
 						mImageSpell_.B( -piecesH / 2.0f , -piecesH / 2.0f , piecesH , piecesH ) ;
 
-						mMonoGame_.OJ.B( off ) ;
+						mMonoGame_.RenderState.B( off ) ;
 
 						mImageSpell_.B( new Engine.TexCoords( 0.51f , 0.51f , 0.99f , 0.99f ) , false ) ;
 
-						mMonoGame_.OJ.p() ;
-						mMonoGame_.OJ.L() ;
+						mMonoGame_.RenderState.p() ;
+						mMonoGame_.RenderState.L() ;
 					}
 				}
 

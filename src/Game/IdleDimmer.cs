@@ -65,7 +65,7 @@ namespace Game {
 						}
 					}
 					state.OriginalBounds = focus.x();
-					lastMousePos = game.program.Oi.e();
+					lastMousePos = game.program.ScreenMetrics.e();
 					lastMoveTime = DateTime.Now;
 					state.Timer = new TimeUtil.Timer2(game.program) { BHl=0.1f, BHp=false, BHM=0.5f, BHP=false };
 					((DisplayProfile)game.program).i();
@@ -85,9 +85,9 @@ namespace Game {
 							state.Stage += 1;
 						} else {
 							if (state.Stage == 3) {
-								float m = game.program.Oi.a().W * 0.6f;
+								float m = game.program.ScreenMetrics.a().W * 0.6f;
 								Dimension n = focus.x();
-								var o = TimeUtil.B(ref state.Progress, game.program.Op * 0.05f, out var p);
+								var o = TimeUtil.B(ref state.Progress, game.program.DeltaSeconds * 0.05f, out var p);
 								if (p) {
 									o = 1;
 								}
@@ -124,7 +124,7 @@ namespace Game {
 									if (state.Progress < 1) {
 										// Progress is clamped to 1, so the last lerp lands exactly
 										// on OriginalBounds.
-										state.Progress += game.program.Op * state.Timer.BHM;
+										state.Progress += game.program.DeltaSeconds * state.Timer.BHM;
 										if (state.Progress > 1) {
 											state.Progress = 1;
 										}
@@ -162,8 +162,8 @@ namespace Game {
 		/// </summary>
 		public bool HandleInput(in InputEvents.InputEvent e, Button focus) {
 			bool s = false;
-			if (e.BJZ == InputEvents.InputKind.MouseMove) {
-				Vector2 t = game.program.Oi.e();
+			if (e.Kind == InputEvents.InputKind.MouseMove) {
+				Vector2 t = game.program.ScreenMetrics.e();
 				if (DateTime.Now > lastMoveTime.AddSeconds(2)) {
 					lastMousePos = t;
 					lastMoveTime = DateTime.Now;
@@ -172,8 +172,8 @@ namespace Game {
 						s = true;
 					}
 				}
-			} else if (e.BJZ == InputEvents.InputKind.BJV || e.BJZ == InputEvents.InputKind.BJv) {
-				if (((int)e.BjB >= 65 && (int)e.BjB <= 90) || e.BjB == KeyCode.nM || e.BjB == KeyCode.mJ || e.BjB == KeyCode.MU) {
+			} else if (e.Kind == InputEvents.InputKind.BJV || e.Kind == InputEvents.InputKind.BJv) {
+				if (((int)e.Key >= 65 && (int)e.Key <= 90) || e.Key == KeyCode.nM || e.Key == KeyCode.mJ || e.Key == KeyCode.MU) {
 					s = true;
 				}
 			} else

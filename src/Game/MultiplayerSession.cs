@@ -1283,9 +1283,9 @@ namespace Game
                 this.logger.i("Game client is not setup.");
                 return false;
             }
-            // Events are polled once before Create, so pending events from a previous run do not
-            // reach the new handlers.
-            this.GetGameClient().PollEvents();
+            // A game client from a previous run is stopped first, as Start would replace its
+            // manager without stopping it.
+            this.GetGameClient().Stop();
             if (!this.GetGameClient().IsCreated()) {
                 ((PeerHelper.MultiplayerClientBase)this.GetGameClient()).Create();
             }
@@ -1426,7 +1426,7 @@ namespace Game
                 }
             }
 
-            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.Shutdown();
+            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.PollEvents();
             // Until the deadline this returns done false, so the same step is polled again on the
             // next call.
             if (DateTime.UtcNow < this.connectDeadline) {
@@ -1543,7 +1543,7 @@ namespace Game
 
         private bool LoginStepWaitForInit(out bool done) {
             done = true;
-            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.Shutdown();
+            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.PollEvents();
             if (this.serverDisconnected) {
                 this.logger.i("Got disconnected waiting for INIT response from the online server.");
                 this.errorMessage = "The connection to the server was disconnected.";
@@ -1811,7 +1811,7 @@ namespace Game
 
         private bool LoginStepWaitForLogin(out bool done) {
             done = true;
-            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.Shutdown();
+            ((PeerHelper.MultiplayerClientBase)this.lobbyClient)?.PollEvents();
 
             // The deadline applies only while no reply is recorded. A reply that arrived just
             // before the deadline is still honoured.
@@ -3599,10 +3599,10 @@ namespace Game
                     done = true;
                     return true;
                 case JoinClientStep.Done:
-                    // If the join client's peer cannot be kicked, it is treated as gone. After a 2
+                    // If the join client's peer is not connected, it is treated as gone. After a 2
                     // s grace period the join client is destroyed and the game ended.
                     if (this.lobby.IsJoiningGame) {
-                        if (!(this.GetGameClient()?.Kick(this.lobby.JoinClient.Peer) ?? false)) {
+                        if (!(this.GetGameClient()?.IsPeerConnected(this.lobby.JoinClient.Peer) ?? false)) {
                             if (!this.lobby.JoinClient.DisconnectDeadline.HasValue) {
                                 this.logger.i(string.Format("Join client peer ({0}) is not connected anymore.", this.lobby.JoinClient.Peer));
                                 this.lobby.JoinClient.DisconnectDeadline = DateTime.UtcNow.AddSeconds(2d);
@@ -5289,7 +5289,7 @@ namespace Game
                         Log2.LogWarn(string.Format("STUN> Trying to connect to STUN server ({0}:{1})...", stunServerNum, localPortNum));
                     }
 
-                    global::Account.v result = global::Account.u.A(stunServerAddress, StunServerPort, socket);
+                    global::Account.StunResult result = global::Account.StunClient.A(stunServerAddress, StunServerPort, socket);
                     if ((int)result.A() == 0) {
                         if (stunVerbose) {
                             Log2.LogWarn("STUN> Blocked or bad STUN server.");
@@ -5379,10 +5379,10 @@ namespace Game
             }
             this.sessionEvent = SessionEvent.None;
             if (this.lobbyClient?.IsRunning() ?? false) {
-                this.lobbyClient.Shutdown();
+                this.lobbyClient.PollEvents();
             }
             if (this.GetGameClient()?.IsRunning() ?? false) {
-                this.GetGameClient().Shutdown();
+                this.GetGameClient().PollEvents();
             }
         }
 

@@ -979,11 +979,11 @@ namespace Game
             }
 
             /// <summary>
-            /// Disconnect the peer.
+            /// Whether the peer is connected.
             /// </summary>
-            /// <param name="peerId">The peer id to disconnect.j</param>
-            /// <returns>False on failure, true on success.</returns>
-            public bool Kick(PeerHelper.PeerRef peerId) {
+            /// <param name="peerId">The peer id to check.</param>
+            /// <returns>True if the peer is connected.</returns>
+            public bool IsPeerConnected(PeerHelper.PeerRef peerId) {
                 if (!this.IsRunning()) {
                     Log2.LogNoteR();
                     return false;
@@ -999,11 +999,11 @@ namespace Game
 
 
             /// <summary>
-            /// Disconnect the peer.
+            /// Whether the peer is connected.
             /// </summary>
             /// <param name="peer">The peer.</param>
-            /// <returns>False on failure, true on success.</returns>
-            public bool KickNetPeer(NetPeer peer) {
+            /// <returns>True if the peer is connected.</returns>
+            public bool IsNetPeerConnected(NetPeer peer) {
                 if (!this.IsRunning()) {
                     Log2.LogNoteR();
                     return false;
@@ -1132,9 +1132,9 @@ namespace Game
             }
 
             /// <summary>
-            /// Shut down the client.
+            /// Poll the client's network events.
             /// </summary>
-            public void Shutdown() {
+            public void PollEvents() {
                 this.client?.PollEvents2();
             }
 
@@ -1233,7 +1233,7 @@ namespace Game
             /// <summary>
             /// Stop service a client.
             /// </summary>
-            public void PollEvents() {
+            public void Stop() {
                 client?.Stop();
             }
 
@@ -1998,9 +1998,9 @@ namespace Game
             }
 
             /// <summary>
-            /// Stop the server and end listening for requests.
+            /// Poll the server's network events.
             /// </summary>
-            public void Stop() {
+            public void PollEvents() {
                 this.UpdateServer();
             }
 

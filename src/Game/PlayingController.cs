@@ -277,10 +277,10 @@ namespace Game
                 // index resets only that seat.
                 if (g < 0 || g == i)
                 {
-                    lookingDelay[i] = displayProfile.oj; //Now
+                    lookingDelay[i] = displayProfile.Time; //Now
                     lookingDuration[i] = TimeUtil.A(winningToCenterMinSec, winningToCenterMaxSec, false);
                     scanningStart[i] = 0;        //Not yet
-                    scanningStop[i] = displayProfile.oj; //Now
+                    scanningStop[i] = displayProfile.Time; //Now
                 }
             }
             
@@ -290,8 +290,8 @@ namespace Game
                 collectScanning = TimeUtil.A(selectCardMinSec, selectCardMaxSec, false);
                 // Both post delays are absolute times: the current time plus a random span, for
                 // example 2 to 3 seconds after now.
-                postEndHandDelay = displayProfile.oj + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
-                postRoundDelay = displayProfile.oj + TimeUtil.A(postCardMinWaitSec, postCardMaxWaitSec, false);
+                postEndHandDelay = displayProfile.Time + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
+                postRoundDelay = displayProfile.Time + TimeUtil.A(postCardMinWaitSec, postCardMaxWaitSec, false);
             }
         }
         
@@ -304,7 +304,7 @@ namespace Game
         {
             // Times are seconds from the start of the game; an end time equal to the current time
             // already counts as passed.
-            if (displayProfile.oj >= g)
+            if (displayProfile.Time >= g)
                 return true;
             return false;
         }
@@ -423,22 +423,22 @@ namespace Game
         /// <param name="g">The dialog result.</param>
         private void SetLocalShootType(WindowManager.DialogResult g)
         {
-            if (context.aHH < 0 || context.aHH >= playingVars.LocalNumPlayers)
+            if (context.LocalPlayerNum < 0 || context.LocalPlayerNum >= playingVars.LocalNumPlayers)
             {
-                log.i($"Bad local player {context.aHH}.");
+                log.i($"Bad local player {context.LocalPlayerNum}.");
                 return;
             }
             
             // BSO sets shoot type 0; any other dialog result, including a cancel, sets 1.
             if (g == WindowManager.DialogResult.BSO)
             {
-                playingVars.Players[context.aHH].ShootType = 0;
+                playingVars.Players[context.LocalPlayerNum].ShootType = 0;
             }
             else
             {
-                playingVars.Players[context.aHH].ShootType = 1;
+                playingVars.Players[context.LocalPlayerNum].ShootType = 1;
             }
-            LogDebug("Local P" + context.aHH + " shoot type: " + playingVars.Players[context.aHH].ShootType, 1);
+            LogDebug("Local P" + context.LocalPlayerNum + " shoot type: " + playingVars.Players[context.LocalPlayerNum].ShootType, 1);
         }
 
         /// <summary>
@@ -461,14 +461,14 @@ namespace Game
                 return false;
             }
             
-            if (!gv.IsPaused)
+            if (!gv.IsReadyToPlay)
             {
                 if (context.aHi.aho >= 1)
                     log.E("Not ready to play yet.");
                 
                 //Ask for this player type again, as we may have updated it
-                if (context.b(context.aHH))
-                    context.C(context.aHH).A(ProtocolHelper.MessageType.SetPlayerType);
+                if (context.b(context.LocalPlayerNum))
+                    context.C(context.LocalPlayerNum).A(ProtocolHelper.MessageType.SetPlayerType);
                 
                 return true;
             }
@@ -481,8 +481,8 @@ namespace Game
                     log.E($"GV not in playing state yet ({gv.MainState}).");
                 
                 //Ask for this player type again, as we may have updated it
-                if (context.b(context.aHH))
-                    context.C(context.aHH).A(ProtocolHelper.MessageType.SetPlayerType);
+                if (context.b(context.LocalPlayerNum))
+                    context.C(context.LocalPlayerNum).A(ProtocolHelper.MessageType.SetPlayerType);
                 
                 return true;
             }
@@ -494,10 +494,10 @@ namespace Game
                 if (context.c().State == GameContext.GamePhase.bMC)
                 {
                     //If this message is for us - we know the server wants us to pass
-                    if (msg.Flag == context.aHH)
+                    if (msg.Flag == context.LocalPlayerNum)
                     {
                         GameContext.PassingVars pv = context.c().PassingVars;
-                        GameContext.PassingPlayerVars ppv = pv.Players[context.aHH];
+                        GameContext.PassingPlayerVars ppv = pv.Players[context.LocalPlayerNum];
                         
                         if (context.aHi.aho >= 1)
                             log.E($"We are still in passing state ({pv.State}, {ppv.PassState}).");
@@ -513,8 +513,8 @@ namespace Game
                     else
                     {
                         //Try to sync our state as actual server is other player
-                        if (context.b(context.aHH))
-                            context.C(context.aHH).A(ProtocolHelper.MessageType.RequestInfo);
+                        if (context.b(context.LocalPlayerNum))
+                            context.C(context.LocalPlayerNum).A(ProtocolHelper.MessageType.RequestInfo);
                     }
 
                     return true;
@@ -534,10 +534,10 @@ namespace Game
             {
                 //We are on same round as server so should be same card, etc.
                 GameContext.PlayingPlayerVars pv = playingVars.Players[msg.Flag];
-                CardsCore.CardGroup cg = context.aHg.bMS[msg.Flag].bMo;
+                CardsCore.CardGroup cg = context.Board.Hands[msg.Flag].bMo;
                 var isBehind = false;
                 
-                if (msg.Flag == context.aHH)
+                if (msg.Flag == context.LocalPlayerNum)
                 {
                     ServerGame.SortCardGroup(msg.Pile.bHK);
                 }
@@ -584,10 +584,10 @@ namespace Game
                     //Revert a deal we did not receive
                     GameContext.A(cg, in msg.Pile.Cards, context.E(msg.Flag));
                     pv.CardToPlay.A();
-                    context.aHg.bMS[msg.Flag].bMQ.t();
+                    context.Board.Hands[msg.Flag].bMQ.t();
 
                     // If we were at the end of a round then goto back - doing round
-                    if (playingVars.State == PlayingPhase.RoundEnding && msg.Flag == context.aHH)
+                    if (playingVars.State == PlayingPhase.RoundEnding && msg.Flag == context.LocalPlayerNum)
                     {
                         log.c("Going back from round end to doing round.");
                         SetState(PlayingPhase.Playing);
@@ -596,9 +596,9 @@ namespace Game
                     // If we have status of game as start of round - go ahead and prompt for a card to play.
                     if (playingVars.State == PlayingPhase.Playing)
                     {
-                        if (msg.Flag == context.aHH)
+                        if (msg.Flag == context.LocalPlayerNum)
                         {
-                            log.c($"Local player {context.aHH} needs to play.");
+                            log.c($"Local player {context.LocalPlayerNum} needs to play.");
                             ResetDelays(playingVars.LocalCurPlayer);
                             SetRoundState(RoundPhase.AwaitingCard);
                         }
@@ -622,7 +622,7 @@ namespace Game
                         Turn = playingVars.LocalNumRounds,
                         Card = new CardsCore.CardBasic(pv.CardToPlay)
                     };
-                    LogDebug($"Sending card played message for P{context.aHH} ({msgTx.Card})", 1);
+                    LogDebug($"Sending card played message for P{context.LocalPlayerNum} ({msgTx.Card})", 1);
                     
                     //Tell player they played a card (sync only)
                     if (context.b(msg.Flag))
@@ -651,7 +651,7 @@ namespace Game
                     }
                     
                     //We need to request the server to sync us again as we won a trick and we are now losing agian for some reason
-                    if (msg.Flag == context.aHH && playingVars.LocalCurPlayer != context.aHH)
+                    if (msg.Flag == context.LocalPlayerNum && playingVars.LocalCurPlayer != context.LocalPlayerNum)
                     {
                         log.i($"[W{handSyncWarnings}] Server saying we need to play but current player is {playingVars.LocalCurPlayer}.");
                         // A full resync is asked for only on every second mismatch, so a single
@@ -682,7 +682,7 @@ namespace Game
             if (playingVars.LocalNumRounds == msg.Kind - 1)
             {
                 //We are on a round behind server so get card played and play
-                CardsCore.CardGroup cg = context.aHg.bMS[msg.Flag].bMo;
+                CardsCore.CardGroup cg = context.Board.Hands[msg.Flag].bMo;
                 if (cg.f() == (msg.Pile.A() + 1))
                 {
                     short? cardnum = null;
@@ -774,7 +774,7 @@ namespace Game
             }
             
             GameContext.PlayingPlayerVars pv = playingVars.Players[g];
-            GameContext.PlayerCardSet jg = context.aHg.bMS[g];
+            GameContext.PlayerCardSet jg = context.Board.Hands[g];
             
             // When the card is not found in the hand the local state is out of step, so a resync
             // is asked for rather than animating.
@@ -794,7 +794,7 @@ namespace Game
             // The hand is split at the played card so the gap shows during the move.
             context.c().Players[g].SplitHandForAnimCardNum = (sbyte)n;
 
-            jg.bMo.Fn.Align = CardGroup.AlignType.None;
+            jg.bMo.GroupData.Align = CardGroup.AlignType.None;
             passingVars.Players[g].RearrageHandNum = g;
 
             cards.A(g);
@@ -874,14 +874,14 @@ namespace Game
         {
             // Effects need exactly one card on the seat's play pile; any other count asks for a
             // resync.
-            if (context.aHg.bMS[g].bMQ.Fn.NumCards != 1)
+            if (context.Board.Hands[g].bMQ.GroupData.NumCards != 1)
             {
                 log.i("No play pile card");
                 context.i();
                 return;
             }
 
-            Card cr = context.aHg.bMS[g].bMQ.FM[0];
+            Card cr = context.Board.Hands[g].bMQ.Cards[0];
             
             //Hearts
             if (IsPointCard(cr))
@@ -898,7 +898,7 @@ namespace Game
             //Queen of Spades
             if (cr.a(Cards.Suit.Spades, Cards.Rank.Queen))
             {
-                context.aHC.PlayFlashTimed(cr.O(), context.aHg.bMS[g].bMQ.Fn.Angle);
+                context.aHC.PlayFlashTimed(cr.O(), context.Board.Hands[g].bMQ.GroupData.Angle);
             }
             
             //Jack Diamonds
@@ -935,7 +935,7 @@ namespace Game
                 n++;
                 if (n >= playingVars.LocalNumPlayers) n = 0;
                 
-                if (context.aHg.bMS[n].bMQ.Fn.NumCards == 1)
+                if (context.Board.Hands[n].bMQ.GroupData.NumCards == 1)
                 {
                     fromPlayer = n;
                     // Setting i to the bound ends the loop after the first match.
@@ -960,7 +960,7 @@ namespace Game
                     if (n >= playingVars.LocalNumPlayers)
                         n = 0;
                     
-                    cards.A(context.aHg.bMS[n].bMQ, 0, context.aHg.bMS[playingVars.LocalRoundWinner].bMq, -1, false, false);
+                    cards.A(context.Board.Hands[n].bMQ, 0, context.Board.Hands[playingVars.LocalRoundWinner].bMq, -1, false, false);
                 }
                 
                 cards.b(true);
@@ -1003,18 +1003,18 @@ namespace Game
         /// <param name="player"></param>
         public void CollectPlayerCard(int player)
         {
-            CardGroup cg = context.aHg.bMS[player].bMq;
+            CardGroup cg = context.Board.Hands[player].bMq;
             // Only the first scoring card is moved; the animation callback calls this method
             // again, so cards move one after another until none score.
-            for (int i=0; i < cg.Fn.NumCards; i++)
+            for (int i=0; i < cg.GroupData.NumCards; i++)
             {
-                if (ScoreCard(cg.FM[i]) != 0)
+                if (ScoreCard(cg.Cards[i]) != 0)
                 {
                     //Move this card to the score pile (show at player board)
-                    CardGroup scoreCG = context.aHg.bMS[player].bMR;
+                    CardGroup scoreCG = context.Board.Hands[player].bMR;
                     // The score pile is grown by one before the move so the moving card has a slot
                     // to land in.
-                    scoreCG.A((short)(scoreCG.Fn.NumCards + 1));
+                    scoreCG.A((short)(scoreCG.GroupData.NumCards + 1));
 
                     cards.A(player);
                     cards.A(cg, scoreCG, i, true, scoreCardMovementSec, CollectPlayerCard, true);
@@ -1037,11 +1037,11 @@ namespace Game
             
             for (sbyte i=0; i < playingVars.LocalNumPlayers; i++)
             {
-                if (context.aHg.bMS[i].bMR.Fn.NumCards > 0)
+                if (context.Board.Hands[i].bMR.GroupData.NumCards > 0)
                 {
                     // Under FlagZ, a single special card on its own does not count as taking
                     // points; two or more cards, or any other single card, do.
-                    if (gameOptions.GetFlagZ() == 0 || context.aHg.bMS[i].bMR.Fn.NumCards > 1 || !gameOptions.IsSpecialCard(context.aHg.bMS[i].bMR.FM[0]))
+                    if (gameOptions.GetFlagZ() == 0 || context.Board.Hands[i].bMR.GroupData.NumCards > 1 || !gameOptions.IsSpecialCard(context.Board.Hands[i].bMR.Cards[0]))
                     {
                         numPlayersWithScore++;
                         lastPlayerWithScore = i;
@@ -1099,12 +1099,12 @@ namespace Game
             // method again, so the piles are emptied one group at a time until none are left.
             for (sbyte i=0; i < playingVars.LocalNumPlayers; i++)
             {
-                CardGroup cg = context.aHg.bMS[i].bMR;
-                if (cg.Fn.NumCards > 0)
+                CardGroup cg = context.Board.Hands[i].bMR;
+                if (cg.GroupData.NumCards > 0)
                 {
                     cards.A(i);
 
-                    cards.A(cg.Fn.NumCards, cg.Fn.NumCards, false, 0, cg, context.aHg.bMr, -1, context.d(i),
+                    cards.A(cg.GroupData.NumCards, cg.GroupData.NumCards, false, 0, cg, context.Board.bMr, -1, context.d(i),
                         playAgainMovementSec, DealNextCard, true);
                     
                     context.b(false);
@@ -1115,12 +1115,12 @@ namespace Game
 
             for (sbyte i=0; i < playingVars.LocalNumPlayers; i++)
             {
-                CardGroup cg = context.aHg.bMS[i].bMq;
-                if (cg.Fn.NumCards > 0)
+                CardGroup cg = context.Board.Hands[i].bMq;
+                if (cg.GroupData.NumCards > 0)
                 {
                     cards.A(i);
 
-                    cards.A(cg.Fn.NumCards, cg.Fn.NumCards, false, 0, cg, context.aHg.bMr, -1, context.d(i),
+                    cards.A(cg.GroupData.NumCards, cg.GroupData.NumCards, false, 0, cg, context.Board.bMr, -1, context.d(i),
                         playAgainMovementSec, DealNextCard, true);
                     
                     context.b(false);
@@ -1144,11 +1144,11 @@ namespace Game
             // override.
             if (player >= 0 && player <= playingVars.LocalNumPlayers)
             {
-                hand = context.aHg.bMS[player].bMo;
+                hand = context.Board.Hands[player].bMo;
             }
             else
             {
-                hand = context.aHg.bMS[context.aHH].bMo;
+                hand = context.Board.Hands[context.LocalPlayerNum].bMo;
             }
 
             if (hand == null)
@@ -1156,7 +1156,7 @@ namespace Game
                 return false;
             }
             
-            Card t = global::Utilities.ArrayUtil.a(hand.FM, hoverCard, true, true);
+            Card t = global::Utilities.ArrayUtil.a(hand.Cards, hoverCard, true, true);
             if (t == null)
             {
                 return false;
@@ -1178,9 +1178,9 @@ namespace Game
             }
             
             //Check lead or following suit rules
-            if (playingVars.LocalLeader != context.aHH && hand.A(context.aHg.bMS[playingVars.LocalLeader].bMQ.FM[0].ex))
+            if (playingVars.LocalLeader != context.LocalPlayerNum && hand.A(context.Board.Hands[playingVars.LocalLeader].bMQ.Cards[0].ex))
             {
-                if (t.ex != context.aHg.bMS[playingVars.LocalLeader].bMQ.FM[0].ex)
+                if (t.ex != context.Board.Hands[playingVars.LocalLeader].bMQ.Cards[0].ex)
                 {
                     //Show a warning as we cannot play and do not have to
                     if (showSounds)
@@ -1195,9 +1195,9 @@ namespace Game
                 if ((sbyte) t.ex == 0 || t.a(Cards.Suit.Spades, Cards.Rank.Queen))
                 {
                     bool allBad = true;
-                    for (int i = 0; i < hand.Fn.NumCards; i++)
+                    for (int i = 0; i < hand.GroupData.NumCards; i++)
                     {
-                        if ((sbyte) hand.FM[i].ex != 0 && !hand.FM[i].a(Cards.Suit.Spades, Cards.Rank.Queen))
+                        if ((sbyte) hand.Cards[i].ex != 0 && !hand.Cards[i].a(Cards.Suit.Spades, Cards.Rank.Queen))
                         {
                             allBad = false;
                         }
@@ -1213,12 +1213,12 @@ namespace Game
             }
             
             //Cannot lead hearts until they are broken
-            if (gameOptions.GetFlagW() > 0 && playingVars.LocalLeader == context.aHH && IsPointCard(t))
+            if (gameOptions.GetFlagW() > 0 && playingVars.LocalLeader == context.LocalPlayerNum && IsPointCard(t))
             {
                 bool allHearts = true;
-                for (int i=0; i < hand.Fn.NumCards; i++)
+                for (int i=0; i < hand.GroupData.NumCards; i++)
                 {
-                    if (!IsPointCard(hand.FM[i]))
+                    if (!IsPointCard(hand.Cards[i]))
                     {
                         allHearts = false;
                     }
@@ -1232,15 +1232,15 @@ namespace Game
                 bool heartBroken = false;
                 for (int i=0; i < playingVars.LocalNumPlayers; i++)
                 {
-                    CardGroup hcg = context.aHg.bMS[i].bMq;
-                    for (int j=0; j < hcg.Fn.NumCards; j++)
+                    CardGroup hcg = context.Board.Hands[i].bMq;
+                    for (int j=0; j < hcg.GroupData.NumCards; j++)
                     {
-                        if (IsPointCard(hcg.FM[j]))
+                        if (IsPointCard(hcg.Cards[j]))
                         {
                             heartBroken = true;
                             // Setting both counters to their bounds leaves both loops on the first
                             // point card found.
-                            j = hcg.Fn.NumCards;
+                            j = hcg.GroupData.NumCards;
                             i = playingVars.LocalNumPlayers;
                         }
                     }
@@ -1264,13 +1264,13 @@ namespace Game
         /// <param name="force">True to check also on touch devices.</param>
         public void PlayHoveredCard(bool force = false)
         {
-            if (cards.G((int)context.aHH))
+            if (cards.G((int)context.LocalPlayerNum))
                 return;
 
             if (!force && global::Utilities.DeviceDetector.IsHybridPhoneOrTablet())
                 return;
 
-            if (playingVars.State == PlayingPhase.Playing && playingVars.LocalCurPlayer == context.aHH &&
+            if (playingVars.State == PlayingPhase.Playing && playingVars.LocalCurPlayer == context.LocalPlayerNum &&
                 playingVars.RoundState == RoundPhase.AwaitingHumanCard)
             {
                 context.agz.D();
@@ -1319,7 +1319,7 @@ namespace Game
                         return true;
                     }
                     
-                    if (playingVars.LocalCurPlayer == context.aHH)
+                    if (playingVars.LocalCurPlayer == context.LocalPlayerNum)
                     {
                         game.RecordTime();
 
@@ -1330,7 +1330,7 @@ namespace Game
                             this.PlayHoveredCard(true);
                             // In mode 2 a drag that changed the hovered card counts as handled and
                             // nothing is played.
-                            if (game.GetGameState(true).bQt.bpP == 2)
+                            if (game.GetGameState(true).Gameplay.bpP == 2)
                             {
                                 if (passingVars.HoverCard != oldHC)
                                 {
@@ -1342,18 +1342,18 @@ namespace Game
                         // Selecting a card that was pressed
                         if (playingVars.RoundState == RoundPhase.AwaitingHumanCard)
                         {
-                            if (passingVars.HoverCard >= 0 && !cards.G((int) context.aHH))
+                            if (passingVars.HoverCard >= 0 && !cards.G((int) context.LocalPlayerNum))
                             {
                                 bool can = this.IsLegalPlay((int) passingVars.HoverCard, true);
                                 if (can)
                                 {
-                                    if (global::Utilities.DeviceDetector.IsHybridPhoneOrTablet() && game.GetGameState(true).bQt.bpP == 1 && !i)
+                                    if (global::Utilities.DeviceDetector.IsHybridPhoneOrTablet() && game.GetGameState(true).Gameplay.bpP == 1 && !i)
                                     {
                                         //Delayed play card
                                         delayedPlayCard = passingVars.HoverCard;
                                         // In touch mode 1 the play is delayed by 0.7 seconds,
                                         // which leaves time to press again and cancel.
-                                        delayedPlayTime = displayProfile.oj + 0.7;
+                                        delayedPlayTime = displayProfile.Time + 0.7;
                                     }
                                     else
                                     {
@@ -1411,13 +1411,13 @@ namespace Game
         {
             // The legal-play check runs before the hover index is tested for a negative value, so
             // an unset hover card fails at this first check.
-            if (context.aHH < 0 || playingVars.State != PlayingPhase.Playing || playingVars.LocalCurPlayer!=context.aHH || !this.IsLegalPlay((int)passingVars.HoverCard, true))
+            if (context.LocalPlayerNum < 0 || playingVars.State != PlayingPhase.Playing || playingVars.LocalCurPlayer!=context.LocalPlayerNum || !this.IsLegalPlay((int)passingVars.HoverCard, true))
             {
                 return false;
             }
 
-            GameContext.PlayingPlayerVars pv = playingVars.Players[context.aHH];
-            CardGroup xH = context.aHg.bMS[context.aHH].bMo;
+            GameContext.PlayingPlayerVars pv = playingVars.Players[context.LocalPlayerNum];
+            CardGroup xH = context.Board.Hands[context.LocalPlayerNum].bMo;
             
             if (playingVars.RoundState != RoundPhase.AwaitingHumanCard)
             {
@@ -1429,7 +1429,7 @@ namespace Game
                 return false;
             }
             
-            if (cards.G((int)context.aHH))
+            if (cards.G((int)context.LocalPlayerNum))
             {
                 return false;
             }
@@ -1437,22 +1437,22 @@ namespace Game
             context.C(null);
             
             //Send card played to server
-            pv.CardToPlay.TrySetFrom(xH.FM[(int) passingVars.HoverCard]);
+            pv.CardToPlay.TrySetFrom(xH.Cards[(int) passingVars.HoverCard]);
             ProtocolHelper.CardPlay msg = new ProtocolHelper.CardPlay()
             {
                 Seat = playingVars.LocalCurPlayer,
                 Turn = playingVars.LocalNumRounds,
-                Card = new CardsCore.CardBasic(xH.FM[(int) passingVars.HoverCard]),
+                Card = new CardsCore.CardBasic(xH.Cards[(int) passingVars.HoverCard]),
             };
 
             if (context.b(playingVars.LocalCurPlayer))
                 context.C(playingVars.LocalCurPlayer).A<ProtocolHelper.CardPlay>(ProtocolHelper.MessageType.CardPlayed, msg);
             
             //Animate
-            AnimatePlayCard(context.aHH);
+            AnimatePlayCard(context.LocalPlayerNum);
 
             SetRoundState(RoundPhase.CardPlayed);
-            context.D(context.aHH);
+            context.D(context.LocalPlayerNum);
             passingVars.HoverCard = -1;
 
             return true;
@@ -1464,7 +1464,7 @@ namespace Game
         /// <returns>A list of players by index</returns>
         public System.Collections.Generic.List<sbyte> GetPlayersToAct()
         {
-            if (playingVars == null || context.aHH < 0 || playingVars.LocalNumPlayers <= 0)
+            if (playingVars == null || context.LocalPlayerNum < 0 || playingVars.LocalNumPlayers <= 0)
             {
                 log.N(null);
                 return null;
@@ -1516,7 +1516,7 @@ namespace Game
             if ((double) lastPlayedTime == 0)
             {
                 LogDebug("Last played time was reset.", 2);
-                lastPlayedTime = displayProfile.oj;
+                lastPlayedTime = displayProfile.Time;
                 return false;
             }
             //Okay to call this when get to end game, we will test state
@@ -1526,7 +1526,7 @@ namespace Game
             if (playingVars.State != PlayingPhase.Playing)
                 return false;
             
-            if (playingVars.LocalCurPlayer != context.aHH)
+            if (playingVars.LocalCurPlayer != context.LocalPlayerNum)
                 return false;
             
             if (playingVars.RoundState != RoundPhase.AwaitingHumanCard)
@@ -1535,7 +1535,7 @@ namespace Game
             // The play timeout applies only while the local player is being asked for a card: 20
             // seconds in competitive sessions and 50 in casual ones. Without a lobby host there is
             // never a timeout.
-            double n = displayProfile.oj - lastPlayedTime;
+            double n = displayProfile.Time - lastPlayedTime;
             LogDebug($"Time playing card: {n:N1}", 1);
             
             MultiplayerSession2 cd = game.GetLobbyHost();

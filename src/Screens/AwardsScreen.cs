@@ -121,12 +121,12 @@ namespace Screens
             {
                 _ = MainWindow.H().at();
             }
-            if (DeviceInfo.Oi.D() && BackgroundControl != null)
+            if (DeviceInfo.ScreenMetrics.D() && BackgroundControl != null)
             {
                 // Keeps the list's horizontal offset inside the background, so after resizing the
                 // list sits with the same inset on both sides.
                 float inset = TasksList.ac() - BackgroundControl.ac();
-                BackgroundControl.e(DeviceInfo.Oi.a().W - 20);
+                BackgroundControl.e(DeviceInfo.ScreenMetrics.a().W - 20);
                 // The background is capped at 700 wide, however wide the display is.
                 if (BackgroundControl.ad() > 700f)
                 {
@@ -335,11 +335,11 @@ namespace Screens
                         {
                             // Task text alpha is scaled by textAlpha. The green completed colour
                             // has 0.3 base alpha and the next-task colour 0.7.
-                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(CompletedTaskColour.R, CompletedTaskColour.G, CompletedTaskColour.dmm, CompletedTaskColour.dmn * textAlpha));
+                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(CompletedTaskColour.R, CompletedTaskColour.G, CompletedTaskColour.B, CompletedTaskColour.A * textAlpha));
                         }
                         else
                         {
-                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(NextTaskColour.R, NextTaskColour.G, NextTaskColour.dmm, NextTaskColour.dmn * textAlpha));
+                            TasksList.A(i, nextTaskColumn, (ColourRGBA?)new ColourRGBA(NextTaskColour.R, NextTaskColour.G, NextTaskColour.B, NextTaskColour.A * textAlpha));
                         }
                         TasksList.A(i, nextTaskColumn, (Vector2?)NextTaskScale);
                     }
@@ -389,7 +389,7 @@ namespace Screens
                 return;
             }
             ColourRGBA? listTint = TasksList.BK();
-            float alpha = listTint.HasValue ? listTint.Value.dmn : 1f;
+            float alpha = listTint.HasValue ? listTint.Value.A : 1f;
             TasksList.c(false);
             float barHeight = progressBarHeights[(int)DeviceInfo.A(Utilities.DisplayProfile.Layout.Unset)];
             // Only rows near the visible range are drawn: from two before P() to one after p().

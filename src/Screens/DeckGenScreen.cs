@@ -13,7 +13,7 @@ namespace Screens
 	/// Deck artwork editor screen. It binds the settings controls to the current user deck,
 	/// rebuilds the images on each change and polls the edited element file for outside edits.
 	/// </summary>
-	public class DeckGenScreen : App.Boards.de
+	public class DeckGenScreen : App.Boards.DeckGenLayout
 	{
 		private const int EditSetCount = 9;
 		private const int MaxImagesPerSet = 13;
@@ -35,7 +35,7 @@ namespace Screens
 		/// Each control group forwards its commands to the owning screen, so all command dispatch
 		/// happens in DeckGenScreen.OnCommand.
 		/// </summary>
-		private class MainPipsControls : App.Boards.df
+		private class MainPipsControls : App.Boards.DeckGenPipsPage
 		{
 			private DeckGenScreen owner;
 
@@ -50,7 +50,7 @@ namespace Screens
 			}
 		}
 
-		private class ShapeControls : App.Boards.dg
+		private class ShapeControls : App.Boards.DeckGenShapePage
 		{
 			private DeckGenScreen owner;
 
@@ -65,7 +65,7 @@ namespace Screens
 			}
 		}
 
-		private class BaseControls : App.Boards.dE
+		private class BaseControls : App.Boards.DeckGenBasePage
 		{
 			private DeckGenScreen owner;
 
@@ -80,7 +80,7 @@ namespace Screens
 			}
 		}
 
-		private class SuitsControls : App.Boards.dH
+		private class SuitsControls : App.Boards.DeckGenSuitsPage
 		{
 			private DeckGenScreen owner;
 
@@ -95,7 +95,7 @@ namespace Screens
 			}
 		}
 
-		private class RanksControls : App.Boards.dG
+		private class RanksControls : App.Boards.DeckGenRanksPage
 		{
 			private DeckGenScreen owner;
 
@@ -125,7 +125,7 @@ namespace Screens
 			}
 		}
 
-		private class CourtControls : App.Boards.dF
+		private class CourtControls : App.Boards.DeckGenCourtPage
 		{
 			private DeckGenScreen owner;
 
@@ -558,7 +558,7 @@ namespace Screens
 			bounds = this.shapeControls.CAF.x();
 			Engine.Dimension shapeBounds = this.shapeControls.CAe.x();
 			this.shapeControls.CAF.A(shapeBounds.X, bounds.Y, 150f, bounds.H);
-			this.baseControls.bZi.A<Engine.ColourRGB>(cards.RenderSettings.Bar, new ColourPicker.cnm(this.OnBackgroundColourChanged));
+			this.baseControls.bZi.A<Engine.ColourRGB>(cards.RenderSettings.Bar, new ColourPicker.ColourPickedHandler(this.OnBackgroundColourChanged));
 			this.baseControls.bZj.SetToken(2, "Common_NoYesList");
 			this.baseControls.bZj.SetValueWithFlag<bool>(cards.RenderSettings.ShowBorder, new Button.ButtonCallback(this.OnShowBorderChanged), false);
 			((Button)this.baseControls.bZi).A(cards.RenderSettings.ShowBorder);
@@ -566,10 +566,10 @@ namespace Screens
 			this.suitsControls.CAJ.SetValueWithFlag<bool>(cards.RenderSettings.IsHighlighted, new Button.ButtonCallback(this.OnHighlightChanged), false);
 			this.suitsControls.CAK.SetToken(2, "DeckGen_WhiteBlackList");
 			this.suitsControls.CAK.SetValueWithFlag<sbyte>(cards.RenderSettings.TextAlign, new Button.ButtonCallback(this.OnTextAlignChanged), false);
-			this.suitsControls.CAL.A<Engine.ColourRGB>(cards.RenderSettings.HeartsColour, new ColourPicker.cnm(this.OnHeartsColourChanged));
-			this.suitsControls.CAN.A<Engine.ColourRGB>(cards.RenderSettings.DiamondsColour, new ColourPicker.cnm(this.OnDiamondsColourChanged));
-			this.suitsControls.CAM.A<Engine.ColourRGB>(cards.RenderSettings.ClubsColour, new ColourPicker.cnm(this.OnClubsColourChanged));
-			this.suitsControls.CAO.A<Engine.ColourRGB>(cards.RenderSettings.SpadesColour, new ColourPicker.cnm(this.OnSpadesColourChanged));
+			this.suitsControls.CAL.A<Engine.ColourRGB>(cards.RenderSettings.HeartsColour, new ColourPicker.ColourPickedHandler(this.OnHeartsColourChanged));
+			this.suitsControls.CAN.A<Engine.ColourRGB>(cards.RenderSettings.DiamondsColour, new ColourPicker.ColourPickedHandler(this.OnDiamondsColourChanged));
+			this.suitsControls.CAM.A<Engine.ColourRGB>(cards.RenderSettings.ClubsColour, new ColourPicker.ColourPickedHandler(this.OnClubsColourChanged));
+			this.suitsControls.CAO.A<Engine.ColourRGB>(cards.RenderSettings.SpadesColour, new ColourPicker.ColourPickedHandler(this.OnSpadesColourChanged));
 			this.suitsControls.CAo.at();
 			this.suitsControls.CAP.at();
 			this.ranksControls.bzy.SetSegmentsEnabled(true);
@@ -1744,7 +1744,7 @@ namespace Screens
 		{
 			// External editing requires windowed mode. From fullscreen the user is asked to switch
 			// instead.
-			if (this.bZK.Oi != null && !this.bZK.Oi.Sl)
+			if (this.bZK.ScreenMetrics != null && !this.bZK.ScreenMetrics.Sl)
 			{
 				base.window.b(null, Localization.D("DeckGen_SwitchToWindowedMode")?.CRz, new WindowManager.DialogCallback(this.OnWindowedDialogResult));
 				return;
@@ -1770,7 +1770,7 @@ namespace Screens
 			{
 				return;
 			}
-			if (this.bZK.Oi != null && !this.bZK.Oi.Sl)
+			if (this.bZK.ScreenMetrics != null && !this.bZK.ScreenMetrics.Sl)
 			{
 				// Unsaved settings are saved before the display mode switch.
 				this.SaveIfChanged();

@@ -99,7 +99,7 @@ namespace Screens {
 			return false;
 		}
 		bool IsDecksFromGameActive() {
-			if (window != null && window.I().j() && window.J() == ActionIds.aWe
+			if (window != null && window.I().j() && window.J() == ActionIds.Options
 					&& menuActions != null && menuActions.A(false) != null
 					&& menuActions.A(false).C() == DeckIds.aUW) {
 				return true;
@@ -176,7 +176,7 @@ namespace Screens {
 				GenerateDeckImages();
 			}
 			if (IsInDecks()) {
-				cardsRendererLoaded = cR.a(ScreenProfile);
+				cardsRendererLoaded = LockOverlay.a(ScreenProfile);
 			}
 			return true;
 		}
@@ -403,7 +403,7 @@ namespace Screens {
 				cardBacks[i] = null;
 			}
 			if (cardsRendererLoaded) {
-				cR.A();
+				LockOverlay.A();
 				cardsRendererLoaded = false;
 			}
 		}
@@ -561,7 +561,7 @@ namespace Screens {
 			Button button;
 			button = Card1Button;
 			while (button != Card12Button.GetNext()) {
-				button.CentreVertically(50.0f * ScreenProfile.Oi.So);
+				button.CentreVertically(50.0f * ScreenProfile.ScreenMetrics.So);
 				button = button.GetNext();
 			}
 		}
@@ -1063,7 +1063,7 @@ namespace Screens {
 				sbyte faceDirection;
 				faceDirection = cards.GetFaceDirection();
 				cards.SetFaceUp();
-				began = ScreenProfile.OJ.G(true);
+				began = ScreenProfile.RenderState.G(true);
 				cards.BeginDraw();
 				slot = DeckSlot1;
 				for (int i = 0; i < CardSlotCount; i++) {
@@ -1114,14 +1114,14 @@ namespace Screens {
 				cards.SetFaceDirection(faceDirection);
 				cards.EndDraw();
 				if (began) {
-					ScreenProfile.OJ.aL();
+					ScreenProfile.RenderState.aL();
 				}
 			} else {
 				/* Draw the fronts for that backs' window. */
 				if (decks.Options.DeckControlMenuCurrentSet != 0) {
 					return;
 				}
-				began = ScreenProfile.OJ.f(true);
+				began = ScreenProfile.RenderState.f(true);
 				cards.BeginDraw();
 				slot = DeckSlot1;
 				for (int i = 0; i < CardSlotCount; i++) {
@@ -1147,7 +1147,7 @@ namespace Screens {
 				}
 				cards.EndDraw();
 				if (began) {
-					ScreenProfile.OJ.aL();
+					ScreenProfile.RenderState.aL();
 				}
 			}
 		}
@@ -1162,13 +1162,13 @@ namespace Screens {
 			}
 			Engine.Size iconSize;
 			Engine.Dimension iconArea;
-			iconSize = new Engine.Size(16.0f * ScreenProfile.Oi.SN, area.H - 10.0f);
+			iconSize = new Engine.Size(16.0f * ScreenProfile.ScreenMetrics.SN, area.H - 10.0f);
 			iconArea = new Engine.Dimension(area.X + area.W - iconSize.W - 2.0f,
 					area.CenterY - iconSize.H / 2.0f, iconSize.W,
 					iconSize.H);
-			cR.A(ScreenProfile, iconArea, 0.4f
+			LockOverlay.A(ScreenProfile, iconArea, 0.4f
 					* (tint != null
-					? tint.Value.dmn
+					? tint.Value.A
 					: 1.0f));
 		}
 		bool IsDeckUnlocked(short? index) {

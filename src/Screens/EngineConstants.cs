@@ -28,8 +28,8 @@ namespace Screens
 		public delegate void CloseHandler(bool force);
 		public delegate bool ApplyCallback();
 		public delegate bool ConditionCallback();
-		public delegate bool dla();
-		public delegate bool dld();
+		public delegate bool VisibilityCheck();
+		public delegate bool CloseCheck();
 
 		/// <summary>
 		/// A text shown in the default language until the key is found in the loaded language.

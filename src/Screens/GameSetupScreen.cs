@@ -119,13 +119,13 @@ namespace Screens
             // Rules row height. For example, an ItemHeight of 50 gives 40 here, so row 1 is
             // padding + BTC + 50.
             float rulesHeight = metrics.ItemHeight * 0.8f;
-            grid.SetRowPixels(0, grid.CellPadding.CRZ + style.BTC + seatBounds.H);
-            grid.SetRowPixels(1, grid.CellPadding.CRZ + style.BTC + rulesHeight + 10.0f);
-            grid.SetRowPixels(2, grid.CellPadding.CRZ + metrics.ItemHeight + metrics.Gap * 2f);
-            grid.SetColumnPixels(0, grid.CellPadding.CRy + seatBounds.W);
+            grid.SetRowPixels(0, grid.CellPadding.Vertical + style.BTC + seatBounds.H);
+            grid.SetRowPixels(1, grid.CellPadding.Vertical + style.BTC + rulesHeight + 10.0f);
+            grid.SetRowPixels(2, grid.CellPadding.Vertical + metrics.ItemHeight + metrics.Gap * 2f);
+            grid.SetColumnPixels(0, grid.CellPadding.Horizontal + seatBounds.W);
 
-            playersButton = grid.AddPlainButton(0, 0, "Players", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.BwI;
-            rulesButton = grid.AddPlainButton(0, 1, "Rules", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.BwI;
+            playersButton = grid.AddPlainButton(0, 0, "Players", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.Button;
+            rulesButton = grid.AddPlainButton(0, 1, "Rules", "MWIN_TEXBUT_DEFAULT", "Main", "Buttons", TextRenderer.HorizontalAlign.None, null, null)?.Button;
             rulesLabel = ((Game.ScreenBase)this).FindWindow(true).Bm().A("Rules", "Setup Game Rules", new Dimension(0.0f, 0.0f, metrics.MenuWidth, rulesHeight), "MWIN_TEXBUT_DEFAULT");
             rulesLabel.CopyStyleFrom(rulesButton);
             rulesLabel.A(TextRenderer.HorizontalAlign.Centre);

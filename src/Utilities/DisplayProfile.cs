@@ -40,7 +40,7 @@ namespace Utilities
         /// <summary>
         /// Screen orientation: 0 unknown, Bjk/BjL portrait, Bjl/BjM landscape.
         /// </summary>
-        public enum cio
+        public enum ScreenOrientation
         {
             Bjk = 1,
             BjL = 2,
@@ -51,7 +51,7 @@ namespace Utilities
         /// <summary>
         /// Pointer mode; Bjd shows the system mouse cursor over the window.
         /// </summary>
-        public enum chz
+        public enum PointerMode
         {
             Bjd
         }
@@ -62,9 +62,9 @@ namespace Utilities
             HiDef
         }
 
-        public delegate void cif();
+        public delegate void WindowedModeHandler();
 
-        public delegate void cig();
+        public delegate void UpdateHandler();
 
         public delegate bool CreateHandler();
 
@@ -98,9 +98,9 @@ namespace Utilities
         private ResetHandler resetHandlers;
         private ReleaseHandler releaseHandlers;
         private DrawHandler drawHandlers;
-        private cig updateHandlers;
+        private UpdateHandler updateHandlers;
         private Layout layout;
-        private cio orientation;
+        private ScreenOrientation orientation;
         private bool loaded;
         private bool started;
         private bool finished;
@@ -132,12 +132,12 @@ namespace Utilities
         /// <summary>
         /// The "windowed" action offered by the exit dialog.
         /// </summary>
-        public cif OC;
+        public WindowedModeHandler OC;
 
         /// <summary>
         /// The program's main font.
         /// </summary>
-        public TextRenderer Oh;
+        public TextRenderer MainFont;
 
         /// <summary>
         /// The dim overlay, drawn last in the program's E().
@@ -163,7 +163,7 @@ namespace Utilities
         /// <param name="name">Window title and the name of the data folder.</param>
         /// <param name="vsync">Synchronizes presents with the vertical retrace.</param>
         /// <param name="fallbackProfile">The graphics profile used when the device refuses the first.</param>
-        /// <param name="mainFont">Font asset of the program font Oh; null is the default TrueType font.</param>
+        /// <param name="mainFont">Font asset of the program font MainFont; null is the default TrueType font.</param>
         protected DisplayProfile(bool windowed, HostOption? graphicsProfile, string contentRoot, string name, bool vsync, HostOption? fallbackProfile, string mainFont)
         {
             appName = name;
@@ -171,7 +171,7 @@ namespace Utilities
             screenView = new ScreenView(this);
             scaleView = new ScaleView(this);
 
-            Oi = new global::Utilities.Metrics(this);
+            ScreenMetrics = new global::Utilities.Metrics(this);
             Content.RootDirectory = contentRoot ?? ".";
             Window.Title = name ?? string.Empty;
             Window.ClientSizeChanged += OnClientSizeChanged;
@@ -242,8 +242,8 @@ namespace Utilities
 
         protected override void Initialize()
         {
-            OJ = new BlendModes(this);
-            Oh = new TextRenderer(this, new TextRenderer.FontSettings(programFont ?? DynamicFontFactory.DefaultFont) { FontSize = DynamicFontFactory.DefaultSize });
+            RenderState = new BlendModes(this);
+            MainFont = new TextRenderer(this, new TextRenderer.FontSettings(programFont ?? DynamicFontFactory.DefaultFont) { FontSize = DynamicFontFactory.DefaultSize });
             OO = new DimOverlay(this);
             WatchMouseButtons();
             base.Initialize();
@@ -285,8 +285,8 @@ namespace Utilities
             double elapsed = gameTime.ElapsedGameTime.TotalSeconds;
             Op = (float)elapsed;
             oj += elapsed;
-            OO.Update(Op);
-            if (banner != null && oj >= bannerUntil)
+            OO.Update(DeltaSeconds);
+            if (banner != null && Time >= bannerUntil)
             {
                 banner.Dispose();
                 banner = null;
@@ -296,18 +296,18 @@ namespace Utilities
             input.Collect(Mouse.GetState(), Window.ClientBounds.Size, events);
             foreach (InputEvents.InputEvent ev in events)
             {
-                if (ev.BJZ != InputEvents.InputKind.BJt)
+                if (ev.Kind != InputEvents.InputKind.BJt)
                 {
                     Invalidate();
                 }
                 // Alt + Enter switches between full screen and a window (the keys help lists it
                 // where there is a screen); its press and release go no further.
-                if (ev.BJZ == InputEvents.InputKind.BJv && ev.BjB == KeyCode.Enter && IsAltHeld() && !DeviceDetector.IsHeadless())
+                if (ev.Kind == InputEvents.InputKind.BJv && ev.Key == KeyCode.Enter && IsAltHeld() && !DeviceDetector.IsHeadless())
                 {
                     fullScreenKey = aN();
                     continue;
                 }
-                if (ev.BJZ == InputEvents.InputKind.BJV && ev.BjB == KeyCode.Enter && fullScreenKey)
+                if (ev.Kind == InputEvents.InputKind.BJV && ev.Key == KeyCode.Enter && fullScreenKey)
                 {
                     fullScreenKey = false;
                     continue;
@@ -550,7 +550,7 @@ namespace Utilities
             Invalidate();
         }
 
-        public void A(cig handler)
+        public void A(UpdateHandler handler)
         {
             updateHandlers += handler;
         }
@@ -631,7 +631,7 @@ namespace Utilities
         /// </summary>
         public double C(double seconds)
         {
-            return oj - seconds;
+            return Time - seconds;
         }
 
         /// <summary>
@@ -640,11 +640,11 @@ namespace Utilities
         /// </summary>
         public bool A(ref double? timer, double interval)
         {
-            if (timer.HasValue && oj - timer.Value < interval)
+            if (timer.HasValue && Time - timer.Value < interval)
             {
                 return false;
             }
-            timer = oj;
+            timer = Time;
             return true;
         }
 
@@ -706,31 +706,31 @@ namespace Utilities
 
         public global::Utilities.Metrics GetMetrics()
         {
-            return Oi;
+            return ScreenMetrics;
         }
 
-        public BlendModes Graphics { get { return OJ; } }
+        public BlendModes Graphics { get { return RenderState; } }
 
-        public BlendModes Engine { get { return OJ; } }
+        public BlendModes Engine { get { return RenderState; } }
 
-        public BlendModes Renderer { get { return OJ; } }
+        public BlendModes Renderer { get { return RenderState; } }
 
-        public BlendModes Batcher { get { return OJ; } }
+        public BlendModes Batcher { get { return RenderState; } }
 
-        public BlendModes Batch { get { return OJ; } }
+        public BlendModes Batch { get { return RenderState; } }
 
-        public BlendModes Instance { get { return OJ; } }
+        public BlendModes Instance { get { return RenderState; } }
 
-        public BlendModes Cameras { get { return OJ; } }
+        public BlendModes Cameras { get { return RenderState; } }
 
-        public BlendModes Smoothing { get { return OJ; } }
+        public BlendModes Smoothing { get { return RenderState; } }
 
         /// <summary>
         /// Pixels per virtual unit on each axis.
         /// </summary>
         public Vector2 k()
         {
-            return new Vector2(Oi.ScaleX, Oi.ScaleY);
+            return new Vector2(ScreenMetrics.ScaleX, ScreenMetrics.ScaleY);
         }
 
         /// <summary>
@@ -738,7 +738,7 @@ namespace Utilities
         /// </summary>
         public Dimension L()
         {
-            return Oi.C();
+            return ScreenMetrics.C();
         }
 
         public Dimension j()
@@ -768,7 +768,7 @@ namespace Utilities
         /// </summary>
         public Vector2 A(in Vector2 position)
         {
-            Size area = Oi.a();
+            Size area = ScreenMetrics.a();
             return new Vector2(position.X * area.W, position.Y * area.H);
         }
 
@@ -963,16 +963,16 @@ namespace Utilities
         /// <summary>
         /// The orientation asked for by the game; the window's own shape while none was asked.
         /// </summary>
-        public cio ap()
+        public ScreenOrientation ap()
         {
             if (orientation != 0)
             {
                 return orientation;
             }
-            return ar() ? cio.Bjk : cio.Bjl;
+            return ar() ? ScreenOrientation.Bjk : ScreenOrientation.Bjl;
         }
 
-        public void A(cio screenOrientation)
+        public void A(ScreenOrientation screenOrientation)
         {
             orientation = screenOrientation;
         }
@@ -982,7 +982,7 @@ namespace Utilities
         /// </summary>
         public bool ar()
         {
-            Dimension size = Oi.A();
+            Dimension size = ScreenMetrics.A();
             return size.H > size.W;
         }
 
@@ -998,7 +998,7 @@ namespace Utilities
 
         public bool IsWidescreen()
         {
-            Dimension size = Oi.A();
+            Dimension size = ScreenMetrics.A();
             return size.H > 0f && size.W / size.H > 1.5f;
         }
 
@@ -1145,9 +1145,9 @@ namespace Utilities
         /// <summary>
         /// Sets the pointer mode.
         /// </summary>
-        protected void A(chz mode)
+        protected void A(PointerMode mode)
         {
-            IsMouseVisible = mode == chz.Bjd;
+            IsMouseVisible = mode == PointerMode.Bjd;
         }
 
         #endregion
@@ -1215,7 +1215,7 @@ namespace Utilities
         /// </summary>
         public void RefreshText()
         {
-            Oh?.LoadFont();
+            MainFont?.LoadFont();
         }
 
         /// <summary>
@@ -1254,12 +1254,12 @@ namespace Utilities
             {
                 banner.Dispose();
             }
-            banner = new TextBanner(this, Oh, text, null, anchor, scale);
+            banner = new TextBanner(this, MainFont, text, null, anchor, scale);
             banner.Show();
             Y();
             // Dropped on the frame's own thread (Update): the banner's timer disposes it from a pool
             // thread, which could take its sprite batch away in the middle of its Draw.
-            bannerUntil = oj + seconds;
+            bannerUntil = Time + seconds;
         }
 
         public void BeginDim(double seconds, ColourRGBA? colour)
@@ -1438,7 +1438,7 @@ namespace Utilities
             {
                 get
                 {
-                    Dimension size = owner.Oi.A();
+                    Dimension size = owner.ScreenMetrics.A();
                     return size.H > 0f ? size.W / size.H : 1f;
                 }
             }
@@ -1468,12 +1468,12 @@ namespace Utilities
 
             public Size VirtualSize()
             {
-                return owner.Oi.a();
+                return owner.ScreenMetrics.a();
             }
 
             public Size GetSize()
             {
-                Dimension size = owner.Oi.A();
+                Dimension size = owner.ScreenMetrics.A();
                 return new Size(size.W, size.H);
             }
 
@@ -1523,7 +1523,7 @@ namespace Utilities
 
             public Size GetSize()
             {
-                Dimension size = owner.Oi.A();
+                Dimension size = owner.ScreenMetrics.A();
                 return new Size(size.W, size.H);
             }
         }

@@ -217,7 +217,7 @@ namespace Utilities
                     particle.Colour.A(channel, value + TimeUtil.A(colourVariation[channel]));
                 }
             }
-            particle.Colour.dmn = 1f;
+            particle.Colour.A = 1f;
             particle.StartColour.a();
 
             particle.Colour.B();
@@ -496,7 +496,7 @@ namespace Utilities
             //! Update particle colour...
             particle.Colour.R += particle.EndColour.R * delta;
             particle.Colour.G += particle.EndColour.G * delta;
-            particle.Colour.dmm += particle.EndColour.dmm * delta;
+            particle.Colour.B += particle.EndColour.B * delta;
 
             //! Update particle size...
             particle.Size += particle.SizeRate * delta;
@@ -515,12 +515,12 @@ namespace Utilities
                 }
                 // While emitting, alpha follows the elapsed time directly, for example 0.3 seconds
                 // gives alpha 0.3.
-                particle.Colour.dmn = particle.ElapsedTime;
-                particle.StartColour.dmn = particle.ElapsedTime;
+                particle.Colour.A = particle.ElapsedTime;
+                particle.StartColour.A = particle.ElapsedTime;
             } else {
                 particle.Opacity += particle.OpacityRate * delta;
-                particle.Colour.dmn = particle.Opacity;
-                particle.StartColour.dmn = particle.Opacity;
+                particle.Colour.A = particle.Opacity;
+                particle.StartColour.A = particle.Opacity;
             }
 
             particle.Colour.B();
@@ -538,7 +538,7 @@ namespace Utilities
         /****************************************************************************/
 
         public ParticleSystem(DisplayProfile owner)  {
-            // The host must be non-null. Create and Draw read host.OJ without a check.
+            // The host must be non-null. Create and Draw read host.RenderState without a check.
             host = owner;
             Reset();
         }
@@ -598,7 +598,7 @@ namespace Utilities
                 return false;
             }
             if (created) {
-                // A recreate always frees the quad list too. It is rebuilt below only when host.OJ
+                // A recreate always frees the quad list too. It is rebuilt below only when host.RenderState
                 // allows.
                 Release(true);
             }
@@ -622,9 +622,9 @@ namespace Utilities
             ResetParticles();
             RefreshDrawFlags();
 
-            // Without a usable host.OJ no quad list exists, and DrawQuads then logs and draws
+            // Without a usable host.RenderState no quad list exists, and DrawQuads then logs and draws
             // nothing.
-            if (host.OJ != null && host.OJ.R()) {
+            if (host.RenderState != null && host.RenderState.R()) {
                 CreateQuadList();
             }
 
@@ -881,7 +881,7 @@ namespace Utilities
 
         /// @returns True on success, False on failure.
         public bool Draw(Nullable<float> opacity = default)  {
-            if (host.OJ == null || !host.OJ.R()) { return false; }
+            if (host.RenderState == null || !host.RenderState.R()) { return false; }
             if (!created || particles == null) { return false; }
 
             bool stateSaved = false;
@@ -889,38 +889,38 @@ namespace Utilities
             if (!parms.SkipStateSave) {
                 // The saved-state result is kept so that the restore at the end runs only if the
                 // save happened.
-                stateSaved = host.OJ.j();
+                stateSaved = host.RenderState.j();
             }
-            restoreAfter = host.OJ.W();
-            bool depthTest = host.OJ.M();
+            restoreAfter = host.RenderState.W();
+            bool depthTest = host.RenderState.M();
             // Depth testing is changed only when it differs, and it is put back after drawing.
             if (parms.DepthTest != depthTest) {
-                host.OJ.C(parms.DepthTest);
+                host.RenderState.C(parms.DepthTest);
             }
             switch (parms.BlendState) {
-            case 0: host.OJ.a(BlendModes.BlendMode.BiV); break;
-            case 1: host.OJ.a(BlendModes.BlendMode.BJh); break;
-            case 2: host.OJ.a(BlendModes.BlendMode.BJI); break;
-            case 3: host.OJ.a(BlendModes.BlendMode.BiY); break;
-            case 4: host.OJ.a(BlendModes.BlendMode.BiR); break;
-            case 5: host.OJ.a(BlendModes.BlendMode.BJi); break;
+            case 0: host.RenderState.a(BlendModes.BlendMode.BiV); break;
+            case 1: host.RenderState.a(BlendModes.BlendMode.BJh); break;
+            case 2: host.RenderState.a(BlendModes.BlendMode.BJI); break;
+            case 3: host.RenderState.a(BlendModes.BlendMode.BiY); break;
+            case 4: host.RenderState.a(BlendModes.BlendMode.BiR); break;
+            case 5: host.RenderState.a(BlendModes.BlendMode.BJi); break;
             default: Log2.LogStep("Unsupported blend type: " + parms.BlendState.ToString()); break;
             }
             // Every state change above must happen before DrawQuads, and the restores below must
             // come after it.
-            host.OJ.A(false, false);
+            host.RenderState.A(false, false);
 
             DrawQuads(opacity);
-            host.OJ.p();
+            host.RenderState.p();
 
             if (parms.DepthTest != depthTest) {
-                host.OJ.C(depthTest); //! Restore.
+                host.RenderState.C(depthTest); //! Restore.
             }
-            host.OJ.L();
+            host.RenderState.L();
             if (!parms.SkipStateSave) {
-                if (stateSaved) { host.OJ.i(); }
+                if (stateSaved) { host.RenderState.i(); }
             }
-            if (restoreAfter) { host.OJ.u(); }
+            if (restoreAfter) { host.RenderState.u(); }
             return true;
         }
 
@@ -949,11 +949,11 @@ namespace Utilities
                 if (particle.IsEmitting) {
                     // Alpha is refreshed for every slot, even free ones, using the same rule as
                     // UpdateParticle.
-                    particle.Colour.dmn = particle.ElapsedTime;
-                    particle.StartColour.dmn = particle.ElapsedTime;
+                    particle.Colour.A = particle.ElapsedTime;
+                    particle.StartColour.A = particle.ElapsedTime;
                 } else {
-                    particle.Colour.dmn = particle.Opacity;
-                    particle.StartColour.dmn = particle.Opacity;
+                    particle.Colour.A = particle.Opacity;
+                    particle.StartColour.A = particle.Opacity;
                 }
 
                 if (particle.Age > InactiveAge) {
@@ -982,7 +982,7 @@ namespace Utilities
                         if (parms.BlendState == 1) {
                             // Blend type 1 gets colour multiplied by alpha; the other types get
                             // the raw colour.
-                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * particle.Colour.dmn, particle.Colour.G * particle.Colour.dmn, particle.Colour.dmm * particle.Colour.dmn, particle.Colour.dmn));
+                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * particle.Colour.A, particle.Colour.G * particle.Colour.A, particle.Colour.B * particle.Colour.A, particle.Colour.A));
                         } else {
                             if (parms.UseCurrentColour) {
                                 quadList.A(index, particle.Colour);
@@ -994,8 +994,8 @@ namespace Utilities
                         if (parms.BlendState == 1) {
                             // An explicit opacity scales the particle's own alpha. For example,
                             // particle alpha 0.5 with opacity 0.4 draws at 0.2.
-                            float scaledOpacity = particle.Colour.dmn * (float)opacity;
-                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * scaledOpacity, particle.Colour.G * scaledOpacity, particle.Colour.dmm * scaledOpacity, particle.Colour.dmn * scaledOpacity));
+                            float scaledOpacity = particle.Colour.A * (float)opacity;
+                            quadList.A(index, new Microsoft.Xna.Framework.Color(particle.Colour.R * scaledOpacity, particle.Colour.G * scaledOpacity, particle.Colour.B * scaledOpacity, particle.Colour.A * scaledOpacity));
                         } else {
                             if (parms.UseCurrentColour) {
                                 quadList.A(index, particle.Colour.C((float)opacity));
@@ -1045,18 +1045,18 @@ namespace Utilities
 
             System.Collections.Generic.List<IVector2d> points = new System.Collections.Generic.List<IVector2d>();
 
-            for(int row = 0; row < image.rU; row++) {
-                int rowStart = row * image.rt;
-                for(int column = 0; column < image.rt; column++) {
+            for(int row = 0; row < image.Height; row++) {
+                int rowStart = row * image.Width;
+                for(int column = 0; column < image.Width; column++) {
                     ref App.Widgets.ColourBase.Pixel pixel = ref image.rT[rowStart + column];
                     // 32-bit images test one channel and lower depths test any of three channels.
                     // A pixel counts as a shape point at 128 or above.
-                    if ((image.ru == 32 && pixel.BmQ >= 128) ||
-                        (image.ru < 32 && (pixel.Bmo >= 128 || pixel.BmP >= 128 || pixel.Bmp >= 128)))
+                    if ((image.Depth == 32 && pixel.BmQ >= 128) ||
+                        (image.Depth < 32 && (pixel.Bmo >= 128 || pixel.BmP >= 128 || pixel.Bmp >= 128)))
                     {
                         // The row is flipped so that Y grows upward. For example, row 0 of a
                         // 64-row image gives Y 63.
-                        points.Add(new IVector2d(column, image.rU - 1 - row));
+                        points.Add(new IVector2d(column, image.Height - 1 - row));
                     }
                 }
             }

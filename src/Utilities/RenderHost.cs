@@ -26,12 +26,12 @@ namespace Utilities
         /// <summary>
         /// The screen metrics (virtual 640x480 space mapped onto the window).
         /// </summary>
-        public Metrics Oi;
+        public Metrics ScreenMetrics;
 
         /// <summary>
         /// The render state and blend modes; null until the graphics device exists.
         /// </summary>
-        public BlendModes OJ;
+        public BlendModes RenderState;
 
         protected RenderHost()
         {
@@ -40,12 +40,12 @@ namespace Utilities
 
         public Metrics T()
         {
-            return Oi;
+            return ScreenMetrics;
         }
 
         public RenderState t()
         {
-            return OJ;
+            return RenderState;
         }
 
         public ContentManager U()

@@ -742,8 +742,8 @@ namespace Utilities
 			else
 			{
 				this.renderScale = this.Settings.Stretch * this.renderState.MP;
-				// When no scale is set, localScale takes Oi.Sm in place of scale.
-				this.localScale = this.Settings.Stretch * this.host.Oi.Sm;
+				// When no scale is set, localScale takes ScreenMetrics.Sm in place of scale.
+				this.localScale = this.Settings.Stretch * this.host.ScreenMetrics.Sm;
 			}
 		}
 
@@ -803,7 +803,7 @@ namespace Utilities
 
 			this.tint.A(in tintAlphaInner);
 
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.dmn);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
@@ -811,7 +811,7 @@ namespace Utilities
 		{
 			this.tint.A(in col);
 
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.dmn);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
@@ -829,21 +829,21 @@ namespace Utilities
 
 			this.tint.A(in colourInner);
 
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.dmn);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
 		public void SetColourComponents(float r, float g, float b, float a)
 		{
 			this.tint.A(r, g, b, a);
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.dmn);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
 		public void SetColourWithAlpha(ColourRGB colour, float alpha = 1f)
 		{
 			this.tint.A(colour, alpha);
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.dmn);
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
@@ -851,8 +851,8 @@ namespace Utilities
 		{
 			this.tint = colour;
 			// Only alpha is multiplied; RGB is copied unchanged from the argument.
-			this.tint.dmn *= alpha;
-			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.dmm, this.tint.dmn);
+			this.tint.A *= alpha;
+			this.colour = new Microsoft.Xna.Framework.Color(this.tint.R, this.tint.G, this.tint.B, this.tint.A);
 			this.colourIsSet = true;
 		}
 
@@ -1601,11 +1601,11 @@ namespace Utilities
 						this.renderState.B(ref resClassMatrix);
 						this.renderState.E(); //apply
 
-						foreach (var fxPass in this.renderState.lj.CurrentTechnique.Passes)
+						foreach (var fxPass in this.renderState.Effect.CurrentTechnique.Passes)
 						{
 							fxPass.Apply();
 
-							this.DynamicFont.DrawString(this.host.OJ.A(),
+							this.DynamicFont.DrawString(this.host.RenderState.A(),
 								txtLine,
 								Vector2.Zero,
 								this.colour,
@@ -1624,7 +1624,7 @@ namespace Utilities
 						foreach (var fxPass in this.effect.CurrentTechnique.Passes)
 						{
 							fxPass.Apply();
-							this.host.OJ.A().DrawString(this.Font,
+							this.host.RenderState.A().DrawString(this.Font,
 								txtLine,
 								new Microsoft.Xna.Framework.Vector2(x_new, y_new),
 								this.colour,
@@ -1640,7 +1640,7 @@ namespace Utilities
 				{
 					if (this.Font != null)
 					{
-						this.host.OJ.A().DrawString(this.Font,
+						this.host.RenderState.A().DrawString(this.Font,
 							txtLine,
 							new Microsoft.Xna.Framework.Vector2(x_new, y_new),
 							this.colour,
@@ -1653,7 +1653,7 @@ namespace Utilities
 					else if (this.DynamicFont != null)
 					{
 						this.DynamicFont.DrawString(
-							this.host.OJ.A(),
+							this.host.RenderState.A(),
 							txtLine,
 							new Microsoft.Xna.Framework.Vector2(x_new, y_new),
 							this.colour,

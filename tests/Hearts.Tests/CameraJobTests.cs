@@ -55,7 +55,7 @@ namespace Hearts.Tests
             Assert.True(((ScreenHost)screens).Initialize());
             game.SetMode(HeartsGame.GameMode.Playing);
             screens.GoTo(GameScreen.MainState, null);
-            screens.GoTo(ActionIds.aWe, null);
+            screens.GoTo(ActionIds.Options, null);
             ActionIds.OptionsScreen options = screens.Actions.A(false);
             options.CEQ.GetButtons().Buttons.Single(b => b.GetText() == "Cameras").Activate(null);
             return options;
@@ -83,15 +83,15 @@ namespace Hearts.Tests
             HeartsGame game = fixture.Game;
             game.SetMode(HeartsGame.GameMode.Menu);
             Assert.NotEqual(0, game.GetTimers().Options.Current);
-            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.mb });
+            game.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = KeyCode.mb });
             Assert.Equal(0, game.GetTimers().Options.Current);
 
             HeartsGame.LayoutVars lv = game.GetLayoutVars();
             for (int seat = 0; seat < 4; seat++)
             {
-                Vector2 pixels = lv.PlayersHandPosFour[seat] * game.GetProgram().OJ.MP;
+                Vector2 pixels = lv.PlayersHandPosFour[seat] * game.GetProgram().RenderState.MP;
                 Assert.True(game.GetCards().TryProject(in pixels, 0f, out Vector3 at));
-                Vector3 pos = fixture.Table.m_table.Hands[seat].Hand.Fn.Pos;
+                Vector3 pos = fixture.Table.m_table.Hands[seat].Hand.GroupData.Pos;
                 Assert.True(Vector3.Distance(at, pos) < 0.01f, $"{pos} is not at {at}");
             }
         }

@@ -31,7 +31,7 @@ namespace Hearts.Tests
             try
             {
                 Assert.True(SkinLoader.LoadButtonTextures(this.manager, folder, "Buttons.png"));
-                Renderer skin = this.manager.Wu;
+                Renderer skin = this.manager.Textures;
 
                 Renderer.TextureButton back = skin.FindButton("Back1");
                 Assert.Equal(2, back.HorizontalMode);
@@ -62,7 +62,7 @@ namespace Hearts.Tests
             try
             {
                 SkinLoader.LoadButtonTextures(this.manager, folder, "Buttons.png");
-                Renderer skin = this.manager.Wu;
+                Renderer skin = this.manager.Textures;
                 Assert.True(skin.A(Renderer.StandardTexture.WinTitle));
                 Assert.Equal(-1, skin.a(Renderer.StandardTexture.WinTitle));
                 Assert.False(skin.A(Renderer.StandardTexture.WinTitle));
@@ -83,7 +83,7 @@ namespace Hearts.Tests
         [Fact]
         public void TextStylesGoOnTheMainFont()
         {
-            FontRegistry fonts = this.manager.WV;
+            FontRegistry fonts = this.manager.Fonts;
             Assert.True(fonts.a());
             Assert.Equal(0, fonts.A("Main"));
             Assert.True(SkinLoader.LoadTextFonts(this.manager, 0));

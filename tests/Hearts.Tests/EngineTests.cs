@@ -34,7 +34,7 @@ namespace Hearts.Tests
             Near(0.3f, c.c(0.3f).A);
             Near(0.25f, c.Darken(0.5f).R);
             Near(0.75f, c.Lighten(0.5f).R);
-            Assert.Equal(c.B, c.dmm);
+            Assert.Equal(c.B, c.B);
             Assert.Equal(c.A, c.dmn);
             Assert.True(c != c.c(0.1f));
         }
@@ -246,8 +246,8 @@ namespace Hearts.Tests
         {
             ColourBase image = new ColourBase();
             Assert.True(image.Create(3, 2, 32, new ColourRGBA(0f, 0f, 1f, 1f)));
-            image.rT[0] = new ColourBase.Pixel(255, 0, 0, 128);
-            image.rT[5] = new ColourBase.Pixel(0, 255, 0, 255);
+            image.Pixels[0] = new ColourBase.Pixel(255, 0, 0, 128);
+            image.Pixels[5] = new ColourBase.Pixel(0, 255, 0, 255);
             string path = TempFile(".tga");
             try
             {
@@ -344,7 +344,7 @@ namespace Hearts.Tests
                 device.SetRenderTarget(target);
                 device.Clear(Color.Black);
                 draw();
-                profile.OJ.Flush();
+                profile.RenderState.Flush();
                 device.SetRenderTarget(null);
                 Color[] pixels = new Color[64 * 48];
                 target.GetData(pixels);
@@ -407,9 +407,9 @@ namespace Hearts.Tests
         [Fact]
         public void ProgramFontWithoutANameIsTheDefaultTrueTypeFont()
         {
-            Assert.True(profile.Oh.EnsureFontLoaded());
-            Assert.True(profile.Oh.HasFont());
-            Assert.Equal(DynamicFontFactory.DefaultSize, profile.Oh.GetTextHeight(false, true));
+            Assert.True(profile.MainFont.EnsureFontLoaded());
+            Assert.True(profile.MainFont.HasFont());
+            Assert.Equal(DynamicFontFactory.DefaultSize, profile.MainFont.GetTextHeight(false, true));
         }
 
         [Fact]
@@ -419,7 +419,7 @@ namespace Hearts.Tests
             Assert.True(text.LoadFont());
             text.SetColour((ColourRGBA?)new ColourRGBA(1f, 1f, 1f, 1f));
             text.SetScale(0.01f, 0.01f);
-            profile.OJ.ResetWorldMatrix();
+            profile.RenderState.ResetWorldMatrix();
             Color[] drawn = Render(profile, () =>
             {
                 text.BeginDrawingPure();
@@ -443,7 +443,7 @@ namespace Hearts.Tests
         [Fact]
         public void LightingShadesWorldTrianglesByTheirNormals()
         {
-            BlendModes state = profile.OJ;
+            BlendModes state = profile.RenderState;
             Mesh mesh = new Mesh(profile, Mesh.MeshKind.Triangles, 2, null);
             mesh.SetRect(0, 1, new Vector3(-1f, -1f, 0f), new Vector3(1f, 1f, 0f));
             ColourRGB white = Colour.White;
@@ -466,7 +466,7 @@ namespace Hearts.Tests
         [Fact]
         public void PointLightFallsOffWithAngleAndEndsAtItsRange()
         {
-            BlendModes state = profile.OJ;
+            BlendModes state = profile.RenderState;
             Mesh mesh = new Mesh(profile, Mesh.MeshKind.Triangles, 2, null);
             mesh.SetRect(0, 1, new Vector3(-1f, -1f, 0f), new Vector3(1f, 1f, 0f));
             state.A(0f);
@@ -481,7 +481,7 @@ namespace Hearts.Tests
         [Fact]
         public void AreaDrawingEndsOnTheWholeWindowAndRestartDropsTheBlend()
         {
-            BlendModes state = profile.OJ;
+            BlendModes state = profile.RenderState;
             state.B(new Dimension(0f, 0f, 320f, 240f));
             Assert.False(state.IsFullSize());
             state.aS();

@@ -68,7 +68,7 @@ namespace Hearts.Tests
         private static bool PressCard(HeartsGame game, CardBasic card)
         {
             CardGroup hand = game.GetHeartsGame().m_table.Hands[0].Hand;
-            int at = Enumerable.Range(0, hand.GetNumCards()).First(i => hand.FM[i].Matches(in card));
+            int at = Enumerable.Range(0, hand.GetNumCards()).First(i => hand.Cards[i].Matches(in card));
             for (int i = 0; i < GameTypes.TrickCount; i++)
                 Key(game, KeyCode.Left);
             for (int i = 0; i < at; i++)
@@ -273,7 +273,7 @@ namespace Hearts.Tests
         private static void PassTheRest(HeartsForm form, GameContext table, HeartsGame game, CardAtomGroup chosen)
         {
             CardAtomGroup kept = chosen;
-            Assert.True(table.m_table.Hands[0].PassPile.FM[0].Matches(kept.CardAt(0)));
+            Assert.True(table.m_table.Hands[0].PassPile.Cards[0].Matches(kept.CardAt(0)));
             Assert.Equal(1, table.getState().PassingVars.Players[0].NumCardsPassed);
             sbyte passed = 1;
             bool[] full = new bool[4];
@@ -379,7 +379,7 @@ namespace Hearts.Tests
                 Point(hand.X, --low);
             Point(hand.X, low -= 2f);
             sbyte raised = table.getState().PassingVars.HoverCard;
-            Card chosen = table.m_table.Hands[0].Hand.FM[raised];
+            Card chosen = table.m_table.Hands[0].Hand.Cards[raised];
             var card = (chosen.Suit, chosen.Rank);
             for (int move = 1; move <= 6; move++)
             {
@@ -388,7 +388,7 @@ namespace Hearts.Tests
             }
             table.A((sbyte)0, true);
             TableTests.Run(form, table, 2000, () => table.m_table.Hands[0].PassPile.GetNumCards() == 1 && !laid.Game.GetCards().isAnyAnimGoingOn());
-            Assert.Equal(card, (table.m_table.Hands[0].PassPile.FM[0].Suit, table.m_table.Hands[0].PassPile.FM[0].Rank));
+            Assert.Equal(card, (table.m_table.Hands[0].PassPile.Cards[0].Suit, table.m_table.Hands[0].PassPile.Cards[0].Rank));
         }
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace Hearts.Tests
             Click(game);
             Run(() => pile.GetNumCards() == 0 && !game.GetCards().isAnyAnimGoingOn());
             Assert.Equal(13, hand.GetNumCards());
-            Assert.Equal(13, hand.FM.Take(13).Select(c => (c.Suit, c.Rank)).Distinct().Count());
+            Assert.Equal(13, hand.Cards.Take(13).Select(c => (c.Suit, c.Rank)).Distinct().Count());
             for (int step = 0; step < 4000 && table.getVars().MainState == GameTypes.MainState.Passing; step++)
                 Step(form, table, game, ref chosen);
             Assert.Equal(Enumerable.Range(0, 3).Select(i => new CardBasic(kept.CardAt(i))).OrderBy(c => c.Suit).ThenBy(c => c.Rank), table.getVars().PassState.Players[0].CardsPassed.Take(3).OrderBy(c => c.Suit).ThenBy(c => c.Rank));
@@ -601,17 +601,17 @@ namespace Hearts.Tests
             for (int seat = 0; seat < 4; seat++)
             {
                 GameContext.PlayerCardSet cards = table.m_table.Hands[seat];
-                hands[seat] = cards.Hand.Fn.Pos;
-                middle += cards.TrickPile.Fn.Pos / 4f;
+                hands[seat] = cards.Hand.GroupData.Pos;
+                middle += cards.TrickPile.GroupData.Pos / 4f;
                 AssertAt(lv.PlayersHandPosFour[seat], hands[seat]);
-                AssertAt(lv.PlayPilePosFour[seat], cards.TrickPile.Fn.Pos);
+                AssertAt(lv.PlayPilePosFour[seat], cards.TrickPile.GroupData.Pos);
             }
             Assert.True(hands[0].Y < middle.Y && hands[2].Y > middle.Y && hands[1].X < middle.X && hands[3].X > middle.X);
             for (int seat = 0; seat < 4; seat++)
-                Assert.True(Vector3.Distance(table.m_table.Hands[seat].TrickPile.Fn.Pos, middle) < Vector3.Distance(hands[seat], middle));
+                Assert.True(Vector3.Distance(table.m_table.Hands[seat].TrickPile.GroupData.Pos, middle) < Vector3.Distance(hands[seat], middle));
             CardGroup hand = table.m_table.Hands[0].Hand;
             Assert.Equal(table.getVars().StartNumCardsPerPlayer, hand.GetNumCards());
-            Assert.True(hand.FM[0].Fa.X < 0f && hand.FM[hand.GetNumCards() - 1].Fa.X > 0f);
+            Assert.True(hand.Cards[0].Position.X < 0f && hand.Cards[hand.GetNumCards() - 1].Position.X > 0f);
         }
 
         /// <summary>
@@ -632,14 +632,14 @@ namespace Hearts.Tests
             table.ad();
             Cards.CardPile pile = cards.Piles[1];
             Assert.Equal(0f, pile.Cards[0].PrevCard.Rotation.X, 3);
-            Vector3 at = Vector3.Transform(pile.Cards[0].PrevCard.Fa, pile.Group.FN);
-            Vector3 from = seat.Hand.Fn.Pos, to = seat.TrickPile.Fn.Pos;
+            Vector3 at = Vector3.Transform(pile.Cards[0].PrevCard.Position, pile.Group.FN);
+            Vector3 from = seat.Hand.GroupData.Pos, to = seat.TrickPile.GroupData.Pos;
             Assert.True(Vector3.Distance(at, from) < Vector3.Distance(to, from) && Vector3.Distance(at, to) < Vector3.Distance(to, from), $"{at} is not between {from} and {to}");
             cards.UpdateAll();
             cards.UpdateAll();
             Assert.False(cards.isAnyAnimGoingOn());
             Assert.Equal(1, seat.TrickPile.GetNumCards());
-            Assert.True(seat.TrickPile.FM[0].eZ);
+            Assert.True(seat.TrickPile.Cards[0].IsFaceUp);
         }
 
         /// <summary>
@@ -651,7 +651,7 @@ namespace Hearts.Tests
         {
             Cards cards = game.GetCards();
             GameContext.PlayerCardSet seat = table.m_table.Hands[3];
-            Assert.False(seat.Hand.FM[0].eZ);
+            Assert.False(seat.Hand.Cards[0].IsFaceUp);
             cards.A((sbyte)2);
             Assert.True(cards.A(seat.Hand, seat.PassPile, 0, false, 1f, null, true));
             game.GetProgram().Op = 0.5f;
@@ -664,19 +664,19 @@ namespace Hearts.Tests
             cards.UpdateAll();
             cards.UpdateAll();
             Assert.False(cards.isAnyAnimGoingOn());
-            Assert.False(seat.PassPile.FM[seat.PassPile.GetNumCards() - 1].eZ);
+            Assert.False(seat.PassPile.Cards[seat.PassPile.GetNumCards() - 1].IsFaceUp);
         }
 
         /// <summary>A card of the fanned hand raised as passing raises it (along its turn) keeps its turn.</summary>
         [Fact]
         public void ARaisedHandCardKeepsItsTurn()
         {
-            Card card = new Card(table.m_table.Hands[0].Hand.FM[0], false);
+            Card card = new Card(table.m_table.Hands[0].Hand.Cards[0], false);
             float turn = card.Rotation.Z;
             Assert.NotEqual(0f, turn);
-            card.setPosition(card.Fa.X - (float)Math.Sin(turn), card.Fa.Y + (float)Math.Cos(turn), card.Fa.Z, true, false);
+            card.setPosition(card.Position.X - (float)Math.Sin(turn), card.Position.Y + (float)Math.Cos(turn), card.Position.Z, true, false);
             Assert.Equal(turn, card.Rotation.Z);
-            Assert.Equal(card.Fa, card.FA);
+            Assert.Equal(card.Position, card.FA);
         }
 
         /// <summary>
@@ -710,7 +710,7 @@ namespace Hearts.Tests
         /// <summary>A layout position (layout units) projected onto the table is where the group stands.</summary>
         private void AssertAt(Vector2 layout, Vector3 pos)
         {
-            Vector2 pixels = layout * game.GetProgram().OJ.MP;
+            Vector2 pixels = layout * game.GetProgram().RenderState.MP;
             Assert.True(game.GetCards().TryProject(in pixels, 0f, out Vector3 at));
             Assert.True(Vector3.Distance(at, pos) < 0.01f, $"{pos} is not at {at}");
         }

@@ -133,7 +133,7 @@ namespace Hearts.Tests
         public void HostAndGuestStartAnOnlineGameTheGuestsPassReachesTheHostAndTheGuestFollowsTheTrick() => WithHostAndGuest((hostTable, guestTable, games, run) =>
         {
             Assert.Equal(GameContext.SessionType.Online, guestTable.GetSessionType());
-            Assert.Equal(1, guestTable.aHH);
+            Assert.Equal(1, guestTable.LocalPlayerNum);
             // The guest's table shows the deal the host's server made.
             Assert.True(run(() => guestTable.getVars().MainState == GameTypes.MainState.Passing && guestTable.getVars().PlayersCards[1].Hand.Cards.NumCards == 13));
             Assert.Equal(4, hostTable.getVars().NumPlayers);
@@ -183,9 +183,9 @@ namespace Hearts.Tests
         /// </summary>
         private static void PassFirstThree(GameContext table)
         {
-            ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.aHH, Group = new CardBasicGroup(3, null, false) };
+            ProtocolHelper.CardGroupInfo pass = new ProtocolHelper.CardGroupInfo { PlayerNum = table.LocalPlayerNum, Group = new CardBasicGroup(3, null, false) };
             for (int i = 0; i < 3; i++)
-                pass.Group.AddCard(table.getVars().PlayersCards[table.aHH].Hand.Cards.GetCard(i), false);
+                pass.Group.AddCard(table.getVars().PlayersCards[table.LocalPlayerNum].Hand.Cards.GetCard(i), false);
             Assert.True(table.aHP.A(ProtocolHelper.MessageType.PassCards, pass));
         }
 
@@ -241,8 +241,8 @@ namespace Hearts.Tests
             // A key pressed and released, as the game's input hands it to the screen shown.
             Func<KeyCode, bool> key = k =>
             {
-                bool taken = ((App.Widgets.ScreenHost)games[0].GetStateMachine()).HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = k });
-                games[0].HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJV, BjB = k });
+                bool taken = ((App.Widgets.ScreenHost)games[0].GetStateMachine()).HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = k });
+                games[0].HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJV, Key = k });
                 return taken;
             };
             for (int i = 1; i <= 3; i++)
@@ -585,10 +585,10 @@ namespace Hearts.Tests
                 PauseTheTablesChat(game, host);
                 game.GetMultiplayer().Leave();
 
-                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.nM });
+                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = KeyCode.nM });
                 foreach (char c in "Hi all")
                     host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJy, BjC = c });
-                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, BjB = KeyCode.mJ });
+                host.A(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.BJv, Key = KeyCode.mJ });
                 Assert.True(NetworkTests.PollUntil(() => guest.i().GetLineCount() == 1, () => { game.GetProgram().oj += 0.05; host.p(); guest.p(); }));
                 Assert.Equal(("Alice", "Hi all"), (guest.i().GetLineName(0), guest.i().GetLineText(0)));
             }

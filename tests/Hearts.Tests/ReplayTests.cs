@@ -98,7 +98,7 @@ namespace Hearts.Tests
                 Assert.Equal(0, replay.CurrentStepIndex());
 
                 for (int i = 0; i < 7; i++)
-                    game.GetHeartsGame().A(GameContext.dbq.bmP, null);
+                    game.GetHeartsGame().A(GameContext.ReplayCommand.bmP, null);
                 Assert.Equal(7, replay.CurrentStepIndex());
                 replay = ViewFromReplaysScreen(form, game);
                 Assert.Equal(7, replay.CurrentStepIndex());
@@ -138,7 +138,7 @@ namespace Hearts.Tests
             table.BeginSession();
             for (int step = 0; step < 100 && table.getVars().MainState != GameTypes.MainState.Passing; step++)
                 table.ai();
-            var seat = table.D().GetClientNotifier().GetGame().Players[table.aHH];
+            var seat = table.D().GetClientNotifier().GetGame().Players[table.LocalPlayerNum];
             Assert.Equal(game.GetUser().GetName(true), seat.Name);
             Assert.Equal(game.GetUser().GetId(), seat.Flags);
         });

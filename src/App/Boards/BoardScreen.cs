@@ -66,17 +66,17 @@ namespace App.Boards
 
     private ScreenChangedAction screenChanged;
 
-    private ActionIds.dkj boundsHandler;
+    private ActionIds.BoundsHandler boundsHandler;
 
-    private EngineConstants.dla visibilityCheck;
+    private EngineConstants.VisibilityCheck visibilityCheck;
 
-    private EngineConstants.dld closeCheck;
+    private EngineConstants.CloseCheck closeCheck;
 
     #endregion
 
     #region Constructors ====================================================
 
-    public BoardScreen(ScreenHost engine, LaunchManager modules, ActionIds options, FileSystem scene, ContentLoader loader, bool onlineButtonVisible, BoardSetProvider setups, ScreenChangedAction screenChanged, BoardChangedAction boardChanged, ActionIds.dkj boundsHandler, EngineConstants.dla visibilityCheck, EngineConstants.dld closeCheck)
+    public BoardScreen(ScreenHost engine, LaunchManager modules, ActionIds options, FileSystem scene, ContentLoader loader, bool onlineButtonVisible, BoardSetProvider setups, ScreenChangedAction screenChanged, BoardChangedAction boardChanged, ActionIds.BoundsHandler boundsHandler, EngineConstants.VisibilityCheck visibilityCheck, EngineConstants.CloseCheck closeCheck)
       : base(engine)
     {
       launchManager = modules;
@@ -274,7 +274,7 @@ namespace App.Boards
 
     private bool IsInOptionsScreen()
     {
-      if (window != null && window.I().j() && window.J() == ActionIds.aWe && actionIds != null && actionIds.A(false) != null && actionIds.A(false).C() == FileSystem.iB)
+      if (window != null && window.I().j() && window.J() == ActionIds.Options && actionIds != null && actionIds.A(false) != null && actionIds.A(false).C() == FileSystem.iB)
       {
         return true;
       }
@@ -530,7 +530,7 @@ namespace App.Boards
 
     public override void OnEvent(InputEvent G)
     {
-      if (!Profile.OJ.R())
+      if (!Profile.RenderState.R())
       {
         return;
       }
@@ -553,10 +553,10 @@ namespace App.Boards
           {
             return;
           }
-          ActionIds.dkj gb = boundsHandler;
+          ActionIds.BoundsHandler gb = boundsHandler;
           if (gb != null)
           {
-            viewPort = Profile.Oi.C();
+            viewPort = Profile.ScreenMetrics.C();
             gb.Invoke(in viewPort, true);
           }
           if (ViewButton == null || !ViewButton.L())
@@ -589,7 +589,7 @@ namespace App.Boards
       {
         return;
       }
-      ActionIds.dkj gb3 = boundsHandler;
+      ActionIds.BoundsHandler gb3 = boundsHandler;
       if (gb3 != null)
       {
         viewPort = RenderBgButton.am();
@@ -601,24 +601,24 @@ namespace App.Boards
       {
         if (DeviceDetector.IsHybridPhoneOrTablet())
         {
-          Profile.OJ.L();
-          Profile.OJ.aL();
-          ActionIds.dkj gb4 = boundsHandler;
+          Profile.RenderState.L();
+          Profile.RenderState.aL();
+          ActionIds.BoundsHandler gb4 = boundsHandler;
           if (gb4 != null)
           {
-            viewPort = Profile.Oi.C();
+            viewPort = Profile.ScreenMetrics.C();
             gb4.Invoke(in viewPort, true);
           }
-          Profile.OJ.F(true);
-          Profile.OJ.k();
+          Profile.RenderState.F(true);
+          Profile.RenderState.k();
         }
         else
         {
           Log2.LogNoteQ(null);
-          ActionIds.dkj gb5 = boundsHandler;
+          ActionIds.BoundsHandler gb5 = boundsHandler;
           if (gb5 != null)
           {
-            viewPort = Profile.Oi.C();
+            viewPort = Profile.ScreenMetrics.C();
             gb5.Invoke(in viewPort, true);
           }
         }
@@ -661,14 +661,14 @@ namespace App.Boards
       }
       else if (DeviceDetector.IsHybridTabletActive())
       {
-        if (window.J() != ActionIds.aWe || actionIds?.A(false) == null || actionIds.A(false).C() != FileSystem.iB)
+        if (window.J() != ActionIds.Options || actionIds?.A(false) == null || actionIds.A(false).C() != FileSystem.iB)
         {
           return false;
         }
       }
       else
       {
-        if (window.J() != ActionIds.aWe || actionIds?.A(false) == null || actionIds.A(false).C() != FileSystem.iB)
+        if (window.J() != ActionIds.Options || actionIds?.A(false) == null || actionIds.A(false).C() != FileSystem.iB)
         {
           return false;
         }
@@ -676,10 +676,10 @@ namespace App.Boards
 
       // Rendering happens only when errorsOut is false. With true, this only checks whether a
       // render would be possible.
-      if (!errorsOut && Profile.OJ != null)
+      if (!errorsOut && Profile.RenderState != null)
       {
-        Profile.OJ.G();
-        Profile.OJ.ao();
+        Profile.RenderState.G();
+        Profile.RenderState.ao();
         GetBoard()?.RenderBoard();
       }
 
@@ -879,7 +879,7 @@ namespace App.Boards
         OnLoad();
         bT2?.at();
         bT3?.at();
-        dX editScreen = fileSystem.a(false);
+        BoardEditor editScreen = fileSystem.a(false);
         editScreen.A(z);
         ((Control)editScreen).OnData((object)null);
         this.actionIds.A(false).a(BackgroundButton);
@@ -1072,7 +1072,7 @@ namespace App.Boards
 
       // The image is reduced repeatedly until both dimensions fit within num. Each failure frees
       // the images still held before returning false.
-      while (hud.rt > num || hud.rU > num)
+      while (hud.Width > num || hud.Height > num)
       {
         ColourBase bg = new ColourBase();
         if (!bg.a(hud, true))
@@ -1214,7 +1214,7 @@ namespace App.Boards
           return;
         }
       }
-      else if (window.J() != ActionIds.aWe || actionIds == null || actionIds.A(false).C() != FileSystem.iB)
+      else if (window.J() != ActionIds.Options || actionIds == null || actionIds.A(false).C() != FileSystem.iB)
       {
         return;
       }

@@ -7,7 +7,7 @@ namespace App.Boards
 	/// Layout of the deck generator's Court page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dF : DeckGenPage
+	public class DeckGenCourtPage : DeckGenPage
 	{
 		public Button bzd;
 		public Button bzh;
@@ -30,7 +30,7 @@ namespace App.Boards
 		public SliderControl bzm;
 		public SliderControl bzN;
 
-		public dF(WindowManager host, ScreenHost win) : base(host, win)
+		public DeckGenCourtPage(WindowManager host, ScreenHost win) : base(host, win)
 		{
 		}
 
@@ -65,7 +65,7 @@ namespace App.Boards
 			ok &= bzd != null;
 			// One court set shows at a time (kings, queens or jacks), so the three share one row, and
 			// their captions one place above the set's list.
-			ok &= de.AddPageLabel(win, "CourtbzhText", "Court Set", 80.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzhText", "Court Set", 80.0f);
 			bzh = win.GetBuilder().AddButton("Courtbzh", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= bzh != null;
 			bze = win.GetBuilder().AddButton("Courtbze", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 156.0f, 109f, 71f);
@@ -82,37 +82,37 @@ namespace App.Boards
 			ok &= bzF != null;
 			bzG = win.GetBuilder().AddButton("CourtbzG", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Jacks", 524.0f, 80.0f, 109f, 19f);
 			ok &= bzG != null;
-			ok &= de.AddPageLabel(win, "CourtbzIText", "Padding W", 105.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzIText", "Padding W", 105.0f);
 			bzI = win.GetBuilder().AddSlider("CourtbzI", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 105.0f, 300f, 19f);
 			ok &= bzI != null;
-			ok &= de.AddPageLabel(win, "CourtbziText", "Padding H", 130.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbziText", "Padding H", 130.0f);
 			bzi = win.GetBuilder().AddSlider("Courtbzi", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 130.0f, 300f, 19f);
 			ok &= bzi != null;
-			ok &= de.AddPageLabel(win, "CourtbzJText", "Padding X", 155.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzJText", "Padding X", 155.0f);
 			bzJ = win.GetBuilder().AddSlider("CourtbzJ", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 155.0f, 300f, 19f);
 			ok &= bzJ != null;
-			ok &= de.AddPageLabel(win, "CourtbzjText", "Padding Y", 180.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzjText", "Padding Y", 180.0f);
 			bzj = win.GetBuilder().AddSlider("Courtbzj", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 180.0f, 300f, 19f);
 			ok &= bzj != null;
-			ok &= de.AddPageLabel(win, "CourtbzKText", "Text Scale", 205.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzKText", "Text Scale", 205.0f);
 			bzK = win.GetBuilder().AddSlider("CourtbzK", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 205.0f, 300f, 19f);
 			ok &= bzK != null;
-			ok &= de.AddPageLabel(win, "CourtbzkText", "Rank Align", 230.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzkText", "Rank Align", 230.0f);
 			bzk = win.GetBuilder().AddButton("Courtbzk", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 230.0f, 300f, 19f);
 			ok &= bzk != null;
-			ok &= de.AddPageLabel(win, "CourtbzLText", "Pips", 255.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzLText", "Pips", 255.0f);
 			bzL = win.GetBuilder().AddButton("CourtbzL", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 255.0f, 300f, 19f);
 			ok &= bzL != null;
-			ok &= de.AddPageLabel(win, "CourtbzlText", "Icon X", 280.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzlText", "Icon X", 280.0f);
 			bzl = win.GetBuilder().AddSlider("Courtbzl", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 280.0f, 300f, 19f);
 			ok &= bzl != null;
-			ok &= de.AddPageLabel(win, "CourtbzMText", "Icon Y", 305.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzMText", "Icon Y", 305.0f);
 			bzM = win.GetBuilder().AddSlider("CourtbzM", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 305.0f, 300f, 19f);
 			ok &= bzM != null;
-			ok &= de.AddPageLabel(win, "CourtbzmText", "Icon W", 330.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzmText", "Icon W", 330.0f);
 			bzm = win.GetBuilder().AddSlider("Courtbzm", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 330.0f, 300f, 19f);
 			ok &= bzm != null;
-			ok &= de.AddPageLabel(win, "CourtbzNText", "Icon H", 355.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "CourtbzNText", "Icon H", 355.0f);
 			bzN = win.GetBuilder().AddSlider("CourtbzN", "MWIN_TEXBUT_DEFAULT", "", 210.6f, 355.0f, 300f, 19f);
 			ok &= bzN != null;
 			return ok;

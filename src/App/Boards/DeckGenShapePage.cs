@@ -7,13 +7,13 @@ namespace App.Boards
 	/// Layout of the deck generator's Shape page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dg : DeckGenPage
+	public class DeckGenShapePage : DeckGenPage
 	{
 		public Button CAE;
 		public Button CAe;
 		public Button CAF;
 
-		public dg(WindowManager host, ScreenHost win) : base(host, win)
+		public DeckGenShapePage(WindowManager host, ScreenHost win) : base(host, win)
 		{
 		}
 
@@ -29,7 +29,7 @@ namespace App.Boards
 			bool ok = true;
 			CAE = win.GetBuilder().AddButton("ShapeCAE", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= CAE != null;
-			ok &= de.AddPageLabel(win, "ShapeText", "Shape", 80.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "ShapeText", "Shape", 80.0f);
 			CAe = win.GetBuilder().AddButton("ShapeCAe", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= CAe != null;
 			CAF = win.GetBuilder().AddButton("ShapeCAF", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 156.0f, 109f, 71f);

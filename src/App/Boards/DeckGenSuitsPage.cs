@@ -7,7 +7,7 @@ namespace App.Boards
 	/// Layout of the deck generator's Suits page: the page's controls, added to the generator's
 	/// window in rows (label left, control right).
 	/// </summary>
-	public class dH : DeckGenPage
+	public class DeckGenSuitsPage : DeckGenPage
 	{
 		public Button CAH;
 		public Button CAI;
@@ -25,7 +25,7 @@ namespace App.Boards
 		public Button CAn;
 		public Button CAp;
 
-		public dH(WindowManager host, ScreenHost win) : base(host, win)
+		public DeckGenSuitsPage(WindowManager host, ScreenHost win) : base(host, win)
 		{
 		}
 
@@ -53,25 +53,25 @@ namespace App.Boards
 			bool ok = true;
 			CAH = win.GetBuilder().AddButton("SuitsCAH", Button.ButtonKind.Slash, "MWIN_TEXBUT_DEFAULT", "", 524.0f, 80.0f, 109f, 71f);
 			ok &= CAH != null;
-			ok &= de.AddPageLabel(win, "SuitsCAIText", "Suit Set", 80.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "SuitsCAIText", "Suit Set", 80.0f);
 			CAI = win.GetBuilder().AddButton("SuitsCAI", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 80.0f, 300f, 19f);
 			ok &= CAI != null;
-			ok &= de.AddPageLabel(win, "SuitsCAJText", "Highlight", 105.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "SuitsCAJText", "Highlight", 105.0f);
 			CAJ = win.GetBuilder().AddButton("SuitsCAJ", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 105.0f, 300f, 19f);
 			ok &= CAJ != null;
-			ok &= de.AddPageLabel(win, "SuitsCAKText", "Text", 130.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "SuitsCAKText", "Text", 130.0f);
 			CAK = win.GetBuilder().AddButton("SuitsCAK", Button.ButtonKind.Star, "MWIN_TEXBUT_DEFAULT", "", 210.6f, 130.0f, 300f, 19f);
 			ok &= CAK != null;
-			ok &= de.AddPageLabel(win, "SuitsCALText", "Hearts", 155.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "SuitsCALText", "Hearts", 155.0f);
 			CAL = win.GetBuilder().AddColourPicker("SuitsCAL", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 155.0f, 300f, 19f);
 			ok &= CAL != null;
-			ok &= de.AddPageLabel(win, "SuitsCANText", "Spades", 180.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "SuitsCANText", "Spades", 180.0f);
 			CAN = win.GetBuilder().AddColourPicker("SuitsCAN", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 180.0f, 300f, 19f);
 			ok &= CAN != null;
-			ok &= de.AddPageLabel(win, "SuitsCAMText", "Diamonds", 205.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "SuitsCAMText", "Diamonds", 205.0f);
 			CAM = win.GetBuilder().AddColourPicker("SuitsCAM", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 205.0f, 300f, 19f);
 			ok &= CAM != null;
-			ok &= de.AddPageLabel(win, "SuitsCAOText", "Clubs", 230.0f);
+			ok &= DeckGenLayout.AddPageLabel(win, "SuitsCAOText", "Clubs", 230.0f);
 			CAO = win.GetBuilder().AddColourPicker("SuitsCAO", "MWIN_TEXBUT_DEFAULT", " ", 210.6f, 230.0f, 300f, 19f);
 			ok &= CAO != null;
 			CAo = win.GetBuilder().AddButton("SuitsCAo", Button.ButtonKind.Word, "MWIN_TEXBUT_DEFAULT", "Red", 15f, 255.0f, 100f, 19f);

@@ -122,7 +122,7 @@ namespace App.Boards
 			if(layout != null)
 				BindContext(layout);
 			if(window != null)
-				ScreenProfile = window.Wi;
+				ScreenProfile = window.Profile;
 		}
 			
 		/// <summary>
@@ -137,11 +137,11 @@ namespace App.Boards
 			if(layout != null)
 				BindContext(layout);
 			if(window != null)
-				ScreenProfile = window.Wi;
+				ScreenProfile = window.Profile;
 		}
 
 		/// <summary>
-		/// Binds this screen to a host and caches that host's window and its Wi profile. The
+		/// Binds this screen to a host and caches that host's window and its Profile. The
 		/// condition is only logged, so a null host still reaches the dereferences below and
 		/// throws.
 		/// </summary>
@@ -153,9 +153,9 @@ namespace App.Boards
 			base.BindContext(layout);
 			window = layout.GetWindow();
 
-			// Every Create*Window method reads ScreenProfile.Oi.Sx, so this must be set before any
+			// Every Create*Window method reads ScreenProfile.ScreenMetrics.IsDesktop, so this must be set before any
 			// window is built.
-			ScreenProfile = window != null ? window.Wi : null;
+			ScreenProfile = window != null ? window.Profile : null;
 		}
 
 		/// <summary>
@@ -445,7 +445,7 @@ namespace App.Boards
 
 			// ScreenProfile must already be set by BindContext, or this throws. Desktop passes
 			// (true, true); every other layout passes (true, false).
-			if(ScreenProfile.Oi.Sx)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, true);
 
 			// The window is tied to this screen last, once its widgets are in place.
@@ -2093,7 +2093,7 @@ namespace App.Boards
 			if(!AddPhonePortraitButtons(MainWindow))//Add widgets
 				Log2.LogStep("Could not add buttons to window");
 
-			if(ScreenProfile.Oi.Sx)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			MainWindow.A(this);
@@ -2945,7 +2945,7 @@ namespace App.Boards
 			if(!AddPhoneLandscapeButtons(MainWindow))//Add widgets
 				Log2.LogStep("Could not add buttons to window");
 
-			if(ScreenProfile.Oi.Sx)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			MainWindow.A(this);
@@ -3779,7 +3779,7 @@ namespace App.Boards
 			if(!AddTabletPortraitButtons(MainWindow))//Add widgets
 				Log2.LogStep("Could not add buttons to window");
 
-			if(ScreenProfile.Oi.Sx)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			MainWindow.A(this);
@@ -4632,7 +4632,7 @@ namespace App.Boards
 			if(!AddTabletLandscapeButtons(MainWindow))//Add widgets
 				Log2.LogStep("Could not add buttons to window");
 
-			if(ScreenProfile.Oi.Sx)
+			if(ScreenProfile.ScreenMetrics.IsDesktop)
 				MainWindow.A(true, false);
 
 			MainWindow.A(this);

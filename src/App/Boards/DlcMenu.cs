@@ -55,8 +55,8 @@ namespace App.Boards
 
             if (p != null)
             {
-                // BindContext reads p.GetWindow().Wi with no null check of its own, so a host
-                // passed here must already have a window.
+                // BindContext takes Display from the host's window, and leaves it null when the
+                // host has no window.
                 BindContext(p);
             }
 
@@ -64,7 +64,7 @@ namespace App.Boards
             {
                 // This assignment repeats what BindContext already set; it keeps Display filled
                 // when the host was null but the base class supplied a window.
-                Display = window.Wi;
+                Display = window.Profile;
             }
         }
 
@@ -84,7 +84,7 @@ namespace App.Boards
             // Get the visual helper objects
             if (window != null)
             {
-                Display = window.Wi;
+                Display = window.Profile;
             }
         }
 
@@ -96,7 +96,7 @@ namespace App.Boards
             base.BindContext(p);                              // Call base class so it can remember the game object
 
             window = p.GetWindow();
-            Display = window != null ? window.Wi : null;
+            Display = window != null ? window.Profile : null;
         }
 
         public bool Open(ScreenHost p, ScreenId m)
@@ -456,9 +456,9 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            // This reads Display.Oi, so Display must be set, by a constructor or BindContext,
+            // This reads Display.ScreenMetrics, so Display must be set, by a constructor or BindContext,
             // before any window is built.
-            if (Display.Oi.Sx == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 // Desktop passes (true, true); every phone and tablet window passes (true, false).
                 MainWindow.A(true, true);
@@ -707,7 +707,7 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            if (Display.Oi.Sx == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 MainWindow.A(true, false);
             }
@@ -959,7 +959,7 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            if (Display.Oi.Sx == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 MainWindow.A(true, false);
             }
@@ -1207,7 +1207,7 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            if (Display.Oi.Sx == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 MainWindow.A(true, false);
             }
@@ -1457,7 +1457,7 @@ namespace App.Boards
                 Log2.LogStep("Could not add buttons to window");
             }
 
-            if (Display.Oi.Sx == true)
+            if (Display.ScreenMetrics.IsDesktop == true)
             {
                 MainWindow.A(true, false);
             }

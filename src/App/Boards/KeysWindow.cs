@@ -28,7 +28,7 @@ namespace App.Boards
 			Profile = null; this.OnLoad (); if (i != null) { this.BindContext (i); }
 
 			if (window != null) {
-				Profile = window.Wi;
+				Profile = window.Profile;
 			}
 		}
 
@@ -37,7 +37,7 @@ namespace App.Boards
 			Profile = null; this.OnLoad (); if (i != null) { this.BindContext (i); }
 
 			if (window != null) {
-				Profile = window.Wi;
+				Profile = window.Profile;
 			}
 		}
 
@@ -47,7 +47,7 @@ namespace App.Boards
 			base.BindContext (i);
 			window = i.GetWindow ();
 			// We also cache the display profile we were built against.
-			Profile = window.Wi;
+			Profile = window.Profile;
 		}
 			
 		public bool ShowInSession (ScreenHost mwin, ScreenId pg)
@@ -204,7 +204,7 @@ namespace App.Boards
 			}
 			// Profile must already be set by BindContext. Without a bound host this dereference
 			// fails.
-			if (Profile.Oi.Sx) {
+			if (Profile.ScreenMetrics.IsDesktop) {
 				MainWindow.A (true, true);
 			}
 			MainWindow.A (this);

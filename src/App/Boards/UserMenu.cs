@@ -9,7 +9,7 @@ namespace App.Boards {
     /// </summary>
     public class UserMenu : Control {
         /// <summary>
-        /// Set only after a window is bound. Every Build*Window method reads Display.Oi.Sx, so
+        /// Set only after a window is bound. Every Build*Window method reads Display.ScreenMetrics.IsDesktop, so
         /// Display must be non-null before any of them runs.
         /// </summary>
         public DisplayProfile Display;
@@ -30,7 +30,7 @@ namespace App.Boards {
             // Without a ScreenHost, base.window may still be set by the base constructor, so
             // Display is taken from it when present.
             if( base.window != null ) {
-                Display = base.window.Wi;
+                Display = base.window.Profile;
             }
         }
         /// <summary>
@@ -46,7 +46,7 @@ namespace App.Boards {
                 BindContext( Cfg );
             }
             if( base.window != null ) {
-                Display = base.window.Wi;
+                Display = base.window.Profile;
             }
         }
         /// <summary>
@@ -59,7 +59,7 @@ namespace App.Boards {
             // The window is re-read from Cfg on every bind, so rebinding to another host also
             // replaces Display.
             base.window = Cfg.GetWindow();
-            Display = base.window != null ? base.window.Wi : null;
+            Display = base.window != null ? base.window.Profile : null;
         }
         /// <summary>
         /// Binds to Cfg before handing this control to Cfg.A, so Display and base.window are set
@@ -272,7 +272,7 @@ namespace App.Boards {
 
             // Display must already be set, or this line throws. Display is assigned only by the
             // constructors and BindContext.
-            if( Display.Oi.Sx ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             // This is the last step, after the window and its controls exist.
@@ -453,7 +453,7 @@ namespace App.Boards {
                 Log2.LogStep( "Could not add buttons to window" );
             }
 
-            if( Display.Oi.Sx ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             MainWindow.A( this );
@@ -634,7 +634,7 @@ namespace App.Boards {
                 Log2.LogStep( "Could not add buttons to window" );
             }
 
-            if( Display.Oi.Sx ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             MainWindow.A( this );
@@ -815,7 +815,7 @@ namespace App.Boards {
                 Log2.LogStep( "Could not add buttons to window" );
             }
 
-            if( Display.Oi.Sx ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             MainWindow.A( this );
@@ -995,7 +995,7 @@ namespace App.Boards {
                 Log2.LogStep( "Could not add buttons to window" );
             }
 
-            if( Display.Oi.Sx ) {
+            if( Display.ScreenMetrics.IsDesktop ) {
                 MainWindow.A( true, true );
             }
             MainWindow.A( this );

@@ -91,7 +91,7 @@ namespace App.Boards
 			// window; the same rule as BindContext then sets Screen.
 			if (window != null)
 			{
-				Screen = window.Wi;
+				Screen = window.Profile;
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace App.Boards
 
 			if (window != null)
 			{
-				Screen = window.Wi;
+				Screen = window.Profile;
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace App.Boards
 			// Screen is taken from the host window here, so BindContext must run before any Create
 			// method reads Screen.
 			window = host.GetWindow();
-			Screen = window != null ? window.Wi : null;
+			Screen = window != null ? window.Profile : null;
 		}
 
 		/// <summary>
@@ -384,7 +384,7 @@ namespace App.Boards
 
 				// Screen must be set before this runs, which the constructors and BindContext do
 				// from the host window; with no host bound, this line dereferences a null Screen.
-				if (Screen.Oi.Sx)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}
@@ -605,7 +605,7 @@ namespace App.Boards
 					Log2.LogStep("Could not add buttons to window");
 				}
 
-				if (Screen.Oi.Sx)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}
@@ -822,7 +822,7 @@ namespace App.Boards
 					Log2.LogStep("Could not add buttons to window");
 				}
 
-				if (Screen.Oi.Sx)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}
@@ -1037,7 +1037,7 @@ namespace App.Boards
 					Log2.LogStep("Could not add buttons to window");
 				}
 
-				if (Screen.Oi.Sx)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}
@@ -1256,7 +1256,7 @@ namespace App.Boards
 					Log2.LogStep("Could not add buttons to window");
 				}
 
-				if (Screen.Oi.Sx)
+				if (Screen.ScreenMetrics.IsDesktop)
 				{
 					MainWindow.A(true, true);
 				}

@@ -1281,7 +1281,7 @@ namespace App.Core {
         }
         if (mask.a())
         {
-          board.A(0, 0, mask.rt, mask.rU, mask, 0, 0, board.rt, board.rU, false, false, ColourBase.TgaBlendMode.BmL, false, 1f, false);
+          board.A(0, 0, mask.Width, mask.Height, mask, 0, 0, board.Width, board.Height, false, false, ColourBase.TgaBlendMode.BmL, false, 1f, false);
         }
         mask.b();
 
@@ -1301,7 +1301,7 @@ namespace App.Core {
           BoardMesh = null;
         }
         // Each grid cell is two triangles, so a 5 by 4 grid needs 40 triangles.
-        BoardMesh = new Mesh(profile, Mesh.ckm.Bmy, MeshColumns * MeshRows * 2, FullTexture);
+        BoardMesh = new Mesh(profile, Mesh.WorldMeshKind.Bmy, MeshColumns * MeshRows * 2, FullTexture);
         LayoutBoardMesh();
       }
       return true;
@@ -1483,7 +1483,7 @@ namespace App.Core {
       Board.BoardAppearance cache = GetCurrentAppearance();
       // Requires 32-bit buffers of at least 256 pixels per side so the quarter tiles below are
       // never empty.
-      if (data == null || data.rT == null || data.rV <= 0 || data.rt < 256 || data.rU < 256 || data.ru != 32)
+      if (data == null || data.Pixels == null || data.rV <= 0 || data.Width < 256 || data.Height < 256 || data.Depth != 32)
       {
         Log2.LogStep("Tga data is not ok.");
         return false;
@@ -1552,7 +1552,7 @@ namespace App.Core {
       if (tilingX <= 0 && tilingY <= 0)
       {
         // Stretch whole
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, data.rU, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.Width, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         img.E();
         return true;
       }
@@ -1561,8 +1561,8 @@ namespace App.Core {
       if ((tilingX == 1 || tilingX == 2) && (tilingY == 1 || tilingY == 2))
       {
         // Flip 4
-        int halfW = data.rt / 2;
-        int halfH = data.rU / 2;
+        int halfW = data.Width / 2;
+        int halfH = data.Height / 2;
         data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
         data.A(0, 0, img.e(), img.F(), img, halfW, 0, halfW, halfH, tilingX == 2, false, ColourBase.TgaBlendMode.BmF, 0f);
         data.A(0, 0, img.e(), img.F(), img, 0, halfH, halfW, halfH, false, tilingY == 2, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1573,18 +1573,18 @@ namespace App.Core {
       if ((tilingX == 1 || tilingX == 2) && tilingY == 0)
       {
         // Flip 2
-        int halfW = data.rt / 2;
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, data.rU, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, halfW, 0, halfW, data.rU, tilingX == 2, false, ColourBase.TgaBlendMode.BmF, 0f);
+        int halfW = data.Width / 2;
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, halfW, 0, halfW, data.Height, tilingX == 2, false, ColourBase.TgaBlendMode.BmF, 0f);
         img.E();
         return true;
       }
       if (tilingX == 0 && (tilingY == 1 || tilingY == 2))
       {
         // Flip 2
-        int halfH = data.rU / 2;
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, 0, halfH, data.rt, halfH, false, tilingY == 2, ColourBase.TgaBlendMode.BmF, 0f);
+        int halfH = data.Height / 2;
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.Width, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, halfH, data.Width, halfH, false, tilingY == 2, ColourBase.TgaBlendMode.BmF, 0f);
         img.E();
         return true;
       }
@@ -1593,9 +1593,9 @@ namespace App.Core {
       if ((tilingX == 3 || tilingX == 4) && (tilingY == 3 || tilingY == 4))
       {
         // Flip/repeat 4
-        int halfW = data.rt / 2;
-        int halfH = data.rU / 2;
-        int quarterW = data.rt / 4, quarterH = data.rU / 4;
+        int halfW = data.Width / 2;
+        int halfH = data.Height / 2;
+        int quarterW = data.Width / 4, quarterH = data.Height / 4;
         int threeQuarterW = halfW + quarterW, threeQuarterH = halfH + quarterH;
 
         data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1622,9 +1622,9 @@ namespace App.Core {
       if ((tilingX == 3 || tilingX == 4) && (tilingY == 1 || tilingY == 2))
       {
         // Flip/repeat 4
-        int halfW = data.rt / 2;
-        int halfH = data.rU / 2;
-        int quarterW = data.rt / 4;
+        int halfW = data.Width / 2;
+        int halfH = data.Height / 2;
+        int quarterW = data.Width / 4;
         int threeQuarterW = halfW + quarterW;
 
         data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, halfH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1642,9 +1642,9 @@ namespace App.Core {
       if ((tilingX == 1 || tilingX == 2) && (tilingY == 3 || tilingY == 4))
       {
         // Flip/repeat 4
-        int halfW = data.rt / 2;
-        int halfH = data.rU / 2;
-        int quarterH = data.rU / 4;
+        int halfW = data.Width / 2;
+        int halfH = data.Height / 2;
+        int quarterH = data.Height / 4;
         int threeQuarterH = halfH + quarterH;
 
         data.A(0, 0, img.e(), img.F(), img, 0, 0, halfW, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
@@ -1662,13 +1662,13 @@ namespace App.Core {
       if ((tilingX == 3 || tilingX == 4) && tilingY == 0)
       {
         // Flip/repeat 2
-        int halfW = data.rt / 2;
-        int quarterW = data.rt / 4;
+        int halfW = data.Width / 2;
+        int quarterW = data.Width / 4;
         int threeQuarterW = halfW + quarterW;
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, data.rU, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, quarterW, 0, quarterW, data.rU, tilingX == 4, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, halfW, 0, quarterW, data.rU, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, threeQuarterW, 0, quarterW, data.rU, tilingX == 4, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, quarterW, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, quarterW, 0, quarterW, data.Height, tilingX == 4, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, halfW, 0, quarterW, data.Height, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, threeQuarterW, 0, quarterW, data.Height, tilingX == 4, false, ColourBase.TgaBlendMode.BmF, 0f);
 
         img.E();
         return true;
@@ -1676,13 +1676,13 @@ namespace App.Core {
       if (tilingX == 0 && (tilingY == 3 || tilingY == 4))
       {
         // Flip/repeat 2
-        int halfH = data.rU / 2;
-        int quarterH = data.rU / 4;
+        int halfH = data.Height / 2;
+        int quarterH = data.Height / 4;
         int threeQuarterH = halfH + quarterH;
-        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.rt, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, 0, quarterH, data.rt, quarterH, false, tilingY == 4, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, 0, halfH, data.rt, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
-        data.A(0, 0, img.e(), img.F(), img, 0, threeQuarterH, data.rt, quarterH, false, tilingY == 4, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, 0, data.Width, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, quarterH, data.Width, quarterH, false, tilingY == 4, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, halfH, data.Width, quarterH, false, false, ColourBase.TgaBlendMode.BmF, 0f);
+        data.A(0, 0, img.e(), img.F(), img, 0, threeQuarterH, data.Width, quarterH, false, tilingY == 4, ColourBase.TgaBlendMode.BmF, 0f);
 
         img.E();
         return true;
@@ -1699,20 +1699,20 @@ namespace App.Core {
     /// </summary>
     public bool FillBoardTexture(bool background, ColourBase data)
     {
-      if (data == null || data.rT == null || data.rV <= 0 || data.rt < 256 || data.rU < 256 || data.ru != 32)
+      if (data == null || data.Pixels == null || data.rV <= 0 || data.Width < 256 || data.Height < 256 || data.Depth != 32)
       {
         return false;
       }
-      if (!ComputeTexel((sbyte)(background ? 2 : 1), 0, 0, ref data.rT, 0, data.rt, data.rU))
+      if (!ComputeTexel((sbyte)(background ? 2 : 1), 0, 0, ref data.rT, 0, data.Width, data.Height))
       {
         return true;
       }
-      for (int j = 0; j < data.rU; j++)
+      for (int j = 0; j < data.Height; j++)
       {
-        for (int i = 0; i < data.rt; i++)
+        for (int i = 0; i < data.Width; i++)
         {
           // Pixels are row-major, so index j * width + i matches the layout of the data buffer.
-          ComputeTexel(0, i, j, ref data.rT, j * data.rt + i, 0, 0);
+          ComputeTexel(0, i, j, ref data.rT, j * data.Width + i, 0, 0);
         }
       }
       return true;
@@ -1871,25 +1871,25 @@ namespace App.Core {
         {
           if (mobileFullScreen)
           {
-            bool needsReset = profile.OJ.f(true);
-            bool needsPop = profile.OJ.Q();
+            bool needsReset = profile.RenderState.f(true);
+            bool needsPop = profile.RenderState.Q();
             MobileTexture.H();
             if (needsPop)
             {
-              profile.OJ.p();
+              profile.RenderState.p();
             }
             if (needsReset)
             {
-              profile.OJ.aL();
+              profile.RenderState.aL();
             }
           }
           else
           {
-            bool needsPop = profile.OJ.Q();
+            bool needsPop = profile.RenderState.Q();
             MobileTexture.h();
             if (needsPop)
             {
-              profile.OJ.p();
+              profile.RenderState.p();
             }
           }
         }
@@ -1901,7 +1901,7 @@ namespace App.Core {
             Log2.LogStep("Board main tex not ok.");
             missingTextureLogCount++;
           }
-          profile.OJ.H();
+          profile.RenderState.H();
         }
       }
       else
@@ -1917,20 +1917,20 @@ namespace App.Core {
           return;
         }
 
-        profile.OJ.k();
+        profile.RenderState.k();
         // Unlit tables switch lighting state off for the draw and back on after it.
         if (!cache.TableLit)
         {
-          profile.OJ.V();
+          profile.RenderState.V();
         }
-        profile.OJ.A(false, false);
+        profile.RenderState.A(false, false);
         BoardMesh.D();
-        profile.OJ.p();
+        profile.RenderState.p();
         if (!cache.TableLit)
         {
-          profile.OJ.u();
+          profile.RenderState.u();
         }
-        profile.OJ.L();
+        profile.RenderState.L();
       }
     }
 

@@ -43,7 +43,7 @@ namespace App.Core
                 SetValue (InitialValue);
                 // Registers Update with the profile so the value follows the keys; nothing shown
                 // removes it again.
-                this.profile.A (new DisplayProfile.cig (Update));
+                this.profile.A (new DisplayProfile.UpdateHandler (Update));
             }
 
             // Properties
@@ -67,7 +67,7 @@ namespace App.Core
             private void Update()
             {
                 // At most one adjustment per 0.1 time units, set after each change.
-                if (profile.oj >= nextTime) // Check time is up.
+                if (profile.Time >= nextTime) // Check time is up.
                 {
                     if (!RequireStateE || profile.aE()) // Check first state.
                     {
@@ -108,9 +108,9 @@ namespace App.Core
                                         d *= ScaleInStateA.Value;
                                     }
 
-                                    // The step is scaled by profile.Op; for example Rate 60 and Op
+                                    // The step is scaled by profile.DeltaSeconds; for example Rate 60 and DeltaSeconds
                                     // 0.5 change the value by 30.
-                                    SetValue( GetValue() + d * profile.Op);
+                                    SetValue( GetValue() + d * profile.DeltaSeconds);
 
                                     if (StringUtil.a (Label))
                                     {
@@ -120,7 +120,7 @@ namespace App.Core
 
                                     // The delay starts only after a real change, so idle frames
                                     // keep checking the keys.
-                                    nextTime = profile.oj + 0.1;
+                                    nextTime = profile.Time + 0.1;
                                 }
                             }
                         }

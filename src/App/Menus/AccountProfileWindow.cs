@@ -42,7 +42,7 @@ namespace App.Menus
 			// BindContext has already set ScreenInfo when a host was given. This repeats it from
 			// the base window so that the manager-only path gets it too.
 			if (window != null) {
-				ScreenInfo = window.Wi;
+				ScreenInfo = window.Profile;
 			}
 		}
 		
@@ -57,13 +57,13 @@ namespace App.Menus
 				this.BindContext(host);
 			}
 			if (window != null) {
-				ScreenInfo = window.Wi;
+				ScreenInfo = window.Profile;
 			}
 		}
 		
 		/// <summary>
 		/// Binds the screen to a host and takes ScreenInfo from the host's window. Every
-		/// Build*Window method reads ScreenInfo.Oi.Sx, so this must run before any layout is built.
+		/// Build*Window method reads ScreenInfo.ScreenMetrics.IsDesktop, so this must run before any layout is built.
 		/// </summary>
 		public void BindContext(ScreenHost host)
 		{
@@ -72,7 +72,7 @@ namespace App.Menus
 			Log2.LogCondition(host != null && host.GetWindow() != null, "");
 			base.BindContext(host);
 			window = host.GetWindow();
-			ScreenInfo = window != null ? window.Wi : null;
+			ScreenInfo = window != null ? window.Profile : null;
 		}
 		
 		/// <summary>
@@ -321,9 +321,9 @@ namespace App.Menus
             {
                 Log2.LogStep("Could not add buttons to window");
             }
-            // Only applied when the display profile has Sx set. It must follow control creation in
+            // Only applied when the display profile has IsDesktop set. It must follow control creation in
             // the same way in every layout.
-            if (ScreenInfo.Oi.Sx)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }
@@ -618,7 +618,7 @@ namespace App.Menus
             {
                 Log2.LogStep("Could not add buttons to window");
             }
-            if (ScreenInfo.Oi.Sx)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }
@@ -907,7 +907,7 @@ namespace App.Menus
             {
                 Log2.LogStep("Could not add buttons to window");
             }
-            if (ScreenInfo.Oi.Sx)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }
@@ -1189,7 +1189,7 @@ namespace App.Menus
             {
                 Log2.LogStep("Could not add buttons to window");
             }
-            if (ScreenInfo.Oi.Sx)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }
@@ -1475,7 +1475,7 @@ namespace App.Menus
             {
                 Log2.LogStep("Could not add buttons to window");
             }
-            if (ScreenInfo.Oi.Sx)
+            if (ScreenInfo.ScreenMetrics.IsDesktop)
             {
                 MainWindow.A(true, false);
             }

@@ -43,7 +43,7 @@ namespace App.Menus
             // Device is filled only if that is non-null.
             if (window != null)
             {
-                Device = window.Wi;
+                Device = window.Profile;
             }
         }
         /// <summary>
@@ -61,7 +61,7 @@ namespace App.Menus
 
             if (window != null)
             {
-                Device = window.Wi;
+                Device = window.Profile;
             }
         }
 
@@ -76,7 +76,7 @@ namespace App.Menus
             base.BindContext(iWinMgr);
 
             window = iWinMgr.GetWindow();
-            Device = window != null ? window.Wi : null;
+            Device = window != null ? window.Profile : null;
         }
         /// <summary>
         /// Binds first so that window and Device are current before the host is asked to show this
@@ -472,7 +472,7 @@ namespace App.Menus
 
             // This reads Device, which is set by BindContext or the constructor, so the screen
             // must be bound before this layout is built.
-            if (Device.Oi.Sx)
+            if (Device.ScreenMetrics.IsDesktop)
             {
                 Window.A(true, false);
             }
@@ -594,7 +594,7 @@ namespace App.Menus
             }
 
             // Like phone portrait, this depends on Device already being set.
-            if (Device.Oi.Sx)
+            if (Device.ScreenMetrics.IsDesktop)
             {
                 Window.A(true, false);
             }

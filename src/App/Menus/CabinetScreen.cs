@@ -50,7 +50,7 @@ namespace App.Menus
 		{
 			mGame = g;
 			mObjMgr = objMgr;
-			mDisplay = mObjMgr.GetWindow().Wi;
+			mDisplay = mObjMgr.GetWindow().Profile;
 			Log2.LogCondition(mDisplay != null, "");
 
 			mTrophyRenderer = new TrophyRenderer(mDisplay);
@@ -75,10 +75,10 @@ namespace App.Menus
 			grid.SetColumnPixels(0, d.FixedWidth.Value);
 			grid.SetColumnStars(1, 1f);
 			grid.SetColumnPixels(2, d.FixedWidth.Value);
-			mPrevButton = grid.AddSmallButton(0, 0, "Previous", new Button.ListSource2(ButtonLocationHandleLeftButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.BwI;
-			mNextButton = grid.AddSmallButton(2, 0, "Next", new Button.ListSource2(ButtonLocationHandleRightButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.BwI;
-			mSortButton = grid.AddSmallButton(0, 2, "Sort", new Button.ListSource2(ButtonLocationHandleSortButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.BwI;
-			mBackButton = grid.AddSmallButton(2, 2, "Back", new Button.ListSource2(ButtonLocationHandleBackButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, true, false, d)?.BwI;
+			mPrevButton = grid.AddSmallButton(0, 0, "Previous", new Button.ListSource2(ButtonLocationHandleLeftButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.Button;
+			mNextButton = grid.AddSmallButton(2, 0, "Next", new Button.ListSource2(ButtonLocationHandleRightButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.Button;
+			mSortButton = grid.AddSmallButton(0, 2, "Sort", new Button.ListSource2(ButtonLocationHandleSortButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, false, false, d)?.Button;
+			mBackButton = grid.AddSmallButton(2, 2, "Back", new Button.ListSource2(ButtonLocationHandleBackButton), "MWIN_TEXBUT_DEFAULT", "Main", "Small", null, true, false, d)?.Button;
 			base.FindWindow(true)?.Y();
 			return true;
 		}
@@ -252,11 +252,11 @@ namespace App.Menus
 			mDecorRenders = new LayoutRects();
 			mDecorRenders.PanelRect = new Engine.Dimension(0f, 10f, 620f, 415f);
 			// The taller panel is used only when the window is more than 840 wide.
-			if (mDisplay.Oi.a().W - 640 > 200)
+			if (mDisplay.ScreenMetrics.a().W - 640 > 200)
 			{
 				mDecorRenders.PanelRect.H = 460f;
 			}
-			mDecorRenders.PanelRect.CenterX = mDisplay.Oi.B().X;
+			mDecorRenders.PanelRect.CenterX = mDisplay.ScreenMetrics.B().X;
 			// Once the buttons exist, the panel fills the space between the top buttons and the
 			// bottom buttons, with a 5-pixel gap on each side.
 			if (mPrevButton != null && mBackButton != null)
@@ -402,14 +402,14 @@ namespace App.Menus
 		}
 
 		/// <summary>
-		/// Fade-in grows by 2 * mDisplay.Op per call and stops at 1. mDialogAlpha maps a tween
+		/// Fade-in grows by 2 * mDisplay.DeltaSeconds per call and stops at 1. mDialogAlpha maps a tween
 		/// value of 0 to 1.0 and a tween value of 1 to 0.4.
 		/// </summary>
 		public override void OnHide()
 		{
 			if (mDialog0Alpha < 1.0f)
 			{
-				mDialog0Alpha += 2.0f * mDisplay.Op;
+				mDialog0Alpha += 2.0f * mDisplay.DeltaSeconds;
 				if (mDialog0Alpha > 1.0f)
 				{
 					mDialog0Alpha = 1.0f;
@@ -433,14 +433,14 @@ namespace App.Menus
 			}
 
 			// The layout is rebuilt whenever the window size differs from the last one seen.
-			if (mDecorRenders == null || !mLastWindowSize.HasValue || !mDisplay.Oi.a().IsEqualTo(mLastWindowSize.Value))
+			if (mDecorRenders == null || !mLastWindowSize.HasValue || !mDisplay.ScreenMetrics.a().IsEqualTo(mLastWindowSize.Value))
 			{
-				mLastWindowSize = mDisplay.Oi.a();
+				mLastWindowSize = mDisplay.ScreenMetrics.a();
 				PrepareGrid();
 			}
 			// The buffer state is saved here and restored after drawing.
-			bool _IntraFrame2DBuffer = mDisplay.OJ.f(true);
-			mDisplay.OJ.A(false, false);
+			bool _IntraFrame2DBuffer = mDisplay.RenderState.f(true);
+			mDisplay.RenderState.A(false, false);
 			mGraphicsInGame.A(mDialog0Alpha);
 			for (int m = 0; m < mGrid.slotRects.Length; m++)
 			{
@@ -501,10 +501,10 @@ namespace App.Menus
 			mGraphicsInGame.B(in mDecorRendersData.CornerUpper, false);
 			mGraphicsInGame.a(in mDecorRenders.ListBottomRightRect, true);
 			mGraphicsInGame.B(in mDecorRendersData.EdgeUpperRight, false);
-			mDisplay.OJ.p();
+			mDisplay.RenderState.p();
 			if (_IntraFrame2DBuffer)
 			{
-				mDisplay.OJ.aL();
+				mDisplay.RenderState.aL();
 			}
 		}
 

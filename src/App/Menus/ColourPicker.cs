@@ -14,7 +14,7 @@ namespace App.Menus
     {
         public delegate void ColourChangedHandler(ColourPicker picker);
 
-        public delegate void cnm(ColourPicker picker);
+        public delegate void ColourPickedHandler(ColourPicker picker);
 
         private static readonly ColourRGB[] StandardColours = new ColourRGB[]
         {
@@ -141,14 +141,14 @@ namespace App.Menus
             this.DrawBackground(state);
             Dimension swatch = DimensionExtensions.Deflate(in this.Bounds, Math.Min(this.Bounds.W, this.Bounds.H) * 0.2f);
             ColourRGBA fill = new ColourRGBA(this.colour, this.GetEnabled() ? 1f : 0.5f);
-            this.Host.Wu.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, swatch, this.A((ColourRGBA?)fill));
+            this.Host.Textures.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, swatch, this.A((ColourRGBA?)fill));
             this.DrawCaption();
             this.DrawForeground(state);
         }
 
         public ColourRGB j() => this.GetColour();
         public void A(out ColourRGB value) => value = this.GetColour();
-        public void A<T>(T value, cnm handler) => this.SetValueWithHandler(value, handler == null ? null : new ColourChangedHandler(handler));
+        public void A<T>(T value, ColourPickedHandler handler) => this.SetValueWithHandler(value, handler == null ? null : new ColourChangedHandler(handler));
         public void A(ColourRGB[] colours, int? selected, Action<int> handler) => this.SetPalette(colours, selected, handler);
     }
 }

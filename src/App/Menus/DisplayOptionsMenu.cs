@@ -155,7 +155,7 @@ namespace App.Menus
 			// Options is read again from the inherited window field, so a window set by the base
 			// constructor still supplies the profile when no host was given.
 			if ( window != null )
-				Options = window.Wi;
+				Options = window.Profile;
 		}
 
 
@@ -169,7 +169,7 @@ namespace App.Menus
 				BindContext ( state );
 
 			if ( window != null )
-				Options = window.Wi;
+				Options = window.Profile;
 		}
 
 
@@ -188,7 +188,7 @@ namespace App.Menus
 			window = state.GetWindow ( );
 			// Options always follows the window just bound. Code that caches the profile elsewhere
 			// goes stale after a rebind.
-			Options = window.Wi;
+			Options = window.Profile;
 		}
 
 
@@ -473,7 +473,7 @@ namespace App.Menus
 
 			// Options must be non-null here, which means a window was bound earlier. A null
 			// Options throws.
-			if ( Options.Oi.Sx )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, true );
 
 			// The page registers itself with its window only after all widgets exist.
@@ -796,7 +796,7 @@ namespace App.Menus
 			if ( !AddPhonePortraitControls ( MainWindow ) )
 				Log2.LogStep ( "Could not add buttons to window" );
 
-			if ( Options.Oi.Sx )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, false );
 
 			MainWindow.A ( ( Control ) this );
@@ -1014,7 +1014,7 @@ namespace App.Menus
 			if ( !AddPhoneLandscapeControls ( MainWindow ) )
 				Log2.LogStep ( "Could not add buttons to window" );
 
-			if ( Options.Oi.Sx )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, false );
 
 			MainWindow.A ( ( Control ) this );
@@ -1227,7 +1227,7 @@ namespace App.Menus
 			if ( !AddTabletPortraitControls ( MainWindow ) )
 				Log2.LogStep ( "Could not add buttons to window" );
 
-			if ( Options.Oi.Sx )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, false );
 
 			MainWindow.A ( ( Control ) this );
@@ -1468,7 +1468,7 @@ namespace App.Menus
 			if ( !AddTabletLandscapeControls ( MainWindow ) )
 				Log2.LogStep ( "Could not add buttons to window" );
 
-			if ( Options.Oi.Sx )
+			if ( Options.ScreenMetrics.IsDesktop )
 				MainWindow.A ( true, false );
 
 			MainWindow.A ( ( Control ) this );

@@ -84,9 +84,9 @@ namespace App.Menus
             InitializeModule();
             RegisterMovedFiles();
 
-            base.A(DisplayProfile.chz.Bjd);
-            Oi.A(true, true);
-            Oi.A(true);
+            base.A(DisplayProfile.PointerMode.Bjd);
+            ScreenMetrics.A(true, true);
+            ScreenMetrics.A(true);
         }
 
         /// <summary>
@@ -152,10 +152,10 @@ namespace App.Menus
             // GetUserExtraData returns null for extra data of any other type, so this must stay
             // OptionsManager.UserExtraData.
             Type extraDataType = typeof(OptionsManager.UserExtraData);
-            FileSystem2.cel cel = new FileSystem2.cel(StartUserSession);
-            FileSystem2.cek cek = new FileSystem2.cek(UserFileConverter.ConvertUserFile);
+            FileSystem2.UserLoadedHandler cel = new FileSystem2.UserLoadedHandler(StartUserSession);
+            FileSystem2.UserFileConvertHandler cek = new FileSystem2.UserFileConvertHandler(UserFileConverter.ConvertUserFile);
             string IDFilePath = "TelriLia Hearts";
-            FileSystem2.b ManifestHandler = new FileSystem2.b(DeleteUserFiles);
+            FileSystem2.DeleteUserFilesHandler ManifestHandler = new FileSystem2.DeleteUserFilesHandler(DeleteUserFiles);
 
             LaunchManager.LaunchState launchState = new LaunchManager.LaunchState()
             {
@@ -516,14 +516,14 @@ namespace App.Menus
         /// <returns>An <see cref="bool"/> value indicating success.</returns>
         protected override bool d()
         {
-            // Returns false when OJ is null. When Oi is null, it returns true without running the
+            // Returns false when RenderState is null. When ScreenMetrics is null, it returns true without running the
             // test step or back handling.
-            if (OJ == null)
+            if (RenderState == null)
             {
                 return false;
             }
 
-            if (Oi == null)
+            if (ScreenMetrics == null)
             {
                 return true;
             }
@@ -592,7 +592,7 @@ namespace App.Menus
         /// </summary>
         protected override void E()
         {
-            if (OJ == null)
+            if (RenderState == null)
             {
                 return;
             }
@@ -612,7 +612,7 @@ namespace App.Menus
         /// <returns>A true/false value returned by the game.</returns>
         protected override bool A(in InputEvents.InputEvent ap)
         {
-            if (Oi == null)
+            if (ScreenMetrics == null)
             {
                 return false;
             }

@@ -298,7 +298,7 @@ namespace App.Menus
                 {
                     psiLogoColour = Engine.ColourRGBA.a(this.heartsGame.GetStateMachine().I().C());
                 }
-                game.SetBackdropButton(this.heartsGame.GetHeartsGame().aB(), new Engine.TexCoords(0f, 0.375f, 1f, 0.5f), new Texture.ckb(5f, 0f, 0.015f, 0f, true), psiLogoColour, true, new Engine.Margin(0f, margin));
+                game.SetBackdropButton(this.heartsGame.GetHeartsGame().aB(), new Engine.TexCoords(0f, 0.375f, 1f, 0.5f), new Texture.BackdropParts(5f, 0f, 0.015f, 0f, true), psiLogoColour, true, new Engine.Margin(0f, margin));
             }
             else
             {
@@ -378,16 +378,16 @@ namespace App.Menus
                 string text7 = DeviceDetector.IsHybridPhoneOrTablet() == true ? "Pause" : "NORMAL";
                 string text8 = DeviceDetector.IsHybridPhoneOrTablet() == true ? "Medium" : "NORMAL";
                 string text9 = DeviceDetector.IsHybridPhoneOrTablet() == true ? "Show" : "NORMAL";
-                this.networkButtons[0] = networkFrame.AddToggleButton(0, 0, "<<<", new Button.ListSource2(handlers.SetModeMain), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[1] = networkFrame.AddToggleButton(1, 0, " << ", new Button.ListSource2(handlers.SetModeSecond), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[2] = networkFrame.AddToggleButton(2, 0, " < ", new Button.ListSource2(handlers.SetModeThird), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[3] = networkFrame.AddTextButton(3, 0, text2, "MWIN_TEXBUT_NONE", "Main", textSize, null, null, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[4] = networkFrame.AddToggleButton(4, 0, " > ", new Button.ListSource2(handlers.SetModeFourth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[5] = networkFrame.AddToggleButton(5, 0, " >> ", new Button.ListSource2(handlers.SetModeFifth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[6] = networkFrame.AddToggleButton(6, 0, ">>>", new Button.ListSource2(handlers.SetModeSixth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[7] = networkFrame.AddToggleButton(7, 0, text7, new Button.ListSource2(handlers.SelectSlotSeven), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[8] = networkFrame.AddToggleButton(8, 0, text8, new Button.ListSource2(handlers.SelectSlotEight), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
-                this.networkButtons[9] = networkFrame.AddToggleButton(9, 0, text9, new Button.ListSource2(handlers.SelectSlotNine), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.BwI;
+                this.networkButtons[0] = networkFrame.AddToggleButton(0, 0, "<<<", new Button.ListSource2(handlers.SetModeMain), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[1] = networkFrame.AddToggleButton(1, 0, " << ", new Button.ListSource2(handlers.SetModeSecond), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[2] = networkFrame.AddToggleButton(2, 0, " < ", new Button.ListSource2(handlers.SetModeThird), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[3] = networkFrame.AddTextButton(3, 0, text2, "MWIN_TEXBUT_NONE", "Main", textSize, null, null, handlers.ButtonLayout)?.Button;
+                this.networkButtons[4] = networkFrame.AddToggleButton(4, 0, " > ", new Button.ListSource2(handlers.SetModeFourth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[5] = networkFrame.AddToggleButton(5, 0, " >> ", new Button.ListSource2(handlers.SetModeFifth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[6] = networkFrame.AddToggleButton(6, 0, ">>>", new Button.ListSource2(handlers.SetModeSixth), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[7] = networkFrame.AddToggleButton(7, 0, text7, new Button.ListSource2(handlers.SelectSlotSeven), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[8] = networkFrame.AddToggleButton(8, 0, text8, new Button.ListSource2(handlers.SelectSlotEight), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
+                this.networkButtons[9] = networkFrame.AddToggleButton(9, 0, text9, new Button.ListSource2(handlers.SelectSlotNine), "MWIN_TEXBUT_DEFAULT", "Main", textSize, null, false, false, handlers.ButtonLayout)?.Button;
                 this.heartsGame.GetHeartsGame().A(this.networkButtons[7], false);
                 this.heartsGame.GetHeartsGame().a(this.networkButtons[8], false);
                 this.heartsGame.GetHeartsGame().B(this.networkButtons[9], false);
@@ -475,7 +475,7 @@ namespace App.Menus
                 this.UpdateVisibility();
                 // In full screen the cards use the area above the menu button, minus 6 units of
                 // gap.
-                this.fullScreenArea = this.form.OJ.d(0, 0, this.form.j().W, (int)this.menuButton.aF() - 6);
+                this.fullScreenArea = this.form.RenderState.d(0, 0, this.form.j().W, (int)this.menuButton.aF() - 6);
                 this.heartsGame.GetCards().A(in this.fullScreenArea);
                 List<Button> items = new List<Button>();
                 if (this.chatButton?.n() ?? false)
@@ -505,13 +505,13 @@ namespace App.Menus
                 // button, 10 units from the right. The window then lays out the items between
                 // them.
                 ListUtil.A(items, true).d(leftMargin);
-                ListUtil.a(items, true).g(this.form.Oi.a().W - leftMargin);
+                ListUtil.a(items, true).g(this.form.ScreenMetrics.a().W - leftMargin);
                 base.FindWindow(true).A(items, true, false, null);
                 this.mpsiButton?.at();
             }
             else
             {
-                bool showGameClock = this.heartsGame.GetGameState(true).bQt.bpH;
+                bool showGameClock = this.heartsGame.GetGameState(true).Gameplay.bpH;
                 bool showCurrentClock = this.ShowLocalClock();
                 // Right-edge inset per display layout. It has the same 0..4 index rule as the
                 // margin table in Attach.
@@ -524,7 +524,7 @@ namespace App.Menus
                     6.000f,
                 }[(int)this.form.A(DisplayProfile.Layout.Unset)];
                 float topMargin = 5f;
-                this.menuButton.g(this.form.Oi.a().W - rightMargin);
+                this.menuButton.g(this.form.ScreenMetrics.a().W - rightMargin);
                 if (this.localClockButton != null)
                 {
                     this.localClockButton.d(rightMargin);
@@ -577,7 +577,7 @@ namespace App.Menus
                 {
                     timeText[0].d(rightMargin);
                     timeText[0].E(topMargin);
-                    timeText[1].g(this.form.Oi.a().W - rightMargin);
+                    timeText[1].g(this.form.ScreenMetrics.a().W - rightMargin);
                     timeText[1].E(topMargin);
                     // Pushes animated content to start 5 units below the second clock.
                     this.heartsGame.GetAnimator().A(timeText[1].aG() + 5f);
@@ -784,10 +784,10 @@ namespace App.Menus
             // remains.
             this.menuButton.B(
                 this.TryLoad() == true ||
-                this.heartsGame.GetGameState(true).bQt.bpi == false ||
+                this.heartsGame.GetGameState(true).Gameplay.bpi == false ||
                 this.Opacity > 0f);
             this.localClockButton?.B(this.ShowLocalClock());
-            this.gameClockButton?.B(this.heartsGame.GetGameState(true).bQt.bpH);
+            this.gameClockButton?.B(this.heartsGame.GetGameState(true).Gameplay.bpH);
             float alpha = this.GetBaseAlpha();
             // Full screen ignores the fade and uses the base alpha alone. Otherwise the fade
             // multiplies it, so a base of 0.75 at half opacity gives 0.375.
@@ -818,7 +818,7 @@ namespace App.Menus
             {
                 return false;
             }
-            if (this.heartsGame.GetGameState(true).bQt.bpI >= 1)
+            if (this.heartsGame.GetGameState(true).Gameplay.bpI >= 1)
             {
                 return true;
             }
@@ -838,13 +838,13 @@ namespace App.Menus
             {
                 // With fading on, the bar peaks at 0.75. With fading off it uses the game state's
                 // configured alpha.
-                if (this.heartsGame.GetGameState(true).bQt.bpi == true)
+                if (this.heartsGame.GetGameState(true).Gameplay.bpi == true)
                 {
                     return 0.75f;
                 }
                 else
                 {
-                    return this.heartsGame.GetGameState(true).bQt.bpj;
+                    return this.heartsGame.GetGameState(true).Gameplay.bpj;
                 }
             }
         }
@@ -877,7 +877,7 @@ namespace App.Menus
             {
                 return;
             }
-            this.form.OJ.A(in this.fullScreenArea);
+            this.form.RenderState.A(in this.fullScreenArea);
         }
 
         /// <summary>
@@ -889,7 +889,7 @@ namespace App.Menus
             {
                 return;
             }
-            this.form.OJ.aS();
+            this.form.RenderState.aS();
         }
 
         /// <summary>
@@ -898,15 +898,15 @@ namespace App.Menus
         public override void OnHide()
         {
             bool options = false;
-            if (this.heartsGame.GetGameState(true).bQt.bpi == true &&
+            if (this.heartsGame.GetGameState(true).Gameplay.bpi == true &&
                 this.menuVisible == true &&
                 this.heartsGame.GetMode() == HeartsGame.GameMode.Menu)
             {
                 if (this.Opacity < 1f)
                 {
-                    // Fading in runs at twice the fade-out rate. From 0 it reaches 1 after Op has
+                    // Fading in runs at twice the fade-out rate. From 0 it reaches 1 after DeltaSeconds has
                     // totalled 0.5, against 1.0 for the fade-out.
-                    this.Opacity += 2f * this.form.Op;
+                    this.Opacity += 2f * this.form.DeltaSeconds;
                     if (this.Opacity > 1f)
                     {
                         this.Opacity = 1f;
@@ -916,9 +916,9 @@ namespace App.Menus
             }
             else
             {
-                if (this.heartsGame.GetGameState(true).bQt.bpi == true && this.Opacity > 0f)
+                if (this.heartsGame.GetGameState(true).Gameplay.bpi == true && this.Opacity > 0f)
                 {
-                    this.Opacity -= 1f * this.form.Op;
+                    this.Opacity -= 1f * this.form.DeltaSeconds;
                     // Clamps at 0, so the menu button hides on the next visibility pass.
                     if (this.Opacity <= 0f)
                     {
@@ -931,7 +931,7 @@ namespace App.Menus
             this.FindWindow(false);
             // Runs a fade-out that Hide postponed because the menu had been shown only moments
             // before.
-            if (this.fadeOutTime > 0f && this.menuVisible == true && this.form.oj > this.fadeOutTime)
+            if (this.fadeOutTime > 0f && this.menuVisible == true && this.form.Time > this.fadeOutTime)
             {
                 this.Hide(true);
             }
@@ -984,7 +984,7 @@ namespace App.Menus
         {
             // The game clock refreshes at most once per second unless forced. A zero time means it
             // has never run, so it always passes.
-            if (forceIn == false && this.nextGameClockUpdate != 0f && this.form.oj < this.nextGameClockUpdate)
+            if (forceIn == false && this.nextGameClockUpdate != 0f && this.form.Time < this.nextGameClockUpdate)
             {
                 return;
             }
@@ -999,12 +999,12 @@ namespace App.Menus
             if (this.heartsGame.GetHelpOverlay().A(forceIn) == true)
             {
                 // A forced call sets the text even when the game clock is set to hidden.
-                if (forceIn == true || this.heartsGame.GetGameState(true).bQt.bpH == true)
+                if (forceIn == true || this.heartsGame.GetGameState(true).Gameplay.bpH == true)
                 {
                     this.gameClockButton.A(this.heartsGame.GetHelpOverlay().c()?.Value);
                 }
             }
-            this.nextGameClockUpdate = this.form.oj + 1f;
+            this.nextGameClockUpdate = this.form.Time + 1f;
         }
 
         /// <summary>
@@ -1018,7 +1018,7 @@ namespace App.Menus
                 return;
             }
             // Throttled to once a minute. The minute can therefore lag by up to 60 seconds.
-            if (forceIn == false && this.nextLocalClockUpdate != 0f && this.form.oj < this.nextLocalClockUpdate)
+            if (forceIn == false && this.nextLocalClockUpdate != 0f && this.form.Time < this.nextLocalClockUpdate)
             {
                 return;
             }
@@ -1043,7 +1043,7 @@ namespace App.Menus
                 hour = 12;
             }
             this.localClockButton.A(String.Format("{0}:{1:D2}", hour, minute));
-            this.nextLocalClockUpdate = this.form.oj + 60f;
+            this.nextLocalClockUpdate = this.form.Time + 60f;
         }
 
         /// <summary>
@@ -1052,7 +1052,7 @@ namespace App.Menus
         /// <param name="forceIn">No animation if true</param>
         public void Show(bool forceIn)
         {
-            if (this.heartsGame.GetGameState(true).bQt.bpi == true)
+            if (this.heartsGame.GetGameState(true).Gameplay.bpi == true)
             {
                 this.menuVisible = true;
                 if (forceIn == true)
@@ -1067,7 +1067,7 @@ namespace App.Menus
                 this.Opacity = 1.0f;
                 this.UpdateVisibility();
             }
-            this.fadeInStartTime = this.form.oj;
+            this.fadeInStartTime = this.form.Time;
             this.fadeOutTime = 0f;
             this.heartsGame.GetAnimator().a();
         }
@@ -1085,12 +1085,12 @@ namespace App.Menus
         {
             // A hide request within 2 seconds of showing is postponed by 2 seconds from now, and
             // the per-frame processing carries it out.
-            if (forceOut == false && this.form.oj < this.fadeInStartTime + 2d)
+            if (forceOut == false && this.form.Time < this.fadeInStartTime + 2d)
             {
-                this.fadeOutTime = this.form.oj + 2d;
+                this.fadeOutTime = this.form.Time + 2d;
                 return;
             }
-            if (this.heartsGame.GetGameState(true).bQt.bpi == true)
+            if (this.heartsGame.GetGameState(true).Gameplay.bpi == true)
             {
                 this.menuVisible = false;
                 this.heartsGame.GetAnimator().a();
@@ -1131,13 +1131,13 @@ namespace App.Menus
         /// </summary>
         public override bool HandleInput(in InputEvents.InputEvent input)
         {
-            if (input.BJZ == InputEvents.InputKind.BJV && this.tableKey == input.BjB)
+            if (input.Kind == InputEvents.InputKind.BJV && this.tableKey == input.Key)
             {
                 this.tableKey = null;
                 return true;
             }
-            KeyCode key = input.BjB;
-            if (input.BJZ != InputEvents.InputKind.BJv || (key != KeyCode.Left && key != KeyCode.Right && key != KeyCode.Enter && key != KeyCode.Space) ||
+            KeyCode key = input.Key;
+            if (input.Kind != InputEvents.InputKind.BJv || (key != KeyCode.Left && key != KeyCode.Right && key != KeyCode.Enter && key != KeyCode.Space) ||
                 this.heartsGame.GetMode() != HeartsGame.GameMode.Menu || base.GetHost().aN() == true || this.contextMenu?.a() == true ||
                 this.heartsGame.GetLobbyHost()?.IsInGameOrWaiting() == true)
             {
@@ -1161,7 +1161,7 @@ namespace App.Menus
             }
             if (this.menuButton != null)
             {
-                if (this.heartsGame.GetGameState(true).bQt.bpi == true)
+                if (this.heartsGame.GetGameState(true).Gameplay.bpi == true)
                 {
                     // The menu is shown only when the pointer is in a corner of the 640x480
                     // screen, meaning left of 85 or right of 555 and also above 35 or at or below
@@ -1177,7 +1177,7 @@ namespace App.Menus
                 }
                 // Hover highlighting is tracked only while the bar can be seen, and the look is
                 // refreshed only when the state changes.
-                if ((this.heartsGame.GetGameState(true).bQt.bpi == false) ||
+                if ((this.heartsGame.GetGameState(true).Gameplay.bpi == false) ||
                     (this.Opacity > 0))
                 {
                     if (MathUtil.A(x, y, in this.menuButton.Bounds))
@@ -1212,7 +1212,7 @@ namespace App.Menus
             // In full screen the menu area is squeezed vertically, so Y is scaled back. For
             // example, an area of 360 on a 480 screen gives 0.75, and y = 300 maps to 400.
             float scale = (float)this.fullScreenArea.H /
-                (float)this.form.Oi.A().H;
+                (float)this.form.ScreenMetrics.A().H;
             datum.Y /= scale;
         }
 
@@ -1282,7 +1282,7 @@ namespace App.Menus
                 this.menuButton.e(config.BSZ);
                 this.menuButton.g(menuOverride.Value.Right);
             }
-            this.contextMenu.A(this.menuButton, ChatSession.cln.Bnt, null, null, false, true);
+            this.contextMenu.A(this.menuButton, ChatSession.PopupPlacement.Bnt, null, null, false, true);
             if (menuOverride.HasValue)
             {
                 this.menuButton.a(menuOverride.Value);
@@ -1426,7 +1426,7 @@ namespace App.Menus
             this.networkPanel = null;
             this.networkButtons = null;
             // Restores the default 640x480 area used before any full-screen layout.
-            this.fullScreenArea = this.form.OJ.d(0, 0, 640, 480);
+            this.fullScreenArea = this.form.RenderState.d(0, 0, 640, 480);
             this.heartsGame.GetCards().D();
             if (DeviceDetector.IsHybridPhoneOrTablet() == true)
             {
@@ -1439,7 +1439,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the scores window
         /// </summary>
-        private bool OnScoresChosen(ChatSession.clj item)
+        private bool OnScoresChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.Scores;
             return true;
@@ -1448,7 +1448,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the rules window
         /// </summary>
-        private bool OnRulesChosen(ChatSession.clj item)
+        private bool OnRulesChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.Rules;
             return true;
@@ -1457,7 +1457,7 @@ namespace App.Menus
         /// <summary>
         /// Queue ending the game
         /// </summary>
-        private bool OnEndGameChosen(ChatSession.clj item)
+        private bool OnEndGameChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.EndGame;
             return true;
@@ -1466,7 +1466,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the options window
         /// </summary>
-        private bool OnOptionsChosen(ChatSession.clj item)
+        private bool OnOptionsChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.Options;
             return true;
@@ -1475,7 +1475,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the chat settings window
         /// </summary>
-        private bool OnChatSettingsChosen(ChatSession.clj item)
+        private bool OnChatSettingsChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.ChatSettings;
             return true;
@@ -1484,7 +1484,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the blocked players window
         /// </summary>
-        private bool OnBlockedPlayersChosen(ChatSession.clj item)
+        private bool OnBlockedPlayersChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.BlockedPlayers;
             return true;
@@ -1493,7 +1493,7 @@ namespace App.Menus
         /// <summary>
         /// Queue the return to the menus
         /// </summary>
-        private bool OnMenusChosen(ChatSession.clj item)
+        private bool OnMenusChosen(ChatSession.ChatItem item)
         {
             this.pendingCommand = InGameMenu.MenuCommand.Menus;
             return true;
@@ -1558,7 +1558,7 @@ namespace App.Menus
                     this.AllCreated = false;
                     return null;
                 }
-                Button button = grid.AddToggleButton(row, column, text, action, this.StyleName, "Main", this.SizeName, null, false, false, this.ButtonLayout)?.BwI;
+                Button button = grid.AddToggleButton(row, column, text, action, this.StyleName, "Main", this.SizeName, null, false, false, this.ButtonLayout)?.Button;
                 if (button == null)
                 {
                     this.AllCreated = false;
@@ -1585,32 +1585,32 @@ namespace App.Menus
 
             internal void SetModeMain()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmm, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmm, null);
             }
 
             internal void SetModeSecond()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmn, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmn, null);
             }
 
             internal void SetModeThird()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmo, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmo, null);
             }
 
             internal void SetModeFourth()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmP, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmP, null);
             }
 
             internal void SetModeFifth()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmO, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmO, null);
             }
 
             internal void SetModeSixth()
             {
-                this.Owner.heartsGame.GetHeartsGame().A(GameContext.dbq.bmN, null);
+                this.Owner.heartsGame.GetHeartsGame().A(GameContext.ReplayCommand.bmN, null);
             }
 
             internal void SelectSlotSeven()

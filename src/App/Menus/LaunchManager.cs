@@ -81,14 +81,14 @@ namespace App.Menus
 			Module = new WindowDefs(profile, store, loader);
 			Module.A( in moduleInfo );
 			// Needs Module to be built first, because it reads Module.g.
-			profile.OC = new DisplayProfile.cif(Module.g);
+			profile.OC = new DisplayProfile.WindowedModeHandler(Module.g);
 		}
 
 		//
 		// Display
 		//
 
-		public void StartDisplay( float value, sbyte code, EncryptedStore firstStore, EncryptedStore secondStore, FileSystem2.cej firstHandler, System.Type type, FileSystem2.cel secondHandler, FileSystem2.cek thirdHandler, string firstName, string secondName, FileSystem2.b callbacks, FileSystem2.C settings, in LaunchManager.LaunchState userModule )
+		public void StartDisplay( float value, sbyte code, EncryptedStore firstStore, EncryptedStore secondStore, FileSystem2.cej firstHandler, System.Type type, FileSystem2.UserLoadedHandler secondHandler, FileSystem2.UserFileConvertHandler thirdHandler, string firstName, string secondName, FileSystem2.DeleteUserFilesHandler callbacks, FileSystem2.SharedSettings settings, in LaunchManager.LaunchState userModule )
 		{
 			// Copies the caller's state members into the existing State instance, keeping the same
 			// object reference.
@@ -276,7 +276,7 @@ namespace App.Menus
 					// Can do?
 					if ( pictureSets.CreateGraphics(-1) && pictureSets.GetSetCount() > 0 && pictureSets.GetTextureCount() > 0 )
 					{
-						Engine.Dimension area = profile.Oi.C();
+						Engine.Dimension area = profile.ScreenMetrics.C();
 						pictureSets.SetDrawArea( in area );
 
 						if ( State != null && State.StartAlpha.HasValue )
@@ -296,7 +296,7 @@ namespace App.Menus
 					// The draw-area callback is registered only when the splash set is kept.
 					// Dispose unregisters it with a delegate built from the same method.
 					if ( useSplash )
-						profile.Oi.A( new Metrics.ckn(UpdateDrawArea) );
+						profile.ScreenMetrics.A( new Metrics.SizeChangedHandler(UpdateDrawArea) );
 					else
 					{
 						// Without usable sets or textures, the graphics are released and
@@ -320,7 +320,7 @@ namespace App.Menus
 			if ( sets == null )
 				return;
 
-			Engine.Dimension area = profile.Oi.C();
+			Engine.Dimension area = profile.ScreenMetrics.C();
 
 			sets.SetDrawArea( in area );
 		}
@@ -342,7 +342,7 @@ namespace App.Menus
 			{
 				// Unregisters with a new delegate built from the same method as the one added in
 				// BeginLoad. Delegate equality matches target and method.
-				profile.Oi.a( new Metrics.ckn(UpdateDrawArea) );
+				profile.ScreenMetrics.a( new Metrics.SizeChangedHandler(UpdateDrawArea) );
 				pictureSets.ReleaseGraphics(-1);
 				pictureSets = null;
 			}
@@ -377,7 +377,7 @@ namespace App.Menus
 					// Resolve ramp
 					float j;
 
-					// With no rate set, the ramp moves one unit per unit of profile.Op.
+					// With no rate set, the ramp moves one unit per unit of profile.DeltaSeconds.
 					if ( alphaRate.HasValue )
 						j = alphaRate.Value;
 					else
@@ -386,10 +386,10 @@ namespace App.Menus
 					// Ramp
 					if ( g < h )
 					{
-						// Moves toward the target by rate times profile.Op, then clamps so it
-						// never overshoots. With current 0.2, target 1, rate 2 and Op 0.1, the
+						// Moves toward the target by rate times profile.DeltaSeconds, then clamps so it
+						// never overshoots. With current 0.2, target 1, rate 2 and DeltaSeconds 0.1, the
 						// step gives 0.4.
-						g = g + j * profile.Op;
+						g = g + j * profile.DeltaSeconds;
 
 						if ( g > h )
 							g = h;
@@ -397,7 +397,7 @@ namespace App.Menus
 					else
 						if ( g > h )
 						{
-							g = g - j * profile.Op;
+							g = g - j * profile.DeltaSeconds;
 
 							if ( g < h )
 							{
@@ -432,41 +432,41 @@ namespace App.Menus
 				if ( splashTexture == null )
 				{
 					// With nothing to draw, this call runs instead and returns early.
-					profile.OJ.H();
+					profile.RenderState.H();
 					return;
 				}
 
 				// Fetch if HW set
-				bool isHw = profile.OJ.f(true);
+				bool isHw = profile.RenderState.f(true);
 
-				profile.OJ.A(false, false);
+				profile.RenderState.A(false, false);
 
 				// Pass to render
 				splashTexture.H();
 
 				// Reset default
-				profile.OJ.p();
+				profile.RenderState.p();
 
 				// Flip back if expected
 				if ( isHw )
-					profile.OJ.aL();
+					profile.RenderState.aL();
 			}
 			else
 			{
 				if ( pictureSets == null )
 				{
-					profile.OJ.H();
+					profile.RenderState.H();
 					return;
 				}
 
 				// Fetch HW setting
-				bool isHw = profile.OJ.f(true);
+				bool isHw = profile.RenderState.f(true);
 
 				pictureSets.UpdateAllSets();
 
 				// Flip back if expected
 				if ( isHw )
-					profile.OJ.aL();
+					profile.RenderState.aL();
 			}
 		}
 
@@ -623,7 +623,7 @@ namespace App.Menus
 					DateFormat = LaunchManager.DateFormat.RestOfWorld;
 
 				// Default
-				OptionsSubScreenId = ScreenId.KQ;
+				OptionsSubScreenId = ScreenId.None;
 
 				// Default for mode will detect
 				HybridMode = DeviceDetector.HybridMode.Detect;

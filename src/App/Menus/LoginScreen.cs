@@ -23,9 +23,9 @@ public class LoginScreen : Control {
 			BindContext(user);
 		}
 		// This reads the same value BindContext just set; without a host it leaves displayProfile
-		// null, and the Create*Window methods then fail when they read displayProfile.Oi.
+		// null, and the Create*Window methods then fail when they read displayProfile.ScreenMetrics.
 		if (window != null) {
-			displayProfile = window.Wi;
+			displayProfile = window.Profile;
 		}
 	}
 
@@ -43,7 +43,7 @@ public class LoginScreen : Control {
 			BindContext(user);
 		}
 		if (window != null) {
-			displayProfile = window.Wi;
+			displayProfile = window.Profile;
 		}
 	}
 
@@ -60,7 +60,7 @@ public class LoginScreen : Control {
 		base.BindContext(user);
 		window = user.GetWindow();
 
-		displayProfile = window != null ? window.Wi : null;
+		displayProfile = window != null ? window.Profile : null;
 	}
 
 
@@ -330,7 +330,7 @@ public class LoginScreen : Control {
 		}
 
 		// Needs displayProfile. This throws if the screen was never bound to a host.
-		if (displayProfile.Oi.Sx) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -590,7 +590,7 @@ public class LoginScreen : Control {
 			Log2.LogStep("Could not add buttons to window");
 		}
 
-		if (displayProfile.Oi.Sx) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -848,7 +848,7 @@ public class LoginScreen : Control {
 			Log2.LogStep("Could not add buttons to window");
 		}
 
-		if (displayProfile.Oi.Sx) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -1098,7 +1098,7 @@ public class LoginScreen : Control {
 			Log2.LogStep("Could not add buttons to window");
 		}
 
-		if (displayProfile.Oi.Sx) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -1353,7 +1353,7 @@ public class LoginScreen : Control {
 			Log2.LogStep("Could not add buttons to window");
 		}
 
-		if (displayProfile.Oi.Sx) {
+		if (displayProfile.ScreenMetrics.IsDesktop) {
 			loginWindow.A(true, false);
 		}
 
@@ -1585,7 +1585,7 @@ public class LoginScreen : Control {
 
 	/// <summary>
 	/// Set by BindContext from the host's window. It is read when a window is created, to check
-	/// Oi.Sx.
+	/// ScreenMetrics.IsDesktop.
 	/// </summary>
 	public DisplayProfile displayProfile;
 	public WindowWorkspace loginCollection;

@@ -28,7 +28,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		}
 		if (window != null)
 		{
-			Device = window.Wi;
+			Device = window.Profile;
 		}
 	}
 	public MessageWindowScreen(App.Widgets.ScreenHost pMCol) : base(pMCol)
@@ -41,7 +41,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		}
 		if (window != null)
 		{
-			Device = window.Wi;
+			Device = window.Profile;
 		}
 	}
 	/// <summary>
@@ -53,7 +53,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		global::Utilities.Log2.LogCondition(pMCol != null && pMCol.GetWindow() != null, "");
 		base.BindContext(pMCol);
 		window = pMCol.GetWindow();
-		Device = window != null ? window.Wi : null;
+		Device = window != null ? window.Profile : null;
 	}
 	/// <summary>
 	/// The screen is bound before it is handed to the host, so Device is set before any window
@@ -288,7 +288,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		// Device is read without a null check. The screen must be bound through BindContext, a
 		// constructor with a host, or AttachAndRun before any Create*Window runs, or this line
 		// throws.
-		if (Device.Oi.Sx)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}
@@ -456,7 +456,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		{
 			global::Utilities.Log2.LogStep("Could not add buttons to window");
 		}
-		if (Device.Oi.Sx)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}
@@ -622,7 +622,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		{
 			global::Utilities.Log2.LogStep("Could not add buttons to window");
 		}
-		if (Device.Oi.Sx)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}
@@ -783,7 +783,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		{
 			global::Utilities.Log2.LogStep("Could not add buttons to window");
 		}
-		if (Device.Oi.Sx)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}
@@ -943,7 +943,7 @@ public class MessageWindowScreen : App.Widgets.Control
 		{
 			global::Utilities.Log2.LogStep("Could not add buttons to window");
 		}
-		if (Device.Oi.Sx)
+		if (Device.ScreenMetrics.IsDesktop)
 		{
 			MainWindow.A(true, true);
 		}

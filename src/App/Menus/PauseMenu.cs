@@ -30,7 +30,7 @@ public class PauseMenu : Control
         }
         if (window != null)
         {
-            Display = window.Wi;
+            Display = window.Profile;
         }
     }
 
@@ -44,7 +44,7 @@ public class PauseMenu : Control
         }
         if (window != null)
         {
-            Display = window.Wi;
+            Display = window.Profile;
         }
     }
 
@@ -55,7 +55,7 @@ public class PauseMenu : Control
 
         base.BindContext (sim);
         window = sim.GetWindow();
-        Display = window != null ? window.Wi : null;
+        Display = window != null ? window.Profile : null;
     }
 
     /// <summary>
@@ -238,7 +238,7 @@ public class PauseMenu : Control
 
         // Display is read without a null check, so BindContext must have set it before a window is
         // built.
-        if (Display.Oi.Sx)
+        if (Display.ScreenMetrics.IsDesktop)
         {
             MainWindow.A (true, true);
         }
@@ -328,7 +328,7 @@ public class PauseMenu : Control
                 // Don't return. Continue to build window.
         }
 
-        if (Display.Oi.Sx)
+        if (Display.ScreenMetrics.IsDesktop)
         {
             MainWindow.A (true, true);
         }

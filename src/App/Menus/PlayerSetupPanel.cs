@@ -9,7 +9,7 @@ namespace App.Menus
         /// The panel keeps one reference per widget it builds. The Build*Widgets methods null every
         /// one of them first and then refill them, so the fields always describe the most recent
         /// layout, or hold null where creation failed. Profile must be non-null before any
-        /// Create*Window method runs, because each one reads Profile.Oi.Sx without checking it.
+        /// Create*Window method runs, because each one reads Profile.ScreenMetrics.IsDesktop without checking it.
         /// </summary>
         public global::Utilities.DisplayProfile Profile;
         
@@ -71,7 +71,7 @@ namespace App.Menus
                 // This covers the case where host was null but the base constructor already
                 // supplied window. When BindContext ran, this repeats its assignment with the same
                 // value.
-                Profile = window.Wi;
+                Profile = window.Profile;
             }        
         }
         
@@ -94,7 +94,7 @@ namespace App.Menus
             {
                 // Reached even without a host, so a window set by the base constructor still
                 // yields a Profile.
-                Profile = window.Wi;
+                Profile = window.Profile;
             }
         }
 
@@ -113,7 +113,7 @@ namespace App.Menus
             window = host.GetWindow();        
             // Profile always follows the window just taken from the host. Rebinding to another
             // host therefore also replaces the Profile used for layout decisions.
-            Profile = window != null ? window.Wi : null;        
+            Profile = window != null ? window.Profile : null;        
         }
       
 //===============================================================================
@@ -444,7 +444,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.Sx)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Desktop passes (true, true); every other layout passes (true, false) at this
                 // point. Profile must be non-null here.
@@ -868,7 +868,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.Sx)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Phone portrait passes false as the second argument, where desktop passes true.
                 MainWindow.A(true, false);
@@ -1282,7 +1282,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.Sx)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Same (true, false) arguments as the other non-desktop layouts.
                 MainWindow.A(true, false);
@@ -1700,7 +1700,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.Sx)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Same (true, false) arguments as the phone layouts.
                 MainWindow.A(true, false);
@@ -2107,7 +2107,7 @@ namespace App.Menus
 
             //-------------------------------------------        
             
-            if(Profile.Oi.Sx)
+            if(Profile.ScreenMetrics.IsDesktop)
             {
                 // Same (true, false) arguments as the other non-desktop layouts.
                 MainWindow.A(true, false);

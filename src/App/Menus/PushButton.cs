@@ -38,7 +38,7 @@ namespace App.Menus
             public PushButton(WindowManager manager, string name, ButtonContainer container, string textureName, string overlayName, float left, float top, float width, float height) : base(manager, name, container, Button.ButtonKind.Mark, textureName, overlayName, left, top, width, height)
             {
                   // Display Settings
-                  metrics = manager.Wi.T();
+                  metrics = manager.Profile.T();
                   // Starts from the no-close-button state. A close button is added only by
                   // SetAction or SetActionWithArgs.
                   Reset();
@@ -135,7 +135,7 @@ namespace App.Menus
             // Draw the title
             internal override void Draw()
             {
-                  if (Host == null || Host.Wu == null)
+                  if (Host == null || Host.Textures == null)
                   {
                         return;
                   }
@@ -170,8 +170,8 @@ namespace App.Menus
                         Present();
 
                         // Draw the heading as a special tile bar
-                        Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.BackHeading), Renderer.State.Normal, Bounds.X, Bounds.Y, width, titleHeight, colour);
-                        Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.BackMain), Renderer.State.Normal, Bounds.X, Bounds.Y + titleHeight, Bounds.W, Bounds.H - titleHeight, colour);
+                        Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.BackHeading), Renderer.State.Normal, Bounds.X, Bounds.Y, width, titleHeight, colour);
+                        Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.BackMain), Renderer.State.Normal, Bounds.X, Bounds.Y + titleHeight, Bounds.W, Bounds.H - titleHeight, colour);
 
                         // Draw the backgound widgets
                         float savedHeight = Bounds.H; Bounds.H = titleHeight;
@@ -207,7 +207,7 @@ namespace App.Menus
                               }
 
                               // Close button rectangle
-                              Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.PushButton), state, closeX, Bounds.Y + item.BTd, item.BTc, closeHeight, colour);
+                              Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.PushButton), state, closeX, Bounds.Y + item.BTd, item.BTc, closeHeight, colour);
 
                               if (!az())
                               {

@@ -428,12 +428,12 @@ namespace App.Menus
             {
                 if (eventKind == 1)
                 {
-                    RaiseEvent(WindowManager.cnn.BRN);
+                    RaiseEvent(WindowManager.ButtonNotice.BRN);
                 }
                 else
                     if (eventKind == 2)
                     {
-                        RaiseEvent(WindowManager.cnn.BRn);
+                        RaiseEvent(WindowManager.ButtonNotice.BRn);
                     }
             }
         }
@@ -785,13 +785,13 @@ namespace App.Menus
             tint = A(tint);
             if (CanScrollBack)
             {
-                Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.LeftArrow), state, Bounds.X + style.Bsg, top, style.Bsf, style.BsH, tint);
+                Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.LeftArrow), state, Bounds.X + style.Bsg, top, style.Bsf, style.BsH, tint);
             }
             if (CanScrollForward)
             {
-                Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.RightArrow), state, Bounds.X + Bounds.W - style.Bsf - style.Bsg, top, style.Bsf, style.BsH, tint);
+                Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.RightArrow), state, Bounds.X + Bounds.W - style.Bsf - style.Bsg, top, style.Bsf, style.BsH, tint);
             }
-            Host.Wu.A(Host.Wu.a(Renderer.StandardTexture.ScrollButton), Renderer.State.Normal, thumbX, top, style.Bsh * @as(), thumbHeight, tint);
+            Host.Textures.A(Host.Textures.a(Renderer.StandardTexture.ScrollButton), Renderer.State.Normal, thumbX, top, style.Bsh * @as(), thumbHeight, tint);
         }
 
         /// <summary>
@@ -929,7 +929,7 @@ namespace App.Menus
                 }
             if (currentValue != previous)
             {
-                RaiseEvent(WindowManager.cnn.BRn);
+                RaiseEvent(WindowManager.ButtonNotice.BRn);
             }
             return true;
         }
@@ -1038,8 +1038,8 @@ namespace App.Menus
 
         /// <summary>
         /// Horizontal stick movement moves the slider by a fraction of the whole range. That
-        /// fraction is x × 0.2 × acceleration × Display.Op, per call. For example, with x at 1, a
-        /// factor of 1 and Op at 0.016, it moves about 0.32% of the range.
+        /// fraction is x × 0.2 × acceleration × Display.DeltaSeconds, per call. For example, with x at 1, a
+        /// factor of 1 and DeltaSeconds at 0.016, it moves about 0.32% of the range.
         /// </summary>
         internal override bool HandleAnalogPair(float x, float y)
         {
@@ -1052,7 +1052,7 @@ namespace App.Menus
                 accelerator = new DragAccelerator(1);
             }
             var factor = accelerator.Accelerate(Display, x);
-            MoveBy(x * 0.2f * factor * Display.Op, true);
+            MoveBy(x * 0.2f * factor * Display.DeltaSeconds, true);
             return true;
         }
 

@@ -16,7 +16,7 @@ namespace App.Menus {
 		public TournamentScreen(CabinetSession session, ScreenHost host, ScreenId screenId) : base(host, screenId) {
 			_model_tournament = session;
 			_gameControl = host;
-			_layout = _gameControl.GetWindow().Wi;
+			_layout = _gameControl.GetWindow().Profile;
 			Log2.LogCondition(_layout != null, "");
 			_animation = new TrophyRenderer(_layout);
 		}
@@ -388,7 +388,7 @@ namespace App.Menus {
 				if (doButtonZoom) { if (bubbleArea != null) bubbleArea = DimensionExtensions.G(bubbleArea.Value, buttonzoom_scale); else bubbleArea = DimensionExtensions.G(in area, buttonzoom_scale); }
 				// Avatars are drawn faded by capping their fade alpha for this one draw and then
 				// clearing the cap, so the fade does not carry over to later draws.
-				if (colour != null && colour.Value.dmn < 1) { player.Avatar.SetMaxFadeAlpha(colour.Value.dmn); player.Avatar.ShowBubble(bubbleArea != null ? bubbleArea.Value : area, true, true, true, true); player.Avatar.SetMaxFadeAlpha(null); }
+				if (colour != null && colour.Value.A < 1) { player.Avatar.SetMaxFadeAlpha(colour.Value.A); player.Avatar.ShowBubble(bubbleArea != null ? bubbleArea.Value : area, true, true, true, true); player.Avatar.SetMaxFadeAlpha(null); }
 				else player.Avatar.ShowBubble(bubbleArea != null ? bubbleArea.Value : area, true, true, true, true);
 			} else if (player.Texture != null && player.Rating > 0) {
 				var pictureArea = DimensionExtensions.SetWidthAroundCenter(in area, area.H * player.Rating * sizeScale);
@@ -399,7 +399,7 @@ namespace App.Menus {
 				player.Texture.A(in player.Portrait, false); player.Texture.B(in pictureArea);
 				// The tint is put back to white after drawing because the texture is shared
 				// between every cell that shows this player.
-				if (colour != null && colour.Value.dmn < 1) { player.Texture.A(colour.Value); player.Texture.H(); player.Texture.A((ColourRGBA)Colour.White); }
+				if (colour != null && colour.Value.A < 1) { player.Texture.A(colour.Value); player.Texture.H(); player.Texture.A((ColourRGBA)Colour.White); }
 				else player.Texture.H();
 			}
 		}
@@ -569,7 +569,7 @@ namespace App.Menus {
 				if (_justFinishedCompetitionDataAccum < 1 && !_focusOnline) {
 					// The trophy reveal moves from 0 to 1 at twice the frame time and stops at 1,
 					// so it takes about half a second. It is paused while the table fades.
-					_justFinishedCompetitionDataAccum += _layout.Op * 2;
+					_justFinishedCompetitionDataAccum += _layout.DeltaSeconds * 2;
 					if (_justFinishedCompetitionDataAccum > 1) _justFinishedCompetitionDataAccum = 1;
 				}
 				if (!_focusOnline) _animation.GetSpread(false).c();
@@ -582,14 +582,14 @@ namespace App.Menus {
 				var topBottomS = _justFinishedCompetitionMult.H;
 				var titleHeightIncludingAdsOffset = 0f;
 				if (_table_button != null) {
-					var refSizeH = _layout.Oi.a().HalfWidth;
+					var refSizeH = _layout.ScreenMetrics.a().HalfWidth;
 					// This is the offset of the table button from the half-width, as a fraction of
 					// the half-width. It is used to shift the trophy and the spread by the same
 					// amount.
 					titleHeightIncludingAdsOffset = (refSizeH - _table_button.ag()) / refSizeH;
 				}
-				var trophyArea = DimensionExtensions.SetSizeAroundCenter2(_layout.Oi.C(), 0.3f * leftRightS * _justFinishedCompetitionMaxScale.W, 0.22f * topBottomS * _justFinishedCompetitionMaxScale.H);
-				var movedArea = DimensionExtensions.Translate(in trophyArea, -titleHeightIncludingAdsOffset * _layout.Oi.a().HalfWidth, _layout.Oi.a().H * 0.007f * topBottomS);
+				var trophyArea = DimensionExtensions.SetSizeAroundCenter2(_layout.ScreenMetrics.C(), 0.3f * leftRightS * _justFinishedCompetitionMaxScale.W, 0.22f * topBottomS * _justFinishedCompetitionMaxScale.H);
+				var movedArea = DimensionExtensions.Translate(in trophyArea, -titleHeightIncludingAdsOffset * _layout.ScreenMetrics.a().HalfWidth, _layout.ScreenMetrics.a().H * 0.007f * topBottomS);
 				_animation.DrawTrophy(_table_button?.Bn(), _justFinishedCompetitionData, in movedArea, false, _justFinishedCompetitionDataAccum);
 				_animation.DrawSpread(_justFinishedCompetitionData.Kind, -titleHeightIncludingAdsOffset, 0, 0.87f * _justFinishedCompetitionMult.W * _justFinishedCompetitionMaxScale.W, 0.85f * _justFinishedCompetitionMult.H * _justFinishedCompetitionMaxScale.H, _justFinishedCompetitionDataAccum);
 			}

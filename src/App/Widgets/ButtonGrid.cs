@@ -249,8 +249,8 @@ namespace App.Widgets {
 		#endregion
 		#region Constructors
 		public ButtonGrid(Window window, int columns = 1, int rows = 1, bool autoFit = true, sbyte gap = (sbyte)0, sbyte secondaryGap = (sbyte)0) {
-			Log2.LogCondition(window?.YV?.Wi != null, "");
-			this.displayProfile = window?.YV?.Wi;
+			Log2.LogCondition(window?.YV?.Profile != null, "");
+			this.displayProfile = window?.YV?.Profile;
 			this.Gap = gap;
 			this.secondaryGap = secondaryGap;
 			this.InitializeTracks(columns, rows);
@@ -283,7 +283,7 @@ namespace App.Widgets {
 		/// Returns null without creating a backdrop when the path is empty, the file is missing or
 		/// the texture fails to load.
 		/// </summary>
-		public Button SetBackdropImage(string path, TexCoords? texCoords = null, Texture.ckb? parts = null, ColourRGBA? colour = null,
+		public Button SetBackdropImage(string path, TexCoords? texCoords = null, Texture.BackdropParts? parts = null, ColourRGBA? colour = null,
 			bool padded = true, Margin? margin = null) {
 			if(StringUtil.A(path)) {
 				Log2.LogNoteD(null);
@@ -292,7 +292,7 @@ namespace App.Widgets {
 			if(!FileStore.h(path, true)) {
 				return null;
 			}
-			backdropTexture = new Texture(this.window.YV.Wi, null, false);
+			backdropTexture = new Texture(this.window.YV.Profile, null, false);
 			if(!backdropTexture.A(path, false, Texture.RenderPass.BMv)) {
 				backdropTexture = null;
 				return null;
@@ -310,7 +310,7 @@ namespace App.Widgets {
 			}
 			return backdropButton;
 		}
-		public Button SetBackdropButton(Texture texture, TexCoords? texCoords, Texture.ckb? parts = null, ColourRGBA? colour = null,
+		public Button SetBackdropButton(Texture texture, TexCoords? texCoords, Texture.BackdropParts? parts = null, ColourRGBA? colour = null,
 			bool padded = true, Margin? margin = null) {
 			if(texture == null) {
 				Log2.LogNoteD(null);
@@ -633,21 +633,21 @@ namespace App.Widgets {
 			if(manager == null) {
 				return 0;
 			}
-			return manager.M().BSz + this.CellPadding.CRZ + extra;
+			return manager.M().BSz + this.CellPadding.Vertical + extra;
 		}
 		public float TallButtonHeight(float extra = 0) {
 			var manager = GetWindowManager();
 			if(manager == null) {
 				return 0;
 			}
-			return manager.M().BSz * 1.5f + this.CellPadding.CRZ + extra;
+			return manager.M().BSz * 1.5f + this.CellPadding.Vertical + extra;
 		}
 		public float ShortButtonHeight(float extra = 0) {
 			var manager = GetWindowManager();
 			if(manager == null) {
 				return 0;
 			}
-			return manager.M().BSz * 0.75f + this.CellPadding.CRZ + extra;
+			return manager.M().BSz * 0.75f + this.CellPadding.Vertical + extra;
 		}
 		public bool FitRowToDoubleButton(int row) {
 			var manager = GetWindowManager();
@@ -655,7 +655,7 @@ namespace App.Widgets {
 				return false;
 			}
 			var metrics = manager.M();
-			return SetRowPixels(row, metrics.BSz * 2f + this.CellPadding.CRZ);
+			return SetRowPixels(row, metrics.BSz * 2f + this.CellPadding.Vertical);
 		}
 		#endregion
 		#region Internals
@@ -936,7 +936,7 @@ namespace App.Widgets {
 		}
 		#endregion
 		#region Custom
-		public GridCell AddCustomButton(int column, int row, ChatSource.RowOptions rowOptions = null, ChatSource.cqh rowSource = null, int? count = null, ChatSource.ButtonAnchor? anchor = null, int? anchorOffset = null,
+		public GridCell AddCustomButton(int column, int row, ChatSource.RowOptions rowOptions = null, ChatSource.ColumnOptions rowSource = null, int? count = null, ChatSource.ButtonAnchor? anchor = null, int? anchorOffset = null,
 			string section = "Main", string category = "Buttons", ColourRGBA? colour = null, Button.ListSource2 source = null, CellOptions options = null) {
 			ButtonSpec data = new ButtonSpec {
 				Kind = Button.ButtonKind.Tab,
@@ -1272,11 +1272,11 @@ namespace App.Widgets {
 					result.StarWeight = inner.StarWeight;
 				}
 				if(inner.PixelSize > 0f) {
-					result.PixelSize = inner.PixelSize + CellPadding.CRy;
+					result.PixelSize = inner.PixelSize + CellPadding.Horizontal;
 				} else {
-					result.PixelSize = CellPadding.CRy;
+					result.PixelSize = CellPadding.Horizontal;
 				}
-				result.PixelSize += child.SubGrid.Padding.CRy;
+				result.PixelSize += child.SubGrid.Padding.Horizontal;
 				return result;
 			}
 			var layout = cellLayouts[column, row];
@@ -1287,9 +1287,9 @@ namespace App.Widgets {
 				return result;
 			}
 			if(layout.ResolvedWidth != null) {
-				result.PixelSize = layout.ResolvedWidth.Value + CellPadding.CRy;
+				result.PixelSize = layout.ResolvedWidth.Value + CellPadding.Horizontal;
 			} else if(layout.BaseWidth > 0f) {
-				result.PixelSize = layout.BaseWidth + CellPadding.CRy;
+				result.PixelSize = layout.BaseWidth + CellPadding.Horizontal;
 			}
 			return result;
 		}
@@ -1311,11 +1311,11 @@ namespace App.Widgets {
 					result.StarWeight = inner.StarWeight;
 				}
 				if(inner.PixelSize > 0f) {
-					result.PixelSize = inner.PixelSize + CellPadding.CRZ;
+					result.PixelSize = inner.PixelSize + CellPadding.Vertical;
 				} else {
-					result.PixelSize = CellPadding.CRZ;
+					result.PixelSize = CellPadding.Vertical;
 				}
-				result.PixelSize += child.SubGrid.Padding.CRZ;
+				result.PixelSize += child.SubGrid.Padding.Vertical;
 				return result;
 			}
 			var layout = cellLayouts[column, row];
@@ -1324,9 +1324,9 @@ namespace App.Widgets {
 				return result;
 			}
 			if(layout.ResolvedHeight != null) {
-				result.PixelSize = layout.ResolvedHeight.Value + CellPadding.CRZ;
+				result.PixelSize = layout.ResolvedHeight.Value + CellPadding.Vertical;
 			} else if(layout.BaseHeight > 0f) {
-				result.PixelSize = layout.BaseHeight + CellPadding.CRZ;
+				result.PixelSize = layout.BaseHeight + CellPadding.Vertical;
 			}
 			return result;
 		}
@@ -1374,7 +1374,7 @@ namespace App.Widgets {
 							layout.WidthResolved = true;
 							layout.BaseWidth = sizing.MeasuredSize.W;
 							layout.ResolvedWidth = sizing.SpecifiedWidth;
-							layout.LeftMargin = CellPadding.CRy;
+							layout.LeftMargin = CellPadding.Horizontal;
 						}
 					}
 					if(!layout.HeightResolved) {
@@ -1400,7 +1400,7 @@ namespace App.Widgets {
 							layout.HeightResolved = true;
 							layout.BaseHeight = sizing.MeasuredSize.H;
 							layout.ResolvedHeight = sizing.SpecifiedHeight;
-							layout.TopMargin = CellPadding.CRZ;
+							layout.TopMargin = CellPadding.Vertical;
 						}
 					}
 				}
@@ -1410,8 +1410,8 @@ namespace App.Widgets {
 			if(ColumnCount() <= 0 || RowCount() <= 0) {
 				return;
 			}
-			AllocateTracks(true, ref columnSizes, ColumnCount(), RowCount(), width, columns, Padding.CRy);
-			AllocateTracks(false, ref rowSizes, RowCount(), ColumnCount(), height, rows, Padding.CRZ, false);
+			AllocateTracks(true, ref columnSizes, ColumnCount(), RowCount(), width, columns, Padding.Horizontal);
+			AllocateTracks(false, ref rowSizes, RowCount(), ColumnCount(), height, rows, Padding.Vertical, false);
 			FitSubGrids(width, height, fit);
 		}
 		/// <summary>
@@ -1423,7 +1423,7 @@ namespace App.Widgets {
 		private void FitSubGrids(float width, float height, bool fit) {
 			// availableSize and usedSize are also read by GetCellBounds on sub-grids to centre
 			// their content. So Layout has to run before the bounds of any child are asked for.
-			availableSize = new Size(width - Padding.CRy, height - Padding.CRZ);
+			availableSize = new Size(width - Padding.Horizontal, height - Padding.Vertical);
 			usedSize = new Size(columnSizes.Sum(), rowSizes.Sum());
 			if(parent != null) {
 				var parentBounds = parent.GetCellBounds(parentColumn, parentRow, cellOptions, false);
@@ -1438,7 +1438,7 @@ namespace App.Widgets {
 						cells[i, j].SubGrid.Layout(bounds.W, bounds.H, false);
 						var used = cells[i, j].SubGrid.usedSize;
 						if(used.W > bounds.W) {
-							var wantedWidth = used.W + Padding.CRy;
+							var wantedWidth = used.W + Padding.Horizontal;
 							if(wantedWidth > columnSizes[i]) {
 								// A track that already equals the full available size is not grown
 								// again. Without this check, a sub-grid wider than the whole
@@ -1463,7 +1463,7 @@ namespace App.Widgets {
 							}
 						}
 						if(used.H > bounds.H) {
-							var wantedHeight = used.H + Padding.CRZ;
+							var wantedHeight = used.H + Padding.Vertical;
 							if(wantedHeight > rowSizes[j]) {
 								if(wantedHeight < availableSize.H || rowSizes[j] != availableSize.H) {
 									if(rows[j].Mode != TrackMode.Pixel) {
@@ -1668,8 +1668,8 @@ namespace App.Widgets {
 			}
 			float width = right - left;
 			float height = bottom - top;
-			width -= CellPadding.CRy;
-			height -= CellPadding.CRZ;
+			width -= CellPadding.Horizontal;
+			height -= CellPadding.Vertical;
 			float fullWidth = width;
 			float baseLeft = left;
 			float? specifiedWidth = null;

@@ -37,7 +37,7 @@ namespace App.Widgets
         /// <summary>
         /// Where the pop-up opens relative to what it is opened from.
         /// </summary>
-        public enum cln
+        public enum PopupPlacement
         {
             Bnt = 0,
         }
@@ -48,14 +48,14 @@ namespace App.Widgets
 
         public delegate bool ChatTextFilter(string text);
 
-        public delegate bool ChatTextErrorHandler(clj item);
+        public delegate bool ChatTextErrorHandler(ChatItem item);
 
         /// <summary>
         /// An item: its text, the page it opens (Bnq) and the bubble effect sent with it (BnS).
         /// </summary>
-        public class clj
+        public class ChatItem
         {
-            public f Bnq;
+            public ChatPage Bnq;
 
             public string Bnr;
 
@@ -72,31 +72,31 @@ namespace App.Widgets
         /// <summary>
         /// A page of items.
         /// </summary>
-        public class f
+        public class ChatPage
         {
             public readonly string Name;
 
-            public List<clj> BOI = new List<clj>();
+            public List<ChatItem> Items = new List<ChatItem>();
 
-            public f(string name)
+            public ChatPage(string name)
             {
                 Name = name;
             }
 
-            public void a(clj item)
+            public void a(ChatItem item)
             {
-                BOI.Add(item);
+                Items.Add(item);
             }
 
             /// <summary>
             /// Removes the first item that opens the given page.
             /// </summary>
-            public void A(f page)
+            public void A(ChatPage page)
             {
-                int index = BOI.FindIndex(item => item.Bnq == page);
+                int index = Items.FindIndex(item => item.Bnq == page);
                 if (index >= 0)
                 {
-                    BOI.RemoveAt(index);
+                    Items.RemoveAt(index);
                 }
             }
         }
@@ -107,9 +107,9 @@ namespace App.Widgets
 
         private const string MainPage = "Main";
 
-        private readonly List<f> pages = new List<f>();
+        private readonly List<ChatPage> pages = new List<ChatPage>();
 
-        private readonly Stack<f> shown = new Stack<f>();
+        private readonly Stack<ChatPage> shown = new Stack<ChatPage>();
 
         private ChatTextCallback namesCallback;
 
@@ -143,10 +143,10 @@ namespace App.Widgets
 
         public ChatSession()
         {
-            pages.Add(new f(MainPage));
+            pages.Add(new ChatPage(MainPage));
         }
 
-        public f A(bool create)
+        public ChatPage A(bool create)
         {
             return A(MainPage, create, false);
         }
@@ -154,12 +154,12 @@ namespace App.Widgets
         /// <summary>
         /// The page of that name; made when create is true.
         /// </summary>
-        public f A(string name, bool? create, bool log)
+        public ChatPage A(string name, bool? create, bool log)
         {
-            f page = pages.Find(p => StringUtil.AreEqual(p.Name, name));
+            ChatPage page = pages.Find(p => StringUtil.AreEqual(p.Name, name));
             if (page == null && create == true)
             {
-                page = new f(name);
+                page = new ChatPage(name);
                 pages.Add(page);
             }
             if (page == null && log)
@@ -172,9 +172,9 @@ namespace App.Widgets
         /// <summary>
         /// Puts the items of a page on the main page.
         /// </summary>
-        public void a(f page, bool log)
+        public void a(ChatPage page, bool log)
         {
-            f main = A(false);
+            ChatPage main = A(false);
             if (page == null || page == main)
             {
                 if (log)
@@ -183,7 +183,7 @@ namespace App.Widgets
                 }
                 return;
             }
-            foreach (clj item in page.BOI)
+            foreach (ChatItem item in page.Items)
             {
                 main.a(item);
             }
@@ -194,15 +194,15 @@ namespace App.Widgets
         /// </summary>
         public void a(string name, bool? onlyIfEmpty, bool log)
         {
-            f page = A(name, false, log);
-            if (page == null || onlyIfEmpty == true && page.BOI.Count > 0)
+            ChatPage page = A(name, false, log);
+            if (page == null || onlyIfEmpty == true && page.Items.Count > 0)
             {
                 return;
             }
             pages.Remove(page);
-            foreach (f other in pages)
+            foreach (ChatPage other in pages)
             {
-                other.BOI.RemoveAll(item => item.Bnq == page);
+                other.Items.RemoveAll(item => item.Bnq == page);
             }
         }
 
@@ -250,14 +250,14 @@ namespace App.Widgets
         {
             A();
             pages.Clear();
-            pages.Add(new f(MainPage));
+            pages.Add(new ChatPage(MainPage));
         }
 
         public void D()
         {
-            foreach (f page in pages)
+            foreach (ChatPage page in pages)
             {
-                page.BOI.Clear();
+                page.Items.Clear();
             }
         }
 
@@ -266,7 +266,7 @@ namespace App.Widgets
             pages.RemoveAll(p => !StringUtil.AreEqual(p.Name, MainPage));
             if (!keepMain)
             {
-                A(false).BOI.Clear();
+                A(false).Items.Clear();
             }
         }
 
@@ -275,10 +275,10 @@ namespace App.Widgets
         /// </summary>
         public void A(string text, ChatTextErrorHandler handler, bool first)
         {
-            clj item = new clj { Bnr = text, Handler = handler };
+            ChatItem item = new ChatItem { Bnr = text, Handler = handler };
             if (first)
             {
-                A(false).BOI.Insert(0, item);
+                A(false).Items.Insert(0, item);
             }
             else
             {
@@ -298,7 +298,7 @@ namespace App.Widgets
             }
         }
 
-        private void Read(f page, string[] lines)
+        private void Read(ChatPage page, string[] lines)
         {
             if (lines == null)
             {
@@ -322,7 +322,7 @@ namespace App.Widgets
                 if (line.StartsWith(">", StringComparison.Ordinal))
                 {
                     string name = line.Substring(1).Trim();
-                    page.a(new clj { Bnr = name, Bnq = A(name, true, false) });
+                    page.a(new ChatItem { Bnr = name, Bnq = A(name, true, false) });
                     continue;
                 }
 
@@ -333,14 +333,14 @@ namespace App.Widgets
 
                 foreach (string text in ExpandNames(line))
                 {
-                    page.a(new clj { Bnr = text });
+                    page.a(new ChatItem { Bnr = text });
                 }
             }
         }
 
-        private void Fill(f page)
+        private void Fill(ChatPage page)
         {
-            if (page.BOI.Count == 0 && loader != null)
+            if (page.Items.Count == 0 && loader != null)
             {
                 Read(page, loader(page.Name));
             }
@@ -399,12 +399,12 @@ namespace App.Widgets
         /// chat settings and blocked players menus are; keep holds the button's area as it is now,
         /// else every page shown is placed at the button's area then. popupScale scales its list.
         /// </summary>
-        public bool A(Button from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
+        public bool A(Button from, PopupPlacement placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
             return Open(from?.J(), from, popupScale, toggle, keep);
         }
 
-        public bool A(WindowManager from, cln placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
+        public bool A(WindowManager from, PopupPlacement placement, Microsoft.Xna.Framework.Vector2? popupScale, object data, bool toggle, bool keep)
         {
             return Open(from, null, popupScale, toggle, keep);
         }
@@ -417,9 +417,9 @@ namespace App.Widgets
                 return false;
             }
 
-            f main = A(false);
+            ChatPage main = A(false);
             Fill(main);
-            if (main.BOI.Count == 0)
+            if (main.Items.Count == 0)
             {
                 return false;
             }
@@ -441,7 +441,7 @@ namespace App.Widgets
         /// </summary>
         private void ShowPage()
         {
-            f page = GetShownPage();
+            ChatPage page = GetShownPage();
             if (popupHost == null || page == null)
             {
                 return;
@@ -449,8 +449,8 @@ namespace App.Widgets
 
             float row = Math.Max(popupHost.M().BSz, 20f) * scale.Y;
             string title = StringUtil.AreEqual(page.Name, MainPage) ? null : page.Name;
-            float height = (title != null ? row + 10f : 10f) + page.BOI.Count * (row + 2f) + row + 20f;
-            popupHost.ShowChooser(title, null, page.BOI.Count, page.BOI.Count, 260f * scale.X, height, (index, button) => page.BOI[index].ToString(), false, true, new Engine.IntHolder(selected), index => pendingChoice = index, null, OnPopupClosed);
+            float height = (title != null ? row + 10f : 10f) + page.Items.Count * (row + 2f) + row + 20f;
+            popupHost.ShowChooser(title, null, page.Items.Count, page.Items.Count, 260f * scale.X, height, (index, button) => page.Items[index].ToString(), false, true, new Engine.IntHolder(selected), index => pendingChoice = index, null, OnPopupClosed);
             popupWindow = popupHost.GetLastDialog();
             popupHost.GetDialogList()?.b(scale.X, scale.Y);
             Engine.Dimension? at = anchorRect ?? anchor?.GetScreenBounds();
@@ -461,7 +461,7 @@ namespace App.Widgets
             }
             if (itemPainter != null)
             {
-                popupHost.GetDialogList()?.SetRenderHandler((Button button, in Engine.Dimension area, Renderer.State state, Engine.ColourRGBA? tint, int index, object data) => itemPainter(button, in area, state, tint, index, page.BOI.GetAtOrNull(index)), null);
+                popupHost.GetDialogList()?.SetRenderHandler((Button button, in Engine.Dimension area, Renderer.State state, Engine.ColourRGBA? tint, int index, object data) => itemPainter(button, in area, state, tint, index, page.Items.GetAtOrNull(index)), null);
             }
         }
 
@@ -499,7 +499,7 @@ namespace App.Widgets
         /// <summary>
         /// The page shown.
         /// </summary>
-        public f GetShownPage()
+        public ChatPage GetShownPage()
         {
             return a() ? shown.Peek() : null;
         }
@@ -510,13 +510,13 @@ namespace App.Widgets
         /// </summary>
         public bool Choose(int index)
         {
-            f page = GetShownPage();
-            if (page == null || index < 0 || index >= page.BOI.Count)
+            ChatPage page = GetShownPage();
+            if (page == null || index < 0 || index >= page.Items.Count)
             {
                 return false;
             }
 
-            clj item = page.BOI[index];
+            ChatItem item = page.Items[index];
             if (item.Bnq != null)
             {
                 Fill(item.Bnq);
@@ -547,30 +547,30 @@ namespace App.Widgets
         /// </summary>
         public bool A(in InputEvents.InputEvent e)
         {
-            f page = GetShownPage();
+            ChatPage page = GetShownPage();
             if (page == null || popupWindow != null)
             {
                 return false;
             }
 
-            if (e.BJZ != InputEvents.InputKind.BJv)
+            if (e.Kind != InputEvents.InputKind.BJv)
             {
                 return true;
             }
 
-            if (e.BjB == KeyCode.nM)
+            if (e.Key == KeyCode.nM)
             {
                 Choose(selected);
             }
-            else if (e.BjB == KeyCode.Up)
+            else if (e.Key == KeyCode.Up)
             {
-                selected = selected > 0 ? selected - 1 : page.BOI.Count - 1;
+                selected = selected > 0 ? selected - 1 : page.Items.Count - 1;
             }
-            else if (e.BjB == KeyCode.Down)
+            else if (e.Key == KeyCode.Down)
             {
-                selected = selected < page.BOI.Count - 1 ? selected + 1 : 0;
+                selected = selected < page.Items.Count - 1 ? selected + 1 : 0;
             }
-            else if (e.BjB == KeyCode.Escape)
+            else if (e.Key == KeyCode.Escape)
             {
                 shown.Pop();
                 selected = 0;

@@ -18,7 +18,7 @@ namespace App.Widgets
         {
         }
 
-        public class GridColumnOptions : ChatSource.cqh
+        public class GridColumnOptions : ChatSource.ColumnOptions
         {
         }
 
@@ -41,7 +41,7 @@ namespace App.Widgets
             public float? Scale;
             public ColourRGBA?[] CellColours;
             public Vector2?[] CellScales;
-            public ChatSource.cqf[] Drawers;
+            public ChatSource.CellDrawer[] Drawers;
             public object[] DrawData;
             public Button[] Children;
             public ButtonContainer[] Groups;
@@ -334,7 +334,7 @@ namespace App.Widgets
             }
         }
 
-        public void SetCellDrawer(int row, int column, ChatSource.cqf drawer, object data)
+        public void SetCellDrawer(int row, int column, ChatSource.CellDrawer drawer, object data)
         {
             Row target = this.GetCellRow(row, column);
             if (target != null)
@@ -593,7 +593,7 @@ namespace App.Widgets
         /// <summary>
         /// The first two appearance switches of SetStyle (padding, shadow), in its order.
         /// </summary>
-        public void SetColumnOptions(ChatSource.cqh options)
+        public void SetColumnOptions(ChatSource.ColumnOptions options)
         {
             this.SetStyle(options.CJo, null, null, null, options.CJQ, null, null, null, null, null, null, null, null, null);
         }
@@ -822,15 +822,15 @@ namespace App.Widgets
                     float y = this.GetRowsTop() + (row - this.GetFirstVisibleRow()) * height;
                     if (this.rows[row].BackColour.HasValue)
                     {
-                        this.Host.Wu.DrawStdButton(this.rows[row].BackTexture, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.rows[row].BackColour));
+                        this.Host.Textures.DrawStdButton(this.rows[row].BackTexture, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.rows[row].BackColour));
                     }
                     if (row == this.selectedRow && this.rowsSelectable)
                     {
-                        this.Host.Wu.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.High, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
+                        this.Host.Textures.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.High, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
                     }
                     else if (row == hovered)
                     {
-                        this.Host.Wu.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
+                        this.Host.Textures.DrawStdButton(Renderer.StandardTexture.ListOpenSel, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y, this.GetContentArea().W, height), this.A(this.GetTint()));
                     }
                 }
                 this.EndCellDrawing();
@@ -863,7 +863,7 @@ namespace App.Widgets
                 colour = this.A(colour);
                 if (this.columnBackColours[column].HasValue)
                 {
-                    this.Host.Wu.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, cell, this.columnBackColours[column]);
+                    this.Host.Textures.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, cell, this.columnBackColours[column]);
                 }
                 LocalizedText text = cells != null && column < cells.Length ? cells[column] : null;
                 if (row != null && row.Drawers != null && column < row.Drawers.Length && row.Drawers[column] != null)
@@ -891,7 +891,7 @@ namespace App.Widgets
             }
             if (this.showGrid && rowIndex >= 0)
             {
-                this.Host.Wu.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y + height - 1f, this.GetContentArea().W, 1f), this.A(this.BaseColour.MultiplyAlpha(this.gridAlpha)));
+                this.Host.Textures.DrawStdButton(Renderer.StandardTexture.White, Renderer.State.Normal, new Dimension(this.GetContentArea().X, y + height - 1f, this.GetContentArea().W, 1f), this.A(this.BaseColour.MultiplyAlpha(this.gridAlpha)));
             }
         }
 
@@ -908,7 +908,7 @@ namespace App.Widgets
             if (button == 0 && pressed && this.Host != null)
             {
                 Vector2 pointer = this.Host.Mouse;
-                (this.tap ??= new TouchTracker(this.Host.Wi)).BeginTouch(0, pointer, false);
+                (this.tap ??= new TouchTracker(this.Host.Profile)).BeginTouch(0, pointer, false);
                 if (this.HasTitleRow() && pointer.Y < this.GetRowsArea().Y)
                 {
                     int column = this.GetColumnAt(pointer.X);
@@ -1074,7 +1074,7 @@ namespace App.Widgets
         public void A(int row, ColourRGBA? colour) => this.SetRowColour(row, colour);
         public void A(int row, ColourRGBA? colour, Renderer.StandardTexture texture) => this.SetRowBackground(row, colour, texture);
         public void a(int row, ColourRGBA colour) => this.SetRowBackground(row, colour, Renderer.StandardTexture.White);
-        public void A(int row, int column, ChatSource.cqf drawer, object data) => this.SetCellDrawer(row, column, drawer, data);
+        public void A(int row, int column, ChatSource.CellDrawer drawer, object data) => this.SetCellDrawer(row, column, drawer, data);
         public void A(int row, int column, Button child, Vector2? padding) => this.SetCellButton(row, column, child, padding);
         public void SetCell(int row, int column, Button child, Vector2? padding) => this.SetCellButton(row, column, child, padding);
         public void Y() => this.Refresh(false);
@@ -1128,7 +1128,7 @@ namespace App.Widgets
             this.SetRowOptions(options);
             return true;
         }
-        public void A(ChatSource.cqh options) => this.SetColumnOptions(options);
+        public void A(ChatSource.ColumnOptions options) => this.SetColumnOptions(options);
         public void A(bool selectable, bool scrollable) => this.SetSelectable(selectable, scrollable);
         public void c(bool includeTitle) => this.BeginCellDrawing(includeTitle);
         public void AutoUpdateCache_Start(bool includeTitle) => this.BeginCellDrawing(includeTitle);

@@ -62,7 +62,7 @@ namespace App.Widgets
                         dposY = fh + 7;
                         newHeight += dposY;
                     }
-                    bounds = new Dimension(Fonts.Oi.a().W - boxHeight - 2, PosY, boxHeight, newHeight);
+                    bounds = new Dimension(Fonts.ScreenMetrics.a().W - boxHeight - 2, PosY, boxHeight, newHeight);
 
                     var linePos = PosY + 6 + fh / 2 + dposY;
                     foreach (var line in messageLines)
@@ -169,7 +169,7 @@ namespace App.Widgets
         public NotificationPanel(WindowManager manager)
         {
             windowManager = manager;
-            profile = windowManager.Wi;
+            profile = windowManager.Profile;
             whiteTexture = -1;
             // Box widths are indexed by the DisplayProfile layout value, so there must be one
             // entry per layout.
@@ -178,7 +178,7 @@ namespace App.Widgets
 
         private TextRenderer GetTextRenderer()
         {
-            var bz = windowManager.WV;
+            var bz = windowManager.Fonts;
             return bz?.A(true);
         }
 
@@ -255,7 +255,7 @@ namespace App.Widgets
 
         /// <summary>
         /// Returns false when nothing is left to show. The slide upward is capped at maxSlideSpeed
-        /// × Op per update, for example 200 × 0.016 = 3.2 units.
+        /// × DeltaSeconds per update, for example 200 × 0.016 = 3.2 units.
         /// </summary>
         internal bool UpdateItems()
         {
@@ -275,7 +275,7 @@ namespace App.Widgets
             }
             if (slide > 0)
             {
-                var maxSlide = maxSlideSpeed * profile.Op;
+                var maxSlide = maxSlideSpeed * profile.DeltaSeconds;
                 if (slide > maxSlide)
                 {
                     slide = maxSlide;
@@ -310,7 +310,7 @@ namespace App.Widgets
             {
                 return false;
             }
-            var renderer = windowManager?.Wu;
+            var renderer = windowManager?.Textures;
             if (renderer == null)
             {
                 return false;
@@ -324,7 +324,7 @@ namespace App.Widgets
             // unavailable, and nothing is drawn.
             if (whiteTexture < 0)
             {
-                whiteTexture = windowManager.Wu.a(Renderer.StandardTexture.White);
+                whiteTexture = windowManager.Textures.a(Renderer.StandardTexture.White);
             }
             if (whiteTexture < 0)
             {
@@ -345,7 +345,7 @@ namespace App.Widgets
                     grey = grey.B(0.2f);
                     colour = new ColourRGBA(in grey, opacity);
                 }
-                windowManager.Wu.A(whiteTexture, Renderer.State.Normal, item.bounds, colour);
+                windowManager.Textures.A(whiteTexture, Renderer.State.Normal, item.bounds, colour);
                 textRenderer.SetUniformScaleInUnitsAll(item.textScale);
                 textRenderer.BeginDrawing(1, true);
                 if (item.titleLine != null)

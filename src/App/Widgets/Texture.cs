@@ -78,16 +78,16 @@ namespace App.Widgets
 		}
 
 		/// <summary>PartsData under the name the backdrop callers use.</summary>
-		public struct ckb
+		public struct BackdropParts
 		{
 			public PartsData Parts;
 
-			public ckb(float edgeWidth, float edgeHeight, float texEdgeU, float texEdgeV, bool fillCentre)
+			public BackdropParts(float edgeWidth, float edgeHeight, float texEdgeU, float texEdgeV, bool fillCentre)
 			{
 				Parts = new PartsData(edgeWidth, edgeHeight, texEdgeU, texEdgeV, fillCentre);
 			}
 
-			public static implicit operator PartsData(ckb value)
+			public static implicit operator PartsData(BackdropParts value)
 			{
 				return value.Parts;
 			}
@@ -122,7 +122,7 @@ namespace App.Widgets
 
 		private RenderState State
 		{
-			get { return profile?.OJ; }
+			get { return profile?.RenderState; }
 		}
 
 		// Loading
@@ -728,7 +728,7 @@ namespace App.Widgets
 		/// <summary>The rectangle in layout units that the world rectangle (plane z = 0, y up) covers on the screen.</summary>
 		public static Dimension a(DisplayProfile display, in Dimension world)
 		{
-			RenderState state = display?.OJ;
+			RenderState state = display?.RenderState;
 			if (state == null)
 			{
 				return world;

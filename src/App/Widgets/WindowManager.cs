@@ -65,14 +65,14 @@ namespace App.Widgets
 				this.value = value;
 			}
 			public static implicit operator ChangeNotice (ControlEvent e) { return new ChangeNotice ((int) e); }
-			public static implicit operator ChangeNotice (cnn e) { return new ChangeNotice (100 + (int) e); }
+			public static implicit operator ChangeNotice (ButtonNotice e) { return new ChangeNotice (100 + (int) e); }
 			public static bool operator == (ChangeNotice x, ChangeNotice y) { return x.value == y.value; }
 			public static bool operator != (ChangeNotice x, ChangeNotice y) { return x.value != y.value; }
 			public override bool Equals (object o) { return o is ChangeNotice other && other.value == this.value; }
 			public override int GetHashCode () { return this.value; }
 		}
 
-		public enum cnn
+		public enum ButtonNotice
 		{
 			BRm, BRn, BRN
 		}
@@ -122,7 +122,7 @@ namespace App.Widgets
 			}
 		}
 
-		//	Skin sizes for one layout (SkinLoader fills one per layout in Wr.BTX).
+		//	Skin sizes for one layout (SkinLoader fills one per layout in SkinOptions.BTX).
 		public class DialogListItem
 		{
 			public float BSZ = 60f, BSw = 30f, BSz = 20f;
@@ -319,7 +319,7 @@ namespace App.Widgets
 					return;
 				}
 				//	What is batched so far draws under the scissor it was drawn with.
-				this.owner.Wi?.Batch?.Flush ();
+				this.owner.Profile?.Batch?.Flush ();
 				if (this.clip.HasValue == false)
 				{
 					device.ScissorRectangle = device.Viewport.Bounds;
@@ -424,12 +424,12 @@ namespace App.Widgets
 			public int GetTextureIndex (
 				string name)
 			{
-				return this.owner.Wu.GetButtonIndex (name);
+				return this.owner.Textures.GetButtonIndex (name);
 			}
 			public int GetTextureIndex (
 				App.Widgets.Renderer.StandardTexture texture)
 			{
-				return this.owner.Wu.GetStdTextureIndex (texture);
+				return this.owner.Textures.GetStdTextureIndex (texture);
 			}
 			public int IndexOf (string name) { return this.GetTextureIndex (name); }
 			public int GetStandardTexture (App.Widgets.Renderer.StandardTexture texture) { return this.GetTextureIndex (texture); }
@@ -442,7 +442,7 @@ namespace App.Widgets
 				float width,
 				float height)
 			{
-				return this.owner.Wu.DrawButtonRect (index, state, x, y, width, height, null);
+				return this.owner.Textures.DrawButtonRect (index, state, x, y, width, height, null);
 			}
 			public bool DrawTexture (
 				int index,
@@ -450,7 +450,7 @@ namespace App.Widgets
 				Dimension area,
 				ColourRGBA? colour)
 			{
-				return this.owner.Wu.DrawButton (index, state, area, colour);
+				return this.owner.Textures.DrawButton (index, state, area, colour);
 			}
 			public bool DrawTexture (
 				int index,
@@ -459,7 +459,7 @@ namespace App.Widgets
 				TexCoords coords,
 				ColourRGBA? colour)
 			{
-				return this.owner.Wu.DrawButtonWithCoords (index, state, area, coords, colour);
+				return this.owner.Textures.DrawButtonWithCoords (index, state, area, coords, colour);
 			}
 			public bool DrawElement (int index, App.Widgets.Renderer.State state, Dimension area, ColourRGBA? colour) { return this.DrawTexture (index, state, area, colour); }
 			public bool DrawElement (
@@ -471,7 +471,7 @@ namespace App.Widgets
 				float height,
 				ColourRGBA? colour)
 			{
-				return this.owner.Wu.DrawButtonRect (index, state, x, y, width, height, colour);
+				return this.owner.Textures.DrawButtonRect (index, state, x, y, width, height, colour);
 			}
 		}
 
@@ -633,7 +633,7 @@ namespace App.Widgets
 		public DisplayProfile Wi;
 		public Renderer Wu;
 		public FontRegistry WV;
-		public SkinSettings Wr = new SkinSettings ();
+		public SkinSettings SkinOptions = new SkinSettings ();
 		public InputState Input = new InputState ();
 		public ClockState Clock = new ClockState ();
 		public LayoutSettings Layout = new LayoutSettings ();
@@ -694,7 +694,7 @@ namespace App.Widgets
 			{
 				this.Wu = new Renderer (profile, this);
 				this.WV = new FontRegistry (profile, this);
-				this.Metrics = profile.Oi;
+				this.Metrics = profile.ScreenMetrics;
 			}
 			this.isSetup = true;
 			Active = this;
@@ -707,8 +707,8 @@ namespace App.Widgets
 		public DisplayProfile player { get { return this.Wi; } }
 		public DisplayProfile B () { return this.Wi; }
 		public DisplayProfile GraphicsDevice { get { return this.Wi; } }
-		public GraphicsDevice XnaDevice { get { return this.Wi != null ? this.Wi.GraphicsDevice : null; } }
-		public BlendModes Batch { get { return this.Wi.Batch; } }
+		public GraphicsDevice XnaDevice { get { return this.Profile != null ? this.Profile.GraphicsDevice : null; } }
+		public BlendModes Batch { get { return this.Profile.Batch; } }
 		public SkinDrawer Skin { get { return this.Renderer; } }
 		public SkinDrawer Drawer { get { return this.Renderer; } }
 		public ThemeSettings GetTheme () { return this.Theme; }
@@ -756,11 +756,11 @@ namespace App.Widgets
 		public bool k ()
 		{
 			bool loaded = true;
-			if (this.Wu != null && this.Wu.LoadTextures () == false)
+			if (this.Textures != null && this.Textures.LoadTextures () == false)
 			{
 				loaded = false;
 			}
-			if (this.WV != null && this.WV.LoadFonts () == false)
+			if (this.Fonts != null && this.Fonts.LoadFonts () == false)
 			{
 				loaded = false;
 			}
@@ -775,7 +775,7 @@ namespace App.Widgets
 		public void Unload ()
 		{
 			this.desktop.ResetAll ();
-			this.Wu?.UnloadTextures ();
+			this.Textures?.UnloadTextures ();
 			this.graphicsCreated = false;
 		}
 		public void ReleaseGraphics () { this.Unload (); }
@@ -785,33 +785,33 @@ namespace App.Widgets
 		//	Layout and screen size
 		public DisplayProfile.Layout b ()
 		{
-			if (this.Wi == null)
+			if (this.Profile == null)
 			{
 				return DisplayProfile.Layout.Desktop;
 			}
-			return this.Wi.GetLayout (DisplayProfile.Layout.Unset);
+			return this.Profile.GetLayout (DisplayProfile.Layout.Unset);
 		}
 		public DisplayProfile.Layout GetLayout () { return this.b (); }
 		public DisplayProfile.Layout DLayout () { return this.b (); }
 		public DialogListItem M ()
 		{
 			int index = (int) this.b ();
-			if (index < 0 || index >= this.Wr.BTX.Length)
+			if (index < 0 || index >= this.SkinOptions.BTX.Length)
 			{
 				index = 0;
 			}
-			return this.Wr.BTX [index];
+			return this.SkinOptions.BTX [index];
 		}
 		public DialogListItem GetMetrics () { return this.M (); }
 		public DialogListItem GetStyle () { return this.M (); }
 		public DialogListItem GetListItemStyle () { return this.M (); }
 		public DialogListItem GetListItemMetrics () { return this.M (); }
 		public DialogListItem GetMessagePanelSize () { return this.M (); }
-		public float GetUnitWidth () { return this.Wi != null ? this.Wi.k ().X : 1f; }
+		public float GetUnitWidth () { return this.Profile != null ? this.Profile.k ().X : 1f; }
 		public float GetOffset () { return this.M ().BsA; }
 		public Size GetDesignSize ()
 		{
-			return this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+			return this.Profile != null ? this.Profile.ScreenMetrics.a () : new Size (640f, 480f);
 		}
 		public Vector2 GetScreenScale ()
 		{
@@ -895,7 +895,7 @@ namespace App.Widgets
 		public ScreenHost GetScreens () { return this.screenHost; }
 		public ScreenHost I () { return this.screenHost; }
 		public ScreenHost GetScreenHost () { return this.screenHost; }
-		public ScreenId J () { return this.screenHost != null ? this.screenHost.GetCurrentScreen () : ScreenId.KQ; }
+		public ScreenId J () { return this.screenHost != null ? this.screenHost.GetCurrentScreen () : ScreenId.None; }
 		public ScreenId GetActiveScreen () { return this.J (); }
 		public ScreenId GetCurrentScreen () { return this.J (); }
 		public ScreenId GetCurrentId () { return this.J (); }
@@ -948,7 +948,7 @@ namespace App.Widgets
 		//	Frame: time, per-frame update of workspaces, drawing (windows, overlays, dialogs)
 		public bool Update ()
 		{
-			float delta = this.Wi != null ? this.Wi.FrameTime : 0f;
+			float delta = this.Profile != null ? this.Profile.FrameTime : 0f;
 			this.Clock.Delta = delta;
 			this.Clock.Now += delta;
 			this.desktop.Update ();
@@ -1072,23 +1072,23 @@ namespace App.Widgets
 		internal void DrawShade (
 			float amount)
 		{
-			if (this.XnaDevice == null || this.Wu == null)
+			if (this.XnaDevice == null || this.Textures == null)
 			{
 				return;
 			}
-			Size design = this.Wi.Oi.a ();
-			this.Wu.DrawStdButton (App.Widgets.Renderer.StandardTexture.Black, App.Widgets.Renderer.State.Normal, new Dimension (0f, 0f, design.W, design.H), new ColourRGBA (0f, 0f, 0f, amount));
+			Size design = this.Profile.ScreenMetrics.a ();
+			this.Textures.DrawStdButton (App.Widgets.Renderer.StandardTexture.Black, App.Widgets.Renderer.State.Normal, new Dimension (0f, 0f, design.W, design.H), new ColourRGBA (0f, 0f, 0f, amount));
 		}
 		internal void DrawFrame (
 			Dimension area,
 			ColourRGBA colour,
 			bool focused)
 		{
-			if (this.Wu == null)
+			if (this.Textures == null)
 			{
 				return;
 			}
-			this.Wu.DrawStdButton (App.Widgets.Renderer.StandardTexture.Outline, focused ? App.Widgets.Renderer.State.High : App.Widgets.Renderer.State.Normal, area, colour);
+			this.Textures.DrawStdButton (App.Widgets.Renderer.StandardTexture.Outline, focused ? App.Widgets.Renderer.State.High : App.Widgets.Renderer.State.Normal, area, colour);
 		}
 
 
@@ -1107,7 +1107,7 @@ namespace App.Widgets
 				return true;
 			}
 			//	Event positions are fractions of the window; the windows work in design units.
-			Vector2 position = this.Wi != null ? this.Wi.A (in input.Position) : input.Position;
+			Vector2 position = this.Profile != null ? this.Profile.A (in input.Position) : input.Position;
 			switch (input.Kind)
 			{
 				case InputEvents.InputKind.BJt:
@@ -1123,9 +1123,9 @@ namespace App.Widgets
 					this.MovePointer (position.X, position.Y);
 					return this.HandlePointerButton (false);
 				case InputEvents.InputKind.BJv:
-					return this.HandleKey (input.BjB, true);
+					return this.HandleKey (input.Key, true);
 				case InputEvents.InputKind.BJV:
-					return this.HandleKey (input.BjB, false);
+					return this.HandleKey (input.Key, false);
 				case InputEvents.InputKind.BJy:
 					return this.HandleChar (input.BjC);
 				case InputEvents.InputKind.MouseWheel:
@@ -1463,7 +1463,7 @@ namespace App.Widgets
 		TextRenderer LayerFont (
 			int layer)
 		{
-			return this.WV != null ? (this.WV.GetFontGraphics (layer, false) ?? this.WV.GetStandardFontGraphics (false)) : null;
+			return this.Fonts != null ? (this.Fonts.GetFontGraphics (layer, false) ?? this.Fonts.GetStandardFontGraphics (false)) : null;
 		}
 		//	Text in the font its caller names (a window's text font: "MWIN_FONT_DEFAULT" is the standard one), else in the
 		//	layer's font.
@@ -1481,7 +1481,7 @@ namespace App.Widgets
 			bool fit,
 			bool wrap)
 		{
-			int named = font != null && this.WV != null ? this.WV.FindFontIndex (font, false) : -2;
+			int named = font != null && this.Fonts != null ? this.Fonts.FindFontIndex (font, false) : -2;
 			this.DrawText (named >= -1 ? named : layer, align, padding, x, y, width, height, clip, text, true, fit, wrap);
 		}
 
@@ -1516,7 +1516,7 @@ namespace App.Widgets
 		public int GetTextureId (
 			string name)
 		{
-			return this.WV != null ? this.WV.FindFontIndex (name) : -2;
+			return this.Fonts != null ? this.Fonts.FindFontIndex (name) : -2;
 		}
 		public int A (string name) { return this.GetTextureId (name); }
 		public bool TryGetStyle (
@@ -1537,7 +1537,7 @@ namespace App.Widgets
 		{
 			scale = Vector2.One;
 			colour = new ColourRGBA (0f, 0f, 0f, 1f);
-			FontRegistry.FontStyle? found = this.WV != null ? this.WV.FindStyle (layer, style) : null;
+			FontRegistry.FontStyle? found = this.Fonts != null ? this.Fonts.FindStyle (layer, style) : null;
 			if (found.HasValue == false)
 			{
 				return false;
@@ -1634,7 +1634,7 @@ namespace App.Widgets
 			{
 				return null;
 			}
-			Size design = this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+			Size design = this.Profile != null ? this.Profile.ScreenMetrics.a () : new Size (640f, 480f);
 			var options = new Window.WindowOptions
 			{
 				BWn = Window.WindowAnchor2.Dominant,
@@ -1990,7 +1990,7 @@ namespace App.Widgets
 			float itemHeight = Math.Max (this.M ().BSz, 20f);
 			float top = StringUtil.HasText (title) ? itemHeight + 10f : 10f;
 			float textHeight = StringUtil.HasText (text) ? text.Split ('\n').Length * itemHeight + 10f : 0f;
-			Size design = this.Wi != null ? this.Wi.Oi.a () : new Size (640f, 480f);
+			Size design = this.Profile != null ? this.Profile.ScreenMetrics.a () : new Size (640f, 480f);
 			float listHeight = Math.Min (Math.Max (height, itemHeight), design.H - top - textHeight - itemHeight - 40f);
 			float dialogWidth = Math.Min (Math.Max (width + 20f, 200f), design.W);
 			DialogControl dialog = this.OpenDialog (title, text, this.TakeButtonTexts ("Back"), new DialogResult [] { DialogResult.BSP }, DialogResult.BSP, callback, dialogWidth, top + textHeight + listHeight + itemHeight + 30f);

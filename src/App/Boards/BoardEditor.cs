@@ -12,7 +12,7 @@ namespace App.Boards
 	/// widgets are added to the page's window. It edits the selected saved board's appearance in
 	/// place, part by part (background or table), and Save writes it to the board's file.
 	/// </summary>
-	public class dX : EditBoardScreen
+	public class BoardEditor : EditBoardScreen
 	{
 		private static readonly string[] Parts = { "Background", "Table" };
 		private static readonly string[] Types = { "None", "Texture", "File" };
@@ -26,12 +26,12 @@ namespace App.Boards
 		public Window CeV;
 
 		private readonly BoardScreen.BoardSetProvider setProvider;
-		private readonly ActionIds.dkj boundsHandler;
+		private readonly ActionIds.BoundsHandler boundsHandler;
 		private readonly System.Action closed;
-		private readonly EngineConstants.dld closeCheck;
+		private readonly EngineConstants.CloseCheck closeCheck;
 		private int part = 1;
 
-		public dX(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.dkj boundsHandler, System.Action closed, EngineConstants.dld closeCheck) : base(host)
+		public BoardEditor(ScreenHost host, BoardScreen.BoardSetProvider setups, ActionIds.BoundsHandler boundsHandler, System.Action closed, EngineConstants.CloseCheck closeCheck) : base(host)
 		{
 			setProvider = setups;
 			this.boundsHandler = boundsHandler;

@@ -121,8 +121,8 @@ internal void ApplyDefaultTexture() {
 	TextureName="MWIN_TEXBUT_DEFAULT";
 	UsesDefaultTexture=true;
 	// With no host or texture store the name is set but DrawLayer keeps its old value.
-	if(Host==null || Host.Wu==null) return;
-	DrawLayer=Host.Wu.a(ToStandardTexture(Kind));
+	if(Host==null || Host.Textures==null) return;
+	DrawLayer=Host.Textures.a(ToStandardTexture(Kind));
 	return;}
 
 
@@ -210,8 +210,8 @@ internal bool SetTextureName(string name) {
 		ClearTexture();
 	}else {
 		TextureName=name;
-		if(Host==null || Host.Wu==null) return false;
-		DrawLayer=Host.Wu.a(name);
+		if(Host==null || Host.Textures==null) return false;
+		DrawLayer=Host.Textures.a(name);
 		// A non-empty name that the store cannot resolve fails, but TextureName has already been
 		// set to it.
 		if(StringUtil.a(name) && DrawLayer<0) return false;
@@ -226,8 +226,8 @@ internal bool SetOverlayName(string name) {
 		ClearOverlay();
 	}else {
 		OverlayName=name;
-		if(Host==null || Host.Wu==null) return false;
-		OverlayIndex=Host.Wu.a(name);
+		if(Host==null || Host.Textures==null) return false;
+		OverlayIndex=Host.Textures.a(name);
 		if(StringUtil.a(name) && OverlayIndex<0) return false;
 	}
 	return true;
@@ -235,13 +235,13 @@ internal bool SetOverlayName(string name) {
 
 
 public bool SetStandardTexture(Renderer.StandardTexture texture) {
-if(Host==null || Host.Wu==null) {
+if(Host==null || Host.Textures==null) {
 	Log2.LogNoteR(null);
 	return false;
 }
 // Standard textures go through the name path, and the custom state flags are cleared only on
 // success.
-if(!SetTextureName(Host.Wu.B(texture))) return false;
+if(!SetTextureName(Host.Textures.B(texture))) return false;
 HasNormalTextures=false;
 UsesDefaultTexture=false;
 return true;}//SetStandardTexture
@@ -250,11 +250,11 @@ return true;}//SetStandardTexture
 public bool A(Renderer.StdOverlay overlay) => SetStandardOverlay(overlay);
 
 public bool SetStandardOverlay(Renderer.StdOverlay overlay) {
-if(Host==null || Host.Wu==null) {
+if(Host==null || Host.Textures==null) {
 	Log2.LogNoteR(null);
 	return false;
 }
-if(!SetOverlayName(Host.Wu.B(overlay))) return false;
+if(!SetOverlayName(Host.Textures.B(overlay))) return false;
 return true;}//SetStandardOverlay
 
 
@@ -446,7 +446,7 @@ for(index=0;index<(int)(4);++index) {
 	entry=NormalTextures.Bte[index];
 	if(!string.IsNullOrEmpty(entry.BTZ)) {
 		// A texture object is created once per slot and reused when the same slot is loaded again.
-		if(entry.BtE==null) entry.BtE=new Texture(Host.Wi,"Button - Custom",false);
+		if(entry.BtE==null) entry.BtE=new Texture(Host.Profile,"Button - Custom",false);
 		if(!entry.BtE.A(entry.BTZ,entry.BTx,entry.BTY)) {
 			Log2.LogStep("Could not load custom texture state "+index.ToString()+" <"+entry.BTZ+">");
 			HasNormalTextures=false;
@@ -467,7 +467,7 @@ if(!HasOverlayTextures) return true;
 for(index=0;index<(int)(4);++index) {
 	entry=OverlayTextures.Bte[index];
 	if(!string.IsNullOrEmpty(entry.BTZ)) {
-		if(entry.BtE==null) entry.BtE=new Texture(Host.Wi,"Button - Custom",false);
+		if(entry.BtE==null) entry.BtE=new Texture(Host.Profile,"Button - Custom",false);
 		if(!entry.BtE.A(entry.BTZ,entry.BTx,entry.BTY)) {
 			Log2.LogStep("Could not load custom texture state "+index.ToString()+" <"+entry.BTZ+">");
 			HasOverlayTextures=false;
@@ -779,7 +779,7 @@ private bool UpdateCaretBlink() {
 		IsPressed=true;
 		Host.ab();
 	}//if
-	double now=Host.Wi.oj;
+	double now=Host.Profile.Time;
 	// The caret visibility flips every 0.3 seconds of host time. The method returns true every
 	// frame while the box is open.
 	if(now-lastBlinkTime>=0.3) {
@@ -828,7 +828,7 @@ if(State.Text.Value==null) State.Text.SetValue("");
 // character.
 State.CaretIndex=TextExtensions.Length(State.Text);
 IsActive3=true;
-RaiseEvent(WindowManager.cnn.BRn);
+RaiseEvent(WindowManager.ButtonNotice.BRn);
 if(Controller!=null && Controller.yn!=null) Controller.yn.C();
 if(Controller!=null) Controller.Bd();
 Press();
@@ -878,7 +878,7 @@ internal void Deactivate(int reason) {
 	else if(Binding.UShortValue!=null) Binding.UShortValue.A((ushort)(GetIntOrZero()));
 	// Reason 0 closes quietly with no loss-of-focus event. HandleMousePress uses 0 when a click
 	// lands outside the box.
-	if(reason!=0) RaiseEvent(WindowManager.cnn.BRN);
+	if(reason!=0) RaiseEvent(WindowManager.ButtonNotice.BRN);
 	if(HasSource(false) && n()) {
 		ButtonSnapshot snapshot=CreateRequest();
 		snapshot.Index=reason;
@@ -905,7 +905,7 @@ private void DrawEditBox() {
 	metrics=Bo();
 	// IsLocked is the blink phase; the caret is drawn only in the visible half of the blink.
 	if(IsActive3 && State.IsLocked) {
-		renderer=Host.WV.A(Layer,true);
+		renderer=Host.Fonts.A(Layer,true);
 		if(renderer==null) return;
 		maskedCaretX=0.0f;
 		renderer.SetCursorIndex(State.CaretIndex);
@@ -916,12 +916,12 @@ private void DrawEditBox() {
 		// For masked text, the position measured after the mask glyphs takes the place of the
 		// renderer's cursor position.
 		if(maskedCaretX>0.0f) caretX=maskedCaretX;
-		renderer.SetColourComponents(BaseColour.R,BaseColour.G,BaseColour.dmm,BaseColour.dmn*0.4f);
+		renderer.SetColourComponents(BaseColour.R,BaseColour.G,BaseColour.B,BaseColour.A*0.4f);
 		if(metrics.BsD.X>0.0f && metrics.BsD.Y>0.0f) renderer.SetScale(TextScaleX*metrics.BsD.X*@as(),TextScaleY*metrics.BsD.Y*aT()*1.5f);
 		else renderer.SetScale(TextScaleX*@as(),TextScaleY*aT()*1.5f);
 		renderer.DrawTextCentred(caretX,Bounds.Y+Bounds.H*0.5f,State.CaretGlyph,true);
 		BO();
-		Host.Wi.aa();
+		Host.Profile.aa();
 		return;
 	}//if
 	if(!State.IsWordWrap) {Bm();return;}
@@ -940,7 +940,7 @@ private float MeasureTextWidth() {
 	if(Host==null) return 0.0f;
 	metrics=Bo();
 	if(!A(0)) return 0.0f;
-	renderer=Host.WV.A(Layer,true);
+	renderer=Host.Fonts.A(Layer,true);
 	if(renderer==null) return 0.0f;
 	caretX=0.0f;
 	glyphWidth=renderer.MeasureTextWidth("*",true,true);
@@ -978,7 +978,7 @@ private void HandleMousePress() {
 		int index;
 	if(Host.A(Bounds,null)) {
 	if(State.Text!=null) {
-		TextRenderer renderer=Host.WV.A(Layer,true);
+		TextRenderer renderer=Host.Fonts.A(Layer,true);
 		WindowManager.DialogListItem metrics=Bo();
 		if(renderer!=null) {
 			int caret=-1;

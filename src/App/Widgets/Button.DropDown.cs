@@ -49,7 +49,7 @@ namespace App.Widgets
 						handled = this.Controller.e(true).A(this, this.CreateRequest());
 					}
 					if (handled && this.Kind == Button.ButtonKind.Word) {
-						this.RaiseEvent(WindowManager.cnn.BRm);
+						this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 					}
 					// The host refresh (ab) runs only while the button is still valid after the
 					// handler. A stale button returns false here, but true at the end of the
@@ -75,7 +75,7 @@ namespace App.Widgets
 			// self. With none set the press returns false.
 			if (this.GridSource != null) {
 				if (this.Kind == Button.ButtonKind.Word) {
-					this.RaiseEvent(WindowManager.cnn.BRm);
+					this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 				}
 				if (snapshot != null) {
 					this.GridSource(this.Host, snapshot, this.Offsets[0], this.Offsets[1]);
@@ -86,19 +86,19 @@ namespace App.Widgets
 			}
 			else if (this.ListSource != null) {
 				if (this.Kind == Button.ButtonKind.Word) {
-					this.RaiseEvent(WindowManager.cnn.BRm);
+					this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 				}
 				this.ListSource();
 			}
 			else if (this.OnPressController != null) {
 				if (this.Kind == Button.ButtonKind.Word) {
-					this.RaiseEvent(WindowManager.cnn.BRm);
+					this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 				}
 				this.OnPressController(this.Controller);
 			}
 			else if (this.OnPressSelf != null) {
 				if (this.Kind == Button.ButtonKind.Word) {
-					this.RaiseEvent(WindowManager.cnn.BRm);
+					this.RaiseEvent(WindowManager.ButtonNotice.BRm);
 				}
 				this.OnPressSelf(this);
 			}
@@ -309,7 +309,7 @@ namespace App.Widgets
 			}
 			// The snapshot counts as valid only if the host is unchanged and still live. Unless Q
 			// holds, a lookup by the stored keys must also return this same button.
-			if (this.Host == null || this.Host.Wi == null || this.Host.WJ == null) {
+			if (this.Host == null || this.Host.Profile == null || this.Host.WJ == null) {
 				return false;
 			}
 			Button.ClipboardData snapshot = this.snapshots[slot];
@@ -790,7 +790,7 @@ namespace App.Widgets
 			this.listState.EndIndex = -1;
 			this.listState.TapCount = 0;
 			this.listState.DefaultIndex = Button.InitialRepeatMs;
-			this.listState.Elapsed = this.Host.Wi.oj;
+			this.listState.Elapsed = this.Host.Profile.Time;
 			this.LayoutList();
 			// If the first layout leaves no visible rows below, the list origin shifts down one
 			// row. If the window ends too early, it shifts up one row. The list is then laid out
@@ -836,8 +836,8 @@ namespace App.Widgets
 			if (DeviceDetector.IsHybridPhoneOrTablet() && this.listState.Phase == 0) {
 				return false;
 			}
-			if (this.Host.Wi != null) {
-				this.Host.Wi.aa();
+			if (this.Host.Profile != null) {
+				this.Host.Profile.aa();
 			}
 			sbyte step;
 			// The scroll direction comes from the hover row. Resting on the up-arrow row
@@ -855,13 +855,13 @@ namespace App.Widgets
 			}
 			// Scrolling repeats only after DefaultIndex milliseconds have passed since the last
 			// step. DefaultIndex is in ms and the clock is in seconds, so 200 ms gives 0.2.
-			if (this.Host.Wi.oj < this.lastScrollTime + this.listState.DefaultIndex / 1000.0) {
+			if (this.Host.Profile.Time < this.lastScrollTime + this.listState.DefaultIndex / 1000.0) {
 				return true;
 			}
-			this.lastScrollTime = this.Host.Wi.oj;
+			this.lastScrollTime = this.Host.Profile.Time;
 			// Nothing scrolls until ScrollStartDelay has passed since the list opened. This stops
 			// the list from jumping at once when it opens with the hover row on an arrow.
-			if (this.Host.Wi.oj < this.listState.Elapsed + Button.ScrollStartDelay) {
+			if (this.Host.Profile.Time < this.listState.Elapsed + Button.ScrollStartDelay) {
 				return true;
 			}
 			// Each repeat shortens the interval by RepeatStepMs, down to a floor of 5 ms. Holding
@@ -876,7 +876,7 @@ namespace App.Widgets
 			if (this.listState.Phase == 1) {
 				this.listState.Phase = 2;
 			}
-			this.RaiseEvent(WindowManager.cnn.BRn);
+			this.RaiseEvent(WindowManager.ButtonNotice.BRn);
 			this.LayoutList();
 			return true;
 		}
@@ -910,7 +910,7 @@ namespace App.Widgets
 			// with Point.Y 100, H 40 and screen height 600, rowsAbove is 2 and rowsBelow is
 			// (600-100-40)/40+1 = 12.
 			int rowsAbove = (int)(this.listState.Point.Y / this.Bounds.H);
-			int rowsBelow = (int)((this.Display.Oi.a().H - this.listState.Point.Y - this.Bounds.H) / this.Bounds.H) + 1;
+			int rowsBelow = (int)((this.Display.ScreenMetrics.a().H - this.listState.Point.Y - this.Bounds.H) / this.Bounds.H) + 1;
 			// The row counts are clamped so the window never starts before item 0 or runs past
 			// ReleaseCount. Below this point StartIndex >= 0 and EndIndex <= ReleaseCount should
 			// hold.
@@ -942,8 +942,8 @@ namespace App.Widgets
 				this.listState.StartY -= -this.listState.StartX;
 				this.listState.StartX = 0;
 			}
-			if (this.listState.StartX + this.listState.StartY > this.Display.Oi.a().H) {
-				this.listState.StartY -= this.listState.StartX + this.listState.StartY - this.Display.Oi.a().H;
+			if (this.listState.StartX + this.listState.StartY > this.Display.ScreenMetrics.a().H) {
+				this.listState.StartY -= this.listState.StartX + this.listState.StartY - this.Display.ScreenMetrics.a().H;
 			}
 			// With no up arrow, a half-row top cap is drawn, centred on the body's top edge and
 			// clamped to the screen.
@@ -959,8 +959,8 @@ namespace App.Widgets
 			if (!this.listState.IsSwiping) {
 				this.listState.DragY = this.Bounds.H / 2;
 				this.listState.DragX = this.listState.StartX + this.listState.StartY - this.listState.DragY / 2;
-				if (this.listState.DragX > this.Display.Oi.a().H - this.listState.DragY) {
-					this.listState.DragX = this.Display.Oi.a().H - this.listState.DragY;
+				if (this.listState.DragX > this.Display.ScreenMetrics.a().H - this.listState.DragY) {
+					this.listState.DragX = this.Display.ScreenMetrics.a().H - this.listState.DragY;
 				}
 			}
 			// Speed is the y of the highlight. It is updated only when the hover row is visible,
@@ -998,8 +998,8 @@ namespace App.Widgets
 					tint = this.Tint;
 				}
 				tint = this.A(tint);
-				this.Host.Wu.A(this.Host.Wu.a(Renderer.StandardTexture.UpArrow), state, x, y, metrics.BsM, metrics.Bsm / 2, tint);
-				this.Host.Wu.A(this.Host.Wu.a(Renderer.StandardTexture.DownArrow), state, x, y + metrics.Bsm / 2, metrics.BsM, metrics.Bsm / 2, tint);
+				this.Host.Textures.A(this.Host.Textures.a(Renderer.StandardTexture.UpArrow), state, x, y, metrics.BsM, metrics.Bsm / 2, tint);
+				this.Host.Textures.A(this.Host.Textures.a(Renderer.StandardTexture.DownArrow), state, x, y + metrics.Bsm / 2, metrics.BsM, metrics.Bsm / 2, tint);
 			}
 			return;
 		}
@@ -1112,7 +1112,7 @@ namespace App.Widgets
 			}
 		}
 		private void DrawTexture(Renderer.State state, Renderer.StandardTexture texture, float x, float y, float width, float height) {
-			this.Host.Wu.A(this.Host.Wu.a(texture), state, x, y, width, height, default(ColourRGBA?));
+			this.Host.Textures.A(this.Host.Textures.a(texture), state, x, y, width, height, default(ColourRGBA?));
 			return;
 		}
 		private bool ScrollBy2(float amount) {

@@ -44,7 +44,7 @@ namespace Game
                 if (trickWon)
                 {
                     // The full trick stays on the table while the winner is shown.
-                    postRoundDelay = displayProfile.oj + showWinner1Sec;
+                    postRoundDelay = displayProfile.Time + showWinner1Sec;
                     SetRoundState(RoundPhase.Resolving);
                 }
                 else
@@ -61,17 +61,17 @@ namespace Game
                 case RoundPhase.Starting:
                 case RoundPhase.AwaitingCard:
                 {
-                    if (playingVars.LocalCurPlayer == context.aHH && !rs.Players[context.aHH].HasPlayed)
+                    if (playingVars.LocalCurPlayer == context.LocalPlayerNum && !rs.Players[context.LocalPlayerNum].HasPlayed)
                     {
                         // A leader who can take every trick left claims them before a card is led, as the
                         // server waits for (Message13; it asks again with Message21 when frozen).
-                        if (rs.Leader == context.aHH && rs.Players[context.aHH].CanTakeAllTricks == 1)
+                        if (rs.Leader == context.LocalPlayerNum && rs.Players[context.LocalPlayerNum].CanTakeAllTricks == 1)
                         {
-                            context.C(context.aHH)?.A(ProtocolHelper.MessageType.Message13);
+                            context.C(context.LocalPlayerNum)?.A(ProtocolHelper.MessageType.Message13);
                             SetRoundState(RoundPhase.CardPlayed);
                             break;
                         }
-                        context.c(context.aHH);
+                        context.c(context.LocalPlayerNum);
                         context.A(true, false, false);
                         context.C("Your turn: play a card.");
                         CheckPlayTimeout(true);
@@ -92,8 +92,8 @@ namespace Game
                     else if (CheckPlayTimeout(false))
                     {
                         // Out of time: the first card that may be played goes.
-                        CardGroup hand = context.aHg.bMS[context.aHH].bMo;
-                        for (int i = 0; i < hand.Fn.NumCards; i++)
+                        CardGroup hand = context.Board.Hands[context.LocalPlayerNum].bMo;
+                        for (int i = 0; i < hand.GroupData.NumCards; i++)
                         {
                             if (IsLegalPlay(i, false))
                             {
@@ -142,7 +142,7 @@ namespace Game
             bool moving = false;
             for (sbyte i = 0; played != null && i < playingVars.LocalNumPlayers; i++)
             {
-                if (!played[i].HasPlayed || !context.aHg.bMS[i].bMo.A(in played[i].CardPlayed))
+                if (!played[i].HasPlayed || !context.Board.Hands[i].bMo.A(in played[i].CardPlayed))
                     continue;
                 playingVars.Players[i].CardToPlay = played[i].CardPlayed;
                 moving |= AnimatePlayCard(i);
@@ -176,7 +176,7 @@ namespace Game
                     for (int i = 0; i < v.NumPlayers; i++)
                         text += " " + v.Players[i].GetName() + " " + v.Players[i].Score + (i < v.NumPlayers - 1 ? "," : "");
                     context.C(text);
-                    postEndHandDelay = displayProfile.oj + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
+                    postEndHandDelay = displayProfile.Time + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
                     SetEndRoundState(EndRoundPhase.Tallying);
                     break;
                 }
@@ -194,7 +194,7 @@ namespace Game
                     }
                     else
                     {
-                        postEndHandDelay = displayProfile.oj + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
+                        postEndHandDelay = displayProfile.Time + TimeUtil.A(flipNextCardMinSec, flipNextCardMaxSec, false);
                         SetEndRoundState(EndRoundPhase.AwaitingNext);
                     }
                     break;

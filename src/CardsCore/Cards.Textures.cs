@@ -562,29 +562,29 @@ namespace CardsCore {
     /// order, so the two must be paired.
     /// </summary>
     public void BeginDraw() {
-      if (!UseModels) { if (UseAlphaBlend) { GameProgram.OJ.k(); } }
-      GameProgram.OJ.A(false, false);
+      if (!UseModels) { if (UseAlphaBlend) { GameProgram.RenderState.k(); } }
+      GameProgram.RenderState.A(false, false);
     }
     public void EndDraw() {
-      GameProgram.OJ.p();
-      if (!UseModels) { if (UseAlphaBlend) { GameProgram.OJ.L(); } }
+      GameProgram.RenderState.p();
+      if (!UseModels) { if (UseAlphaBlend) { GameProgram.RenderState.L(); } }
     }
     public void ApplyStackTransform(CardGroup deck) {
       // Groups with fewer than two cards get no stack transform. The Z scale is the stack height,
       // so the deck-side model is stretched to match.
-      if (deck == null || deck.Fn.NumCards < 2) return;
-      Matrix m = Matrix.CreateScale(StackScaleFactor.X, StackScaleFactor.Y, deck.Fn.StackHeight);
+      if (deck == null || deck.GroupData.NumCards < 2) return;
+      Matrix m = Matrix.CreateScale(StackScaleFactor.X, StackScaleFactor.Y, deck.GroupData.StackHeight);
       m = Matrix.Multiply(m, deck.FN);
-      GameProgram.OJ.B(ref m);
+      GameProgram.RenderState.B(ref m);
       CloseDeckSide(deck);
     }
     public void DrawGroupCards(CardGroup cg) {
       // Stacked groups are skipped here because they are drawn through the stack transform
       // instead.
-      if (cg.Fn.Align == CardGroup.AlignType.Stacked) return;
-      if (cg.Fn.NumCards == 0) return;
+      if (cg.GroupData.Align == CardGroup.AlignType.Stacked) return;
+      if (cg.GroupData.NumCards == 0) return;
       if (!cg.L()) return;
-      for (int i = 0; i < cg.Fn.NumCards; ++i) { DrawCardSimple(cg, i, cg.FM[i]); }
+      for (int i = 0; i < cg.GroupData.NumCards; ++i) { DrawCardSimple(cg, i, cg.Cards[i]); }
     }
 
 
@@ -604,22 +604,22 @@ namespace CardsCore {
           Matrix mm = Matrix.CreateRotationY((float)Math.PI);
           mm = Matrix.Multiply(mm, mDisplay);
           if (faceUp) {
-            GameProgram.OJ.B(ref mm);
+            GameProgram.RenderState.B(ref mm);
             DrawCardBack(cg, index, in card.Fa, card.FH);
-            GameProgram.OJ.B(ref mDisplay);
+            GameProgram.RenderState.B(ref mDisplay);
             DrawCardTop(cg, index, in card.Fa, (int)card.Fg);
           } else {
-            GameProgram.OJ.B(ref mDisplay); DrawCardTop(cg, index, in card.Fa, (int)card.Fg);
-            GameProgram.OJ.B(ref mm);
+            GameProgram.RenderState.B(ref mDisplay); DrawCardTop(cg, index, in card.Fa, (int)card.Fg);
+            GameProgram.RenderState.B(ref mm);
             DrawCardBack(cg, index, in card.Fa, card.FH);
           }
-          if (card.FI && DrawCallback != null) { if (!faceUp) GameProgram.OJ.B(ref mDisplay); DrawCallback(card); return; }
+          if (card.FI && DrawCallback != null) { if (!faceUp) GameProgram.RenderState.B(ref mDisplay); DrawCallback(card); return; }
         }
       } else {
         GetCardMatrix(cg, card, out mDisplay);
-        GameProgram.OJ.B(ref mDisplay);
-        // FaceDirection overrides the card: 1 forces the face, -1 forces the back, and 0 uses eZ.
-        if (card.eZ || FaceDirection == 1) { if (FaceDirection != -1) { DrawCardTop(cg, index, in card.Fa, (int)card.Fg); } else { DrawCardBack(cg, index, in card.Fa, card.FH); } } else { DrawCardBack(cg, index, in card.Fa, card.FH); };
+        GameProgram.RenderState.B(ref mDisplay);
+        // FaceDirection overrides the card: 1 forces the face, -1 forces the back, and 0 uses IsFaceUp.
+        if (card.IsFaceUp || FaceDirection == 1) { if (FaceDirection != -1) { DrawCardTop(cg, index, in card.Fa, (int)card.Fg); } else { DrawCardBack(cg, index, in card.Fa, card.FH); } } else { DrawCardBack(cg, index, in card.Fa, card.FH); };
         if (card.FI && DrawCallback != null) { DrawCallback(card); }
       }
     }
@@ -631,7 +631,7 @@ namespace CardsCore {
       if (card == null) return;
       if (card.Fh) { /* The card has been flat out deleted */ return; }
       GetCardMatrix(cg, card, out Matrix mDisplay);
-      GameProgram.OJ.B(ref mDisplay);
+      GameProgram.RenderState.B(ref mDisplay);
       DrawCardShadow(cg, index, in card.Fa, card.FH);
     }
 
@@ -656,8 +656,8 @@ namespace CardsCore {
           Card cs = cg.A(StartCard);
           Card ce = cg.A(EndCard);
           if (cs == null || ce == null) return false;
-          float wys = cs.Fa.Y + StackPadding.Y;
-          float wye = ce.Fa.Y - StackPadding.Y;
+          float wys = cs.Position.Y + StackPadding.Y;
+          float wye = ce.Position.Y - StackPadding.Y;
           // The highlight spans from the first card's Y plus padding down to the last card's Y
           // minus padding. For example, 2 and -1 with padding 0.1 give a height of 3.2 centred at
           // 0.5. A zero or negative span fails.
@@ -665,7 +665,7 @@ namespace CardsCore {
           if (wy <= 0) return false;
           ays = (wys - wye) / 2 + wye;
           ay = wy / StackScale.Y;
-          az = ce.Fa.Z;
+          az = ce.Position.Z;
           m = cg.FN;
         } else if (amounty == 1) {
           Card c = cg.A(StartCard);
@@ -679,7 +679,7 @@ namespace CardsCore {
         // the cards.
         m = Matrix.Multiply(Matrix.CreateScale(1.14f, ay + .14f, 1), m);
       }
-      GameProgram.OJ.B(ref m);
+      GameProgram.RenderState.B(ref m);
       if (TheHighLight != null) { var s = TheHighLight.Value; OutlineTexture.A(in s); }
       // Picks a quarter of the outline texture by span: under 1.5, 1.5, 2.5, and 3.5 or more units
       // each use a different band.
@@ -688,7 +688,7 @@ namespace CardsCore {
     }
     public void UpdateGlowColour() {
       if (Glow != null) {
-        GlowColour.dmn = Glow.A();
+        GlowColour.A = Glow.A();
       }
     }
     public bool DrawGlow(CardGroup cg, int StartCard, int EndCard) {
@@ -744,12 +744,12 @@ namespace CardsCore {
       // On phone and tablet, the shared space texture is drawn with per-type coordinates.
       // Elsewhere, the group's own texture is used.
       if (DeviceDetector.IsHybridPhoneOrTablet()) {
-        if (cg.Fn.CardSpaceType == CardSpaceType.None) return;
+        if (cg.GroupData.CardSpaceType == CardSpaceType.None) return;
         if (!SpaceTexture.G()) return;
-        SpaceTexture.A(in SpaceTexCoords[(sbyte)cg.Fn.CardSpaceType], false);
-        DrawTextureAt(-1, in SpaceTexture, cg.Fn.Pos.X, cg.Fn.Pos.Y, cg.Fn.Pos.Z, cg.Fn.Angle);
+        SpaceTexture.A(in SpaceTexCoords[(sbyte)cg.GroupData.CardSpaceType], false);
+        DrawTextureAt(-1, in SpaceTexture, cg.GroupData.Pos.X, cg.GroupData.Pos.Y, cg.GroupData.Pos.Z, cg.GroupData.Angle);
       } else {
-        DrawTextureAt((int)cg.FO, in cg.Fo, cg.Fn.Pos.X, cg.Fn.Pos.Y, cg.Fn.Pos.Z, cg.Fn.Angle);
+        DrawTextureAt((int)cg.FO, in cg.Fo, cg.GroupData.Pos.X, cg.GroupData.Pos.Y, cg.GroupData.Pos.Z, cg.GroupData.Angle);
       }
     }
 
@@ -763,7 +763,7 @@ namespace CardsCore {
       Matrix m = Matrix.CreateTranslation(x, y, z);
       // The rotation is applied before the translation, so the texture turns about its own centre.
       if (angle != 0) m = Matrix.Multiply(Matrix.CreateRotationZ(angle), m);
-      GameProgram.OJ.B(ref m);
+      GameProgram.RenderState.B(ref m);
       tex.H();
     }
     #endregion

@@ -233,7 +233,7 @@ namespace App.Cameras {
       // The sad cycle mirrors it toward -1 with a 1.5 second hold.
       switch (happyStage) {
         case 1:
-          emphasisLevel += (2 * display.Op);
+          emphasisLevel += (2 * display.DeltaSeconds);
 
           if (emphasisLevel >= 1f) {
             emphasisLevel = 1f;
@@ -253,7 +253,7 @@ namespace App.Cameras {
           break;
 
         case 3:
-          emphasisLevel -= (1 * display.Op);
+          emphasisLevel -= (1 * display.DeltaSeconds);
 
           if (emphasisLevel <= 0f) {
             emphasisLevel = 0f;
@@ -272,7 +272,7 @@ namespace App.Cameras {
 
       switch (sadStage) {
         case 1:
-          emphasisLevel -= (2 * display.Op);
+          emphasisLevel -= (2 * display.DeltaSeconds);
 
           if (emphasisLevel <= -1f) {
             emphasisLevel = -1f;
@@ -292,7 +292,7 @@ namespace App.Cameras {
           break;
 
         case 3:
-          emphasisLevel += (1 * display.Op);
+          emphasisLevel += (1 * display.DeltaSeconds);
 
           if (emphasisLevel >= 0f) {
             emphasisLevel = 0f;
@@ -1135,11 +1135,11 @@ namespace App.Cameras {
       // Beard styles 14 and up are fully opaque, styles 4, 5 and 13 are at least 80% opaque, and
       // the rest take their alpha from LipHeight.
       if (settings.ShirtStyle >= 14) {
-        beardColour.dmn = 1;
+        beardColour.A = 1;
       } else if (settings.ShirtStyle == 4 || settings.ShirtStyle == 5 || settings.ShirtStyle == 13) {
-        beardColour.dmn = 0.8f + (beardColour.dmn * MinorScale);
+        beardColour.A = 0.8f + (beardColour.A * MinorScale);
       } else {
-        beardColour.dmn = (settings.LipHeight * 0.8f) + MinorScale;
+        beardColour.A = (settings.LipHeight * 0.8f) + MinorScale;
       } // if
 
       ColourRGB eyebrowBase = hairColour.B(settings.EyeOpenness * 0.15f);
@@ -1363,15 +1363,15 @@ namespace App.Cameras {
       if (!onScreen) {
         display.a(ref scale.X);
         
-        corners = display.OJ.a(0f);
+        corners = display.RenderState.a(0f);
 
         float leftX = (corners.Value.BottomLeft.X + corners.Value.TopLeft.X) / 2f;
         float screenWidth = MathUtil.A((corners.Value.BottomRight.X + corners.Value.TopRight.X) / 2f - leftX);
         float topY = (corners.Value.TopLeft.Y + corners.Value.TopRight.Y) / 2f;
         float screenHeight = MathUtil.A((corners.Value.BottomLeft.Y + corners.Value.BottomRight.Y) / 2f - topY);
 
-        scale.X *= (screenWidth * 7) / display.Oi.a().W;
-        scale.Y *= (screenHeight * 7) / display.Oi.a().H;
+        scale.X *= (screenWidth * 7) / display.ScreenMetrics.a().W;
+        scale.Y *= (screenHeight * 7) / display.ScreenMetrics.a().H;
       } // if
 
       // A segment with exactly one line holding exactly one emoticon token is drawn as a single
@@ -1422,7 +1422,7 @@ namespace App.Cameras {
           toLeft = false;
         } // if
 
-        if (!toLeft && jawArea.Right + size.W > display.Oi.a().W) {
+        if (!toLeft && jawArea.Right + size.W > display.ScreenMetrics.a().W) {
           toLeft = true;
         } // if
 
@@ -1432,8 +1432,8 @@ namespace App.Cameras {
           top = size.H;
         } // if
 
-        if (top > display.Oi.a().H) {
-          top = display.Oi.a().H;
+        if (top > display.ScreenMetrics.a().H) {
+          top = display.ScreenMetrics.a().H;
         } // if
 
         if (toLeft) {
@@ -1441,8 +1441,8 @@ namespace App.Cameras {
             left = size.W;
           } // if
         } else {
-          if (right + size.W > display.Oi.a().W) {
-            right = display.Oi.a().W - size.W;
+          if (right + size.W > display.ScreenMetrics.a().W) {
+            right = display.ScreenMetrics.a().W - size.W;
           } // if
 
           if (right < 0f) {
@@ -1456,7 +1456,7 @@ namespace App.Cameras {
         Dimension leftScreen = Texture.a(display, in leftBox);
         Dimension rightScreen = Texture.a(display, in rightBox);
 
-        Vector3 offset = display.OJ.ag().Translation;
+        Vector3 offset = display.RenderState.ag().Translation;
 
         leftScreen = DimensionExtensions.Translate(in leftScreen, offset.X, offset.Y);
         rightScreen = DimensionExtensions.Translate(in rightScreen, offset.X, offset.Y);
@@ -1596,7 +1596,7 @@ namespace App.Cameras {
         return;
       } // if
 
-      display.OJ.A(false, false);
+      display.RenderState.A(false, false);
 
       textures.SpeechBalloonsLayer.A(alpha);
 
@@ -1622,7 +1622,7 @@ namespace App.Cameras {
         } // if
       } // if
 
-      display.OJ.p();
+      display.RenderState.p();
     } // DrawBalloon
 
     public void DrawAll (bool onScreen = true, bool drawText = true, bool drawDecor = true, bool drawAvatar = true) {
@@ -1632,14 +1632,14 @@ namespace App.Cameras {
       
       // The prior batch state is captured so the method can restore it; a batch it starts itself
       // on screen is ended again below.
-      bool wasDrawing = display.OJ.q();
+      bool wasDrawing = display.RenderState.q();
       bool begun = false;
 
       if (onScreen) {
-        begun = display.OJ.f(true);
+        begun = display.RenderState.f(true);
       } // if
 
-      display.OJ.A(false, true);
+      display.RenderState.A(false, true);
 
       if (drawDecor) {
         DrawDecor(onScreen);
@@ -1750,7 +1750,7 @@ namespace App.Cameras {
         } // try
       } // if
 
-      display.OJ.p();
+      display.RenderState.p();
 
       if (drawText) {
         DrawSegments(onScreen);
@@ -1758,11 +1758,11 @@ namespace App.Cameras {
 
       // Only a batch begun here is ended, so a caller's open batch is left running.
       if (begun) {
-        display.OJ.aL();
+        display.RenderState.aL();
       } // if
 
       if (wasDrawing) {
-        display.OJ.A(false, false);
+        display.RenderState.A(false, false);
       } // if
     } // DrawAll
 
@@ -1771,21 +1771,21 @@ namespace App.Cameras {
         return;
       } // if
       
-      bool wasDrawing = display.OJ.q();
+      bool wasDrawing = display.RenderState.q();
       bool begun = false;
 
       if (onScreen) {
-        begun = display.OJ.f(true);
+        begun = display.RenderState.f(true);
       } // if
 
       DrawSegments(onScreen);
 
       if (begun) {
-        display.OJ.aL();
+        display.RenderState.aL();
       } // if
 
       if (wasDrawing) {
-        display.OJ.A(false, false);
+        display.RenderState.A(false, false);
       } // if
     } // DrawBubble
 
@@ -1993,14 +1993,14 @@ namespace App.Cameras {
         return;
       } // if
 
-      bool wasDrawing = display.OJ.q();
+      bool wasDrawing = display.RenderState.q();
       bool begun = false;
 
       if (onScreen) {
-        begun = display.OJ.f(true);
+        begun = display.RenderState.f(true);
       } // if
 
-      display.OJ.A(false, false);
+      display.RenderState.A(false, false);
 
       if (colour != null && fadeAlpha != null) {
         ColourRGBA tint = colour.Value;
@@ -2020,14 +2020,14 @@ namespace App.Cameras {
 
       textures.MarkerLayer.H();
 
-      display.OJ.p();
+      display.RenderState.p();
 
       if (begun) {
-        display.OJ.aL();
+        display.RenderState.aL();
       } // if
       
       if (wasDrawing) {
-        display.OJ.A(false, false);
+        display.RenderState.A(false, false);
       } // if
     } // DrawBox
 

@@ -47,13 +47,13 @@ namespace CardsCore
 					}
 
 					data.Offset = data.Card.O();
-					data.EndPos = data.Card.FC;
+					data.EndPos = data.Card.Rotation;
 
 					// When the card is last in the source group, the count shrinks at once.
 					// Otherwise the card stays in place and only its Fh flag is set.
 					if (data.Index == fromGroup.f() - 1)
 					{
-						fromGroup.Fn.NumCards--;
+						fromGroup.GroupData.NumCards--;
 						fromGroup.B(true);
 					}
 					else
@@ -66,8 +66,8 @@ namespace CardsCore
 
 					if (data.Layer >= 0)
 					{
-						data.Target = toGroup.A(data.Layer, true).Fa;
-						data.Anchor = data.NextCard.FC;
+						data.Target = toGroup.A(data.Layer, true).Position;
+						data.Anchor = data.NextCard.Rotation;
 					}
 					else
 					{
@@ -115,7 +115,7 @@ namespace CardsCore
 				{
 					if (data.Facing == 1)
 					{
-						data.Angle += floatHolder.A() * data.Speed * GameProgram.Op;
+						data.Angle += floatHolder.A() * data.Speed * GameProgram.DeltaSeconds;
 					}
 					else if (pile.Cards[i + pile.Columns - 1].Angle > 1f / pile.Rows)
 					{
@@ -150,7 +150,7 @@ namespace CardsCore
 
 						// The face state is always copied. Position and rotation are copied only
 						// when a slot was given.
-						data.Card.eZ = data.NextCard.eZ;
+						data.Card.IsFaceUp = data.NextCard.IsFaceUp;
 						if (data.Layer != -1)
 						{
 							data.Card.FC = data.NextCard.FC;
@@ -210,16 +210,16 @@ namespace CardsCore
 
 					// The card is added to the destination once, with its final face state, only
 					// so the landing slot can be read. Its face state is restored afterwards.
-					bool wasFaceUp = data.Card.eZ;
-					data.Card.eZ = data.NextCard.eZ;
+					bool wasFaceUp = data.Card.IsFaceUp;
+					data.Card.IsFaceUp = data.NextCard.IsFaceUp;
 					toGroup.A(data.Card, false, true, true);
-					data.Card.eZ = wasFaceUp;
-					bool savedFaceUp = data.Card.eZ;
-					data.Card.eZ = data.NextCard.eZ;
+					data.Card.IsFaceUp = wasFaceUp;
+					bool savedFaceUp = data.Card.IsFaceUp;
+					data.Card.IsFaceUp = data.NextCard.IsFaceUp;
 					if (data.Layer >= 0)
 					{
-						data.Target = toGroup.A(data.Layer, true).Fa;
-						data.Anchor = data.NextCard.FC;
+						data.Target = toGroup.A(data.Layer, true).Position;
+						data.Anchor = data.NextCard.Rotation;
 					}
 					else
 					{
@@ -227,7 +227,7 @@ namespace CardsCore
 						data.Anchor = Vector3.Zero;
 					}
 
-					data.Card.eZ = savedFaceUp;
+					data.Card.IsFaceUp = savedFaceUp;
 				}
 				else
 				{
@@ -244,8 +244,8 @@ namespace CardsCore
 						return false;
 					}
 
-					data.Target = fromGroup.A(data.Layer, true).Fa;
-					data.Anchor = data.NextCard.FC;
+					data.Target = fromGroup.A(data.Layer, true).Position;
+					data.Anchor = data.NextCard.Rotation;
 				}
 			}
 
@@ -300,7 +300,7 @@ namespace CardsCore
 				// OffsetY accumulates a fractional count of cards due to launch, scaled by weight.
 				// At 2.7, cards 0 and 1 have started and Columns is 2. The third card starts when
 				// the count reaches 3.
-				pile.OffsetY += weight * floatHolder.A() * GameProgram.Op;
+				pile.OffsetY += weight * floatHolder.A() * GameProgram.DeltaSeconds;
 				while (pile.Columns < (int)pile.OffsetY && pile.Columns < pile.GetCount())
 				{
 					CardData data = pile.Cards[pile.Columns];
@@ -315,8 +315,8 @@ namespace CardsCore
 					data.Facing = 1;
 					data.IsVisible = true;
 					data.Angle = 0f;
-					data.Offset = data.Card.Fa;
-					data.EndPos = data.Card.FC;
+					data.Offset = data.Card.Position;
+					data.EndPos = data.Card.Rotation;
 
 					if (!ReferenceEquals(data.Group, data.TargetGroup))
 					{
@@ -329,7 +329,7 @@ namespace CardsCore
 
 						if (data.Index == fromGroup.f() - 1)
 						{
-							fromGroup.Fn.NumCards--;
+							fromGroup.GroupData.NumCards--;
 							fromGroup.B(true);
 						}
 						else
@@ -379,7 +379,7 @@ namespace CardsCore
 
 				if (entry.Facing == 1)
 				{
-					entry.Angle += floatHolder.A() * entry.Speed * GameProgram.Op;
+					entry.Angle += floatHolder.A() * entry.Speed * GameProgram.DeltaSeconds;
 					if (entry.Angle >= 1f)
 					{
 						entry.IsVisible = false;
@@ -399,7 +399,7 @@ namespace CardsCore
 								return;
 							}
 
-							entry.Card.eZ = entry.NextCard.eZ;
+							entry.Card.IsFaceUp = entry.NextCard.IsFaceUp;
 							toGroup.A(entry.Card, false, true, true);
 						}
 						else
@@ -489,8 +489,8 @@ namespace CardsCore
 				for (int i = 0; i < pile.GetCount(); i++)
 				{
 					CardData entry = pile.Cards[i];
-					entry.Offset = entry.Card.Fa;
-					entry.EndPos = entry.Card.FC;
+					entry.Offset = entry.Card.Position;
+					entry.EndPos = entry.Card.Rotation;
 					entry.Spread = entry.Offset;
 					entry.Tilt = entry.EndPos;
 				}
@@ -535,8 +535,8 @@ namespace CardsCore
 				for (int i = 0; i < pile.GetCount(); i++)
 				{
 					CardData entry = pile.Cards[i];
-					entry.Target = entry.NextCard.Fa;
-					entry.Anchor = entry.NextCard.FC;
+					entry.Target = entry.NextCard.Position;
+					entry.Anchor = entry.NextCard.Rotation;
 				}
 
 				// One U() call per card added in the loop above. The landing slots must be read
@@ -568,7 +568,7 @@ namespace CardsCore
 			for (int i = 0; i < pile.GetCount(); i++)
 			{
 				CardData entry = pile.Cards[i];
-				entry.Angle += floatHolder.A() * entry.Speed * GameProgram.Op;
+				entry.Angle += floatHolder.A() * entry.Speed * GameProgram.DeltaSeconds;
 			}
 
 			// Only the first card's Angle decides completion. Every card advances by its own Speed
@@ -598,7 +598,7 @@ namespace CardsCore
 
 				entry.Card.Fa = entry.NextCard.Fa;
 				entry.Card.FA = entry.NextCard.FA;
-				entry.Card.eZ = entry.NextCard.eZ;
+				entry.Card.IsFaceUp = entry.NextCard.IsFaceUp;
 				entry.Card.Fb = entry.NextCard.Fb;
 				entry.Card.FC = entry.NextCard.FC;
 				entry.Card.m();
@@ -643,13 +643,13 @@ namespace CardsCore
 				if (data.Facing == 0)
 				{
 					data.Angle = 0f;
-					data.Offset = data.Card.Fa;
-					data.EndPos = data.Card.FC;
+					data.Offset = data.Card.Position;
+					data.EndPos = data.Card.Rotation;
 					data.Spread = data.Offset;
 					data.Tilt = data.EndPos;
 
-					data.Target = data.NextCard.Fa;
-					data.Anchor = data.NextCard.FC;
+					data.Target = data.NextCard.Position;
+					data.Anchor = data.NextCard.Rotation;
 
 					data.StartPos.X = data.Target.X - data.Offset.X;
 					data.StartPos.Y = data.Target.Y - data.Offset.Y;
@@ -669,7 +669,7 @@ namespace CardsCore
 					Vector3? rotation = data.Tilt;
 					card.A(in position, in rotation);
 
-					if (data.NextCard.eZ != data.Card.eZ)
+					if (data.NextCard.IsFaceUp != data.Card.IsFaceUp)
 					{
 						fromGroup.A(i).ez = true;
 					}
@@ -679,7 +679,7 @@ namespace CardsCore
 				else if (data.Facing == 1)
 				{
 					// Transfer and flip moves advance by pile.Radius, not by each card's Speed.
-					data.Angle += floatHolder.A() * pile.Radius * GameProgram.Op;
+					data.Angle += floatHolder.A() * pile.Radius * GameProgram.DeltaSeconds;
 					if (data.Angle < 1f)
 					{
 						UpdateCardPosition(animation, i + pile.Columns);
@@ -755,14 +755,14 @@ namespace CardsCore
 						continue;
 
 					case 0:
-						data.Offset = data.Card.Fa;
-						data.Target = data.NextCard.Fa;
+						data.Offset = data.Card.Position;
+						data.Target = data.NextCard.Position;
 						data.StartPos.X = data.Target.X - data.Offset.X;
 						data.StartPos.Y = data.Target.Y - data.Offset.Y;
 						data.StartPos.Z = data.Target.Z - data.Offset.Z;
 
-						data.EndPos = data.Card.FC;
-						data.Anchor = data.NextCard.FC;
+						data.EndPos = data.Card.Rotation;
+						data.Anchor = data.NextCard.Rotation;
 						data.Origin.X = data.Anchor.X - data.EndPos.X;
 						data.Origin.Y = data.Anchor.Y - data.EndPos.Y;
 						data.Origin.Z = data.Anchor.Z - data.EndPos.Z;
@@ -780,7 +780,7 @@ namespace CardsCore
 						continue;
 
 					case 1:
-						data.Angle += floatHolder.A() * pile.Radius * GameProgram.Op;
+						data.Angle += floatHolder.A() * pile.Radius * GameProgram.DeltaSeconds;
 						if (data.Angle < 1f)
 						{
 							UpdateCardPosition(animation, i);
@@ -859,21 +859,21 @@ namespace CardsCore
 						return;
 					}
 
-					data.Offset = data.Card.Fa;
-					data.EndPos = data.Card.FC;
+					data.Offset = data.Card.Position;
+					data.EndPos = data.Card.Rotation;
 					data.Spread = data.Offset;
 					data.Tilt = data.EndPos;
 
 					// Every collected card reduces the source count, but B(true) runs only for the
 					// first. The start and finish events also fire only for the first card.
-					fromGroup.Fn.NumCards--;
+					fromGroup.GroupData.NumCards--;
 					if (i == 0)
 					{
 						fromGroup.B(true);
 					}
 
-					data.Target = data.NextCard.Fa;
-					data.Anchor = data.NextCard.FC;
+					data.Target = data.NextCard.Position;
+					data.Anchor = data.NextCard.Rotation;
 					data.StartPos = data.Target - data.Offset;
 					data.Origin = data.Anchor - data.EndPos;
 					data.Facing = 1;
@@ -890,7 +890,7 @@ namespace CardsCore
 					continue;
 				}
 
-				data.Angle += floatHolder.A() * data.Speed * GameProgram.Op;
+				data.Angle += floatHolder.A() * data.Speed * GameProgram.DeltaSeconds;
 				if (data.Angle < 1f)
 				{
 					UpdateCardPosition(animation, i);
@@ -907,7 +907,7 @@ namespace CardsCore
 
 				data.Angle = 10000f;
 				data.IsVisible = false;
-				data.Card.eZ = data.NextCard.eZ;
+				data.Card.IsFaceUp = data.NextCard.IsFaceUp;
 				toGroup.A(data.Card, false, false, false);
 
 				CopyCardFace(toGroup.A(toGroup.f() - 1, true), data.NextCard);
@@ -1006,7 +1006,7 @@ namespace CardsCore
 			data.Tilt.Z = data.Origin.Z * data.Angle + data.EndPos.Z;
 
 			// An arced move that keeps the same face travels in a straight line in Z with no lift.
-			if (pile.Direction == AnimationKind.Arced && data.Card.eZ == data.NextCard.eZ)
+			if (pile.Direction == AnimationKind.Arced && data.Card.IsFaceUp == data.NextCard.IsFaceUp)
 			{
 				data.Spread.Z = data.StartPos.Z * data.Angle + data.Offset.Z;
 				return;
@@ -1024,7 +1024,7 @@ namespace CardsCore
 				// A face-changing move turns the card half a rotation over its travel. IsDealt
 				// chooses the direction, and an arced flip doubles the lift so the card clears the
 				// table while turning.
-				if (!data.Card.eZ && data.NextCard.eZ)
+				if (!data.Card.IsFaceUp && data.NextCard.IsFaceUp)
 				{
 					if (pile.IsDealt)
 					{
@@ -1040,7 +1040,7 @@ namespace CardsCore
 						height *= 2f;
 					}
 				}
-				else if (data.Card.eZ && !data.NextCard.eZ)
+				else if (data.Card.IsFaceUp && !data.NextCard.IsFaceUp)
 				{
 					if (pile.IsDealt)
 					{
@@ -1056,7 +1056,7 @@ namespace CardsCore
 						height *= 2f;
 					}
 				}
-				else if (!data.Card.eZ || !data.NextCard.eZ)
+				else if (!data.Card.IsFaceUp || !data.NextCard.IsFaceUp)
 				{
 					data.Tilt.Y += 3.14159274f;
 				}

@@ -106,14 +106,14 @@ namespace CardsCore
             if (created && (rank != -1))
             {
                 element = Elements[0];
-                if (element.IsLoaded && (element.ExtraData.rT != null) && !canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.BmG, true, 1f, false))
+                if (element.IsLoaded && (element.ExtraData.Pixels != null) && !canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.BmG, true, 1f, false))
                 {
                     created = false;
                 }
                 else
                 {
                     element = Elements[1];
-                    if (element.IsLoaded && (element.ExtraData.rT != null) && !canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.Bmf, false, 1f, false))
+                    if (element.IsLoaded && (element.ExtraData.Pixels != null) && !canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.Bmf, false, 1f, false))
                     {
                         created = false;
                     }
@@ -131,7 +131,7 @@ namespace CardsCore
                         if (((Options.IconAlign == 1) || (Options.IconAlign == 2)) || (Options.IconAlign == 4))
                         {
                             element = Elements[2];
-                            if (element.IsLoaded && (element.ExtraData.rT != null) && (BaseColours[suit].rT != null))
+                            if (element.IsLoaded && (element.ExtraData.Pixels != null) && (BaseColours[suit].Pixels != null))
                             {
                                 int iconCount = 2;
                                 // Layer 1 means a single top mark, so only the first LowBounds
@@ -172,13 +172,13 @@ namespace CardsCore
                                     // Right and bottom clamping runs before left and top clamping.
                                     // When an icon is larger than the canvas it therefore ends up
                                     // at 0 rather than at a negative position.
-                                    if ((x + iconWidth) > canvas.rt)
+                                    if ((x + iconWidth) > canvas.Width)
                                     {
-                                        x = canvas.rt - iconWidth;
+                                        x = canvas.Width - iconWidth;
                                     }
-                                    if ((y + iconHeight) > canvas.rU)
+                                    if ((y + iconHeight) > canvas.Height)
                                     {
-                                        y = canvas.rU - iconHeight;
+                                        y = canvas.Height - iconHeight;
                                     }
                                     if (x < 0)
                                     {
@@ -236,7 +236,7 @@ namespace CardsCore
                             elementIndex = 4;
                         }
                         element = Elements[elementIndex];
-                        if (element.IsLoaded && (element.ExtraData.rT != null))
+                        if (element.IsLoaded && (element.ExtraData.Pixels != null))
                         {
                             int srcX;
                             int srcY;
@@ -364,14 +364,14 @@ namespace CardsCore
                                 // half of the source over the full face.
                                 if (align == 1)
                                 {
-                                    if (faceHeight > canvas.rU)
+                                    if (faceHeight > canvas.Height)
                                     {
-                                        faceHeight = canvas.rU;
+                                        faceHeight = canvas.Height;
                                     }
                                     int faceY = (topOffset / 2) + (TextureHeight / 2) - (faceHeight / 2) + shiftY;
-                                    if ((faceY + faceHeight) > canvas.rU)
+                                    if ((faceY + faceHeight) > canvas.Height)
                                     {
-                                        faceY = canvas.rU - faceHeight;
+                                        faceY = canvas.Height - faceHeight;
                                     }
                                     if (faceY < 0)
                                     {
@@ -388,9 +388,9 @@ namespace CardsCore
                                     // TextureHeight, so a large PaddingRect.Y cannot push the face
                                     // off the card.
                                     int baseY = (topOffset / 2) + ((TextureHeight - faceHeight) / 2);
-                                    if ((baseY + faceHeight) > canvas.rU)
+                                    if ((baseY + faceHeight) > canvas.Height)
                                     {
-                                        baseY = canvas.rU - faceHeight;
+                                        baseY = canvas.Height - faceHeight;
                                     }
                                     if (baseY < 0)
                                     {
@@ -418,7 +418,7 @@ namespace CardsCore
                         }
                     }
                     element = Elements[2];
-                    if (element.IsLoaded && (element.ExtraData.rT != null) && (BaseColours[suit].rT != null))
+                    if (element.IsLoaded && (element.ExtraData.Pixels != null) && (BaseColours[suit].Pixels != null))
                     {
                         // EdgeMode 0 draws no pips and no corner marks, since both sit inside this
                         // branch. Any mode not listed falls back to BaseRules. Every pip set is
@@ -534,11 +534,11 @@ namespace CardsCore
                                     if (useInnerRect)
                                     {
                                         pipX = (int)(pipX * Options.InnerRect.W);
-                                        pipX += (int)((canvas.rt - pipWidth) * (1f - Options.InnerRect.W) * 0.5f);
-                                        pipX += (int)((canvas.rt - pipWidth) * Options.InnerRect.X);
+                                        pipX += (int)((canvas.Width - pipWidth) * (1f - Options.InnerRect.W) * 0.5f);
+                                        pipX += (int)((canvas.Width - pipWidth) * Options.InnerRect.X);
                                         pipY = (int)(pipY * Options.InnerRect.H);
-                                        pipY += (int)((canvas.rU - pipHeight) * (1f - Options.InnerRect.H) * 0.5f);
-                                        pipY += (int)((canvas.rU - pipHeight) * Options.InnerRect.Y);
+                                        pipY += (int)((canvas.Height - pipHeight) * (1f - Options.InnerRect.H) * 0.5f);
+                                        pipY += (int)((canvas.Height - pipHeight) * Options.InnerRect.Y);
                                     }
                                     if (topOffset != 0)
                                     {
@@ -551,21 +551,21 @@ namespace CardsCore
                                     // Sizes are capped to the canvas before positions are clamped,
                                     // so the right and bottom clamps cannot produce a negative
                                     // start.
-                                    if (pipWidth > canvas.rt)
+                                    if (pipWidth > canvas.Width)
                                     {
-                                        pipWidth = canvas.rt;
+                                        pipWidth = canvas.Width;
                                     }
-                                    if (pipHeight > canvas.rU)
+                                    if (pipHeight > canvas.Height)
                                     {
-                                        pipHeight = canvas.rU;
+                                        pipHeight = canvas.Height;
                                     }
-                                    if ((pipX + pipWidth) > canvas.rt)
+                                    if ((pipX + pipWidth) > canvas.Width)
                                     {
-                                        pipX = canvas.rt - pipWidth;
+                                        pipX = canvas.Width - pipWidth;
                                     }
-                                    if ((pipY + pipHeight) > canvas.rU)
+                                    if ((pipY + pipHeight) > canvas.Height)
                                     {
-                                        pipY = canvas.rU - pipHeight;
+                                        pipY = canvas.Height - pipHeight;
                                     }
                                     if (pipX < 0)
                                     {
@@ -621,13 +621,13 @@ namespace CardsCore
                                     float v = corner.TexV + ((Options.OuterRect.Y * ((float)1f)) * direction);
                                     int cornerX = (int)((u * TextureWidth) - ((float)(cornerWidth / 2))) + (cornerWidth * -direction);
                                     int cornerY = (int)((v * TextureHeight) - ((float)(cornerHeight / 2))) + (cornerHeight * -direction);
-                                    if ((cornerX + cornerWidth) > canvas.rt)
+                                    if ((cornerX + cornerWidth) > canvas.Width)
                                     {
-                                        cornerX = canvas.rt - cornerWidth;
+                                        cornerX = canvas.Width - cornerWidth;
                                     }
-                                    if ((cornerY + cornerHeight) > canvas.rU)
+                                    if ((cornerY + cornerHeight) > canvas.Height)
                                     {
-                                        cornerY = canvas.rU - cornerHeight;
+                                        cornerY = canvas.Height - cornerHeight;
                                     }
                                     if (cornerX < 0)
                                     {
@@ -652,14 +652,14 @@ namespace CardsCore
                                     }
                                     // Layer 1 keeps only the non-mirrored corner. Layer 3 adds a
                                     // copy reflected across the vertical centre line: x becomes
-                                    // canvas.rt minus the width minus x.
+                                    // canvas.Width minus the width minus x.
                                     if ((Options.Layer != 1) || !corner.IsMirrored)
                                     {
                                         canvas.A(quadrantX[suit], quadrantY[suit], element.PageIndex, element.PageCount, BaseColours[suit], cornerX, cornerY, cornerWidth, cornerHeight, corner.IsMirrored, corner.IsMirrored, blend, false, opacity, false);
                                     }
                                     if (Options.Layer == 3)
                                     {
-                                        cornerX = ((canvas.rt - cornerWidth) - cornerX);
+                                        cornerX = ((canvas.Width - cornerWidth) - cornerX);
                                         canvas.A(quadrantX[suit], quadrantY[suit], element.PageIndex, element.PageCount, BaseColours[suit], cornerX, cornerY, cornerWidth, cornerHeight, corner.IsMirrored, corner.IsMirrored, blend, false, opacity, false);
                                     }
                                 }
@@ -669,7 +669,7 @@ namespace CardsCore
                     element = Elements[3];
                     // Bonus marks need LayerOrder above 0 and use the per-rank source cell partX
                     // and partY, together with SuitColours instead of BaseColours.
-                    if ((element.IsLoaded && (element.ExtraData.rT != null) && (SuitColours[suit].rT != null)) && (Options.LayerOrder > 0))
+                    if ((element.IsLoaded && (element.ExtraData.Pixels != null) && (SuitColours[suit].Pixels != null)) && (Options.LayerOrder > 0))
                     {
                         float bonusOpacity = opacity;
                         // Rotation fades the bonus marks only when it lies strictly between 0 and
@@ -696,13 +696,13 @@ namespace CardsCore
                             float bonusV = bonus.TexV + ((Options.MarginRect.Y * ((float)1f)) * bonusDirection);
                             int bonusX = (int)((bonusU * TextureWidth) - (bonusWidth / 2)) + ((bonusWidth / 2) * -bonusDirection);
                             int bonusY = (int)((bonusV * TextureHeight) - (bonusHeight / 2)) + ((bonusHeight / 2) * -bonusDirection);
-                            if ((bonusX + bonusWidth) > canvas.rt)
+                            if ((bonusX + bonusWidth) > canvas.Width)
                             {
-                                bonusX = canvas.rt - bonusWidth;
+                                bonusX = canvas.Width - bonusWidth;
                             }
-                            if ((bonusY + bonusHeight) > canvas.rU)
+                            if ((bonusY + bonusHeight) > canvas.Height)
                             {
-                                bonusY = canvas.rU - bonusHeight;
+                                bonusY = canvas.Height - bonusHeight;
                             }
                             if (bonusX < 0)
                             {
@@ -739,7 +739,7 @@ namespace CardsCore
                     // Rank 0 gets Elements[8] as a full-size layer. Elements[9] is overlaid only
                     // when Elements[8] has data.
                     element = Elements[8];
-                    if (element.IsLoaded && (element.ExtraData.rT != null))
+                    if (element.IsLoaded && (element.ExtraData.Pixels != null))
                     {
                         canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.Bmf, false, 1f, false);
                         element = Elements[9];
@@ -752,7 +752,7 @@ namespace CardsCore
                 else if (rank == -1)
                 {
                     element = Elements[10];
-                    if (element.IsLoaded && (element.ExtraData.rT != null))
+                    if (element.IsLoaded && (element.ExtraData.Pixels != null))
                     {
                         canvas.A(0, 0, element.PageIndex, element.PageCount, element.ExtraData, 0, 0, TextureWidth, TextureHeight, false, false, ColourBase.TgaBlendMode.BmF, false, 1f, false);
                     }
@@ -763,7 +763,7 @@ namespace CardsCore
                     return false;
                 }
                 // SizeScale 2 chains the step twice, from canvas to scaled to scaledTwice. The
-                // file is written from the last buffer in that chain whose rT is non-null.
+                // file is written from the last buffer in that chain whose Pixels is non-null.
                 if (SizeScale == 2)
                 {
                     scaled.a(canvas, true);
@@ -776,7 +776,7 @@ namespace CardsCore
                 // The output is always a .tga named by the suit and rank code, so a second call
                 // for the same card replaces the earlier file.
                 string fileName = OutputPath + "/" + GetRankSuitCode((Suit)(sbyte)suit, (Rank)(sbyte)rank) + ".tga";
-                if (scaledTwice.rT != null)
+                if (scaledTwice.Pixels != null)
                 {
                     // Only ranked faces are smoothed. Rank 0 and rank -1 are saved unsmoothed.
                     if (rank > 0)
@@ -785,7 +785,7 @@ namespace CardsCore
                     }
                     created = scaledTwice.A(fileName);
                 }
-                else if (scaled.rT != null)
+                else if (scaled.Pixels != null)
                 {
                     if (rank > 0)
                     {
@@ -823,42 +823,42 @@ namespace CardsCore
             {
                 return true;
             }
-            if (!Log2.IsEnabledFor(((image != null) && (image.rT != null)) && (image.rV > 0), "Invalid data"))
+            if (!Log2.IsEnabledFor(((image != null) && (image.Pixels != null)) && (image.rV > 0), "Invalid data"))
             {
                 return false;
             }
-            if (!Log2.IsEnabledFor((image.rt > HandLimit) && (image.rU > HandLimit), "Invalid data dimensions"))
+            if (!Log2.IsEnabledFor((image.Width > HandLimit) && (image.Height > HandLimit), "Invalid data dimensions"))
             {
                 return false;
             }
-            if (!Log2.IsEnabledFor(image.rt == image.rU, "Invalid data dimensions (2)"))
+            if (!Log2.IsEnabledFor(image.Width == image.Height, "Invalid data dimensions (2)"))
             {
                 return false;
             }
             // Only square images with a side of 32 to 2048 that is a power of two are smoothed.
             // Any other size logs and returns false, leaving the image untouched.
-            int size = image.rt;
+            int size = image.Width;
             bool validSize = (size == 32) || (size == 64) || (size == 128) || (size == 256) || (size == 512) || (size == 1024) || (size == 2048);
             if (!Log2.IsEnabledFor(validSize, "Invalid data dimensions (2)"))
             {
                 return false;
             }
-            // Each pass reads only from image.rT and writes into a separate buffer, so every
+            // Each pass reads only from image.Pixels and writes into a separate buffer, so every
             // neighbour value comes from the previous pass rather than from pixels already
             // smoothed in this pass. The copy back happens only after the whole buffer is filled.
             for (int i = 0; i < passes; i++)
             {
-                int lastX = image.rt - 1;
-                int lastY = image.rU - 1;
+                int lastX = image.Width - 1;
+                int lastY = image.Height - 1;
                 ColourBase.Pixel[] blurred = new ColourBase.Pixel[image.rV];
-                for (int y = 0; y < image.rU; y++)
+                for (int y = 0; y < image.Height; y++)
                 {
                     // At y = 0, prevRow is negative and nextRow at the last row points past the
                     // end. Both are read only behind the y > 0 and y < lastY guards.
-                    int prevRow = (y - 1) * image.rt;
-                    int row = y * image.rt;
-                    int nextRow = (y + 1) * image.rt;
-                    for (int x = 0; x < image.rt; x++)
+                    int prevRow = (y - 1) * image.Width;
+                    int row = y * image.Width;
+                    int nextRow = (y + 1) * image.Width;
+                    for (int x = 0; x < image.Width; x++)
                     {
                         ColourBase.Pixel[] neighbours = new ColourBase.Pixel[9];
                         // This is a 3x3 kernel with corners 0.25, edges 0.5 and centre 1, which
@@ -867,7 +867,7 @@ namespace CardsCore
                         float[] weights = new float[] { 0.25f, 0.5f, 0.25f, 0.5f, 1f, 0.5f, 0.25f, 0.5f, 0.25f };
                         if ((x > 0) && (y > 0))
                         {
-                            neighbours[0] = image.rT[(x - 1) + prevRow];
+                            neighbours[0] = image.Pixels[(x - 1) + prevRow];
                         }
                         else
                         {
@@ -875,7 +875,7 @@ namespace CardsCore
                         }
                         if (y > 0)
                         {
-                            neighbours[1] = image.rT[x + prevRow];
+                            neighbours[1] = image.Pixels[x + prevRow];
                         }
                         else
                         {
@@ -883,7 +883,7 @@ namespace CardsCore
                         }
                         if ((x < lastX) && (y > 0))
                         {
-                            neighbours[2] = image.rT[(x + 1) + prevRow];
+                            neighbours[2] = image.Pixels[(x + 1) + prevRow];
                         }
                         else
                         {
@@ -891,16 +891,16 @@ namespace CardsCore
                         }
                         if (x > 0)
                         {
-                            neighbours[3] = image.rT[(x - 1) + row];
+                            neighbours[3] = image.Pixels[(x - 1) + row];
                         }
                         else
                         {
                             weights[3] = 0f;
                         }
-                        neighbours[4] = image.rT[x + row];
+                        neighbours[4] = image.Pixels[x + row];
                         if (x < lastX)
                         {
-                            neighbours[5] = image.rT[(x + 1) + row];
+                            neighbours[5] = image.Pixels[(x + 1) + row];
                         }
                         else
                         {
@@ -908,7 +908,7 @@ namespace CardsCore
                         }
                         if ((x > 0) && (y < lastY))
                         {
-                            neighbours[6] = image.rT[(x - 1) + nextRow];
+                            neighbours[6] = image.Pixels[(x - 1) + nextRow];
                         }
                         else
                         {
@@ -916,7 +916,7 @@ namespace CardsCore
                         }
                         if (y < lastY)
                         {
-                            neighbours[7] = image.rT[x + nextRow];
+                            neighbours[7] = image.Pixels[x + nextRow];
                         }
                         else
                         {
@@ -924,7 +924,7 @@ namespace CardsCore
                         }
                         if ((x < lastX) && (y < lastY))
                         {
-                            neighbours[8] = image.rT[(x + 1) + nextRow];
+                            neighbours[8] = image.Pixels[(x + 1) + nextRow];
                         }
                         else
                         {
@@ -962,12 +962,12 @@ namespace CardsCore
                         pixel.BmQ = (byte)a;
                     }
                 }
-                for (int m = 0; m < image.rU; m++)
+                for (int m = 0; m < image.Height; m++)
                 {
-                    for (int n = 0; n < image.rt; n++)
+                    for (int n = 0; n < image.Width; n++)
                     {
-                        int index = (m * image.rt) + n;
-                        image.rT[index] = blurred[index];
+                        int index = (m * image.Width) + n;
+                        image.Pixels[index] = blurred[index];
                     }
                 }
                 blurred = null;

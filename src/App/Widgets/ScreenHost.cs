@@ -228,7 +228,7 @@ namespace App.Widgets
                 return;
             }
 
-            if (screens.F() == ScreenId.KQ)
+            if (screens.F() == ScreenId.None)
             {
                 return;
             }
@@ -495,7 +495,7 @@ namespace App.Widgets
             if (screens == null)
             {
                 Log2.LogNoteR();
-                return ScreenId.KQ;
+                return ScreenId.None;
             }
 
             return screens.F();
@@ -516,7 +516,7 @@ namespace App.Widgets
             if (screens == null)
             {
                 Log2.LogNoteR();
-                return ScreenId.KQ;
+                return ScreenId.None;
             }
 
             return screens.G();
@@ -719,7 +719,7 @@ namespace App.Widgets
             {
                 // An immediate hide uses a time of 1 rather than FadeOutTime (0.2). The callback
                 // stores the delay given back for the next fade-in.
-                fade.A(e ? 1 : FadeOutTime, true, new Transition.ciw(SetFadeDelay), e);
+                fade.A(e ? 1 : FadeOutTime, true, new Transition.FadedOutHandler(SetFadeDelay), e);
             }
         }
         public void Refresh()
