@@ -193,6 +193,26 @@ namespace Hearts.Tests
             Assert.Equal(0f, slider.GetFloat(), 3);
         }
 
+        /// <summary>A range bar of 0 to 10 with a minimum span of 2, set to 2 to 8: an end dragged to within 2 of the other stops there, and the other end stays.</summary>
+        [Theory]
+        [InlineData(-1, 7f, 6f, 8f)]
+        public void ADraggedRangeEndStopsAtTheMinimumSpanFromTheOtherEnd(int end, float to, float low, float high)
+        {
+            Button range = new Button(this.manager, "Range", null, Button.ButtonKind.Newline, "MWIN_TEXBUT_DEFAULT", "", 0f, 0f, 200f, 20f);
+            range.SetRange(0f, 10f, 2f);
+            range.SetRangeWithStyle(2f, 8f, null);
+            WindowManager.DialogListItem style = range.Bo();
+            float border = style.Bsg * range.@as(), arrow = style.Bsx * range.@as(), thumb = style.BsY * range.@as();
+            float bar = (200f - border * 2f - thumb) / 10f, track = (200f - border * 2f - arrow * 2f) / 10f;
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(end < 0 ? border + 2f * bar + 1f : border + 8f * bar + thumb - 1f, 10f);
+            range.Press();
+            Assert.True(range.ProcessAction(0, true, 0, false));
+            this.manager.PointerPosition = new Microsoft.Xna.Framework.Vector2(border + (end < 0 ? 0f : arrow * 2f) + to * track, 10f);
+            range.UpdateChoice();
+            Assert.Equal(low, range.Range.Leading, 3);
+            Assert.Equal(high, range.Range.Trailing, 3);
+        }
+
         [Fact]
         public void PressThenReleaseRunsTheCallbackOnce()
         {

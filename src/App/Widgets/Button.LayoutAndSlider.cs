@@ -1604,7 +1604,7 @@ namespace App.Widgets
                 high = range.Trailing;
                 if (high - low < range.Tracking)
                 {
-                    high = low + range.Tracking;
+                    low = high - range.Tracking;
                 }
             }
             else if (range.Alignment == 1)
