@@ -196,6 +196,7 @@ namespace Hearts.Tests
         /// <summary>A range bar of 0 to 10 with a minimum span of 2, set to 2 to 8: an end dragged to within 2 of the other stops there, and the other end stays.</summary>
         [Theory]
         [InlineData(-1, 7f, 6f, 8f)]
+        [InlineData(1, 3f, 2f, 4f)]
         public void ADraggedRangeEndStopsAtTheMinimumSpanFromTheOtherEnd(int end, float to, float low, float high)
         {
             Button range = new Button(this.manager, "Range", null, Button.ButtonKind.Newline, "MWIN_TEXBUT_DEFAULT", "", 0f, 0f, 200f, 20f);

@@ -1613,7 +1613,7 @@ namespace App.Widgets
                 high = value;
                 if (high - low < range.Tracking)
                 {
-                    low = high - range.Tracking;
+                    high = low + range.Tracking;
                 }
             }
             else if (range.Alignment == 0)
