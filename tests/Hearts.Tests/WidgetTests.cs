@@ -143,6 +143,20 @@ namespace Hearts.Tests
             Assert.Equal(2.5f, slider.GetFloat(), 3);
         }
 
+        /// <summary>A whole-number slider of 0 to 5 given no steps: the fine (Down) and coarse (Right) arrow keys each move it by 1.</summary>
+        [Fact]
+        public void ArrowKeysStepAWholeNumberSliderOfASmallRange()
+        {
+            Slider slider = new Slider(this.manager, "Slider", null, "MWIN_TEXBUT_DEFAULT", "", 0f, 0f, 200f, 20f);
+            slider.SetEnabled(true);
+            slider.ApplyIntRange(0, 5, 0, 0);
+            slider.Press();
+            slider.HandleKey(KeyCode.mh);
+            Assert.Equal(1d, slider.Value());
+            slider.HandleKey(KeyCode.ng);
+            Assert.Equal(2d, slider.Value());
+        }
+
         [Fact]
         public void ColourPickerStepsThroughItsPaletteAndReports()
         {

@@ -155,8 +155,8 @@ namespace App.Menus
             IsInitialised = true;
         }
         /// <summary>
-        /// Only a step of exactly zero is replaced here. The defaults use integer division, e.g.
-        /// 0..255 gives 25 and 2, and 0..50 gives a fine step of 0.
+        /// Only a step of exactly zero is replaced here. The defaults use integer division and are
+        /// at least 1, e.g. 0..255 gives 25 and 2, and 0..50 gives 5 and 1.
         /// </summary>
         public void ApplyIntRange(int minValue, int maxValue, int offset, int fineOffset)
         {
@@ -166,11 +166,11 @@ namespace App.Menus
             }
             if (offset == 0)
             {
-                offset = (maxValue - minValue) / 10;
+                offset = Math.Max(1, (maxValue - minValue) / 10);
             }
             if (fineOffset == 0)
             {
-                fineOffset = (maxValue - minValue) / 100;
+                fineOffset = Math.Max(1, (maxValue - minValue) / 100);
             }
 
             currentValue = minValue;
