@@ -46,6 +46,19 @@ namespace Hearts.Tests
             Assert.Equal(ActionIds.aWF, options.C());
         });
 
+        /// <summary>
+        /// The avatar editor's controller hides its screen by taking it off the screen host, so the
+        /// editor can be shown again (the host refuses a screen id it already holds).
+        /// </summary>
+        [Fact]
+        public void TheAvatarEditorHiddenCanBeShownAgain() => FlowTests.WithGame((form, game) =>
+        {
+            ScreenController editor = new ScreenController(game.GetStateMachine(), null, null, null);
+            Assert.True(editor.TryShow());
+            editor.Hide();
+            Assert.True(editor.TryShow());
+        });
+
         /// <summary>The main menu's Options, then the Cameras tab.</summary>
         private static ActionIds.OptionsScreen OpenCameraPage(HeartsGame game)
         {

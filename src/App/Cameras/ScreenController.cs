@@ -44,8 +44,9 @@ namespace App.Cameras
 		}
 
 		public void Hide() {
-			// Hide only calls OnLoad on the presenter; the screen host is not asked to remove the
-			// screen.
+			// The screen host drops the screen TryShow added, and OnLoad clears the presenter's
+			// controls, so a later TryShow adds and builds it afresh.
+			this.screens.RemoveScreen(ScreenController.ScreenKey);
 			this.Screen?.OnLoad();
 		}
 
