@@ -746,9 +746,9 @@ namespace Screens
 		{
 			if (swipeHighlighter.IsRunning ())
 			{
-                // Swipe input goes to the highlighter only when this window is not the open,
-                // topmost window.
-                if ((window == null) || !window.IsOpen () || !window.IsTopmost ())	return (swipeHighlighter.HandleInput (_gmTS));
+                // Swipe input goes to the highlighter only while the screens are open and no
+                // dialog is over them.
+                if ((window != null) && window.IsOpen () && window.IsTopmost ())	return (swipeHighlighter.HandleInput (_gmTS));
 			}
 			return (false);
 		}

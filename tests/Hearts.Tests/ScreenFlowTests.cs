@@ -503,6 +503,28 @@ namespace Hearts.Tests
             Assert.False(swipe.HandleInput(new InputEvents.InputEvent { BJZ = InputEvents.InputKind.PointerButton, BJz = new Vector2(700f, 100f), Bja = true }));
         }
 
+        /// <summary>
+        /// A swipe on the shown games screen goes to its swipe (it pages the screen), not while a
+        /// dialog is over the screens.
+        /// </summary>
+        [Fact]
+        public void ASwipeOnTheShownGamesScreenGoesToItsSwipe()
+        {
+            WindowManager manager = fixture.OpenManager();
+            ScreenHost host = new ScreenHost(fixture.Profile, manager);
+            host.AddScreen(ActionIds.Credits, new PageControl(manager, "Credits"));
+            host.GoTo(ActionIds.Credits, null);
+            Screens.MainMenuScreen games = new Screens.MainMenuScreen(fixture.Profile, null, host, null);
+            Highlighter swipe = (Highlighter)typeof(Screens.MainMenuScreen).GetField("swipeHighlighter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(games);
+            swipe.Start(new Dimension(0f, 0f, 640f, 480f), true, true, 0f, -320, 320, 1, 0, true, false, 0, 0, 0, 0, 0, false, 1);
+            InputEvents.InputEvent press = new InputEvents.InputEvent { BJZ = InputEvents.InputKind.PointerButton, BJz = new Vector2(400f, 100f), Bja = true };
+
+            manager.ShowMessage("Note", "Saved.", null);
+            Assert.False(games.HandleInput(press));
+            manager.CloseDialog();
+            Assert.True(games.HandleInput(press));
+        }
+
         [Fact]
         public void RelativeBrowserPathsGoToTheirSite()
         {
