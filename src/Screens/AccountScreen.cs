@@ -946,11 +946,10 @@ namespace Screens
                 RefreshControls();
             }
 
-            // The avatar ids are replaced only when both differ. If only one has changed, nothing
-            // is copied.
+            // The avatar ids are replaced together when either differs.
             if (account.GetAvatarView() != null &&
-                StringUtil.A(accountData.Details.PrimaryAvatarId, online.RankIndex) == false &&
-                StringUtil.A(accountData.Details.SecondaryAvatarId, online.Bio) == false)
+                (StringUtil.A(accountData.Details.PrimaryAvatarId, online.RankIndex) == false ||
+                StringUtil.A(accountData.Details.SecondaryAvatarId, online.Bio) == false))
             {
                 Log2.LogSuccess("Avatar has been updated.");
                 accountData.Details.PrimaryAvatarId = online.RankIndex;
