@@ -178,7 +178,7 @@ namespace App.Widgets
 
 		public const int Eight = 8;
 
-		public MessageServer(bool useContainers, string key, ushort port, MessageServer.MessageHandler messageHandler, MessageServer.DataHandler dataHandler, double? timeoutSeconds = null, int maxDataSize = 0)
+		public MessageServer(bool useContainers, string key, ushort port, MessageServer.MessageHandler messageHandler, MessageServer.DataHandler dataHandler, double? timeoutSeconds = null, int maxDataSize = 1024 * 1024)
 		{
 			this.useContainers = useContainers;
 			this.key = key;
