@@ -1455,11 +1455,11 @@ namespace CardsCore
 
 
 		/// <summary>
-		/// This always stops slot 0, whatever slot SetAnimationIndex chose.
+		/// This stops the slot that SetAnimationIndex chose.
 		/// </summary>
 		public void StopCurrent(bool pbFuncCallBacks)
 		{
-			StopAnimation(0, pbFuncCallBacks) ;
+			StopAnimation(cardIndex, pbFuncCallBacks) ;
 		}
 		
 

@@ -82,5 +82,17 @@ namespace Hearts.Tests
             Assert.Contains("MCG_FADE_LEVEL", saved);
             Assert.False(cards.LoadDeckSettings("Circus"));
         }
+
+        [Fact]
+        public void StopCurrentStopsTheSlotChosenBySetAnimationIndex()
+        {
+            Cards cards = new Cards((HeartsForm)RuntimeHelpers.GetUninitializedObject(typeof(HeartsForm)));
+            int ended = -1;
+            cards.SetAnimationIndex(2);
+            Assert.True(cards.StartAnimation(1f, slot => ended = slot));
+            cards.StopCurrent(true);
+            Assert.Equal(2, ended);
+            Assert.False(cards.Animations[2].IsLocked);
+        }
     }
 }
