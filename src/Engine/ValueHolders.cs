@@ -7,13 +7,9 @@ namespace Engine
 	//PreDefined Holder Classes ------------------------
 	
 	
-	[ProtoContract][Obfuscation(Exclude = false)] public class BoolHolder    : ValueHolder<bool>  { public BoolHolder   (bool   value = default) : base(value) {} }
-	/// <summary>
-	/// SByteHolder and ByteHolder have no separate parameterless constructor; their default-valued
-	/// parameter alone supplies the zero value.
-	/// </summary>
-	[ProtoContract][Obfuscation(Exclude = false)] public class SByteHolder   : ValueHolder<sbyte> { public SByteHolder  (sbyte  value = default) : base(value) {} }
-	[ProtoContract][Obfuscation(Exclude = false)] public class ByteHolder    : ValueHolder<byte>  { public ByteHolder   (byte   value = default) : base(value) {} }
+	[ProtoContract][Obfuscation(Exclude = false)] public class BoolHolder    : ValueHolder<bool>  { public BoolHolder   (bool   value = default) : base(value) {} public BoolHolder  () : base(false) {} }
+	[ProtoContract][Obfuscation(Exclude = false)] public class SByteHolder   : ValueHolder<sbyte> { public SByteHolder  (sbyte  value = default) : base(value) {} public SByteHolder () : base(0) {} }
+	[ProtoContract][Obfuscation(Exclude = false)] public class ByteHolder    : ValueHolder<byte>  { public ByteHolder   (byte   value = default) : base(value) {} public ByteHolder  () : base(0) {} }
 	/// <summary>
 	/// Declares both a constructor with an optional parameter and a parameterless one, so a call
 	/// with no arguments picks the parameterless one and stores 0.

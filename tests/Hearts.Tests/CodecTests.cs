@@ -21,5 +21,13 @@ namespace Hearts.Tests
         {
             Assert.Throws<System.ArgumentException>(() => Base32Codec.Decode("ABCO"));
         }
+
+        [Fact]
+        public void BoolSByteAndByteHoldersRoundTripThroughProtobuf()
+        {
+            Assert.True(ProtoBuf.Serializer.DeepClone(new Engine.BoolHolder(true)).GetValue());
+            Assert.Equal(-5, ProtoBuf.Serializer.DeepClone(new Engine.SByteHolder(-5)).GetValue());
+            Assert.Equal(200, ProtoBuf.Serializer.DeepClone(new Engine.ByteHolder(200)).GetValue());
+        }
     }
 }
