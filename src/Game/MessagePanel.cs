@@ -650,7 +650,7 @@ public class MessagePanel
   public void SetShowing(Boolean i, Boolean j)
     {
     PanelState rv = state;
-    if (rv.isReady)
+    if (!rv.isReady)
       {
       direction = 0;
       level = rv.maxHeight > 0f ? rv.maxHeight : FullLevel;

@@ -201,5 +201,33 @@ namespace Hearts.Tests
             fixture.Click(manager, area.X + area.W / 2f, area.Y + area.H / 2f);
             Assert.True(placed);
         }
+
+        /// <summary>
+        /// The online status box, once ready, fades away frame by frame when asked to hide.
+        /// </summary>
+        [Fact]
+        public void TheReadyStatusBoxFadesOutWhenAskedToHide()
+        {
+            Game.MessagePanel panel = new Game.MessagePanel(fixture.Profile, null, new Game.MultiplayerSession("Alice"), (Account.NetworkController)RuntimeHelpers.GetUninitializedObject(typeof(Account.NetworkController)), null, 0);
+            Game.MessagePanel.PanelState state = panel.GetState();
+            state.window = fixture.OpenManager();
+            state.isReady = true;
+            float frameTime = fixture.Profile.Op;
+            fixture.Profile.Op = 0.5f;
+            try
+            {
+                panel.SetShowing(false, false);
+                Assert.True(panel.IsShowing());
+                for (int frame = 0; frame < 4; frame++)
+                {
+                    panel.ProcessPendingActions(out _);
+                }
+                Assert.False(panel.IsShowing());
+            }
+            finally
+            {
+                fixture.Profile.Op = frameTime;
+            }
+        }
     }
 }
