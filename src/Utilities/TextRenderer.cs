@@ -42,8 +42,8 @@ namespace Utilities
 		}
 
 		/// <summary>
-		/// The finalizer unhooks from the host; without this the host's handler would keep a
-		/// reference to this renderer.
+		/// The host's handler keeps this renderer reachable, so the finalizer runs only once
+		/// ReleaseFont has unhooked it, or with the host.
 		/// </summary>
 		~TextRenderer()
 		{
@@ -348,6 +348,8 @@ namespace Utilities
 			this.Font = null;
 			this.DynamicFont = null; //contains a lot of native resources
 			this.effect = null;
+
+			this.host.a(new RenderHost.HostUpdateHandler(this.OnHostReset));
 		}
 
 		private static bool suppressErrors = false;

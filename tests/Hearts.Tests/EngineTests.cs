@@ -413,6 +413,25 @@ namespace Hearts.Tests
         }
 
         [Fact]
+        public void AReleasedRendererIsNotKeptAliveByItsHost()
+        {
+            WeakReference released = ReleasedRenderer();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.False(released.IsAlive);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private WeakReference ReleasedRenderer()
+        {
+            TextRenderer text = new TextRenderer(profile, new TextRenderer.FontSettings("DejaVuSans") { FontSize = 24 });
+            Assert.True(text.LoadFont());
+            text.ReleaseFont();
+            return new WeakReference(text);
+        }
+
+        [Fact]
         public void TextInTheWorldIsPlacedByTheWorldTransform()
         {
             TextRenderer text = new TextRenderer(profile, new TextRenderer.FontSettings("DejaVuSans") { FontSize = 24 });
