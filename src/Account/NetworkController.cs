@@ -1629,7 +1629,7 @@ namespace Account
                 return;
             }
 
-            this.stateChangeHandler?.Invoke(true);
+            this.stateChangeHandler?.Invoke(true, false);
             this.UpdateLobbyFlags();
         }
 
@@ -1649,7 +1649,7 @@ namespace Account
             }
 
             this.ClearMatch();
-            this.stateChangeHandler?.Invoke(false);
+            this.stateChangeHandler?.Invoke(false, true);
             this.UpdateLobbyFlags();
         }
 

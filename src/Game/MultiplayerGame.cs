@@ -380,7 +380,7 @@ namespace Game
                           _textCb,
                           new MultiplayerSession2.ReadyCheck(CanSwitchScreen),
                           _leaveCb,
-                          new MultiplayerSession2.StateChangeHandler(this.SetActive),
+                          new MultiplayerSession2.StateChangeHandler(this.RequestScreens),
                           new MultiplayerSession2.ReleaseCallback(OnSessionEnd),
                           (uint)_appSt,
                           (uint)ActionIds.Options,

@@ -1423,7 +1423,7 @@ namespace Game
         }
 
         public delegate MultiplayerSounds PreGameProvider();
-        public delegate void StateChangeHandler(bool active);
+        public delegate void StateChangeHandler(bool first, bool second);
         public delegate bool ReadyCheck();
 
         public delegate void ResultHandler(bool success);

@@ -128,6 +128,28 @@ namespace Hearts.Tests
         }));
 
         /// <summary>
+        /// The status panel's entries during an online session: Options (RequestDisconnect) opens
+        /// the options on their Network page and Lobby (OnConnectRequest) the lobby again.
+        /// </summary>
+        [Fact]
+        public void TheStatusPanelsOptionsAndLobbyEntriesOpenTheirScreens() => DeckJobTests.WithDecks((form, game) => WithAnnSubscribed(() =>
+        {
+            typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
+            game.GetMenu().a(true);
+            Assert.True(game.StartGame());
+            Assert.True(game.GetModules().Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
+            game.GetGameState(true).MultiplayerOptions.PortNum = NetworkStandInLobbyTests.FreePort();
+            Action frame = () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
+            game.GetNetwork().H();
+            Assert.True(game.GetNetwork().A(NetworkMessages.GameType.Private, "room1", true));
+            Assert.True(NetworkTests.PollUntil(() => game.GetGroup()?.IsThreadLoggedIn() == true && game.GetGroup().GetMatchSession()?.StatusLabel.GetText() == "", frame));
+            game.GetGroup().RequestDisconnect();
+            Assert.True(NetworkTests.PollUntil(() => game.GetStateMachine().GetCurrentScreen() == ActionIds.Options, frame));
+            game.GetGroup().OnConnectRequest();
+            Assert.True(NetworkTests.PollUntil(() => game.GetStateMachine().GetCurrentScreen() == NetworkOptionsController.StatusScreen, frame));
+        }));
+
+        /// <summary>
         /// The lobby's chat, attached to the lobby screen as the network controller attaches it:
         /// the Chat button keeps naming the chat, the Spacebar starts a line and "Hello Bob" typed
         /// after it is sent whole with Enter.
