@@ -17,6 +17,7 @@ namespace Hearts.Tests
     /// The online account jobs through the program's own AccountService, against the account
     /// stand-in on this machine (HEARTS_SERVER=127.0.0.1, TCP 8120).
     /// </summary>
+    [Collection("Files")]
     public class AccountTests
     {
         private static readonly NetworkMessages.Room Competitive = new NetworkMessages.Room("Hearts", NetworkMessages.GameType.Competitive);
