@@ -1,13 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading.Tasks;
 using Account;
-using App.Cameras;
 using App.Core;
 using Game;
-using Screens;
 using Servers;
 using Xunit;
 
@@ -17,12 +14,11 @@ namespace Hearts.Tests
     /// The online account jobs through the program's own AccountService, against the account
     /// stand-in on this machine (HEARTS_SERVER=127.0.0.1, TCP 8120).
     /// </summary>
-    [Collection("Files")]
     public class AccountTests
     {
         private static readonly NetworkMessages.Room Competitive = new NetworkMessages.Room("Hearts", NetworkMessages.GameType.Competitive);
 
-        private static void WithServer(Action<AccountServer> test)
+        internal static void WithServer(Action<AccountServer> test)
         {
             string before = Environment.GetEnvironmentVariable("HEARTS_SERVER");
             Environment.SetEnvironmentVariable("HEARTS_SERVER", "127.0.0.1");
@@ -120,25 +116,6 @@ namespace Hearts.Tests
             Assert.Equal(3, lastMonth.Tallies.Length);
             Assert.All(lastMonth.Tallies, tally => Assert.Equal(0u, tally.Total));
         });
-
-        /// <summary>Online Play, View Profile, Update: an avatar saved on another computer (which sends the server only its second id) is taken.</summary>
-        [Fact]
-        public void ProfileUpdateTakesAnAvatarSavedElsewhere() => WithServer(server => WebJobsTests.WithWeb(false, (form, game) =>
-        {
-            App.Menus.LaunchManager modules = (App.Menus.LaunchManager)typeof(App.Menus.HeartsForm).GetField("launchManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-            NetworkAccount account = new NetworkAccount(form, modules);
-            Assert.True(account.CreateAccount(NetworkAccount.AccountType.Guest, "Ann", "secret1", null, "ann@example.com", "GB", null, 1));
-            Assert.True(AccountService.RegisterAccount(NetworkAccount.AccountType.Guest, "Ann", "secret1", null, "ann@example.com", "GB", account.GetAccountDetails().PrimaryAvatarId, out bool emailInUse, null, false));
-            string saved = new AvatarData { HairStyle = 3 }.ToAvatarText(2);
-            Assert.NotEqual(saved, account.GetAccountDetails().SecondaryAvatarId);
-            Assert.True(AccountService.ResetPassword("Ann", saved));
-
-            game.GetUser().iJ = account;
-            game.GetStateMachine().GoTo(AccountScreens.ProfileScreenId, null);
-            AccountScreen profile = game.GetStateMachine().GetAccountScreens().ProfileScreen;
-            Assert.True(profile.OnCommand(profile.UpdateDetailsButton, null));
-            Assert.Equal(saved, account.GetAccountDetails().SecondaryAvatarId);
-        }));
 
         [Fact]
         public void GoogleSignInLinksItsIdToTheAccountOfItsEmail() => WithServer(server =>

@@ -412,23 +412,19 @@ namespace Hearts.Tests
             Assert.Equal(DynamicFontFactory.DefaultSize, profile.MainFont.GetTextHeight(false, true));
         }
 
+        /// <summary>
+        /// A released renderer leaves the host's update handlers, which would otherwise keep it
+        /// alive as long as the host. (Forcing a collection here would finalize windows that
+        /// other tests left while this window draws.)
+        /// </summary>
         [Fact]
         public void AReleasedRendererIsNotKeptAliveByItsHost()
-        {
-            WeakReference released = ReleasedRenderer();
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            GC.Collect();
-            Assert.False(released.IsAlive);
-        }
-
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private WeakReference ReleasedRenderer()
         {
             TextRenderer text = new TextRenderer(profile, new TextRenderer.FontSettings("DejaVuSans") { FontSize = 24 });
             Assert.True(text.LoadFont());
             text.ReleaseFont();
-            return new WeakReference(text);
+            Delegate handlers = (Delegate)typeof(RenderHost).GetField("updateHandlers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(profile);
+            Assert.DoesNotContain(handlers?.GetInvocationList() ?? new Delegate[0], handler => handler.Target == text);
         }
 
         [Fact]

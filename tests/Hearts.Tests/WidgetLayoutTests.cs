@@ -49,6 +49,22 @@ namespace Hearts.Tests
             Assert.True(profile.BackButton.Bounds2.Y + profile.BackButton.Bounds2.H <= profile.MainWindow.aE());
         });
 
+        /// <summary>Online Play, View Profile, Update: an avatar saved on another computer (which sends the server only its second id) is taken.</summary>
+        [Fact]
+        public void ProfileUpdateTakesAnAvatarSavedElsewhere() => WebJobsTests.WithWeb(false, (form, game) => AccountTests.WithServer(server =>
+        {
+            NetworkAccount account = SignIn(form, game);
+            Assert.True(AccountService.RegisterAccount(NetworkAccount.AccountType.Guest, "Ann", "secret1", null, "ann@example.com", "GB", account.GetAccountDetails().PrimaryAvatarId, out bool emailInUse, null, false));
+            string saved = new AvatarData { HairStyle = 3 }.ToAvatarText(2);
+            Assert.NotEqual(saved, account.GetAccountDetails().SecondaryAvatarId);
+            Assert.True(AccountService.ResetPassword("Ann", saved));
+
+            game.GetStateMachine().GoTo(AccountScreens.ProfileScreenId, null);
+            AccountScreen profile = game.GetStateMachine().GetAccountScreens().ProfileScreen;
+            Assert.True(profile.OnCommand(profile.UpdateDetailsButton, null));
+            Assert.Equal(saved, account.GetAccountDetails().SecondaryAvatarId);
+        }));
+
         /// <summary>Online Play, Network Game: the game buttons sit below the title and above the subscription frame, and a refresh leaves them there.</summary>
         [Fact]
         public void TheNetworkGameTypesSitAboveTheSubscriptionAndStayThroughARefresh() => WebJobsTests.WithWeb(false, (form, game) =>
