@@ -43,13 +43,11 @@ namespace Utilities
 
 		/// <summary>
 		/// The host's handler keeps this renderer reachable, so the finalizer runs only once
-		/// ReleaseFont has unhooked it, or with the host.
+		/// ReleaseFont has unhooked it, or with the host. Release unhooks through ReleaseFont.
 		/// </summary>
 		~TextRenderer()
 		{
 			this.Release();
-
-			this.host.a(new RenderHost.HostUpdateHandler(this.OnHostReset));
 		}
 
 		public void A(TextRenderer.FontSettings classSetup)
