@@ -50,6 +50,20 @@ namespace Hearts.Tests
         }
 
         /// <summary>
+        /// The program's start with its game the form's and the new player Ann loaded into it, on a
+        /// free port of this machine's (Options -> Network); returns one frame of the program.
+        /// </summary>
+        private static Action StartedWithAnn(HeartsForm form, HeartsGame game)
+        {
+            typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
+            game.GetMenu().a(true);
+            Assert.True(game.StartGame());
+            Assert.True(game.GetModules().Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
+            game.GetGameState(true).MultiplayerOptions.PortNum = NetworkStandInLobbyTests.FreePort();
+            return () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
+        }
+
+        /// <summary>
         /// With "Log in automatically" on, a subscribed player's start logs in by itself; Network
         /// Game then opens a lobby set up as at a login made from it (it leaves "Connecting..."),
         /// and another player in the lobby sees the player.
@@ -101,14 +115,7 @@ namespace Hearts.Tests
         [Fact]
         public void TheLobbyOpenedAgainAfterAGameShowsNoDetailsOfThatGame() => DeckJobTests.WithDecks((form, game) => WithAnnSubscribed(() =>
         {
-            // The program's start: its game is the form's, and the new player is loaded into it.
-            typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
-            game.GetMenu().a(true);
-            Assert.True(game.StartGame());
-            Assert.True(game.GetModules().Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
-            // Options -> Network: a port of this machine's that is free.
-            game.GetGameState(true).MultiplayerOptions.PortNum = NetworkStandInLobbyTests.FreePort();
-            Action frame = () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
+            Action frame = StartedWithAnn(form, game);
             Func<bool> inLobby = () => game.GetGroup()?.IsThreadLoggedIn() == true && game.GetGroup().GetMatchSession()?.StatusLabel.GetText() == "";
             for (int login = 0; login < 2; login++)
             {
@@ -134,12 +141,7 @@ namespace Hearts.Tests
         [Fact]
         public void TheStatusPanelsOptionsAndLobbyEntriesOpenTheirScreens() => DeckJobTests.WithDecks((form, game) => WithAnnSubscribed(() =>
         {
-            typeof(HeartsForm).GetField("game", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, game);
-            game.GetMenu().a(true);
-            Assert.True(game.StartGame());
-            Assert.True(game.GetModules().Display.A("Ann", null, NetworkAccount.AccountType.Guest, "secret1", null, "ann@example.com", "GB", null, 1, null));
-            game.GetGameState(true).MultiplayerOptions.PortNum = NetworkStandInLobbyTests.FreePort();
-            Action frame = () => { game.RequestBack(); game.GetLobbyHost()?.Tick(); };
+            Action frame = StartedWithAnn(form, game);
             game.GetNetwork().H();
             Assert.True(game.GetNetwork().A(NetworkMessages.GameType.Private, "room1", true));
             Assert.True(NetworkTests.PollUntil(() => game.GetGroup()?.IsThreadLoggedIn() == true && game.GetGroup().GetMatchSession()?.StatusLabel.GetText() == "", frame));
