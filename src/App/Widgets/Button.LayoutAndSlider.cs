@@ -925,7 +925,7 @@ namespace App.Widgets
 
                 // Gaps are recorded during the first pass because resizing moves the right edges
                 // they are measured from.
-                if (index < buttons.Count - 1)
+                if (index < buttons.Count - 1 && buttons[index + 1] != null)
                 {
                     gaps[index] = buttons[index + 1].GetLeft() - button.GetRight();
                 }
