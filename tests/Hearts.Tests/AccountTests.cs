@@ -147,6 +147,22 @@ namespace Hearts.Tests
             Assert.Equal(until.Month, expiry.Value.Month);
         });
 
+        /// <summary>A request whose rest has not come holds up no other client's, and is answered once its rest comes.</summary>
+        [Fact]
+        public void AnUnfinishedRequestHoldsUpNoOtherAndIsAnsweredWhenItsRestComes() => WithServer(server =>
+        {
+            using TcpClient other = new TcpClient("127.0.0.1", ProgramRegistry.Port);
+            NetworkStream stream = other.GetStream();
+            stream.ReadTimeout = 10000;
+            stream.WriteByte(99);
+            System.Threading.Thread.Sleep(200);
+            Assert.True(Register("Ann", "secret1", "ann@example.com", out bool emailInUse));
+            byte[] body = PayloadCodec.EncryptAndDeflate(ProgramRegistry.EncryptionTag, new byte[] { 1, 2, 3 }, false);
+            stream.Write(body, 0, body.Length);
+            stream.WriteByte(0);
+            Assert.Equal(3, stream.ReadByte());
+        });
+
         [Fact]
         public void RequestsReportTheConnectionErrorWhenTheServerIsStopped() => WithServer(server =>
         {

@@ -413,9 +413,25 @@ namespace App.Widgets
 			try
 			{
 				networkStream = client.Client.GetStream();
+				// A message whose end had not come at the last poll goes on from what came then.
+				if (client.MessageData != null)
+				{
+					messageId = client.MessageId2;
+					array = client.MessageData.Length > 0 ? client.MessageData : null;
+					client.Reset();
+				}
 				bool flag2 = false;
 				while (!flag2 && !disconnect)
 				{
+					// Only what has come is read, so an unfinished message holds up no other client;
+					// its rest is read at a later poll.
+					if (messageId.HasValue && client.Client.Available == 0)
+					{
+						client.MessageId2 = messageId.Value;
+						client.MessageData = array ?? new byte[0];
+						client.LastActivity = DateTime.UtcNow;
+						return true;
+					}
 					if ((num = networkStream.Read(readBuffer, 0, readBuffer.Length)) <= 0)
 					{
 						break;
