@@ -2040,29 +2040,32 @@ namespace Account
                             return null;
                         }
 
-                        if (lobby.Players?.Count <= 1)
+                        if (lobby.Players == null || lobby.Players.Count <= 1)
                         {
                             return null;
                         }
 
-                        var limit = 6;
-                        var inLobby = lobby.Players.Count(player => !player.IsLocal && player.IsInLobby());
-                        if (inLobby > limit)
+                        lock (lobby.PlayersLock)
                         {
-                            return null;
-                        }
-
-                        var names = new List<string>();
-                        for (int i = 0; i < ListUtil.Count<MultiplayerSession.PlayerEntry>(lobby.Players, false); i++)
-                        {
-                            MultiplayerSession.PlayerEntry player = ListUtil.GetAt<MultiplayerSession.PlayerEntry>(lobby.Players, i, true);
-                            if (player != null && !player.IsLocal && player.IsInLobby())
+                            var limit = 6;
+                            var inLobby = lobby.Players.Count(player => !player.IsLocal && player.IsInLobby());
+                            if (inLobby > limit)
                             {
-                                names.Add(player.Name);
+                                return null;
                             }
-                        }
 
-                        return names;
+                            var names = new List<string>();
+                            for (int i = 0; i < ListUtil.Count<MultiplayerSession.PlayerEntry>(lobby.Players, false); i++)
+                            {
+                                MultiplayerSession.PlayerEntry player = ListUtil.GetAt<MultiplayerSession.PlayerEntry>(lobby.Players, i, true);
+                                if (player != null && !player.IsLocal && player.IsInLobby())
+                                {
+                                    names.Add(player.Name);
+                                }
+                            }
+
+                            return names;
+                        }
                     }
 
                 case ChatSession.ChatTextKind.Custom:
